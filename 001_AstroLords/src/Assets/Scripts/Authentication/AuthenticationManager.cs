@@ -1,0 +1,24 @@
+/*
+ * Signs in by building a new command from the supplied builder and sending it to the server;
+ * SignOut does nothing.
+ */
+using Assets.Scripts.AstroLords.Net;
+using UnityEngine;
+using Assets.Scripts.AstroLords.Core;
+using Astrolords.Datatypes;
+
+namespace Assets.Scripts.Authentication
+{
+    public class AuthenticationManager : IAuthenticationManager
+    {
+        public void SignIn(IAuthenticationRequestBuilder authRequestBuilder)
+        {
+			CommandData command = authRequestBuilder.BuildNew();
+			NetworkCommandsProcessor.SendToServer(command);
+        }
+
+        public void SignOut()
+        {
+        }
+    }
+}

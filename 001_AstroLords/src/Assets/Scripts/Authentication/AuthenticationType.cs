@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Authentication
+{
+	public enum AuthenticationType
+	{
+		Basic,
+		ByToken,
+		ByDeviceID,
+		ByGameCenterAccount,
+		ByFacebookAccount,
+		ByTwitterAccount
+	}
+}

@@ -1,0 +1,9 @@
+using Astrolords.Datatypes;
+
+namespace Assets.Scripts.Authentication
+{
+	public interface IAuthenticationRequestBuilder
+	{
+		CommandData BuildNew();
+	}
+}

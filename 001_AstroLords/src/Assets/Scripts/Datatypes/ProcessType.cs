@@ -1,0 +1,14 @@
+namespace Assets.Scripts.Datatypes
+{
+	public enum ProcessType
+	{
+		CONSTRUCTION,
+		UPGRADE,
+		DOWNGRADE,
+		DESTROY,
+		SALVAGE,
+		NORMAL,
+		CHANGE_BRANCH,
+		MOVE
+	}
+}

@@ -1,0 +1,9 @@
+using Astrolords.Datatypes;
+
+namespace AstroLords.Commands
+{
+	public interface ICommandAdapter
+	{
+		void ApplyCommandData(CommandData data);
+	}
+}

@@ -1,0 +1,24 @@
+/*
+ * Asks the server to accelerate a base's manoeuvre, identifying the base only by its id.
+ */
+using Astrolords.Datatypes;
+
+namespace AstroLords.Commands.OortCloud
+{
+	public class OortAccelerateManeuverCommand : TimeoutCommand
+	{
+		public readonly long baseId;
+
+		public OortAccelerateManeuverCommand( long baseId ) : base( 2602 )
+		{
+			this.baseId = baseId;
+		}
+
+		protected override void DoPrepareRequest( CommandData data )
+		{
+			data.SetLong("baseId", baseId);
+
+			base.DoPrepareRequest( data );
+		}
+	}
+}

@@ -1,0 +1,13 @@
+/*
+ * Parameterless request for the objects in the cloud map, relying wholly on TimeoutCommand.
+ */
+namespace AstroLords.Commands.OortCloud
+{
+    public class OortGetObjectsCommand : TimeoutCommand
+    {
+        public OortGetObjectsCommand()
+            : base(2611)
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Zalderex.GameServices;
+using Astrolords.Datatypes;
+
+namespace AstroLords.Commands.OortCloud
+{
+	public sealed class TradeIncreaseAutoPurchaseSlotLimitCommand : TimeoutCommand
+	{
+
+		public TradeIncreaseAutoPurchaseSlotLimitCommand() : base(2304)
+		{
+		}
+		
+		
+	}
+}

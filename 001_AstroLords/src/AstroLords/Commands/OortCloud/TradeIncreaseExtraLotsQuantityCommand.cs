@@ -1,0 +1,22 @@
+using Zalderex.GameServices;
+using Astrolords.Datatypes;
+
+namespace AstroLords.Commands.OortCloud
+{
+	public sealed class TradeIncreaseExtraLotsQuantityCommand : TimeoutCommand
+	{
+		public readonly long baseId;
+		
+		public TradeIncreaseExtraLotsQuantityCommand(long baseId) : base(2307)
+		{
+			this.baseId = baseId;
+		}
+	
+		
+		protected override void DoPrepareRequest(CommandData data)
+		{
+			data.SetLong("baseId", this.baseId);
+		}
+		
+	}
+}

@@ -1,0 +1,11 @@
+using Astrolords.Datatypes;
+
+namespace AstroLords.Commands.Science
+{
+	public sealed class GetScienceStorageCommand : TimeoutCommand
+	{
+		public GetScienceStorageCommand() : base((int)ServerCommand.GetScienceStorage)
+		{
+		}
+	}
+}

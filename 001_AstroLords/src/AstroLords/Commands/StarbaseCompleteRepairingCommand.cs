@@ -1,0 +1,26 @@
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Services;
+using HSFNetEnums;
+using AstroLords.Domain;
+using AstroLords.Cards;
+
+namespace AstroLords.Commands
+{
+	public class StarbaseCompleteRepairingCommand : TimeoutCommand
+	{
+		public readonly long baseId;
+		
+		public StarbaseCompleteRepairingCommand(long baseId) : base(2822)
+		{
+			this.baseId = baseId;
+		}
+		
+		protected override void DoPrepareRequest(CommandData data)
+		{
+			data.SetLong ("baseId", baseId);
+			
+			base.DoPrepareRequest(data);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using Astrolords.Datatypes;
+
+using HSFNetEnums;
+using AstroLords.Domain;
+using AstroLords.Cards;
+
+namespace AstroLords.Commands
+{
+	public class StarbaseCompleteSwitchingStateCommand : TimeoutCommand
+	{
+		private long baseId;
+		
+		public StarbaseCompleteSwitchingStateCommand(long baseId) : base(2812)
+		{
+			this.baseId = baseId;
+		}
+		
+		protected override void DoPrepareRequest(CommandData data)
+		{
+			data.SetLong ("baseId", baseId);
+			
+			base.DoPrepareRequest(data);
+		}
+	}
+}

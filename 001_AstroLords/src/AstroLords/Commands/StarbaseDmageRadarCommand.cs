@@ -1,0 +1,29 @@
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Net;
+
+using HSFNetEnums;
+using AstroLords.Domain;
+using AstroLords.Cards;
+
+namespace AstroLords.Commands
+{
+	public sealed class StarbaseDmageRadarCommand : TimeoutCommand
+	{
+		public long baseId;
+		public int index;
+		
+		public StarbaseDmageRadarCommand(long baseId, int index) : base(2824)
+		{
+			this.baseId = baseId;
+			this.index = index;
+		}
+		
+		protected override void DoPrepareRequest(CommandData data)
+		{
+			data.SetLong ("baseId", baseId);
+			data.SetInt ("index", index);
+			
+			base.DoPrepareRequest(data);
+		}
+	}
+}

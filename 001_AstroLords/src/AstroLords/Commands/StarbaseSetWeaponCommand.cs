@@ -1,0 +1,34 @@
+using Astrolords.Datatypes;
+
+using HSFNetEnums;
+using AstroLords.Domain;
+using AstroLords.Cards;
+
+namespace AstroLords.Commands
+{
+	public class StarbaseSetWeaponCommand : TimeoutCommand
+	{
+		public long baseId;
+		public int index;
+		public EntityType weaponType;
+		public int quantity;
+		
+		public StarbaseSetWeaponCommand(long baseId, int index, EntityType weaponType, int quantity):base(2803)
+		{
+			this.baseId = baseId;
+			this.index = index;
+			this.weaponType = weaponType;
+			this.quantity = quantity;
+		}
+		
+		protected override void DoPrepareRequest(CommandData data)
+		{
+			data.SetLong ("baseId", baseId);
+			data.SetInt ("index", index);
+			data.SetInt ("weaponType", (int)weaponType);
+			data.SetInt ("quantity", quantity);
+			
+			base.DoPrepareRequest(data);
+		}
+	}
+}

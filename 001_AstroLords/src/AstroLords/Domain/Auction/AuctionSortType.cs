@@ -1,0 +1,11 @@
+namespace AstroLords.Domain.Auction
+{
+	public enum AuctionSortType
+	{
+		ByName,
+		ByPrice,
+		ByPricePerOne,
+		ByTime,
+		ByTritiy
+	}
+}

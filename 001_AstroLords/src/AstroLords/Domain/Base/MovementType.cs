@@ -1,0 +1,9 @@
+namespace AstroLords.Domain.Base
+{
+	public enum MovementType
+	{
+		NONE,
+		DRIFT,
+		NORMAL
+	}
+}

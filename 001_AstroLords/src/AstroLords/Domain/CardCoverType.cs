@@ -1,0 +1,11 @@
+namespace AstroLords.Domain
+{
+	public enum CardCoverType
+	{
+		EMPTY,
+		REGULAR,
+		BRONZE,
+		SILVER,
+		GOLD
+	}
+}

@@ -1,0 +1,12 @@
+namespace AstroLords.Domain.Diplomacy
+{
+	public enum DiplomacyRelationship
+	{
+		ENEMY,
+		UNION,
+		NEUTRAL,
+		AI,
+		OWN,
+		TRADE_STATION
+	}
+}

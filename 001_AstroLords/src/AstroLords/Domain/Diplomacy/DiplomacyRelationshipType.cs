@@ -1,0 +1,12 @@
+namespace AstroLords.Domain.Diplomacy
+{
+	public enum DiplomacyRelationshipType
+	{
+		Own,
+		Union,
+		PirateRaid,
+		Espionage,
+		Agression,
+		None
+	}
+}

@@ -1,0 +1,10 @@
+namespace AstroLords.Domain.Diplomacy
+{
+	public enum PlayerType
+	{
+		USER,
+		ALIEN,
+		ANY,
+		NONE
+	}
+}

@@ -1,0 +1,9 @@
+namespace AstroLords.Domain.Missions
+{
+	public enum CounterEspionageStatus
+	{
+		MOVING_TO_DESTINATION,
+		RETURNING,
+		FINISHED
+	}
+}

@@ -1,0 +1,10 @@
+namespace AstroLords.Domain.Missions.Result
+{
+	// Состояние лорда в бою
+	public enum MissionLordState
+	{
+		SURVIVED,
+		RETREATED,
+		DESTROYED
+	}
+}

@@ -1,0 +1,9 @@
+namespace AstroLords.Domain.OortCloud
+{
+	public enum OortEntityCategory
+	{
+		LOCAL,
+		GLOBAL,
+		BASE
+	}
+}

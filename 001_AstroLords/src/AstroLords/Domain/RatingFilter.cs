@@ -1,0 +1,12 @@
+namespace AstroLords.Domain
+{
+	public enum RatingFilter
+	{
+		ALL,
+		ALLIES,
+		ENEMIES,
+		ME,
+		CLANS,
+		FRACTIONS
+	}
+}

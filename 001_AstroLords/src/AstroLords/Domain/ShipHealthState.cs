@@ -1,0 +1,8 @@
+namespace AstroLords.Domain
+{
+	public enum ShipHealthState
+	{
+		DAMAGED,
+		FIXED
+	}
+}

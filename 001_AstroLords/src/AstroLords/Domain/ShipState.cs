@@ -1,0 +1,11 @@
+namespace AstroLords.Domain
+{
+	public enum ShipState
+	{
+		NotInitialized,
+		Initialized,
+		ReadyForBattle,
+		InBattle,
+		LeftFromBattle
+	}
+}

@@ -1,0 +1,11 @@
+namespace AstroLords.Domain
+{
+	public enum WeaponCategory
+	{
+		NONE,
+		ROCKETS,
+		LASERS,
+		CONSTRUCTIONS,
+		EXTRICATION
+	}
+}

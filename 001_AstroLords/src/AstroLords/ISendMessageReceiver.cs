@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace AstroLords
+{
+	public interface ISendMessageReceiver
+	{
+		GameObject receiver
+		{
+			get;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace AstroLords.InternalMail
+{
+	public enum CONTACT_LIST_TYPE
+	{
+		COMMON,
+		IGNORE,
+		CLAN
+	}
+}

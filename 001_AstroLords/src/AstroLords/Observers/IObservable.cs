@@ -1,0 +1,12 @@
+namespace AstroLords.Observers
+{
+	public interface IObservable
+	{
+		void AddObserver(IObserver observer);
+		void RemoveObserver(IObserver observer);
+		
+		void StartBatchChange();
+		
+		void EndBatchChange();
+	}
+}

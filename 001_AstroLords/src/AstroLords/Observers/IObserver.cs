@@ -1,0 +1,7 @@
+namespace AstroLords.Observers
+{
+	public interface IObserver
+	{
+		void UpdateData(IObservable data);
+	}
+}

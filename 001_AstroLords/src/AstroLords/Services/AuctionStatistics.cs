@@ -1,0 +1,8 @@
+namespace AstroLords.Services
+{
+    public class AuctionStatistics
+    {
+        public bool win;
+        public bool outBid;
+    }
+}

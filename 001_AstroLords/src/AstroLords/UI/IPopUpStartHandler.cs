@@ -1,0 +1,7 @@
+namespace AstroLords.UI
+{
+	public interface IPopUpStartHandler : IPopUpHandler
+	{
+		void OnStart (object[] args);
+	}
+}

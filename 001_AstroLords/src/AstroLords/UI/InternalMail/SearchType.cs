@@ -1,0 +1,8 @@
+namespace AstroLords.UI.InternalMail
+{
+	public enum SearchType
+	{
+		RatingSearch,
+		ContactsSearch
+	}
+}

@@ -1,0 +1,44 @@
+namespace AstroLords.UI.Oort
+{
+	public enum StarMapEntity
+	{
+	    UNKNOWN = -1,
+        UNDEFINED_OBJECT = 0,
+        MAIN_ASTEROID_DEFAULT = 1,
+        MAIN_ASTEROID_PREMIUM_1 = 2,
+        SECONDARY_ASTEROID_DEFAULT = 3,
+        ALIEN_ASTEROID = 4,
+        EMPTY_ASTEROID = 5,
+        BLUE_NEBULA = 6,
+        CYAN_NEBULA = 7,
+        VIOLETE_NEBULA = 8,
+        OBELISK = 9,
+        ASTEROID_FRAGMENTS = 10,
+        SHIP_FRAGMENTS = 11,
+        TRADE_STATION = 12,
+        TRITIUM_BOSS = 13,
+        MISSION = 14,
+
+		USER_ASTEROID = 15,
+
+		EXPLORATION_MISSION = 16,
+        SECONDARY_ASTEROID_PREMIUM_1 = 17,
+        GREEN_NEBULA = 18,
+        STARBASE_1 = 19,
+        STARBASE_2 = 20,
+        STARBASE_3 = 21,
+        STARBASE_4 = 22,
+        STARBASE_5 = 23,
+        STARBASE_6 = 24,
+        MAIN_ASTEROID_PREMIUM_2 = 25,
+        MAIN_ASTEROID_PREMIUM_3 = 26,
+        SECONDARY_ASTEROID_PREMIUM_2 = 27,
+        SECONDARY_ASTEROID_PREMIUM_3 = 28,
+        STARBASE_1_ALIEN = 29,
+        STARBASE_2_ALIEN = 30,
+        STARBASE_3_ALIEN = 31,
+        STARBASE_4_ALIEN = 32,
+        STARBASE_5_ALIEN = 33,
+        STARBASE_6_ALIEN = 34
+	}
+}

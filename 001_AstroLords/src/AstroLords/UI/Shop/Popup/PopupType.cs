@@ -1,0 +1,11 @@
+namespace AstroLords.UI.Shop.Popup
+{
+	public enum PopupType
+	{
+		None,
+		Sell,
+		Buy,
+		NotEnough,
+		Confirm
+	}
+}

@@ -1,0 +1,19 @@
+/*
+ * Interfaces for death ray blockers, given by two points and a forward vector, and for objects
+ * updated with battle time.
+ */
+namespace Battle.Weapons
+{
+	public interface IDeathRayBlocker
+	{
+		UnityEngine.Vector2 Pt1 { get; }
+
+		UnityEngine.Vector2 Pt2 { get; }
+
+		UnityEngine.Vector2 Forward { get; }
+	}
+	public interface IUpdatable
+	{
+		void Update(long battleTime);
+	}
+}

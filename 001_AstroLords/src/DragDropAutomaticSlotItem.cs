@@ -1,0 +1,8 @@
+using AstroLords.Domain;
+using AstroLords.Tutorial;
+using AstroLords;
+using UnityEngine;
+
+public class DragDropAutomaticSlotItem : MonoBehaviour
+{
+}

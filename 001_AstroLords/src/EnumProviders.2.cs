@@ -1,0 +1,10 @@
+public enum RepeatsType
+{
+    Last,
+    Saved
+}
+public struct SellLotInfo
+{
+    public ShopWeaponInfo ShopWeapontInfo;
+    public EntityCategory LotType;
+}

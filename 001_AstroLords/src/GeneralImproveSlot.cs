@@ -1,0 +1,13 @@
+using UnityEngine;
+using AstroLords.Domain;
+
+public class GeneralImproveSlot : MonoBehaviour {
+	void Start () 
+  {
+	  
+	}
+	
+	void Update () 
+  {
+	}
+}

@@ -1,0 +1,19 @@
+using Assets.Scripts.AstroLords.Extensions;
+using AstroLords.Player;
+using AstroLords.Quests;
+using AstroLords.Quests.ConditionCheckers;
+using AstroLords.Services;
+using UnityEngine;
+
+public class GoalFromQuestInArena : MonoBehaviour
+{
+    [SerializeField]
+    UILabel _goalInfo;
+
+    public void SetGoal(string goalInfo)
+    {
+        gameObject.SetActive(true);
+
+        _goalInfo.text = goalInfo;
+    }
+}

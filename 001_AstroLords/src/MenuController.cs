@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MenuController : MonoBehaviour {
+	
+	public void OnLoadGame () {
+		Loader.SetLoadLevelNoLoader( "Test" );
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class OpenClosePopupAnimation : MonoBehaviour 
+{
+	void Start()
+	{
+	}
+	
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ProfileColorSelectionContainer : MonoBehaviour
+{
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,5 @@
+using AstroLords.Events;
+using Assets.Scripts.Events;
+
+public class RewardReceivingNotification : FloatingFadingNotification {
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ShipBoss : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ShowAlert : MonoBehaviour
+{
+    [SerializeField] string _alertCode;
+
+    void OnClick()
+    {
+        PopUpController.Instance.showAlertWithMessageKey(_alertCode);
+    }
+}

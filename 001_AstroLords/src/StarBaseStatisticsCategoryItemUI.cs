@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StarBaseStatisticsCategoryItemUI : MonoBehaviour
+{
+    public UILabel Title;
+    public ExtendedUITable Table;
+}

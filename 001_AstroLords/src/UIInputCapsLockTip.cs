@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIInputCapsLockTip : MonoBehaviour 
+{
+	[SerializeField]
+	private GameObject _capslockTip;
+}

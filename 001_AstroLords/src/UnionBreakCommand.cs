@@ -1,0 +1,14 @@
+public sealed class UnionBreakCommand : AstroLords.Commands.TimeoutCommand
+{
+	public readonly string interactingUserName;
+
+	public UnionBreakCommand(string interactingUserName) : base(1703)
+	{
+		this.interactingUserName = interactingUserName;
+	}
+	
+	protected override void DoPrepareRequest(Astrolords.Datatypes.CommandData data)
+	{
+		data.SetString("interactingUserName", interactingUserName);
+	}
+}

@@ -1,0 +1,14 @@
+public sealed class UnionCancelOfferCommand : AstroLords.Commands.TimeoutCommand
+{
+	public readonly string interactingUserName;
+
+	public UnionCancelOfferCommand(string interactingUserName) : base(1704)
+	{
+		this.interactingUserName = interactingUserName;
+	}
+	
+	protected override void DoPrepareRequest(Astrolords.Datatypes.CommandData data)
+	{
+		data.SetString("interactingUserName", interactingUserName);
+	}
+}

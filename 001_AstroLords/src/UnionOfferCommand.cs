@@ -1,0 +1,14 @@
+public sealed class UnionOfferCommand : AstroLords.Commands.TimeoutCommand
+{
+	public readonly string interactingUserName;
+
+	public UnionOfferCommand(string interactingUserName) : base(1701)
+	{
+		this.interactingUserName = interactingUserName;
+	}
+	
+	protected override void DoPrepareRequest(Astrolords.Datatypes.CommandData data)
+	{
+		data.SetString("interactingUserName", interactingUserName);
+	}
+}

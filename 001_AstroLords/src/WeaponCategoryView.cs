@@ -1,0 +1,10 @@
+using AstroLords.UI.Hangar;
+using UnityEngine;
+
+public class WeaponCategoryView : MonoBehaviour
+{
+	public void OnWeaponTweenFinished()
+	{
+		HangarUiController.Instance.UpdateShells();
+	}
+}

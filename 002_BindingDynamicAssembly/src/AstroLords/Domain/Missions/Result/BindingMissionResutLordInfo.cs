@@ -1,0 +1,52 @@
+/*
+ * Extends MissionResutLordInfo with the same owner link and level reporting as the other lord
+ * bindings. Its only constructor takes command data and a player id and passes both to the base.
+ */
+using AstroLords.Domain;
+using ClientCommon.ErrorHandling;
+using Datatypes.Staticdata;
+using AstroLords.Domain.Result;
+using Astrolords.Datatypes;
+using Staticdata.Missions;
+using AstroLords.Domain.Missions.Result;
+using Datatypes.Staticdata.Ship;
+using System;
+namespace BindingDynamicAssembly.AstroLords.Domain.Missions.Result
+{
+
+
+[Serializable]
+public class BindingMissionResutLordInfo : global::AstroLords.Domain.Missions.Result.MissionResutLordInfo,IChangedParentBindable
+{
+	public object parent;
+	public String propertyName;
+
+	public BindingMissionResutLordInfo (CommandData data, long playerId) : base(data,playerId)
+	{
+		parent=null;
+		propertyName="";
+
+	}
+
+	public override object getParent()
+	{
+		return parent;
+	}
+
+	public override String getPropertyName()
+	{
+		return propertyName;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public virtual void set_getLevel(int value)
+	{
+		base.getLevel = value;
+		String propertyName = this.propertyName;
+		// A notice is sent on every assignment, including one that repeats the current level.
+		Binding.dataChanged (parent, propertyName, "getLevel");
+	}
+
+}
+
+}
