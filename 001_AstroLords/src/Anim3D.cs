@@ -34,7 +34,7 @@ public class Anim3D : MonoBehaviour {
 		iTween.RotateFrom(this.gameObject,iTween.Hash("x",90,"time",.4,"oncomplete","CallChangeToGUI","easetype","linear"));
 		iTween.ScaleFrom(gameObject,iTween.Hash("x",.6,"y",.6,"z",.6,"easetype","linear","time",.4));
 		if (use_darker) {
-			darker_clone= BCL.ClassUtils.Instantiate(darker,transform.position, cam2D.transform.rotation,false) as GameObject;
+			darker_clone= ClassUtils.Instantiate(darker,transform.position, cam2D.transform.rotation,false) as GameObject;
 			darker_clone.SetActive(true);
 			BCL.ClassExtensions.SetParent(darker_clone,cam2D);
 			darker_clone.transform.localScale=new Vector3(1,1,1);

@@ -22,7 +22,6 @@ using AstroLords.UI;
 using AstroLordsClient;
 using UnityEngine;
 using Battle;
-using AppUtils = AstroLords.UI.AppUtils;
 
 public class ArenaButtons : MonoBehaviour , IObserver
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Assets.Scripts.Clean.DLC.Quests;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Player;
 using AstroLords.Quests;

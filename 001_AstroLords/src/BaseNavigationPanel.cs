@@ -117,7 +117,7 @@ public class BaseNavigationPanel : MonoBehaviour
         }
         if (_disableGameObjectPopupButton != null)
         {
-            if (AppGlobalVariables.ClientRole >= ClientRole.cmNotPayingPlayer)
+            if (AppGlobalVariables.ClientRole >= ClientRoleType.cmNotPayingPlayer)
             {
                 _disableGameObjectPopupButton.onClick += delegate
                 {

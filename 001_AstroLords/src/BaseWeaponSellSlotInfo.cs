@@ -5,7 +5,6 @@
  */
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Localization;
 
 public class BaseWeaponSellSlotInfo : SellSlotInfo
 {

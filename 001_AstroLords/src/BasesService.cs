@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using AstroLords.Domain.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using AstroLords.Domain.Hangar.Starbase;
 using AstroLords.Player;
 using System;

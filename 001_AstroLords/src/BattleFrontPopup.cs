@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using AstroLords.BattleEngine;
 using AstroLords.Resources;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Tutorial;
 using AstroLords.Tutorial;

@@ -9,7 +9,7 @@ using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Construction.Manager;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Datatypes;
 using Assets.Scripts.Management;
 using Assets.Scripts.Manufacturing;

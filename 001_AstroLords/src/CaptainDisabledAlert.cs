@@ -1,5 +1,5 @@
 using AstroLords.Domain;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 using UnityEngine;
 using AstroLords.Player;
 using AstroLords.Domain.Missions;

@@ -1,5 +1,5 @@
 using AstroLords.Domain;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 using AstroLords.Generals;
 using AstroLords.Hangar;
 using AstroLords.Hangar.Weapon;

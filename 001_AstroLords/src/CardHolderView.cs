@@ -273,7 +273,7 @@ public class CardHolderView : MonoBehaviour, IObserver
     
     private void SetView(CardModel model, StorageSlotView view)
     {
-        view.Init(new ShopCardLot(model), _draggingEnabled && model.id != -1, OnItemDropped, OnItemClicked);
+        view.Init(new ShopCardLot(model, false), _draggingEnabled && model.id != -1, OnItemDropped, OnItemClicked);
     }
 
     private void ShowItemsPage()

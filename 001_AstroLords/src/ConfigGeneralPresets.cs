@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
-using AstroLords.Domain.ShipsConfig;
+using static AstroLords.Domain.ShipsConfig;
 
 public class ConfigGeneralPresets : BaseDataConfigInfo
 {

@@ -4,7 +4,6 @@
  * can read the contract's details.
  */
 using AstroLords.Cards;
-using Assets.Scripts.AstroLords.Localization;
 
 public class ContractSellSlotInfo : SellSlotInfo
 {
@@ -12,9 +11,9 @@ public class ContractSellSlotInfo : SellSlotInfo
     {
         PopUpTitle = AstroLordsLocalization.getValue("SHOP_POPUP_SALES_CONTRACT_TITLE");
         Quantity = 1;
-        SlotType = AstroLords.Domain.EntityCategory.Card;
+        SlotType = EntityCategory.Card;
         SlotName = string.Empty;
-        SlotSubType = AstroLords.Domain.EntityType.None;
+        SlotSubType = EntityType.None;
         IconName = "contract_icon";
         contractInfo = info;
         SlotDescription = AstroLordsLocalization.getValue("SHOP_CONTRACT_TITLE");

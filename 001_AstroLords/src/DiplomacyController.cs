@@ -280,7 +280,7 @@ public class DiplomacyController : BaseTypeSceneController<DiplomacyModel, Diplo
 	public void OnAcceptUnionBreakClick(string userName)
 	{
 		PopUpController.Instance.closePopup();
-		BaseService<DiplomacyService>.instance.UnionBreak(userName)
+		BaseService<DiplomacyService>.instance.UnionBreak(userName, null)
 			.AddResponder<Response>(onBreakUnion);
 	}
 	

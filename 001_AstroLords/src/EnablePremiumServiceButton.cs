@@ -133,7 +133,7 @@ public abstract class EnablePremiumServiceButton : MonoBehaviour, IObserver
             var suspended = !enabled;
             if (service.IsSuspended != suspended)
             {
-                PremiumServicesController.Instance.ChangeSuspendState(service.Id, !service.IsSuspended);
+                PremiumServicesController.Instance.ChangeSuspendState(service.Id, !service.IsSuspended, null);
             }
         }
 

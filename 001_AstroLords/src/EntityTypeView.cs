@@ -30,7 +30,7 @@ public class EntityTypeView : MonoBehaviour
 
         if (_productWeaponBubbleIco != null)
         {
-            if (Entity.EntityTypeToCategory(type) == EntityCategory.DEFENCE)
+            if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
             {
                 _productWeaponBubbleIco.spriteName = AtlasManager.GetWeaponBubblePicName(type);
                 _productWeaponBubbleIco.gameObject.SetActive(true);

@@ -67,7 +67,7 @@ public class FilteredWeaponProductionPanel : FilteredPanel
             foreach (IReadonlyConveyorModel conveyor in conveyors)
             {
                 // Only conveyors whose result type falls in the weapon category produce rows.
-                if (Entity.EntityTypeToCategory(conveyor.ResultType) != EntityCategory.Weapon)
+                if (Entity.EntityTypeToCategory(conveyor.ResultType) != EntityCategory.Shell)
                 {
                     continue;
                 }

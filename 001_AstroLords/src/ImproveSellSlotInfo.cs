@@ -4,7 +4,6 @@
  */
 using System.Collections.Generic;
 using AstroLords.Cards;
-using Assets.Scripts.AstroLords.Localization;
 using AstroLords.Domain;
 
 public class ImproveSellSlotInfo : SellSlotInfo

@@ -3,7 +3,6 @@
  * subtype, the given count as quantity, a fixed icon and an empty name.
  */
 using AstroLords.Domain;
-using Assets.Scripts.AstroLords.Localization;
 
 public class MicrochipSellSlotInfo : SellSlotInfo
 {

@@ -4,7 +4,6 @@
  * name.
  */
 using AstroLords.Domain;
-using Assets.Scripts.AstroLords.Localization;
 
 public class MinibotSellSlotInfo : SellSlotInfo
 {

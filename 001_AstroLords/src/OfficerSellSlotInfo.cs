@@ -6,7 +6,6 @@
 using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Cards;
 using Assets.Scripts.Battle;
-using Assets.Scripts.AstroLords.Localization;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Model.Audio;
 using System;

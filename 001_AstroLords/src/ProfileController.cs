@@ -204,7 +204,7 @@ public class ProfileController : BaseSceneController, IPopUpHandler, IPopUpStart
 
 	public void InspectOtherUser()
 	{
-		DiplomacyController.showEspionageByUserName(_model.personalData.name, PlayerType.USER);
+		DiplomacyController.showEspionageByUserName(_model.personalData.name, PlayerType.USER, false, null);
 	}
 
 	public void GetOtherProfile(string interactingUserName)

@@ -90,7 +90,7 @@ public static class Scene
     public static event Action<string> OnSceneLoad;
     public static event Action OnSceneChangingStarted;
 
-    public static void LoadScene(string scene, bool downloaderCanExistAlready, bool canLoadFromSameScene = false, Action OnSceneLoaded = null)
+    public static void LoadScene(string scene, bool downloaderCanExistAlready = false, bool canLoadFromSameScene = false, Action OnSceneLoaded = null)
     {
         Debug.Log("Scene.LoadScene " + scene + " from scene " + CurrentSceneName);
         if (EventsQuestsView.Instance != null)

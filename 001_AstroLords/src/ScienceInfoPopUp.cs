@@ -73,7 +73,7 @@ public class ScienceInfoPopUp : BaseRecursiveDataTypeObserverBehaviour<ScienceIn
 
         bool showDebugLearnButton = false;
 
-        if (AppGlobalVariables.ClientRole >= ClientRole.GAME_MASTER)
+        if (AppGlobalVariables.ClientRole >= ClientRoleType.GAME_MASTER)
         {
             showDebugLearnButton = true;
 

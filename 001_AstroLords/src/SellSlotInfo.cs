@@ -6,7 +6,6 @@
 using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Cards;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Localization;
 using AstroLords.Domain;
 using System.Collections.Generic;
 using UnityEngine;

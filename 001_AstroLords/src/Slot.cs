@@ -120,7 +120,7 @@ public class StorageSlot
 
     public virtual string GetDescription(LordInfo captain)
     {
-        if (Entity.EntityTypeToCategory(_info.type) == WeaponCategory.LASERS)
+        if (config.category == WeaponCategory.LASERS)
         {
             long lordId;
             long playerId = -1;

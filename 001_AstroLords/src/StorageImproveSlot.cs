@@ -8,7 +8,6 @@
 using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Cards;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Localization;
 using AstroLords.UI.Shop.Helper;
 using System;
 using System.Collections.Generic;

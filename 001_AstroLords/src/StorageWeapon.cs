@@ -6,7 +6,6 @@
 using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Localization;
 using AstroLords.UI.Shop.Helper;
 using System.Collections.Generic;
 using UnityEngine;

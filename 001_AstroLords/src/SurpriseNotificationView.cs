@@ -26,7 +26,7 @@ public class SurpriseNotificationView : BattleFloatingFadingNotification
 		obj._pic.spriteName = AtlasManager.GetEntityPicName(type, true);
         if (obj._bouble != null)
         {
-            if (Entity.EntityTypeToCategory(type) == EntityCategory.weapon)
+            if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
             {
                 obj._bouble.gameObject.SetActive(true);
                 obj._bouble.spriteName = AtlasManager.GetWeaponBubblePicName(type);

@@ -115,7 +115,7 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
 
 	public void onUnicalSectionTweenComplete(UITweener tween)
 	{
-		base.MonoBehaviourInstance.ExecuteAfterDelay(0.05f, delegate
+		MonoBehaviourInstance.ExecuteAfterDelay(0.05f, delegate
 		{
 			if (null != this._draggablePanel)
 			{
@@ -144,7 +144,7 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
 				component3.repositionNow = true;
 			}
 		});
-		base.MonoBehaviourInstance.ExecuteAfterDelay(0.1f, delegate
+		MonoBehaviourInstance.ExecuteAfterDelay(0.1f, delegate
 		{
 			if (null != this._draggablePanel)
 			{

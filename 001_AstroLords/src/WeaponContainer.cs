@@ -37,7 +37,7 @@ public class WeaponContainer
 
         foreach (var entityType in entityContainer.Quantities.Keys)
         {
-            if (Entity.EntityTypeToCategory(entityType) == EntityCategory.weapon)
+            if (Entity.EntityTypeToCategory(entityType) == EntityCategory.Shell)
             {
                 _weapons.Add(entityType, entityContainer.Quantities[entityType]);
             }

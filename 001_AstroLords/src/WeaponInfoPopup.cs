@@ -26,7 +26,7 @@ public class WeaponInfoPopup : MonoBehaviour
 
 	public static void Show(EntityType shell, int quantity, long baseId, long lordId, bool isStarbase, long playerId)
 	{
-		if (Entity.EntityTypeToCategory(shell) == EntityCategory.Fleet)
+		if (Entity.EntityTypeToCategory(shell) == EntityCategory.Shell)
 		{
 			Show(shell, quantity, baseId, lordId, isStarbase, playerId, null);
 		}

@@ -532,7 +532,7 @@ public class WeaponTransactionView : MonoBehaviour
 	private void onResponceError(Exception exception)
 	{
 		WaitingTimerPopup.Hide();
-		PopUpController.showAlertWithServerErrorMessage(exception.ToString());
+		PopUpController.Instance.showAlertWithServerErrorMessage(exception.ToString());
 	}
 
 	public struct WeaponTransaction

@@ -20,28 +20,25 @@ public class BindingAuctionModel : AuctionModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_lots(List<LotInfo> value)
+	public override List<LotInfo> lots { set
 	{
 		// Changing the existing list in place does not pass through here, so only a newly assigned
 		// list is reported.
 		base.lots = value;
 		Binding.dataModelChanged (this, "lots");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_lotInfo(LotInfo value)
+	public override LotInfo lotInfo { set
 	{
 		base.lotInfo = value;
 		Binding.dataModelChanged (this, "lotInfo");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_lotBidInfo(LotBidInfo value)
+	public override LotBidInfo lotBidInfo { set
 	{
 		base.lotBidInfo = value;
 		Binding.dataModelChanged (this, "lotBidInfo");
-	}
+	} }
 
 }
 

@@ -7,9 +7,6 @@
  * BindingScienceModel.set_scienceStore.
  */
 using NLog;
-using Staticdata.Diplomacy;
-using ClientCommon.ErrorHandling;
-using ClientCommon.Profile;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain;
@@ -31,149 +28,130 @@ public class BindingDiplomacyModel : DiplomacyModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_config(DiplomacyConfig value)
+	public override DiplomacyConfig config { set
 	{
 		base.config = value;
 		Binding.dataModelChanged (this, "config");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_statistics(MissionsStatistics value)
+	public override MissionsStatistics statistics { set
 	{
 		base.statistics = value;
 		Binding.dataModelChanged (this, "statistics");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_spies(int value)
+	public override int spies { set
 	{
 		// There is no range check: a negative or repeated spy count is stored and reported like
 		// any other.
 		base.spies = value;
 		Binding.dataModelChanged (this, "spies");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_agressions(List<AgressionInfo> value)
+	public override List<AgressionInfo> agressions { set
 	{
 		base.agressions = value;
 		Binding.dataModelChanged (this, "agressions");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_wars(List<WarInfo> value)
+	public override List<WarInfo> wars { set
 	{
 		base.wars = value;
 		// Only "wars" is reported here. WarsCount has its own setter and is neither updated nor
 		// reported by this one.
 		Binding.dataModelChanged (this, "wars");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_unions(List<UnionInfo> value)
+	public override List<UnionInfo> unions { set
 	{
 		base.unions = value;
 		Binding.dataModelChanged (this, "unions");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_unionOffers(List<UnionOfferInfo> value)
+	public override List<UnionOfferInfo> unionOffers { set
 	{
 		base.unionOffers = value;
 		Binding.dataModelChanged (this, "unionOffers");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_bases(List<ExtendedBaseInfo> value)
+	public override List<ExtendedBaseInfo> bases { set
 	{
 		base.bases = value;
 		Binding.dataModelChanged (this, "bases");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_conflicts(List<WarInfo> value)
+	public override List<WarInfo> conflicts { set
 	{
 		// This uses the same WarInfo element type as wars but is a separate property with its own
 		// notice.
 		base.conflicts = value;
 		Binding.dataModelChanged (this, "conflicts");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_warSlotsLimit(int value)
+	public override int warSlotsLimit { set
 	{
 		// The three war-slot setters are independent. Setting the science or bonus part does not
 		// report warSlotsLimit.
 		base.warSlotsLimit = value;
 		Binding.dataModelChanged (this, "warSlotsLimit");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_warSlotsLimitByScience(int value)
+	public override int warSlotsLimitByScience { set
 	{
 		base.warSlotsLimitByScience = value;
 		Binding.dataModelChanged (this, "warSlotsLimitByScience");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_warSlotsLimitBonus(string value)
+	public override string warSlotsLimitBonus { set
 	{
 		// Unlike the other limits this one is a string, stored and reported without parsing.
 		base.warSlotsLimitBonus = value;
 		Binding.dataModelChanged (this, "warSlotsLimitBonus");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_unionsAndPropositionsCount(int value)
+	public override int unionsAndPropositionsCount { set
 	{
 		base.unionsAndPropositionsCount = value;
 		Binding.dataModelChanged (this, "unionsAndPropositionsCount");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_unionNumLimit(int value)
+	public override int unionNumLimit { set
 	{
 		base.unionNumLimit = value;
 		Binding.dataModelChanged (this, "unionNumLimit");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_freeUnionSlots(int value)
+	public override int freeUnionSlots { set
 	{
 		// The value is stored as given. Nothing here derives it from unionNumLimit and
 		// unionsAndPropositionsCount.
 		base.freeUnionSlots = value;
 		Binding.dataModelChanged (this, "freeUnionSlots");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_raidSlotsLimit(int value)
+	public override int raidSlotsLimit { set
 	{
 		base.raidSlotsLimit = value;
 		Binding.dataModelChanged (this, "raidSlotsLimit");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_espionageSlotsLimit(int value)
+	public override int espionageSlotsLimit { set
 	{
 		base.espionageSlotsLimit = value;
 		Binding.dataModelChanged (this, "espionageSlotsLimit");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_WarsCount(int value)
+	public override int WarsCount { set
 	{
 		base.WarsCount = value;
 		Binding.dataModelChanged (this, "WarsCount");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_ConflictsCount(int value)
+	public override int ConflictsCount { set
 	{
 		base.ConflictsCount = value;
 		Binding.dataModelChanged (this, "ConflictsCount");
-	}
+	} }
 
 }
 

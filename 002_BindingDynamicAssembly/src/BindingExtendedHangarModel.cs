@@ -7,18 +7,8 @@
  */
 using UnityEngine;
 using NLog;
-using Staticdata.Profile;
-using Staticdata.Science;
-using Datatypes.Staticdata;
-using ClientCommon.Hangar;
-using Staticdata.Common;
 using AstroLords.Domain.Auction;
-using AstroLords.Domain.Market;
-using ClientCommon.Store;
 using AstroLords.Domain;
-using AstroLords.Domain.Map;
-using AstroLords.Domain.Research;
-using AstroLords.Domain.Research.Buff;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Account;
 using AstroLords.Domain.OortCloud;
@@ -28,7 +18,6 @@ using System.Collections.Generic;
 using AstroLords.Domain.Missions.Result;
 using AstroLords.Domain.Hangar.Starbase;
 using AstroLords.Domain.Hangar;
-using AstroLords.Domain.Hangar.Influence;
 using AstroLords.Domain.Profile;
 
 namespace BindingDynamicAssembly
@@ -43,38 +32,33 @@ public class BindingExtendedHangarModel : ExtendedHangarModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_hangarInfo(List<LordInfo> value)
+	public override List<LordInfo> hangarInfo { set
 	{
 		// Only the replaced list is reported. Its lords are not linked to the hangar by this
 		// setter.
 		base.hangarInfo = value;
 		Binding.dataModelChanged (this, "hangarInfo");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_lordsOnBase(List<LordInfo> value)
+	public override List<LordInfo> lordsOnBase { set
 	{
 		base.lordsOnBase = value;
 		Binding.dataModelChanged (this, "lordsOnBase");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_storeInfo(StoreInfo value)
+	public override StoreInfo storeInfo { set
 	{
 		base.storeInfo = value;
 		Binding.dataModelChanged (this, "storeInfo");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_storageStruct(StorageStruct value)
+	public override StorageStruct storageStruct { set
 	{
 		base.storageStruct = value;
 		Binding.dataModelChanged (this, "storageStruct");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_currentLord(LordInfo value)
+	public override LordInfo currentLord { set
 	{
 		// The old lord is read before the base field is overwritten, because afterwards it could
 		// no longer be reached.
@@ -86,35 +70,31 @@ public class BindingExtendedHangarModel : ExtendedHangarModel
 		base.currentLord = value;
 		// The notice goes out last, after the link and the stored value are both in place.
 		Binding.dataModelChanged (this, "currentLord");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_formatedServerTime(string value)
+	public override string formatedServerTime { set
 	{
 		base.formatedServerTime = value;
 		Binding.dataModelChanged (this, "formatedServerTime");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_CurrentBaseInfo(BaseInfo value)
+	public override BaseInfo CurrentBaseInfo { set
 	{
 		base.CurrentBaseInfo = value;
 		Binding.dataModelChanged (this, "CurrentBaseInfo");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_CurrentStarBase(StarBaseInfo value)
+	public override StarBaseInfo CurrentStarBase { set
 	{
 		base.CurrentStarBase = value;
 		Binding.dataModelChanged (this, "CurrentStarBase");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_IsMoreThanOneBase(bool value)
+	public override bool IsMoreThanOneBase { set
 	{
 		base.IsMoreThanOneBase = value;
 		Binding.dataModelChanged (this, "IsMoreThanOneBase");
-	}
+	} }
 
 }
 

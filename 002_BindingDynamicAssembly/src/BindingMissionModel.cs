@@ -20,51 +20,45 @@ public class BindingMissionModel : MissionModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_missions(List<MissionInfo> value)
+	public override List<MissionInfo> missions { set
 	{
 		base.missions = value;
 		Binding.dataModelChanged (this, "missions");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_filterMissionFlag(FilterMissionFlags value)
+	public override FilterMissionFlags filterMissionFlag { set
 	{
 		base.filterMissionFlag = value;
 		Binding.dataModelChanged (this, "filterMissionFlag");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_pageMissions(List<MissionInfo> value)
+	public override List<MissionInfo> pageMissions { set
 	{
 		// pageMissions is assigned separately from missions, and setting one does not report the
 		// other.
 		base.pageMissions = value;
 		Binding.dataModelChanged (this, "pageMissions");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_statistics(MissionsStatistics value)
+	public override MissionsStatistics statistics { set
 	{
 		base.statistics = value;
 		Binding.dataModelChanged (this, "statistics");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_page(int value)
+	public override int page { set
 	{
 		// There is no check that page stays within maxPages. For example, page 5 with maxPages 3
 		// is stored and reported as given.
 		base.page = value;
 		Binding.dataModelChanged (this, "page");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_maxPages(int value)
+	public override int maxPages { set
 	{
 		base.maxPages = value;
 		Binding.dataModelChanged (this, "maxPages");
-	}
+	} }
 
 }
 

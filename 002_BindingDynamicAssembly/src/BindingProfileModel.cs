@@ -5,37 +5,19 @@
  * replacements only, not changes inside the assigned objects.
  */
 using NLog;
-using Staticdata.Account;
-using ClientCommon.ErrorHandling;
-using Datatypes.Context;
-using Staticdata.Profile;
-using Staticdata.Common;
 using AstroLords.Domain.InternalMail;
-using ClientCommon.Account;
-using ClientCommon.Profile;
-using AstroLords.Domain.Map;
 using AstroLords.Domain.Profile;
-using AstroLords.Domain.Storage;
-using ClientCommon.Context.LocalEvents;
-using ClientCommon.ErrorHandling.UI;
 using System.Collections.Generic;
-using ClientCommon.Context;
-using AstroLords.Domain.Repeat;
 using AstroLords.Domain;
-using ClientCommon.Repeating;
-using Staticdata.Auth;
 using AstroLords.UI.Profile.Domain;
 using System;
 
 
 using UnityEngine;
-using ClientCommon.ErrorHandling.Domain;
 using AstroLords;
 using AstroLords.Domain.Account;
-using AstroLords.Domain.Chat;
 using AstroLords.Domain.Hangar.Starbase;
 using AstroLords.Domain.OortCloud;
-using Datatypes.Staticdata;
 namespace BindingDynamicAssembly
 {
 [Serializable]
@@ -48,58 +30,51 @@ public class BindingProfileModel : ProfileModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_UserAvatars(List<ContactInfo> value)
+	public override List<ContactInfo> UserAvatars { set
 	{
 		base.UserAvatars = value;
 		Binding.dataModelChanged (this, "UserAvatars");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_personalData(PersonalData value)
+	public override PersonalData personalData { set
 	{
 		base.personalData = value;
 		Binding.dataModelChanged (this, "personalData");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_profileData(ProfileData value)
+	public override ProfileData profileData { set
 	{
 		base.profileData = value;
 		Binding.dataModelChanged (this, "profileData");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_SavedRepeats(List<RepeatInfo> value)
+	public override List<RepeatInfo> SavedRepeats { set
 	{
 		// SavedRepeats and RecentlyFinishedRepeats are separate lists. Moving a repeat between
 		// them takes two assignments and sends two notices.
 		base.SavedRepeats = value;
 		Binding.dataModelChanged (this, "SavedRepeats");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_RecentlyFinishedRepeats(List<RepeatInfo> value)
+	public override List<RepeatInfo> RecentlyFinishedRepeats { set
 	{
 		base.RecentlyFinishedRepeats = value;
 		Binding.dataModelChanged (this, "RecentlyFinishedRepeats");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_Lords(List<LordInfo> value)
+	public override List<LordInfo> Lords { set
 	{
 		// This setter does not link the lords to the profile. Only the replaced list is reported.
 		base.Lords = value;
 		Binding.dataModelChanged (this, "Lords");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_GeneralPanelInfo(GeneralPanelBuilderInfo value)
+	public override GeneralPanelBuilderInfo GeneralPanelInfo { set
 	{
 		// A null panel info is stored and reported like any other value.
 		base.GeneralPanelInfo = value;
 		Binding.dataModelChanged (this, "GeneralPanelInfo");
-	}
+	} }
 
 }
 

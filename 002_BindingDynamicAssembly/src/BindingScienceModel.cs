@@ -5,17 +5,10 @@
  * "scienceStore". That is the owner and name BindingScienceStorageInfo passes on when its studied
  * science changes.
  */
-using Staticdata.Science;
 using AstroLords.Domain;
-using ClientCommon.Hangar;
-using Staticdata.Common;
 using AstroLords.Domain.Hangar;
 using System.Collections.Generic;
-using ClientCommon.Account;
 using AstroLords.Domain.Account;
-using Datatypes.Staticdata.Effect;
-using Datatypes.Staticdata.Buff;
-using Datatypes.Staticdata;
 using System;
 
 namespace BindingDynamicAssembly
@@ -30,8 +23,7 @@ public class BindingScienceModel : ScienceModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_scienceStore(ScienceStorageInfo value)
+	public override ScienceStorageInfo scienceStore { set
 	{
 		// The old store is captured before the base field changes, since it is unreachable
 		// afterwards.
@@ -41,43 +33,38 @@ public class BindingScienceModel : ScienceModel
 		Binding.setParentReference (value, this, "scienceStore");
 		base.scienceStore = value;
 		Binding.dataModelChanged (this, "scienceStore");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_allSciencesPointValue(float value)
+	public override float allSciencesPointValue { set
 	{
 		// The float is stored as given. NaN or negative values are not filtered.
 		base.allSciencesPointValue = value;
 		Binding.dataModelChanged (this, "allSciencesPointValue");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_findedBuffs(List<SortedBuffsContainer> value)
+	public override List<SortedBuffsContainer> findedBuffs { set
 	{
 		base.findedBuffs = value;
 		Binding.dataModelChanged (this, "findedBuffs");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_isAccelerateScience(bool value)
+	public override bool isAccelerateScience { set
 	{
 		base.isAccelerateScience = value;
 		Binding.dataModelChanged (this, "isAccelerateScience");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_acceleratedScienceValue(int value)
+	public override int acceleratedScienceValue { set
 	{
 		base.acceleratedScienceValue = value;
 		Binding.dataModelChanged (this, "acceleratedScienceValue");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_isPremuim(bool value)
+	public override bool isPremuim { set
 	{
 		base.isPremuim = value;
 		Binding.dataModelChanged (this, "isPremuim");
-	}
+	} }
 
 }
 

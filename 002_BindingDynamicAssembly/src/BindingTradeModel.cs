@@ -7,14 +7,12 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using ClientCommon.ErrorHandling;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Domain.Account;
 using AstroLords.Domain.Base;
 using AstroLords.Domain;
 using AstroLords.UI.Oort;
 using NLog;
-using Datatypes.Staticdata;
 using System;
 
 namespace BindingDynamicAssembly
@@ -29,136 +27,119 @@ public class BindingTradeModel : TradeModel
 
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_CurrentMarket(MarketData value)
+	public override MarketData CurrentMarket { set
 	{
 		base.CurrentMarket = value;
 		Binding.dataModelChanged (this, "CurrentMarket");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_PlayerBases(List<ExtendedBaseInfo> value)
+	public override List<ExtendedBaseInfo> PlayerBases { set
 	{
 		base.PlayerBases = value;
 		Binding.dataModelChanged (this, "PlayerBases");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_CurrentBase(ExtendedBaseInfo value)
+	public override ExtendedBaseInfo CurrentBase { set
 	{
 		// CurrentBase is not checked against PlayerBases, so a base missing from that list is
 		// stored as given.
 		base.CurrentBase = value;
 		Binding.dataModelChanged (this, "CurrentBase");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_InitialLotsLimit(int value)
+	public override int InitialLotsLimit { set
 	{
 		// InitialLotsLimit and AvailiableExtraLots are reported separately. Any total of the two
 		// is not computed here.
 		base.InitialLotsLimit = value;
 		Binding.dataModelChanged (this, "InitialLotsLimit");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_AvailiableExtraLots(int value)
+	public override int AvailiableExtraLots { set
 	{
 		base.AvailiableExtraLots = value;
 		Binding.dataModelChanged (this, "AvailiableExtraLots");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_AutoSlotsLimit(int value)
+	public override int AutoSlotsLimit { set
 	{
 		base.AutoSlotsLimit = value;
 		Binding.dataModelChanged (this, "AutoSlotsLimit");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_AutoSlotsCount(int value)
+	public override int AutoSlotsCount { set
 	{
 		// AutoSlotsCount is not bounded by AutoSlotsLimit. For example, a count of 4 under a limit
 		// of 3 is stored and reported unchanged.
 		base.AutoSlotsCount = value;
 		Binding.dataModelChanged (this, "AutoSlotsCount");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_SellingSlotsCount(int value)
+	public override int SellingSlotsCount { set
 	{
 		base.SellingSlotsCount = value;
 		Binding.dataModelChanged (this, "SellingSlotsCount");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_LocalMarketLotsCount(int value)
+	public override int LocalMarketLotsCount { set
 	{
 		base.LocalMarketLotsCount = value;
 		Binding.dataModelChanged (this, "LocalMarketLotsCount");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_GlobalMarketLotsCount(int value)
+	public override int GlobalMarketLotsCount { set
 	{
 		base.GlobalMarketLotsCount = value;
 		Binding.dataModelChanged (this, "GlobalMarketLotsCount");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_Config(MarketConfig value)
+	public override MarketConfig Config { set
 	{
 		base.Config = value;
 		Binding.dataModelChanged (this, "Config");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_CurrentProducts(List<TradeProductInfo> value)
+	public override List<TradeProductInfo> CurrentProducts { set
 	{
 		// A new list replaces the old reference. Edits made to the list itself do not pass through
 		// here.
 		base.CurrentProducts = value;
 		Binding.dataModelChanged (this, "CurrentProducts");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_selectedResource(EntityType value)
+	public override EntityType selectedResource { set
 	{
 		// Selecting a resource reports only selectedResource. Its sprite name and localized name
 		// below have their own setters and notices.
 		base.selectedResource = value;
 		Binding.dataModelChanged (this, "selectedResource");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_selectedResourceSpriteName(string value)
+	public override string selectedResourceSpriteName { set
 	{
 		base.selectedResourceSpriteName = value;
 		Binding.dataModelChanged (this, "selectedResourceSpriteName");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_selectedResourceLocalizedName(string value)
+	public override string selectedResourceLocalizedName { set
 	{
 		base.selectedResourceLocalizedName = value;
 		Binding.dataModelChanged (this, "selectedResourceLocalizedName");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_currentBaseSpriteName(string value)
+	public override string currentBaseSpriteName { set
 	{
 		base.currentBaseSpriteName = value;
 		Binding.dataModelChanged (this, "currentBaseSpriteName");
-	}
+	} }
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_IsAllProductFilterEnabled(bool value)
+	public override bool IsAllProductFilterEnabled { set
 	{
 		// A repeated true or false still sends a notice, since the current value is never
 		// compared.
 		base.IsAllProductFilterEnabled = value;
 		Binding.dataModelChanged (this, "IsAllProductFilterEnabled");
-	}
+	} }
 
 }
 

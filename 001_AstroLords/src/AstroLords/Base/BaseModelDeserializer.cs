@@ -3,7 +3,8 @@ using UnityEngine;
 using AstroLords.Base.Buildings;
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Net.NetData.baseNet;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using Assets.Scripts.Clean.Configuration;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using AstroLords.Domain.Missions.Result;
 using Astrolords.Datatypes;
 
@@ -56,11 +57,11 @@ namespace AstroLords.Base
                 {
                     if (isLoading)
                     {
-                        AddOnPos(unloadingLineBuildings, position, currBuildingId);
+                        AddOnPos(loadingLineBuildings, position, currBuildingId);
                     }
                     else
                     {
-                        AddOnPos(loadingLineBuildings, position, currBuildingId);
+                        AddOnPos(unloadingLineBuildings, position, currBuildingId);
                     }
                 }
 

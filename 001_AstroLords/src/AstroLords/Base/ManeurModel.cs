@@ -22,20 +22,6 @@ using Assets.UiInputHelpersDLL.UI.Utils;
 using UnityEngine;
 
 namespace AstroLords.Base {
-	public interface IReadonlyManeurModel {
-		bool Accelerated { get; }
-		IReadonlyOortLocationModel TargetLocation { get; }
-		int EnergyConsumption { get; }
-		
-		// the above data is read-only, but this data (final bearing, speed and endtime) can be changed
-		// you SHOULD NOT rely on this values when predicting an ants's entity location. They should be used only for UI purposes (e.g. display last maneur point in UI or so)
-		// When predicting position at particular moment in time you should use global maneur function "GetBearingSpeed", taking into
-		// account end time of maneur
-		int EndBearing { get; }
-		int EndSpeed { get; }
-		long EndTime { get; }
-	}
-	
 	public class ManeurModel : Observable, IReadonlyManeurModel {
 		private bool _accelerated;
 		private IReadonlyOortLocationModel _targetLocation; 

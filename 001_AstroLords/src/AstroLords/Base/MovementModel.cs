@@ -14,18 +14,6 @@ using Assets.UiInputHelpersDLL.UI.Utils;
 using System;
 
 namespace AstroLords.Base {
-	public interface IReadonlyMovementModel : IObservable {
-		int MaxSpeed { get; }
-		int CurrSpeed { get; }
-		
-		int MaxBearingSpeed { get; }
-		int CurrBearing { get; }
-		
-		IReadonlyManeurModel CurrManeur { get; }
-		
-		int EnergyConsumption { get; }
-	}
-	
 	class MovementModel : Observable, IReadonlyMovementModel, IObservable {
 		private ManeurModel _currManeur;
 		/// <summary>

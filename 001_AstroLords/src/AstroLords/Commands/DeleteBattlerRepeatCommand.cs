@@ -21,7 +21,7 @@ namespace AstroLords.Commands
 		
 		public readonly RepeatInfo battleRepeat;
 		
-		public DeleteBattlerRepeatCommand(RepeatInfo battleRepeat) : base((int)ServerCommand.DeleteBattleRepeat)
+		public DeleteBattlerRepeatCommand(RepeatInfo battleRepeat) : base((int)ServerCommand.ProfileDeleteBattleRepeat)
 		{
 			this.battleRepeat = battleRepeat;
 		}

@@ -22,7 +22,7 @@ namespace AstroLords.Commands
 	public sealed class GetOtherProfileCommand : TimeoutCommand {
 		public readonly string name;
 		
-		public GetOtherProfileCommand(string name) : base((int)ServerCommand.ProfileInteractiveGetData) {
+		public GetOtherProfileCommand(string name) : base((int)ServerCommand.ProfileGetOtherProfile) {
 			this.name = name;
 		}
 		

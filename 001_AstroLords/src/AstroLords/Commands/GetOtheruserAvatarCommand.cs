@@ -22,7 +22,7 @@ namespace AstroLords.Commands
 	public sealed class GetOtheruserAvatarCommand : TimeoutCommand {
 		public readonly ArrayList names;
 		
-		public GetOtheruserAvatarCommand(ArrayList names) : base((int)ServerCommand.GetOtheruserAvatars) {
+		public GetOtheruserAvatarCommand(ArrayList names) : base((int)ServerCommand.ProfileGetOtherUserAvatars) {
 			this.names = names;
 		}
 		

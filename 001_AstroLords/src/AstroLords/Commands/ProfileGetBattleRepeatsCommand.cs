@@ -45,7 +45,7 @@ namespace AstroLords.Commands
 	public sealed class ProfileGetBattleRepeatsCommand : TimeoutCommand
 	{
 		private string _playerName;
-		public ProfileGetBattleRepeatsCommand(string playerName) : base((int)ServerCommand.GetMyBattleRepeats)
+		public ProfileGetBattleRepeatsCommand(string playerName) : base((int)ServerCommand.ProfileGetBattleRepeats)
 		{
 			_playerName = playerName;
 		}

@@ -8,7 +8,7 @@ namespace AstroLords.Commands
 		public readonly string battleId;
 		public readonly string name;
 		
-		public SaveBattleRepeatCommand(string battleId, string name) : base((int)ServerCommand.SaveBattleRepeat)
+		public SaveBattleRepeatCommand(string battleId, string name) : base((int)ServerCommand.ProfileSaveBattleRepeat)
 		{
 			this.battleId = battleId;
 			this.name = name;

@@ -12,7 +12,7 @@ namespace AstroLords.Commands
 		public readonly string text;
 		public int deuterium;
 		
-		public SendUserGiftCommand(string name, string type, GiftCategory category, string text, int deuterium) : base((int)ServerCommand.ProfileInteractiveSendGift)
+		public SendUserGiftCommand(string name, string type, GiftCategory category, string text, int deuterium) : base((int)ServerCommand.ProfileSendUserGift)
 		{
 			this.name = name;
 			this.type = type;

@@ -3,7 +3,7 @@ namespace AstroLords.Hangar
     using Assets.Scripts.AstroLords.Config;
     using Assets.Scripts.UI;
     using AstroLords.Domain;
-    using AstroLords.Domain.ShipsConfig;
+    using static AstroLords.Domain.ShipsConfig;
     using AstroLords.Player;
     using System;
     using System.Collections.Generic;

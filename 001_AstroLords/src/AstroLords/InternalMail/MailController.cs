@@ -261,7 +261,7 @@ namespace AstroLords.InternalMail
 			RemoveLetters(ids, MailBoxType.INBOX, 
 				delegate(bool success)
 				{
-					RemoveLetters(outcomingIds, MailBoxType.INBOX,
+					RemoveLetters(outcomingIds, MailBoxType.OUTBOX,
 						delegate(bool success2)
 						{
 							if (onResponse != null)

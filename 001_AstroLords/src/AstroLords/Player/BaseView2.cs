@@ -5,7 +5,7 @@ using AstroLords.Base.Buildings;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using Assets.Scripts.Clean.Configuration;
 using AstroLords.Observers;
 using UnityEngine;
 

@@ -400,7 +400,7 @@ namespace AstroLords.Quests
             }
 
             bool completeNowButtonActive = _quest.Status == QuestStatus.Started;
-            if (AppGlobalVariables.ClientRole < ClientRole.dev2)
+            if (AppGlobalVariables.ClientRole < ClientRoleType.dev2)
             {
                 completeNowButtonActive = false;
             }

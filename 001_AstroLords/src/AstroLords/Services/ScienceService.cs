@@ -4,7 +4,7 @@ using AstroLords.Buffs;
 using AstroLords.Commands;
 using AstroLords.Commands.Science;
 using AstroLords.Configs;
-using BaseLogic.ProductConfig;
+using static BaseLogic.ProductConfig;
 using AstroLords.Observers;
 using AstroLords.Player;
 using AstroLords.Domain;

@@ -83,7 +83,7 @@ namespace AstroLords.Shop
 			item.transform.parent = _itemPrefabParent.transform;
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = Vector3.zero;
-			item.Init(_lot);
+			item.Init(_lot, false, null, null);
 			item.gameObject.collider.enabled = false;
 
 			_itemInfo = item.transform;

@@ -267,7 +267,7 @@ namespace AstroLords.Shop
 		
 		public static bool CanBeSoldInShop(EntityType type)
 		{
-			if(Entity.EntityTypeToCategory(type) == EntityCategory.BASIC ||
+			if(Entity.EntityTypeToCategory(type) == EntityCategory.Shell ||
 			   type == EntityType.Minerals ||
 			   type == EntityType.Microchip ||
 			   type == EntityType.Minibot ||
@@ -285,7 +285,7 @@ namespace AstroLords.Shop
 		
 		public static bool CanBeBoughtInShop(EntityType type)
 		{
-			if(Entity.EntityTypeToCategory(type) == EntityCategory.BASIC ||
+			if(Entity.EntityTypeToCategory(type) == EntityCategory.Shell ||
 			   type == EntityType.Minerals ||
 			   type == EntityType.Microchip ||
 			   type == EntityType.Officer ||

@@ -82,7 +82,7 @@ public class ShopCountableLot: ShopLot {
 	}
 	
 	public override string GetLocalizedDescription() {
-		if(Entity.EntityTypeToCategory(Type) == EntityCategory.WEAPON) {
+		if(Entity.EntityTypeToCategory(Type) == EntityCategory.Shell) {
 			return WeaponVisualizationConfig.GetWeaponDescription
 				(Type, -1, -1, false, AstroLords.Player.PlayerModel.CurrPlayer.Id, null);
 		}

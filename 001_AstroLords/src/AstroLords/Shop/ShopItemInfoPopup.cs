@@ -88,7 +88,7 @@ namespace AstroLords.Shop
 			item.transform.parent = _itemPrefabParent.transform;
 			item.transform.localScale = Vector3.one;
 			item.transform.localPosition = Vector3.zero;
-			item.Init(_lot);
+			item.Init(_lot, false, null, null);
 
 			_itemInfo = item.transform;
 		}
@@ -112,7 +112,7 @@ namespace AstroLords.Shop
 
 		public static void ShowEnumerableInfo(EntityType type, int count)
 		{
-			ShopLot lot = new ShopCountableLot(type, count);
+			ShopLot lot = new ShopCountableLot(type, count, false);
 			PopUpController.Instance.showPopUpWithData("Shop/ShopItemInfoPopup", lot);
 		}
 	
@@ -128,13 +128,13 @@ namespace AstroLords.Shop
 
 		public static void ShowQuestInfo(int id, string name)
 		{
-			ShopLot lot = new ShopQuestLot(id, name);
+			ShopLot lot = new ShopQuestLot(id, name, false);
 			PopUpController.Instance.showPopUpWithData("Shop/ShopItemInfoPopup", lot);
 		}
 
 		public static void ShowContractInfoInfo(EntityType type, string name, long remainingDuration)
 		{
-			ShopLot lot = new ShopIdentifiableLot(0, type, name, remainingDuration);
+			ShopLot lot = new ShopIdentifiableLot(0, type, name, remainingDuration, false);
 			PopUpController.Instance.showPopUpWithData("Shop/ShopItemInfoPopup", lot);
 		}
 

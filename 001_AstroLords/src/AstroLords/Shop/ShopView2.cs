@@ -91,7 +91,7 @@ namespace AstroLords.Shop
 				_changesExist = true;
 				return;
 			}
-			if (_observedResources.Contains(resourceObservable.Type) || Entity.EntityTypeToCategory(resourceObservable.Type) == EntityCategory.CARGO)
+			if (_observedResources.Contains(resourceObservable.Type) || Entity.EntityTypeToCategory(resourceObservable.Type) == EntityCategory.Shell)
 			{
 				_changesExist = true;
 			}

@@ -274,7 +274,7 @@ namespace AstroLords.Shop
             }
 
             #region Beautifying weapon and sheel presentation
-            if (Entity.EntityTypeToCategory(_lot.Type) == EntityCategory.Weapon)
+            if (Entity.EntityTypeToCategory(_lot.Type) == EntityCategory.Shell)
             {
                 if (_weaponCategoryPic != null)
                 {

@@ -399,7 +399,7 @@ namespace AstroLords.UI
 
         private void TradeSaleNotificationHandler(TradeSaleNotification tradeNotification)
         {
-            var lot = GetPurchaseLotById(tradeNotification.lotId);
+            var lot = GetAllMarkets().SelectMany(m => m.sellingLotsMap.Values).SelectMany(l => l).FirstOrDefault(l => l.id == tradeNotification.lotId);
             if (lot == null)
             {
                 GetMarket();
@@ -407,7 +407,7 @@ namespace AstroLords.UI
             }
             lot.quantity -= tradeNotification.Quantity;
             lot.totalPrice = Mathf.RoundToInt((float)lot.price * lot.quantity);
-            lot.username = tradeNotification.lastBuyerUserName;
+            lot.lastBuyerUsername = tradeNotification.lastBuyerUserName;
             _model.CurrentMarketProperty.dataChanged();
         }
 

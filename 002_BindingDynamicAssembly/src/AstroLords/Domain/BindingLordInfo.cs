@@ -6,9 +6,6 @@
 using UnityEngine;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
-using Staticdata.Space;
-using Staticdata.Events;
-using Datatypes.Staticdata.Effect;
 
 using System;
 
@@ -69,14 +66,13 @@ public class BindingLordInfo : global::AstroLords.Domain.LordInfo,IChangedParent
 		return propertyName;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_getLevel(int value)
+	public override int getLevel { set
 	{
 		base.getLevel = value;
 		// The local copy shadows the field. Nothing checks for a null parent before the call.
 		String propertyName = this.propertyName;
 		Binding.dataChanged (parent, propertyName, "getLevel");
-	}
+	} }
 
 }
 

@@ -3,10 +3,7 @@
  * object rather than through itself. Both constructors start it unlinked.
  */
 using NLog;
-using Staticdata.Science;
 using Astrolords.Datatypes;
-using Datatypes.Staticdata.Effect;
-using Datatypes.Staticdata.Buff;
 using System;
 
 namespace BindingDynamicAssembly.AstroLords.Domain
@@ -41,15 +38,14 @@ public class BindingScienceStorageInfo : global::AstroLords.Domain.ScienceStorag
 		return propertyName;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_studiedScience(global::AstroLords.Domain.ScienceInfo value)
+	public override global::AstroLords.Domain.ScienceInfo studiedScience { set
 	{
 		// BindingScienceModel.set_scienceStore is the shown caller that hands an owner and
 		// "scienceStore" to Binding for objects of this type.
 		base.studiedScience = value;
 		String propertyName = this.propertyName;
 		Binding.dataChanged (parent, propertyName, "studiedScience");
-	}
+	} }
 
 }
 

@@ -5,12 +5,8 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using Battle.Units.Projectiles;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
-using Staticdata.Space;
-using Staticdata.Events;
-using Datatypes.Staticdata.Effect;
 using System;
 
 namespace BindingDynamicAssembly.Battle.TrajectoryMath

@@ -4,7 +4,6 @@
  */
 using System;
 using Astrolords.Datatypes;
-using Battle.Units.Projectiles;
 using UnityEngine;
 
 namespace BindingDynamicAssembly.Battle.TrajectoryMath

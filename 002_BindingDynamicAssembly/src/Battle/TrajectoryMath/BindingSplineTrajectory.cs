@@ -3,7 +3,6 @@
  * without any change-reporting setter. Both constructors forward to the base and start unlinked.
  */
 using System;
-using Battle.Units.Projectiles;
 using Astrolords.Datatypes;
 using UnityEngine;
 

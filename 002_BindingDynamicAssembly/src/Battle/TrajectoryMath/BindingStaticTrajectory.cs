@@ -3,7 +3,6 @@
  * parameterless constructor starts the link null and empty, and nothing here reports changes.
  */
 using System;
-using Battle.Units.Projectiles;
 using Astrolords.Datatypes;
 using UnityEngine;
 

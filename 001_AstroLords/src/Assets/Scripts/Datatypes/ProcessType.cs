@@ -9,6 +9,7 @@ namespace Assets.Scripts.Datatypes
 		SALVAGE,
 		NORMAL,
 		CHANGE_BRANCH,
-		MOVE
+		MOVE,
+		PIN_CONVEYOR
 	}
 }

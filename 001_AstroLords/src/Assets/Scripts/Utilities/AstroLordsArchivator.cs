@@ -2,8 +2,7 @@
  * Incoming server text is base64-decoded, GZip-decompressed, read as UTF-8 and parsed into command
  * data. Outgoing strings are UTF-8 encoded and run through one static Deflater. A single-entry zip
  * reader and a GZip round-trip self-check sit alongside. The deflater and its 1024-byte output
- * buffer are shared by every call, so InitDeflater resets that state, and each ZipString result
- * points into the same buffer.
+ * buffer are shared by every call, so InitDeflater resets that state.
  */
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Zip;
@@ -31,17 +30,13 @@ namespace Assets.Scripts.Utilities
     public static class AstrolordsArchivator
     {
         private static Deflater compresser = new Deflater();
-        /// <summary>
-        /// Every ZipInfo from ZipString refers to this one array, so a later call overwrites
-        /// earlier results.
-        /// </summary>
         private static byte[] buffer = new byte[1024];
 
         /// <summary>
         /// The steps must run in this order: base64, GZip, UTF-8, then JSON. FromBase64String
         /// throws on malformed text.
         /// </summary>
-        public static Astrolords.Datatypes.CommandData UnzipCompressedString(string encodedDataString)
+        public static Astrolords.Datatypes.CommandData UnzipCompressedString(this string encodedDataString)
         {
             byte[] compressedBytes = System.Convert.FromBase64String(encodedDataString);
             byte[] uncompressedBytesTotal = UnGZipByteArray (compressedBytes);
@@ -145,22 +140,21 @@ namespace Assets.Scripts.Utilities
             compresser.SetInput(inputBytes);
             compresser.Flush();
 
-            ZipInfo zippedBuffer = null;
+            MemoryStream zipped = new MemoryStream();
 
             int offset = 0;
             while (true)
             {
-                // Deflate writes from the start of the shared buffer and returns the byte count.
-                // Only the ZipInfo from the last non-empty pass is returned, or null if no pass
-                // produced output.
+                // Deflate writes from the start of the shared buffer and returns the byte count;
+                // the passes are gathered in order, or null is returned if none produced output.
                 offset = compresser.Deflate(buffer);
                 if (offset <= 0)
                 {
                     break;
                 }
-                zippedBuffer = new ZipInfo(buffer, offset);
+                zipped.Write(buffer, 0, offset);
             }
-            return zippedBuffer;
+            return zipped.Length > 0 ? new ZipInfo(zipped.ToArray(), (int)zipped.Length) : null;
         }
 
         /// <summary>

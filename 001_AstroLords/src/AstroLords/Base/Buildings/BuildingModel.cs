@@ -13,7 +13,7 @@ using Assets.Scripts.Datatypes;
 
 namespace AstroLords.Base.Buildings
 {
-    internal class BuildingModel : Observable, IReadonlyBuildingModel
+    internal class BuildingModel : Observable, IReadonlyBuildingModel, IObserver
     {
         public readonly long _baseId;
         public readonly long _id;

@@ -57,8 +57,8 @@ namespace AstroLords.Base.Buildings
 
         static void UpdateRepairing(StarbaseModel starbase)
         {
-            for (int i = 0; i < starbase.CannonsCount; i++) {
-                IReadonlyStarbaseEquipmentModel cannon = starbase.GetCannonByIndex(i);
+            for (int i = 0; i < starbase.CannonsCount + starbase.RadarsCount; i++) {
+                IReadonlyStarbaseEquipmentModel cannon = i < starbase.CannonsCount ? (IReadonlyStarbaseEquipmentModel)starbase.GetCannonByIndex(i) : starbase.GetRadarByIndex(i - starbase.CannonsCount);
                 StarbaseEquipmentModel starbaseEquipment = cannon as StarbaseEquipmentModel;
                 if (starbaseEquipment.repairing)
                 {
@@ -110,7 +110,7 @@ namespace AstroLords.Base.Buildings
 
         public static void SendRepairCannonInstantly(bool isCannonOrRadar, int equipmentInd, long baseId, long playerId, int price, NetworkCommandsProcessor.SendToServerResponseDelegate onResponse = null)
         {
-            CommandData commandData = new CommandData(isCannonOrRadar ? ServerCommand.StarbaseCannonRepairInstantly : ServerCommand.StarbaseRadarRepairInstantly);
+            CommandData commandData = new CommandData(isCannonOrRadar ? ServerCommand.FinishRepairingCannonInstantly : ServerCommand.FinishRepairingRadarInstantly);
             commandData.SetLong("baseId", baseId);
             commandData.SetInt("index", equipmentInd);
 

@@ -9,7 +9,6 @@ using AstroLords.Buffs;
 using AstroLords.Common.Configuration;
 using AstroLords.Domain;
 using AstroLords.Logic;
-using AstroLords.Localization;
 using AstroLords.Observers;
 using AstroLords.Player;
 using AstroLords.Services;

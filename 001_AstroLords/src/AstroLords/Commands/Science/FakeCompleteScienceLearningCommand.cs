@@ -5,7 +5,7 @@ namespace AstroLords.Commands.Science
 {
 	public class FakeCompleteScienceLearningCommand : TimeoutCommand
 	{
-		public FakeCompleteScienceLearningCommand() : base((int)ServerCommand.FakeScienceLearnedComplete)
+		public FakeCompleteScienceLearningCommand() : base((int)ServerCommand.FakeCompleteScienceLearningAction)
 		{
 		}
 	}

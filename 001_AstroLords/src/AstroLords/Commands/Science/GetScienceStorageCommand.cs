@@ -4,7 +4,7 @@ namespace AstroLords.Commands.Science
 {
 	public sealed class GetScienceStorageCommand : TimeoutCommand
 	{
-		public GetScienceStorageCommand() : base((int)ServerCommand.GetScienceStorage)
+		public GetScienceStorageCommand() : base((int)ServerCommand.ScienceGetStorage)
 		{
 		}
 	}

@@ -28,7 +28,7 @@ namespace AstroLords.Commands.Shop
 
 		private readonly int _baseId;
 
-		public GetCashInfoCommand(int baseId) : base( (int) ServerCommand.UpdateCashInfo )
+		public GetCashInfoCommand(int baseId) : base( (int) ServerCommand.GetAccountData )
 		{
 			_baseId = baseId;
 		}

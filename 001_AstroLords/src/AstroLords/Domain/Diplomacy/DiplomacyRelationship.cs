@@ -7,6 +7,9 @@ namespace AstroLords.Domain.Diplomacy
 		NEUTRAL,
 		AI,
 		OWN,
-		TRADE_STATION
+		TRADE_STATION,
+		CONFLICT,
+		EMPTY,
+		NONE
 	}
 }

@@ -5,6 +5,7 @@ namespace AstroLords.Domain.Diplomacy
 		USER,
 		ALIEN,
 		ANY,
-		NONE
+		NONE,
+		LORD
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using AstroLords.Domain.FleetManagement;
 using AstroLords.Domain.Missions;
 using AstroLords.Domain.OortCloud;
-using AstroLords.Localization;
 using AstroLords.Observers;
 using AstroLords.OortCloud;
 using AstroLords.Player;

@@ -224,7 +224,7 @@ namespace AstroLords.UI.Events
 				if (_username != null)
 				{
 					_username.text = info.username;
-					if (info.playerType == InfoPlayerType.MyColony)
+					if (info.playerType == Domain.Diplomacy.PlayerType.USER)
 					{
 						BaseService<AvatarDownloadService>.instance.GetAvatarTextureByName(info.username, onUserAvatarDownloaded);
 						_username.text = info.username;

@@ -254,7 +254,7 @@ namespace AstroLords.UI.Hangar
             OneResourceObservable rescObservable = data as OneResourceObservable;
             if (rescObservable != null && rescObservable.BaseId == BaseView2.ShownBaseId)
             {
-                if (rescObservable.Type == EntityType.Minibot || Entity.EntityTypeToCategory(rescObservable.Type) == EntityCategory.METAL)
+                if (rescObservable.Type == EntityType.Minibot || Entity.EntityTypeToCategory(rescObservable.Type) == EntityCategory.Shell)
                 {
                     if (HangarService.Instance != null) HangarService.Instance.updateHangarAndStore();
                 }

@@ -12,7 +12,7 @@ using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
 using Assets.Scripts.Base;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Utilities;
 using UnityEngine;
 // ReSharper disable ConvertToAutoProperty

@@ -5,11 +5,8 @@
  */
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
-using AstroLords.Domain.DiplomacyBuilder.DiplomacyItemBuilders;
 using AstroLords.UI;
 using AstroLords.Domain.Missions;
-using Datatypes.Staticdata.Ship;
-using Staticdata.Missions;
 using System;
 namespace BindingDynamicAssembly.AstroLords.Domain.Missions
 {
@@ -46,14 +43,13 @@ public class BindingExtendedLordInfo : global::AstroLords.Domain.Missions.Extend
 		return propertyName;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_getLevel(int value)
+	public override int getLevel { set
 	{
 		base.getLevel = value;
 		String propertyName = this.propertyName;
 		// The report names the owner's property first and "getLevel" second.
 		Binding.dataChanged (parent, propertyName, "getLevel");
-	}
+	} }
 
 }
 

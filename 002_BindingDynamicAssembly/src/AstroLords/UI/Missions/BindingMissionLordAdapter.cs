@@ -5,11 +5,8 @@
  */
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
-using AstroLords.Domain.DiplomacyBuilder.DiplomacyItemBuilders;
 using AstroLords.UI;
 using AstroLords.Domain.Missions;
-using Datatypes.Staticdata.Ship;
-using Staticdata.Missions;
 using System;
 
 namespace BindingDynamicAssembly.AstroLords.UI.Missions
@@ -48,13 +45,12 @@ public class BindingMissionLordAdapter : global::AstroLords.UI.Missions.MissionL
 		return propertyName;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_getLevel(int value)
+	public override int getLevel { set
 	{
 		base.getLevel = value;
 		String propertyName = this.propertyName;
 		Binding.dataChanged (parent, propertyName, "getLevel");
-	}
+	} }
 
 }
 

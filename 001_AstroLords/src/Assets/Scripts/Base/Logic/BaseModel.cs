@@ -16,7 +16,7 @@ using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Np.UI;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Base.Services;
-using Assets.Scripts.Clean.Configuration.BasesConfig;
+using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Clean;
 using Assets.Scripts.Common;
 using Astrolords.Datatypes;
@@ -712,6 +712,7 @@ namespace Assets.Scripts.Base.Logic
 			PlayerModel.Reset(playerName);
 			NotificationsBarBehaviour.OnLogin();
 			SubscribeServerNotifications();
+			NotificationManager.RegisterHandlers();
 			DiplomacyService.instance.UpdateDiplomacy(serverReadyData.GetCommandData("diplomacy"));
 			if (null != SoundController.Instance)
 			{

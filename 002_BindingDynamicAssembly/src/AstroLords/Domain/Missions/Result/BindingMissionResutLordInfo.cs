@@ -3,13 +3,8 @@
  * bindings. Its only constructor takes command data and a player id and passes both to the base.
  */
 using AstroLords.Domain;
-using ClientCommon.ErrorHandling;
-using Datatypes.Staticdata;
-using AstroLords.Domain.Result;
 using Astrolords.Datatypes;
-using Staticdata.Missions;
 using AstroLords.Domain.Missions.Result;
-using Datatypes.Staticdata.Ship;
 using System;
 namespace BindingDynamicAssembly.AstroLords.Domain.Missions.Result
 {
@@ -38,14 +33,13 @@ public class BindingMissionResutLordInfo : global::AstroLords.Domain.Missions.Re
 		return propertyName;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public virtual void set_getLevel(int value)
+	public override int getLevel { set
 	{
 		base.getLevel = value;
 		String propertyName = this.propertyName;
 		// A notice is sent on every assignment, including one that repeats the current level.
 		Binding.dataChanged (parent, propertyName, "getLevel");
-	}
+	} }
 
 }
 

@@ -1,0 +1,7 @@
+// WIP base
+namespace Assets.Scripts.Base
+{
+    public class BaseAsteroid : UnityEngine.MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace AstroLords.Clans
+{
+    public static class ClanController
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace AstroLords
+{
+    public enum ContactListType
+    {
+        COMMON,
+        IGNORE,
+        CLAN,
+        NONE
+    }
+}

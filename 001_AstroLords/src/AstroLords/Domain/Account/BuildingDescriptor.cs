@@ -1,0 +1,7 @@
+// WIP base
+namespace AstroLords.Domain.Account
+{
+    public class BuildingDescriptor
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using AstroLords.Domain.Base;
+
+namespace AstroLords.Domain.Diplomacy
+{
+    public class DiplomacyBaseInfo : BaseInfo
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace AstroLords.Domain.Diplomacy
+{
+    public class UnionOfferInfo
+    {
+    }
+}

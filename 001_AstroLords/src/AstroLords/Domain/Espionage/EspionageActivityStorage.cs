@@ -1,0 +1,6 @@
+namespace AstroLords.Domain.Espionage
+{
+    public class EspionageActivityStorage
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace AstroLords.Domain.Profile
+{
+    public class ProfileUnionBaseInfo
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// WIP base
+namespace AstroLords.Domain
+{
+    public class ShipModel : ShipInfo
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace AstroLords.Domain
+{
+    public class StatBuffInfo
+    {
+    }
+}

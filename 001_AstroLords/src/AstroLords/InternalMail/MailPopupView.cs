@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace AstroLords.InternalMail
+{
+    public class MailPopupView : MonoBehaviour
+    {
+    }
+}

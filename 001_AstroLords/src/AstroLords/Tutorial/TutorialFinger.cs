@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace AstroLords.Tutorial
+{
+    public class TutorialFinger : MonoBehaviour
+    {
+    }
+}

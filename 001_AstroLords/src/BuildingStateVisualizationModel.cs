@@ -1,0 +1,4 @@
+// WIP base
+public class BuildingStateVisualizationModel
+{
+}

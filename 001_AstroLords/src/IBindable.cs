@@ -1,0 +1,6 @@
+/*
+ * A class that Binding.init may make through its binding subclass.
+ */
+public interface IBindable
+{
+}

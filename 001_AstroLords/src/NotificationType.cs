@@ -1,0 +1,7 @@
+/*
+ * The push notification kinds a device subscribes to ("notificationTypes", ints).
+ */
+public enum NotificationType
+{
+    ALL = 0
+}

@@ -1,0 +1,97 @@
+// The host-facing control of the engine stand-in: settings, scenes, placing components, running frames, feeding input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public static class StandInEngine
+    {
+        static string Base { get { return Path.Combine(Path.GetTempPath(), "StandInEngine"); } }
+
+        public static string PlayerPrefsPath { get; set; } = Path.Combine(Base, "playerprefs.txt");
+        public static string PersistentDataPath { get; set; } = Path.Combine(Base, "persistent");
+        public static string DataPath { get; set; } = Path.Combine(Base, "data");
+        public static string DeviceUniqueIdentifier { get; set; } = "standin-device-0001";
+        public static int ScreenWidth { get; set; } = 1280;
+        public static int ScreenHeight { get; set; } = 720;
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static SystemLanguage Language { get; set; } = SystemLanguage.English;
+        public static string SrcValue { get; set; } = "";
+        public static bool IsDebugBuild { get; set; } = true;
+        public static bool LogToConsole { get; set; } = true;
+        public static bool QuitRequested { get; internal set; }
+
+        public static event Action<string, string, LogType> LogMessage
+        {
+            add { Debug.Logged += value; }
+            remove { Debug.Logged -= value; }
+        }
+
+        public static void RegisterScene(string name, Action populate)
+        {
+            Engine.scenes[name] = populate;
+            if (!Engine.levelNames.Contains(name)) Engine.levelNames.Add(name);
+        }
+
+        public static T Place<T>(string objectPath) where T : Component { return (T)Place(typeof(T), objectPath); }
+        public static Component Place(Type type, string objectPath)
+        {
+            Transform parent = null;
+            GameObject go = null;
+            foreach (var part in objectPath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Transform found = null;
+                if (parent != null) found = parent.Find(part);
+                else foreach (var g in Engine.gameObjects)
+                        if (!g.destroyed && g.transform.parentT == null && g.name == part) { found = g.transform; break; }
+                if (found == null)
+                {
+                    var n = new GameObject(part);
+                    if (parent != null) n.transform.SetParent(parent, false);
+                    found = n.transform;
+                }
+                parent = found;
+                go = found.gameObject;
+            }
+            if (go == null) go = new GameObject(type.Name);
+            var existing = go.GetComponent(type);
+            return existing != null ? existing : Engine.AddComponent(go, type, 1);
+        }
+
+        public static void AddResource(string path, Object asset) { Resources.assets[path] = asset; }
+
+        public static void Frame(float deltaTime) { Engine.Frame(deltaTime); }
+        public static void RunFrames(int count, float deltaTime) { for (int i = 0; i < count; i++) Engine.Frame(deltaTime); }
+        public static bool RunUntil(Func<bool> condition, float timeoutSeconds) { return RunUntil(condition, timeoutSeconds, 0.02f); }
+        public static bool RunUntil(Func<bool> condition, float timeoutSeconds, float deltaTime)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed.TotalSeconds > timeoutSeconds) return false;
+                Engine.Frame(deltaTime);
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static void SetMousePosition(Vector3 position) { Input.mouse = position; }
+        public static void SetKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
+        public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
+        public static void SetAxis(string name, float value) { Input.axes[name] = value; }
+        public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
+        public static void TypeText(string text) { Input.typedPending += text; }
+
+        public static GameObject Find(string path) { return GameObject.Find(path.StartsWith("/") ? path : "/" + path); }
+        public static void Reset()
+        {
+            Engine.ResetAll();
+            Resources.Clear();
+            PlayerPrefs.Unload();
+            Input.ResetAll();
+            QuitRequested = false;
+        }
+    }
+}
