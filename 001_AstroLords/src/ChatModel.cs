@@ -39,13 +39,13 @@ public class ChatChanel : Observable {
         ChatModel.AddToAllChanelList(this);
 	}
 
-	public static ChatChanel CreateBroadcastChanel(ChatMessage message)
+	public static ChatChanel CreateBroadcastChanel(ChatMessage message = null)
     {
         string id = AstroLordsLocalization.getValue("ARENA_BROADCAST_CHAT");
         return new ChatChanel(id, id, ChatController.ChatType.Broadcast, message, ChanelType.None);
     }
 
-    public static ChatChanel CreateBattleGroupChanel(string id, ChatMessage message)
+    public static ChatChanel CreateBattleGroupChanel(string id, ChatMessage message = null)
     {
         ChanelType type = ChanelType.None;
         if (id.Contains("ARENA_CHAT_COMMAND_WAITING"))
@@ -74,7 +74,7 @@ public class ChatChanel : Observable {
         return new ChatChanel(id, name, ChatController.ChatType.SmartGroup, message, type);
     }
 
-    public static ChatChanel CreatePrivateChat(string playerName, ChatMessage message)
+    public static ChatChanel CreatePrivateChat(string playerName, ChatMessage message = null)
     {
         return new ChatChanel(playerName.ToUpper(), playerName.ToUpper(), ChatController.ChatType.Personal, message, ChanelType.None);
     }

@@ -41,6 +41,7 @@ public enum ScienceState
     Blocked,
     IsDisabled,
     InQueue,//Is in queue
+    NOT_INITIALIZED,
 }
 public enum ToggleType
 {

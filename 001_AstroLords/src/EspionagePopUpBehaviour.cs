@@ -137,7 +137,7 @@ public class EspionagePopUpBehaviour : BaseRecursiveDataTypeObserverBehaviour<Es
  
         if (spiesCount > 0)
         {
-            PlayerModel.CurrPlayer.Missions.MissionCreateSpiesEvacuation(enemy.getUserName, enemy.playerType, evacuationDestination.id);
+            PlayerModel.CurrPlayer.Missions.MissionCreateSpiesEvacuation(enemy.getUserName, enemy.playerType, evacuationDestination.id, false, null);
         }
         else
         {

@@ -49,7 +49,7 @@ public class ExplorationMissionDetails : MonoBehaviour
         }
         _explorationParent.SetActive(true);
         _sentCount.text = exploration.pilots.ToString();
-        if (exploration.status == MissionStatus.SENT)
+        if (exploration.status == ExplorationMissionStatus.MOVING_TO_DESTINATION)
         {
             _resultsParent.SetActive(false);
             return;

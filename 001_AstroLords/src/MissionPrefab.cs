@@ -13,15 +13,7 @@ public class MissionPrefab
 
     public static string keyByMission(MissionInfo mission)
     {
-        /* Убраем флаг IncomingAttackRelated. Если не сделать этого, то GameObjectQueue
-         * будут для _OutgoingAttack и _OutgoingAttack |= IncomingAttackRelated разными
-         * */
         FilterMissionFlags filterFlags = mission.filterType;
-        filterFlags &= ~FilterMissionFlags.IncomingAttackRelated;
-        filterFlags &= ~FilterMissionFlags._Outgoing;
-        filterFlags &= ~FilterMissionFlags._Incoming;
-        filterFlags &= ~FilterMissionFlags.PVP;
-        filterFlags &= ~FilterMissionFlags.OutgoingAttack;
 
         return filterFlags + "_" + mission.resultStatus;
     }

@@ -284,7 +284,7 @@ public class MissionUIController : BaseInternalController<MissionController>
                 }
                 else
                 {
-                    if (mission.resultStatus != MissionResultStatus.NONE)
+                    if (mission.resultStatus != MissionResultStatus.IN_PROGRESS)
                     {
                     ChangeStateToDeleteMission(mission.id, true);
                     }

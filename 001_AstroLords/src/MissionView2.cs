@@ -396,7 +396,7 @@ public class MissionView2 : MonoBehaviour
 			return;
 		}
 		this._deleteButton.SetActive(this._missionInfo.IsFinished);
-		this._cancelButton.SetActive(!this._missionInfo.IsFinished && !this._missionInfo.canceled && this._missionInfo.accessory == MissionAccessory.NORMAL && !this._missionInfo.isReturning);
+		this._cancelButton.SetActive(!this._missionInfo.IsFinished && !this._missionInfo.canceled && this._missionInfo.accessory == MissionAccessory.OWN && !this._missionInfo.isReturning);
 		bool flag = this._missionInfo.accessory == MissionAccessory.INCOMING_ATTACK;
 		DiplomacyRelationInfo relation = BaseService<DiplomacyService>.instance.getRelation(this._missionInfo.FlightSourceUsername, PlayerType.USER);
 		if (relation == null || relation.basesCount == 0)

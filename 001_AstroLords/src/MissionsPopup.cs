@@ -142,7 +142,7 @@ public class MissionsPopup: MonoBehaviour
                 return mission.type == MissionType.LORDS_RELOCATION || mission.type == MissionType.CYBORGS_TRANSPORTATION;
 
             case MissionTypeFilter.MyAttacks:
-                return mission.accessory == MissionAccessory.NONE && mission is AttackMissionInfo;
+                return mission.accessory == MissionAccessory.OWN && mission is AttackMissionInfo;
 
             case MissionTypeFilter.PirateRaid:
                 return mission.type == MissionType.PIRATE_RAID;

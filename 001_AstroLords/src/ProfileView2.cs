@@ -184,7 +184,7 @@ public class ProfileView2 : MonoBehaviour, IObserver
     {
         if (_unionButtonLabel != null)
         {
-            if (!ShownProfileData.IsInContacts && ShownProfileData.UnionStatus == UnionStatus.EMPTY)
+            if (!ShownProfileData.IsInContacts && ShownProfileData.UnionStatus == UnionStatus.NONE)
             {
                 _unionButtonLabel.text = AstroLordsLocalization.getFormat("IMAIL_ADD_CONTACTS_WINDOW", ShownProfileData.UnionStatus);
             }

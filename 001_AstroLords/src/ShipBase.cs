@@ -1023,7 +1023,7 @@ public class ShipBase : PoolItemByName
 			return false;
 
 		ShipType dronType = ShellConfig.GetShellsDrone(droneShell);
-		if (dronType == ShipType.NOTHING)
+		if (dronType == ShipType.NONE)
 			Debug.LogError("CanShootDrone");
 		int sameTypeCounter = 0;
 		foreach (var droneId in _droneIds)

@@ -113,7 +113,7 @@ public class TimeScienceController : BaseInternalController<AstroLords.Science.S
         controller.model.scienceStore.studiedScienceProperty.dataChanged();
 
         if (isNeedUpdateClient &&
-                science.state == ScienceStateType.LEARNING &&
+                science.state == ScienceState.PROGRESSING &&
                 AppUtils.localTime.Ticks > science.endTime.Ticks &&
                 Time.time - _lastUpdateTime > kUpdateTimeInterval)
         {

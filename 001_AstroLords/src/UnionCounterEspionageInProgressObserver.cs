@@ -45,7 +45,7 @@ public class UnionCounterEspionageInProgressObserver : BaseRecursiveDataTypeObse
     private void OnUpdate()
     {
         if (GetData == null) { return; }
-        if (GetData.resultStatus == CounterEspionageResultStatus.UNKNOWN)
+        if (GetData.resultStatus == MissionResultStatus.IN_PROGRESS)
         {
 			if (AppUtils.serverTick < GetData.nextUpdateDate)
 			{

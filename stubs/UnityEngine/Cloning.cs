@@ -18,7 +18,7 @@ namespace UnityEngine
             var go = original as GameObject ?? (comp != null ? comp.gameObject : null);
             if (go == null)
             {
-                var copy = (Object)CloneObject(original);
+                var copy = original is Material ? new Material((Material)original) : (Object)CloneObject(original);
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -119,6 +119,7 @@ namespace UnityEngine
                 foreach (var e in list) copy.Add(CloneValue(e, map, depth + 1));
                 return copy;
             }
+            if (t.Assembly == engineAssembly && !t.IsValueType) return CloneObject(v);
             if (!IsSerializableType(t)) return v;
             var n = t.IsValueType ? v : Activator.CreateInstance(t, true);
             CopyFields(v, n, map, depth + 1);

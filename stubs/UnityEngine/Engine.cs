@@ -58,6 +58,7 @@ namespace UnityEngine
         static string pendingLevel;
         static bool pendingAdditive;
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
+        static List<MonoBehaviour> loading;
 
         // ---- messages ----
         internal static MethodInfo FindMethod(Type type, string name, object arg)
@@ -159,6 +160,7 @@ namespace UnityEngine
         internal static void Refresh(MonoBehaviour mb)
         {
             if (mb.destroyed || mb.go == null || !mb.go.inScene) return;
+            if (loading != null) { if (!loading.Contains(mb)) loading.Add(mb); return; }
             bool act = mb.go.activeInHierarchy;
             if (act && !mb.awoken)
             {
@@ -389,8 +391,13 @@ namespace UnityEngine
             Action populate;
             if (scenes.TryGetValue(name, out populate))
             {
+                // As a scene load does, every object is in place before the first Awake.
+                loading = new List<MonoBehaviour>();
                 try { populate(); }
                 catch (Exception e) { Debug.LogException(e); }
+                var placed = loading;
+                loading = null;
+                foreach (var mb in placed) Refresh(mb);
             }
             else Debug.LogWarning("Level '" + name + "' has no registered contents; loaded empty.");
             foreach (var op in pendingOps) op.doneFlag = true;
@@ -413,6 +420,7 @@ namespace UnityEngine
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             scenes.Clear(); levelNames.Clear(); pendingOps.Clear();
             pendingLevel = null;
+            loading = null;
             loadedLevelName = "";
             time = deltaTime = fixedTime = 0f;
             timeScale = 1f; fixedDeltaTime = 0.02f; frameCount = 0;

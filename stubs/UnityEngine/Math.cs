@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's math types (vectors, Quaternion, Matrix4x4, Mathf, Color, Rect, Bounds, Ray, Plane, Random).
+// Stands in for the Unity engine's math types: vectors, Quaternion, Matrix4x4, Mathf, Random, Color, Color32, Rect, Bounds, Ray.
 using System;
 using System.Linq;
 

@@ -99,21 +99,29 @@ namespace UnityEngine
         public float length { get { return clip != null ? clip.length : 0f; } }
         public WrapMode wrapMode { get; set; }
     }
+    // Its clips are blank: a state is made on first use, with length 0 unless the clip says otherwise.
     public class Animation : Behaviour
     {
         readonly List<AnimationState> states = new List<AnimationState>();
         public AnimationClip clip { get; set; }
-        public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+        public AnimationState this[string name]
+        {
+            get
+            {
+                var s = states.FirstOrDefault(x => x.name == name);
+                if (s == null) states.Add(s = new AnimationState { name = name, clip = clip != null && clip.name == name ? clip : new AnimationClip { name = name } });
+                return s;
+            }
+        }
         public bool IsPlaying(string name)
         {
-            var s = this[name];
+            var s = states.FirstOrDefault(x => x.name == name);
             return s != null && s.enabled && (s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong || Time.time - s.startedAt < s.length / Math.Max(0.0001f, Math.Abs(s.speed)));
         }
-        public bool Play() { return Play(clip != null ? clip.name : null); }
+        public bool Play() { return clip != null && Play(clip.name); }
         public bool Play(string name)
         {
             var s = this[name];
-            if (s == null) return false;
             s.enabled = true; s.startedAt = Time.time; s.time = 0f;
             return true;
         }

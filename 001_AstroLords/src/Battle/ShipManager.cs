@@ -136,7 +136,7 @@ namespace Battle
 			ShipType botType = type;
 			string botPreset = shipData.GetString("preset", string.Empty);
 			BotPresetVisualization botVisualization = BattleVisualizationConfig.Instance.GetBotPresetVisualization(botPreset);
-			if (botVisualization != null && botVisualization.ShipType != ShipType.None)
+			if (botVisualization != null && botVisualization.ShipType != ShipType.NONE)
 			{
 				botType = botVisualization.ShipType;
 			}

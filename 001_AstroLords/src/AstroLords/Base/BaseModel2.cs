@@ -762,7 +762,7 @@ namespace AstroLords.Base
             foreach (BuildingModel building in other._buildings.Values)
             {
                 BuildingModel own;
-                if (_buildings.TryGetValue(building.Id, out own) && own.GetType() == building.GetType())
+                if (_buildings.TryGetValue(building.Id, out own) && own.GetType() == building.GetType() && own.BuildingType == building.BuildingType)
                 {
                     own.UpdateFrom(building);
                 }

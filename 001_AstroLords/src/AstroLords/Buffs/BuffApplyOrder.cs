@@ -1,6 +1,7 @@
 /*
- * The step in which a buff applies to a value: additions first, then the second-order multipliers,
- * then the third-order ones. Data names it by number or as FIRST/SECOND/THIRD.
+ * The step at which a buff acts on a value: the additions and multipliers of one step are summed
+ * and applied together, First before Second before Third. The server sends the number or the name
+ * (FIRST, SECOND, THIRD).
  */
 namespace AstroLords.Buffs
 {

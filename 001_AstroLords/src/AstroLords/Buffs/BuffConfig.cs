@@ -175,6 +175,7 @@ namespace AstroLords.Buffs
             switch (predicate)
             {
                 case MacrosPredicate.BUILDING_TYPE:
+                case MacrosPredicate.LORD_TYPE:
                 case MacrosPredicate.WEAPON_TYPE:
                 case MacrosPredicate.LOT_TYPE:
                     return (long)Entity.NameToEntityType(value);
@@ -187,8 +188,6 @@ namespace AstroLords.Buffs
                     return EnumValue(typeof(ShopController2.ShopOperation), value);
                 case MacrosPredicate.SHIP_TYPE:
                     return EnumValue(typeof(ShipType), value);
-                case MacrosPredicate.LORD_TYPE:
-                    return Enum.IsDefined(typeof(LordType), value) ? EnumValue(typeof(LordType), value) : EnumValue(typeof(ShipType), value);
                 default:
                     return -1;
             }

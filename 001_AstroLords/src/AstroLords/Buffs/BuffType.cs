@@ -1,5 +1,5 @@
 /*
- * The kind of a buff as its data's "type" names it; names the client does not know read as
+ * The kind of a buff as the server names it in "type"; a name the client doesn't know reads as
  * Undefined.
  */
 namespace AstroLords.Buffs

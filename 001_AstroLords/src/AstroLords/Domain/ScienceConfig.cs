@@ -36,6 +36,11 @@ namespace AstroLords.Domain
             }
         }
 
+        public IEnumerable<string> ScienceNames
+        {
+            get { return _categories.Keys; }
+        }
+
         public TreeScienceType GetScienceCategory(string scienceName)
         {
             return _categories[scienceName];

@@ -52,7 +52,7 @@ namespace AstroLords.Generals
 
         private static CommandData GetSetShipWeaponCommandData(long captainId, long baseId, int slotInd, EntityType shellType, int deltaCount)
         {
-			CommandData cd = new CommandData(deltaCount >= 0 ? ServerCommand._COMMAND_1012__HANGAR_LOAD_WEAPON : ServerCommand._COMMAND_1013__HANGAR_UNLOAD_WEAPON);
+			CommandData cd = new CommandData(deltaCount >= 0 ? ServerCommand.HangarSetWeapon : ServerCommand.HangarUnsetWeapon);
             cd.SetLong("lordId", captainId);
 			cd.SetLong("baseId", baseId);
 			cd.SetInt("slotId", slotInd);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AstroInput = Assets.Scripts.Clans.Fights.Services.AstroInput;
 
 namespace AstroLords.Hangar
 {

@@ -47,6 +47,7 @@ namespace AstroLords.Premium
             public readonly int MaxQuantity;
             public readonly string AutoProlongIntervalName;
             public readonly List<string> Services;
+            public readonly List<AstroLords.Buffs.BuffConfig> Buffs = new List<AstroLords.Buffs.BuffConfig>();
             private readonly Dictionary<string, int> _pricesPerInterval = new Dictionary<string, int>();
 
             public PremiumServiceConfig(CommandData data)
@@ -60,6 +61,7 @@ namespace AstroLords.Premium
                 MaxQuantity = data.ContainsKey("maxQuantity") ? data.GetInt("maxQuantity") : int.MaxValue;
                 AutoProlongIntervalName = data.ContainsKey("autoProlongInterval") ? data.GetString("autoProlongInterval") : string.Empty;
                 Services = ConfigDataReader.ReadList<string>(data, "services");
+                ConfigDataReader.ReadObjects(data, "buffs").ForEach(buff => Buffs.Add(new AstroLords.Buffs.BuffConfig(buff)));
                 if (data.ContainsKey("intervals"))
                 {
                     CommandData intervals = data.GetCommandData("intervals");

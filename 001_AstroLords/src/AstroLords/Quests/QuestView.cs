@@ -524,12 +524,12 @@ namespace AstroLords.Quests
                 {
                     if (firstViewForPage <= viewNumber && viewNumber <= lastViewForPage)
                     {
-                        RewardItems[viewNumber - firstViewForPage].ShowPremiumService(rewards.PremiumServiceName, rewards.PremiumServiceDuration);
+                        RewardItems[viewNumber - firstViewForPage].ShowPremiumService(rewards.PremiumServiceName, rewards.PremiumServiceDuration, PremiumServicesConfig.Instance.Configs[rewards.PremiumServiceName].Durable);
                     }
                     viewNumber++;
                 }
 
-                if (rewards.RewardBaseType != BaseLordLocation.LordsPositionType.NONE)
+                if (rewards.RewardBaseType != Assets.Scripts.Clean.Configuration.BasesConfig.BaseType.NONE)
                 {
                     if (firstViewForPage <= viewNumber && viewNumber <= lastViewForPage)
                     {

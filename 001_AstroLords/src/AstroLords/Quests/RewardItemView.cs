@@ -121,7 +121,7 @@ namespace AstroLords.Quests
 				if (_picFromURL != null)
 				{
 					_picFromURL.gameObject.SetActive(true);
-					PicturesDownloadManager.GetPicture(ProfileAward.GetPicURL(name), _picFromURL);
+					PicturesDownloadManager.GetPicture(ProfileAward.GetPicURL(name), _picFromURL, null);
 				}
 			}
 			if (CountLabel != null)

@@ -175,7 +175,7 @@ namespace AstroLords.Science
 
 		private bool isQueue(DragDropScienceAreaType type)
 		{
-			return type >= DragDropScienceAreaType.QueueA && type <= DragDropScienceAreaType.QueueD;
+			return type >= DragDropScienceAreaType.Queue1 && type <= DragDropScienceAreaType.Queue4;
 		}
 	}
 }

@@ -15,7 +15,7 @@ using Assets.Scripts.Clean.Configuration;
 using AstroLords.Premium;
 using AstroLords.Base;
 using AstroLords.Player;
-using AstroLords.Services.AppService;
+using static AstroLords.Services.AppService;
 using AstroLords.Domain.Navigation;
 using Assets.Scripts.Base.Logic;
 using AstroLords.UI.Premium;
@@ -228,7 +228,7 @@ namespace AstroLords.Science
 				
 				if (!constantSortedBuffsByBuilding.ContainsKey(baseId))
 				{
-					currentBaseInfo = AppUtils.GetBaseInfoByIndex(baseId);
+					currentBaseInfo = BasesService.instance.GetBaseInfo(baseId);
 					constantSortedBuffsByBuilding.Add(baseId, new SortedBuffsContainer(currentBaseInfo));
 				}
 				

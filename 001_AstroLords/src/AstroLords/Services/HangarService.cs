@@ -67,15 +67,15 @@ namespace AstroLords.Services
             ServerCommand serverCommand;
             if (card.EnhancementCardType == EntityType.Improve)
             {
-                serverCommand = inApply ? ServerCommand.SetImprove : ServerCommand.UnsetImprove;
+                serverCommand = inApply ? ServerCommand.HangarSetImprove : ServerCommand.HangarUnsetImprove;
             }
             else if (card.EnhancementCardType == EntityType.Officer)
             {
-                serverCommand = inApply ? ServerCommand.SetOfficer : ServerCommand.TakeOfficerOff;
+                serverCommand = inApply ? ServerCommand.HangarSetOfficer : ServerCommand.HangarUnsetOfficer;
             }
             else
             {
-                serverCommand = inApply ? ServerCommand.SetArtifact : ServerCommand.TakeArtifactOff;
+                serverCommand = inApply ? ServerCommand.HangarSetArtifact : ServerCommand.HangarUnsetArtifact;
             }
 
             CommandData commandData = new CommandData(serverCommand);

@@ -172,6 +172,8 @@ namespace AstroLords.Services
                     new CommandHandler<CreatedIncomingAttackInfo>(onIncomingMission));
             CommandProcessor.Instance.RegisterHandler(Astrolords.Datatypes.ServerCommand.MissionNotificationIncomingEspionageResults,
                    new CommandHandler<IncomingEspionageResultInfo>(onIncomingMission));
+            CommandProcessor.Instance.RegisterHandler(Astrolords.Datatypes.ServerCommand.MissionNotificationIncomingRobberyResults,
+                   new CommandHandler<IncomingRobberyResultInfo>(onIncomingMission));
             SingleTimer.Instance.OnceASecond += update;
 
             ProfileService.OnProfileChangeName += OnProfileChangeName;
@@ -186,6 +188,7 @@ namespace AstroLords.Services
 
             CommandProcessor.Instance.UnregisterHandler(Astrolords.Datatypes.ServerCommand.MissionNotificationExternalChange);
             CommandProcessor.Instance.UnregisterHandler(Astrolords.Datatypes.ServerCommand.MissionNotificationIncomingEspionageResults);
+            CommandProcessor.Instance.UnregisterHandler(Astrolords.Datatypes.ServerCommand.MissionNotificationIncomingRobberyResults);
             ProfileService.OnProfileChangeName -= OnProfileChangeName;
             
             SingleTimer.Instance.OnceASecond -= update;
@@ -360,7 +363,7 @@ namespace AstroLords.Services
                     continue;
 
                 if ((missionInfo as ExplorationMissionInfo).destination.id == sectorId)
-                    if((missionInfo as ExplorationMissionInfo).status == ExplorationStatus.IN_PROGRESS)
+                    if((missionInfo as ExplorationMissionInfo).status == ExplorationMissionStatus.MOVING_TO_DESTINATION)
                         return true;
             }
             return false;

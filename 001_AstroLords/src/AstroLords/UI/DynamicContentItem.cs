@@ -20,7 +20,7 @@ namespace AstroLords.UI
 
         public bool ShouldBeRepositioned
         {
-            get { return !Mathf.Approximately(Height, _laidOutHeight); }
+            get { return Mathf.Abs(Height - _laidOutHeight) > 0.01f; }
         }
 
         public void OnReposition()

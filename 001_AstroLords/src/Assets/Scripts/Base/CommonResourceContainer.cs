@@ -17,7 +17,7 @@ namespace Assets.Scripts.Base
     {
         #region Костыли (чтобы не плодить новые ассеты)
 
-        public static BaseAsteroid CreateAsteroidInstance(BasesConfig.BaseType type, bool isSmall)
+        public static BaseAsteroid CreateAsteroidInstance(BasesConfig.BaseType type, bool isSmall = false)
         {
             // GetAsteroidPrefab returns null when the load fails or the prefab has no
             // BaseAsteroid, and that null is handed on to Instantiate.

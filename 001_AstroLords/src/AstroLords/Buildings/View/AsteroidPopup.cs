@@ -148,7 +148,7 @@ namespace AstroLords.Buildings.View
 	    
 		public void OnCounterEspionagePressed()
 		{
-			SendMissionWithCyborgsPopup.ShowCounterEspionage(BaseView2.ShownBaseId);
+			SendMissionWithCyborgsPopup.ShowCounterEspionage(BaseView2.ShownBaseId, null);
 		}
 
 		public void OnRejectAsteroidPressed()

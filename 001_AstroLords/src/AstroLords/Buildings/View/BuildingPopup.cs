@@ -436,12 +436,12 @@ namespace AstroLords.Buildings.View {
             if (!shown) {
                 return;
             }
-            SendMissionWithCyborgsPopup.ShowCounterEspionage(BaseView2.ShownBaseId);
+            SendMissionWithCyborgsPopup.ShowCounterEspionage(BaseView2.ShownBaseId, null);
         }
 
         public void OnGoToHangarClick() {
             PopUpController.Instance.closePopup();
-            BaseNavigationPanel.OnLoadSceneClicked("hangar");
+            BaseNavigationPanel.OnLoadSceneClicked("hangar", null);
         }
         
         public void OnBuildingInfoClick() {

@@ -416,7 +416,7 @@ namespace AstroLords.Buildings.View
 
         public void OnBuildingInfoClick()
         {
-            InfoPopups.Show(_buildingType, Vector3.right * 50f);
+            InfoPopups.Show(_buildingType, Vector3.right * 50f, true);
         }
 
         public void ShowBuildingPopup(GameObject sender)

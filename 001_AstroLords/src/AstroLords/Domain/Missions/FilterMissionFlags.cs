@@ -22,6 +22,7 @@ namespace AstroLords.Domain.Missions
         SpyEvacuation = 1 << 13,
         LordTransportation = 1 << 14,
         CaptureEmptyAsteroid = 1 << 15,
-        CounterEspionageOnAlly = 1 << 16
+        CounterEspionageOnAlly = 1 << 16,
+        CurrentFinished = 1 << 17
 	}
 }

@@ -20,7 +20,7 @@ namespace AstroLords.Domain.Missions {
 		
 		public override MissionResultStatus resultStatus {
 			get{
-				return status==LordTransportationStatus.SELECTED_ONLY_AS_PASSENGERS ||status==LordTransportationStatus.RETURNING?MissionResultStatus.IN_PROGRESS:MissionResultStatus.RESULT_SUCCESS;
+				return status==LordTransportationStatus.MOVING_TO_DESTINATION ||status==LordTransportationStatus.RETURNING?MissionResultStatus.IN_PROGRESS:MissionResultStatus.RESULT_SUCCESS;
 			}
 		}
 		

@@ -66,7 +66,7 @@ namespace AstroLords.Domain.Missions
 				return;
 			
 			accessory = EnumUtils.parse<MissionAccessory>(data.GetInt("type"));
-			_userName = accessory != MissionAccessory.ATTACK ? data.GetString("playerName").ToUpper () : _userName;
+			_userName = accessory != MissionAccessory.OWN ? data.GetString("playerName").ToUpper () : _userName;
 			playerType = data.ContainsKey("playerType") ? EnumUtils.parse<PlayerType>(data.GetInt("playerType")) : playerType;
 
 			if (source != null && string.IsNullOrEmpty (source.name) && playerType == PlayerType.ALIEN) {
@@ -76,7 +76,7 @@ namespace AstroLords.Domain.Missions
 		
 		public string userName {
 			get {
-				if (accessory==MissionAccessory.ATTACK && string.IsNullOrEmpty(_userName)) {
+				if (accessory==MissionAccessory.OWN && string.IsNullOrEmpty(_userName)) {
 					return BaseView2.ShownPlayer.Name;
 				}
 				return _userName;

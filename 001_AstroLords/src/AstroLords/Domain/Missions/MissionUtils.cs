@@ -40,7 +40,7 @@ namespace AstroLords.Domain.Missions
 		public static Color colorByMission (MissionInfo mission)
 		{
 			if (mission is AttackMissionInfo) {
-				return mission.accessory == MissionAccessory.ATTACK ? new Color (0.7058824f, 0.11764706f, 0) : Color.red;
+				return mission.accessory == MissionAccessory.OWN ? new Color (0.7058824f, 0.11764706f, 0) : Color.red;
 			} else if(mission is EspionageMissionInfo) {
 				return Color.red;
 			} else if (mission is ExplorationMissionInfo) {
@@ -52,7 +52,7 @@ namespace AstroLords.Domain.Missions
 		
 		public static void applyOwnUserName (MissionInfo mission, string playerName)
 		{
-			if(mission.accessory != MissionAccessory.ATTACK)
+			if(mission.accessory != MissionAccessory.OWN)
 				return;
 			mission.userName = playerName;
 		}

@@ -175,7 +175,7 @@ namespace AstroLords.Domain.Missions
 			isLordContainsResults = ls.Count > 0 ? ((CommandData)ls[0]).ContainsKey("spent") : false;
 			var type = isLordContainsResults ? typeof(MissionResutLordInfo) : typeof(ExtendedLordInfo);
 			var userId = PlayerModel.CurrPlayer.Id;
-			if (accessory != MissionAccessory.ATTACK) {
+			if (accessory != MissionAccessory.OWN) {
 				var user = PlayerModel.GetPlayer(userName);
 				if (user == null) {
 					user = PlayerModel.AddPlayer(userName, Services.DiplomacyService.GetPlayerTypeFromName(userName) == Domain.Diplomacy.PlayerType.ALIEN, false);

@@ -23,7 +23,7 @@ namespace AstroLords.Domain.Missions
 		public override void ApplyCommandData (CommandData data) {
 			base.ApplyCommandData (data);
 			status = EnumUtils.parse<SupportStatus>(data.GetInt("status"));
-			if (accessory == MissionAccessory.ATTACK) {
+			if (accessory == MissionAccessory.OWN) {
 				lordIds = ArrayUtils.convertArrayListTo<int>(data.GetArray("lords"));
 			} else {
 				ParseLords (data);
@@ -57,7 +57,7 @@ namespace AstroLords.Domain.Missions
 		public override MissionResultStatus resultStatus {
 			get{
 				
-				return status==SupportStatus.SELECTS_ONLY_LORD_PASSENGERS || status==SupportStatus.RETURNING || isOnTargetBase? MissionResultStatus.IN_PROGRESS: MissionResultStatus.RESULT_SUCCESS;
+				return status==SupportStatus.MOVING_TO_DESTINATION || status==SupportStatus.RETURNING || isOnTargetBase? MissionResultStatus.IN_PROGRESS: MissionResultStatus.RESULT_SUCCESS;
 			}
 		}
 		

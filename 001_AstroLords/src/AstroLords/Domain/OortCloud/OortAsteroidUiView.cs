@@ -474,7 +474,7 @@ namespace AstroLords.Domain.OortCloud
 
         public void OnTransportCaptainsPressed()
         {
-            SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, this._model.AsteroidId, null);
+            SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, this._model.AsteroidId, null, null);
         }
 
         public void OnAttackPressed()
@@ -494,7 +494,7 @@ namespace AstroLords.Domain.OortCloud
 
         public void OnSendSupportPressed()
         {
-            SendMissionWithCaptainsPopup.Show(MissionType.COUNTER_ESPIONAGE_ON_ALLY, BaseView2.ShownBaseId, this._model.BaseModel, null);
+            SendMissionWithCaptainsPopup.Show(MissionType.SUPPORT, BaseView2.ShownBaseId, this._model.BaseModel, null);
         }
 
         private void UpdateMovement()

@@ -25,7 +25,7 @@ namespace AstroLords.UI.Missions
 				return;
 			}
 
-			if (data.resultStatus != MissionResultStatus.UNKNOWN || AppUtils.serverTick >= data.nextUpdateDate)
+			if (data.resultStatus != MissionResultStatus.IN_PROGRESS || AppUtils.serverTick >= data.nextUpdateDate)
 			{
 				base.DataHasChanged(key, null);
 				PopUpController.Instance.closePopup();

@@ -47,7 +47,7 @@ namespace AstroLords.UI.Missions
             GameObjectUtils.setActive(_checkbox, data.IsFinished);
             // The return button appears only for the player's own missions that are away or
             // staying at the destination. Finished or foreign missions hide it.
-            var isVisibleReturnButton = (data.status == SupportStatus.AWAY || data.status == (SupportStatus.STAY_AT_DESTINATION)) && data.accessory == MissionAccessory.OWN;
+            var isVisibleReturnButton = (data.status == SupportStatus.MOVING_TO_DESTINATION || data.status == (SupportStatus.STAY_AT_DESTINATION)) && data.accessory == MissionAccessory.OWN;
             _returnButton.SetActive(isVisibleReturnButton);
 
             if (data.status == SupportStatus.FINISHED)

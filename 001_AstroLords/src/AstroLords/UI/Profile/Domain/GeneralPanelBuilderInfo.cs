@@ -11,7 +11,7 @@ namespace AstroLords.UI.Profile.Domain
         public readonly string OwnerName;
 
         public DiplomacyBaseInfo BaseModel;
-        public GeneralPanelBuilderInfo(List<LordInfo> lords, string ownerName, DiplomacyBaseInfo baseModel)
+        public GeneralPanelBuilderInfo(List<LordInfo> lords, string ownerName, DiplomacyBaseInfo baseModel = null)
         {
             this.lords = lords;
             OwnerName = ownerName;

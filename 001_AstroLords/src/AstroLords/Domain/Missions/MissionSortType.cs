@@ -1,0 +1,10 @@
+namespace AstroLords.Domain.Missions
+{
+	public enum MissionSortType
+	{
+		RemainingTime,
+		MissionType,
+		Departure,
+		Destination
+	}
+}

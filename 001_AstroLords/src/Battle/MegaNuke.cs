@@ -1,0 +1,9 @@
+/*
+ * The mega nuke's blast wave.
+ */
+namespace Battle
+{
+    public class MegaNuke : Nuke
+    {
+    }
+}

@@ -1,0 +1,147 @@
+// The start: does the engine's part. It loads the login scene with the scripts that scene held, points the
+// game at the server stand-in, runs frames, delivers typed lines as the engine's input would, and prints the log.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        // The login scene's objects, each named after its script, in the order they wake: the build settings
+        // first, the coroutine runner before LoginClient, which starts fetching the master config in its Awake.
+        static readonly string[] LoginScene =
+        {
+            "DevelopmentSettings", "MonoBehaviourInstance", "GameController", "SoundController", "DLC", "LoginClient"
+        };
+        const string GlobalsName = "Assets.Scripts.AstroLords.Config.AppGlobalVariables";
+
+        internal static string MasterConfigUrl = "http://127.0.0.1:8080/config/master/configMaster.json";
+        internal static Type Globals;
+        static readonly ConcurrentQueue<string> Lines = new ConcurrentQueue<string>();
+
+        public static int Main(string[] args)
+        {
+            for (int i = 0; i < args.Length; i++)
+            {
+                string value = i + 1 < args.Length ? args[i + 1] : null;
+                if (args[i] == "--master" && value != null) { MasterConfigUrl = value; i++; }
+                else if (args[i] == "--data" && value != null)
+                {
+                    Directory.CreateDirectory(value);
+                    StandInEngine.PlayerPrefsPath = Path.Combine(value, "playerprefs.txt");
+                    StandInEngine.PersistentDataPath = Path.Combine(value, "persistent");
+                    i++;
+                }
+                else
+                {
+                    Console.Error.WriteLine("usage: Host.exe [--master URL] [--data DIR]");
+                    return 1;
+                }
+            }
+
+            // As the engine's scene file does, the scene names its scripts; they are looked up in the game's assembly.
+            Assembly game = Assembly.Load("Assembly-CSharp");
+            Type[] scripts = LoginScene.Select(name => game.GetType(name, false)).ToArray();
+            Globals = game.GetType(GlobalsName, false);
+            string[] missing = LoginScene.Where((name, i) => scripts[i] == null)
+                .Concat(Globals == null ? new[] { GlobalsName } : new string[0]).ToArray();
+            if (missing.Length > 0)
+            {
+                Console.Error.WriteLine("host: can't load the login scene: Assembly-CSharp has no " + string.Join(", ", missing) + " (not built yet).");
+                return 2;
+            }
+
+            StandInEngine.LogToConsole = true;
+            StandInEngine.RegisterScene("login", () =>
+            {
+                foreach (Type script in scripts)
+                {
+                    Component component = StandInEngine.Place(script, script.Name);
+                    if (script.Name != "DevelopmentSettings") continue;
+                    // The inspector's choice of server: the local one, for which the build names no address.
+                    object settings = script.GetField("_buildSettingsFromLoginScene").GetValue(component);
+                    FieldInfo server = settings.GetType().GetField("Server");
+                    server.SetValue(settings, Enum.Parse(server.FieldType, "Localhost"));
+                    StandInEngine.Place<HostSettings>(script.Name);
+                }
+            });
+            Application.LoadLevel("login");
+
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) Lines.Enqueue(line);
+            }) { IsBackground = true };
+            reader.Start();
+
+            // About 50 frames a second of real time; at most one typed line per frame, so typed text reaches
+            // the input selected for it before the next line changes the selection.
+            var clock = Stopwatch.StartNew();
+            double last = 0;
+            bool quit = false;
+            while (!quit && !StandInEngine.QuitRequested)
+            {
+                string line;
+                if (Lines.TryDequeue(out line)) quit = Deliver(line.Trim());
+                double now = clock.Elapsed.TotalSeconds;
+                StandInEngine.Frame((float)(now - last));
+                last = now;
+                int rest = 20 - (int)((clock.Elapsed.TotalSeconds - now) * 1000);
+                if (rest > 0) Thread.Sleep(rest);
+            }
+            return 0;
+        }
+
+        static bool Deliver(string line)
+        {
+            int space = line.IndexOf(' ');
+            string verb = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1);
+            if (verb == "quit") return true;
+            if (verb == "click")
+            {
+                GameObject go = StandInEngine.Find(rest);
+                if (go == null) { Console.WriteLine("[host] no active object at " + rest); return false; }
+                // As NGUI's UICamera does for a press and release over the object: press, select, release, click.
+                go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                UICamera.selectedObject = go;
+                go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            }
+            else if (verb == "type")
+            {
+                // The path ends at the first space after which an object with a UIInput is found.
+                UIInput input = null;
+                for (int i = rest.IndexOf(' '); i >= 0 && input == null; i = rest.IndexOf(' ', i + 1))
+                {
+                    GameObject go = StandInEngine.Find(rest.Substring(0, i));
+                    if (go != null) { input = go.GetComponent<UIInput>(); space = i; }
+                }
+                if (input == null) { Console.WriteLine("[host] no active UIInput in: " + rest); return false; }
+                // Selected as a click would, then its text erased and the new text typed, read on the next frame.
+                UICamera.selectedObject = input.gameObject;
+                StandInEngine.TypeText(new string('\b', input.text.Length) + rest.Substring(space + 1));
+            }
+            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | quit");
+            return false;
+        }
+    }
+
+    // Wakes right after DevelopmentSettings publishes the build settings and before LoginClient fetches the master
+    // config: gives the server stand-in's master config address, and plain TCP, which is what the stand-in speaks.
+    public sealed class HostSettings : MonoBehaviour
+    {
+        void Awake()
+        {
+            Program.Globals.GetField("MasterConfigAdresses").SetValue(null, new List<string> { Program.MasterConfigUrl });
+            Program.Globals.GetField("SSL_CONNECTION").SetValue(null, false);
+        }
+    }
+}
