@@ -2,7 +2,6 @@ using AstroLords.Domain;
 using static AstroLords.Domain.ShipsConfig;
 using AstroLords.Generals;
 using AstroLords.Hangar;
-using AstroLords.Hangar.Weapon;
 using AstroLords.Player;
 using AstroLords.Shop;
 using System.Collections.Generic;
@@ -133,7 +132,7 @@ public class CaptainPopup : MonoBehaviour
             _storageViewArmoryTab.Show(null, null, false, false, WeaponCategory.NONE, ProductCategory.ALL_SHELLS, 
                 captainPosBaseId, captainPosPlayerId, 
                 null, _captain.EquippingAllowed, captainIsInLobby, OnStorageShellsItemDropped, true, 
-                OnStorageShellsItemClicked);
+                OnStorageShellsItemClicked, false);
         }
 
         if (_shopButton != null)

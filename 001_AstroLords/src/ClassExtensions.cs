@@ -4,7 +4,8 @@
  * localised unit suffixes through the four key fields. ToDayHourMinutesSecondsString builds its
  * text through AddPosition, which shares a first-item flag and a position counter with it by
  * reference. The rest stand alone, apart from SetVisible using ForEach and SetLayerRecursively
- * handing off to its private Transform overload.
+ * handing off to its private Transform overload. The lower-case helpers at the end are extension
+ * forms of the GameObjectUtils, NGUIUtils, AppUtils, ArrayUtils and DictionaryUtils helpers.
  */
 using System;
 using System.Collections;
@@ -501,5 +502,148 @@ public static class ClassExtensions
 		}
 		
 		return ( count / 1000000 ).ToString() + "M";
+	}
+
+	public static void setActive( this GameObject gameObject, bool active )
+	{
+		GameObjectUtils.setActive( gameObject, active );
+	}
+	
+	public static void setActive( this Component component, bool active )
+	{
+		GameObjectUtils.setActive( component, active );
+	}
+	
+	public static GameObject recursiveChildByName( this GameObject parent, string name )
+	{
+		return GameObjectUtils.recursiveChildByName( parent, name );
+	}
+	
+	public static Transform recursiveChildByName( this Transform parent, string name )
+	{
+		var child = GameObjectUtils.recursiveChildByName( parent, name );
+		return child != null ? child.transform : null;
+	}
+	
+	/// <summary>
+	/// Inactive descendants are included, so that objects hidden by an earlier call can be shown again.
+	/// </summary>
+	public static GameObject[] recursiveChildsByName( this GameObject parent, string name )
+	{
+		return GameObjectUtils.recursiveChildsByName( parent, name, true ).ToArray();
+	}
+	
+	public static GameObject[] recursiveChildsContainsName( this GameObject parent, string text )
+	{
+		return GameObjectUtils.recursiveChildsContainsName( parent, text );
+	}
+	
+	public static Transform childByName( this Transform parent, string name )
+	{
+		return GameObjectUtils.childByName( parent, name );
+	}
+	
+	/// <summary>
+	/// The first child in child order, or null for an object without children.
+	/// </summary>
+	public static Transform firstChildInObject( this Transform transform )
+	{
+		return transform.childCount > 0 ? transform.GetChild( 0 ) : null;
+	}
+	
+	/// <summary>
+	/// The object's scale in the world: its own scale times that of every parent.
+	/// </summary>
+	public static Vector3 getScaleByObject( this Transform transform )
+	{
+		return transform.lossyScale;
+	}
+	
+	public static void setScale( this GameObject gameObject, float scale )
+	{
+		GameObjectUtils.setScale( gameObject, scale );
+	}
+	
+	public static void setScale( this Transform transform, float scale )
+	{
+		GameObjectUtils.setScale( transform, scale );
+	}
+	
+	public static void setYScale( this Transform transform, float y )
+	{
+		GameObjectUtils.setYScale( transform, y );
+	}
+	
+	public static void setLocalYPosition( this GameObject gameObject, float y )
+	{
+		GameObjectUtils.setLocalYPosition( gameObject, y );
+	}
+	
+	public static void setLocalZPosition( this Transform transform, float z )
+	{
+		GameObjectUtils.setLocalZPosition( transform, z );
+	}
+	
+	/// <summary>
+	/// Sets the rotation about the local z axis in degrees, keeping the other two angles.
+	/// </summary>
+	public static void setLocalZRotate( this Transform transform, float angle )
+	{
+		var angles = transform.localEulerAngles;
+		angles.z = angle;
+		transform.localEulerAngles = angles;
+	}
+	
+	public static void setLayerRecursevly( this GameObject go, int layer )
+	{
+		go.SetLayerRecursively( layer );
+	}
+	
+	public static Bounds CalculateRelativeWidgetBounds( this Transform transform )
+	{
+		return NGUIMath.CalculateRelativeWidgetBounds( transform );
+	}
+	
+	public static void RepositionAfterSmallDelay( this IRepositionable table )
+	{
+		MonoBehaviourInstance.RepositionAfterSmallDelay( table );
+	}
+	
+	public static void ClampSpriteScaleRelatively( this UISprite sprite, float maxX, float maxY, bool enlarge = true )
+	{
+		NGUIUtils.ClampSpriteScaleRelatively( sprite, maxX, maxY, enlarge );
+	}
+	
+	/// <summary>
+	/// Fits the sprite into a square of that side.
+	/// </summary>
+	public static void ClampSpriteScaleRelatively( this UISprite sprite, float maxSize )
+	{
+		NGUIUtils.ClampSpriteScaleRelatively( sprite, maxSize, maxSize );
+	}
+	
+	public static void AdjustViewsCount<T>( this List<T> views, GameObject parent, T prefab, int count, bool enable = false, int sortingOffset = 0 ) where T : Component
+	{
+		AppUtils.AdjustViewsCount( views, parent, prefab, count, enable, sortingOffset );
+	}
+	
+	public static T[] sortByString<T>( this T[] array, Func<T, string> key )
+	{
+		return ArrayUtils.sortByString( array, key );
+	}
+	
+	public static List<TValue> convertToList<TKey, TValue>( this Dictionary<TKey, TValue> dictionary )
+	{
+		return DictionaryUtils.convertToList( dictionary );
+	}
+	
+	public static DateTime dateByTimestampWithoutZone( this long timestamp )
+	{
+		return AppUtils.dateByTimestampWithoutZone( timestamp );
+	}
+	
+	public static UnityEngine.Object Instantiate( this UnityEngine.Object original, bool performanceApproved )
+	{
+		return ClassUtils.Instantiate( original, performanceApproved );
 	}
 }

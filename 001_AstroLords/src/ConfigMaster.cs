@@ -149,7 +149,6 @@ public class ConfigMaster
                 return;
             }
         }
-        else //Then this is socket data
         {
             //Get proper config
             masterData = data.GetCommandDataOrNull(AppGlobalVariables.MasterConfigId);

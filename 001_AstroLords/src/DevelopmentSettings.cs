@@ -15,8 +15,6 @@ using System.Text;
 using AnimationOrTween;
 using UnityEngine;
 using Assets.Scripts.AstroLords.Config;
-using BaseCore.Shared.Database.Commands;
-using Base;
 
 [ExecuteInEditMode]
 public class DevelopmentSettings : MonoBehaviour
@@ -42,7 +40,7 @@ public class DevelopmentSettings : MonoBehaviour
         public bool UseDLC = false;
         public bool UseExternalDLC = false;
         public int DLCVersion = 1;
-        public string VersionNumber = "BUILD_NUMBER";
+        public string VersionNumber = "1.0.0";
         public bool UnitTestsEnabled = true;
         public bool TutorialEnabled;
         public bool LoggingNetworkEnabled;

@@ -7,7 +7,6 @@ using Astrolords.Datatypes;
 using AstroLords.Quests;
 using AstroLords.Premium;
 using AstroLords.Generals;
-using AstroLords.Advisor;
 using UnityEngine;
 
 public class GameController : MonoBehaviour

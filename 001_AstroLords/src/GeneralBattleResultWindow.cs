@@ -4,9 +4,6 @@ using Astrolords.Datatypes;
 using AstroLords.Domain;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Configs;
-using Assets.Scripts.AstroLords.Tutorials;
-using Assets.Scripts.AstroLords.UI.Cost;
 using Assets.Scripts.Common;
 using UnityEngine;
 

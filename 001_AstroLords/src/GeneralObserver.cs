@@ -6,7 +6,6 @@ using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.UI.Hangar;
-using AstroLords.Resources;
 
 public class GeneralObserver : BaseRecursiveDataTypeObserverBehaviour<LordInfo>
 {

@@ -1,4 +1,3 @@
-using AstroLords.Config;
 using AstroLords.Domain;
 using AstroLords.Generals;
 using AstroLords.UI;

@@ -11,14 +11,9 @@ using Assets.Scripts.Base.Logic;
 using Assets.Scripts.Client;
 using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Clean.ConfigRefactor;
-using Assets.Scripts.Steam;
 using Assets.Scripts.Utilities;
-using Assets.Scripts.Windows;
-using Assets.Scripts.Windows.Common.Scripts.Controllers;
 using Astrolords.Datatypes;
 using UnityEngine;
-using UnityExtensions;
-using UnityModules.UiTools;
 using Debug = UnityEngine.Debug;
 
 public class LoginClient : MonoBehaviour
@@ -1677,7 +1672,21 @@ public class LoginClient : MonoBehaviour
 
         Instance = null;
         _loginClientState = LoginClientState.None;
-        Scene.LoadScene(SceneToStart, true);
+        Scene.LoadScene(SceneToStart, true, false, OnStartSceneLoaded);
+    }
+
+    /// <summary>
+    /// Once the start scene has loaded, the kept ServerReady reply fills the player's models; a
+    /// scene entered again with no new reply finds nothing kept.
+    /// </summary>
+    public static void OnStartSceneLoaded()
+    {
+        CommandData data = ServerReadyData;
+        ServerReadyData = null;
+        if (data != null)
+        {
+            BaseModel.OnRerverReadyReceived(data);
+        }
     }
 
     static void LoginIfServerReadyAndRegisterReceived()

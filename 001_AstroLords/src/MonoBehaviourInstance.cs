@@ -73,6 +73,11 @@ public class MonoBehaviourInstance : MonoBehaviour
 
         LoginController.Update();
     }
+
+    private void FixedUpdate()
+    {
+        Assets.Scripts.Client.NetworkClient.Instance.DoFixedUpdate();
+    }
     #endregion
     #region api
     private int _prevWidth, _prevHeight;

@@ -1,8 +1,6 @@
 using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using System;
-using Assets.Scripts.AstroLords.Common;
-using AstroLords.Mail;
 using AstroLords.Player;
 using AstroLords.Quests;
 using AstroLords.Tutorial;

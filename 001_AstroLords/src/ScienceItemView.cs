@@ -5,7 +5,6 @@ using AstroLords.Services;
 using AstroLords.Observers;
 using System;
 using AstroLords.Tutorial;
-using AstroLords.UI.Layout;
 using Assets.Scripts.AstroLords.Config;
 
 public class ScienceItemView : MonoBehaviour, IObserver

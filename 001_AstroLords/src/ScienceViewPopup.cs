@@ -5,7 +5,6 @@ using AstroLords.Player;
 using System.Collections.Generic;
 using AstroLords.Premium;
 using AstroLords.Buffs;
-using UI;
 using UnityEngine;
 
 public class ScienceViewPopup : MonoBehaviour, IObserver {

@@ -140,7 +140,7 @@ public class SettingsController {
         InitSetting(SettingsEnum.MissionsStatusFilter, (int)UIMissionsView.StatusFilter.All);
         InitSetting(SettingsEnum.ShownBattleTrajectoriesCount, 0);
         InitSetting(SettingsEnum.AlternativeFightInterface, true);
-        InitSetting(SettingsEnum.BattleLobbySelectedTab, (int)UIBattleLobbyView.LobbyTypeEnum.PvE);
+        InitSetting(SettingsEnum.BattleLobbySelectedTab, (int)BattleLobbyView.BattleTabs.PvE);
         InitSetting(SettingsEnum.BattleLobbySelectedBattleModePvE, -2);
         InitSetting(SettingsEnum.BattleLobbySelectedBattleModePvP, -2);
         InitSetting(SettingsEnum.MoveScreenArrowBorders, true);

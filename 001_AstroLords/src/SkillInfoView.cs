@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AstroLords.Buildings.Models;
 using AstroLords.Buildings.View;
 using AstroLords.Domain;
 using AstroLords.Services;

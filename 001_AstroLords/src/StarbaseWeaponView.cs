@@ -1,5 +1,6 @@
 /*
- * The model of one starbase cannon, placed in one of the starbase's weapon slots.
+ * The model of one starbase cannon, placed in a cannon slot of a starbase (on the base and in
+ * battle).
  */
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using AstroLords.Science;
 using AstroLords.Services;
 using UnityEngine;
 
-using Boomlagoon.JSON;
 
 public static class ScienceConstants
 {

@@ -1,7 +1,4 @@
 using System;
-using Zalderex.ServerData;
-using Assets.Scripts.Common.Abstract;
-using Assets.Scripts.Common.Impl;
 using Astrolords.Datatypes;
 using UnityEngine;
 

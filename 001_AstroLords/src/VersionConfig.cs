@@ -5,7 +5,6 @@
  * clientByPlatform entry for the current platform, then FullVersionNumber.
  */
 using Astrolords.Datatypes;
-using AstroLords.Client.AstroPatch;
 using AstroLords.Domain;
 using Assets.Scripts.Client;
 using UnityEngine;

@@ -9,7 +9,6 @@ using UnityEngine;
 
 
 using AstroLords.Domain;
-using AstroLords.Client.AstroPatch;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Client;
 

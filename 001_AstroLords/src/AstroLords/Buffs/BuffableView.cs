@@ -251,7 +251,7 @@ namespace AstroLords.Buffs
 		static string GetSummingText(float initial, float multiply, float res)
 		{
 			return string.Format("{0} {1} {2:f0}% = {3}", 
-				initial, AstroLords.StringUtils.signByValue(multiply), multiply * 100f, res);
+				initial, StringUtils.signByValue(multiply), multiply * 100f, res);
 		}
 
 	    #endregion

@@ -225,6 +225,10 @@ namespace AstroLords.Buffs
 
         private static void AddLordBuffs(long playerId, LordInfo lord, bool skills, bool cards)
         {
+            if (lord.IsUnknown)
+            {
+                return;
+            }
             if (skills)
             {
                 foreach (TreeSkillInfo tree in new[] { lord.weaponSkills, lord.leadershipSkills, lord.pilotSkills })
@@ -419,10 +423,9 @@ namespace AstroLords.Buffs
         {
             StartBuffsBatchChange(playerId);
             RemoveLocal(playerId, local => local.Source == Source.Science);
-            ScienceService service = ScienceService.instance;
-            if (service != null && service.Storage != null)
+            if (AppFacade.IsExistService<ScienceService>() && ScienceService.instance.Storage != null)
             {
-                foreach (ScienceInfo science in service.Storage.allSciences)
+                foreach (ScienceInfo science in ScienceService.instance.Storage.allSciences)
                 {
                     AddScienceBuffs(playerId, science);
                 }

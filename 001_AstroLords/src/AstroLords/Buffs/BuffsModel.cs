@@ -10,7 +10,6 @@ using Astrolords.Datatypes;
 using AstroLords;
 using AstroLords.Domain.Account;
 using AstroLords.Observers;
-using AstroLords.Tutorial.Scripts;
 using UnityEngine;
 
 namespace AstroLords.Buffs

@@ -17,7 +17,6 @@ using AstroLords.Buffs;
 using AstroLords.Cards;
 using AstroLords.Configs;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Weaponery;
 using AstroLords.Generals;
 using AstroLords.Hangar.Training;
 using AstroLords.Observers;

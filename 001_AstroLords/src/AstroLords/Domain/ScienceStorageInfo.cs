@@ -102,13 +102,14 @@ namespace AstroLords.Domain
         }
 
         /// <summary>
-        /// The science of the key ("CATEGORY_name"); null when there is none.
+        /// The science of the key ("CATEGORY_name", or the bare name, which is unique too); null
+        /// when there is none.
         /// </summary>
         public ScienceInfo scienceByName(string key)
         {
             foreach (ScienceInfo science in _allSciences)
             {
-                if (science.key == key)
+                if (science.key == key || science.name == key)
                 {
                     return science;
                 }

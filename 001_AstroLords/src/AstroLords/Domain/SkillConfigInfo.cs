@@ -1,5 +1,5 @@
 /*
- * One lord skill: {"name", "indInTree": n, "lordTypes": ["<LordType>", ...] (all when absent),
+ * One lord skill: {"name", "indInTree": n, "lordTypes": [lord entity type name, ...] (all when absent),
  * "ship": "<ShipType>" (pilot skills: the default ship of the tier), "levels":
  * [SkillLevelConfigInfo of level 1, ...]}. Texts come from the localization under
  * "skills_<name>_..." keys.
@@ -16,7 +16,7 @@ namespace AstroLords.Domain
         public readonly string Name;
         public readonly TreeSkillCategory Category;
         public readonly int SkillIndInTree;
-        public readonly List<LordType> AccessibleLordTypes;
+        public readonly List<EntityType> AccessibleLordTypes = new List<EntityType>();
         public readonly List<SkillLevelConfigInfo> Levels = new List<SkillLevelConfigInfo>();
         private readonly ShipType? _shipType;
 
@@ -25,9 +25,15 @@ namespace AstroLords.Domain
             Category = category;
             Name = data.GetString("name");
             SkillIndInTree = data.ContainsKey("indInTree") ? data.GetInt("indInTree") : 0;
-            AccessibleLordTypes = data.ContainsKey("lordTypes")
-                ? ConfigDataReader.ReadList<LordType>(data, "lordTypes")
-                : new List<LordType>((LordType[])Enum.GetValues(typeof(LordType)));
+            foreach (string lordType in data.ContainsKey("lordTypes") ? ConfigDataReader.ReadList<string>(data, "lordTypes") : new List<string>())
+            {
+                AccessibleLordTypes.Add(Entity.NameToEntityType(lordType));
+            }
+            if (!data.ContainsKey("lordTypes"))
+            {
+                AccessibleLordTypes.AddRange(new[] { EntityType.Warrior, EntityType.Spier, EntityType.Operative, EntityType.Cyborg,
+                    EntityType.Navigator, EntityType.Defender, EntityType.Scientist });
+            }
             if (data.ContainsKey("ship"))
             {
                 _shipType = ConfigDataReader.ReadEnum(data, "ship", default(ShipType));

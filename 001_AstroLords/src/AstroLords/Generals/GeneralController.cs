@@ -5,10 +5,6 @@ using Assets.Scripts.AstroLords.Net;
 using AstroLords.Base;
 using AstroLords.Buffs;
 using AstroLords.Cards;
-using Launchie.BusinessLogic;
-using Launchie.ComLayer;
-using Launchie.Common;
-using Launchie.Model;
 using UnityEngine;
 using AstroLords.Domain;
 using AstroLords.Player;
@@ -18,9 +14,6 @@ using Arena;
 using Assets.Scripts.Common;
 using AstroLords.Tutorial;
 using Assets.Scripts.AstroLords;
-using Assets.Scripts.AstroLords.Exploration.Services;
-using AstroLords.Domain.Battle;
-using Assets.Scripts.AstroLords.Exploration.Views;
 
 namespace AstroLords.Generals
 {

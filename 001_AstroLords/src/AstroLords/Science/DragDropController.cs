@@ -1,6 +1,5 @@
 using AstroLords.Domain;
 using AstroLords.Science;
-using Boomlagoon.JSON;
 using AstroLords.Domain.Base;
 using UnityEngine;
 

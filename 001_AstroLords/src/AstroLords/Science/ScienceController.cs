@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AstroLords.Account.Science;
 using AstroLords.Buffs;
 using AstroLords.Configs;
 using AstroLords.Domain.Account;
@@ -16,7 +15,6 @@ using AstroLords.Premium;
 using AstroLords.Base;
 using AstroLords.Player;
 using static AstroLords.Services.AppService;
-using AstroLords.Domain.Navigation;
 using Assets.Scripts.Base.Logic;
 using AstroLords.UI.Premium;
 

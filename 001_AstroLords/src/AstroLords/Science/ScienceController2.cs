@@ -1,14 +1,10 @@
 using System;
 using UnityEngine;
-using Boomlagoon.JSON;
 using systemDateTime = System.DateTime;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;
-using AstroLords.Art;
 using AstroLords.Configs;
 using AstroLords.Services;
-using AstroLords.Services.AppService;
-using AstroLords.Player.Inventory;
 
 namespace AstroLords.Science
 {

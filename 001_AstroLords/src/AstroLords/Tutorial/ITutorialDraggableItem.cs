@@ -1,7 +1,8 @@
-using UnityEngine;
-
 namespace AstroLords.Tutorial
 {
+    /// <summary>
+    /// Marks a draggable item that tutorial steps may point at.
+    /// </summary>
     public interface ITutorialDraggableItem
     {
     }

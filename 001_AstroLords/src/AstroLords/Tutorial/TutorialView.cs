@@ -1,7 +1,6 @@
 using AstroLords.Buildings;
 using AstroLords.Hangar;
 using AstroLords.Hangar.UnitStats;
-using AstroLords.HireLords;
 using AstroLords.Player;
 using AstroLords.UI.Factories;
 using UnityEngine;

@@ -29,7 +29,7 @@ namespace Battle.BattleEvents
 
         public override void Execute()
         {
-            Battle.PoolItem shellsHitEffect = BattleResourceContainer.Instance.CreateShellsCollizionEffect();
+            PoolItem shellsHitEffect = BattleResourceContainer.Instance.CreateShellsCollizionEffect();
             shellsHitEffect.transform.position = _pos;
             if (OnShellsCollided != null)
             {

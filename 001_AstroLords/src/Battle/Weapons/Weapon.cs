@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Astrolords.Datatypes;
-using LinqTools;
+using System.Linq;
 using UnityEngine;
 
 namespace Battle.Weapons

@@ -4,7 +4,6 @@
  */
 using Assets.Scripts.AstroLords.Net;
 using UnityEngine;
-using Assets.Scripts.AstroLords.Core;
 using Astrolords.Datatypes;
 
 namespace Assets.Scripts.Authentication

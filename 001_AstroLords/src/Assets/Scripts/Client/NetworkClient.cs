@@ -140,6 +140,7 @@ namespace Assets.Scripts.Client
                 {
                     Debug.LogError("Config master downloaded, but is empty");
                     if (onResponse != null) onResponse(false, "UNSUPPORTED_REQUEST");
+                    return;
                 }
                 CommandData configCommand = null;
                 configCommand = CommandDataConverter.FromJsonStringToCommandData(www.Text, "parsing master config");

@@ -1,8 +1,117 @@
+using System.Collections;
+using System.Collections.Generic;
+using Assets.Scripts.Clean.Configuration;
+using Astrolords.Datatypes;
 using AstroLords.Domain.Base;
+using AstroLords.Domain.Espionage;
+using AstroLords.Domain.Missions.Result;
+using AstroLords.Services;
 
 namespace AstroLords.Domain.Diplomacy
 {
+    /// <summary>
+    /// A base as the diplomacy and cloud screens know it, tied to the relation with its owner.
+    /// Besides the base info it reads {"asteroidId" (the asteroid's own id, for empty ones),
+    /// "spies", "enemySpies", "enemySpiesOwner", "espionageActivities": [EspionageActivityInfo]}.
+    /// </summary>
     public class DiplomacyBaseInfo : BaseInfo
     {
+        public DiplomacyRelationInfo relationship;
+        public string StringId = string.Empty;
+        /// <summary>
+        /// Spies of another player known to be on the base; -1 while unknown.
+        /// </summary>
+        public int EnemySpies = -1;
+        public string EnemySpiesOwner = string.Empty;
+        public List<EspionageActivityInfo> espionageActivities;
+        protected int _spies;
+
+        public DiplomacyBaseInfo()
+        {
+        }
+
+        public DiplomacyBaseInfo(long id)
+            : base(id)
+        {
+            StringId = id.ToString();
+        }
+
+        public DiplomacyBaseInfo(CommandData data)
+            : base(data)
+        {
+        }
+
+        public DiplomacyBaseInfo(long id, string asteroidId, DiplomacyRelationInfo relationship, BaseLocationInfo location, BasesConfig.BaseType type)
+            : base(id, 0, string.Empty, type, location)
+        {
+            StringId = string.IsNullOrEmpty(asteroidId) ? id.ToString() : asteroidId;
+            this.relationship = relationship;
+        }
+
+        public override void ApplyCommandData(CommandData data)
+        {
+            base.ApplyCommandData(data);
+            StringId = data.GetString("asteroidId", string.IsNullOrEmpty(StringId) ? id.ToString() : StringId);
+            _spies = data.GetInt("spies", _spies);
+            EnemySpies = data.GetInt("enemySpies", EnemySpies);
+            EnemySpiesOwner = data.GetString("enemySpiesOwner", EnemySpiesOwner);
+            ArrayList activities = data.GetArray("espionageActivities", null);
+            if (activities != null)
+            {
+                espionageActivities = new List<EspionageActivityInfo>();
+                foreach (CommandData activity in activities)
+                {
+                    espionageActivities.Add(new EspionageActivityInfo(activity));
+                }
+            }
+        }
+
+        /// <summary>
+        /// What the player may see of the base: all of an own base, the asteroids of an ally.
+        /// </summary>
+        public virtual ObtainedAccessLevel AccessLevel
+        {
+            get
+            {
+                if (relationship == null)
+                {
+                    return ObtainedAccessLevel.NONE;
+                }
+                switch (relationship.relationship)
+                {
+                    case DiplomacyRelationship.OWN:
+                        return ObtainedAccessLevel.FULL_CONTROLL;
+                    case DiplomacyRelationship.UNION:
+                        return ObtainedAccessLevel.SECONDARY_ASTEROIDS;
+                    default:
+                        return ObtainedAccessLevel.NONE;
+                }
+            }
+        }
+
+        /// <summary>
+        /// For an own base, the player's spies sent from it; otherwise the spies counted on it.
+        /// </summary>
+        public int totalSpies
+        {
+            get { return IsOwn ? DiplomacyService.instance.getMyTotalSpiesFromBase(id) : _spies; }
+        }
+
+        public void setSpies(int spies)
+        {
+            _spies = spies;
+        }
+
+        /// <summary>
+        /// The key of the base among all players' bases.
+        /// </summary>
+        public string keyByBase(string userName = null)
+        {
+            if (userName == null)
+            {
+                userName = relationship != null ? relationship.userName : string.Empty;
+            }
+            return string.Format("{0}_{1}", userName, id);
+        }
     }
 }

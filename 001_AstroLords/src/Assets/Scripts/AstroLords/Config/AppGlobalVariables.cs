@@ -8,22 +8,15 @@
  * median difference. Timestamp helpers turn millisecond values into DateTime, optionally adding
  * the configured display shift.
  */
-using Assets.AstroLords.Config;
-using Assets.AstroLords.Scripts.Util;
-using Assets.Scripts.AstroLords.Store;
-using AssetsManaging;
 using AstroLords;
-using AstroLords.Arena.Attackable;
 using AstroLords.Battle;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;
 using AstroLords.Services;
-using P31RestKit.Map;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Launchie;
 using AstroLords.UI;
 
 namespace Assets.Scripts.AstroLords.Config
@@ -47,6 +40,9 @@ namespace Assets.Scripts.AstroLords.Config
         public static bool ForVKweb;
         public static bool ForOKweb;
         public static bool ForSteam;
+        public static bool ForBisbog;
+        public static bool ForGameXP;
+        public static bool ForPlayVision;
 
         public static bool UnitTestsEnabled;
         public static bool TutorialEnabled;
@@ -124,6 +120,8 @@ namespace Assets.Scripts.AstroLords.Config
         public static string AuthTokenEvvitra;
 
         public static string AuthTokenSteam;
+
+        public static string AuthTokenBisbog;
 
         public static ClientRoleType ClientRole;
 
@@ -566,8 +564,8 @@ namespace Assets.Scripts.AstroLords.Config
         public static string UrbanAirshipAppKey = string.Empty;
         public static string UrbanAirshipAppSecret = string.Empty;
 
-        public static string ZalderexGoogleAnalyticsId = "YOUR_GOOGLE_ANALYTICS_ID";
-        public static string ZalderexGoogleAnalyticsAppName = "Astro Lords";
+        public static string AratogGoogleAnalyticsId = "YOUR_GOOGLE_ANALYTICS_ID";
+        public static string AratogGoogleAnalyticsAppName = "Astro Lords";
         public static string EvvitraGoogleAnalyticsId = "YOUR_GOOGLE_ANALYTICS_ID";
         public static string EvvitraGoogleAnalyticsAppName = "Analytics EVVITRA";
 

@@ -30,6 +30,7 @@ namespace Assets.Scripts.AstroLords.Config
 		IPLAYER,
 		GAMEXP,
 		STEAM,
-		PLAYVISION
+		PLAYVISION,
+		NORVIVEL
 	}
 }

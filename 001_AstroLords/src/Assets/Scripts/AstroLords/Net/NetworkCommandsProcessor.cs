@@ -13,15 +13,10 @@ using AstroLords.Services;
 using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Tutorial;
-using AstroLords.Player.Commands;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Client;
-using Assets.Scripts.AstroLords.Data.Base;
-using Assets.Scripts.AstroLords.Data.Buildings;
-using Assets.Scripts.AstroLords.Tactics;
 using Shop;
 using Battle;
-using Config;
 
 
 namespace Assets.Scripts.AstroLords.Net 

@@ -5,7 +5,6 @@ using AstroLords.Base;
 using AstroLords.Buffs;
 using AstroLords.Commands;
 using AstroLords.Configs;
-using AstroLords.Diplomacy;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;
 using AstroLords.InternalMail;
@@ -13,9 +12,7 @@ using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.Tutorial;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Np.UI;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Base.Services;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Clean;
 using Assets.Scripts.Common;
@@ -24,31 +21,17 @@ using AstroLords.Battle;
 using AstroLords.Quests;
 using AstroLords.Premium;
 using AstroLords.Shop;
-using AstroLords.Base.Models;
-using Launchie;
 using AstroLords.Observers;
 using AstroLords.OortCloud;
-using GameDesignData.PremiumServices;
 using AstroLords.Notifications;
-using P31.Observers;
 using AstroLords;
 using AstroLords.UI;
 using AstroLords.UI.DailyPrize;
 using Assets.Scripts.Datatypes;
 using AstroLords.AccountSettings;
-using AstroLords.Tutorial.Steps;
 using AstroLords.Generals;
-using AstroLords.Quests.UI;
 using AstroLords.UI.Oort;
-using AstroLords.Battle.Ui;
-using Assets.Scripts.UI.BuildingQueue;
-using LanguageUtils;
 using LitJson;
-using UI_Extensions;
-using Assets.Scripts.Base.Services;
-using AstroLords.Base.UI.Actions;
-using P31Localization;
-using AstroLords.CooldownProviders;
 using AstroLords.News;
 using AstroLords.Clans;
 using Assets.Scripts.Client;
@@ -257,7 +240,7 @@ namespace Assets.Scripts.Base.Logic
 		{
 			get
 			{
-				return BaseView2.ShownBase.AccessLevel >= OortAccessLevel.Partial;
+				return BaseView2.ShownBase.AccessLevel >= global::AstroLords.Domain.Missions.Result.ObtainedAccessLevel.BUILDINGS;
 			}
 		}
 
@@ -950,7 +933,7 @@ namespace Assets.Scripts.Base.Logic
 
 		public static void ReenterBaseScene()
 		{
-			Scene.LoadScene("base");
+			Scene.LoadScene("base", false, false, LoginClient.OnStartSceneLoaded);
 		}
 
         public static void DeserializeClientRoleAndId(CommandData data)

@@ -1,0 +1,7 @@
+using System;
+
+public interface IBattleResultSoundSource
+{
+    event Action OnBattleResultWin;
+    event Action OnBattleResultDefeat;
+}

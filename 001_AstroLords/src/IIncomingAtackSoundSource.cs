@@ -1,0 +1,6 @@
+using System;
+
+public interface IIncomingAtackSoundSource
+{
+    event Action OnNewIncomingAtackReceived;
+}

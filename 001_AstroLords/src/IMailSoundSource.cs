@@ -1,0 +1,6 @@
+using System;
+
+public interface IMailSoundSource
+{
+    event Action OnNewMail;
+}

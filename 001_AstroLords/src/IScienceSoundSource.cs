@@ -1,0 +1,7 @@
+using System;
+
+public interface IScienceSoundSource
+{
+    event Action OnScienceStarted;
+    event Action OnScienceFinished;
+}
