@@ -5,7 +5,7 @@ using System.Collections;
 using Assets.Scripts.AstroLords.Arena;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using AstroLords.Arena;
+using Arena;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
 using AstroLords.Cards;
@@ -44,7 +44,7 @@ public static class ArenaController
 
 	public static void CreateBattle(BattleType type, EntityContainer bet, bool vsAliens, bool createTeam, Action<bool> OnResponse = null)
 	{
-		ServerCommand serverCommand = createTeam? ServerCommand.CreateBattle: ServerCommand.BattleStart;
+		ServerCommand serverCommand = createTeam? ServerCommand.CreateTeam: ServerCommand.CreateBattleSingle;
 		CommandData data = new CommandData (serverCommand);
 
 		RespawnableMode respawn = ConfigAutoJoinBattle.GetBattleCreationConfig(vsAliens, type).RespMode;

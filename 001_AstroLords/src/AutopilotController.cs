@@ -49,7 +49,7 @@ public class AutopilotController
     }
 
     public static void SetAutoShootingEnabled(bool enabled,
-        NetworkCommandsProcessor.SendToServerResponseDelegate onResponse)
+        NetworkCommandsProcessor.SendToServerResponseDelegate onResponse = null)
     {
         CommandData command = new CommandData(ServerCommand.EnableAutoShooting);
         if (!Battle.BattleRepeatController.ReplayIsPlaying)
@@ -60,7 +60,7 @@ public class AutopilotController
         NetworkCommandsProcessor.SendToServer(command, onResponse);
     }
 
-    public static void SetAutopilotEnabled(bool enabled, NetworkCommandsProcessor.SendToServerResponseDelegate onResponse)
+    public static void SetAutopilotEnabled(bool enabled, NetworkCommandsProcessor.SendToServerResponseDelegate onResponse = null)
     {
         string battleId = Battle.BattleRepeatController.ReplayIsPlaying ? String.Empty : BattleClient.EnteredBattleId;
         if (enabled)
@@ -75,7 +75,7 @@ public class AutopilotController
 
     public static void OnAutoPilotChanged(CommandData responseData,CommandData requestData)
     {
-        bool autoPilotOn = requestData.GetInt("cmd") == (int)ServerCommand.SwitchOnAutopilot;
+        bool autoPilotOn = requestData.GetInt("cmd") == (int)ServerCommand.ActivateAutopilot;
 
         if (NetworkCommandsProcessor.GetError(responseData) == string.Empty)
         {

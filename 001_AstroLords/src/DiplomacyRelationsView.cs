@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Scripts.Base.Logic.BaseModel;
+using static Assets.Scripts.Base.Logic.BaseModel;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;

@@ -1,6 +1,6 @@
 public enum RepeatsType
 {
-    Last,
+    SavedFromLast10,
     Saved
 }
 public struct SellLotInfo

@@ -1,4 +1,4 @@
-using Assets.Scripts.AstroLords.Net.NetworkCommandsProcessor;
+using Assets.Scripts.AstroLords.Net;
 using AstroLords.Player;
 using Battle;
 using Astrolords.Datatypes;

@@ -7,7 +7,6 @@ using AstroLords.Player;
 using AstroLords.Tutorial;
 using Battle;
 using Battle.Weapons;
-using Battle.Weapons.ShellConfig;
 using UnityEngine;
 using ShootTrajectorySettingsType = Battle.Weapons.ShellConfig.ShootTrajectorySettingsType;
 using Time = UnityEngine.Time;

@@ -207,6 +207,11 @@ namespace GameServerStandIn
                 message[key] = push[key];
             }
             message["servt"] = ServerTime();
+            // The client reads messageId from every message; a push answers no request of its own.
+            if (!message.ContainsKey("messageId"))
+            {
+                message["messageId"] = string.Empty;
+            }
             Send(connection, message);
         }
 

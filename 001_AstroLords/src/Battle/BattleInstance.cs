@@ -361,9 +361,12 @@ namespace Battle
 
         public static void Destroy()
         {
-            NetworkCommandsProcessor.Instance.OnGetConfig -= OnGetConfig;
-            NetworkCommandsProcessor.Instance.OnGetData -= OnGetData;
-            NetworkCommandsProcessor.Instance.OnBattleEvent -= OnBattleEvent;
+            NetworkCommandsProcessor.Instance.OnGetConfig -= OnGetConfigHandler;
+            NetworkCommandsProcessor.Instance.OnGetData -= OnGetDataHandler;
+            NetworkCommandsProcessor.Instance.OnBattleEvent -= OnBattleEventHandler;
+            NetworkCommandsProcessor.Instance.OnBattleAwaken -= OnBattleAwakenHandler;
+            NetworkCommandsProcessor.Instance.FinishBattleResponse -= OnBattleResultsReceivedHandler;
+            _inited = false;
         }
 
 

@@ -24,7 +24,7 @@ using AstroLords.Domain.OortCloud;
 using AstroLords.Notifications;
 using AstroLords.OortCloud;
 using AstroLords.Player;
-using AstroLords.Player.BaseView2;
+using static AstroLords.Player.BaseView2;
 using support;
 using UnityEngine;
 using Assets.Scripts.AstroLords.Config;

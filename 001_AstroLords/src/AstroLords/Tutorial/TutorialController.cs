@@ -199,6 +199,8 @@ namespace AstroLords.Tutorial
                     return TutorialSendCommandStepSerializer.Deserialize(name, isMilestone, isOptional, isFacultative, tipKey, advisor, duration, data);
                 case TutorialShowObjectStepSerializer.TypeName:
                     return TutorialShowObjectStepSerializer.Deserialize(name, isMilestone, isOptional, isFacultative, tipKey, advisor, duration, data);
+                case TutorialOpenBrowserStep.TypeName:
+                    return new TutorialOpenBrowserStep(name, isMilestone, isOptional, isFacultative, tipKey, advisor, data.GetString("URL", string.Empty), duration);
                 case TutorialShowPopupStepSerializer.TypeName:
                     return TutorialShowPopupStepSerializer.Deserialize(name, isMilestone, isOptional, isFacultative, tipKey, advisor, duration, data);
                 default:

@@ -2,9 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Clean.Configuration;
 using Astrolords.Datatypes;
+using AstroLords.Base;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Espionage;
 using AstroLords.Domain.Missions.Result;
+using AstroLords.Player;
 using AstroLords.Services;
 
 namespace AstroLords.Domain.Diplomacy
@@ -16,6 +18,14 @@ namespace AstroLords.Domain.Diplomacy
     /// </summary>
     public class DiplomacyBaseInfo : BaseInfo
     {
+        /// <summary>
+        /// The lords known to be on the base.
+        /// </summary>
+        public class BaseHangar
+        {
+            public readonly List<LordInfo> lords = new List<LordInfo>();
+        }
+
         public DiplomacyRelationInfo relationship;
         public string StringId = string.Empty;
         /// <summary>
@@ -25,6 +35,9 @@ namespace AstroLords.Domain.Diplomacy
         public string EnemySpiesOwner = string.Empty;
         public List<EspionageActivityInfo> espionageActivities;
         protected int _spies;
+        private readonly BaseHangar _hangar = new BaseHangar();
+        private MovementStorageInfo _movementSource;
+        private IReadonlyMovementModel _movement;
 
         public DiplomacyBaseInfo()
         {
@@ -95,6 +108,41 @@ namespace AstroLords.Domain.Diplomacy
         public int totalSpies
         {
             get { return IsOwn ? DiplomacyService.instance.getMyTotalSpiesFromBase(id) : _spies; }
+        }
+
+        /// <summary>
+        /// The spies counted on the base.
+        /// </summary>
+        public int spies
+        {
+            get { return _spies; }
+        }
+
+        public BaseHangar getBaseHangar
+        {
+            get { return _hangar; }
+        }
+
+        /// <summary>
+        /// How the base moves: an own base's movement, another's as last known.
+        /// </summary>
+        public IReadonlyMovementModel Movement
+        {
+            get
+            {
+                if (IsOwn)
+                {
+                    return PlayerModel.CurrPlayer.GetBaseModel(id).Movement;
+                }
+                if (_movement == null || _movementSource != movementStorage)
+                {
+                    _movementSource = movementStorage;
+                    _movement = _movementSource != null
+                        ? new MovementModel(null, (int)_movementSource.bearing, (int)_movementSource.speed)
+                        : new MovementModel(null, 0, 0);
+                }
+                return _movement;
+            }
         }
 
         public void setSpies(int spies)

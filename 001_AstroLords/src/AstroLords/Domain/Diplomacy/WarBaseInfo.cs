@@ -61,11 +61,6 @@ namespace AstroLords.Domain.Diplomacy
             }
         }
 
-        public int spies
-        {
-            get { return _spies; }
-        }
-
         /// <summary>
         /// The espionage level reached on the base, from 0 (nothing) upwards.
         /// </summary>

@@ -1,0 +1,47 @@
+/*
+ * Loads the asset bundles from the DLC server (see StreamedBundleLoader); an asset bundle is
+ * always opened into memory once downloaded, so its assets can be loaded from it.
+ */
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public class StreamedAssetLoader : StreamedBundleLoader
+{
+    public StreamedAssetLoader(string remotePath, Action onChecksumsDownloaded)
+        : base(remotePath, onChecksumsDownloaded)
+    {
+    }
+
+    public new Coroutine PreloadAssetBundle(string bundleName, bool isExternalBundle, bool loadToMemory)
+    {
+        return base.PreloadAssetBundle(bundleName, isExternalBundle, true);
+    }
+
+    /// <summary>
+    /// Whether the bundle is open, so that its assets load at once.
+    /// </summary>
+    public bool CanLoad(string bundleName)
+    {
+        return IsAvailable(bundleName);
+    }
+
+    /// <summary>
+    /// The asset from the open bundle; with an empty path, the bundle's main asset. Null, with an
+    /// error logged, while the bundle isn't open.
+    /// </summary>
+    public Object Load(string assetPath, string bundleName, bool isExternalBundle, Type type)
+    {
+        AssetBundle bundle = GetBundle(bundleName);
+        if (bundle == null)
+        {
+            Debug.LogError(string.Format("StreamedAssetLoader: bundle {0} is not loaded, can't load {1}", bundleName, assetPath));
+            return null;
+        }
+        if (string.IsNullOrEmpty(assetPath))
+        {
+            return bundle.mainAsset;
+        }
+        return bundle.Load(assetPath, type ?? typeof(Object));
+    }
+}
