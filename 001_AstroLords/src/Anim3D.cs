@@ -36,7 +36,7 @@ public class Anim3D : MonoBehaviour {
 		if (use_darker) {
 			darker_clone= ClassUtils.Instantiate(darker,transform.position, cam2D.transform.rotation,false) as GameObject;
 			darker_clone.SetActive(true);
-			BCL.ClassExtensions.SetParent(darker_clone,cam2D);
+			ClassExtensions.SetParent(darker_clone,cam2D);
 			darker_clone.transform.localScale=new Vector3(1,1,1);
 			
 			darker_clone.transform.position=gameObject.transform.position;

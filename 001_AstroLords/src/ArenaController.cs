@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using Assets.Scripts.AstroLords.Arena;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Arena;

@@ -3,17 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Scripts.Clean.DLC.Quests;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
 using static AstroLords.Domain.ShipsConfig;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Player;
 using AstroLords.Quests;
-using Assets.Scripts.AstroLords.Components.ShipInfo;
 using Assets.Scripts.AstroLords.Config;
-using HangarConstants = Assets.Scripts.AstroLords.Components.Hangar.Constants;
-using Assets.TencentSdk;
 
 public static class AtlasManager
 {

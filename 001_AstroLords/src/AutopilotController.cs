@@ -1,11 +1,6 @@
 using System;
-using Assets.Scripts.AstroLords.Domain;
-using Assets.Scripts.AstroLords.Domain.Battle;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.AstroLordsMobile;
-using Assets.Scripts.Battle;
 using AstroLords.Domain;
-using AstroLords.Package;
 using Astrolords.Datatypes;
 using LitJson;
 using AstroLords.Player;

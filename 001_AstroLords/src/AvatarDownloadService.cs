@@ -6,16 +6,10 @@ using AstroLords.Commands;
 using AstroLords.Configs;
 using UnityEngine;
 using AstroLords.Services;
-using AstroLords.Domain.Hangar.Shipyard;
 using AstroLords.Domain.Hangar;
-using AstroLords.Spaceships;
-using AstroLords.Spaceships.Configs;
-using AstroLords.Domain.Hangar.Hexagon;
 using AstroLords.Player;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Hangar.Starbase;
-using AstroLords.Domain.Genesis;
-using AstroLords.Domain.Asteroids;
 using AstroLords.Domain;
 
 public class AvatarDownloadService : BaseService<AvatarDownloadService>

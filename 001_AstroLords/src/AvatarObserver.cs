@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AstroLords.Controllers;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Services;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using AstroLords.Battle;
 using AstroLords.Player;
-using AstroLords.Quests.UI;
 using UnityEngine;
 
 /// <summary>

@@ -10,6 +10,7 @@ using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Clean.Configuration;
 using Astrolords.Datatypes;
 using AstroLords.Base;
+using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
 using UnityEngine;

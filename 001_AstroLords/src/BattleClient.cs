@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords;
-using Assets.Scripts.AstroLords.Battle;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Client;
@@ -11,9 +10,7 @@ using AstroLords.Domain;
 using Astrolords.Datatypes;
 using Battle;
 using Battle.BattleEvents;
-using Battle.PlayerControls;
 using Battle.Weapons;
-using Launchie;
 using UnityEngine;
 
 public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
@@ -446,7 +443,7 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
     {
     }
 
-    AppGlobalConstants.UserTeam _starbaseTeam = AppGlobalConstants.UserTeam.One;
+    AppGlobalConstants.UserTeam _starbaseTeam = AppGlobalConstants.UserTeam.Alpha;
     public AppGlobalConstants.UserTeam StarbaseTeam { get { return _starbaseTeam; } }
     public void OnStarbaseCreated(AppGlobalConstants.UserTeam team)
     {

@@ -1,12 +1,7 @@
 using UnityEngine;
-using UnityEngine.UI;
-using AstroLords.BattleEngine;
-using AstroLords.Resources;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Tutorial;
 using AstroLords.Tutorial;
-using Astrolords.Configs;
 
 public class BattleFrontPopup : MonoBehaviour
 {

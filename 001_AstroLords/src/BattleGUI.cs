@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.AstroLords.Core.AppState;
 using UnityEngine;
 
 using System.Collections.Generic;
@@ -321,7 +320,7 @@ public class BattleGUI : MonoBehaviour
     {
         foreach (var hotkeyCheckbox in _hotkeysCheckboxes)
         {
-            hotkeyCheckbox.SetState(GraphicsSettingBehaviour.HotkeysShown ? CheckboxWith3States.States.On : CheckboxWith3States.States.Off);
+            hotkeyCheckbox.SetState(GraphicsSettingBehaviour.HotkeysShown ? CheckboxWith3States.States.Checked : CheckboxWith3States.States.Unchecked);
         }
         if (currentShipGui != null)
         {

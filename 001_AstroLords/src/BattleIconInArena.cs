@@ -1,8 +1,6 @@
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Common;
-using AstroLords.Config;
 using AstroLords.Domain;
-using AstroLords.Package;
 using AstroLords.UI;
 using Arena;
 using UnityEngine;

@@ -82,7 +82,7 @@ public class BattlePresetConfig
 
 
         AimsList = new List<BattleAim>();
-        foreach (var aim in commandData.GetArray("aims"))
+        foreach (CommandData aim in commandData.GetArray("aims"))
         {
             AimsList.Add(BattleAim.ParseAim(aim));
         }

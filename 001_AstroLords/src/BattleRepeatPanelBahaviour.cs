@@ -3,9 +3,6 @@ using AstroLords.Player;
 using System.Collections.Generic;
 using System;
 using AstroLords.Services;
-using AstroLords.Scripts.AppUtilities;
-using AstroLords.Servers;
-using AstroLords.UI.Controllers;
 using UnityEngine;
 
 public class BattleRepeatPanelBahaviour : BaseDataTypeObserverBehaviour<List<RepeatInfo>>

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using AstroLords.Tutorial;
 using AstroLords.UI.Profile.Domain;
 using UnityEngine;
-using AstroLords.Astrolords.Scripts.Fractions;
 using Astrolords.Datatypes;
-using Astrolords.Models;
 using Battle;
 using Assets.Scripts.AstroLords.Net;
 
@@ -47,7 +45,7 @@ public class BattleRepeatSlot : MonoBehaviour
     private RepeatInfo _data;
     private int _ind;
 
-    public void Build(RepeatInfo data, RepeatBattleTableBehaviour parent, RepeatsType type, int id)
+    public void Build(RepeatInfo data, RepeatBattleTableBehaviour parent, RepeatsType type, int id = 0)
     {
         _type = type;
         _parent = parent;

@@ -2,14 +2,9 @@ using Battle;
 
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.UI.Controllers;
 using AstroLords.Observers;
 
-using Assets.Scripts.AstroLords.Database;
 using System.Collections.Generic;
-using AstroLords.Scripts.AppUtilities;
-using Assets.Source.AstroLords.UtilityClasses;
-using WAEmu.DataTypes;
 using UnityEngine;
 using System.Text;
 

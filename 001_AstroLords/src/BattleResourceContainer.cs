@@ -264,7 +264,7 @@ public class BattleResourceContainer : MonoBehaviour
             return go;
         }
         if (type == AsteroidType.DIAMOND
-            || type == AsteroidType.NONE
+            || type == AsteroidType.ROCK
             || type == AsteroidType.ICE
             || type == AsteroidType.FIRE)
         {

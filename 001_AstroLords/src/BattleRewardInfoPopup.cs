@@ -2,7 +2,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using Astrolords.Datatypes;
-using Assets.Scripts.Evvofen.Extensions;
 
 public class BattleRewardInfoPopup : MonoBehaviour
 {

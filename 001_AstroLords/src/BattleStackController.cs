@@ -1,7 +1,9 @@
 /*
- * Between login and logout, passes every battle result the client receives (live or from a
- * replay) to the BattleResultController, which stacks them until they can be shown.
+ * Between login and logout, routes the battle pushes: a started battle (StartBattle 2001) is
+ * entered, and every battle result the client receives (live or from a replay) goes to the
+ * BattleResultController, which stacks the results until they can be shown.
  */
+using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
 using Battle;
 
@@ -17,6 +19,7 @@ public static class BattleStackController
             return;
         }
         _subscribed = true;
+        NetworkCommandsProcessor.Instance.OnStartBattle += OnStartBattle;
         BattleNetworkCommandsProcessor.OnBattleResults += OnBattleResults;
     }
 
@@ -24,10 +27,20 @@ public static class BattleStackController
     {
         if (_subscribed)
         {
+            NetworkCommandsProcessor.Instance.OnStartBattle -= OnStartBattle;
             BattleNetworkCommandsProcessor.OnBattleResults -= OnBattleResults;
             _subscribed = false;
         }
         BattleResultController.Destroy();
+    }
+
+    private static void OnStartBattle(CommandData data)
+    {
+        if (!string.IsNullOrEmpty(NetworkCommandsProcessor.GetError(data)))
+        {
+            return;
+        }
+        BattleClient.EnterBattle(data);
     }
 
     private static void OnBattleResults(CommandData data)

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Scripts.Astrolords.Config;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Utilities;

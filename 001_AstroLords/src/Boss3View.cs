@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.AstroLords.SpecialEffects;
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Config;
 

@@ -4,15 +4,11 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using AstroLords.Base.Buildings;
-using AstroLords.Logic;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Construction.Manager;
 using Assets.Scripts.Base;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using Assets.Scripts.Datatypes;
-using Assets.Scripts.Management;
-using Assets.Scripts.Manufacturing;
 
 using Debug = UnityEngine.Debug;
 

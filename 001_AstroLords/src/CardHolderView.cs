@@ -8,7 +8,6 @@ using AstroLords.Domain;
 using AstroLords.Player;
 using UnityEngine;
 using AstroLords.Observers;
-using AstroLords.Payment;
 using AstroLords.Shop;
 
 public class CardHolderView : MonoBehaviour, IObserver

@@ -6,12 +6,10 @@ using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 using UnityEngine;
-using AstroLords.Data;
 using AstroLords.Observers;
 using AstroLords.Domain;
 using Assets.Scripts.Base.Logic;
 using AstroLords.Premium;
-using UI;
 
 public static class ChatController
 {

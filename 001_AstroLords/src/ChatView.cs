@@ -3,7 +3,6 @@ using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using Astrolords.Datatypes;
 using Arena;
-using AstroLords.Interface;
 using System;
 using System.Linq;
 using AstroLords.Observers;

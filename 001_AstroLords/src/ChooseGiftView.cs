@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using AstroLords.Fractions;
-using Rotorz.Tile;
-using Astrolords.Models;
 using System.Linq;
 using AstroLords.Domain;
-using AstroLords.UI.AlienBase;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.UI.Configs;
 
 public class ChooseGiftView : MonoBehaviour
 {

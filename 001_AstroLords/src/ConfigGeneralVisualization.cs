@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using AstroLords.Client.UI.CommonInterface;
 using AstroLords.Domain;
 using Astrolords.Datatypes;
 using UnityEngine;

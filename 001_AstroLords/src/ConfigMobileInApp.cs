@@ -1,5 +1,3 @@
-using AstroLords.Client.Platform;
-using AstroLords.Client.UI.CommonInterface;
 using AstroLords.Domain;
 using Astrolords.Datatypes;
 using System;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
-using Assets.Scripts.AstroLords.Buffs;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Domain.Account;

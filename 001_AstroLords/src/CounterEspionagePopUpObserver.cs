@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using AstroLords.Database;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;

@@ -1,20 +1,13 @@
 using AstroLords.Observers;
 using AstroLords.Player;
-using AstroLords.Resources;
 using AstroLords.Services;
-using Assets.Scripts.AstroLords.Account;
-using Assets.Scripts.AstroLords.API;
-using Assets.Scripts.AstroLords.API.Request;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.AstroLords.Utils;
 using Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts;
 using Astrolords.Datatypes;
-using AstroLordsProvider;
 using Hashtable = System.Collections.Hashtable;
 using System.Collections.Generic;
 using AstroLords.AccountSettings;
-using SimpleJSON;
 using UnityEngine;
 
 public class CurrenciesView : MonoBehaviour, IObserver

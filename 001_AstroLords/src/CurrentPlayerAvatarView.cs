@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Base.UI.NavigationHints;
-using AstroLords.Common;
 using AstroLords.Player;
 using AstroLords.Services;
 

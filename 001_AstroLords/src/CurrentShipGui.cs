@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Assets.Scripts.Evvofen.Extensions;
-using Assets.Scripts.Evvofen.GestureCommands;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Tutorial;
 using Battle;

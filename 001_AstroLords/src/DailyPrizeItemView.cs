@@ -32,7 +32,7 @@ public class DailyPrizeItemView : MonoBehaviour
 		_icon.MakePixelPerfect();
 		if (_icon.transform.localScale.x > MaxIconWidth)
 			_icon.transform.localScale *= MaxIconWidth/_icon.transform.localScale.x;
-		if (Entity.EntityTypeToCategory(type) == ResourceCategory.Weapons)
+		if (Entity.EntityTypeToCategory(type) == EntityCategory.Shell)
 		{
 			_weaponBubble.gameObject.SetActive(true);
 			_weaponBubble.spriteName = AtlasManager.GetWeaponBubblePicName(type);

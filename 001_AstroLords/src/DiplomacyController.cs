@@ -1,29 +1,22 @@
 using System;
 using UnityEngine;
-using Assets.Scripts.UI;
 using AstroLords.Domain;
 using AstroLords.Configs;
 using AstroLords.Commands;
-using AstroLords.PopUps;
 using AstroLords.Player;
 using AstroLords.Premium;
-using AstroLords.ScenesManagement;
 using AstroLords.Services;
-using AstroLords.Services.Analytics;
 using AstroLords.UI.Diplomacy;
 using AstroLords.UI.Diplomacy.Domain;
 using Assets.Scripts;
 using System.Collections.Generic;
-using AstroLords.General;
 using Assets.Scripts.Utilities;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Domain.Profile;
-using AstroLords.Services.Syndicates;
 using AstroLords.Buffs;
-using AstroLords.Database;
 
 public class DiplomacyController : BaseTypeSceneController<DiplomacyModel, DiplomacyView>
 {

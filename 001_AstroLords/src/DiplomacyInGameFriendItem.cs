@@ -1,8 +1,6 @@
 using UnityEngine;
 using AstroLords.Quests;
 using AstroLords.Observers;
-using AstroLords.Managers;
-using UI;
 
 public class DiplomacyInGameFriendItem : DiplomacyFriendItem
 {

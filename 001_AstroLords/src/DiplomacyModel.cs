@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AstroLords.Buffs;
 using AstroLords.Configs;
-using AstroLords.Database;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;

@@ -71,32 +71,32 @@ public class ExplorationMissionDetails : MonoBehaviour
             case OortEntityType.EMPTY_ASTEROID:
                 _foundCardParent.SetActive(false);
                 _foundCountableParent.SetActive(false);
-                _resultModel.Show(CommonResourceContainer.GetAsteroidPrefab(BasesConfig.BaseType.EMPTY).transform, 0.2960647f);
+                _resultModel.Show(CommonResourceContainer.GetAsteroidPrefab(BasesConfig.BaseType.EMPTY, false).transform, 0.2960647f);
                 _foundParent.gameObject.SetActive(false);
                 break;
             case OortEntityType.ALIEN_ASTEROID:
                 _foundCardParent.SetActive(false);
                 _foundCountableParent.SetActive(false);
                 _foundParent.gameObject.SetActive(false);
-                _resultModel.Show(CommonResourceContainer.GetAsteroidPrefab(BasesConfig.BaseType.ALIEN).transform, 0.246f);
+                _resultModel.Show(CommonResourceContainer.GetAsteroidPrefab(BasesConfig.BaseType.ALIEN, false).transform, 0.246f);
                 break;
             case OortEntityType.ASTEROID_FRAGMENTS:
                 _foundCardParent.SetActive(false);
-                _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.ASTEROID_FRAGMENTS), 0.6f);
+                _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.ASTEROID_FRAGMENTS, false), 0.6f);
                 _foundCountableParent.SetActive(true);
                 _foundCountableIco.spriteName = AtlasManager.GetEntityPicName(EntityType.Minerals);
                 _foundCountableDesc.text = exploration.result.GetMineralCount.ToString();
                 break;
             case OortEntityType.SHIP_FRAGMENTS:
                 _foundCardParent.SetActive(false);
-                _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.SHIP_FRAGMENTS), 1.0f);
+                _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.SHIP_FRAGMENTS, false), 1.0f);
                 _foundCountableParent.SetActive(true);
                 _foundCountableIco.spriteName = AtlasManager.GetEntityPicName(EntityType.Microchip);
                 _foundCountableDesc.text = exploration.result.GetMicrochipCount.ToString();
                 break;
             case OortEntityType.SPECIAL_FRAGMENTS:
                 _foundCardParent.SetActive(false);
-                _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.OBELISK), 0.8f);
+                _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.OBELISK, false), 0.8f);
                 if (exploration.result.Identifiables.Count > 0 || exploration.result.GetSurprisesCount > 0)
                 {
                     _foundCardParent.SetActive(true);
@@ -125,7 +125,7 @@ public class ExplorationMissionDetails : MonoBehaviour
                 _foundCountableParent.SetActive(false);
                 break;
 			case OortEntityType.TRITIUM_BOSS:
-			    _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.TRITIUM_BOSS), 0.24f);
+			    _resultModel.Show(CommonResourceContainer.GetOortZoomedResourcePrefab(StarMapEntity.TRITIUM_BOSS, false), 0.24f);
                 _foundCardParent.SetActive(true);
                 _foundCountableParent.SetActive(false);
                 if (_foundCardView == null)

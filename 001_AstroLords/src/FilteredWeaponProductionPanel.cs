@@ -9,7 +9,6 @@ using System;
 using AstroLords.Base;
 using AstroLords.Player;
 using UnityEngine;
-using Assets.Scripts.Boot.Model;
 using System.Collections;
 using System.Collections.Generic;
 using AstroLords.Base.Buildings;

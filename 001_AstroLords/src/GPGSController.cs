@@ -8,7 +8,6 @@ using Assets.Scripts.AstroLords.Config;
 using GooglePlayGames;
 using AstroLords.Player;
 using UnityEngine;
-using AstroLordsJson;
 using UnityEngine.SocialPlatforms;
 
 public class GPGSController : MonoBehaviour {

@@ -4,16 +4,12 @@
  * behaviour is defined.
  */
 using Astrolords.Datatypes;
-using Assets.Scripts.AstroLords.Common;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.AstroLords.Tutorial;
 using LitJson;
 using AstroLords.Player;
-using AstroLords.GUI;
 using AstroLords.UI;
 using UnityEngine;
 using UUID = it.gotoandplay.smartfoxserver.data.UUID;
-using ServerTime = Assets.Scripts.AstroLords.Common.ServerTime;
 
 public class GameCenterController : MonoBehaviour {
     public static GameCenterController Instance { get; private set; }

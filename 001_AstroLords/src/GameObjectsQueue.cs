@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using AstroLords.Domain.Battle;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Missions.Service;
 using AstroLords.Player;
 using AstroLords.Services;
-using Assets.Scripts.UI.Missions;
 using Assets.Scripts.Utilities;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
-using Assets.Scripts.AstroLords.Extensions;
 using AstroLords.Player;
 using AstroLords.Quests;
-using AstroLords.Quests.ConditionCheckers;
 using AstroLords.Services;
 using UnityEngine;
 

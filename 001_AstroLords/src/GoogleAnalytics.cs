@@ -6,8 +6,6 @@ using Astrolords.Datatypes;
 using Assets.Scripts.Utilities;
 using AstroLords.AccountSettings;
 using AstroLords.Configs;
-using AstroLords.PlayerSettings;
-using Client.Gui.Configs;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Config;

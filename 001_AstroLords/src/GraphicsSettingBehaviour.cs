@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.DLC;
 using Assets.Scripts.Base.Logic;
 using AstroLords.Commands;
-using AstroLords.Visualization;
 using UnityEngine;
 
 public class GraphicsSettingBehaviour : MonoBehaviour {

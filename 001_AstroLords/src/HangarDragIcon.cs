@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using AstroLords.GameDatabase.Domain;
 
 public class HangarDragIcon : MonoBehaviour
 {

@@ -1,28 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Astrolords.Net;
 using AstroLords.Base.Buildings;
 using AstroLords.Domain;
 using AstroLords.Generals;
 using AstroLords.Player;
 using AstroLords.Services;
-using Twitter;
 using AstroLords.Premium;
-using AstroLords.Level;
 using AstroLords.Domain.Config;
-using AstroLords.Store;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Configs;
 using AstroLords.UI.Hangar;
 using AstroLords.UI.Premium;
-using AstroLords.Domain.Config.Starbase;
 using AstroLords.UI.Hangar.Domain.Starbase;
 using AstroLords.Base.Buildings.Starbase;
 using AstroLords.UI.Hangar.Domain;
 using AstroLords.Cards;
-using UI.DataObservers;
 
 public class HangarUiController : BaseBehaviour
 {

@@ -3,7 +3,6 @@ using AstroLords.Battle;
 using Battle.Weapons;
 using LinqTools;
 using UnityEngine;
-using AstroInput = Assets.Scripts.Clans.Fights.Services.AstroInput;
 
 [ExecuteInEditMode]
 public class HotkeysBattleView : MonoBehaviour 

@@ -6,7 +6,6 @@ using AstroLords.Cards;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.Boosters;
 using UnityEngine;
 using AstroLords;
 using AstroLords.Base;

@@ -1,12 +1,9 @@
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
-using AstroLords.Domain.Invasions;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Missions.Service;
 using AstroLords.Services;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.UI.Robbery;
 using Assets.Scripts.Utilities;
 using UnityEngine;
 using AstroLords.Player;

@@ -3,7 +3,6 @@ using Arena;
 using AstroLords;
 using System;
 using UnityEngine;
-using Assets.Scripts.AstroLords.UI;
 
 public class InvitationArrivedWindow : MonoBehaviour
 {

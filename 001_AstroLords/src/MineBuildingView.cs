@@ -3,15 +3,11 @@ using UnityEngine;
 
 using AstroLords;
 using AstroLords.Base;
-using AstroLords.EntityContainers;
-using AstroLords.EntityContainers.Database;
-using AstroLords.Data;
 using AstroLords.Player;
 using AstroLords.Observers;
 
 using Assets.Scripts.Clean.Configuration;
 
-using AstroLordsErrorLogger;
 
 /// <summary>
 /// Manages mine building UI.

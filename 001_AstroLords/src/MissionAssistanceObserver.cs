@@ -1,12 +1,10 @@
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Missions.Service;
 using AstroLords.Player;
 using AstroLords.Services;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;
-using Zalderex.Extensions;
 using UnityEngine;
 
 public class MissionAssistanceObserver : BaseRecursiveDataTypeObserverBehaviour<RobberyMissionInfo>
@@ -58,8 +56,8 @@ public class MissionAssistanceObserver : BaseRecursiveDataTypeObserverBehaviour<
 
         OnUpdate();
 
-        bool activeStatus = (data.status == RobberyMissionStatus.INIT)
-            && (data.accessory == MissionAccessory.UNION) && (data.getLords.Length < _involvedLordsLimit)
+        bool activeStatus = (data.status == RobberyMissionStatus.MOVING_TO_DESTINATION)
+            && (data.accessory == MissionAccessory.UNION) && (data.getLords.Count < _involvedLordsLimit)
             && (!data.canceled);
 
         bool hasStarbase = false;

@@ -10,7 +10,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using AstroLords.Services;
-using Unity.Configs.Production.Diplomacy;
 using AstroLords;
 using AstroLords.Base;
 using AstroLords.Configs;
@@ -23,7 +22,6 @@ using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Events;
 using AstroLords.Domain.Missions;
 using AstroLords.UI.Missions;
-using Assets.Scripts.Base.Planets.InnerSpace;
 using Assets.Scripts.Clean.Configuration;
 
 public class MissionAttackPopUpInfo

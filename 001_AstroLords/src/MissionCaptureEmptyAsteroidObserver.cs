@@ -1,6 +1,5 @@
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
-using AstroLords.Domain.Missions.Service;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Utilities;

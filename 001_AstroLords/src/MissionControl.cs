@@ -1,4 +1,3 @@
-using BCL;
 using UnityEngine;
 
 /// <summary>

@@ -6,15 +6,12 @@ using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Domain.Missions.Result;
 using AstroLords.Services;
-using AstroLords.Services.Profile;
 
 using LitJson;
 using UnityEngine;
-using image = AstroLords.ImageManager.image;
 
 using AstroLords.UI;
 using AstroLords.UI.Missions;
-using AstroLords.UI.General;
 
 using Battle;
 

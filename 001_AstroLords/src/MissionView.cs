@@ -1,4 +1,3 @@
-using AstroLords.Controllers;
 using UnityEngine;
 using System.Collections.Generic;
 

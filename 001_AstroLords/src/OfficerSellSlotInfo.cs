@@ -3,23 +3,14 @@
  * the card model, and buffs and a time value are then read from two config tables keyed by the
  * officer's name. Build passes the object to the storage slot overload for officers.
  */
-using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Cards;
-using Assets.Scripts.Battle;
-using Assets.Scripts.Audio;
-using Assets.Scripts.Model.Audio;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Assets.Config;
 
 using AstroLords.Domain;
 
-using Assets.Scripts.Brains.Shells;
-using Assets.Scripts.Core;
-using Assets.Utils;
-using Assets.Utils.Other;
 
 public class OfficerSellSlotInfo : SellSlotInfo
 {

@@ -1,17 +1,8 @@
 using UnityEngine;
 using AstroLords.Player;
-using AstroLords.UI.Components;
-using Assets.Scripts.AstroLords.Resources;
-using AstroLords.Weapons.Artillery;
-using AstroLords.Weapons.GroundForces;
-using AstroLords.Weapons.Tanks;
-using Assets.Scripts.AstroLords.Units;
-using AstroLords.Weapons.Ships;
-using AstroLords.Weapons.Air;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
 using Assets.Scripts.AstroLords.Net;
-using AstroLords.Exceptions;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Services;
 

@@ -6,7 +6,6 @@ using AstroLords.Configs;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.Utils;
 using Assets.Scripts.AstroLords.Net;
 using UnityEngine;
 using JetBrains.Annotations;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Logic;
 
 public class PoolItemWithAftereffect : PoolItemWithEffects
 {

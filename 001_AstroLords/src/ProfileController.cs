@@ -5,7 +5,6 @@ using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Profile;
-using AstroLords.Net;
 using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Services;
@@ -13,7 +12,6 @@ using AstroLords.UI;
 using AstroLords.UI.Premium;
 using AstroLords.UI.Profile.Domain;
 using Assets.Scripts.AstroLords.Config;
-using Nomad.Utils;
 using System;
 using UnityEngine;
 

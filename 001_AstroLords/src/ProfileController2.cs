@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AstroLords;
 using AstroLords.Commands;
 using AstroLords.Commands.Profile;
-using AstroLords.Data;
 using AstroLords.Domain.Profile;
 using AstroLords.Player;
 using AstroLords.Services;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Common;
-using Assets.Scripts.AstroLords.View.Helper;
 using AstroLords.Observers;
 using UnityEngine;
 

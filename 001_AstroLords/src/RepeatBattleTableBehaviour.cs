@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AstroLords.UI.Controllers;
 using UnityEngine;
 
 public class RepeatBattleTableBehaviour : MonoBehaviour

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AstroLords.Scripts.AppUtilities;
 using UnityEngine;
 
 public class ReplaysView : MonoBehaviour

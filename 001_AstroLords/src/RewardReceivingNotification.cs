@@ -1,5 +1,3 @@
-using AstroLords.Events;
-using Assets.Scripts.Events;
 
 public class RewardReceivingNotification : FloatingFadingNotification {
 }

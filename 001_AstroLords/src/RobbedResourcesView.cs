@@ -9,7 +9,6 @@ using AstroLords.Services;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Clean.Configuration;
 using UnityEngine;
-using AstroLordsErrorLogger;
 
 /// <summary>
 /// Show tritium minerals microchips shells minibots informations.

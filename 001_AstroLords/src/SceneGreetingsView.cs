@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using AstroLords.Player;
-using Assets.Scripts.AstroLords.Domain.Missions.Model.Objectives;
-using Assets.Scripts.AstroLords.Domain.Missions.Model;
 
 public class SceneGreetingsView : MonoBehaviour {
 	

@@ -3,28 +3,16 @@
  * subclass that fills it in its constructor. The price is not stored: GetPrice asks the shop price
  * config on every call and passes it the whole info object.
  */
-using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Cards;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Domain;
 using System.Collections.Generic;
 using UnityEngine;
-using Cards.Types;
 
 
-using Assets.Config;
-using Config.Resources;
-using Config.Shop;
 using AstroLords.Buffs;
-using Equipment;
 
 
-using Assets.Scripts.Battle;
-using Assets.Scripts.Core;
-using PlayerRelated;
-using Utils;
-using Utils.Other;
-using Assets.Utils;
 
 public class SellSlotInfo
 {

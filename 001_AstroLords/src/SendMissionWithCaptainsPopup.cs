@@ -6,7 +6,6 @@ using AstroLords.Domain;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
 using AstroLords.Services;
-using Assets.Scripts.Clean.PopUps.ChoosingPopUps;
 using UnityEngine;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
@@ -274,7 +273,7 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
         long duration;
         long durationAccelerated;
         List<int> microchips;
-        CalcDurationAndMicrochips(_currentMissionType, _assistedMissionId, _sourceBaseId, _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId), out duration, out durationAccelerated, out microchips);
+        CalcDurationAndMicrochips(_currentMissionType, _assistedMissionId, _sourceBaseId, _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId, false), out duration, out durationAccelerated, out microchips);
 
         UpdateCaps(basesChanged, microchips);
 
@@ -309,7 +308,7 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
 
     private void UpdateCaps(bool resetSelection, List<int> microchips)
     {
-        List<LordInfo> captains = PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId);
+        List<LordInfo> captains = PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId, false);
 
         AppUtils.AdjustViewsCount(_shownCaps, _capsGrid.gameObject, _capPrefab, captains.Count);
 
@@ -396,7 +395,7 @@ public class SendMissionWithCaptainsPopup : MonoBehaviour
             long duration;
             long durationAccelerated;
             List<int> microchips;
-            CalcDurationAndMicrochips(_currentMissionType, _assistedMissionId, _sourceBaseId, _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId), out duration, out durationAccelerated, out microchips);
+            CalcDurationAndMicrochips(_currentMissionType, _assistedMissionId, _sourceBaseId, _destination.Location, PlayerModel.CurrPlayer.GetCaptains(_sourceBaseId, false), out duration, out durationAccelerated, out microchips);
 
             if (ShowCantAccelerateMinDurationIfNeeded(duration, _currentMissionType))
             {

@@ -77,7 +77,7 @@ public class SettingsController {
                 UICamera.mainCamera.enabled = false;
             }
             if (Assets.Scripts.AstroLords.Config.AppGlobalVariables.UseDLC) {
-                Assets.Scripts.AstroLords.DLC.DLC.UnloadAll();                
+                DLC.UnloadAll();                
             } else {
                 AtlasManager.UpdateAtlasesQuality();                
             }

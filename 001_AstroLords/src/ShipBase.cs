@@ -5,12 +5,10 @@ using Battle;
 using Battle.TrajectoryMath;
 using AstroLords.Domain;
 using System.Collections.Generic;
-using AstroLords.Assets;
 using Battle.Weapons;
 using Battle.Effects;
 using AstroLords.UI;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Resources.UI;
 using AstroLords.Tutorial;
 
 public class ShipBase : PoolItemByName

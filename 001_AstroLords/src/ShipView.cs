@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using AstroLords.Domain;
-using Assets.Scripts.AstroLords.SpecialEffects;
 using Assets.Scripts.AstroLords.Library;
 using Assets.Scripts.AstroLords.Config;
-using Library;
 
 /// <summary>
 /// view компонент для корабля без дополнительной логики

@@ -1,8 +1,6 @@
 using AstroLords.Domain;
-using AstroLords.UI.Production;
 using AstroLords.Player;
 using UnityEngine;
-using Astrolords.Helpers;
 
 public class ShipWeaponSlot : MonoBehaviour
 {

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using AstroLords.Domain;
 using UnityEngine;
 
 public class SpendingConfirmationPopup : MonoBehaviour

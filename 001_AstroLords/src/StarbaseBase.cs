@@ -6,18 +6,10 @@ using AstroLords.Configs;
 using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
 using Battle;
-using Assets.Scripts.AstroLords.Events;
 using Battle.Weapons;
-using Assets.Scripts.AstroLords.SpecialEffects;
-using TrajectoryMoveTypeNamespace = Battle.TrajectoryMath.StarbaseTrajectory.TrajectoryMove;
 using AstroLords.Observers;
-using Battle.StarbaseTrajectory;
-using Assets.Scripts.AstroLords.SpaceAssets;
 using UnityEngine;
 using Assets.Scripts.AstroLords.Library;
-using Assets.Scripts.AstroLords.Flags;
-using Battle.GameCommands;
-using NetworkManagement;
 using Battle.TrajectoryMath;
 
 [RequireComponent(typeof(StarbaseView))]

@@ -3,8 +3,6 @@ using AstroLords.Base;
 using AstroLords.Base.Buildings.Starbase;
 using AstroLords.Buffs;
 using AstroLords.Buildings.View;
-using AstroLords.Buildings.View.Domain;
-using AstroLords.Data;
 using AstroLords.Domain;
 using AstroLords.Domain.Account;
 using AstroLords.Domain.Config;

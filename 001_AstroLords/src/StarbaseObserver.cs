@@ -11,7 +11,6 @@ using Assets.Scripts.Base;
 using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Utilities;
 using BaseLogic;
-using ClientBaseServerCommon.Conveyor;
 using UnityEngine;
 using AstroLords.Domain.Missions.Result;
 using AstroLords.Buildings.View;

@@ -1,4 +1,3 @@
-using AstroLords.Domain.Requirements;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.UI.Hangar.Domain.Starbase;

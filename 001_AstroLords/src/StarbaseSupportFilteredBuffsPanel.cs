@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using AstroLords.Domain.Account;
-using AstroLords.Buildings.Model;
 using AstroLords.Buildings.View;
 using UnityEngine;
 using Astrolords.Datatypes;

@@ -9,7 +9,6 @@ using Assets.Scripts.Clean.Configuration;
 
 using UnityEngine;
 
-using AstroLordsErrorLogger;
 /// <summary>
 /// Show weapons in base.
 /// </summary>

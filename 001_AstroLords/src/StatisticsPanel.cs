@@ -4,7 +4,6 @@ using AstroLords.Domain;
 using AstroLords.Hangar;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
-using AstroLords.Domain.Missions.Rules;
 using AstroLords.Buffs;
 using AstroLords.Shop;
 

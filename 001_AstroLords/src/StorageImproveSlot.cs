@@ -5,18 +5,14 @@
  * icon row. findIcons must run before createIcons, which writes into the list that findIcons
  * builds. The contract Build hides the icon row and shows a clock with the delay time instead.
  */
-using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Cards;
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.UI.Shop.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Cards.Types;
 
 
-using Assets.Config;
 using AstroLords.Domain;
 
 public class StorageImproveSlot : UIBuilder

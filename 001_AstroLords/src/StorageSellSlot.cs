@@ -1,10 +1,6 @@
 using AstroLords.Base;
 using AstroLords.Buffs;
 using AstroLords.Domain;
-using AstroLords.Services.Sell;
-using AstroLords.UI.Shop.bot;
-using AstroLords.UI.Shop.helper;
-using AstroLords.UI.Shop.Helper;
 using AstroLords.UI.Shop.Popup;
 using System;
 using System.Collections.Generic;

@@ -3,19 +3,12 @@
  * out three to a row, plus a count label and a titled header. NeedToDelete tells the caller that
  * the block ended up with nothing to show.
  */
-using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.UI.Shop.Helper;
 using System.Collections.Generic;
 using UnityEngine;
 
 
-using Assets.Config;
-using Assets.Scripts.Brains.Shells;
-using Assets.Scripts.Core;
-using UIController.PopUps;
-using Utils;
 
 public class StorageWeapon : UIBuilder
 {

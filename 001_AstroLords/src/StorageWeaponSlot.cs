@@ -3,12 +3,9 @@
  * the weapon's sector from its config, and the shell icon on top. A click opens the sell popup
  * with a BaseWeaponSellSlotInfo for this weapon's type and quantity.
  */
-using Assets.Config.ShopRelatedConfigs;
 using AstroLords.Domain;
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.UI.Shop.Helper;
 using UnityEngine;
-using Assets.Scripts.Core;
 
 public class StorageWeaponSlot : UIBuilder
 {

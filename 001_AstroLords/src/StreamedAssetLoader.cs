@@ -27,8 +27,9 @@ public class StreamedAssetLoader : StreamedBundleLoader
     }
 
     /// <summary>
-    /// The asset from the open bundle; with an empty path, the bundle's main asset. Null, with an
-    /// error logged, while the bundle isn't open.
+    /// With an empty path, the open bundle's main asset. Null, with an error logged, while the
+    /// bundle isn't open and for an asset named by path (the bundles are read through their main
+    /// asset only).
     /// </summary>
     public Object Load(string assetPath, string bundleName, bool isExternalBundle, Type type)
     {
@@ -42,6 +43,7 @@ public class StreamedAssetLoader : StreamedBundleLoader
         {
             return bundle.mainAsset;
         }
-        return bundle.Load(assetPath, type ?? typeof(Object));
+        Debug.LogError(string.Format("StreamedAssetLoader: can't load {0} by name from bundle {1}", assetPath, bundleName));
+        return null;
     }
 }

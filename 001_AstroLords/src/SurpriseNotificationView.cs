@@ -1,6 +1,5 @@
 using AstroLords.Battle;
 using UnityEngine;
-using Assets.Scripts.Extensions;
 
 public class SurpriseNotificationView : BattleFloatingFadingNotification 
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using AstroLords;
-using AstroLords.GUI;
-using Assets.Scripts.AstroLords.Common;
 
 /// <summary>
 /// Class for weapon slot buttons. Implements tap logic.

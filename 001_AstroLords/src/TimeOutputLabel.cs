@@ -1,4 +1,3 @@
-using AstroLords.Business;
 using UnityEngine;
 
 public class TimeOutputLabel : MonoBehaviour

@@ -1,15 +1,11 @@
-using Zalderex.Domain.EntityResourceSystem;
 
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
-using AstroLords.Buffs.Effects;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.OortCloud;
-using AstroLords.Domain.Shop;
-using AstroLords.Pets;
 using AstroLords.Player;
 using AstroLords.Premium;
 using AstroLords.Quests;
@@ -17,7 +13,6 @@ using AstroLords.UI;
 using AstroLords.UI.Oort;
 using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
-using Launchie.HTTP;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

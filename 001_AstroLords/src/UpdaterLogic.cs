@@ -5,7 +5,6 @@
  */
 using UnityEngine;
 using System;
-using Launchie;
 
 public class UpdaterLogic : MonoBehaviour {
 	public static UpdaterLogic Instance;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AstroLords.Commands;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.UI.Inspectors;
 using UnityEngine;
 
 public class ViewedReplaysView : ViewedEntityView

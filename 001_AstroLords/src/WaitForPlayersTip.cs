@@ -1,4 +1,3 @@
-using Assets.Scripts.AstroLords.UI;
 using UnityEngine;
 
 public class WaitForPlayersTip : MonoBehaviour

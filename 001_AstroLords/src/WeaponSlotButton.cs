@@ -4,7 +4,6 @@ using Assets.Scripts.AstroLords.Config;
 using Battle;
 using Battle.Weapons;
 using UnityEngine;
-using AstroInput = Assets.Scripts.Clans.Fights.Services.AstroInput;
 using ShellConfig = Battle.Weapons.ShellConfig;
 
 public class WeaponSlotButtonEventArgs : EventArgs

@@ -1,7 +1,5 @@
 using AppFacade;
 using AstroLords.Base.Buildings.Starbase;
-using AstroLords.Base.Entities;
-using AstroLords.Base.Entities.Ships;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Domain.Hangar.Starbase;

@@ -7,8 +7,6 @@ using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Player;
 using Astrolords.Datatypes;
-using Common.LibraryExtensions;
-using Launchie;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

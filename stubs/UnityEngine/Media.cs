@@ -169,6 +169,14 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
     }
+    public class Rigidbody : Component
+    {
+        public bool freezeRotation { get; set; }
+    }
+    public class SphereCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+    }
     public class Physics
     {
         public static bool Raycast(Ray ray) { return false; }

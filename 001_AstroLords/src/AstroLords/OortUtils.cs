@@ -151,7 +151,7 @@ namespace AstroLords
 		{
 			Vector3 a = GeometryUtils.getSphereLocation (from, 1f);
 			Vector3 b = GeometryUtils.getSphereLocation (to, 1f);
-			return Mathf.Acos (Mathf.Clamp (Vector3.Dot (a, b), -1f, 1f)) * Mathf.Rad2Deg;
+			return (float)System.Math.Acos (Mathf.Clamp (Vector3.Dot (a, b), -1f, 1f)) * Mathf.Rad2Deg;
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Astrolords.Datatypes;
-using Assets.Scripts.AstroLords.Common;
 using UnityEngine;
 
 namespace Battle

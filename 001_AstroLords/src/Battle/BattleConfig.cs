@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords;
-using Assets.Scripts.AstroLords.Battle;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Battle;
 using Astrolords.Datatypes;

@@ -1,22 +1,17 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Controllers;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Common;
-using Assets.Scripts.World;
-using Assets.Scripts.World.UI;
 using AstroLords.UI;
 using Astrolords.Datatypes;
 using AstroLords.Tutorial;
 using Battle.BattleEvents;
-using Battle.GameObjects;
 using Battle.Weapons;
 using UnityEngine;
 
 namespace Battle
 {
-    using Battle.AI;
 
     public class BattleInstance
     {

@@ -5,7 +5,6 @@
  * is built on a SimpleIocContainer and registers the account and authentication managers when it
  * initializes.
  */
-using AstroLords.Net;
 using Aratog.GameServices.Applications;
 using Aratog.GameServices.Common;
 using Aratog.GameServices.Contextual;

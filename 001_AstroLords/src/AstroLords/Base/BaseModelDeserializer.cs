@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AstroLords.Base.Buildings;
 using AstroLords.Domain;
-using Assets.Scripts.AstroLords.Net.NetData.baseNet;
 using Assets.Scripts.Clean.Configuration;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
 using AstroLords.Domain.Missions.Result;

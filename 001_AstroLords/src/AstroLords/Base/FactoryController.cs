@@ -5,21 +5,15 @@
  * instantly completing, pausing and resuming production. Each applies its local change only inside
  * the server callback, and only when ShowErrorIfExists finds no error.
  */
-using Zalderex;
-using Zalderex.DataStoring;
-using Zalderex.DataStoring.Query;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using AstroLords.Buffs;
-using AstroLords.Data;
 using AstroLords.Domain;
 using AstroLords.Player;
-using AstroLords.Storages;
 using Astrolords.Datatypes;
 using Assets.Scripts.Base;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.AstroLords.UI;
 using UnityEngine;
 using CommandData = Astrolords.Datatypes.CommandData;
 

@@ -4,9 +4,6 @@
  * bearing the previous one ends at.
  */
 using System.Collections.Generic;
-using Zalderex;
-using Zalderex.DataStoring;
-using Zalderex.DataStoring.Query;
 using AstroLords.Domain;
 using UnityEngine;
 using Astrolords.Datatypes;

@@ -9,13 +9,9 @@ using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Observers;
 using AstroLords.Player;
-using Zalderex;
-using Zalderex.Config;
-using Zalderex.DataStoring;
 using Astrolords.Datatypes;
 using Assets.Scripts.Base;
 using Assets.Scripts.Base.Logic;
-using Assets.UiInputHelpersDLL.UI.Utils;
 using UnityEngine;
 
 namespace AstroLords.Base {

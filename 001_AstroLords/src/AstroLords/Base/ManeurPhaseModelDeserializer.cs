@@ -3,9 +3,6 @@
  * and then filled forward, so each holds the full speed and bearing in force.
  */
 using System.Collections.Generic;
-using Zalderex;
-using Zalderex.DataStoring;
-using Zalderex.DataStoring.Query;
 using AstroLords.Domain;
 using Astrolords.Datatypes;
 using UnityEngine;

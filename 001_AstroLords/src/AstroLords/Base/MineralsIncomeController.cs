@@ -2,7 +2,6 @@
  * Credits a base's mineral income at most once per UpdateInterval of server ticks, and stops
  * accrual while minerals are at or above resource storage capacity.
  */
-using Zalderex;
 using AstroLords.Base;
 using AstroLords.Buffs;
 using AstroLords.Domain;

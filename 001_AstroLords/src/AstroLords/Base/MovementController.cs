@@ -3,18 +3,12 @@
  * chosen point. Update closes a manoeuvre once the server tick passes its end time, which leaves
  * the base drifting at the manoeuvre's end values.
  */
-using Zalderex;
-using Zalderex.Config;
 using AstroLords.Domain;
 using AstroLords.Player;
-using AstroLords.Storages;
 using Assets.Scripts.Base;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.AstroLords.UI;
 using System;
-using Zalderex.DataStoring;
-using Zalderex.DataStoring.Serialization;
 using Astrolords.Datatypes;
 using CommandData = Astrolords.Datatypes.CommandData;
 

@@ -7,10 +7,7 @@ using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Observers;
 using AstroLords.Player;
-using Zalderex;
-using Zalderex.Config;
 using Assets.Scripts.AstroLords.Config;
-using Assets.UiInputHelpersDLL.UI.Utils;
 using System;
 
 namespace AstroLords.Base {

@@ -3,12 +3,8 @@
  * yields the manoeuvre, with the fixed bearing and speed left at 0. Otherwise bearing and speed
  * are rounded, with speed defaulting to 0.
  */
-using Zalderex.Config;
-using Zalderex.DataStoring;
-using Zalderex.DataStoring.Query;
 using AstroLords.Buffs;
 using AstroLords.Domain;
-using Assets.UiInputHelpersDLL.UI.Utils;
 using Astrolords.Datatypes;
 using UnityEngine;
 using CommandData = Astrolords.Datatypes.CommandData;

@@ -58,7 +58,7 @@ namespace AstroLords.Base
 			t = Mathf.Clamp01 (t);
 			Vector3 from = GeometryUtils.getSphereLocation (a, 1f);
 			Vector3 to = GeometryUtils.getSphereLocation (b, 1f);
-			float angle = Mathf.Acos (Mathf.Clamp (Vector3.Dot (from, to), -1f, 1f));
+			float angle = (float)System.Math.Acos (Mathf.Clamp (Vector3.Dot (from, to), -1f, 1f));
 			float sin = Mathf.Sin (angle);
 			if (sin < 0.0001f) {
 				return new OortLocationModel (Mathf.Lerp (a.Longitude, b.Longitude, t), Mathf.Lerp (a.Latitude, b.Latitude, t));

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.AstroLords.Config.Assets;
-using Assets.Scripts.AstroLords.Core.AppState;
 using Battle;
 using System.Collections.Generic;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using Assets.Scripts.AstroLords.Common;
 using AstroLords.Player;
-using AstroLords.Utils;
 
 namespace AstroLords.Battle
 {

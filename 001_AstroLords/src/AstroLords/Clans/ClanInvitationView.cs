@@ -5,7 +5,6 @@
  * the row to its "decision made" state. A failure only hides the arrow.
  */
 using AstroLords.Commands;
-using Assets.Scripts.AstroLords.Views.Utils;
 using UnityEngine;
 
 namespace AstroLords.Clans

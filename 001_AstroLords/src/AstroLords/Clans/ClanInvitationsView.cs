@@ -6,7 +6,6 @@
  */
 using System.Collections.Generic;
 using AstroLords.Observers;
-using Assets.Scripts.AstroLords.Views.Utils;
 using UnityEngine;
 
 namespace AstroLords.Clans

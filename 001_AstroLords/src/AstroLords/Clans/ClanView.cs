@@ -9,7 +9,6 @@
 using System.Collections.Generic;
 using AstroLords.Domain;
 using AstroLords.Observers;
-using Assets.Scripts.AstroLords.Views.Utils;
 using UnityEngine;
 using AstroLords.Buffs;
 

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Astrolords.Datatypes;
-using AstroLords.Arrangement;
-using AstroLords.BattleReport;
 using AstroLords.Domain;
 using AstroLords.Domain.Profile;
-using AstroLords.Messages;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.UI;

@@ -1,7 +1,6 @@
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 
-using HSFNetEnums;
 using AstroLords.Cards;
 using AstroLords.Services;
 

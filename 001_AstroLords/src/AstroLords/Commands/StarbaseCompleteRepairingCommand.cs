@@ -1,7 +1,6 @@
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 using AstroLords.Services;
-using HSFNetEnums;
 using AstroLords.Domain;
 using AstroLords.Cards;
 

@@ -1,6 +1,5 @@
 using Astrolords.Datatypes;
 
-using HSFNetEnums;
 using AstroLords.Domain;
 using AstroLords.Cards;
 

@@ -1,7 +1,6 @@
 using System;
 using Astrolords.Datatypes;
 
-using HSFNetEnums;
 using AstroLords.Domain;
 using AstroLords.Cards;
 

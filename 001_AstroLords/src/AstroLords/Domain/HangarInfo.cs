@@ -1,9 +1,7 @@
 using System;
 using Astrolords.Datatypes;
 using System.Collections.Generic;
-using AstroLords.Domain.Nirvana;
 using AstroLords.Player;
-using Astrolords.Commands;
 
 namespace AstroLords.Domain
 {

@@ -1,7 +1,6 @@
 namespace AstroLords.Hangar
 {
     using Assets.Scripts.AstroLords.Config;
-    using Assets.Scripts.UI;
     using AstroLords.Domain;
     using static AstroLords.Domain.ShipsConfig;
     using AstroLords.Player;

@@ -1,21 +1,14 @@
-using Astrolords.Configs;
 using AstroLords.UI;
 using AstroLords.Domain;
 using UnityEngine;
 using AstroLords.Hangar;
-using AstroLords.Resources;
-using Assets.Scripts.AstroLords.API;
-using Assets.Scripts.AstroLords.API.Response;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using AstroLords.Image;
 using AstroLords.Services;
 using AstroLords.UI.Hangar;
 using AstroLords.Player;
 using AstroLords.Buffs;
 using Assets.Scripts.Base.Logic;
-using AstroLords.Player.Resources;
-using AstroLords.Telemetry;
 using AstroLords.Domain.Hangar.Starbase;
 using ConfigsController = AstroLords.Configs.ConfigController;
 

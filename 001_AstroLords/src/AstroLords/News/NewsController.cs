@@ -2,7 +2,6 @@ using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Utilities;
-using AstroLords.Domain.Astronomic;
 using AstroLords.Domain.Events;
 using AstroLords.Player;
 using AstroLords.Services;

@@ -3,7 +3,6 @@ using Assets.Scripts.Base.Logic;
 using AstroLords.Commands;
 using AstroLords.Domain;
 using AstroLords.Domain.Events;
-using AstroLords.Domain.StarSystemModels;
 using System;
 
 namespace AstroLords.Notifications

@@ -1,7 +1,6 @@
 using System;
 using AstroLords.Domain.OortCloud;
 using Assets.Scripts.Clean.Configuration;
-using Assets.Scripts.OortCloud.Pool;
 using UnityEngine;
 
 namespace AstroLords.OortCloud

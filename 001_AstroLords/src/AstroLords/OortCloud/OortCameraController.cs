@@ -28,7 +28,7 @@ namespace AstroLords.OortCloud
 		[SerializeField]
 		private float _smoothTime = 0.3f;
 
-		private Vector3 _direction = Vector3.back;
+		private Vector3 _direction = new Vector3 (0f, 0f, -1f);
 		private OortEntityView _target;
 
 		public DistanceState State { get; private set; }

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using AstroLords.Base;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
+using AstroLords.Domain.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.UI;

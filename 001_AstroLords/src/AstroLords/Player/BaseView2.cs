@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.Audio;
 using Assets.Scripts.Base;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Observers;

@@ -8,7 +8,6 @@ using AstroLords.Buffs;
 using System.Linq;
 using AstroLords.Services;
 using AstroLords.Observers;
-using AstroLords.UI.LordInfo;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Base.Buildings;
 using AstroLords.Fractions;

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using AstroLords.Arena;
 using AstroLords.Cards;
-using AstroLords.Cards.Configurables;
-using AstroLords.Core;
 using AstroLords.Domain;
 using AstroLords.Observers;
-using AstroLords.Playerpic;
 using AstroLords.Player;
 using AstroLords.Premium;
 using Assets.Scripts.AstroLords.Config;

@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.AstroLords.Config;
 using static Assets.Scripts.Clean.Configuration.BasesConfig;
-using Assets.Scripts.Economy;
 using AstroLords.Battle;
 using AstroLords.Cards;
 using AstroLords.Configs;

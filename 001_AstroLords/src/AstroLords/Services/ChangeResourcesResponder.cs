@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using AstroLords.Base;
 using AstroLords.Domain;
 using AstroLords.Player;
-using AstroLordsData.Scripts.Data.Schema;
 using Assets.Scripts.AstroLords.Config;
 
 namespace AstroLords.Services {

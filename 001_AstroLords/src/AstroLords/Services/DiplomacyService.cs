@@ -25,18 +25,12 @@ using AstroLords.Notifications;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using static AstroLords.Player.BaseView2;
-using support;
 using UnityEngine;
 using Assets.Scripts.AstroLords.Config;
 using Astrolords.Datatypes;
-using P31RestKit.Domain.Service;
-using Assets.Scripts.AstroLords.GameLogic;
 using Assets.Scripts.Utilities;
 using Assets.Scripts.AstroLords.Net;
-using AstroLords.Utils;
 using AstroLords.Buildings;
-using AstroLords.Base.Entities;
-using AstroLords.Domain.Player;
 
 namespace AstroLords.Services
 {

@@ -2,15 +2,12 @@ namespace AstroLords.Services
 {
     using AstroLords.Base.Buildings;
     using AstroLords.Base.Buildings.Starbase;
-    using AstroLords.Base.Logic;
-    using AstroLords.Bridges.UserProfile;
     using AstroLords.Cards;
     using AstroLords.Commands;
     using AstroLords.Commands.Hangar;
     using AstroLords.Domain;
     using AstroLords.Domain.Base;
     using AstroLords.Domain.Hangar.Starbase;
-    using AstroLords.Domain.Star;
     using AstroLords.Player;
     using AstroLords.UI;
     using AstroLords.UI.Hangar;
@@ -22,7 +19,6 @@ namespace AstroLords.Services
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;
-    using AstroLords.UI.Popups;
 
     public class HangarService : BaseAppService
     {

@@ -4,15 +4,12 @@ namespace AstroLords.Services
     using AstroLords.Commands.Mission;
     using AstroLords.Configs;
     using AstroLords.Domain;
-    using AstroLords.Domain.Alien;
     using AstroLords.Domain.Diplomacy;
     using AstroLords.Domain.Missions;
-    using AstroLords.Domain.Sectors;
     using AstroLords.Notifications;
     using AstroLords.Observers;
     using AstroLords.Player;
     using Assets.Scripts.AstroLords.Config;
-    using Assets.Scripts.AstroLords.Interface;
     using Assets.Scripts.AstroLords.Net;
     using Assets.Scripts.Utilities;
     using System;
@@ -586,7 +583,7 @@ namespace AstroLords.Services
         {
             Command.ExecuteWithUIResponder(new MissionCancelCommand(missionId), null)
                 .AddResponderWithCommand<BaseMissionActionCommand>(onMissionActionCommand)
-                .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }));
+                .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }, null));
         }
 
         public void removeMission(List<string> missionIds, Action<bool> onResponse = null)
@@ -596,7 +593,7 @@ namespace AstroLords.Services
 
             Command.ExecuteWithUIResponder(new MissionRemoveCommand(missionIds), null)
                 .AddResponderWithCommand<MissionRemoveCommand>(onMissionRemoveCommand)
-                 .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }));
+                 .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }, null));
         }
 
         public void teleportMission(string missionId)

@@ -9,7 +9,6 @@ using AstroLords.Observers;
 using AstroLords.Player;
 using AstroLords.Domain;
 using AstroLords.Notifications;
-using AstroLords.Notifications.Server;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 

@@ -1,6 +1,5 @@
 using AstroLords.Buildings.View;
 using AstroLords.Domain;
-using AstroLords.Net;
 using AstroLords.Player;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;

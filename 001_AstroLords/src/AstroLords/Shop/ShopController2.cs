@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zalderex.Util.Patterns.MessageHandling;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords;
 using Assets.Scripts.AstroLords.Config;
@@ -9,7 +8,6 @@ using AstroLords;
 using AstroLords.Base;
 using AstroLords.Cards;
 using AstroLords.Domain;
-using AstroLords.Messages;
 using AstroLords.Observers;
 using AstroLords.Player;
 using Facebook.MiniJSON;

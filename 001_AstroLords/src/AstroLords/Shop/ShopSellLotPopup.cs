@@ -1,7 +1,6 @@
 using System;
 using AstroLords.Buffs;
 using AstroLords.Domain;
-using AstroLords.Net;
 using AstroLords.Player;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;

@@ -1,4 +1,3 @@
-using Assets.Scripts.UI.AttackScreen.ShellyModel;
 using AstroLords.Buffs;
 using AstroLords.Domain;
 using AstroLords.Tutorial;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using AstroLords.Base;
 using AstroLords.Cards;
-using AstroLords.Data;
 using AstroLords.Domain;
 using AstroLords.Observers;
 using AstroLords.Player;

@@ -18,6 +18,8 @@ namespace AstroLords.Tutorial
         private readonly CommandData _versions;
         private CommandData _currentScript;
 
+        public CommandData CurrentScript { get { return _currentScript; } }
+
         public TutorialConfig(CommandData data) : base(data)
         {
             Instance = this;

@@ -1,8 +1,6 @@
 using AstroLords.Buildings;
 using AstroLords.Hangar;
-using AstroLords.Hangar.UnitStats;
 using AstroLords.Player;
-using AstroLords.UI.Factories;
 using UnityEngine;
 
 namespace AstroLords.Tutorial

@@ -10,22 +10,17 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.Config.ShopRelatedConfigs;
 using Assets.Scripts.Base.Logic;
 using AstroLords.Buffs;
 using AstroLords.Domain.Base;
-using Assets.Scripts.Battle;
 using Assets.Scripts.Common;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain;
-using AstroLords.Domain.Notifications;
 using AstroLords.Domain.OortCloud;
-using Assets.Scripts.Core;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Shop;
-using AstroLords.Utils;
 
 namespace AstroLords.UI
 {

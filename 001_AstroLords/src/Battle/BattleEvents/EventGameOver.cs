@@ -9,7 +9,6 @@ using Battle.BattleEvents;
 using UnityEngine;
 
 using AstroLords.Player;
-using AstroLords.Data;
 
 namespace Battle.BattleEvents
 {

@@ -11,7 +11,6 @@ using Astrolords.Datatypes;
 using System.Collections.Generic;
 using UnityEngine;
 using Battle;
-using Battle.BattleSerializer;
 using Battle.TrajectoryMath;
 using Battle.Weapons;
 

@@ -4,7 +4,6 @@
  * shell found by id.
  */
 using Battle;
-using Battle.BattleSerializer;
 using Battle.Weapons;
 using Battle.TrajectoryMath;
 using Battle.BattleEvents;

@@ -8,7 +8,6 @@
 using System;
 using Battle;
 using Astrolords.Datatypes;
-using Battle.BattleSerializer;
 using Battle.TrajectoryMath;
 using Battle.Weapons;
 

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 using AstroLords.Base.Buildings;
 using AstroLords.Base.Buildings.Starbase;
-using AstroLords.EntityContainers;
-using AstroLords.EntityContainers.Database;
-using AstroLords.Data;
 using AstroLords.Observers;
 using AstroLords.Player;
 

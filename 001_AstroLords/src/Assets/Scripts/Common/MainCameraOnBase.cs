@@ -101,7 +101,7 @@ namespace Assets.Scripts.Common
         {
             _followAsteroidEnqueued = false;
 
-            var building = AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(buildingId);
+            var building = global::AstroLords.Player.BaseView2.ShownBaseAsteroidModel.GetBuildingView(buildingId);
             if (building == null)
             {
                 return;

@@ -2,9 +2,6 @@
  * Sends the server a pause or resume for a switchable building. Only after a response without
  * error does it mirror the change in the local model and let BuffsController re-evaluate.
  */
-using Zalderex;
-using Zalderex.DataStoring;
-using Zalderex.DataStoring.Query;
 using AstroLords.Buffs;
 using AstroLords.Player;
 using Assets.Scripts.AstroLords.Net;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AstroLords.Base.Buildings.Starbase;
-using AstroLords.World;
 using AstroLords.Player;
-using AstroLords.SocialIntegration;
 using AstroLords.Buffs;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;

@@ -4,21 +4,16 @@ using UnityEngine;
 using System.Linq;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
-using AstroLords.Base.View;
 using AstroLords.Buffs;
-using AstroLords.Common.Configuration;
 using AstroLords.Domain;
-using AstroLords.Logic;
 using AstroLords.Observers;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.Storage;
 using AstroLords.UI;
 using AstroLords.Domain.Missions.Result;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Common;
 using Assets.Scripts.Datatypes;
-using Assets.Scripts.UI.Clean.MapMenu.View.Painting;
 
 using Debug = UnityEngine.Debug;
 

@@ -3,7 +3,6 @@ using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
-using HSFNetEnums;
 using AstroLords.Domain;
 
 namespace AstroLords.Commands.Hangar

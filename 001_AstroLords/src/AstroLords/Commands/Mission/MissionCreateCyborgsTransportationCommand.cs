@@ -6,7 +6,6 @@
 using System.Collections.Generic;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
-using AstroLords.Domain.Items;
 using AstroLords.Services;
 
 namespace AstroLords.Commands.Mission

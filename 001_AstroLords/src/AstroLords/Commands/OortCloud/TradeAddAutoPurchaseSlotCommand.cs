@@ -1,5 +1,4 @@
 using System;
-using Zalderex.GameServices;
 using Astrolords.Datatypes;
 using AstroLords.Services;
 using LitJson;

@@ -1,4 +1,3 @@
-using Zalderex.GameServices;
 using Astrolords.Datatypes;
 using AstroLords.Services;
 

@@ -1,4 +1,3 @@
-using Zalderex.GameServices;
 using Astrolords.Datatypes;
 
 namespace AstroLords.Commands.OortCloud

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zalderex.GameServices;
 using Astrolords.Datatypes;
 
 namespace AstroLords.Commands.OortCloud

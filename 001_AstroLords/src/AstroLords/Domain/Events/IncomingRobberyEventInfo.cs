@@ -1,4 +1,3 @@
-using Astrolords.Commands;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Missions.Result;
 using System.Collections;

@@ -2,7 +2,6 @@ using System;
 using AstroLords.Base;
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.GameSettings;
 using Astrolords.Datatypes;
 using AstroLords.Commands;
 using AstroLords.Domain.Base;

@@ -1,4 +1,3 @@
-using AstroLords.GameSettings;
 using AstroLords.Player;
 using UnityEngine;
 using AstroLords.Domain.Base;

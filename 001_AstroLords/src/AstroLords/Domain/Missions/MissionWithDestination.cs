@@ -1,4 +1,3 @@
-using AstroLords.GameSettings;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;

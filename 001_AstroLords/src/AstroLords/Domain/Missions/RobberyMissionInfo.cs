@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AstroLords.GameSettings;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Missions.Result;
 using AstroLords.Player;

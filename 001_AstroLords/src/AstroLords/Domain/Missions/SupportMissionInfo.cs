@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using AstroLords.GameSettings;
 using Astrolords.Datatypes;
 using AstroLords.Domain.Missions.Result;
 using AstroLords.Player;

@@ -1,5 +1,4 @@
 using System;
-using AstroLords.Domain.FleetManagement;
 using AstroLords.Domain.Missions;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Observers;
@@ -8,14 +7,8 @@ using AstroLords.Player;
 using AstroLords.Quests;
 using AstroLords.Services;
 using AstroLords.Shop;
-using Assets.Scripts.AstroLords.Actions;
 using Assets.Scripts.AstroLords.Config;
-using Assets.Scripts.Clean.Analytics.Events;
-using Assets.Scripts.Clean.Battle;
 using Assets.Scripts.Clean.Configuration;
-using Assets.Scripts.Clean.Domain;
-using Assets.Scripts.Clean.FleetManager;
-using Common.Controllers;
 using UnityEngine;
 
 namespace AstroLords.Domain.OortCloud

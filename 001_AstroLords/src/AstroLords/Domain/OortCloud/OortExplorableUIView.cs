@@ -1,13 +1,11 @@
 using System;
 using AstroLords.Domain.Missions;
 using AstroLords.Domain.OortCloud;
-using AstroLords.Items;
 using AstroLords.Observers;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.Shop;
-using AstroLords.Tools;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Clean.Configuration;
 using UnityEngine;

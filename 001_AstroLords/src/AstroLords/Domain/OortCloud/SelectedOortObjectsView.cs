@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AstroLords.Level;
 using AstroLords.Observers;
 using AstroLords.OortCloud;
 using AstroLords.Player;

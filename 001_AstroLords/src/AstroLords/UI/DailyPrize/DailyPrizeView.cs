@@ -1,13 +1,9 @@
 namespace AstroLords.UI.DailyPrize
 {
     using AstroLords.Cards;
-    using AstroLords.Config;
     using AstroLords.Domain;
     using AstroLords.Player;
     using Astrolords.Datatypes;
-    using Assets.Scripts.AstroLords.Config.Configs;
-    using Assets.Scripts.AstroLords.Domain;
-    using Assets.Scripts.AstroLords.Loading;
     using Assets.Scripts.AstroLords.Net;
     using System;
     using System.Collections;

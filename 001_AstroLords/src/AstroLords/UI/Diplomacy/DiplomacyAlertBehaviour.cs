@@ -1,12 +1,8 @@
-using AstroLords.Payment;
-using AstroLords.PopUps;
 using AstroLords.Premium;
 using AstroLords.Services;
-using AstroLords.Services.Analytics;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Player;
-using AstroLords.ScenesManagement;
 using UnityEngine;
 
 namespace AstroLords.UI.Diplomacy

@@ -1,8 +1,5 @@
 using AstroLords.Commands;
-using AstroLords.Popup;
 using AstroLords.Services;
-using AstroLords.UI.Popup;
-using AstroLords.UI.TextLocalization;
 using UnityEngine;
 
 namespace AstroLords.UI.Diplomacy

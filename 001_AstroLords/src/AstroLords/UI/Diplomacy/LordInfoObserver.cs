@@ -1,6 +1,4 @@
 using AstroLords.Domain;
-using AstroLords.Math;
-using AstroLords.Missions;
 using AstroLords.Player;
 using AstroLords.UI.Missions;
 

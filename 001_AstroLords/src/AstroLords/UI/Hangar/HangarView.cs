@@ -2,12 +2,8 @@ using System;
 using UnityEngine;
 using AstroLords.Player;
 using AstroLords.UI;
-using AstroLords.UI.Windows;
 using AstroLords.Services;
 using AstroLords.Cards;
-using AstroLords.Domain.ShipHealth;
-using AstroLords.Player.Resources;
-using AstroLords.Generals.Bonuses;
 using Assets.Scripts.Base;
 
 namespace AstroLords.UI.Hangar

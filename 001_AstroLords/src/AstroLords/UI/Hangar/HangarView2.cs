@@ -5,10 +5,6 @@ using AstroLords.Domain;
 using UnityEngine;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.Base.Resources;
-using AstroLords.Resources;
-using AstroLords.Location;
-using AstroLords.Generals.Bonuses;
 using AstroLords.Cards;
 
 namespace AstroLords.UI.Hangar

@@ -6,6 +6,7 @@
  * properties build the localized header, outcome and status texts from that mission.
  */
 using AstroLords.Configs;
+using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Domain.Missions.Result;

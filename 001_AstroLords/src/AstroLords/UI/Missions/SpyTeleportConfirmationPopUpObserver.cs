@@ -1,7 +1,7 @@
 using System.Linq;
-using AstroLords.Domain.Battle;
 using AstroLords.UI.Diplomacy.Domain;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.Utilities;
 using UnityEngine;
 
 using AstroLords.Domain.Missions;

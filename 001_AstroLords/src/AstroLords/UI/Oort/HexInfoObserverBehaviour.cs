@@ -4,21 +4,14 @@ using AstroLords.Base.Buildings;
 using AstroLords.OortCloud;
 using AstroLords.Player;
 using AstroLords.Services;
-using AstroLords.Species;
-using AstroLords.Species.Buildings;
 using AstroLords.Tutorial;
 using AstroLords.UI;
 using AstroLords.UI.Oort;
 using Astrolords.Datatypes;
-using com.ootii.Helpers;
 using UnityEngine;
 using AstroLords.Buffs;
-using AstroLords.Buffs.Effects;
 using AstroLords.Domain.OortCloud;
-using com.ootii.Geometry;
 using AstroLords.Domain;
-using AstroLords.Framework;
-using AstroLords.Mining;
 
 namespace AstroLords.UI.Oort
 {

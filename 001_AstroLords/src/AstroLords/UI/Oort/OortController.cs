@@ -6,15 +6,12 @@ using System.Xml.Serialization;
 
 using UnityEngine;
 
-using Zalderex.Services.Core;
-using Zalderex.UIHelpers.Messages;
 
 using Astrolords.Datatypes;
 
 using ICSharpCode.SharpZipLib.Zip;
 
 using AstroLords;
-using AstroLords.Net;
 using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Services;
@@ -25,7 +22,6 @@ using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Espionage;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Domain.Missions;
-using Assets.Scripts.UI.Oort;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base;
 using Assets.Scripts.Base.Logic;
@@ -541,7 +537,7 @@ namespace AstroLords.UI.Oort
 				return;
 
 			var oneOorHasLive = false;
-			foreach (var userDiplomacyInfo in response.data.GetArray("data"))
+			foreach (CommandData userDiplomacyInfo in response.data.GetArray("data"))
 			{
 				var userName = userDiplomacyInfo.GetString("username").ToUpper();
 				if (PlayerModel.GetPlayer(userName) == null)

@@ -7,15 +7,10 @@ using AstroLords.Domain.Missions.Result;
 using AstroLords.Domain.OortCloud;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.Base.Logic;
-using AstroLords.Diplomacy.Domain;
-using AstroLords.Domain.OortCloud.ShootPopUp;
-using AstroLords.Domain.Space;
-using AstroLords.GameLogic;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.OortCloud;
 
-using AstroLords.UI.Base.Domain;
 using AstroLords.UI.Diplomacy;
 using AstroLords.UI.Diplomacy.Domain;
 using AstroLords.UI.Missions;

@@ -4,16 +4,12 @@ namespace AstroLords.UI.Oort
 	using System.Collections.Generic;
 
 	using Assets.Scripts.AstroLords.Config;
-	using Assets.Scripts.AstroLords.UI.Support;
 	using Assets.Scripts.Base.Logic;
 
-	using AstroLords.Crafting;
 	using AstroLords.Domain.Base;
 	using AstroLords.Domain.Diplomacy;
 	using AstroLords.Domain.Missions;
-	using AstroLords.Domain.ObjectData;
 	using AstroLords.Domain.OortCloud;
-	using AstroLords.Oort;
 	using AstroLords.OortCloud;
 	using AstroLords.Player;
 	using AstroLords.Services;

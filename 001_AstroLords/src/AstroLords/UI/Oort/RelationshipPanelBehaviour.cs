@@ -8,8 +8,6 @@ using AstroLords.Domain.Diplomacy;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Services;
 using AstroLords.Domain;
-using AstroLords.Development.Controller;
-using Assets.Scripts.Common.Settings;
 
 namespace AstroLords.UI.Oort
 {

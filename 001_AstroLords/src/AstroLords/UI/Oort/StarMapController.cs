@@ -422,7 +422,7 @@ namespace AstroLords.UI.Oort
             }
 
             _selectedResource.zoomedType = controller.model.startSelectedBaseInfo.sectorType.starMapEntityByEntity();
-            _selectedResource.zoomedType = ((baseInfo.relationship.playerType == GamePlayerType.USER) &&
+            _selectedResource.zoomedType = ((baseInfo.relationship.playerType == PlayerType.USER) &&
                                             (controller.model.startSelectedBaseInfo.sectorType.isTypeInCategory(
                                                 OortEntityCategory.BASE)))
                 ? StarMapUtility.starMapEntityByBaseType(baseInfo.Type, _baseTypeToStarMapEntityMap)

@@ -8,9 +8,7 @@ using System;
 using System.Collections.Generic;
 
 using AstroLords.Domain;
-using AstroLords.Mobile.Configs;
 using AstroLords.Domain.OortCloud;
-using Assets.Scripts.Unity;
 
 namespace AstroLords.UI.Oort
 {

@@ -9,7 +9,6 @@ using UnityEngine;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Services;
 using AstroLords.Domain;
-using Assets.Scripts.Common.Settings;
 
 namespace AstroLords.UI.Oort
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using Zalderex.Domain.EntityResourceSystem;
 using AstroLords.Domain.OortCloud;
 using AstroLords.Domain;
 using AstroLords.Domain.Base;
@@ -11,7 +10,6 @@ using AstroLords.Base.Buildings;
 using AstroLords.Player;
 using Astrolords.Datatypes;
 using AstroLords.Premium;
-using AstroLords.Framework;
 using Assets.Scripts.AstroLords.Config;
 
 namespace AstroLords.UI.Oort

@@ -5,7 +5,6 @@ using UnityEngine;
 using AstroLords.Base;
 using AstroLords.Domain;
 using AstroLords.OortCloud;
-using AstroLords.Framework;
 
 namespace AstroLords.UI.Oort
 {

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using Astrolords.Datatypes;
 using AstroLords.Domain;
 using AstroLords.Player;
-using UI;
-using AstroLords.Monuments;
-using AstroLords.Monuments.Requests;
 
 
 namespace AstroLords.UI.Rating

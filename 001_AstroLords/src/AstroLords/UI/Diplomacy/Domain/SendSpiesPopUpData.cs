@@ -8,7 +8,6 @@ using AstroLords.Domain.Missions;
 using AstroLords.Player;
 using AstroLords.Services;
 using AstroLords.UI.Diplomacy.Domain;
-using Launchie;
 using MissionDestinationBaseInfo = AstroLords.Domain.Missions.MissionDestinationBaseInfo;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
-using Assets.Scripts.Pangea;
 using AstroLords.AccountSettings;
 using Astrolords.Datatypes;
 using UnityEngine;

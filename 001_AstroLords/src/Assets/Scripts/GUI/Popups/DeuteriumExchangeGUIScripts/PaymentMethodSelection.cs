@@ -8,8 +8,6 @@ using UnityEngine;
 
 
 using Assets.Scripts.AstroLords.Config;
-using AstroLords.AssetSupport.Assets;
-using AstroLords.BaseLib.AssetSupport;
 
 namespace Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts
 {
