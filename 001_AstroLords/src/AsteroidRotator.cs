@@ -11,7 +11,7 @@ public class AsteroidRotator : MonoBehaviour
 		// Rotate only while visible
 		if(renderer.isVisible)
 		{	
-			transform.Rotate(xRotationSpeed*Time.deltaTime, yRotationSpeed*Time.deltaTime, zRotationSpeed*Time.deltaTime, Space.Local);
+			transform.Rotate(xRotationSpeed*Time.deltaTime, yRotationSpeed*Time.deltaTime, zRotationSpeed*Time.deltaTime, Space.Self);
 			
 		}
 	}

@@ -12,7 +12,10 @@ using Assets.Scripts.AstroLords.Net;
 using Astrolords.Datatypes;
 
 public class BareCommandDataResponder : Responder {
-	public BareCommandDataResponder(NetworkCommandsProcessor.SendToServerResponseDelegate response, CommandData requestData) {
+	public BareCommandDataResponder(NetworkCommandsProcessor.SendToServerResponseDelegate response) : this(response, null) {
+	}
+
+	public BareCommandDataResponder(NetworkCommandsProcessor.SendToServerResponseDelegate response, CommandData requestData) : base(null) {
 		_response = response;
 		_requestData = requestData;
 	}
@@ -20,7 +23,7 @@ public class BareCommandDataResponder : Responder {
 	/// <summary>
 	/// A null callback is allowed; the wrapper then ignores the response.
 	/// </summary>
-	public BareCommandDataResponder(Action<bool> onResponse) {
+	public BareCommandDataResponder(Action<bool> onResponse) : base(null) {
 		_response = (responseData, requestData) => {
 			if(onResponse != null) {
 				onResponse(NetworkCommandsProcessor.GetSuccess(responseData));

@@ -10,7 +10,7 @@ public class BasePopup : BaseDataTypeObserverBehaviour<ShopLotInfo>
 
 	public virtual void Awake()
 	{
-		if(PopupType == PopupType.NONE)
+		if(PopupType == PopupType.None)
 		{
 			throw new System.Exception("BasePopup init fail");
 		}

@@ -468,7 +468,7 @@ public class CardHolderView : MonoBehaviour, IObserver
             headers.Add(AstroLordsLocalization.getValue("cardType_OFFICER_TITLE"));
             headers.Add(AstroLordsLocalization.getValue("cardType_IMPROVE_TITLE"));
             headers.Add(AstroLordsLocalization.getValue("statistics_OTHER_TITLE"));
-            cardTypeSelection.SetItems(null, headers);
+            cardTypeSelection.SetItems(null, headers, 0);
         }
         
         if (buffTypeSelection != null)
@@ -527,7 +527,7 @@ public class CardHolderView : MonoBehaviour, IObserver
             {
                 headers.Add(ConfigContracts.GetContractDurationByName(duration).ToDayHourMinutesSecondsString(3));
             }
-            contractDurationSelection.SetItems(null, headers);
+            contractDurationSelection.SetItems(null, headers, 0);
         }
     }
     

@@ -23,8 +23,8 @@ public class ContractApplyPopupView : BaseDataTypeObserverBehaviour<ContractSlot
 		base.transform.localScale = Vector3.one;
 
 		_contractSlot = contractSlot;
-		ShopIdentifiableLot lotContract = new ShopIdentifiableLot(contractSlot.id, EntityType.Contract, Entity.EntityTypeToName(EntityType.Contract), contractSlot.delay);
-		ShopIdentifiableLot lotOfficer = new ShopIdentifiableLot(contractSlot.officerSlot.id, EntityType.Officer, contractSlot.officerSlot.name, contractSlot.officerSlot.delayTime.Ticks);
+		ShopIdentifiableLot lotContract = new ShopIdentifiableLot(contractSlot.id, EntityType.Contract, Entity.EntityTypeToName(EntityType.Contract), contractSlot.delay, false);
+		ShopIdentifiableLot lotOfficer = new ShopIdentifiableLot(contractSlot.officerSlot.id, EntityType.Officer, contractSlot.officerSlot.name, contractSlot.officerSlot.delayTime.Ticks, false);
 
 		if (null != _contractView) {
 			Destroy(_contractView.gameObject);

@@ -1,4 +1,5 @@
 using AstroLords.Domain;
+using AstroLords.Player;
 using AstroLords.Shop;
 using System;
 using System.Collections.Generic;
@@ -54,7 +55,7 @@ public class EntityContainerView : MonoBehaviour
     {
         EntityContainerView.Show(container, delegate (ShopLot presedItem)
         {
-            WeaponInfoPopup.Show(presedItem.Type);
+            WeaponInfoPopup.Show(presedItem.Type, -1, -1, -1, false, PlayerModel.CurrPlayer.Id);
         });
     }
 

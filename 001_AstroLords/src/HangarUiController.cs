@@ -484,7 +484,7 @@ public class HangarUiController : BaseBehaviour
             }    
         }
 
-        var slot = new EnhancementSlot(enhancement, apply: true);
+        var slot = new EnhancementSlot(enhancement, isApply: true);
         if (enhancement.EnhancementCardType == EntityType.Officer)
         {
             slot = new OfficerSlot(enhancement, true, this._model.storeInfo.contracts);
@@ -499,7 +499,7 @@ public class HangarUiController : BaseBehaviour
 
     public void onShowUnsetEnhancementPopUpClick(AstroLords.Cards.CardModel enhancement)
     {
-        var slot = new EnhancementSlot(enhancement, apply: false);
+        var slot = new EnhancementSlot(enhancement, isApply: false);
         if (enhancement.EnhancementCardType == EntityType.Officer)
         {
             slot = new OfficerSlot(enhancement, false, this._model.storeInfo.contracts);

@@ -51,7 +51,7 @@ public class InventoryPopup:MonoBehaviour, IObserver
 
 		_ownerId = 0;
 		
-		CardHolderView.InitSelection(_cardTypeSelection, _buffTypeSelection, _ownerSelection);
+		CardHolderView.InitSelection(_cardTypeSelection, _buffTypeSelection, _ownerSelection, null);
 
         InitCardHolder();
 		

@@ -11,8 +11,6 @@ using AstroLords.Buffs;
 using AstroLords.Player;
 using UnityEngine;
 
-using LevelConfig = BaseLogic.BuildingLevelConfig;
-
 /// <summary>
 /// Holds label references only; every figure is recomputed in each TangleToLevelConfig call.
 /// </summary>
@@ -69,7 +67,7 @@ public class MainBuildingPanel : MonoBehaviour
     /// Свяжите виджеты с данными уровня конфигурации
     /// </summary>
     /// <param name="inLevelConfig">Уровень конфигурации.</param>
-    public void TangleToLevelConfig(LevelConfig inLevelConfig)
+    public void TangleToLevelConfig(BaseLogic.BuildingLevelConfig inLevelConfig)
     {
         IReadonlyBuildingModel mainBuilding = BaseView2.ShownBase.GetBuildingByType(EntityType.MainBuilding);
 

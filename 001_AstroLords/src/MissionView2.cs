@@ -409,7 +409,7 @@ public class MissionView2 : MonoBehaviour
 		{
 			diplomacyBaseInfo = BaseService<DiplomacyService>.instance.GetBase(this._missionInfo.destination.originalUserName, this._missionInfo.destination.destinationBase.id);
 		}
-		bool flag2 = (this._missionInfo.type == MissionType.ESPIONAGE || this._missionInfo.type == MissionType.NORMAL) && this._missionInfo.IsFinished;
+		bool flag2 = (this._missionInfo.type == MissionType.ESPIONAGE || this._missionInfo.type == MissionType.ROBBERY) && this._missionInfo.IsFinished;
 		this._attackButton.SetActive(flag2 && diplomacyBaseInfo != null);
 		this._inspectButton.SetActive(flag2 && diplomacyBaseInfo != null);
 		this._createNewPirateRaidButton.SetActive(this._missionInfo.IsFinished && this._missionInfo.type == MissionType.PIRATE_RAID);

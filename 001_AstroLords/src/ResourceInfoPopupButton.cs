@@ -5,6 +5,7 @@ using AstroLords.Base;
 using AstroLords.Player;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions;
+using Result = AstroLords.Domain.Missions.Result;
 
 public class ResourceInfoPopupButton : MonoBehaviour, IObserver
 {
@@ -172,7 +173,7 @@ public class ResourceInfoPopupButton : MonoBehaviour, IObserver
 	        {
 		        return true;
 	        }
-            if (BaseView2.ShownBase.AccessLevel > Result.ObtainedAccessLevel.CONTROLL_NO)
+            if (BaseView2.ShownBase.AccessLevel > Result.ObtainedAccessLevel.NONE)
             {
                 if (_resource == EntityType.None || !Entity.IsUserStorable(_resource))
                 {

@@ -133,7 +133,7 @@ public class RobbedResourcesView : MonoBehaviour
                 _minibots.text = baseReport.GetQuantityInEntityType(EntityType.Minibot).ToString();
 			if (_resourcesToRobView != null) {
 				_resourcesToRobView.gameObject.SetActive(true);
-				_resourcesToRobView.SetEntityContainer(baseReport);
+				_resourcesToRobView.SetEntityContainer(baseReport, null);
 			}
 		}
 

@@ -61,7 +61,7 @@ public class SceneButtonsView : MonoBehaviour, IObserver
 
     public void OnRatingPressed()
     {
-        AstroLords.UI.Rating.RatingView.Show();
+        AstroLords.UI.Rating.RatingView.Show(null);
     }
 
     public void OnMissionsPressed()

@@ -38,7 +38,7 @@ public class StarbasePopup : MonoBehaviour, IObserver
         Instance = this;
         _starbase = BaseView2.ShownBase.Starbase;
         ShowMainInfo();
-        _shownEquippingAllowed = BaseView2.ShownBase.AccessLevel >= Assets.Scripts.Datatypes.AccessLevel.CAPTAIN_HIRED;
+        _shownEquippingAllowed = BaseView2.ShownBase.AccessLevel >= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.FULL_CONTROLL;
         _tabButtons.SetActiveTab(0);        
         InitArmoryTab();
         _starbase.AddObserver(this);

@@ -20,7 +20,7 @@ public class StorageSlotsObserver : DataListObserverBehaviour {
 		if(null == iData)
 			return;
 
-		if (iData.category == StorageSlotCategory.BOT)
+		if (iData.category == StorageSlotCategory.MINIBOTS)
 		{
 			GameObject goDraggableSlot = GameObjectUtils.recursiveChildByName (listener, "draggableSlot");
 			if(null == goDraggableSlot)
@@ -52,7 +52,7 @@ public class StorageSlotsObserver : DataListObserverBehaviour {
 		StorageCategoryStruct data = (StorageCategoryStruct)itemData;
 		
 		GameObject newPrefab;
-		if (data.category == StorageSlotCategory.BOT) {
+		if (data.category == StorageSlotCategory.MINIBOTS) {
 			newPrefab = HangarFactory.Instance.createPrefab(_miniBotPrefab, gameObject);
 			return newPrefab;
 		}

@@ -122,7 +122,7 @@ public class TapJoyController : MonoBehaviour
     {
         Debug.Log("C#: HandleViewClosed of view type " + viewType);
         
-        if (viewType == TapjoyViewType.TapjoyOfferWall)
+        if (viewType == TapjoyViewType.OFFERWALL)
         {
             // Removing the handler before adding it keeps a single subscription, even after the
             // offer wall has closed several times.

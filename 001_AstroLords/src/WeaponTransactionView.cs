@@ -1,4 +1,3 @@
-using AppFacade;
 using AstroLords.Base.Buildings.Starbase;
 using AstroLords.Buffs;
 using AstroLords.Domain;
@@ -503,7 +502,7 @@ public class WeaponTransactionView : MonoBehaviour
 			HangarService.Instance.SetStarbaseWeapon(BaseService<BasesService>.instance.CurrentBase.id, this._transaction.slotIndex, this._transaction.type, this._transaction.quantity * MathUtil.sign(this._transaction.maxQuantity)).AddResponder(new Responder(delegate(Response response)
 			{
 				this.OnPayloadBoughtStarbaseResponceResult(response);
-			}, delegate(Exception exception)
+			}, delegate(ServiceException exception)
 			{
 				this.onResponceError(exception);
 			}));

@@ -7,6 +7,7 @@ namespace AstroLords.Battle
     public static class ShootingHotkeys
     {
         private const int HOTKEYS_COUNT = 12;
+        public const int WeaponSlotsCount = HOTKEYS_COUNT;
 
         private static KeyCode[] _keyCodes;
 

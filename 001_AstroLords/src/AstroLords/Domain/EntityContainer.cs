@@ -223,6 +223,13 @@ namespace AstroLords.Domain
             return clone;
         }
 
+        /// <summary>Whether the current player has every count of this container on the base shown.</summary>
+        public bool PlayerHasEnough()
+        {
+            PlayerModel player = PlayerModel.CurrPlayer;
+            return player != null && PlayerHasEnough(BaseView2.ShownBaseId, player.Id);
+        }
+
         /// <summary>Whether the player has every count of this container (on the base, for what bases hold).</summary>
         public bool PlayerHasEnough(long baseId, long playerId)
         {

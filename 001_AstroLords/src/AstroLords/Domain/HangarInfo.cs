@@ -2,6 +2,7 @@ using System;
 using Astrolords.Datatypes;
 using System.Collections.Generic;
 using AstroLords.Player;
+using AstroLords.Commands;
 
 namespace AstroLords.Domain
 {

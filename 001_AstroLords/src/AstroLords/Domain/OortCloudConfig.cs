@@ -25,8 +25,8 @@ namespace AstroLords.Domain
         public readonly float initialAsteroidSpeed;
         public readonly float oortUpdateTimeInSeconds;
         public readonly float oortCloudRadius;
-        public readonly float maneuverSpeedChangingPricePerUnitInEnergy;
-        public readonly float maneuverDegreeChangingPricePerUnitInEnergy;
+        public readonly int maneuverSpeedChangingPricePerUnitInEnergy;
+        public readonly int maneuverDegreeChangingPricePerUnitInEnergy;
         public readonly int MaxNubesInKuiper;
         public readonly ScienceRequirement scienceRequirementForAsteroidMovement;
 
@@ -36,8 +36,8 @@ namespace AstroLords.Domain
             initialAsteroidSpeed = data.GetFloat("initialAsteroidSpeed");
             oortUpdateTimeInSeconds = data.GetFloat("oortUpdateTimeInSeconds");
             oortCloudRadius = data.GetFloat("oortCloudRadius");
-            maneuverSpeedChangingPricePerUnitInEnergy = data.GetFloat("maneuverSpeedChangingPricePerUnitInEnergy");
-            maneuverDegreeChangingPricePerUnitInEnergy = data.GetFloat("maneuverDegreeChangingPricePerUnitInEnergy");
+            maneuverSpeedChangingPricePerUnitInEnergy = data.GetInt("maneuverSpeedChangingPricePerUnitInEnergy");
+            maneuverDegreeChangingPricePerUnitInEnergy = data.GetInt("maneuverDegreeChangingPricePerUnitInEnergy");
             MaxNubesInKuiper = data.GetInt("MaxNubesInKuiper");
             scienceRequirementForAsteroidMovement = new ScienceRequirement(data.GetCommandData("scienceRequirementForAsteroidMovement"));
         }

@@ -123,7 +123,7 @@ namespace AstroLords.News
 
         public void OnShellsPressed()
         {
-            EntityContainerView.Show(_robbedShellsContainer, presedItem => WeaponInfoPopup.Show(presedItem.Type));
+            EntityContainerView.Show(_robbedShellsContainer, presedItem => WeaponInfoPopup.Show(presedItem.Type, -1, -1, -1, false, PlayerModel.CurrPlayer.Id));
         }
         
         public void OnPlayReplayPressed()

@@ -3,7 +3,7 @@
  * "<PremiumServiceType>", "global": bool, "proposingAllowed": bool, "durable": bool, "price": n,
  * "intervals": {"<interval name>": price}, "autoProlongInterval": "<interval name>", "maxQuantity":
  * n, "services": ["<name>", ...] (a pack of other services)}]}. Texts and icons come from the
- * localization under "premiumServices_<name>_title" and "_icon".
+ * localization under "premiumServices_<name>_title", "_description" and "_icon".
  */
 using System.Collections.Generic;
 using AstroLords.Configs;
@@ -84,6 +84,11 @@ namespace AstroLords.Premium
             public string GetLocalizedTitle()
             {
                 return AstroLordsLocalization.getFormat("premiumServices_{0}_title", Name);
+            }
+
+            public string GetLocalizedDescription()
+            {
+                return AstroLordsLocalization.getFormat("premiumServices_{0}_description", Name);
             }
 
             public string GetLocalizedIcon()

@@ -188,7 +188,7 @@ namespace AstroLords.Quests
 				return;
 			if (_identifyable)
 			{
-				ShopItemInfoPopup.ShowIdentifiableInfo(new ShopIdentifiableLot(-1, _type, _name, _duration));
+				ShopItemInfoPopup.ShowIdentifiableInfo(new ShopIdentifiableLot(-1, _type, _name, _duration, false));
 			}
 			else
 			{

@@ -114,7 +114,7 @@ namespace AstroLords.Services
             {
                 foreach (AstroLords.Domain.ResourceInfo res in resources)
                 {
-                    res.SetQuantity (AstroLords.Services.SpoilingController.PreSpoil (res.quantity, res.type, sourceBaseId));
+                    res.SetQuantity (SpoilingController.PreSpoil (res.quantity, res.type, sourceBaseId));
                 }
                 
                 return Command.ExecuteWithUIResponder( new BaseTransportResourcesCommand (sourceBaseId, destinationBaseId, resources, improved, tax) )
@@ -218,6 +218,11 @@ namespace AstroLords.Services
 	    {
             responders.Enqueue( new BareCommandDataResponder (response) );
             return this;
+	    }
+	    
+	    public AsyncToken AddResponder (ResponderResultHandler resultHandler, ResponderFaultHandler faultHandler = null)
+	    {
+            return this.AddResponder( new Responder (resultHandler, faultHandler) );
 	    }
 	    
 	    public AsyncToken AddResponder<T> (ResponderResultHandler<T> resultHandler, ResponderFaultHandler faultHandler = null) where T : Response

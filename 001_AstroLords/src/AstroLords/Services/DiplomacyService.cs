@@ -1238,7 +1238,7 @@ namespace AstroLords.Services
             // names.
             foreach (string username in DiplomacyService.instance._diplomacyRelationsMap.Keys)
             {
-                PlayerShortInfoManager.Get(username);
+                PlayerShortInfoManager.Get(username, null);
             }
         }
 

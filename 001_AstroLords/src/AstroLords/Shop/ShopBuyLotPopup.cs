@@ -122,12 +122,12 @@ namespace AstroLords.Shop
 			_discount.text = discountPercent.ToString();
 			_priceWithDiscount.text = discountPrice.ToString();
 
-			_currencyIcon.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency);
+			_currencyIcon.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency, false);
 			_currencyIcon.MakePixelPerfect();
 		
 			if(_currencyIcon2 != null)
 			{
-				_currencyIcon2.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency);
+				_currencyIcon2.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency, false);
 				_currencyIcon2.MakePixelPerfect();
 			}
 

@@ -119,7 +119,7 @@ namespace AstroLords.Shop
 
 			_price.text = price.ToString();
 
-			_priceCurrency.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency);
+			_priceCurrency.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency, false);
 			_priceCurrency.MakePixelPerfect();
 		}
 

@@ -89,7 +89,7 @@ namespace AstroLords.Shop
 
 		
 
-        IndissolubleNumber _shownMinibots = new IndissolubleNumber(ChangeSpeed);
+        IndissolubleNumber _shownMinibots = new IndissolubleNumber(ChangeSpeed, 0);
 
 		private void OnItemDropped(DragDropContainer dropTarget, ShopLot lot)
 		{
@@ -163,7 +163,7 @@ namespace AstroLords.Shop
 			bool currPlayersBase = playerId == PlayerModel.CurrPlayer.Id;
 
 			if(_entities == null &&
-			   (showCaptainNotOnBaseAnyway || !baseAccessible || baseModel.AccessLevel <= AccessLevelType.FRIENDLY))
+			   (showCaptainNotOnBaseAnyway || !baseAccessible || baseModel.AccessLevel <= AstroLords.Domain.Missions.Result.ObtainedAccessLevel.BUILDINGS))
 			{
 				ShowBaseNotAccessible(currPlayersBase);
                 ClearItems();
@@ -1014,7 +1014,7 @@ namespace AstroLords.Shop
                 strings.Add(AstroLordsLocalization.getValue("ALL"));
                 strings.Add(AstroLordsLocalization.getValue("SHOP_TAB_BASE"));
                 strings.Add(AstroLordsLocalization.getValue("SHOP_TAB_UNIQUE"));
-                _premiumShellSelection.SetItems(null, strings);
+                _premiumShellSelection.SetItems(null, strings, 0);
             }
         }
 
@@ -1057,7 +1057,7 @@ namespace AstroLords.Shop
 		{
             _identifyableEntityTypeFilter = null;
             _identifyableBuffTypeFilter = null;
-            CardHolderView.InitSelection(_cardTypeSelection, _buffTypeSelection);
+            CardHolderView.InitSelection(_cardTypeSelection, _buffTypeSelection, null, null);
 
             UpdateBuffTypesComboboxVisibility();
         }

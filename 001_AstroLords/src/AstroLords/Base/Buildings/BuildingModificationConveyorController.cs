@@ -3,6 +3,7 @@ using Astrolords.Datatypes;
 using AstroLords.Domain;
 using AstroLords.Domain.Hangar.Starbase;
 using AstroLords.Player;
+using AstroLords.Buffs;
 using AstroLords.Services;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Base;

@@ -11,6 +11,7 @@ using System;
 using UnityEngine;
 using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.GUI.Popups;
+using DeuteriumExchangeGUIScripts = Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts;
 using AstroLords.Domain;
 using AstroLords.Domain.Missions.Result;
 using AstroLords.Observers;

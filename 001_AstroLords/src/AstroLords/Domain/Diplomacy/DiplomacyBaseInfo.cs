@@ -14,7 +14,8 @@ namespace AstroLords.Domain.Diplomacy
     /// <summary>
     /// A base as the diplomacy and cloud screens know it, tied to the relation with its owner.
     /// Besides the base info it reads {"asteroidId" (the asteroid's own id, for empty ones),
-    /// "spies", "enemySpies", "enemySpiesOwner", "espionageActivities": [EspionageActivityInfo]}.
+    /// "spies", "enemySpies", "enemySpiesOwner", "espionageActivities": [EspionageActivityInfo],
+    /// "isInKuiperBelt" (whether another's base is still in the belt of newcomers' asteroids)}.
     /// </summary>
     public class DiplomacyBaseInfo : BaseInfo
     {
@@ -35,6 +36,7 @@ namespace AstroLords.Domain.Diplomacy
         public string EnemySpiesOwner = string.Empty;
         public List<EspionageActivityInfo> espionageActivities;
         protected int _spies;
+        private bool _isInKuiperBelt;
         private readonly BaseHangar _hangar = new BaseHangar();
         private MovementStorageInfo _movementSource;
         private IReadonlyMovementModel _movement;
@@ -68,6 +70,7 @@ namespace AstroLords.Domain.Diplomacy
             _spies = data.GetInt("spies", _spies);
             EnemySpies = data.GetInt("enemySpies", EnemySpies);
             EnemySpiesOwner = data.GetString("enemySpiesOwner", EnemySpiesOwner);
+            _isInKuiperBelt = data.GetBool("isInKuiperBelt", _isInKuiperBelt);
             ArrayList activities = data.GetArray("espionageActivities", null);
             if (activities != null)
             {
@@ -116,6 +119,23 @@ namespace AstroLords.Domain.Diplomacy
         public int spies
         {
             get { return _spies; }
+        }
+
+        /// <summary>
+        /// Whether the base is in the Kuiper belt: an own base while the player has not studied
+        /// asteroid movement, another's as the server tells.
+        /// </summary>
+        public bool IsInKuiperBelt
+        {
+            get { return IsOwn ? ScienceService.instance.isOwnNube : _isInKuiperBelt; }
+        }
+
+        /// <summary>
+        /// The working cannons of the base's starbase as last known; 0 while unknown.
+        /// </summary>
+        public int CannonsCount
+        {
+            get { return starBase == null ? 0 : starBase.RepairedCannonsCount; }
         }
 
         public BaseHangar getBaseHangar

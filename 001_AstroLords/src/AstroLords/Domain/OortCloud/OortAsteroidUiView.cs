@@ -317,7 +317,7 @@ namespace AstroLords.Domain.OortCloud
             switch (this._panel)
             {
                 case Panels.Info:
-                    if (this._model.BaseModel.AccessLevel > ObtainedAccessLevel.BASIC)
+                    if (this._model.BaseModel.AccessLevel > ObtainedAccessLevel.NONE)
                     {
                         if (this._notEnoughAccessForStarbaseInfo != null)
                         {

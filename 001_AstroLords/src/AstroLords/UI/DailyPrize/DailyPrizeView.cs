@@ -4,6 +4,7 @@ namespace AstroLords.UI.DailyPrize
     using AstroLords.Domain;
     using AstroLords.Player;
     using Astrolords.Datatypes;
+    using Assets.Scripts.AstroLords.Config;
     using Assets.Scripts.AstroLords.Net;
     using System;
     using System.Collections;

@@ -93,7 +93,7 @@ namespace AstroLords.UI.Oort
 		public void OnStart(object[] args)
 		{
 			var info = args[0] as ExplorationMissionInfo;
-			var result	= (info.result.remainingPilots < 1 && info.result.type == OortEntityType.NOTHING ? OortEntityType.ASTEROID : info.result.type);
+			var result	= (info.result.remainingPilots < 1 && info.result.type == OortEntityType.NOTHING ? OortEntityType.ALIEN_ASTEROID : info.result.type);
 			_model.startSelectedBaseInfo = new StartSelectedBaseInfo(info.source, true, info.destination.id, result, true);
 			if (null == _uiController)
 			{

@@ -30,7 +30,6 @@ namespace AstroLords.UI.Oort
 		public void OnBaseSelected (DiplomacyBaseInfo baseInfo)
 		{
 			_baseId = baseInfo != null && baseInfo.IsOwn ? baseInfo.id : -1;
-			_shownRadar = null;
 			UpdateRadar ();
 			if (_baseId != -1) {
 				OortController2.SendUpdateRadarContents (_baseId, null);
@@ -110,20 +109,16 @@ namespace AstroLords.UI.Oort
 		}
 
 		/// <summary>
-		/// Shows the radar anew when its contents have changed, keeping the selected sector.
+		/// Shows the radar as its contents are now, keeping the selected sector.
 		/// </summary>
 		private void UpdateRadar ()
 		{
 			if (controller == null || controller.model == null) {
 				return;
 			}
-			RadarModel contents = CurrentRadarContents;
-			if (contents == _shownRadar && controller.model.currentRadar != null) {
-				return;
-			}
-			_shownRadar = contents;
+			_shownRadar = CurrentRadarContents;
 			RadarSectorInfo selected = controller.model.selectedSector;
-			RadarInfo radar = contents == null ? null : new RadarInfo (contents);
+			RadarInfo radar = _shownRadar == null ? null : new RadarInfo (_shownRadar);
 			if (radar != null && selected != null) {
 				radar.selectSector (radar.getSectorById (selected.id));
 			}
