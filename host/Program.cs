@@ -18,8 +18,13 @@ namespace Host
         // first, the coroutine runner before LoginClient, which starts fetching the master config in its Awake.
         static readonly string[] LoginScene =
         {
-            "DevelopmentSettings", "MonoBehaviourInstance", "GameController", "SoundController", "DLC", "LoginClient"
+            "DevelopmentSettings", "GoogleAnalytics", "MonoBehaviourInstance", "GameController", "SoundController", "DLC", "BuildingsPoolManager", "VersionController", "LoginClient"
         };
+        // The base scene's objects that the code reaches as it enters the base: the camera (its intro move starts
+        // at login), with the inertial camera on the same object, and the notification controller, which sets up
+        // its internal controllers when its level has loaded.
+        static readonly string[] BaseCamera = { "InertialCameraManager", "Assets.Scripts.Common.MainCameraOnBase" };
+        const string BaseNotifications = "AstroLords.UI.UINotificationController";
         const string GlobalsName = "Assets.Scripts.AstroLords.Config.AppGlobalVariables";
 
         internal static string MasterConfigUrl = "http://127.0.0.1:8080/config/master/configMaster.json";
@@ -69,8 +74,16 @@ namespace Host
                     object settings = script.GetField("_buildSettingsFromLoginScene").GetValue(component);
                     FieldInfo server = settings.GetType().GetField("Server");
                     server.SetValue(settings, Enum.Parse(server.FieldType, "Localhost"));
+                    // No quality override: the field's default (2) names no entry of the game's two resource qualities.
+                    settings.GetType().GetField("OverridenQualityLevel").SetValue(settings, -1);
                     StandInEngine.Place<HostSettings>(script.Name);
                 }
+            });
+            Type[] baseCamera = BaseCamera.Select(name => game.GetType(name, true)).ToArray();
+            StandInEngine.RegisterScene("base", () =>
+            {
+                foreach (Type script in baseCamera) StandInEngine.Place(script, "MainCameraOnBase");
+                StandInEngine.Place(game.GetType(BaseNotifications, true), "UINotificationController");
             });
             Application.LoadLevel("login");
 

@@ -106,7 +106,7 @@ namespace GameServerStandIn
 
         /// <summary>
         /// Each master config entry (a top-level object with a "server" field) gets this server's
-        /// address: server 127.0.0.1, port the TCP port, config the HTTP root.
+        /// address: server http://127.0.0.1 (a URL, whose host the client resolves), port the TCP port, config the HTTP root.
         /// </summary>
         private string PointedHere(string json)
         {
@@ -116,7 +116,7 @@ namespace GameServerStandIn
                 JsonData entry = master[key];
                 if (entry.IsObject && entry.ContainsKey("server"))
                 {
-                    entry["server"] = "127.0.0.1";
+                    entry["server"] = "http://127.0.0.1";
                     entry["port"] = _server.TcpPort;
                     entry["config"] = _server.ConfigServerUrl;
                 }

@@ -17,6 +17,10 @@ namespace UnityEngine
         string errorText;
         readonly Dictionary<string, string> headersIn = new Dictionary<string, string>();
 
+        // Mono's HttpWebRequest waits on pool tasks; with the pool at its default size a burst of downloads
+        // starves it, and the game's sends through BeginInvoke with it.
+        static WWW() { int w, io; ThreadPool.GetMinThreads(out w, out io); ThreadPool.SetMinThreads(Math.Max(w, 128), Math.Max(io, 128)); }
+
         public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
@@ -25,7 +29,9 @@ namespace UnityEngine
         {
             this.url = url;
             var sent = headers != null ? new Dictionary<string, string>(headers) : new Dictionary<string, string>();
-            ThreadPool.QueueUserWorkItem(_ => Run(postData, sent));
+            // A thread of its own, as the engine's downloads take none of the .NET pool, which the game's
+            // BeginInvoke calls need; Mono's blocking request still runs its I/O there (see the static constructor).
+            new Thread(() => Run(postData, sent)) { IsBackground = true }.Start();
         }
         static Dictionary<string, string> ToDictionary(Hashtable h)
         {
