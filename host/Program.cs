@@ -22,9 +22,10 @@ namespace Host
         };
         // The base scene's objects that the code reaches as it enters the base: the camera (its intro move starts
         // at login), with the inertial camera on the same object, and the notification controller, which sets up
-        // its internal controllers when its level has loaded.
+        // its internal controllers when its level has loaded, and the exit button.
         static readonly string[] BaseCamera = { "InertialCameraManager", "Assets.Scripts.Common.MainCameraOnBase" };
         const string BaseNotifications = "AstroLords.UI.UINotificationController";
+        const string BaseExit = "LogOutButton";
         const string GlobalsName = "Assets.Scripts.AstroLords.Config.AppGlobalVariables";
 
         internal static string MasterConfigUrl = "http://127.0.0.1:8080/config/master/configMaster.json";
@@ -84,6 +85,7 @@ namespace Host
             {
                 foreach (Type script in baseCamera) StandInEngine.Place(script, "MainCameraOnBase");
                 StandInEngine.Place(game.GetType(BaseNotifications, true), "UINotificationController");
+                StandInEngine.Place(game.GetType(BaseExit, true), BaseExit);
             });
             Application.LoadLevel("login");
 
@@ -142,7 +144,15 @@ namespace Host
                 UICamera.selectedObject = input.gameObject;
                 StandInEngine.TypeText(new string('\b', input.text.Length) + rest.Substring(space + 1));
             }
-            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | quit");
+            else if (verb == "send")
+            {
+                // What a button of the missing art does when clicked: its UIButtonMessage sends its function to the target.
+                int last = rest.LastIndexOf(' ');
+                GameObject go = last < 0 ? null : StandInEngine.Find(rest.Substring(0, last));
+                if (go == null) { Console.WriteLine("[host] no active object in: " + rest); return false; }
+                go.SendMessage(rest.Substring(last + 1), SendMessageOptions.RequireReceiver);
+            }
+            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | send <object path> <method> | quit");
             return false;
         }
     }

@@ -67,12 +67,13 @@ public static class GameObjectUtils
         {
             return null;
         }
+        Transform direct = parent.Find(name);
+        if (direct != null)
+        {
+            return direct.gameObject;
+        }
         foreach (Transform child in parent)
         {
-            if (child.name == name)
-            {
-                return child.gameObject;
-            }
             GameObject found = recursiveChildByName(child, name);
             if (found != null)
             {

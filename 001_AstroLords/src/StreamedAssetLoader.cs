@@ -3,6 +3,7 @@
  * always opened into memory once downloaded, so its assets can be loaded from it.
  */
 using System;
+using Assets.Scripts.AstroLords.Config;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -19,20 +20,25 @@ public class StreamedAssetLoader : StreamedBundleLoader
     }
 
     /// <summary>
-    /// Whether the bundle is open, so that its assets load at once.
+    /// Whether the bundle is open (always, without DLC), so that its assets load at once.
     /// </summary>
     public bool CanLoad(string bundleName)
     {
-        return IsAvailable(bundleName);
+        return !AppGlobalVariables.UseDLC || IsAvailable(bundleName);
     }
 
     /// <summary>
-    /// With an empty path, the open bundle's main asset. Null, with an error logged, while the
+    /// Without DLC, the asset from Resources. With an empty path, the open bundle's main asset. Null, with an error logged, while the
     /// bundle isn't open and for an asset named by path (the bundles are read through their main
     /// asset only).
     /// </summary>
     public Object Load(string assetPath, string bundleName, bool isExternalBundle, Type type)
     {
+        if (!AppGlobalVariables.UseDLC)
+        {
+            // Without DLC the assets are built in, under the same paths in Resources.
+            return Resources.Load(assetPath, type ?? typeof(Object));
+        }
         AssetBundle bundle = GetBundle(bundleName);
         if (bundle == null)
         {

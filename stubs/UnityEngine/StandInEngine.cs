@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace UnityEngine
@@ -84,7 +85,20 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
         public static void TypeText(string text) { Input.typedPending += text; }
 
-        public static GameObject Find(string path) { return GameObject.Find(path.StartsWith("/") ? path : "/" + path); }
+        // The active object at a path from a root, as GameObject.Find; a name may hold '/': at each step the longest child name that fits wins.
+        public static GameObject Find(string path)
+        {
+            path = path.TrimStart('/');
+            IEnumerable<Transform> level = Engine.gameObjects.Where(g => g.transform.parentT == null).Select(g => g.transform);
+            while (true)
+            {
+                var next = level.Where(t => !t.destroyed && t.go.activeInHierarchy && (path == t.name || path.StartsWith(t.name + "/")))
+                    .OrderByDescending(t => t.name.Length).FirstOrDefault();
+                if (next == null || path == next.name) return next == null ? null : next.go;
+                path = path.Substring(next.name.Length + 1);
+                level = next.children;
+            }
+        }
         public static void Reset()
         {
             Engine.ResetAll();

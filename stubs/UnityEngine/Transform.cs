@@ -79,6 +79,13 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 if (part == "..") { t = t.parentT; if (t == null) return null; continue; }
                 var next = t.children.Find(c => !c.destroyed && c.name == part);
+                if (next == null && t.go.placeholder)
+                {
+                    // A placeholder's children are unknown art: asked for one it lacks, it adds a blank one.
+                    next = new GameObject(part, !t.go.inScene) { placeholder = true }.transform;
+                    next.parentT = t;
+                    t.children.Add(next);
+                }
                 if (next == null) return null;
                 t = next;
             }

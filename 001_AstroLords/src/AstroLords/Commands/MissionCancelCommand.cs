@@ -17,10 +17,8 @@ namespace AstroLords.Commands
 
         protected override Response DoProcessResponse(CommandData data)
         {
-            // Unwraps the nested "data" object, so the base class receives only that inner object
-            // and not the whole reply.
-            data = data.GetCommandData("data");
-            nextUpdateDate = data.GetLong("nextUpdateDate");
+            // Reads the nested "data" object; the whole reply goes on, so responders see "success".
+            nextUpdateDate = data.GetCommandData("data").GetLong("nextUpdateDate");
             return base.DoProcessResponse(data);
         }
     }

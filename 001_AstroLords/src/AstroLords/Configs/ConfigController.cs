@@ -310,6 +310,7 @@ namespace AstroLords.Configs
             }
 
             ParseDownloadedConfigs();
+            Localization.InitLocalizationInstance();
             BasesConfig.Instance.ParseConfigs();
             IsDownloadedAllConfigs = true;
             Debug.Log("All configs downloaded and parsed");

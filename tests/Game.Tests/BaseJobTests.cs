@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Base.Buildings;
+using AstroLords.Generals;
+using AstroLords.Player;
+using AstroLords.Services;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the base and its starbase, on the state the stand-in's ServerReady leaves (BaseLogin): a request
+// goes out through the program's controllers, its reply comes back through NetworkCommandsProcessor, and the
+// client's own tick (MonoBehaviourInstance.Update -> PlayerController -> BaseController2) finishes what ends.
+[Collection("Engine")]
+public class BaseJobTests : IDisposable
+{
+    private CommandData _sent;
+
+    public BaseJobTests()
+    {
+        BaseLogin.LogIn();
+        NetworkCommandsProcessor.onCommandSent = data => _sent = data;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        BaseLogin.LogOut();
+    }
+
+    private void Reply(string json)
+    {
+        CommandData reply = BaseLogin.Reply(json);
+        reply.SetInt("cmd", _sent.GetInt("cmd"));
+        reply.SetString("messageId", _sent.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    // Logs in again with a ServerReady whose text has one part replaced.
+    private static void LogInWith(string part, string replacement)
+    {
+        BaseLogin.LogOut();
+        BaseLogin.LogIn(text => text.Replace(part, replacement));
+    }
+
+    private static IReadonlyStarbaseModel Starbase { get { return PlayerModel.CurrPlayer.GetBaseModel(1).Starbase; } }
+
+    [Fact]
+    public void ServerReadyFillsThePlayersBaseWithItsBuildingsAndStarbase()
+    {
+        Assert.Equal("PILOT", PlayerModel.CurrPlayer.Name);
+        Assert.Equal(1L, Assets.Scripts.Base.Logic.BaseModel.ShownBaseModel.BaseId);
+        Assert.Equal(2, PlayerModel.CurrPlayer.GetBaseModel(1).Buildings.Count());
+        Assert.Equal(1, Starbase.CannonsCount);
+    }
+
+    [Fact]
+    public void DisablingTheStarbaseStartsTheSwitchAndTheClientTickCompletesIt()
+    {
+        bool? answered = null;
+        HangarService.Instance.OnHideClick(false, false, ok => answered = ok);
+        Assert.Equal((int)ServerCommand.StarbaseSwitchState, _sent.GetInt("cmd"));
+        Reply("{\"servt\":" + (AppGlobalVariables.ServerTick - 60500) + "}");
+        Assert.True(answered);
+        Assert.True(Starbase.Switch.Switching);
+
+        StandInEngine.RunFrames(3, 0.5f);
+
+        Assert.False(Starbase.Switch.Switching);
+        Assert.False(Starbase.Switch.Enabled);
+    }
+
+    [Fact]
+    public void RepairingABrokenCannonPaysTheBaseAndTheClientTickFinishesIt()
+    {
+        LogInWith("\"cannons\": [ { \"index\": 0", "\"cannons\": [ { \"index\": 0, \"broken\": true, \"repairRequirement\": "
+            + "{ \"points\": 1, \"consumption\": { \"energy\": 0, \"workers\": 0 }, \"price\": { \"countables\": { \"CREDITS\": 0, \"MINERALS\": 300 } } }");
+        HangarService.Instance.UpdateMeliorsStarbaseModelFromNormalModel(); // as the hangar view does on opening
+        long now = AppGlobalVariables.ServerTick;
+        HangarService.Instance.RepairCannon(1, 0);
+        Assert.Equal((int)ServerCommand.StarbaseRepairCannon, _sent.GetInt("cmd"));
+        Reply("{\"data\":{\"startDate\":" + (now - 1000) + ",\"endDate\":" + (now + 300) + "}}");
+        Assert.True(Starbase.GetCannonByIndex(0).repairing);
+
+        StandInEngine.RunUntil(() => AppGlobalVariables.ServerTick > now + 400, 2f);
+        StandInEngine.Frame(0.02f);
+
+        Assert.False(Starbase.GetCannonByIndex(0).repairing);
+        Assert.False(Starbase.GetCannonByIndex(0).broken);
+        Assert.Equal(700, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+    }
+
+    [Fact]
+    public void AHiredCaptainJoinsThePlayersLordsAndCanBeRenamed()
+    {
+        bool hired = false, renamed = false;
+        GeneralController.SendHireNewCaptain(EntityType.Lord, "Rex", ok => hired = ok);
+        Assert.Equal((int)ServerCommand.HireGeneral, _sent.GetInt("cmd"));
+        Reply("{\"lord\":{\"lordId\":7,\"exp\":0,\"type\":\"LORD\",\"level\":1,\"name\":\"Rex\",\"freeSkillPoints\":0,"
+            + "\"skills\":{},\"officers\":{\"capacity\":1,\"data\":[]},\"artifacts\":{\"capacity\":1,\"data\":[]},"
+            + "\"improves\":{\"capacity\":1,\"data\":[]},\"ship\":{},\"position\":{\"type\":1,\"baseId\":1}}}");
+        GeneralController.ChangeName(7, "Max", ok => renamed = ok);
+        Assert.Equal((int)ServerCommand.HangarChangeLordname, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.True(hired && renamed);
+        Assert.Equal("Max", PlayerModel.CurrPlayer.GetGeneralById(7).name);
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using Assets.Scripts.Client;
+using GameServerStandIn;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.Base.Logic;
+using Assets.Scripts.Common;
+using Assets.Scripts.Utilities;
+using AstroLords.Configs;
+using UnityEngine;
+
+// Logs in as the game does once the base scene has loaded: the configs come through the game's config
+// download from the server stand-in's data files, the base scene's objects are placed, and the stand-in's
+// ServerReady reply fills the models.
+static class BaseLogin
+{
+    public static string DataDir { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"); } }
+
+    public static CommandData Reply(string json)
+    {
+        CommandData data = CommandDataConverter.FromJsonStringToCommandData(json, "test");
+        data.SetBool("success", true);
+        if (!data.ContainsKey("servt")) data.SetLong("servt", AppGlobalVariables.ServerTick);
+        return data;
+    }
+
+    public static void LogIn(Func<string, string> editServerReady = null)
+    {
+        StandInEngine.Reset();
+        // The login scene's objects that outlive it (the host's login scene, less its login form).
+        StandInEngine.Place<GoogleAnalytics>("GoogleAnalytics");
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        StandInEngine.Place<GameController>("GameController");
+        StandInEngine.Place<SoundController>("SoundController");
+        StandInEngine.Place<DLC>("DLC");
+        StandInEngine.Place<BuildingsPoolManager>("BuildingsPoolManager");
+        ProblemLoggerController.Init(); // as the login scene's LoginClient.Awake does
+        if (!ConfigController.Instance.IsDownloadedAllConfigs)
+        {
+            var server = new GameServer(DataDir) { Log = _ => { } };
+            server.Start();
+            try
+            {
+                AppGlobalVariables.MasterConfigId = "100";
+                AppGlobalVariables.MasterConfigAdresses = new List<string> { server.ConfigServerUrl + "/config/master/configMaster.json" };
+                bool master = false;
+                NetworkClient.StartMasterConfigDownloading((ok, error) => master = ok);
+                if (!StandInEngine.RunUntil(() => master, 10f, 0.01f)) throw new TimeoutException("master config");
+            }
+            finally { server.Stop(); }
+            // The stand-in's files read through file:// (Mono's HTTP client stalls on the burst of downloads).
+            AppGlobalVariables.ConfigServer = new Uri(DataDir).AbsoluteUri;
+            ConfigController.Instance.DownloadConfigs();
+            if (!StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f))
+                throw new TimeoutException("configs");
+        }
+        // The base scene's camera, which the login starts moving, and notification controller, which sets up its
+        // internal controllers when a level loads; placed in the game's "UnitTest" scene rather than "base",
+        // whose asteroid and building views are made from prefabs.
+        StandInEngine.RegisterScene(Scene.UnitTest, () =>
+        {
+            StandInEngine.Place<InertialCameraManager>("MainCameraOnBase");
+            StandInEngine.Place<MainCameraOnBase>("MainCameraOnBase");
+            StandInEngine.Place<AstroLords.UI.UINotificationController>("UINotificationController");
+        });
+        Application.LoadLevel(Scene.UnitTest);
+        StandInEngine.RunFrames(2, 0.02f);
+        string serverReady = File.ReadAllText(Path.Combine(DataDir, "ServerReady.json"));
+        BaseModel.OnRerverReadyReceived(Reply(editServerReady == null ? serverReady : editServerReady(serverReady)));
+    }
+
+    public static void LogOut()
+    {
+        BaseModel.LogOut(false, false);
+        StandInEngine.Reset();
+        ConfigController.ClearConfigs();
+        ConfigMaster.Reset();
+        AppGlobalVariables.ConfigServer = string.Empty;
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Assets.Scripts.AstroLords.Config;
+using AstroLords.Configs;
+using GameServerStandIn;
+using Astrolords.Datatypes;
+using AstroLords.Commands;
+using AstroLords.Player;
+using AstroLords.Services;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.Utilities;
+using Assets.Scripts.Base.Logic;
+using AstroLords.Domain;
+using AstroLords.Domain.Auction;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the economy (science, auction). Configs come from the server
+// stand-in's data; replies and pushes go through NetworkCommandsProcessor as the server's would.
+[Collection("Engine")]
+public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public EconomyJobTests(JobConfigs configs)
+    {
+        StandInEngine.Reset();
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+        PlayerModel.Reset("Pilot");
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        CommandProcessor.Instance.Reset();
+        PlayerModel.DestroyAll();
+        AppFacade.DestroyMonoSingleton();
+        StandInEngine.Reset();
+    }
+
+    // The server's answer to the last command sent: the JSON's fields, success and its messageId.
+    internal static void Reply(List<CommandData> sent, string json)
+    {
+        CommandData request = sent[sent.Count - 1];
+        CommandData reply = CommandDataConverter.FromJsonStringToCommandData(json, "test reply");
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetBool("success", true);
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    internal static void Push(ServerCommand cmd, string json)
+    {
+        CommandData push = CommandDataConverter.FromJsonStringToCommandData(json, "test push");
+        push.SetInt("cmd", (int)cmd);
+        push.SetBool("success", true);
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
+    }
+
+    private static void LoginSciences(string sciences)
+    {
+        ScienceService.instance.OnLogin();
+        ScienceService.instance.OnServerReady(CommandDataConverter.FromJsonStringToCommandData("{\"sciences\": " + sciences + "}", "test"));
+    }
+
+    [Fact]
+    public void LearningAScienceSendsItsNextLevelAndTheReplyMakesItTheStudiedOne()
+    {
+        LoginSciences("{}");
+
+        ScienceService.instance.SendLearnScience("espionage");
+        CommandData item = _sent[0].GetCommandData("scienceItem");
+        Reply(_sent, "{\"data\": {\"name\": \"espionage\", \"level\": 1}}");
+
+        Assert.Equal(ServerCommand.ScienceStudy, _sent[0].GetServerCommand());
+        Assert.Equal("espionage", item.GetString("name"));
+        Assert.Equal(1, item.GetInt("level"));
+        Assert.Equal("espionage", ScienceService.StudiedScience);
+    }
+
+    [Fact]
+    public void MovingTheFirstQueuedScienceForwardIsRefusedWithoutASend()
+    {
+        LoginSciences("{\"studiedScience\": {\"name\": \"espionage\"}, \"queue\": [{\"name\": \"unions\"}]}");
+        bool? answer = null;
+
+        ScienceService.instance.SendMoveForwardInQueue("unions", ok => answer = ok);
+
+        Assert.False(answer);
+        Assert.Empty(_sent);
+    }
+
+    private const string Lots = "{\"data\": {\"lastUpdateTime\": 0, \"lots\": ["
+        + "{\"lotId\": \"L1\", \"tritium\": 7, \"initialCost\": 10, \"expireAt\": 9000000000000, \"lastBid\": {\"bid\": 30, \"participant\": \"PILOT\"}},"
+        + "{\"lotId\": \"L2\", \"tritium\": 3, \"initialCost\": 10, \"expireAt\": 9000000000000}]}}";
+
+    private static void GiveCredits(int credits)
+    {
+        CommandData storage = CommandDataConverter.FromJsonStringToCommandData("{\"resources\": {\"CREDITS\": " + credits + "}}", "test");
+        BaseModel.UpdateUserStorageFromCommandData(storage, false, -1, PlayerModel.CurrPlayer.Id);
+    }
+
+    // The service starts on the engine's frames (Start, then the win handler a frame later) and fetches the lots.
+    private static void StartAuction()
+    {
+        Assert.NotNull(AuctionService.instance);
+        StandInEngine.RunFrames(2, 0.02f);
+        AuctionService.instance.GetAuctionData();
+    }
+
+    [Fact]
+    public void ABidOnAnotherLotTakesTheBidOffTheCreditsAndGivesBackTheOwnBidOutbidElsewhere()
+    {
+        GiveCredits(1000);
+        List<LotInfo> lots = null;
+        AuctionService.OnAuctionUpdate = list => lots = list;
+        StartAuction();
+        Reply(_sent, Lots);
+
+        AuctionService.instance.MakeBid(lots[1], 50, null);
+        CommandData bid = _sent[1];
+        Reply(_sent, "{}");
+
+        Assert.Equal(ServerCommand.AuctionBid, bid.GetServerCommand());
+        Assert.Equal("L2", bid.GetString("lotId"));
+        Assert.Equal(50, bid.GetInt("bid"));
+        Assert.Equal(1000 + 30 - 50, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits));
+        Assert.Equal(ServerCommand.AuctionGet, _sent[2].GetServerCommand());
+    }
+
+    [Fact]
+    public void WinningTheLotLastBidOnAddsItsTritium()
+    {
+        AuctionService.OnAuctionUpdate = null;
+        StartAuction();
+        Reply(_sent, Lots);
+
+        Push(ServerCommand.AuctionWinNotification, "{\"lotId\": \"L1\", \"tritium\": 7}");
+
+        Assert.Equal(7, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Tritium));
+        Assert.True(AuctionService.instance.statistics.win);
+    }
+}

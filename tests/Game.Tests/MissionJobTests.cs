@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Astrolords.Datatypes;
+using AstroLords.Commands;
+using AstroLords.Configs;
+using AstroLords.Domain.Missions;
+using AstroLords.Player;
+using AstroLords.Services;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.Utilities;
+using UnityEngine;
+using Xunit;
+
+// Missions of the logged-in player: MissionsModel built from the login data as PlayerModelDeserializer
+// builds it, commands sent through NetworkCommandsProcessor, replies fed back with the sent messageId.
+[Collection("Engine")]
+public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+    private MissionsModel _missions;
+
+    public MissionJobTests()
+    {
+        StandInEngine.Reset();
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        StandInEngine.Place<SoundController>("SoundController");
+        PlayerModel.Reset("PILOT");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        if (_missions != null) _missions.Destroy();
+        PlayerModel.DestroyAll();
+        CommandProcessor.Instance.Reset();
+        StandInEngine.Reset();
+    }
+
+    private static string Espionage(string id, int status, long nextUpdate)
+    {
+        return "{\"id\":\"" + id + "\",\"type\":1,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":" + status + ",\"nextUpdateDate\":" + nextUpdate +
+               ",\"ownership\":{\"type\":0},\"sourceBase\":{\"id\":1},\"destination\":{\"username\":\"enemy\",\"base\":{\"id\":7}}}";
+    }
+
+    private void LogIn(params string[] missions)
+    {
+        _missions = new MissionsModel(JobConfigs.Json("{\"missions\":[" + string.Join(",", missions) + "]}"), "PILOT");
+        PlayerModel.CurrPlayer.InitMissions(_missions);
+    }
+
+    private CommandData Last(ServerCommand cmd)
+    {
+        return _sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
+    private static void Reply(CommandData request, string json)
+    {
+        CommandData reply = JobConfigs.Json(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    [Fact]
+    public void TheTickReloadsAMissionWhoseUpdateTimeHasComeAndAppliesTheReply()
+    {
+        StandInEngine.Place<GlobalClassesUpdater>("GlobalClassesUpdater");
+        LogIn(Espionage("m1", 0, AppGlobalVariables.ServerTick + 500), Espionage("m2", 0, long.MaxValue));
+        MissionInfo changed = null;
+        _missions.OnMissionsChange += m => changed = m;
+
+        Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.MissionGetSingle) != null, 5f, 0.25f));
+        CommandData get = Last(ServerCommand.MissionGetSingle);
+        Reply(get, "{\"success\":true,\"data\":" + Espionage("m1", 2, 0).Replace("}}}", "}},\"result\":{\"obtainedAccessLevel\":1}}") + "}");
+
+        Assert.Equal("m1", get.GetString("missionId"));
+        Assert.Same(_missions.getMissionById("m1"), changed);
+        Assert.Equal(MissionResultStatus.RESULT_SUCCESS, changed.resultStatus);
+        Assert.Equal(1, _missions.getStatistics.current);
+        Assert.Equal(1, _missions.getStatistics.finished);
+    }
+
+    [Fact]
+    public void CancellingSendsTheMissionIdAndReloadsTheMission()
+    {
+        LogIn(Espionage("m1", 0, long.MaxValue));
+        bool? answered = null;
+
+        _missions.cancelMission("m1", ok => answered = ok);
+        Reply(Last(ServerCommand.MissionCancel), "{\"success\":true,\"data\":{\"nextUpdateDate\":5}}");
+
+        Assert.Equal("m1", Last(ServerCommand.MissionCancel).GetString("missionId"));
+        Assert.True(answered);
+        Assert.Equal("m1", Last(ServerCommand.MissionGetSingle).GetString("missionId"));
+    }
+
+    [Fact]
+    public void RemovingSendsTheIdsAndDropsTheMissionsOnTheReply()
+    {
+        LogIn(Espionage("m1", 2, 0), Espionage("m2", 2, 0), Espionage("m3", 0, long.MaxValue));
+
+        _missions.removeMission(new List<string> { "m1", "m2" });
+        CommandData remove = Last(ServerCommand.MissionRemove);
+        Reply(remove, "{\"success\":true}");
+
+        Assert.Equal(new object[] { "m1", "m2" }, remove.GetArray("missions").ToArray());
+        Assert.Equal(new[] { "m3" }, _missions.getMissions.ConvertAll(m => m.id));
+    }
+
+    [Fact]
+    public void AMissionTheServerNoLongerKnowsIsDroppedFromTheList()
+    {
+        LogIn(Espionage("m1", 0, long.MaxValue));
+
+        _missions.ForceUpdateMission(_missions.getMissionById("m1"));
+        Reply(Last(ServerCommand.MissionGetSingle), "{\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
+
+        Assert.Null(_missions.getMissionById("m1"));
+    }
+    [Fact]
+    public void SendingSpiesSendsTheDestinationAndLoadsTheNewMission()
+    {
+        LogIn();
+        MissionInfo created = null;
+
+        _missions.createEspionage(1, 3, false, new MissionDestinationBaseInfo("ENEMY", 7), m => created = m);
+        CommandData create = Last(ServerCommand.MissionCreateEspionage);
+        Reply(create, "{\"success\":true,\"data\":{\"id\":\"m9\",\"nextUpdateDate\":0}}");
+        Reply(Last(ServerCommand.MissionGetSingle), "{\"success\":true,\"data\":" + Espionage("m9", 0, long.MaxValue) + "}");
+
+        Assert.Equal(3, create.GetInt("spies"));
+        Assert.Equal(7, create.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal("m9", created.id);
+        Assert.Same(created, _missions.getMissionById("m9"));
+    }
+
+    [Fact]
+    public void AnIncomingAttackPushLoadsTheMissionAsIncoming()
+    {
+        LogIn();
+
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(JobConfigs.Json(
+            "{\"cmd\":1310,\"success\":true,\"data\":{\"missionId\":\"a1\",\"ownership\":{\"type\":1}}}"));
+
+        CommandData get = Last(ServerCommand.MissionGetSingle);
+        Assert.Equal("a1", get.GetString("missionId"));
+        Assert.Equal((int)MissionAccessory.INCOMING_ATTACK, get.GetInt("ownership"));
+    }
+
+    [Fact]
+    public void JoiningAMissionBattleSendsTheCaptainAndAnswersTheReply()
+    {
+        LogIn();
+        bool? joined = null;
+
+        MissionController.SendJoinMissionBattle(5, "m1", ok => joined = ok);
+        CommandData join = Last(ServerCommand.MissionJoinBattle);
+        Reply(join, "{\"success\":true}");
+
+        Assert.Equal(5, join.GetLong("lordId"));
+        Assert.True(joined);
+        Assert.True(_missions.MissionJoinBattleManualSelectionExists("m1"));
+    }
+
+    [Fact]
+    public void APageBeyondTheLastIsClampedToTheLast()
+    {
+        var model = new MissionModel { filterMissions = new List<MissionInfo>(new MissionInfo[25]) };
+
+        model.page = 7;
+
+        Assert.Equal(3, model.page);
+        Assert.Equal(3, model.maxPages);
+    }
+}
+
+// The configs the job tests need, read once per test class by the program's own loader from the
+// stand-in's data; cleared afterwards (with the texts taken from them) for the classes that follow.
+public sealed class JobConfigs : IDisposable
+{
+    public JobConfigs()
+    {
+        StandInEngine.Reset();
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        ConfigController.ClearConfigs();
+        AppGlobalVariables.ConfigServer = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data")).AbsoluteUri;
+        ConfigController.Instance.DownloadConfigs();
+        Assert.True(StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f));
+        AppGlobalVariables.ConfigServer = string.Empty;
+        StandInEngine.Reset();
+    }
+
+    public void Dispose()
+    {
+        ConfigController.ClearConfigs();
+        AstroLordsLocalization.updateLanguage();
+    }
+
+    public static CommandData Json(string json)
+    {
+        return CommandDataConverter.FromJsonStringToCommandData(json, "test");
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Astrolords.Datatypes;
+using AstroLords.Clans;
+using AstroLords.Commands;
+using AstroLords.InternalMail;
+using AstroLords.Player;
+using Assets.Scripts.AstroLords.Net;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the social side: mail, clans, chat. Requests go out through NetworkCommandsProcessor;
+// the server's replies come back by their messageId, as in EconomyJobTests.
+[Collection("Engine")]
+public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public SocialJobTests(JobConfigs configs)
+    {
+        StandInEngine.Reset();
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+        PlayerModel.Reset("Pilot");
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        MailController.OnLogout();
+        CommandProcessor.Instance.Reset();
+        PlayerModel.DestroyAll();
+        AppFacade.DestroyMonoSingleton();
+        StandInEngine.Reset();
+    }
+
+    [Fact]
+    public void ALetterSentAfterTheStorageLoadedJoinsTheDialogWithItsAddressee()
+    {
+        MailController.OnLogin();
+        EconomyJobTests.Reply(_sent, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "InternalMailGetStorage.json")));
+        bool? answer = null;
+
+        MailController.SendMail("Rival", "hello", false, false, ok => answer = ok);
+        EconomyJobTests.Reply(_sent, "{\"data\": {\"letterId\": \"L1\", \"username\": \"Rival\", \"text\": \"hello\", \"date\": 5, \"checked\": false}}");
+
+        Assert.Equal(ServerCommand.InternalMailSend, _sent[1].GetServerCommand());
+        Assert.Equal("Rival", _sent[1].GetString("interactingUserName"));
+        Assert.True(answer);
+        Assert.Equal("hello", MailModel.Instance.GetDialog("RIVAL").Single().Text);
+    }
+
+    [Fact]
+    public void ACreatedClanIsAnsweredOnlyAfterTheClanStateWasFetched()
+    {
+        bool? answer = null;
+
+        ClanController.SendCreate("Stars", ok => answer = ok);
+        EconomyJobTests.Reply(_sent, "{}");
+        bool answeredBeforeSync = answer.HasValue;
+        EconomyJobTests.Reply(_sent, "{}");
+
+        Assert.Equal(ServerCommand.ClanCreate, _sent[0].GetServerCommand());
+        Assert.Equal("Stars", _sent[0].GetString("clanName"));
+        Assert.Equal(ServerCommand.LoadBasesData, _sent[1].GetServerCommand());
+        Assert.False(answeredBeforeSync);
+        Assert.True(answer);
+    }
+
+    [Fact]
+    public void AFailedClanCreationAnswersFalseAndFetchesNothing()
+    {
+        bool? answer = null;
+        ClanController.SendCreate("Stars", ok => answer = ok);
+        CommandData reply = new CommandData(ServerCommand.ClanCreate);
+        reply.SetBool("success", false);
+        reply.SetString("error", "CLAN_NAME_TAKEN");
+        reply.SetString("messageId", _sent[0].GetString("messageId"));
+
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+
+        Assert.False(answer);
+        Assert.DoesNotContain(_sent, request => request.GetServerCommand() == ServerCommand.LoadBasesData);
+    }
+
+    [Fact]
+    public void SubscribingToTheBroadcastChatSendsTheJoinMessageOnceSubscribed()
+    {
+        ChatController.SubscribeForChanel(true);
+        EconomyJobTests.Reply(_sent, "{}");
+
+        Assert.Equal(ServerCommand.ChatSubscribe, _sent[0].GetServerCommand());
+        Assert.Equal(ServerCommand.SendMessageOnChat, _sent[1].GetServerCommand());
+        Assert.Equal(ChatController.JoinMessage, _sent[1].GetString("body"));
+    }
+}
