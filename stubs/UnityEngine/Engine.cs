@@ -338,6 +338,8 @@ namespace UnityEngine
         internal static void Frame(float dt)
         {
             frameCount++;
+            // Destroyed between frames (by the host's input): as at the end of the frame that took the input, before a load it asked for.
+            DestroyDue(time);
             deltaTime = Math.Min(dt, maximumDeltaTime) * timeScale;
             time += deltaTime;
             Input.NextFrame();
@@ -362,10 +364,15 @@ namespace UnityEngine
             ForLive("LateUpdate", true);
             RunCoroutines(c => c.wait is WaitForEndOfFrame);
 
-            var due = destroyQueue.Where(d => d.Value <= time).ToArray();
-            destroyQueue.RemoveAll(d => d.Value <= time);
-            foreach (var d in due) DestroyNow(d.Key);
+            DestroyDue(time);
             ProcessLoad();
+        }
+
+        static void DestroyDue(float now)
+        {
+            var due = destroyQueue.Where(d => d.Value <= now).ToArray();
+            destroyQueue.RemoveAll(d => d.Value <= now);
+            foreach (var d in due) DestroyNow(d.Key);
         }
 
         // ---- levels ----
