@@ -18,7 +18,7 @@ namespace Host
         // first, the coroutine runner before LoginClient, which starts fetching the master config in its Awake.
         static readonly string[] LoginScene =
         {
-            "DevelopmentSettings", "GoogleAnalytics", "MonoBehaviourInstance", "GameController", "SoundController", "DLC", "BuildingsPoolManager", "VersionController", "LoginClient"
+            "DevelopmentSettings", "GoogleAnalytics", "FlurryController", "MonoBehaviourInstance", "GameController", "SoundController", "DLC", "BuildingsPoolManager", "VersionController", "LoginClient"
         };
         // The base scene's objects that the code reaches as it enters the base: the camera (its intro move starts
         // at login), with the inertial camera on the same object, and the notification controller, which sets up

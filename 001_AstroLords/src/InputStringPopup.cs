@@ -19,7 +19,7 @@ public class InputStringPopup:MonoBehaviour
 
 	public void OnApplyClick()
 	{
-		ClosePopup();
+		PopUpController.Instance.closePopup();
 
 		if (OnApply!=null)
 		{

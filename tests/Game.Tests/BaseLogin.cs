@@ -37,7 +37,7 @@ static class BaseLogin
         StandInEngine.Place<DLC>("DLC");
         StandInEngine.Place<BuildingsPoolManager>("BuildingsPoolManager");
         ProblemLoggerController.Init(); // as the login scene's LoginClient.Awake does
-        if (!ConfigController.Instance.IsDownloadedAllConfigs)
+        if (ConfigMaster.Instance == null)
         {
             var server = new GameServer(DataDir) { Log = _ => { } };
             server.Start();
@@ -50,6 +50,9 @@ static class BaseLogin
                 if (!StandInEngine.RunUntil(() => master, 10f, 0.01f)) throw new TimeoutException("master config");
             }
             finally { server.Stop(); }
+        }
+        if (!ConfigController.Instance.IsDownloadedAllConfigs)
+        {
             // The stand-in's files read through file:// (Mono's HTTP client stalls on the burst of downloads).
             AppGlobalVariables.ConfigServer = new Uri(DataDir).AbsoluteUri;
             ConfigController.Instance.DownloadConfigs();

@@ -32,6 +32,11 @@ namespace AstroLords.Base
                     continue;
                 }
                 BuildingModificationConveyorController.Update(building);
+                if (building.IsSalvaged)
+                {
+                    baseModel.RemoveBuilding(building.Id);
+                    continue;
+                }
                 FactoryController.Update(building);
             }
             StarbaseModel starbase = baseModel.Starbase as StarbaseModel;

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.Base.Logic;
+using AstroLords.AccountSettings;
+using AstroLords.Commands;
+using AstroLords.Configs;
+using AstroLords.Player;
+using AstroLords.Services;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the account once logged in (BaseLogin): log out, full resync, settings, account settings, name,
+// push subscription, Google Play purchase, problem report, and the popups they answer through. Popups come
+// from the engine stand-in's Resources placeholders; their labels are the children named after the fields.
+[Collection("Engine")]
+public class AccountJobTests : IDisposable
+{
+    // A localization table for the tests, served with the stand-in's configs.
+    private const string Texts = "{\"EN\": {\"GAME_PASS_CHANGED\": \"Password changed.\", \"WRONG_PASSWORD\": \"Wrong password.\","
+        + " \"User canceled.\": \"Purchase cancelled.\"}}";
+
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public AccountJobTests()
+    {
+        BaseLogin.LogIn();
+        // A popup controller that an earlier test left among the singletons went with the engine's objects.
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        LoadTexts();
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        if (IAPController.Instance != null) IAPController.Instance.LogoutOnLoginScene();
+        AuthMethodsModel.ResetCurrPlayerInstance();
+        AppFacade.DestroyMonoSingleton(); // the popups' controller goes with the engine's objects
+        BaseLogin.LogOut();
+    }
+
+    // The configs again through the program's loader, from a copy of the stand-in's files with the test texts.
+    private static void LoadTexts()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "AccountJobTests-data");
+        foreach (string file in Directory.GetFiles(BaseLogin.DataDir, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(dir, file.Substring(BaseLogin.DataDir.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy, true);
+        }
+        File.WriteAllText(Path.Combine(dir, "LocalizationGlobal.json"), Texts);
+        ConfigController.ClearConfigs();
+        AppGlobalVariables.ConfigServer = new Uri(dir).AbsoluteUri;
+        ConfigController.Instance.DownloadConfigs();
+        Assert.True(StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f));
+    }
+
+    private void Reply(string json, string error = null)
+    {
+        CommandData request = _sent[_sent.Count - 1];
+        CommandData reply = BaseLogin.Reply(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        if (error != null)
+        {
+            reply.SetBool("success", false);
+            reply.SetString("error", error);
+        }
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
+
+    private static string Label(GameObject popUp, string field)
+    {
+        return popUp.transform.Find(field).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void LogOutButtonAsksAndTheConfirmationLogsOutToTheLoginScene()
+    {
+        AppGlobalVariables.MobileUI = false; // the desktop exit popup: its false option leaves the account
+        var button = StandInEngine.Place<LogOutButton>("ControlPanel/LogOut");
+
+        button.SendMessage("OnClick");
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnNoPressed();
+
+        Assert.False(BaseModel.LoggedIn);
+        Assert.Null(PlayerModel.CurrPlayer);
+        Assert.Null(ActivePopUp);
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "login", 5f));
+    }
+
+    [Fact]
+    public void SyncFromTheSettingsSendsServerReadyAndItsReplyReentersTheBaseWithTheNewData()
+    {
+        StandInEngine.RegisterScene("base", () =>
+        {
+            StandInEngine.Place<InertialCameraManager>("MainCameraOnBase");
+            StandInEngine.Place<Assets.Scripts.Common.MainCameraOnBase>("MainCameraOnBase");
+            StandInEngine.Place<BuildingsPoolManager>("BuildingsPoolManager"); // LogOut destroyed the login scene's
+        });
+        string serverReady = File.ReadAllText(Path.Combine(BaseLogin.DataDir, "ServerReady.json"));
+
+        StandInEngine.Place<GraphicsSettingBehaviour>("SettingsPopup").OnSyncClick();
+        Assert.Equal(ServerCommand.ServerReady, _sent[0].GetServerCommand());
+        Reply(serverReady.Replace("\"name\": \"Pilot\"", "\"name\": \"Ace\""));
+        Assert.True(StandInEngine.RunUntil(() => BaseModel.LoggedIn, 10f));
+
+        Assert.Equal("ACE", PlayerModel.CurrPlayer.Name);
+    }
+
+    [Fact]
+    public void SettingsAreKeptInPlayerPrefsPerPlayerAndQualityPerPlatform()
+    {
+        SettingsController.SetSetting(SettingsController.SettingsEnum.ShowFPS, true);
+        SettingsController.SetSetting(SettingsController.SettingsEnum.SelectedQualityLevel, 0);
+
+        PlayerModel.CurrPlayer.ChangeName("OTHER");
+        SettingsController.OnLogin();
+
+        Assert.False(SettingsController.GetSetting(SettingsController.SettingsEnum.ShowFPS));
+        Assert.True(SettingsController.GetSetting(SettingsController.SettingsEnum.AlternativeFightInterface));
+        Assert.Equal(0, SettingsController.GetSettingInt(SettingsController.SettingsEnum.SelectedQualityLevel));
+        Assert.Equal("True", PlayerPrefs.GetString("PILOT_ShowFPS"));
+    }
+
+    [Fact]
+    public void SignInMethodsComeFromTheServerAndSettingALoginAddsIt()
+    {
+        bool? listed = null, set = null;
+        AccountSettingsController.SendGetLoginRequest(ok => listed = ok);
+        Reply("{\"GOOGLE\": \"g-1\", \"IFA\": \"device-1\"}");
+
+        AccountSettingsController.SendSetLogin("ace", "secret", ok => set = ok);
+        CommandData setLogin = _sent[1];
+        Reply("{}");
+
+        Assert.Equal(ServerCommand.ListAuthTypesPerUser, _sent[0].GetServerCommand());
+        Assert.Equal(ServerCommand.SetOnceLoginAndPassword, setLogin.GetServerCommand());
+        Assert.Equal("ace", setLogin.GetString("login"));
+        Assert.Equal("secret", setLogin.GetString("password"));
+        Assert.True(listed & set);
+        var model = AuthMethodsModel.CurrPlayerInstance;
+        Assert.Equal(new[] { AuthType.GOOGLE, AuthType.DEVICE, AuthType.LOGIN }, model.GetAllPresentAuthorizationMethods().ToArray());
+        Assert.Equal("ace", model.GetAuthorizationMethodIdentifier(AuthType.LOGIN));
+    }
+
+    [Fact]
+    public void ChangingThePasswordShowsTheServersErrorTextOrTheChangedText()
+    {
+        var answers = new List<bool>();
+        AccountSettingsController.SendChangePlayerPassword("old", "new", answers.Add);
+        Reply("{}", "WRONG_PASSWORD");
+        string refused = Label(ActivePopUp, "_alertLabel");
+        PopUpController.Instance.closePopup();
+
+        AccountSettingsController.SendChangePlayerPassword("old2", "new2", answers.Add);
+        Reply("{}");
+
+        Assert.Equal(ServerCommand.ProfileChangeUserPassword, _sent[0].GetServerCommand());
+        Assert.Equal("old", _sent[0].GetString("password"));
+        Assert.Equal("new", _sent[0].GetString("newPassword"));
+        Assert.Equal(new[] { false, true }, answers);
+        Assert.Equal("Wrong password.", refused);
+        Assert.Equal("Password changed.", Label(ActivePopUp, "_alertLabel"));
+        Assert.Equal(2, _sent.Count); // a known error is not reported to the developers
+    }
+
+    [Fact]
+    public void ChangingTheEmailUpdatesTheOwnPersonalData()
+    {
+        ProfileView2.ShownPlayer = PlayerModel.CurrPlayerName;
+        ProfileController2.SendGetPersonalData();
+        Reply("{\"name\": \"PILOT\", \"email\": \"old@example.com\"}");
+
+        AccountSettingsController.SendChangeEmail("new@example.com", null);
+        Reply("{}");
+
+        Assert.Equal(ServerCommand.ProfileChangeUserEmail, _sent[1].GetServerCommand());
+        Assert.Equal("new@example.com", _sent[1].GetString("email"));
+        Assert.Equal("new@example.com", ProfileView2.ShownPersonalData.email);
+    }
+
+    [Fact]
+    public void ChangingTheNameAnswersThePriceAndTheServersPushRenamesThePlayer()
+    {
+        string renamed = null;
+        Action<string, string, bool> onRename = (oldName, newName, own) => { if (own) renamed = newName; };
+        ProfileService.OnProfileChangeName += onRename;
+        ProfileChangeUserNameResponse response = null;
+        Command.Execute(new ProfileChangeUserName("Ace"))
+            .AddResponder(new Responder<ProfileChangeUserNameResponse>(r => response = r, e => { }));
+        try
+        {
+            Reply("{\"data\": {\"deuterium\": 90}}");
+            EconomyJobTests.Push(ServerCommand.ProfileChangeUserName, "{\"oldName\": \"pilot\", \"name\": \"ace\"}");
+        }
+        finally { ProfileService.OnProfileChangeName -= onRename; }
+
+        Assert.Equal("Ace", _sent[0].GetString("name"));
+        Assert.Equal(90L, response.deuterium);
+        Assert.Equal("ACE", renamed);
+        Assert.Equal("ACE", PlayerModel.CurrPlayer.Name);
+    }
+
+    [Fact]
+    public void PushRegistrationSendsTheTokenForAllNotifications()
+    {
+        var push = StandInEngine.Place<PushNotificationsController>("Pushwoosh");
+
+        push.gameObject.SendMessage("onRegisteredForPushNotifications", "token-1"); // as the plugin calls it by name
+
+        CommandData subscription = _sent.Single();
+        Assert.Equal(ServerCommand.PushSubscription, subscription.GetServerCommand());
+        Assert.Equal("token-1", subscription.GetString("deviceToken"));
+        Assert.Equal((int)DeviceType.ANDROID, subscription.GetInt("deviceType"));
+        Assert.Equal(new object[] { (int)NotificationType.ALL }, subscription.GetArray("notificationTypes").Cast<object>().ToArray());
+    }
+
+    [Fact]
+    public void AnUnpaidGooglePlayPurchaseShowsTheStoresErrorAndEndsWithoutValidation()
+    {
+        StandInEngine.Place<IAPController>("IAPController");
+        StandInEngine.RunFrames(1, 0.02f);
+
+        IAPController.MakePurchase("deuterium_1");
+
+        Assert.False(IAPController.Instance.isIAPActive);
+        Assert.Equal("Purchase cancelled.", Label(ActivePopUp, "_alertLabel"));
+        Assert.Empty(_sent);
+    }
+
+    [Fact]
+    public void AnUnknownServerErrorIsReportedToTheDevelopers()
+    {
+        AccountSettingsController.SendGetLoginRequest(null);
+
+        Reply("{}", "DB_TIMEOUT");
+
+        CommandData report = _sent[1];
+        Assert.Equal(ServerCommand.SendMailToDevelopers, report.GetServerCommand());
+        Assert.Equal("DB_TIMEOUT", report.GetString("theme"));
+        Assert.Contains("ListAuthTypesPerUser", report.GetString("body"));
+        Assert.NotNull(ActivePopUp.GetComponent<AlertWithButton>());
+    }
+
+    [Fact]
+    public void ConfirmationPopupAnswersItsCallbackAndCloses()
+    {
+        var answers = new List<bool>();
+        ConfirmationPopup.Show(answers.Add, "Sure?");
+        Assert.Equal("Sure?", Label(ActivePopUp, "_confirmationText"));
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnNoPressed();
+        ConfirmationPopup.Show(answers.Add, "Really?");
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnYesPressed();
+
+        Assert.Equal(new[] { false, true }, answers);
+        Assert.Null(ActivePopUp);
+    }
+
+    [Fact]
+    public void InputStringPopupAnswersOnceWithTheTypedTextOrEmptyWhenClosed()
+    {
+        var answers = new List<string>();
+        InputStringPopup.Show(answers.Add, "Name?", "");
+        ActivePopUp.transform.Find("_input").GetComponent<UIInput>().text = "Ace";
+        ActivePopUp.GetComponent<InputStringPopup>().OnApplyClick();
+        InputStringPopup.Show(answers.Add, "Name?", "");
+        ActivePopUp.GetComponent<InputStringPopup>().ClosePopup();
+
+        Assert.Equal(new[] { "Ace", "" }, answers);
+        Assert.Null(ActivePopUp);
+    }
+}
