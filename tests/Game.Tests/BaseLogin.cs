@@ -77,6 +77,7 @@ static class BaseLogin
     public static void LogOut()
     {
         BaseModel.LogOut(false, false);
+        AppFacade.DestroyMonoSingleton(); // the services (TradeService, ...) start anew at the next login, as the engine's objects do
         StandInEngine.Reset();
         ConfigController.ClearConfigs();
         ConfigMaster.Reset();

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Configs;
+using AstroLords.Domain.OortCloud;
+using AstroLords.Player;
+using AstroLords.Premium;
+using AstroLords.Shop;
+using AstroLords.UI;
+using AstroLords.UI.DailyPrize;
+using AstroLords.UI.Oort;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the market, the shop, premium services and the daily prize, on the state the stand-in's
+// ServerReady leaves (BaseLogin). The stand-in's market, shop-price and premium configs are empty, so the
+// configs are downloaded again through the program's loader with those files filled in.
+[Collection("Engine")]
+public class TradeShopJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public TradeShopJobTests()
+    {
+        BaseLogin.LogIn();
+        ReloadConfigs(
+            "ConfigMarket", "{\"tax\": 0.1, \"initialMarketCapacity\": 1000, \"initialLotCapacity\": 1000, \"initialLotsLimit\": 5, \"GlobalMarketUpdatePrice\": 0,"
+                + " \"increasingExtraLotsQuantityPriceInDeuterium\": 0, \"increasingAutoPurchaseSlotLimitPriceInDeuterium\": 0,"
+                + " \"lotConfigs\": {\"MINERALS\": {\"packSize\": 10, \"minPrice\": 1, \"maxPrice\": 100, \"recommendedPrice\": 20}}}",
+            "ConfigShopPrices", "{\"prices\": {\"MINERALS\": {\"buy\": {\"CREDITS\": 2}, \"sell\": {\"CREDITS\": 1}}}}",
+            "ConfigPremiumServices", "{\"services\": [{\"name\": \"PREMIUM_ACCOUNT\", \"durable\": true, \"intervals\": {\"WEEK\": 4}}]}");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        BaseLogin.LogOut();
+    }
+
+    // Downloads the stand-in's configs again, with the named files' text replaced.
+    private static void ReloadConfigs(params string[] namesAndTexts)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "trade-configs-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        try
+        {
+            foreach (string file in Directory.GetFiles(BaseLogin.DataDir, "*.json")) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            for (int i = 0; i < namesAndTexts.Length; i += 2) File.WriteAllText(Path.Combine(dir, namesAndTexts[i] + ".json"), namesAndTexts[i + 1]);
+            ConfigController.ClearConfigs();
+            AppGlobalVariables.ConfigServer = new Uri(dir).AbsoluteUri;
+            ConfigController.Instance.DownloadConfigs();
+            Assert.True(StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f));
+        }
+        finally { Directory.Delete(dir, true); }
+    }
+
+    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
+
+    private static void Reply(CommandData request, string json)
+    {
+        CommandData reply = BaseLogin.Reply(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    private static void Push(ServerCommand cmd, string json)
+    {
+        CommandData push = BaseLogin.Reply(json);
+        push.SetInt("cmd", (int)cmd);
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
+    }
+
+    private static int Credits { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits); } }
+    private static int Minerals { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1); } }
+
+    // Opens the market screen as the base's market button does and answers its request with the lots given.
+    private TradeController OpenMarket(string lots)
+    {
+        TradeController trade = StandInEngine.Place<TradeController>("UI Root/Trade");
+        StandInEngine.RunFrames(2, 0.02f); // the base is selected on the next frame
+        Reply(Last(ServerCommand.TradeGetMarket), "{\"data\": [{\"baseId\": 1, \"extraLots\": 0, " + lots + "}]}");
+        return trade;
+    }
+
+    [Fact]
+    public void BuyingFromAMarketLotPaysForTheBoughtPacksAndLeavesTheRestOfTheLot()
+    {
+        TradeController trade = OpenMarket("\"purchaseLots\": [{\"id\": 5, \"type\": \"MINERALS\", \"price\": 2, \"quantity\": 100, \"username\": \"Seller\", \"base\": {\"id\": 9}}]");
+        PurchaseTradeLotInfo lot = trade.model.CurrentMarket.purchaseLotsMap[EntityType.Minerals].Single();
+        var purchase = new PurchasePopUpData(lot) { currentQuantity = 35 };
+
+        trade.OnProcessPurchase(purchase);
+        CommandData sent = Last(ServerCommand.TradeMakePurchase);
+        Reply(sent, "{}");
+
+        Assert.Equal(30, sent.GetLong("quantity"));
+        Assert.Equal(9, sent.GetCommandData("location").GetLong("baseId"));
+        Assert.Equal(1000 - 60, Credits);
+        Assert.Equal(1000 + 30, Minerals);
+        Assert.Equal(70, lot.quantity);
+    }
+
+    [Fact]
+    public void APurchaseDearerThanTheCreditsIsRefusedWithoutASend()
+    {
+        TradeController trade = OpenMarket("\"purchaseLots\": [{\"id\": 5, \"type\": \"MINERALS\", \"price\": 20, \"quantity\": 100}]");
+        var purchase = new PurchasePopUpData(trade.model.CurrentMarket.purchaseLotsMap[EntityType.Minerals].Single()) { currentQuantity = 60 };
+
+        trade.OnProcessPurchase(purchase);
+
+        Assert.Null(Last(ServerCommand.TradeMakePurchase));
+        Assert.Equal(1000, Credits);
+    }
+
+    [Fact]
+    public void ASellingLotTakesItsQuantityAndTaxFromTheBaseAndCancellingItGivesTheQuantityBack()
+    {
+        TradeController trade = OpenMarket("\"purchaseLots\": []");
+        var sale = new SalePopUpData(EntityType.Minerals, trade.model.CurrentBase) { currentQuantity = 100, currentPrice = 30 };
+        bool? created = null;
+
+        trade.OnSellClick(sale, ok => created = ok);
+        CommandData sell = Last(ServerCommand.TradeAddMarketLot);
+        Reply(sell, "{\"data\": {\"lotId\": 77}}");
+        int afterSale = Minerals;
+        SellingTradeLotInfo lot = trade.model.CurrentMarket.sellingLotsMap[EntityType.Minerals].Single();
+        trade.OnCancelLotClick(lot);
+        Reply(Last(ServerCommand.TradeCancelMarketLot), "{}");
+
+        Assert.True(created);
+        Assert.Equal(100, sell.GetInt("quantity"));
+        Assert.Equal(1000 - 100 - 10, afterSale);
+        Assert.Equal(77, lot.id);
+        Assert.Equal(1000 - 10, Minerals);
+    }
+
+    [Fact]
+    public void AnAutoPurchaseSlotPaysItsPacksUpFrontAndAnAutoPurchasePushAddsTheBoughtResources()
+    {
+        TradeController trade = OpenMarket("\"purchaseLots\": []");
+        var order = new AutoPurchasePopUpData(EntityType.Minerals, trade.model.CurrentBase) { currentQuantity = 50, currentPrice = 4 };
+
+        trade.OnMakeAutoPurchaseClick(order);
+        Reply(Last(ServerCommand.TradeAddAutoPurchaseSlot), "{\"data\": {\"id\": 3, \"type\": " + (int)EntityType.Minerals + ", \"quantity\": 50, \"price\": 0.4, \"purchasedQuantity\": 0}}");
+        Push(ServerCommand.TradeNotificationAutoPurchase, "{\"purchases\": [{\"slotId\": 3, \"baseId\": 1, \"type\": \"MINERALS\", \"quantity\": 20, \"lastBuyerUserName\": \"Seller\"}]}");
+
+        Assert.Equal(1000 - 50 * 4 / 10, Credits);
+        Assert.Equal(1000 + 20, Minerals);
+        Assert.Equal(20, trade.model.CurrentMarket.autoLotsMap[EntityType.Minerals].Single().purchasedQuantity);
+    }
+
+    [Fact]
+    public void ASalePushPaysTheProfitAndShrinksTheSoldLot()
+    {
+        TradeController trade = OpenMarket("\"sellingLots\": [{\"id\": 8, \"type\": \"MINERALS\", \"price\": 3, \"quantity\": 50}]");
+
+        Push(ServerCommand.TradeNotificationSale, "{\"lotId\": 8, \"quantity\": 20, \"profit\": 60, \"lastBuyerUserName\": \"Buyer\"}");
+
+        Assert.Equal(1000 + 60, Credits);
+        Assert.Equal(30, trade.model.CurrentMarket.sellingLotsMap[EntityType.Minerals].Single().quantity);
+    }
+
+    private const string ShopWithMinerals = "{\"shop\": {\"basics\": [{\"sector\": 1, \"lots\": [{\"id\": 11, \"type\": \"MINERALS\", \"quantity\": 50}]}], \"unique\": [], \"improves\": []}}";
+
+    [Fact]
+    public void BuyingAShopLotAddsWhatTheServerGaveAndPaysItsPriceAndTheLotLeavesTheShop()
+    {
+        ShopController2.Instance.SendUpdateRequest(null);
+        Reply(Last(ServerCommand.ShopGet), ShopWithMinerals);
+        ShopLot lot = ShopModel2.Instance.GetLotById(11);
+
+        ShopController2.Instance.SendBuyFromShopItemRequest(lot, 1, CurrencyType.CREDITS);
+        CommandData buy = Last(ServerCommand.ShopBuy);
+        Reply(buy, "{\"resources\": {\"MINERALS\": 50}}");
+
+        Assert.Equal(11, buy.GetLong("lotId"));
+        Assert.Equal(1000 + 50, Minerals);
+        Assert.Equal(1000 - 100, Credits);
+        Assert.Null(ShopModel2.Instance.GetLotById(11));
+    }
+
+    [Fact]
+    public void SellingToTheShopTakesTheResourcesAndPaysTheSellPriceAsCreditsDiscount()
+    {
+        ShopController2.Instance.SendSellToShopItemRequest(1, EntityType.Minerals, 300, 0, null, CurrencyType.CREDITS);
+        CommandData sell = Last(ServerCommand.ShopSell);
+        Reply(sell, "{}");
+
+        Assert.Equal(300, sell.GetInt("value"));
+        Assert.Equal(1000 - 300, Minerals);
+        Assert.Equal(300, PlayerModel.CurrPlayer.EntitiesCount(EntityType.CreditsDiscount));
+    }
+
+    [Fact]
+    public void AnActivatedPremiumServicePaysItsIntervalAndTheClientTickRemovesItOnceExpired()
+    {
+        Assert.True(PremiumServicesController.Instance.Activate(PremiumServicesConfig.PremiumAccountName, "WEEK"));
+        Reply(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 4, \"name\": \"PREMIUM_ACCOUNT\", \"endTime\": " + (AppGlobalVariables.ServerTick + 300) + "}}");
+        Assert.Equal(10 - 4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+        Assert.NotNull(Assets.Scripts.Base.Logic.BaseModel.PremiumServices.GetPremiumAccountService());
+
+        Assert.True(StandInEngine.RunUntil(() => Assets.Scripts.Base.Logic.BaseModel.PremiumServices.GetPremiumAccountService() == null, 3f, 0.1f));
+    }
+
+    [Fact]
+    public void CollectingTheDailyPrizeGivesTheRolledPrizesToTheFirstBase()
+    {
+        BaseLogin.LogOut();
+        BaseLogin.LogIn(text => text.Replace("\"dailyGiftSlotContent\": {}",
+            "\"dailyGiftSlotContent\": {\"day\": 1, \"dailyGiftSlots\": [{\"resources\": {\"MINERALS\": 40}}, {\"resources\": {\"CREDITS\": 5}}]}"));
+        bool collected = false;
+        DailyPrizeController.OnBonusCollected += () => collected = true;
+
+        DailyPrizeController.Instance.SendDailyBonusCollectRequest(null);
+        Reply(Last(ServerCommand.DailyBonusCollect), "{}");
+
+        Assert.True(collected);
+        Assert.Equal(1000 + 40, Minerals);
+        Assert.Equal(1000 + 5, Credits);
+    }
+}
