@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Player;
+using AstroLords.Quests;
+using AstroLords.Services;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the profile, events and quests, on the state the stand-in's ServerReady leaves (BaseLogin), with
+// requests answered through NetworkCommandsProcessor by their messageId and pushes sent as the server does.
+[Collection("Engine")]
+public class ProfileQuestJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public ProfileQuestJobTests()
+    {
+        BaseLogin.LogIn(text => text.Replace("\"sciences\": {},", "\"sciences\": {},\n  \"events\": [{\"id\": \"e1\", \"type\": 22, \"time\": 10, \"text\": \"old\"}],\n  "
+            + "\"quests\": {\"active\": [{\"id\": 31, \"name\": \"FIRST\", \"status\": " + (int)QuestStatus.Completed
+            + ", \"reward\": {\"entities\": {\"MINERALS\": 250}}}, {\"id\": 32, \"name\": \"SECOND\", \"status\": " + (int)QuestStatus.Started + "}]},"));
+        StandInEngine.RunFrames(2, 0.02f); // the services start (and subscribe to pushes) on the engine's frames
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        BaseLogin.LogOut();
+    }
+
+    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
+
+    private static void Reply(CommandData request, string json)
+    {
+        CommandData reply = BaseLogin.Reply(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    private static void Push(ServerCommand cmd, string json)
+    {
+        CommandData push = BaseLogin.Reply(json);
+        push.SetInt("cmd", (int)cmd);
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
+    }
+
+    [Fact]
+    public void AnotherPlayersProfileIsFetchedByTheUpperCaseNameAndKeptWithItsGifts()
+    {
+        ProfileController2.GetOtherProfile("Rival");
+        CommandData get = Last(ServerCommand.ProfileGetOtherProfile);
+        Reply(get, "{\"data\": {\"statistics\": {}, \"gifts\": [{\"type\": \"ROSE\", \"senderUserName\": \"PILOT\", \"text\": \"hi\"}]}}");
+
+        Assert.Equal("RIVAL", get.GetString("interactingUserName"));
+        Assert.NotNull(PlayerModel.GetPlayer("RIVAL"));
+        Assert.Equal("hi", ProfileController2.GetProfileData("RIVAL").Gifts.Single().text);
+    }
+
+    [Fact]
+    public void ASentGiftIsPaidInDeuterium()
+    {
+        ProfileController profile = StandInEngine.Place<ProfileController>("UI Root/Profile");
+
+        profile.SendUserGift("RIVAL", "ROSE", default(GiftCategory), "hi", 3);
+        CommandData gift = Last(ServerCommand.ProfileSendUserGift);
+        Reply(gift, "{}");
+
+        Assert.Equal("RIVAL", gift.GetString("interactingUserName"));
+        Assert.Equal(10 - 3, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+    }
+
+    [Fact]
+    public void AGiftPushReachesTheProfileAndTopsTheEventsAndADeletedEventLeavesTheList()
+    {
+        ProfileGift received = null;
+        Action<ProfileGift> onGift = g => received = g;
+        ProfileService.OnGiftReceived += onGift;
+        try
+        {
+            Push(ServerCommand.ProfileGiftNotification, "{\"data\": {\"id\": \"e2\", \"type\": 22, \"time\": 20, \"senderUserName\": \"RIVAL\", \"text\": \"hello\"}}");
+            Assert.Equal("RIVAL", received.senderUserName);
+            Assert.Equal(new[] { "e2", "e1" }, EventService.instance.Events.Select(e => e.id));
+
+            EventService.instance.deleteEvent("e1");
+            CommandData delete = Last(ServerCommand.EventDelete);
+            Reply(delete, "{}");
+
+            Assert.Equal("e1", delete.GetArray("events")[0]);
+            Assert.Equal(new[] { "e2" }, EventService.instance.Events.Select(e => e.id));
+        }
+        finally { ProfileService.OnGiftReceived -= onGift; }
+    }
+
+    [Fact]
+    public void ClaimingACompletedQuestGivesItsRewardToTheShownBaseAndMarksItClaimed()
+    {
+        QuestsController.Instance.SendClaimRewardRequest(31);
+        CommandData claim = Last(ServerCommand.ClaimCompletedQuestReward);
+        Reply(claim, "{}");
+
+        Assert.Equal(31, claim.GetLong("id"));
+        Assert.Equal(1000 + 250, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
+        Assert.Equal(QuestStatus.Claimed, QuestsModel.Instance.GetQuestById(31).Status);
+    }
+
+    [Fact]
+    public void AQuestStatePushChangesTheQuestAndTheViewedMarksGoOutInOneRequestOnTheTick()
+    {
+        Push(ServerCommand.QuestStateChangeNotification, "{\"data\": {\"id\": 32, \"status\": " + (int)QuestStatus.Completed + "}}");
+        Assert.Equal(QuestStatus.Completed, QuestsModel.Instance.GetQuestById(32).Status);
+
+        QuestsController.Instance.EnqueueQuestViewedRequest(31);
+        QuestsController.Instance.EnqueueQuestViewedRequest(32);
+        StandInEngine.RunFrames(2, 0.02f);
+        CommandData viewed = Last(ServerCommand.SetQuestViewed);
+        Reply(viewed, "{}");
+
+        Assert.Equal(2, viewed.GetArray("ids").Count);
+        Assert.True(QuestsModel.Instance.GetQuestById(31).Viewed && QuestsModel.Instance.GetQuestById(32).Viewed);
+    }
+}
