@@ -20,12 +20,6 @@ namespace Host
         {
             "DevelopmentSettings", "GoogleAnalytics", "FlurryController", "MonoBehaviourInstance", "GameController", "SoundController", "DLC", "BuildingsPoolManager", "VersionController", "LoginClient"
         };
-        // The base scene's objects that the code reaches as it enters the base: the camera (its intro move starts
-        // at login), with the inertial camera on the same object, and the notification controller, which sets up
-        // its internal controllers when its level has loaded, and the exit button.
-        static readonly string[] BaseCamera = { "InertialCameraManager", "Assets.Scripts.Common.MainCameraOnBase" };
-        const string BaseNotifications = "AstroLords.UI.UINotificationController";
-        const string BaseExit = "LogOutButton";
         const string GlobalsName = "Assets.Scripts.AstroLords.Config.AppGlobalVariables";
 
         internal static string MasterConfigUrl = "http://127.0.0.1:8080/config/master/configMaster.json";
@@ -69,6 +63,7 @@ namespace Host
             {
                 foreach (Type script in scripts)
                 {
+                    if (script.Name == "LoginClient") Screens.PlaceLoginScene();
                     Component component = StandInEngine.Place(script, script.Name);
                     if (script.Name != "DevelopmentSettings") continue;
                     // The inspector's choice of server: the local one, for which the build names no address.
@@ -80,13 +75,7 @@ namespace Host
                     StandInEngine.Place<HostSettings>(script.Name);
                 }
             });
-            Type[] baseCamera = BaseCamera.Select(name => game.GetType(name, true)).ToArray();
-            StandInEngine.RegisterScene("base", () =>
-            {
-                foreach (Type script in baseCamera) StandInEngine.Place(script, "MainCameraOnBase");
-                StandInEngine.Place(game.GetType(BaseNotifications, true), "UINotificationController");
-                StandInEngine.Place(game.GetType(BaseExit, true), BaseExit);
-            });
+            Screens.Register(game);
             Application.LoadLevel("login");
 
             var reader = new Thread(() =>

@@ -102,7 +102,8 @@ namespace UnityEngine
                 var r = m.Invoke(mb, args) as IEnumerator;
                 if (r != null && m.ReturnType == typeof(IEnumerator)) StartCoroutine(mb, r, m.Name);
             }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            // As the engine does, a script's exception is logged and the frame goes on.
+            catch (Exception e) { Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e); }
         }
 
         internal static void Send(IEnumerable<GameObject> targets, string name, object value, SendMessageOptions options)

@@ -62,6 +62,24 @@ namespace UnityEngine
         }
 
         public static void AddResource(string path, Object asset) { Resources.assets[path] = asset; }
+        // A prefab of the missing art: a blank object outside the scene, to which the host adds the prefab's scripts.
+        public static GameObject Prefab(string name) { return new GameObject(name, true); }
+        // Gives a serialized list or array of the art `count` blank items, children named after the field.
+        public static void FillList(Component owner, string field, int count)
+        {
+            var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            Type item = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+            var items = new System.Collections.ArrayList();
+            for (int i = 0; i < count; i++)
+            {
+                if (!typeof(Object).IsAssignableFrom(item)) { items.Add(Activator.CreateInstance(item)); continue; }
+                var child = new GameObject(field + i, !owner.go.inScene) { placeholder = true };
+                child.transform.SetParent(owner.transform, false);
+                items.Add(item == typeof(GameObject) ? child : (object)(child.GetComponent(item) ?? child.AddComponent(item)));
+            }
+            if (f.FieldType.IsArray) f.SetValue(owner, items.ToArray(item));
+            else { var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType); foreach (var o in items) list.Add(o); f.SetValue(owner, list); }
+        }
 
         public static void Frame(float deltaTime) { Engine.Frame(deltaTime); }
         public static void RunFrames(int count, float deltaTime) { for (int i = 0; i < count; i++) Engine.Frame(deltaTime); }

@@ -67,7 +67,12 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount { get { return children.Count; } }
         public int GetChildCount() { return children.Count; }
-        public Transform GetChild(int index) { return children[index]; }
+        public Transform GetChild(int index)
+        {
+            // A placeholder's children are unknown art: asked for one by index past its last, it adds blank ones.
+            while (go.placeholder && index >= children.Count) new GameObject("Child" + children.Count, !go.inScene) { placeholder = true }.transform.SetParent(this, false);
+            return children[index];
+        }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 

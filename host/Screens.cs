@@ -1,0 +1,146 @@
+// The engine's part of the screens: the scripts that each scene file and each popup prefab of the missing art
+// holds, registered with the engine stand-in (scripts only, no art). Program uses it for the start; tests open
+// their screens through it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Screens
+    {
+        // Scene objects, in the order they wake; "Object: Script, Script" puts the scripts on one object, and a
+        // script standing alone goes on an object named after it. Every scene has an NGUI root with its camera.
+        static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+        {
+            { "login", new[] { "FacebookController", "TwitterController", "VKController", "SteamController", "IAPController", "Pushwoosh: PushNotificationsController" } },
+            { "base", new[] { "MainCameraOnBase: Camera, InertialCameraManager, MainCameraOnBase", "UINotificationController", "LogOutButton", "BuildingsPoolManager",
+                "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView" } },
+            { "loading", new[] { "LoadingSceneView" } },
+            { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView",
+                "BaseNavigationPanel", "SceneButtonsView" } },
+            { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUIView", "FightView", "BattleResourceContainer", "BattleMessages", "BattleGUI", "BattleGUIView",
+                "WaitForPlayersTip", "ArenaStarbaseView", "ArenaButtons", "ArenaNavigationPanel", "ShellTrajectoryPreview", "BattleClient", "BaseNavigationPanel", "SceneButtonsView", "CaptainsPanel" } },
+            { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "HangarUiController: HangarUiController, HangarController", "HangarView2", "hangarProtectionButtons",
+                "HangarNavigationPanel", "HangarWeaponPanel" } },
+            { "debugPanel", new string[0] },
+        };
+
+        // Popup prefabs (the names the code opens) and the scripts each holds.
+        static readonly string[,] Popups =
+        {
+            { "Arena/BattleLobbyPopup", "BattleLobbyView" }, { "Arena/HireLordView", "HireLordView" }, { "Arena/InviteConfirmationPopup", "InvitationArrivedWindow" },
+            { "Auction/AuctionPopup", "AuctionController" },
+            { "Base/Buildings/AsteroidPopup", "AsteroidPopup" }, { "Base/Buildings/BuildingPopup", "BuildingPopup" }, { "Base/Buildings/BuildingSelectPlacePopup", "BuildingSelectPlaceView" },
+            { "Base/Buildings/ConstructionWindow", "UIConstructionWindow" }, { "Base/Buildings/SelectBranch", "SelectBranchPopup" }, { "Base/Buildings/UpgradePopup", "UpgradeBuildingView" },
+            { "Base/BuyPremiumAsteroid", "BuyPremiumAsteroidView" }, { "Base/PremiumAsteroidPreview", "BuyPremiumAsteroidView" }, { "Base/SettingsPopup", "GraphicsSettingBehaviour" },
+            { "Battle/BattleResultWindow", "BattleResultWindow" }, { "Battle/BattleResultWindowBF", "BattleResultWindowBF" }, { "Battle/BattleResultWindowDM", "BattleResultWindowDM" },
+            { "Battle/BattleStartWaiting", "BattleStartWaitingView" }, { "Battle/LeaveBattlePopup", "LeaveBattlePopup" }, { "Battle/LevelUpPopup", "GeneralLevelUpPopup" },
+            { "Battle/RespawnPopup", "RespawnWindow" }, { "Battle/UsedWeaponsPopup", "UsedWeaponsPopup" },
+            { "Chat/Chat", "ChatView" }, { "Chat/ChatManage", "ChatManageUI" }, { "Chat/ChatSettings", "ChatSettingsView" },
+            { "Clan/ClanCreationPopup", "CreateClanView" }, { "Clan/ClanInvitationsPopup", "ClanInvitationsView" }, { "Clan/ClanMemberPopup", "ClanMemberView" }, { "Clan/ClanPopup", "ClanView" },
+            { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
+            { "Diplomacy/DiplomacyPopup", "DiplomacyPopup" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
+            { "Diplomacy/Espionage/contr_espionage_pop_up", "CounterEspionagePopUpObserver" }, { "Diplomacy/Espionage/espionage_pop_up", "EspionagePopUpBehaviour" },
+            { "Diplomacy/SabotagePopup", "SabotagePopUpObserver" }, { "Diplomacy/SendMissionWithCaptains", "SendMissionWithCaptainsPopup" },
+            { "Diplomacy/Unions/Ally_scan_pop_up ", "InspectUnionBasesObserver" }, { "Diplomacy/Unions/contr_espionage_allice_hel_pop_up", "UnionCounterEspionageObserver" },
+            { "EventsQuests/EventsQuests", "EventsQuestsView" }, { "EventsQuests/QuestNotification", "QuestNotificationView" }, { "EventsQuests/QuestRewardInfoPopup", "QuestRewardInfoPopup" },
+            { "General/AgreePopup", "AgreePopUP" }, { "General/AlertPopup", "StringAlertPopup" }, { "General/AlertWithButtonPopup", "AlertWithButton" },
+            { "General/AutoClosedAlert", "AutoClosedAlert" }, { "General/BuffableInfoPopup", "BuffableInfoPopupView" }, { "General/BuffablePopup", "BuffablePopup" },
+            { "General/CardHolderViewPopup", "CardHolderView" }, { "General/ConfirmPopup", "ConfirmationPopup" }, { "General/CountablesPopup", "EntityContainerView" },
+            { "General/ElementSelectionPopup", "ElementSelectionPopup" }, { "General/GeneralInfoPopup", "GeneralInfoPopup" }, { "General/GeneralInfoPopup2", "GeneralInfoPopup2" },
+            { "General/InputStringPopup", "InputStringPopup" }, { "General/QualityConfirmPopup", "QualityConfirmationPopup" }, { "General/SelectBoolPopup", "ConfirmationPopup" },
+            { "General/SelfRepairPopup", "SelfRepairView" }, { "General/SelfRepairPopupLoading", "SelfRepairView" }, { "General/SmilesSelectionPopup", "ElementSelectionPopup" },
+            { "General/SpendingConfirmationPopup", "SpendingConfirmationPopup" },
+            { "Hangar/BuyPremiumShipPopup", "BuyPremiumShipPopup" }, { "Hangar/CaptainInfoPopup", "CaptainPopup" }, { "Hangar/GeneralTrainingInProgressPopup", "PopUpTrainingLordInProgress" },
+            { "Hangar/GeneralTrainingPopup", "PopUpLordTraining" }, { "Hangar/PopupContractApply", "ContractApplyPopupView" }, { "Hangar/PopupEnhancement", "EnhancmentPopUpObserver" },
+            { "Hangar/PopupOfficers", "EnhancmentPopUpObserver" }, { "Hangar/RadarCannonsRepairPopup", "StarbaseEquipmentRepairPopup, StarbaseRepairPopUpObserver" },
+            { "Hangar/SetUnsetArtifactImprovePopup", "SetUnsetCardPopup" }, { "Hangar/SetUnsetCardPopup", "SetUnsetCardPopup" }, { "Hangar/SetUnsetOfficerPopup", "SetUnsetCardPopup" },
+            { "Hangar/SkillInfoPopup", "SkillInfoView" }, { "Hangar/StarbaseInfoPopup", "StarbasePopup" }, { "Hangar/WeaponInfoPopup", "WeaponInfoPopup" },
+            { "Hangar/WeaponTransactionPopup", "WeaponTransactionView" }, { "Hangar/ZoomedShipPopup", "ZoomedShipPopup" },
+            { "InternalMail/MailPopup", "MailPopupView" },
+            { "Market/MarketAutopurchasePopup", "MakeAutoPurchasePopUpObserver" }, { "Market/MarketBuyPopup", "MakePurchasePopUpObserver" }, { "Market/MarketSellPopup", "MakeSalePopUpObserver" },
+            { "Missions/Espionage/send_spy_window", "SendSpiesPopUpObserver" }, { "Missions/Explorers/send_explorers_popup", "SendExplorersPopUpDataBehaviour" },
+            { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" },
+            { "Missions/SendCyborgsPopup", "SendMissionWithCyborgsPopup" }, { "Missions/attack_results_pop_up", "MissionDetailPopUpObserver" },
+            { "News/NewsPopup", "NewsView" },
+            { "OortCloud/AsteroidManeuringPopup", "OortAsteroidUIView" }, { "OortCloud/ManeuverToPointConfirmation", "ManeuverToPointConfirmation" },
+            { "OortCloud/OortEntityDetailsPopup", "OortEntityUIView" }, { "OortCloud/OortSettings", "OortSettingsTabView" },
+            { "Premium/ManagePremiumServicePopup", "ManagePremiumServicePopup" }, { "Premium/PremiumServicesView", "PremiumServicesView" },
+            { "Profile/ProfileAccountSettingsPopup", "AccountSettingsView2" }, { "Profile/ProfileAwardInfoPopUp", "AchievementView" }, { "Profile/ProfileChooseGiftPopUp", "ChooseGiftView" },
+            { "Profile/ProfileGiftInfoPopUp", "GiftView" }, { "Profile/ProfileGiftSendPopUp", "GiftConfigView" }, { "Profile/ProfileInventoryPopUp", "InventoryPopup" },
+            { "Profile/ProfilePopup", "ProfileController" }, { "Profile/ReplaysPopup", "ReplaysView" },
+            { "Rating/Rating", "RatingView" }, { "Rating/RatingSearch", "SearchView" },
+            { "Science/SciencePopup", "ScienceViewPopup" }, { "Science/ScienceInfoPopup", "ScienceItemView" },
+            { "Shop/BuyItemFromShopPopup", "ShopBuyLotPopup" }, { "Shop/SellToShopPopup", "ShopSellLotPopup" }, { "Shop/ShopItemInfoPopup", "ShopItemInfoPopup" }, { "Shop/ShopView", "ShopView2" },
+            { "Starbase/StarbaseEquipmentInfoPopUp", "StarbaseEquipmentInfoPopup" },
+            { "Tutorial/AsteroidTutorialPopup", "TutorialPopupView" }, { "Tutorial/BattleTipTutorialPopup", "TutorialPopupView" }, { "Tutorial/DescriptionPopup", "DescriptionPopUp" },
+            { "Tutorial/HistoryTutorialPopup", "TutorialPopupView" }, { "Tutorial/IntroduceTutorialPopupNew", "TutorialPopupView" }, { "Tutorial/MainTutorialPopup", "TutorialPopupView" },
+        };
+
+        // Serialized lists of art objects that the scripts read by index: the blank items the art holds.
+        static readonly string[,] ArtLists =
+        {
+            { "DailyPrizeView", "slotParents", "5" }, { "PopupListWithIcons", "_itemsInPopup", "1" },
+            { "HireLordView", "_lordsPositionsIcons", "7" }, { "HireLordView", "_lordsPositionsTypeNames", "7" }, { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6" },
+        };
+
+        static Assembly game;
+
+        // Registers every scene but login (the host's own start places it) and every popup prefab.
+        public static void Register(Assembly gameAssembly)
+        {
+            game = gameAssembly;
+            foreach (var scene in Scenes.Where(s => s.Key != "login"))
+            {
+                string[] objects = scene.Value;
+                StandInEngine.RegisterScene(scene.Key, () => PlaceScene(objects));
+            }
+            for (int i = 0; i < Popups.GetLength(0); i++)
+            {
+                GameObject prefab = StandInEngine.Prefab(Popups[i, 0].Substring(Popups[i, 0].LastIndexOf('/') + 1));
+                foreach (string script in Popups[i, 1].Split(','))
+                    FillArtLists(prefab.AddComponent(Script(script.Trim())));
+                StandInEngine.AddResource("UI/Popups/" + Popups[i, 0], prefab);
+                StandInEngine.AddResource("MobileUI/Popups/" + Popups[i, 0], prefab);
+            }
+        }
+
+        public static void PlaceLoginScene() { PlaceScene(Scenes["login"]); }
+
+        static void PlaceScene(string[] objects)
+        {
+            foreach (string entry in objects)
+            {
+                int colon = entry.IndexOf(':');
+                string name = colon < 0 ? entry : entry.Substring(0, colon);
+                foreach (string script in (colon < 0 ? entry : entry.Substring(colon + 1)).Split(','))
+                {
+                    Component component = StandInEngine.Place(Script(script.Trim()), name);
+                    if (component is Camera && name != "UI Root") component.gameObject.tag = "MainCamera";
+                    FillArtLists(component);
+                }
+            }
+            StandInEngine.Place<UIRoot>("UI Root");
+            StandInEngine.Place<Camera>("UI Root/Camera");
+            StandInEngine.Place<UICamera>("UI Root/Camera");
+        }
+
+        static void FillArtLists(Component component)
+        {
+            for (int i = 0; i < ArtLists.GetLength(0); i++)
+                if (component != null && component.GetType().Name == ArtLists[i, 0])
+                    StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]));
+        }
+
+        static Type Script(string name)
+        {
+            Type type = game.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
+                ?? typeof(Camera).Assembly.GetType("UnityEngine." + name) ?? typeof(UICamera).Assembly.GetType(name);
+            if (type == null) throw new ArgumentException("No script " + name);
+            return type;
+        }
+    }
+}
