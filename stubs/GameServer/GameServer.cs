@@ -14,6 +14,8 @@ namespace GameServerStandIn
     /// its server, port and config fields pointing here). TCP on 127.0.0.1:TcpPort answers each
     /// CRLF-framed JSON command. A top-level data/*.json file whose "cmd" is a command number is
     /// that command's data file; its "push" names (one or a list) are data files sent after the reply.
+    /// A data file answers an item by its key with "answers": [{ "when": {request fields}, reply fields }],
+    /// and a list of asked items with "eachOf": "request list", "items": [{ "when": {element fields}, item }].
     /// </summary>
     public class GameServer
     {
@@ -176,7 +178,35 @@ namespace GameServerStandIn
                     {
                         CollectNames(data[key], pushNames);
                     }
-                    else
+                    else if (key == "answers")
+                    {
+                        // The first answer whose "when" fields the request holds: the item asked for by its key.
+                        JsonData answer = FirstMatch(data[key], request);
+                        if (answer != null)
+                        {
+                            foreach (string field in answer.Keys)
+                            {
+                                if (field == "push") CollectNames(answer[field], pushNames);
+                                else if (field != "when") reply[field] = answer[field];
+                            }
+                        }
+                    }
+                    else if (key == "eachOf")
+                    {
+                        // For each element of the request's list, the first item whose "when" fields it holds.
+                        var items = new JsonData();
+                        items.SetJsonType(JsonType.Array);
+                        JsonData asked = request.ContainsKey((string)data[key]) ? request[(string)data[key]] : null;
+                        for (int i = 0; asked != null && asked.IsArray && i < asked.Count; i++)
+                        {
+                            JsonData item = FirstMatch(data["items"], asked[i]);
+                            var copy = NewObject();
+                            if (item != null) foreach (string field in item.Keys) if (field != "when") copy[field] = item[field];
+                            items.Add(copy);
+                        }
+                        reply["data"] = items;
+                    }
+                    else if (key != "items")
                     {
                         reply[key] = data[key];
                     }
@@ -235,6 +265,24 @@ namespace GameServerStandIn
             {
                 names.Add((string)value);
             }
+        }
+
+        private static JsonData FirstMatch(JsonData candidates, JsonData asked)
+        {
+            for (int i = 0; candidates.IsArray && asked.IsObject && i < candidates.Count; i++)
+            {
+                JsonData when = candidates[i].ContainsKey("when") ? candidates[i]["when"] : NewObject();
+                bool all = true;
+                foreach (string field in when.Keys)
+                {
+                    all &= asked.ContainsKey(field) && asked[field].ToJson() == when[field].ToJson();
+                }
+                if (all)
+                {
+                    return candidates[i];
+                }
+            }
+            return null;
         }
 
         /// <summary>Name (file name less .json) of the top-level data file whose "cmd" is this number.</summary>

@@ -136,7 +136,7 @@ namespace UnityEngine
         // ---- scene wiring: blank placeholders in serialized fields, as the editor's references would be ----
         internal static void Wire(object target, GameObject owner, int depth)
         {
-            if (depth > 3) return;
+            if (depth > 5) return;
             for (var t = target.GetType(); t != null && t.Assembly != engineAssembly && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -159,7 +159,7 @@ namespace UnityEngine
                 if (ft.IsAbstract || ft == typeof(Object) || ft == typeof(Component) || ft == typeof(MonoBehaviour) || ft == typeof(Behaviour)) return null;
                 if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
                 {
-                    var child = new GameObject(name, !owner.inScene) { placeholder = owner.placeholder };
+                    var child = new GameObject(name, !owner.inScene) { placeholder = true };
                     child.transform.parentT = owner.transform;
                     owner.transform.children.Add(child.transform);
                     if (ft == typeof(GameObject)) return child;

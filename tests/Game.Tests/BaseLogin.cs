@@ -29,6 +29,7 @@ static class BaseLogin
     public static void LogIn(Func<string, string> editServerReady = null)
     {
         StandInEngine.Reset();
+        Host.Screens.Register(typeof(GameController).Assembly); // the scenes' scripts and popup prefabs, as the host's start gives them
         // The login scene's objects that outlive it (the host's login scene, less its login form).
         StandInEngine.Place<GoogleAnalytics>("GoogleAnalytics");
         StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
@@ -67,6 +68,9 @@ static class BaseLogin
             StandInEngine.Place<InertialCameraManager>("MainCameraOnBase");
             StandInEngine.Place<MainCameraOnBase>("MainCameraOnBase");
             StandInEngine.Place<AstroLords.UI.UINotificationController>("UINotificationController");
+            StandInEngine.Place<UIRoot>("UI Root");
+            StandInEngine.Place<Camera>("UI Root/Camera");
+            StandInEngine.Place<UICamera>("UI Root/Camera");
         });
         Application.LoadLevel(Scene.UnitTest);
         StandInEngine.RunFrames(2, 0.02f);
