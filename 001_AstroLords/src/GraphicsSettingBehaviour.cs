@@ -98,6 +98,7 @@ public class GraphicsSettingBehaviour : MonoBehaviour {
             arr.Add(s);
         }
         _qualityList.SetItems(null, list, QualitySettings.GetQualityLevel(), arr);
+        OnSelectionChange();
         _qualityList.gameObject.SetActive(QualityResourcesController.GetGraphicsQualityLevelsCountForDevice() > 1 && !CachingDLCView.IsDownloadingWebDLC);
 
         if (_resolutionPopUpList != null) {

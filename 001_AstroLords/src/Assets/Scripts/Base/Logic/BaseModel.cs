@@ -933,7 +933,7 @@ namespace Assets.Scripts.Base.Logic
 
 		public static void ReenterBaseScene()
 		{
-			Scene.LoadScene("base", false, false, LoginClient.OnStartSceneLoaded);
+			Scene.LoadScene("base", false, true, LoginClient.OnStartSceneLoaded);
 		}
 
         public static void DeserializeClientRoleAndId(CommandData data)
