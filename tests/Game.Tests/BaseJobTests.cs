@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;
@@ -52,8 +53,8 @@ public class BaseJobTests : IDisposable
     {
         Assert.Equal("PILOT", PlayerModel.CurrPlayer.Name);
         Assert.Equal(1L, Assets.Scripts.Base.Logic.BaseModel.ShownBaseModel.BaseId);
-        Assert.Equal(2, PlayerModel.CurrPlayer.GetBaseModel(1).Buildings.Count());
-        Assert.Equal(1, Starbase.CannonsCount);
+        Assert.Equal(6, PlayerModel.CurrPlayer.GetBaseModel(1).Buildings.Count());
+        Assert.Equal(2, Starbase.CannonsCount);
     }
 
     [Fact]
@@ -107,5 +108,51 @@ public class BaseJobTests : IDisposable
 
         Assert.True(hired && renamed);
         Assert.Equal("Max", PlayerModel.CurrPlayer.GetGeneralById(7).name);
+    }
+
+    [Fact]
+    public void SwitchingToTheSecondBaseShowsItAndItsAsteroidCanBeRenamed()
+    {
+        Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
+        Assert.Equal(1, Assets.Scripts.Base.Logic.BaseModel.CurrentIndexBase);
+
+        bool? renamed = null;
+        AstroLords.Buildings.View.AsteroidPopup.ShowChangeAsteroidNamePrompt("Rock", ok => renamed = ok);
+        Assert.Equal((int)ServerCommand.ChangeAsteroidName, _sent.GetInt("cmd"));
+        Assert.Equal(2L, _sent.GetLong("baseId"));
+        Reply("{}");
+
+        Assert.True(renamed);
+        Assert.Equal("Rock", PlayerModel.CurrPlayer.GetBaseModel(2).Name);
+        Assets.Scripts.Base.Logic.BaseModel.SelectBase(1);
+        Assert.Equal(0, Assets.Scripts.Base.Logic.BaseModel.CurrentIndexBase);
+    }
+
+    [Fact]
+    public void ALoadBasesDataReplyUpdatesTheShownBase()
+    {
+        SyncCommand.Send();
+        Assert.Equal((int)ServerCommand.LoadBasesData, _sent.GetInt("cmd"));
+        Reply(File.ReadAllText(Path.Combine(BaseLogin.DataDir, "ServerReady.json")).Replace("\"MINERALS\": 1000", "\"MINERALS\": 1234"));
+
+        Assert.Equal(1234, PlayerModel.CurrPlayer.GetBaseModel(1).EntitiesCountOnBase(EntityType.Minerals));
+    }
+
+    // Currencies are the player's: a price in deuterium charged through the base leaves the player's balance.
+    [Fact]
+    public void FinishingACannonRepairAtOnceIsPaidFromThePlayersDeuterium()
+    {
+        HangarService.Instance.UpdateMeliorsStarbaseModelFromNormalModel(); // as the hangar view does on opening
+        HangarService.Instance.RepairCannon(1, 1);
+        Reply("{\"data\":{\"startDate\":0,\"endDate\":4102444800000}}");
+        Assert.True(Starbase.GetCannonByIndex(1).repairing);
+
+        HangarService.Instance.RepairCannonInstantly(1, 1, 3);
+        Assert.Equal((int)ServerCommand.FinishRepairingCannonInstantly, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.False(Starbase.GetCannonByIndex(1).repairing);
+        Assert.Equal(10 - 3, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+        Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
     }
 }

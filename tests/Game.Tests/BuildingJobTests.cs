@@ -8,14 +8,15 @@ using Assets.Scripts.Clean.Configuration;
 using Assets.Scripts.Datatypes;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
+using AstroLords.Buildings.View;
 using AstroLords.Player;
 using UnityEngine;
 using Xunit;
 
 // Jobs of the base's buildings and economy. The stand-in's building configs hold no levels, so the
 // tests download their own ConfigBases/ConfigBuildings through BasesConfig's own loader (file://)
-// before the stand-in's ServerReady, which gets a mine (id 3, switchable, mines minerals) and a
-// minibot plant (id 4) added to base 1.
+// before the stand-in's ServerReady, whose base 1 holds a mine (id 11, switchable, mines minerals) and a
+// minibot plant (id 12).
 [Collection("Engine")]
 public class BuildingJobTests : IDisposable
 {
@@ -40,10 +41,9 @@ public class BuildingJobTests : IDisposable
         {""type"": ""MINIBOTS_PLANT"", ""salvagePossible"": true, ""levels"": [
             {""upgrade"": {""price"": {""MINERALS"": 50}, ""points"": 100}, ""salvage"": {""points"": 300}, ""salvagePayback"": {""MINERALS"": 40},
              ""conveyorSlots"": {""MINIBOT"": {""product"": {""price"": {""MINERALS"": 20}, ""points"": 200}}}},
-            {""upgrade"": {""price"": {""MINERALS"": 80}, ""points"": 100000}}]}]}";
-
-    private const string Mine = @"{""id"": 3, ""buildingType"": 102, ""level"": 1, ""position"": {""hexes"": [{""line"": 1, ""linePosition"": 1}]}},";
-    private const string Plant = @"{""id"": 4, ""buildingType"": 106, ""level"": 1, ""position"": {""hexes"": [{""line"": 1, ""linePosition"": 2}]}},";
+            {""upgrade"": {""price"": {""MINERALS"": 80}, ""points"": 100000}}]},
+        {""type"": ""ROCKET_PLANT"", ""branchRoot"": ""MINIBOTS_PLANT"", ""levels"": [{}, {""upgrade"": {""price"": {""MINERALS"": 70}, ""points"": 100}}]},
+        {""type"": ""LABORATORY"", ""levels"": [{}]}, {""type"": ""MARKET"", ""levels"": [{}]}]}";
 
     private CommandData _sent;
 
@@ -57,7 +57,7 @@ public class BuildingJobTests : IDisposable
         BaseLogin.LogIn(text =>
         {
             LoadBaseConfigs(BasesJson, BuildingsJson);
-            return edit(text.Replace("\"buildings\": [", "\"buildings\": [" + Mine + Plant));
+            return edit(text);
         });
         NetworkCommandsProcessor.onCommandSent = data => _sent = data;
     }
@@ -71,6 +71,7 @@ public class BuildingJobTests : IDisposable
     public void Dispose()
     {
         NetworkCommandsProcessor.onCommandSent = null;
+        AppGlobalVariables.MobileUI = true;
         BaseLogin.LogOut();
     }
 
@@ -148,22 +149,22 @@ public class BuildingJobTests : IDisposable
     [Fact]
     public void AnUpgradeWaitingInTheQueueTakesTheLineWhenTheOneBeforeItIsFinishedForDeuterium()
     {
-        BuildingModificationConveyorController.SendUpgradeBuilding(3, 1, PlayerId);
+        BuildingModificationConveyorController.SendUpgradeBuilding(11, 1, PlayerId);
         Assert.Equal((int)ServerCommand.UpgradeBuilding, _sent.GetInt("cmd"));
-        Reply("{" + Slot(30, 3, "UPGRADE") + "}");
-        BuildingModificationConveyorController.SendUpgradeBuilding(4, 1, PlayerId);
-        Reply("{" + Slot(40, 4, "UPGRADE", "queue") + "}");
-        Assert.True(Base.ConstructionLine.QueueContains(4));
+        Reply("{" + Slot(30, 11, "UPGRADE") + "}");
+        BuildingModificationConveyorController.SendUpgradeBuilding(12, 1, PlayerId);
+        Reply("{" + Slot(40, 12, "UPGRADE", "queue") + "}");
+        Assert.True(Base.ConstructionLine.QueueContains(12));
         Assert.Equal(620, Minerals);
 
-        BuildingModificationConveyorController.SendFinishBuildingInstantly(3, 1, PlayerId, null);
+        BuildingModificationConveyorController.SendFinishBuildingInstantly(11, 1, PlayerId, null);
         Assert.Equal((int)ServerCommand.FinishBuilding, _sent.GetInt("cmd"));
         Assert.Equal(30L, _sent.GetLong("slotId"));
         Reply("{}");
 
-        Assert.Equal(2, Base.GetBuildingById(3).Level);
+        Assert.Equal(2, Base.GetBuildingById(11).Level);
         Assert.Equal(10 - 3 * 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium)); // 150 s left: 3 started minutes
-        Assert.True(Base.ConstructionLine.LineContains(4));
+        Assert.True(Base.ConstructionLine.LineContains(12));
         Assert.Equal(0, Base.ConstructionLine.BuildingsInQueueCount);
     }
 
@@ -192,40 +193,40 @@ public class BuildingJobTests : IDisposable
     [Fact]
     public void AMovedBuildingTakesItsNewHexForItsPriceAndASalvagedOneLeavesTheBaseWithItsPaybackOnce()
     {
-        BuildingModificationConveyorController.SendMoveBuilding(1, PlayerId, 3, new[] { new HexCoo(2, 3) }, null);
+        BuildingModificationConveyorController.SendMoveBuilding(1, PlayerId, 11, new[] { new HexCoo(2, 3) }, null);
         Assert.Equal((int)ServerCommand.MoveBuilding, _sent.GetInt("cmd"));
         Reply("{}");
-        Assert.Equal(new HexCoo(2, 3).ToString(), Base.GetBuildingById(3).Positions.Single().ToString());
+        Assert.Equal(new HexCoo(2, 3).ToString(), Base.GetBuildingById(11).Positions.Single().ToString());
         Assert.Equal(990, Minerals);
 
-        BuildingModificationConveyorController.SendSalvageBuilding(4, 1, PlayerId);
+        BuildingModificationConveyorController.SendSalvageBuilding(12, 1, PlayerId);
         Assert.Equal((int)ServerCommand.SalvageBuilding, _sent.GetInt("cmd"));
-        Reply("{" + Slot(41, 4, "SALVAGE") + "}");
+        Reply("{" + Slot(41, 12, "SALVAGE") + "}");
         RunFor(350);
 
-        Assert.Null(Base.GetBuildingById(4));
+        Assert.Null(Base.GetBuildingById(12));
         Assert.InRange(Minerals, 990 + 40, 990 + 40 + 9); // the payback once, and what the mine made meanwhile
     }
 
     [Fact]
     public void DestroyingABuildingTakesItOffTheBase()
     {
-        BuildingModificationConveyorController.SendDestroyBuilding(4, 1, PlayerId);
+        BuildingModificationConveyorController.SendDestroyBuilding(12, 1, PlayerId);
         Assert.Equal((int)ServerCommand.DestroyBuilding, _sent.GetInt("cmd"));
         Reply("{}");
 
-        Assert.Null(Base.GetBuildingById(4));
+        Assert.Null(Base.GetBuildingById(12));
     }
 
     [Fact]
     public void AFactoryOrderIsPaidPerUnitAndTheClientTickDeliversTheWholeOrderToTheBase()
     {
-        FactoryController.SendProduce(4, 1, 0, PlayerId, EntityType.Minibot, 3);
+        FactoryController.SendProduce(12, 1, 0, PlayerId, EntityType.Minibot, 3);
         Assert.Equal((int)ServerCommand.Produce, _sent.GetInt("cmd"));
         Assert.Equal(3, _sent.GetInt("quantity"));
         Reply("{\"conveyer\": {\"slots\": [{\"id\": 41, \"type\": 7, \"quantity\": 3, \"points\": 0, \"lastUpdateTime\": "
             + AppGlobalVariables.ServerTick + "}]}}");
-        var plant = (IReadonlyProducingBuildingModel)Base.GetBuildingById(4);
+        var plant = (IReadonlyProducingBuildingModel)Base.GetBuildingById(12);
         Assert.True(plant.GetProducingConveyor(EntityType.Minibot).IsAssigned);
         Assert.Equal(940, Minerals);
 
@@ -243,13 +244,13 @@ public class BuildingJobTests : IDisposable
         int mined = Minerals;
         Assert.InRange(mined, 1005, 1030);
 
-        ManualPausingController.SendPauseResumeBuilding(1, 3, PlayerId, false);
+        ManualPausingController.SendPauseResumeBuilding(1, 11, PlayerId, false);
         Assert.Equal((int)ServerCommand.PauseResumeBuilding, _sent.GetInt("cmd"));
         Assert.False(_sent.GetBool("hasToWork"));
         Reply("{}");
         RunFor(1100);
 
-        Assert.True(((IReadonlySwitchableBuildingModel)Base.GetBuildingById(3)).Paused);
+        Assert.True(((IReadonlySwitchableBuildingModel)Base.GetBuildingById(11)).Paused);
         Assert.Equal(0L, Base.MineralsIncomePerHour);
         Assert.InRange(Minerals, mined, mined + 10);
     }
@@ -284,5 +285,60 @@ public class BuildingJobTests : IDisposable
         Assert.True(rejected);
         Assert.Equal(5000L + 3600000L, Base.ExpirationTime);
         Assert.Equal(850, Minerals);
+    }
+
+    [Fact]
+    public void AChangedBranchIsPaidAndTheClientTickTurnsThePlantIntoTheBranch()
+    {
+        BuildingModificationConveyorController.SendChangeBranch(12, 1, PlayerId, EntityType.RocketPlant);
+        Assert.Equal((int)ServerCommand.ChangeBuildingBranch, _sent.GetInt("cmd"));
+        Assert.Equal((int)EntityType.RocketPlant, _sent.GetInt("type"));
+        Reply("{\"conveyer\": {\"line\": [{\"id\": 45, \"buildingId\": 12, \"processType\": \"CHANGE_BRANCH\", \"type\": 110, \"points\": 0}]}}");
+        Assert.Equal(ProcessType.CHANGE_BRANCH, Base.GetBuildingById(12).CurrentProcessType);
+        Assert.Equal(930, Minerals);
+
+        RunFor(150);
+
+        Assert.Equal(EntityType.RocketPlant, Base.GetBuildingById(12).BuildingType);
+        Assert.Equal(2, Base.GetBuildingById(12).Level);
+        Assert.False(Base.ConstructionLine.LineContains(12));
+    }
+
+    [Fact]
+    public void SwappingTwoWaitingUpgradesReordersTheConstructionQueue()
+    {
+        BuildingModificationConveyorController.SendUpgradeBuilding(11, 1, PlayerId);
+        Reply("{" + Slot(30, 11, "UPGRADE", "queue") + "}");
+        BuildingModificationConveyorController.SendUpgradeBuilding(12, 1, PlayerId);
+        Reply("{" + Slot(40, 12, "UPGRADE", "queue") + "}");
+
+        ConstructionLineController.SendSwapItemsInQueue(1, 0, 1, PlayerId);
+        Assert.Equal((int)ServerCommand.ChangeBuildingQueue, _sent.GetInt("cmd"));
+        Assert.Equal(1, _sent.GetInt("oldPosition"));
+        Reply("{}");
+
+        Assert.Equal(12L, Base.ConstructionLine.GetBuildingInQueue(0));
+        Assert.Equal(11L, Base.ConstructionLine.GetBuildingInQueue(1));
+    }
+
+    // The upgrade popup that still shows the first building's upgrade is shown again for the second one.
+    [Fact]
+    public void TheUpgradePopupReopenedForASecondBuildingSendsItsUpgrade()
+    {
+        AppGlobalVariables.MobileUI = false; // the host's desktop interface
+        AtlasManager.PreloadAtlases();
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        foreach (long id in new long[] { 11, 12 })
+        {
+            BuildingPopup.ShowUpgradeOrChangeBranch(id); // as BuildingPopup.UpgradeButtonClick does
+            StandInEngine.RunFrames(2, 0.02f);
+            UpgradeBuildingView.Instance.GetComponentInChildren<BuildingModificationView>().SendMessage("OnUpgradeButtonClick");
+            Assert.Equal((int)ServerCommand.UpgradeBuilding, _sent.GetInt("cmd"));
+            Assert.Equal(id, _sent.GetLong("buildingId"));
+            Reply("{" + Slot(20 + id, id, "UPGRADE", id == 11 ? "line" : "queue") + "}");
+            StandInEngine.RunFrames(2, 0.02f);
+        }
+
+        Assert.True(Base.ConstructionLine.QueueContains(12));
     }
 }

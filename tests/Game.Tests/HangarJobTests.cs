@@ -123,7 +123,7 @@ public class HangarJobTests : IDisposable
         LogIn(text => text.Replace("\"personalData\"", "\"buffsCompressed\": \""
             + Compress("{\"buffs\": [{\"predicate\": \"/BASE_ID/1/CATEGORY/RESOURCE/CAPACITY/\", \"addition\": 700}]}") + "\", \"personalData\""));
 
-        Assert.Equal(700, PlayerModel.CurrPlayer.GetBaseModel(1).GetStorageCapacity(EntityCategory.Resource));
+        Assert.Equal(5000 + 700, PlayerModel.CurrPlayer.GetBaseModel(1).GetStorageCapacity(EntityCategory.Resource));
     }
 
     // What the server sends: GZip, then base64.

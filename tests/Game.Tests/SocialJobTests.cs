@@ -60,7 +60,7 @@ public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
         ClanController.SendCreate("Stars", ok => answer = ok);
         EconomyJobTests.Reply(_sent, "{}");
         bool answeredBeforeSync = answer.HasValue;
-        EconomyJobTests.Reply(_sent, "{}");
+        EconomyJobTests.Reply(_sent, "{\"isPartial\": true, \"data\": [{}]}");
 
         Assert.Equal(ServerCommand.ClanCreate, _sent[0].GetServerCommand());
         Assert.Equal("Stars", _sent[0].GetString("clanName"));

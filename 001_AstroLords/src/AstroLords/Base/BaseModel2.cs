@@ -338,6 +338,10 @@ namespace AstroLords.Base
 
         public int EntitiesCountOnBase(EntityType type)
         {
+            if (Entity.IsUserStorable(type) && Owner != null)
+            {
+                return Owner.EntitiesCount(type);
+            }
             return _resources.GetQuantityInEntityType(type);
         }
 
@@ -405,6 +409,10 @@ namespace AstroLords.Base
 
         public int ChangeEntitiesCountOnBase(EntityType type, int val)
         {
+            if (Entity.IsUserStorable(type) && Owner != null)
+            {
+                return Owner.ChangeEntitiesCount(type, val);
+            }
             _resources.SetQuantityInEntityType(type, val);
             OnResourceChanged(type);
             return val;

@@ -109,6 +109,7 @@ namespace AstroLords.Buildings.View
                 return;
             }
             var view = OpenPopup();
+            view._processExisted = false;
             view.Init(building, building.BuildingType, selectedBranch);
         }
 

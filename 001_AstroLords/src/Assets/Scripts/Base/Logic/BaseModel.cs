@@ -277,6 +277,7 @@ namespace Assets.Scripts.Base.Logic
 		
 		public static void OnRerverReadyReceived(CommandData data)
 		{
+			SubscribeToLoadBaseData();
 			BaseModel.DeserializeBasesData(data);
 		}
 		private static bool _subscribedToLoadbaseData;
