@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -11,18 +13,19 @@ using AstroLords.Domain;
 using AstroLords.Generals;
 using AstroLords.Player;
 using AstroLords.Services;
+using AstroLords.Cards;
+using AstroLords.Hangar;
+using AstroLords.Shop;
+using AstroLords.UI;
 using UnityEngine;
 using Xunit;
 
 // Jobs of the starbase's cannons and cards, a captain's training and the server's buffs, on the stand-in's
-// ServerReady (BaseLogin) with a captain (lord 7) on base 1, an improve card and some deuterium.
+// ServerReady (BaseLogin): captains (lords 1 and 2) on base 1, stored cards, shells, minibots and some deuterium.
 [Collection("Engine")]
 public class HangarJobTests : IDisposable
 {
-    private const string Lord = "{\"lordId\": 7, \"exp\": 0, \"type\": \"LORD\", \"level\": 1, \"name\": \"Rex\", \"freeSkillPoints\": 0, \"skills\": {},"
-        + " \"officers\": {\"capacity\": 1, \"data\": []}, \"artifacts\": {\"capacity\": 1, \"data\": []}, \"improves\": {\"capacity\": 1, \"data\": []},"
-        + " \"ship\": {}, \"position\": {\"type\": 1, \"baseId\": 1}}";
-
+    private readonly List<CommandData> _all = new List<CommandData>();
     private CommandData _sent;
 
     public HangarJobTests()
@@ -32,24 +35,68 @@ public class HangarJobTests : IDisposable
 
     private void LogIn(Func<string, string> edit)
     {
-        BaseLogin.LogIn(text => edit(text.Replace("\"personalData\"", "\"lords\": [" + Lord + "], \"personalData\"")
-            .Replace("\"DEUTERIUM\": 10", "\"DEUTERIUM\": 10, \"IMPROVE\": [{\"id\": 5, \"name\": \"armor\", \"duration\": 300}]")));
-        NetworkCommandsProcessor.onCommandSent = data => _sent = data;
+        BaseLogin.LogIn(edit);
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton(); // one an earlier test left went with the engine's objects
+        NetworkCommandsProcessor.onCommandSent = data => { _sent = data; _all.Add(data); };
     }
 
     public void Dispose()
     {
         NetworkCommandsProcessor.onCommandSent = null;
+        AppFacade.DestroyMonoSingleton();
         ConfigLord.LevelDictionary.Clear();
         BaseLogin.LogOut();
     }
 
-    private void Reply(string json)
+    private void Reply(string json, CommandData request = null)
     {
+        request = request ?? _sent;
         CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", _sent.GetInt("cmd"));
-        reply.SetString("messageId", _sent.GetString("messageId"));
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
         NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    // The stand-in's data file for a reply or a push.
+    private static string DataFile(string name) { return File.ReadAllText(Path.Combine(BaseLogin.DataDir, name + ".json")); }
+
+    private static void Push(string name) { NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(DataFile(name))); }
+
+    private CommandData Last(ServerCommand cmd) { return _all.FindLast(c => c.GetInt("cmd") == (int)cmd); }
+
+    private static LordInfo Lord(long id) { return PlayerModel.CurrPlayer.GetGeneralById(id, false); }
+
+    private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
+
+    // The hangar scene as the base's hangar button loads it: its UI object holds the hangar's controllers and the
+    // scene controller its facade finds there (UINotificationController), which makes that object the facade's receiver.
+    // The editor's wiring of a serialized plain object's fields: a blank child per engine-object field, no array items.
+    private static void Wire(object view)
+    {
+        foreach (FieldInfo field in view.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+        {
+            if (field.GetValue(view) != null) continue;
+            if (field.FieldType.IsArray) field.SetValue(view, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+            else if (field.FieldType == typeof(GameObject)) field.SetValue(view, new GameObject(field.Name) { transform = { parent = StandInEngine.Find("Hangar").transform } });
+            else if (typeof(Component).IsAssignableFrom(field.FieldType)) field.SetValue(view, StandInEngine.Place(field.FieldType, "Hangar/" + field.Name));
+        }
+    }
+
+    private static HangarUiController OpenHangar()
+    {
+        StandInEngine.RegisterScene(Scene.Hangar, () =>
+        {
+            StandInEngine.Place<SwitchableCameraManager>("Main Camera");
+            StandInEngine.Place<hangarProtectionButtons>("HangarProtectionButtons");
+            StandInEngine.Place<UINotificationController>("Hangar");
+            StandInEngine.Place<PopUpController>("Hangar");
+            StandInEngine.Place<HangarUiController>("Hangar");
+            Wire(typeof(HangarController).GetField("_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StandInEngine.Place<HangarController>("Hangar")));
+        });
+        Scene.LoadScene(Scene.Hangar);
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == Scene.Hangar && HangarUiController.Instance != null, 10f));
+        StandInEngine.RunFrames(2, 0.02f);
+        return HangarUiController.Instance;
     }
 
     private static IReadonlyStarbaseModel Starbase { get { return PlayerModel.CurrPlayer.GetBaseModel(1).Starbase; } }
@@ -100,7 +147,7 @@ public class HangarJobTests : IDisposable
         new ConfigLordExperience(JobConfigs.Json("{\"timedExperiences\": [], \"experiences\": {\"ARENA_FIRST_BATTLE_DEFAULT\": {\"factor\": 1},"
             + " \"TRAINING\": {\"base\": 10, \"multiplier\": 1, \"factor\": 1}}, \"training\": {\"interval\": 200, \"pricePerInterval\": {\"DEUTERIUM\": 3}, \"intervalsMaxCount\": 24}}"));
         StandInEngine.Place<FlurryController>("FlurryController"); // the game's scene holds it; a level-up reports to it
-        LordInfo lord = PlayerModel.CurrPlayer.GetGeneralById(7);
+        LordInfo lord = PlayerModel.CurrPlayer.GetGeneralById(1);
         bool? started = null;
 
         GeneralTrainingController.Instance.SendHangarTraining(lord, 2, ok => started = ok);
@@ -124,6 +171,175 @@ public class HangarJobTests : IDisposable
             + Compress("{\"buffs\": [{\"predicate\": \"/BASE_ID/1/CATEGORY/RESOURCE/CAPACITY/\", \"addition\": 700}]}") + "\", \"personalData\""));
 
         Assert.Equal(700, PlayerModel.CurrPlayer.GetBaseModel(1).GetStorageCapacity(EntityCategory.Resource));
+    }
+
+    private static int Deuterium { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium); } }
+
+    [Fact]
+    public void ShellsAndMinibotsPutOnAShipShowOnItWhenTheShipChangedPushComes()
+    {
+        var answers = new List<bool>();
+        ShipHangarController.AddShellsToShip(1, 0, EntityType.Missile, 5, answers.Add);
+        CommandData load = _sent;
+        Reply("{}");
+        ShipHangarController.AddMinibotsToShip(1, 5, answers.Add);
+        CommandData bots = _sent;
+        Reply("{}");
+        ShipHangarController.RemoveAllShellsFromShip(1, answers.Add);
+        CommandData batch = _sent;
+        Reply("{}");
+        Push("GeneralChangeNotification");
+
+        Assert.Equal(new[] { (int)ServerCommand.HangarSetWeapon, (int)ServerCommand.HangarSetShipBots, (int)ServerCommand.CommandsBatch },
+            new[] { load.GetInt("cmd"), bots.GetInt("cmd"), batch.GetInt("cmd") });
+        Assert.Equal("MISSILE", load.GetString("weaponType"));
+        Assert.Equal(new[] { true, true, true }, answers);
+        Assert.Equal(10, Lord(1).ship.GetWeaponQuantity(0));
+        Assert.Equal(15, Lord(1).ship.minibotCurrent);
+        Assert.Equal(45, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Missile, 1));
+    }
+
+    [Fact]
+    public void ACardPutOnACaptainLeavesTheStoreAndTakingItOffBringsItBack()
+    {
+        CardModel relic = PlayerModel.CurrPlayer.GetCard(6);
+        HangarService.Instance.ApplyCardOnCaptain(Lord(1), relic, true);
+        Assert.Equal((int)ServerCommand.HangarSetArtifact, _sent.GetInt("cmd"));
+        Reply("{}");
+        Assert.NotNull(Lord(1).GetCard(6));
+        Assert.Null(PlayerModel.CurrPlayer.GetCard(6));
+
+        HangarService.Instance.ApplyCardOnCaptain(Lord(1), relic, false);
+        Assert.Equal((int)ServerCommand.HangarUnsetArtifact, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.Null(Lord(1).GetCard(6));
+        Assert.NotNull(PlayerModel.CurrPlayer.GetCard(6));
+    }
+
+    [Fact]
+    public void AContractAppliedFromItsPopupInTheHangarProlongsTheOfficerAndIsUsedUp()
+    {
+        OpenHangar();
+        var officer = (OfficerModel)PlayerModel.CurrPlayer.GetCard(8);
+        var contract = (ContractModel)PlayerModel.CurrPlayer.GetCard(9);
+        long duration = officer.Duration;
+
+        // What ContractApplyPopupView.OnApplyPressed sends in the hangar (its prefab's art is missing).
+        AppFacade.UiSendMessageReceiver.SendMessage("onApplyContractClick", new ContractSlot(contract, new OfficerSlot(officer, true, new[] { contract })));
+        Assert.Equal((int)ServerCommand.HangarApplyContractStore, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.Equal(duration + 3600000, officer.Duration);
+        Assert.Null(PlayerModel.CurrPlayer.GetCard(9));
+    }
+
+    [Fact]
+    public void BuyingThePremiumShipInTheHangarPaysItsPriceAndChangesTheShip()
+    {
+        OpenHangar();
+
+        HangarUiController.BuyPremiumShip(Lord(1));
+        Assert.Equal((int)ServerCommand.BuyPremiumShip, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.Equal(10 - 5, Deuterium);
+        Assert.Equal(ShipType.PREMIUM_SCOUT, Lord(1).ship.shipType);
+        Assert.Equal((int)ServerCommand.HangarGetLords, _sent.GetInt("cmd"));
+    }
+
+    [Fact]
+    public void OpeningTheSurpriseCardPaysItsPriceAndStoresWhatItHeld()
+    {
+        Assert.Equal(1, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Surprise));
+        InventorySlot.OnActivateSurprizeClick();
+        ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        Assert.Equal((int)ServerCommand.ProfileActivateSerprise, _sent.GetInt("cmd"));
+        Reply(DataFile("ProfileActivateSerprise"));
+
+        Assert.Equal(10 - 2, Deuterium);
+        Assert.Equal(0, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Surprise));
+        Assert.NotNull(PlayerModel.CurrPlayer.GetCard(11));
+    }
+
+    [Fact]
+    public void ASoldStoredCardLeavesTheStoreForItsSellPrice()
+    {
+        ShopController2.Instance.SendSellToShopItemRequest(1, EntityType.Improve, 1, 5, "armor", CurrencyType.CREDITS);
+        Assert.Equal(5, _sent.GetLong("id"));
+        Reply("{}");
+
+        Assert.Null(PlayerModel.CurrPlayer.GetCard(5));
+        Assert.Equal(50, PlayerModel.CurrPlayer.EntitiesCount(EntityType.CreditsDiscount));
+    }
+
+    [Fact]
+    public void SelfRepairAnswersHowManyMissionsItMendedAndThenSyncsEverything()
+    {
+        SelfRepairingController.Perform(null);
+        Assert.Equal((int)ServerCommand.MissionEraseInteraction, _sent.GetInt("cmd"));
+        Reply(DataFile("MissionEraseInteraction"));
+
+        Assert.NotNull(ActivePopUp);
+        Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.ServerReady) != null, 10f, 0.1f));
+    }
+
+    [Fact]
+    public void LearningASkillRaisesItsLevelSpendsItsPointsAndSyncsTheLords()
+    {
+        var gunnery = new SkillInfo(TreeSkillCategory.WEAPON, "GUNNERY", 0) { lord = Lord(1) };
+
+        HangarUiController.LearnSkillClick(gunnery, Lord(1), null);
+        Assert.Equal((int)ServerCommand.HangarLearnLordSkill, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.Equal(1, Lord(1).weaponSkills.skills.Find(s => s.Name == "GUNNERY").Level);
+        Assert.Equal(2 - 1, Lord(1).freeSkillPoints);
+        Assert.Equal((int)ServerCommand.HangarGetLords, _sent.GetInt("cmd"));
+    }
+
+    [Fact]
+    public void ADismissedCaptainIsPaidOffAndLeavesWithTheLordsSync()
+    {
+        bool? dismissed = null;
+        GeneralController.DismissCaptain(2, ok => dismissed = ok);
+        Assert.Equal((int)ServerCommand.FireGeneral, _sent.GetInt("cmd"));
+        Reply("{}");
+        Reply(DataFile("HangarGetLords"), Last(ServerCommand.HangarGetLords));
+
+        Assert.True(dismissed);
+        Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits));
+        Assert.Null(Lord(2));
+        Assert.NotNull(Lord(1));
+    }
+
+    [Fact]
+    public void ACancelledTrainingPaysPartOfItsPriceBackAndFreesTheCaptain()
+    {
+        LordInfo lord = Lord(1);
+        bool? cancelled = null;
+        GeneralTrainingController.Instance.SendHangarTraining(lord, 4, ok => { });
+        Reply("{}");
+        Assert.Equal(10 - 4, Deuterium);
+
+        GeneralTrainingController.Instance.SendHangarCancelTraining(lord, ok => cancelled = ok);
+        Assert.Equal((int)ServerCommand.HangarCancelTraining, _sent.GetInt("cmd"));
+        Reply("{}");
+
+        Assert.True(cancelled);
+        Assert.Null(lord.Training);
+        Assert.Equal(10 - 4 + 2, Deuterium);
+    }
+
+    [Fact]
+    public void TheFractionComesWithServerReadyAndChangesWithItsSync()
+    {
+        Assert.Equal("ALPHA", PlayerModel.CurrPlayer.Fraction.Name);
+
+        SyncCommand.SendUpdateFraction();
+        Reply("{\"isPartial\": true, \"data\": [{\"fraction\": {\"name\": \"BETA\"}}]}");
+
+        Assert.Equal("BETA", PlayerModel.CurrPlayer.Fraction.Name);
     }
 
     // What the server sends: GZip, then base64.

@@ -70,12 +70,12 @@ namespace AstroLords.Domain
         }
 
         /// <summary>
-        /// The skill at its new level takes the place of the same skill in the tree, or joins it.
-        /// Returns the skill kept in the tree.
+        /// The skill as it was before learning, one level up, takes the place of the same skill in the
+        /// tree, or joins it. Returns the skill kept in the tree.
         /// </summary>
         public SkillInfo AddLearnedSkill(SkillInfo learned)
         {
-            var skill = new SkillInfo(category, learned.Name, learned.Level);
+            var skill = new SkillInfo(category, learned.Name, learned.Level + 1);
             if (_lord != null)
             {
                 skill.lord = _lord;
