@@ -220,6 +220,7 @@ public class BuildingJobTests : IDisposable
     [Fact]
     public void AFactoryOrderIsPaidPerUnitAndTheClientTickDeliversTheWholeOrderToTheBase()
     {
+        int minibots = Base.EntitiesCountOnBase(EntityType.Minibot);
         FactoryController.SendProduce(4, 1, 0, PlayerId, EntityType.Minibot, 3);
         Assert.Equal((int)ServerCommand.Produce, _sent.GetInt("cmd"));
         Assert.Equal(3, _sent.GetInt("quantity"));
@@ -231,7 +232,7 @@ public class BuildingJobTests : IDisposable
 
         RunFor(650);
 
-        Assert.Equal(3, Base.EntitiesCountOnBase(EntityType.Minibot));
+        Assert.Equal(minibots + 3, Base.EntitiesCountOnBase(EntityType.Minibot));
         Assert.False(plant.GetProducingConveyor(EntityType.Minibot).IsAssigned);
     }
 
