@@ -17,6 +17,7 @@ using AstroLords.Cards;
 using AstroLords.Hangar;
 using AstroLords.Shop;
 using AstroLords.UI;
+using AstroLords.UI.Hangar;
 using UnityEngine;
 using Xunit;
 
@@ -91,6 +92,7 @@ public class HangarJobTests : IDisposable
             StandInEngine.Place<UINotificationController>("Hangar");
             StandInEngine.Place<PopUpController>("Hangar");
             StandInEngine.Place<HangarUiController>("Hangar");
+            StandInEngine.Place<HangarView2>("HangarView2");
             Wire(typeof(HangarController).GetField("_view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StandInEngine.Place<HangarController>("Hangar")));
         });
         Scene.LoadScene(Scene.Hangar);
@@ -225,8 +227,13 @@ public class HangarJobTests : IDisposable
         var contract = (ContractModel)PlayerModel.CurrPlayer.GetCard(9);
         long duration = officer.Duration;
 
-        // What ContractApplyPopupView.OnApplyPressed sends in the hangar (its prefab's art is missing).
-        AppFacade.UiSendMessageReceiver.SendMessage("onApplyContractClick", new ContractSlot(contract, new OfficerSlot(officer, true, new[] { contract })));
+        GameObject prefab = StandInEngine.Place<ContractApplyPopupView>("Prefabs/PopupContractApply").gameObject; // its art is missing
+        prefab.transform.Find("_identifiableItemPrefab").gameObject.AddComponent<BoxCollider>();
+        prefab.SetActive(false);
+        StandInEngine.AddResource(PopUpController.UIPath + "Hangar/PopupContractApply", prefab);
+
+        ContractApplyPopupView.Show(new ContractSlot(contract, new OfficerSlot(officer, true, new[] { contract })));
+        ActivePopUp.GetComponent<ContractApplyPopupView>().OnApplyPressed();
         Assert.Equal((int)ServerCommand.HangarApplyContractStore, _sent.GetInt("cmd"));
         Reply("{}");
 
