@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.IO;
 using System.IO.Compression;
@@ -98,6 +99,8 @@ public class HangarJobTests : IDisposable
         Scene.LoadScene(Scene.Hangar);
         Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == Scene.Hangar && HangarUiController.Instance != null, 10f));
         StandInEngine.RunFrames(2, 0.02f);
+        BindingHangarModel.Instance.currentLordIndex = 0; // the first captain, as the hangar's pick would (it stops at the asteroid's missing art)
+        Assert.Equal(1, BindingHangarModel.Instance.currentLord.Id);
         return HangarUiController.Instance;
     }
 
@@ -180,10 +183,16 @@ public class HangarJobTests : IDisposable
     [Fact]
     public void ShellsAndMinibotsPutOnAShipShowOnItWhenTheShipChangedPushComes()
     {
-        var answers = new List<bool>();
-        ShipHangarController.AddShellsToShip(1, 0, EntityType.Missile, 5, answers.Add);
+        OpenHangar();
+        StorageSlot missiles = BindingHangarModel.Instance.storageStruct.allSlots.SelectMany(c => c.rows).SelectMany(r => r)
+            .First(slot => slot.weaponType == EntityType.Missile);
+        var item = StandInEngine.Place<DragDropSlotItem>("Hangar/Store/Missiles");
+        item.DataChanged(item.Key, missiles);
+        Assert.True(HangarFacade.dragDropController.ShowAutomaticTargetTransactionWindow(item)); // a double click on the stored shells
+        ActivePopUp.GetComponent<WeaponTransactionView>().PerformTransactionClick();
         CommandData load = _sent;
         Reply("{}");
+        var answers = new List<bool>();
         ShipHangarController.AddMinibotsToShip(1, 5, answers.Add);
         CommandData bots = _sent;
         Reply("{}");
@@ -195,23 +204,26 @@ public class HangarJobTests : IDisposable
         Assert.Equal(new[] { (int)ServerCommand.HangarSetWeapon, (int)ServerCommand.HangarSetShipBots, (int)ServerCommand.CommandsBatch },
             new[] { load.GetInt("cmd"), bots.GetInt("cmd"), batch.GetInt("cmd") });
         Assert.Equal("MISSILE", load.GetString("weaponType"));
-        Assert.Equal(new[] { true, true, true }, answers);
+        Assert.Equal(25, load.GetInt("quantity")); // half the store, as the popup opens
+        Assert.Equal(new[] { true, true }, answers);
         Assert.Equal(10, Lord(1).ship.GetWeaponQuantity(0));
         Assert.Equal(15, Lord(1).ship.minibotCurrent);
         Assert.Equal(45, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Missile, 1));
     }
 
     [Fact]
-    public void ACardPutOnACaptainLeavesTheStoreAndTakingItOffBringsItBack()
+    public void ACardPutOnACaptainFromItsPopupLeavesTheStoreAndTakingItOffBringsItBack()
     {
         CardModel relic = PlayerModel.CurrPlayer.GetCard(6);
-        HangarService.Instance.ApplyCardOnCaptain(Lord(1), relic, true);
+        SetUnsetCardPopup.Show(relic, Lord(1));
+        ActivePopUp.GetComponent<SetUnsetCardPopup>().OnSetPressed();
         Assert.Equal((int)ServerCommand.HangarSetArtifact, _sent.GetInt("cmd"));
         Reply("{}");
         Assert.NotNull(Lord(1).GetCard(6));
         Assert.Null(PlayerModel.CurrPlayer.GetCard(6));
 
-        HangarService.Instance.ApplyCardOnCaptain(Lord(1), relic, false);
+        SetUnsetCardPopup.Show(relic, Lord(1));
+        ActivePopUp.GetComponent<SetUnsetCardPopup>().OnSetPressed();
         Assert.Equal((int)ServerCommand.HangarUnsetArtifact, _sent.GetInt("cmd"));
         Reply("{}");
 
