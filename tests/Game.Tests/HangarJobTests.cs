@@ -22,8 +22,8 @@ using AstroLords.UI.Hangar;
 using UnityEngine;
 using Xunit;
 
-// Jobs of the starbase's cannons and cards, a captain's training and the server's buffs, on the stand-in's
-// ServerReady (BaseLogin): captains (lords 1 and 2) on base 1, stored cards, shells, minibots and some deuterium.
+// Jobs of the hangar, ships, cards, lords, the starbase's cannons and cards, training, buffs and fractions, on the
+// stand-in's data and ServerReady (BaseLogin): captains (lords 1 and 2) on base 1, stored cards, shells, minibots and some deuterium.
 [Collection("Engine")]
 public class HangarJobTests : IDisposable
 {
@@ -70,8 +70,6 @@ public class HangarJobTests : IDisposable
 
     private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
 
-    // The hangar scene as the base's hangar button loads it: its UI object holds the hangar's controllers and the
-    // scene controller its facade finds there (UINotificationController), which makes that object the facade's receiver.
     // The editor's wiring of a serialized plain object's fields: a blank child per engine-object field, no array items.
     private static void Wire(object view)
     {
@@ -84,6 +82,8 @@ public class HangarJobTests : IDisposable
         }
     }
 
+    // The hangar scene as the base's hangar button loads it: its UI object holds the hangar's controllers and the
+    // scene controller its facade finds there (UINotificationController), which makes that object the facade's receiver.
     private static HangarUiController OpenHangar()
     {
         StandInEngine.RegisterScene(Scene.Hangar, () =>
