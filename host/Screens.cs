@@ -23,7 +23,7 @@ namespace Host
                 "BaseNavigationPanel", "SceneButtonsView" } },
             { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUIView", "FightView", "BattleResourceContainer", "BattleMessages", "BattleGUI", "BattleGUIView",
                 "WaitForPlayersTip", "ArenaStarbaseView", "ArenaButtons", "ArenaNavigationPanel", "ShellTrajectoryPreview", "BattleClient", "BaseNavigationPanel", "SceneButtonsView", "CaptainsPanel" } },
-            { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "HangarUiController: HangarUiController, HangarController", "HangarView2", "hangarProtectionButtons",
+            { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
                 "HangarNavigationPanel", "HangarWeaponPanel" } },
             { "debugPanel", new string[0] },
         };

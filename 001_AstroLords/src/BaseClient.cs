@@ -10,6 +10,7 @@ using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Clean.Configuration;
 using Astrolords.Datatypes;
 using AstroLords.Base;
+using AstroLords.Buildings.View;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
@@ -25,6 +26,18 @@ public class BaseClient : MonoBehaviour
     public static BaseClient Instance
     {
         get { return AppFacade.getMonoSingleton<BaseClient>(); }
+    }
+
+    /// <summary>
+    /// A building of the shown base clicked: tells the listeners (the tutorial) and opens its popup.
+    /// </summary>
+    public static void BuildingClicked(long buildingId)
+    {
+        if (OnBuildingClicked != null)
+        {
+            OnBuildingClicked(buildingId);
+        }
+        BuildingPopup.Show(buildingId);
     }
 
     public static void DontDestroyOnLoad(GameObject go, bool destroyOnLogout)

@@ -142,6 +142,9 @@ namespace UnityEngine
                 {
                     if (!IsSerialized(f)) continue;
                     var cur = f.GetValue(target);
+                    // A serializable plain object that the script makes itself holds art references too.
+                    if (cur != null && !(cur is Object) && !(cur is string) && !(cur is IEnumerable) && cur.GetType().IsClass && cur.GetType().IsSerializable)
+                        Wire(cur, owner, depth + 1);
                     if (cur is Object ? (Object)cur != null : cur != null) continue;
                     var blank = Blank(f.FieldType, f.Name, owner, depth);
                     if (blank != null) f.SetValue(target, blank);

@@ -177,6 +177,12 @@ namespace Assets.Scripts.Base
             AdjustAnimations();
         }
 
+        // NGUI's camera sends OnClick to the building under the pointer.
+        private void OnClick()
+        {
+            BaseClient.BuildingClicked(_buildingId);
+        }
+
         protected virtual void OnDestroy()
         {
             if (_model != null && Pool.Instance != null)
