@@ -101,7 +101,9 @@ namespace GameServerStandIn
             {
                 return Encoding.UTF8.GetBytes(PointedHere(File.ReadAllText(file)));
             }
-            return File.ReadAllBytes(file);
+            // A data file names this server's HTTP root as {http}, as the master config's fields point here.
+            return Path.GetExtension(file) != ".json" ? File.ReadAllBytes(file)
+                : Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{http}", _server.ConfigServerUrl));
         }
 
         /// <summary>
