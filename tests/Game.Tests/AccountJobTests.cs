@@ -9,6 +9,7 @@ using Assets.Scripts.Base.Logic;
 using AstroLords.AccountSettings;
 using AstroLords.Commands;
 using AstroLords.Configs;
+using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
 using UnityEngine;
@@ -98,22 +99,28 @@ public class AccountJobTests : IDisposable
     }
 
     [Fact]
-    public void SyncFromTheSettingsSendsServerReadyAndItsReplyReentersTheBaseWithTheNewData()
+    public void TwoSyncsInARowFromTheSettingsReenterTheBaseWithTheNewData()
     {
-        StandInEngine.RegisterScene("base", () =>
-        {
-            StandInEngine.Place<InertialCameraManager>("MainCameraOnBase");
-            StandInEngine.Place<Assets.Scripts.Common.MainCameraOnBase>("MainCameraOnBase");
-            StandInEngine.Place<BuildingsPoolManager>("BuildingsPoolManager"); // LogOut destroyed the login scene's
-        });
         string serverReady = File.ReadAllText(Path.Combine(BaseLogin.DataDir, "ServerReady.json"));
+        foreach (string name in new[] { "Ace", "Bold" })
+        {
+            _sent.Clear();
+            GraphicsSettingBehaviour.Show();
+            ActivePopUp.GetComponent<GraphicsSettingBehaviour>().OnSyncClick();
+            Assert.Equal(ServerCommand.ServerReady, _sent[0].GetServerCommand());
+            Reply(serverReady.Replace("\"name\": \"Pilot\"", "\"name\": \"" + name + "\""));
+            Assert.True(StandInEngine.RunUntil(() => BaseModel.LoggedIn && BuildingsPoolManager.Instance != null, 10f));
+            Assert.Equal(name.ToUpper(), PlayerModel.CurrPlayer.Name);
+        }
+    }
 
-        StandInEngine.Place<GraphicsSettingBehaviour>("SettingsPopup").OnSyncClick();
-        Assert.Equal(ServerCommand.ServerReady, _sent[0].GetServerCommand());
-        Reply(serverReady.Replace("\"name\": \"Pilot\"", "\"name\": \"Ace\""));
-        Assert.True(StandInEngine.RunUntil(() => BaseModel.LoggedIn, 10f));
-
-        Assert.Equal("ACE", PlayerModel.CurrPlayer.Name);
+    [Fact]
+    public void ApplyingTheSettingsKeepsTheQualityShown()
+    {
+        QualitySettings.SetQualityLevel(1);
+        GraphicsSettingBehaviour.Show();
+        ActivePopUp.GetComponent<GraphicsSettingBehaviour>().OnApplyClick();
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
     }
 
     [Fact]
@@ -189,24 +196,17 @@ public class AccountJobTests : IDisposable
     }
 
     [Fact]
-    public void ChangingTheNameAnswersThePriceAndTheServersPushRenamesThePlayer()
+    public void ChangingTheNameFromTheAccountSettingsPaysThePriceAndTheServersPushRenamesThePlayer()
     {
-        string renamed = null;
-        Action<string, string, bool> onRename = (oldName, newName, own) => { if (own) renamed = newName; };
-        ProfileService.OnProfileChangeName += onRename;
-        ProfileChangeUserNameResponse response = null;
-        Command.Execute(new ProfileChangeUserName("Ace"))
-            .AddResponder(new Responder<ProfileChangeUserNameResponse>(r => response = r, e => { }));
-        try
-        {
-            Reply("{\"data\": {\"deuterium\": 90}}");
-            EconomyJobTests.Push(ServerCommand.ProfileChangeUserName, "{\"oldName\": \"pilot\", \"name\": \"ace\"}");
-        }
-        finally { ProfileService.OnProfileChangeName -= onRename; }
+        AccountSettingsView2.Show();
+        ActivePopUp.GetComponent<AccountSettingsBehaviour>().OnChangeNameBtnClick();
+        ActivePopUp.transform.Find("_nameInput").GetComponent<UIInput>().text = "Ace";
+        ActivePopUp.GetComponent<ProfileChangeNamePopUp>().OnChangePressed();
+        Reply("{\"data\": {\"deuterium\": 4}}");
+        EconomyJobTests.Push(ServerCommand.ProfileChangeUserName, "{\"oldName\": \"pilot\", \"name\": \"ace\"}");
 
         Assert.Equal("Ace", _sent[0].GetString("name"));
-        Assert.Equal(90L, response.deuterium);
-        Assert.Equal("ACE", renamed);
+        Assert.Equal(10 - 4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
         Assert.Equal("ACE", PlayerModel.CurrPlayer.Name);
     }
 
