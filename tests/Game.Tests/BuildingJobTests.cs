@@ -342,4 +342,22 @@ public class BuildingJobTests : IDisposable
 
         Assert.True(Base.ConstructionLine.QueueContains(12));
     }
+
+    // NGUI's camera sends OnClick to the building clicked on the base.
+    [Fact]
+    public void ClickingABuildingOfTheBaseOpensItsPopupAndTellsTheTutorial()
+    {
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        var building = new GameObject("Building_11").AddComponent<Assets.Scripts.Base.Building>();
+        building.InitView(11, 1, PlayerId);
+        long clicked = -1;
+        Action<long> onClick = id => clicked = id;
+        BaseClient.OnBuildingClicked += onClick;
+        try { building.SendMessage("OnClick"); }
+        finally { BaseClient.OnBuildingClicked -= onClick; }
+
+        Assert.Equal(11, clicked);
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<BuildingPopup>());
+        Assert.Equal(11, BuildingPopup.ShownBuilding.Id);
+    }
 }
