@@ -15,7 +15,7 @@ namespace Host
         // script standing alone goes on an object named after it. Every scene has an NGUI root with its camera.
         static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
         {
-            { "login", new[] { "FacebookController", "TwitterController", "VKController", "SteamController", "IAPController", "Pushwoosh: PushNotificationsController" } },
+            { "login", new[] { "FacebookController", "TwitterController", "VKController", "SteamController", "IAPController", "TapJoyController", "StatsController", "Pushwoosh: PushNotificationsController" } },
             { "base", new[] { "MainCameraOnBase: Camera, InertialCameraManager, MainCameraOnBase", "UINotificationController", "LogOutButton", "BuildingsPoolManager",
                 "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView" } },
             { "loading", new[] { "LoadingSceneView" } },
