@@ -18,9 +18,7 @@ public class ProfileQuestJobTests : IDisposable
 
     public ProfileQuestJobTests()
     {
-        BaseLogin.LogIn(text => text.Replace("\"sciences\": {},", "\"sciences\": {},\n  \"events\": [{\"id\": \"e1\", \"type\": 22, \"time\": 10, \"text\": \"old\"}],\n  "
-            + "\"quests\": {\"active\": [{\"id\": 31, \"name\": \"FIRST\", \"status\": " + (int)QuestStatus.Completed
-            + ", \"reward\": {\"entities\": {\"MINERALS\": 250}}}, {\"id\": 32, \"name\": \"SECOND\", \"status\": " + (int)QuestStatus.Started + "}]},"));
+        BaseLogin.LogIn(); // the stand-in's ServerReady holds event e1 and quests 31 (completed), 32 (started), 33
         StandInEngine.RunFrames(2, 0.02f); // the services start (and subscribe to pushes) on the engine's frames
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
     }

@@ -49,7 +49,8 @@ public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
         Assert.Equal(ServerCommand.InternalMailSend, _sent[1].GetServerCommand());
         Assert.Equal("Rival", _sent[1].GetString("interactingUserName"));
         Assert.True(answer);
-        Assert.Equal("hello", MailModel.Instance.GetDialog("RIVAL").Single().Text);
+        Assert.Equal(3, MailModel.Instance.GetDialog("RIVAL").Count()); // the stand-in's two letters with Rival and this one
+        Assert.Contains(MailModel.Instance.GetDialog("RIVAL"), letter => letter.Text == "hello" && !letter.Incoming);
     }
 
     [Fact]
