@@ -5,6 +5,7 @@ using System.Linq;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
 using AstroLords.Domain;
+using AstroLords.Domain.Diplomacy;
 using AstroLords.News;
 using AstroLords.Player;
 using AstroLords.Quests;
@@ -43,15 +44,20 @@ public class CommunityJobTests : IDisposable
 
     private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
 
-    private static void Answer(CommandData request, string dataFile)
+    private static void Answer(CommandData request, string dataFile = null)
     {
         JsonData reply = JsonMapper.ToObject(request.ToJson());
-        JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json")));
+        JsonData data = JsonMapper.ToObject(dataFile == null ? "{}" : File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json")));
         foreach (string key in data.Keys)
         {
             if (key != "push") reply[key] = data[key];
         }
         NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(reply.ToJson()));
+    }
+
+    private static void Push(string dataFile)
+    {
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json"))));
     }
 
     private static string RowLabel(RatingView view, int row, string field)
@@ -101,5 +107,83 @@ public class CommunityJobTests : IDisposable
         Assert.Equal("RIV", Last(ServerCommand.ProfileFindUserNamesByPattern).GetString("name"));
         Assert.Equal("RIVAL", found.GetString("name"));
         Assert.True(view.RowsGrid.transform.GetChild(0).Find("_highlightSprite").gameObject.activeSelf); // the found player's row
+    }
+
+    [Fact]
+    public void AUnionOfferFromTheDiplomacyScreenRefreshesItsOverviewAndAnAcceptedOfferPushAsksAgain()
+    {
+        var diplomacy = StandInEngine.Place<DiplomacyController>("UI Root/Diplomacy");
+        StandInEngine.RunFrames(2, 0.02f);
+
+        diplomacy.OnUnionOfferBtn(new DiplomacyRelationInfo("Drifter", PlayerType.USER, DiplomacyRelationship.NEUTRAL));
+        CommandData offer = Last(ServerCommand.DiplomacyCreateUnionOffer);
+        Answer(offer);
+        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+
+        Assert.Equal("Drifter", offer.GetString("interactingUserName"));
+        Assert.Equal(new[] { "RIVAL" }, diplomacy.model.unions.Select(u => u.userName));
+        Assert.Contains(diplomacy.model.unionOffers, o => o.Username == "DRIFTER" && !o.OfferToMe);
+        Assert.Equal(new[] { "RAIDER" }, diplomacy.model.wars.Select(w => w.userName));
+        Assert.Equal(3, diplomacy.model.unionsAndPropositionsCount);
+        Assert.Equal(DiplomacyRelationship.UNION, DiplomacyService.instance.getDiplomacyRelation("RIVAL").relationship);
+
+        int asked = _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet);
+        Push("UnionNotificationAcceptOffer");
+        Assert.Equal(asked + 1, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
+        Assert.Equal("U2", EventService.instance.Events[0].id);
+    }
+
+    [Fact]
+    public void TheNewsLetterOfTheMailStorageOpensTheNewsAfterLoginAndShowingItMarksItViewed()
+    {
+        PopUpController.Instance.PopupsInitedNotBetweenScene = true; // as LoadingSceneController sets it once the base is in
+        Assert.True(StandInEngine.RunUntil(() => PopUpController.Instance.getActivePopUp() != null, 3f));
+        GameObject popUp = PopUpController.Instance.getActivePopUp();
+        popUp.GetComponent<NewsView>(); // the news prefab's script
+        CommandData viewed = Last(ServerCommand.InternalMailSetChecked);
+        Answer(viewed);
+
+        Assert.Equal("Sector news", popUp.transform.Find("_title").GetComponent<UILabel>().text);
+        Assert.Equal("N1", viewed.GetString("letterId"));
+        Assert.Equal((int)AstroLords.MailBoxType.NEWS, viewed.GetInt("mailBoxTypeId"));
+        Assert.False(NewsModel.Instance.UnviewedExist);
+    }
+
+    [Fact]
+    public void FinishingAStartedQuestNowFromItsViewPaysItsPriceOnceConfirmedAndCompletesIt()
+    {
+        var view = StandInEngine.Place<QuestView>("UI Root/Quests/Quest");
+        view.SetQuest(QuestsModel.Instance.GetQuestById(32));
+
+        view.OnFinishNowPressed();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData finish = Last(ServerCommand.CompleteQuestForMoney);
+        Answer(finish);
+
+        Assert.Equal(32, finish.GetLong("id"));
+        Assert.True(finish.GetBool("deuterium"));
+        Assert.Equal(10 - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+        Assert.Equal(QuestStatus.Completed, QuestsModel.Instance.GetQuestById(32).Status);
+    }
+
+    [Fact]
+    public void TheTutorialWaitsForItsButtonsSavesEachMilestoneAndEndsWithTheAdvisorsPopup()
+    {
+        PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+        Assert.Equal("OPEN_QUESTS", TutorialController.PlayedChapter.CurrentStep.Name);
+        var questsButton = StandInEngine.Place<TutorialButtonControl>("UI Root/SceneButtons/Quests");
+        questsButton.Id = 1;
+        var questItem = StandInEngine.Place<TutorialControl>("UI Root/Quests/BUILD_MINE");
+        questItem.Id = 10;
+        questItem.Name = "BUILD_MINE";
+
+        questsButton.SendMessage("OnClick");
+        Assert.Equal("PICK_QUEST", TutorialController.PlayedChapter.CurrentStep.Name);
+        questItem.SendMessage("OnClick");
+        StandInEngine.RunFrames(3, 0.02f);
+
+        Assert.Equal(new[] { 1, 2, 3 }, _sent.Where(c => c.GetServerCommand() == ServerCommand.TutorialSetStep).Select(c => c.GetInt("tutorialStep")));
+        Assert.False(TutorialController.IsPlaying); // the advisor's popup was the last step
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<TutorialPopupView>());
     }
 }
