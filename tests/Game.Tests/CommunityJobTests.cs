@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Net;
+using AstroLords.Clans;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.News;
@@ -50,7 +51,21 @@ public class CommunityJobTests : IDisposable
         JsonData data = JsonMapper.ToObject(dataFile == null ? "{}" : File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json")));
         foreach (string key in data.Keys)
         {
-            if (key != "push") reply[key] = data[key];
+            if (key != "push" && key != "eachOf" && key != "items") reply[key] = data[key];
+        }
+        if (data.Keys.Contains("eachOf")) // per element of the request's array, the first item whose "when" fields it has
+        {
+            JsonData items = new JsonData();
+            items.SetJsonType(JsonType.Array);
+            foreach (JsonData element in request.GetArray((string)data["eachOf"]).Cast<CommandData>().Select(e => JsonMapper.ToObject(e.ToJson())))
+            {
+                JsonData item = data["items"].Cast<JsonData>().First(i => i["when"].Keys.All(k => element.Keys.Contains(k) && element[k].ToJson() == i["when"][k].ToJson()));
+                JsonData answer = new JsonData();
+                answer.SetJsonType(JsonType.Object);
+                foreach (string key in item.Keys.Where(k => k != "when")) answer[key] = item[key];
+                items.Add(answer);
+            }
+            reply["data"] = items;
         }
         NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(reply.ToJson()));
     }
@@ -185,5 +200,31 @@ public class CommunityJobTests : IDisposable
         Assert.Equal(new[] { 1, 2, 3 }, _sent.Where(c => c.GetServerCommand() == ServerCommand.TutorialSetStep).Select(c => c.GetInt("tutorialStep")));
         Assert.False(TutorialController.IsPlaying); // the advisor's popup was the last step
         Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<TutorialPopupView>());
+    }
+
+    [Fact]
+    public void AClanCreatedAtItsPriceIsFilledByTheClanSyncAndASkillBoughtFromTheClanPopupSyncsAgain()
+    {
+        CreateClanView create = StandInEngine.Place<CreateClanView>("UI Root/Clan/ClanCreationPopup");
+        create.transform.Find("_name").GetComponent<UIInput>().text = "Stars";
+        create.OnCreatePressed();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ClanCreate));
+        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+
+        ClanModel clan = ClansModel.Instance.CurrClan;
+        Assert.Equal("Stars", Last(ServerCommand.ClanCreate).GetString("clanName"));
+        Assert.Equal("PILOT", clan.LeaderName);
+        Assert.Equal(new[] { "COMETS" }, ClansModel.Instance.InvitesIncoming.Select(n => n.ToUpper()));
+
+        ClanView.Show(clan);
+        PopUpController.Instance.getActivePopUp().GetComponent<ClanView>().OnEnlargeClanClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData buy = Last(ServerCommand.ClanBuySkill);
+        Answer(buy);
+        int syncs = _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData);
+
+        Assert.Equal("additionalMembers", buy.GetString("skillName"));
+        Assert.Equal(2, syncs);
     }
 }
