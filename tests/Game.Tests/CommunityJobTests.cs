@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Clans;
+using AstroLords.Domain;
+using AstroLords.Domain.Diplomacy;
+using AstroLords.News;
+using AstroLords.Player;
+using AstroLords.Quests;
+using AstroLords.Services;
+using AstroLords.Tutorial;
+using AstroLords.UI.InternalMail;
+using AstroLords.UI.Rating;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// Jobs of the rating, diplomacy, news, quests and tutorial from their screens and controllers, on the state the
+// stand-in's ServerReady leaves (BaseLogin); each request is answered as the server stand-in answers it: the
+// request's own fields, then those of the command's data file.
+[Collection("Engine")]
+public class CommunityJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public CommunityJobTests()
+    {
+        NetworkCommandsProcessor.onCommandSent = _sent.Add; // the login's own requests (mail storage, news) too
+        BaseLogin.LogIn();
+        StandInEngine.RunFrames(2, 0.02f);
+        foreach (CommandData storage in _sent.Where(c => c.GetServerCommand() == ServerCommand.InternalMailGetStorage).ToList())
+        {
+            Answer(storage, "InternalMailGetStorage"); // asked at login by the mail and by the news
+        }
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        BaseLogin.LogOut();
+    }
+
+    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
+
+    private static void Answer(CommandData request, string dataFile = null)
+    {
+        JsonData reply = JsonMapper.ToObject(request.ToJson());
+        JsonData data = JsonMapper.ToObject(dataFile == null ? "{}" : File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json")));
+        foreach (string key in data.Keys)
+        {
+            if (key != "push" && key != "eachOf" && key != "items") reply[key] = data[key];
+        }
+        if (data.Keys.Contains("eachOf")) // per element of the request's array, the first item whose "when" fields it has
+        {
+            JsonData items = new JsonData();
+            items.SetJsonType(JsonType.Array);
+            foreach (JsonData element in request.GetArray((string)data["eachOf"]).Cast<CommandData>().Select(e => JsonMapper.ToObject(e.ToJson())))
+            {
+                JsonData item = data["items"].Cast<JsonData>().First(i => i["when"].Keys.All(k => element.Keys.Contains(k) && element[k].ToJson() == i["when"][k].ToJson()));
+                JsonData answer = new JsonData();
+                answer.SetJsonType(JsonType.Object);
+                foreach (string key in item.Keys.Where(k => k != "when")) answer[key] = item[key];
+                items.Add(answer);
+            }
+            reply["data"] = items;
+        }
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(reply.ToJson()));
+    }
+
+    private static void Push(string dataFile)
+    {
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json"))));
+    }
+
+    private static string RowLabel(RatingView view, int row, string field)
+    {
+        return view.RowsGrid.transform.GetChild(row).Find(field).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void TheRatingOpensOnThePlayersPageThenPagesFiltersSortsAndFindsAPlayer()
+    {
+        StandInEngine.Place<RatingController>("RatingController");
+        RatingView.Show(null);
+        Answer(Last(ServerCommand.GetCurrentUserInRating), "GetCurrentUserInRating");
+        RatingView view = RatingView.Instance;
+        Assert.Equal("3", view.PagesCountLabel.text);
+        Assert.Equal("1520", RowLabel(view, 0, "_tabRow"));
+        Assert.Equal("Stars", RowLabel(view, 0, "_clanName"));
+        Assert.True(view.RowsGrid.transform.GetChild(1).Find("_highlightSprite").gameObject.activeSelf); // the player's own row
+
+        view.OnNextPagePressed();
+        CommandData range = Last(ServerCommand.GetRatingRange);
+        Answer(range, "GetRatingRange");
+        Assert.Equal(14, range.GetInt("startPosition"));
+        Assert.Equal("2", view.ShownPageLabel.text);
+
+        view.FilterEnemiesCheckbox.isChecked = true;
+        view.OnFilterEnemiesPressed();
+        CommandData filtered = Last(ServerCommand.GetCurrentUserInRating);
+        Answer(filtered, "GetCurrentUserInRating");
+        Assert.Equal((int)RatingFilter.ENEMIES, filtered.GetInt("ratingFilter"));
+
+        view.OnVictoriesTabPressed();
+        CommandData sorted = Last(ServerCommand.GetCurrentUserInRating);
+        Answer(sorted, "GetCurrentUserInRating");
+        Assert.Equal((int)RatingField.ARENA_WINS, sorted.GetInt("sortingFieldId"));
+        Assert.Equal("9", RowLabel(view, 0, "_tabRow"));
+
+        view.OnSearchNamePressed();
+        SearchView search = SearchView.Instance;
+        search.userName.text = "riv";
+        search.OnFindContactsClick();
+        Answer(Last(ServerCommand.ProfileFindUserNamesByPattern), "ProfileFindUserNamesByPattern");
+        search.OnSearchItemClick("Rival");
+        CommandData found = Last(ServerCommand.GetPointedUserInRating);
+        Answer(found, "GetPointedUserInRating");
+
+        Assert.Equal("RIV", Last(ServerCommand.ProfileFindUserNamesByPattern).GetString("name"));
+        Assert.Equal("RIVAL", found.GetString("name"));
+        Assert.True(view.RowsGrid.transform.GetChild(0).Find("_highlightSprite").gameObject.activeSelf); // the found player's row
+    }
+
+    [Fact]
+    public void AUnionOfferFromTheDiplomacyScreenRefreshesItsOverviewAndAnAcceptedOfferPushAsksAgain()
+    {
+        var diplomacy = StandInEngine.Place<DiplomacyController>("UI Root/Diplomacy");
+        StandInEngine.RunFrames(2, 0.02f);
+
+        diplomacy.OnUnionOfferBtn(new DiplomacyRelationInfo("Drifter", PlayerType.USER, DiplomacyRelationship.NEUTRAL));
+        CommandData offer = Last(ServerCommand.DiplomacyCreateUnionOffer);
+        Answer(offer);
+        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+
+        Assert.Equal("Drifter", offer.GetString("interactingUserName"));
+        Assert.Equal(new[] { "RIVAL" }, diplomacy.model.unions.Select(u => u.userName));
+        Assert.Contains(diplomacy.model.unionOffers, o => o.Username == "DRIFTER" && !o.OfferToMe);
+        Assert.Equal(new[] { "RAIDER" }, diplomacy.model.wars.Select(w => w.userName));
+        Assert.Equal(3, diplomacy.model.unionsAndPropositionsCount);
+        Assert.Equal(DiplomacyRelationship.UNION, DiplomacyService.instance.getDiplomacyRelation("RIVAL").relationship);
+
+        int asked = _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet);
+        Push("UnionNotificationAcceptOffer");
+        Assert.Equal(asked + 1, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
+        Assert.Equal("U2", EventService.instance.Events[0].id);
+    }
+
+    [Fact]
+    public void TheNewsLetterOfTheMailStorageOpensTheNewsAfterLoginAndShowingItMarksItViewed()
+    {
+        PopUpController.Instance.PopupsInitedNotBetweenScene = true; // as LoadingSceneController sets it once the base is in
+        Assert.True(StandInEngine.RunUntil(() => PopUpController.Instance.getActivePopUp() != null, 3f));
+        GameObject popUp = PopUpController.Instance.getActivePopUp();
+        popUp.GetComponent<NewsView>(); // the news prefab's script
+        CommandData viewed = Last(ServerCommand.InternalMailSetChecked);
+        Answer(viewed);
+
+        Assert.Equal("Sector news", popUp.transform.Find("_title").GetComponent<UILabel>().text);
+        Assert.Equal("N1", viewed.GetString("letterId"));
+        Assert.Equal((int)AstroLords.MailBoxType.NEWS, viewed.GetInt("mailBoxTypeId"));
+        Assert.False(NewsModel.Instance.UnviewedExist);
+    }
+
+    [Fact]
+    public void FinishingAStartedQuestNowFromItsViewPaysItsPriceOnceConfirmedAndCompletesIt()
+    {
+        var view = StandInEngine.Place<QuestView>("UI Root/Quests/Quest");
+        view.SetQuest(QuestsModel.Instance.GetQuestById(32));
+
+        view.OnFinishNowPressed();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData finish = Last(ServerCommand.CompleteQuestForMoney);
+        Answer(finish);
+
+        Assert.Equal(32, finish.GetLong("id"));
+        Assert.True(finish.GetBool("deuterium"));
+        Assert.Equal(10 - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+        Assert.Equal(QuestStatus.Completed, QuestsModel.Instance.GetQuestById(32).Status);
+    }
+
+    [Fact]
+    public void TheTutorialWaitsForItsButtonsSavesEachMilestoneAndEndsWithTheAdvisorsPopup()
+    {
+        PopUpController.Instance.PopupsInitedNotBetweenScene = true;
+        Assert.Equal("OPEN_QUESTS", TutorialController.PlayedChapter.CurrentStep.Name);
+        var questsButton = StandInEngine.Place<TutorialButtonControl>("UI Root/SceneButtons/Quests");
+        questsButton.Id = 1;
+        var questItem = StandInEngine.Place<TutorialControl>("UI Root/Quests/BUILD_MINE");
+        questItem.Id = 10;
+        questItem.Name = "BUILD_MINE";
+
+        questsButton.SendMessage("OnClick");
+        Assert.Equal("PICK_QUEST", TutorialController.PlayedChapter.CurrentStep.Name);
+        questItem.SendMessage("OnClick");
+        StandInEngine.RunFrames(3, 0.02f);
+
+        Assert.Equal(new[] { 1, 2, 3 }, _sent.Where(c => c.GetServerCommand() == ServerCommand.TutorialSetStep).Select(c => c.GetInt("tutorialStep")));
+        Assert.False(TutorialController.IsPlaying); // the advisor's popup was the last step
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<TutorialPopupView>());
+    }
+
+    [Fact]
+    public void AClanCreatedAtItsPriceIsFilledByTheClanSyncAndASkillBoughtFromTheClanPopupSyncsAgain()
+    {
+        CreateClanView create = StandInEngine.Place<CreateClanView>("UI Root/Clan/ClanCreationPopup");
+        create.transform.Find("_name").GetComponent<UIInput>().text = "Stars";
+        create.OnCreatePressed();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ClanCreate));
+        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+
+        ClanModel clan = ClansModel.Instance.CurrClan;
+        Assert.Equal("Stars", Last(ServerCommand.ClanCreate).GetString("clanName"));
+        Assert.Equal("PILOT", clan.LeaderName);
+        Assert.Equal(new[] { "COMETS" }, ClansModel.Instance.InvitesIncoming.Select(n => n.ToUpper()));
+
+        ClanView.Show(clan);
+        PopUpController.Instance.getActivePopUp().GetComponent<ClanView>().OnEnlargeClanClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData buy = Last(ServerCommand.ClanBuySkill);
+        Answer(buy);
+        int syncs = _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData);
+
+        Assert.Equal("additionalMembers", buy.GetString("skillName"));
+        Assert.Equal(2, syncs);
+    }
+}
