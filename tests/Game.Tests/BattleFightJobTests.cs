@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Astrolords.Datatypes;
+using AstroLords.Commands;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.AstroLords.Config;
+using Battle;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// Battles on the stand-in's data: the fight scene's scripts placed as the scene holds them, the StartBattle push
+// and the replies read from the server stand-in's data files, as the stand-in answers them.
+[Collection("Engine")]
+public class BattleFightJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+    private readonly ITestOutputHelper _out;
+
+    public BattleFightJobTests(ITestOutputHelper output)
+    {
+        _out = output;
+        StandInEngine.LogMessage += Log;
+        // The lord of the battle (lordId 1), where ServerReady.json holds no lords yet.
+        BaseLogin.LogIn(json => json.Contains("\"lords\"") ? json : json.Replace("\"bases\"", "\"lords\": [{ \"lordId\": 1, \"exp\": 0, \"type\": \"LORD\", \"level\": 1, \"name\": \"Rex\", \"freeSkillPoints\": 0, " +
+            "\"skills\": {}, \"officers\": { \"capacity\": 1, \"data\": [] }, \"artifacts\": { \"capacity\": 1, \"data\": [] }, \"improves\": { \"capacity\": 1, \"data\": [] }, " +
+            "\"ship\": { \"type\": 4, \"minibots\": 10, \"weapons\": [] }, \"position\": { \"type\": 1, \"baseId\": 1 } }], \"bases\""));
+        DLC.Instance.Init(); // as LoginController does at login
+        StandInEngine.RegisterScene("fight", () =>
+        {
+            StandInEngine.Place<FightGUIView>("FightGUI");
+            StandInEngine.Place<FightView>("Fight");
+            StandInEngine.Place<Camera>("FightGUI/Camera");
+            StandInEngine.Place<UICamera>("FightGUI/Camera");
+            StandInEngine.Place<BattleClient>("BattleClient");
+            StandInEngine.Place<BattleResourceContainer>("BattleResourceContainer");
+            StandInEngine.Place<Camera>("BattleCamera");
+            StandInEngine.Place<AstroLords.Battle.BattleCameraController>("BattleCamera");
+            StandInEngine.Place<BattleGUIView>("FightGUI/_battleGUIParent/BattleGUI");
+            StandInEngine.Place<ArenaButtons>("FightGUI/_arenaGUIParent/ArenaButtons");
+            StandInEngine.Place<WaitForPlayersTip>("FightGUI/_battleGUIParent/WaitForPlayersTip");
+        });
+        ShipPrefab("Player/CRUISER");
+        ShipPrefab("Player/SCOUT");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    // A ship's prefab as DLC loads it from Resources: its scripts, and the shield sphere's outer shell that ShipView.Awake takes.
+    private static void Art(object script, string field, object value)
+    {
+        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
+    }
+
+    private static T Art<T>(object script, string field)
+    {
+        return (T)script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(script);
+    }
+
+    private static void ShipPrefab(string name)
+    {
+        GameObject prefab = (GameObject)Resources.Load("Ships/Battle/" + name, typeof(GameObject));
+        StandInEngine.AddResource("Ships/Battle/" + name, prefab);
+        ShipView view = prefab.AddComponent<ShipView>();
+        Art(prefab.AddComponent<ShipBase>(), "_view", view);
+        Transform shield = prefab.transform.Find("_shieldSphere");
+        shield.Find("outer");
+        Art(view, "_shieldSphere", shield);
+    }
+
+    private void Log(string message, string stack, LogType type)
+    {
+        try { _out.WriteLine(type + ": " + message + (type == LogType.Exception || type == LogType.Error ? "\n" + stack : "")); } catch { }
+    }
+
+    public void Dispose()
+    {
+        StandInEngine.LogMessage -= Log;
+        NetworkCommandsProcessor.onCommandSent = null;
+        BaseLogin.LogOut();
+    }
+
+    private static JsonData DataFile(string name)
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Path.Combine(BaseLogin.DataDir, name + ".json")));
+    }
+
+    private static void Deliver(JsonData message)
+    {
+        if (!message.ContainsKey("messageId")) message["messageId"] = string.Empty;
+        message["servt"] = AppGlobalVariables.ServerTick;
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(message.ToJson()));
+    }
+
+    private static void Push(string name) { Deliver(DataFile(name)); }
+
+    // The stand-in's answer to the last request of a command: its own fields, its data file's, then the file's pushes.
+    private bool Answer(ServerCommand cmd)
+    {
+        CommandData request = _sent.FindLast(c => c.GetServerCommand() == cmd);
+        if (request == null) return false;
+        _sent.Remove(request);
+        JsonData reply = JsonMapper.ToObject(request.ToJson());
+        var pushes = new List<string>();
+        foreach (string path in Directory.GetFiles(BaseLogin.DataDir, "*.json"))
+        {
+            JsonData file = JsonMapper.ToObject(File.ReadAllText(path));
+            if (!file.IsObject || !file.ContainsKey("cmd") || (int)file["cmd"] != (int)cmd) continue;
+            foreach (string key in file.Keys)
+                if (key == "push") { if (file[key].IsArray) for (int i = 0; i < file[key].Count; i++) pushes.Add((string)file[key][i]); else pushes.Add((string)file[key]); }
+                else reply[key] = file[key];
+            break;
+        }
+        reply["success"] = true;
+        Deliver(reply);
+        foreach (string push in pushes) Push(push);
+        return true;
+    }
+
+    private bool RunUntilSent(ServerCommand cmd)
+    {
+        return StandInEngine.RunUntil(() => _sent.Any(c => c.GetServerCommand() == cmd), 5f);
+    }
+
+    private void EnterFromPush()
+    {
+        Push("StartBattle");
+        Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
+        Answer(ServerCommand.GetBattleConfig);
+        Assert.True(RunUntilSent(ServerCommand.GetBattleData));
+        Answer(ServerCommand.GetBattleData);
+        Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
+    }
+
+    [Fact]
+    public void TheStartBattlePushEntersTheBattleAndTheAwakePushStartsIt()
+    {
+        EnterFromPush();
+        CommandData ready = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.PlayerReadyToAwakeBattle);
+        Answer(ServerCommand.PlayerReadyToAwakeBattle);
+
+        Assert.Equal("battle-1", ready.GetString("battleId"));
+        Assert.Equal(1, ready.GetLong("lordId"));
+        Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
+        Assert.Equal("PILOT", BattleInstance.CurrentShip.ShownShipName);
+        Assert.True(BattleClient.Instance.PreAwaken);
+        Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
+    }
+}
