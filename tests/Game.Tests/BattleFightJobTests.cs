@@ -60,6 +60,14 @@ public class BattleFightJobTests : IDisposable
         return (T)script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(script);
     }
 
+    // A popup's prefab under the interface's Resources folder, with its script.
+    private static T Popup<T>(string name) where T : Component
+    {
+        GameObject prefab = (GameObject)Resources.Load(PopUpController.UIPath + name, typeof(GameObject));
+        StandInEngine.AddResource(PopUpController.UIPath + name, prefab);
+        return prefab.AddComponent<T>();
+    }
+
     private static void ShipPrefab(string name)
     {
         GameObject prefab = (GameObject)Resources.Load("Ships/Battle/" + name, typeof(GameObject));
@@ -148,5 +156,74 @@ public class BattleFightJobTests : IDisposable
         Assert.Equal("PILOT", BattleInstance.CurrentShip.ShownShipName);
         Assert.True(BattleClient.Instance.PreAwaken);
         Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
+    }
+
+    private void EnterAndAwake()
+    {
+        EnterFromPush();
+        Answer(ServerCommand.PlayerReadyToAwakeBattle);
+        Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
+    }
+
+    [Fact]
+    public void AShotGoesToTheServerAndTheDamageEventItAnswersHitsTheEnemy()
+    {
+        EnterAndAwake();
+        ShipBase enemy = BattleInstance.Instance.shipManager.GetShip(2);
+
+        Assert.True(BattleInstance.CurrentShip.Shoot(1, 45, 60));
+        CommandData shot = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.Shoot);
+        Answer(ServerCommand.Shoot);
+        StandInEngine.RunFrames(2, 0.02f);
+
+        Assert.Equal(1, shot.GetInt("slot"));
+        Assert.Equal(60, shot.GetInt("power"));
+        Assert.Equal(1, shot.GetLong("lordId"));
+        Assert.Equal("battle-1", shot.GetString("battleId"));
+        Assert.Equal(550, enemy.CurrHP);
+        Assert.Equal(0, enemy.CurrShieldHP);
+    }
+
+    [Fact]
+    public void AutopilotAndAutoShootingAreSwitchedOnThroughTheServerAndAShotSwitchesThemOff()
+    {
+        EnterAndAwake();
+
+        BattleGUIView.Instance.OnAutoPilotCheckedChanged();
+        CommandData autopilot = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.ActivateAutopilot);
+        Answer(ServerCommand.ActivateAutopilot);
+        BattleGUIView.Instance.OnAutoShootingCheckedChanged();
+        CommandData autoShooting = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.EnableAutoShooting);
+        Answer(ServerCommand.EnableAutoShooting);
+
+        Assert.Equal(1, autopilot.GetLong("shipId"));
+        Assert.Equal("battle-1", autopilot.GetString("battleId"));
+        Assert.True(autoShooting.GetBool("enabled"));
+        Assert.True(AutopilotController.AutopilotOn);
+        Assert.True(AutopilotController.AutoShootingOn);
+
+        BattleInstance.CurrentShip.Shoot(1, 45, 60);
+        Assert.False(AutopilotController.AutopilotOn);
+        Assert.False(AutopilotController.AutoShootingOn);
+    }
+
+    [Fact]
+    public void ADestroyedShipIsOfferedARespawnAndTheServersRespawnEventBringsItBack()
+    {
+        Popup<RespawnWindow>("Battle/RespawnPopup");
+        EnterAndAwake();
+
+        Push("BattleEventOwnShipDestroyed");
+        StandInEngine.RunFrames(2, 0.02f);
+        Assert.True(BattleInstance.CurrentShip.IsDestroyed);
+        RespawnWindow window = PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>();
+        window.SendMessage("OnRespawnPressed");
+        CommandData respawn = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.RespawnInBattle);
+        Answer(ServerCommand.RespawnInBattle);
+        StandInEngine.RunFrames(2, 0.02f);
+
+        Assert.Equal("battle-1", respawn.GetString("battleId"));
+        Assert.False(BattleInstance.CurrentShip.IsDestroyed);
+        Assert.Equal(1000, BattleInstance.CurrentShip.CurrHP);
     }
 }
