@@ -226,4 +226,54 @@ public class BattleFightJobTests : IDisposable
         Assert.False(BattleInstance.CurrentShip.IsDestroyed);
         Assert.Equal(1000, BattleInstance.CurrentShip.CurrHP);
     }
+
+    [Fact]
+    public void TheLeavePopupRetreatsOrLeavesTheShipOnAutopilotAndShowsTheArena()
+    {
+        Popup<LeaveBattlePopup>("Battle/LeaveBattlePopup");
+        EnterAndAwake();
+
+        BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
+        PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().RetreatClick();
+        Assert.Equal(1, _sent.FindLast(c => c.GetServerCommand() == ServerCommand.RetreatFromBattle).GetLong("lordId"));
+        BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
+        PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().ActivateAndLeaveAutopilotClick();
+
+        Assert.True(Answer(ServerCommand.LeaveGeneralInBattle));
+        Assert.False(BattleClient.BattleEntered);
+        Assert.Null(BattleInstance.Instance);
+        Assert.True(FightGUIView.Instance._arenaGUIParent.activeSelf);
+        Assert.False(FightGUIView.Instance._battleGUIParent.activeSelf);
+    }
+
+    [Fact]
+    public void LeavingFromTheRespawnWindowExitsTheBattleOnTheServersAnswer()
+    {
+        Popup<RespawnWindow>("Battle/RespawnPopup");
+        EnterAndAwake();
+        Push("BattleEventOwnShipDestroyed");
+        StandInEngine.RunFrames(2, 0.02f);
+
+        PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>().OnLeavePressed();
+        CommandData exit = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.BattleFightExit);
+        Assert.True(BattleClient.BattleEntered);
+        Answer(ServerCommand.BattleFightExit);
+
+        Assert.Equal("battle-1", exit.GetString("battleId"));
+        Assert.Equal(1, exit.GetLong("lordId"));
+        Assert.False(BattleClient.BattleEntered);
+        Assert.True(FightGUIView.Instance._arenaGUIParent.activeSelf);
+    }
+
+    [Fact]
+    public void WithNoAwakeInTimeTheWaitLeavesTheBattleOnceAndEntersTheCaptainsFightOnce()
+    {
+        EnterFromPush();
+
+        Assert.True(StandInEngine.RunUntil(() => !BattleClient.BattleEntered, 10f, 0.3f));
+        StandInEngine.RunFrames(5, 0.3f);
+
+        CommandData enter = _sent.Single(c => c.GetServerCommand() == ServerCommand.EnterGeneralsBattle);
+        Assert.Equal(1, enter.GetLong("lordId"));
+    }
 }
