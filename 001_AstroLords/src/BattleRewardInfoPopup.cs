@@ -65,11 +65,6 @@ public class BattleRewardInfoPopup : MonoBehaviour
 			return;
 		}
 
-		if (!isReplay)
-		{
-			AstroLords.Generals.GeneralController.AddExperianceFromEndOfFightCommand(playerData);
-		}
-
 		_rewardTip.text = AstroLordsLocalization.getValue(isMissionBattle ? _missionBattleTip : _noTrofiesTip);
 
 		var isWin = playerData.GetBool("isWin");

@@ -276,4 +276,19 @@ public class BattleFightJobTests : IDisposable
         CommandData enter = _sent.Single(c => c.GetServerCommand() == ServerCommand.EnterGeneralsBattle);
         Assert.Equal(1, enter.GetLong("lordId"));
     }
+
+    [Fact]
+    public void TheFinishedBattlesResultsShowInTheirWindowAndAddTheLordsExperienceOnce()
+    {
+        Popup<BattleResultWindow>("Battle/BattleResultWindow");
+        EnterAndAwake();
+
+        Push("BattleEventGameOver");
+        StandInEngine.RunFrames(2, 0.02f);
+        Push("FinishBattle");
+
+        GameObject window = PopUpController.Instance.getActivePopUp();
+        Assert.NotNull(window.GetComponent<BattleResultWindow>());
+        Assert.Equal(50, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
+    }
 }
