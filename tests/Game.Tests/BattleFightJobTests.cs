@@ -7,6 +7,7 @@ using Astrolords.Datatypes;
 using AstroLords.Commands;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Config;
+using Arena;
 using Battle;
 using LitJson;
 using UnityEngine;
@@ -110,7 +111,6 @@ public class BattleFightJobTests : IDisposable
     {
         CommandData request = _sent.FindLast(c => c.GetServerCommand() == cmd);
         if (request == null) return false;
-        _sent.Remove(request);
         JsonData reply = JsonMapper.ToObject(request.ToJson());
         var pushes = new List<string>();
         foreach (string path in Directory.GetFiles(BaseLogin.DataDir, "*.json"))
@@ -290,5 +290,66 @@ public class BattleFightJobTests : IDisposable
         GameObject window = PopUpController.Instance.getActivePopUp();
         Assert.NotNull(window.GetComponent<BattleResultWindow>());
         Assert.Equal(50, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
+    }
+
+    private CommandData Sent(ServerCommand cmd)
+    {
+        return _sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
+    private void JoinListed(string id, ServerCommand join, ServerCommand users)
+    {
+        ArenaController.UpdateBattles();
+        Answer(ServerCommand.GetBattles);
+        ArenaController.JoinBattle(id);
+        Answer(join);
+        Answer(users);
+    }
+
+    [Fact]
+    public void TheArenaTeamLobbyRunsFromTheListThroughReadyInviteKickStartAndLeave()
+    {
+        JoinListed("team-1", ServerCommand.JoinTeam, ServerCommand.GetBattleUsersTeam);
+        Assert.Equal(2, ArenaModel.ArenaBattlesCount);
+        Assert.Equal("team-1", ArenaModel.JoinedBattleId);
+        Assert.Equal(3, ArenaModel.PlayersCount);
+
+        ArenaController.SendGetReady(1);
+        Answer(ServerCommand.LordTeamReady);
+        Assert.Equal(1, Sent(ServerCommand.LordTeamReady).GetLong("lordId"));
+        Assert.Equal(ArenaController.JoinedBattleState.SearchingOpponents, ArenaController.GetState());
+
+        ArenaController.Invite("ACE");
+        Answer(ServerCommand.BattleTeamInviteUser);
+        Assert.Equal("ACE", Sent(ServerCommand.BattleTeamInviteUser).GetString("name"));
+        ArenaController.Kick("WINGMAN");
+        Answer(ServerCommand.DeleteUserFormBattle);
+        Assert.Equal(2, ArenaModel.PlayersCount);
+
+        bool? started = null;
+        ArenaController.StartImmediately(ok => started = ok);
+        Answer(ServerCommand.BattleTeamImmediateStartAction);
+        Assert.Equal("team-1", Sent(ServerCommand.BattleTeamImmediateStartAction).GetString("battleTeamId"));
+        Assert.True(started);
+
+        ArenaController.LeaveBattle("team-1");
+        Answer(ServerCommand.LordLeaveTeam);
+        Assert.Equal("team-1", Sent(ServerCommand.LordLeaveTeam).GetString("battleTeamId"));
+        Assert.Null(ArenaModel.JoinedBattle);
+    }
+
+    [Fact]
+    public void AListedBattleJoinedAndReadyIsEnteredWhenTheServerStartsIt()
+    {
+        JoinListed("battle-1", ServerCommand.JoinBattle, ServerCommand.GetBattleUsers);
+        ArenaController.SendGetReady(1);
+        Answer(ServerCommand.BattleGeneralReady);
+        Assert.Equal("battle-1", Sent(ServerCommand.BattleGeneralReady).GetString("battleId"));
+
+        EnterFromPush();
+
+        Assert.Null(ArenaModel.JoinedBattle);
+        Assert.Equal("battle-1", Sent(ServerCommand.GetBattleData).GetString("battleId"));
+        Assert.Equal(1, BattleInstance.CurrentShip.LordId);
     }
 }
