@@ -43,6 +43,7 @@ public class BattleFightJobTests : IDisposable
             StandInEngine.Place<AstroLords.Battle.BattleCameraController>("BattleCamera");
             StandInEngine.Place<BattleGUIView>("FightGUI/_battleGUIParent/BattleGUI");
             StandInEngine.Place<ArenaButtons>("FightGUI/_arenaGUIParent/ArenaButtons");
+            StandInEngine.Place<BattleMessages>("FightGUI/_battleGUIParent/BattleMessages");
             StandInEngine.Place<WaitForPlayersTip>("FightGUI/_battleGUIParent/WaitForPlayersTip");
         });
         ShipPrefab("Player/CRUISER");
@@ -351,5 +352,45 @@ public class BattleFightJobTests : IDisposable
         Assert.Null(ArenaModel.JoinedBattle);
         Assert.Equal("battle-1", Sent(ServerCommand.GetBattleData).GetString("battleId"));
         Assert.Equal(1, BattleInstance.CurrentShip.LordId);
+    }
+
+    [Fact]
+    public void TheProfilesReplaysAreListedSavedAndDeleted()
+    {
+        ProfileController profile = StandInEngine.Place<ProfileController>("UI Root/Profile");
+        profile.Init(null, true);
+        Answer(ServerCommand.ProfileGetBattleRepeats);
+        Assert.Equal("First win", profile.Model.SavedRepeats.Single().name);
+        Assert.Equal("battle-0", profile.Model.RecentlyFinishedRepeats.Single().id);
+        _sent.Clear();
+
+        ProfileController.SaveBattleRepeat("battle-0", "Close one");
+        CommandData save = Sent(ServerCommand.ProfileSaveBattleRepeat);
+        Answer(ServerCommand.ProfileSaveBattleRepeat);
+        Assert.Equal("Close one", save.GetString("name"));
+        Assert.NotNull(Sent(ServerCommand.ProfileGetBattleRepeats));
+
+        ProfileController.DeleteBattleRepeat(profile.Model.SavedRepeats.Single());
+        Answer(ServerCommand.ProfileDeleteBattleRepeat);
+        Assert.Equal("battle-1", Sent(ServerCommand.ProfileDeleteBattleRepeat).GetString("battleId"));
+        Assert.Empty(profile.Model.SavedRepeats);
+    }
+
+    [Fact]
+    public void AReplayPlaysItsBattleWithItsEventsAndShowsItsResults()
+    {
+        Popup<BattleResultWindow>("Battle/BattleResultWindow");
+
+        Assert.True(BattleRepeatController.Instance.PlayBattleRepeatRequest("battle-1", string.Empty, null));
+        Answer(ServerCommand.PlayBattleRepeat);
+        Assert.True(StandInEngine.RunUntil(() => BattleInstance.Instance != null && BattleClient.Awaken, 10f));
+        ShipBase enemy = BattleInstance.Instance.shipManager.GetShip(2);
+        Assert.True(StandInEngine.RunUntil(() => PopUpController.Instance.getActivePopUp() != null, 10f));
+
+        Assert.True(BattleRepeatController.ReplayIsPlaying);
+        Assert.Equal(550, enemy.CurrHP);
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<BattleResultWindow>());
+        Assert.Equal(0, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
+        Assert.Null(_sent.FirstOrDefault(c => c.GetServerCommand() == ServerCommand.PlayerReadyToAwakeBattle));
     }
 }
