@@ -38,7 +38,9 @@ public class BattleFightJobTests : IDisposable
             StandInEngine.Place<Camera>("FightGUI/Camera");
             StandInEngine.Place<UICamera>("FightGUI/Camera");
             StandInEngine.Place<BattleClient>("BattleClient");
-            StandInEngine.Place<BattleResourceContainer>("BattleResourceContainer");
+            // The container's art: a small diamond asteroid.
+            GameObject asteroid = (GameObject)Resources.Load("Asteroids/SmallDiamond", typeof(GameObject));
+            Art(StandInEngine.Place<BattleResourceContainer>("BattleResourceContainer"), "_smallDiamondAsteroidPrefabPool", new PoolItem[] { asteroid.AddComponent<PoolItemByName>() });
             StandInEngine.Place<Camera>("BattleCamera");
             StandInEngine.Place<AstroLords.Battle.BattleCameraController>("BattleCamera");
             StandInEngine.Place<BattleGUIView>("FightGUI/_battleGUIParent/BattleGUI");
@@ -155,6 +157,7 @@ public class BattleFightJobTests : IDisposable
         Assert.Equal(1, ready.GetLong("lordId"));
         Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
         Assert.Equal("PILOT", BattleInstance.CurrentShip.ShownShipName);
+        Assert.Single(BattleClient.Instance.asteroidManager.Asteroids);
         Assert.True(BattleClient.Instance.PreAwaken);
         Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
     }
