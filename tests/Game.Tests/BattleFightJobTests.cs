@@ -53,15 +53,10 @@ public class BattleFightJobTests : IDisposable
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
     }
 
-    // A ship's prefab as DLC loads it from Resources: its scripts, and the shield sphere's outer shell that ShipView.Awake takes.
+    // The editor's wiring of a serialized field, for art the stand-in's blank placeholders lack.
     private static void Art(object script, string field, object value)
     {
         script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
-    }
-
-    private static T Art<T>(object script, string field)
-    {
-        return (T)script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(script);
     }
 
     // A popup's prefab under the interface's Resources folder, with its script.
@@ -72,6 +67,7 @@ public class BattleFightJobTests : IDisposable
         return prefab.AddComponent<T>();
     }
 
+    // A ship's prefab as DLC loads it from Resources: its scripts, and the shield sphere's outer shell that ShipView.Awake takes.
     private static void ShipPrefab(string name)
     {
         GameObject prefab = (GameObject)Resources.Load("Ships/Battle/" + name, typeof(GameObject));
@@ -109,10 +105,15 @@ public class BattleFightJobTests : IDisposable
 
     private static void Push(string name) { Deliver(DataFile(name)); }
 
+    private CommandData Sent(ServerCommand cmd)
+    {
+        return _sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
     // The stand-in's answer to the last request of a command: its own fields, its data file's, then the file's pushes.
     private bool Answer(ServerCommand cmd)
     {
-        CommandData request = _sent.FindLast(c => c.GetServerCommand() == cmd);
+        CommandData request = Sent(cmd);
         if (request == null) return false;
         JsonData reply = JsonMapper.ToObject(request.ToJson());
         var pushes = new List<string>();
@@ -150,7 +151,7 @@ public class BattleFightJobTests : IDisposable
     public void TheStartBattlePushEntersTheBattleAndTheAwakePushStartsIt()
     {
         EnterFromPush();
-        CommandData ready = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.PlayerReadyToAwakeBattle);
+        CommandData ready = Sent(ServerCommand.PlayerReadyToAwakeBattle);
         Answer(ServerCommand.PlayerReadyToAwakeBattle);
 
         Assert.Equal("battle-1", ready.GetString("battleId"));
@@ -176,7 +177,7 @@ public class BattleFightJobTests : IDisposable
         ShipBase enemy = BattleInstance.Instance.shipManager.GetShip(2);
 
         Assert.True(BattleInstance.CurrentShip.Shoot(1, 45, 60));
-        CommandData shot = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.Shoot);
+        CommandData shot = Sent(ServerCommand.Shoot);
         Answer(ServerCommand.Shoot);
         StandInEngine.RunFrames(2, 0.02f);
 
@@ -194,10 +195,10 @@ public class BattleFightJobTests : IDisposable
         EnterAndAwake();
 
         BattleGUIView.Instance.OnAutoPilotCheckedChanged();
-        CommandData autopilot = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.ActivateAutopilot);
+        CommandData autopilot = Sent(ServerCommand.ActivateAutopilot);
         Answer(ServerCommand.ActivateAutopilot);
         BattleGUIView.Instance.OnAutoShootingCheckedChanged();
-        CommandData autoShooting = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.EnableAutoShooting);
+        CommandData autoShooting = Sent(ServerCommand.EnableAutoShooting);
         Answer(ServerCommand.EnableAutoShooting);
 
         Assert.Equal(1, autopilot.GetLong("shipId"));
@@ -222,7 +223,7 @@ public class BattleFightJobTests : IDisposable
         Assert.True(BattleInstance.CurrentShip.IsDestroyed);
         RespawnWindow window = PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>();
         window.SendMessage("OnRespawnPressed");
-        CommandData respawn = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.RespawnInBattle);
+        CommandData respawn = Sent(ServerCommand.RespawnInBattle);
         Answer(ServerCommand.RespawnInBattle);
         StandInEngine.RunFrames(2, 0.02f);
 
@@ -239,7 +240,7 @@ public class BattleFightJobTests : IDisposable
 
         BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
         PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().RetreatClick();
-        Assert.Equal(1, _sent.FindLast(c => c.GetServerCommand() == ServerCommand.RetreatFromBattle).GetLong("lordId"));
+        Assert.Equal(1, Sent(ServerCommand.RetreatFromBattle).GetLong("lordId"));
         BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
         PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().ActivateAndLeaveAutopilotClick();
 
@@ -259,7 +260,7 @@ public class BattleFightJobTests : IDisposable
         StandInEngine.RunFrames(2, 0.02f);
 
         PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>().OnLeavePressed();
-        CommandData exit = _sent.FindLast(c => c.GetServerCommand() == ServerCommand.BattleFightExit);
+        CommandData exit = Sent(ServerCommand.BattleFightExit);
         Assert.True(BattleClient.BattleEntered);
         Answer(ServerCommand.BattleFightExit);
 
@@ -294,11 +295,6 @@ public class BattleFightJobTests : IDisposable
         GameObject window = PopUpController.Instance.getActivePopUp();
         Assert.NotNull(window.GetComponent<BattleResultWindow>());
         Assert.Equal(50, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
-    }
-
-    private CommandData Sent(ServerCommand cmd)
-    {
-        return _sent.FindLast(c => c.GetServerCommand() == cmd);
     }
 
     private void JoinListed(string id, ServerCommand join, ServerCommand users)
