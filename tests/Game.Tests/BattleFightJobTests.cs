@@ -143,6 +143,7 @@ public class BattleFightJobTests : IDisposable
         Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
         Answer(ServerCommand.GetBattleConfig);
         Assert.True(RunUntilSent(ServerCommand.GetBattleData));
+        Answer(ServerCommand.BattleSyncronize);
         Answer(ServerCommand.GetBattleData);
         Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
     }
@@ -160,6 +161,7 @@ public class BattleFightJobTests : IDisposable
         Assert.Equal("PILOT", BattleInstance.CurrentShip.ShownShipName);
         Assert.Single(BattleClient.Instance.asteroidManager.Asteroids);
         Assert.True(BattleClient.Instance.PreAwaken);
+        Assert.InRange(AppGlobalVariables.ServerTick, 1800000000000, 1800000060000); // the battle clock of the config and the sync
         Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
     }
 
