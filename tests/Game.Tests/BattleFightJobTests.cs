@@ -1,0 +1,397 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Astrolords.Datatypes;
+using AstroLords.Commands;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.AstroLords.Config;
+using Arena;
+using Battle;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// Battles on the stand-in's data: the fight scene's scripts placed as the scene holds them, the StartBattle push
+// and the replies read from the server stand-in's data files, as the stand-in answers them.
+[Collection("Engine")]
+public class BattleFightJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+    private readonly ITestOutputHelper _out;
+
+    public BattleFightJobTests(ITestOutputHelper output)
+    {
+        _out = output;
+        StandInEngine.LogMessage += Log;
+        // The lord of the battle (lordId 1), where ServerReady.json holds no lords yet.
+        BaseLogin.LogIn(json => json.Contains("\"lords\"") ? json : json.Replace("\"bases\"", "\"lords\": [{ \"lordId\": 1, \"exp\": 0, \"type\": \"LORD\", \"level\": 1, \"name\": \"Rex\", \"freeSkillPoints\": 0, " +
+            "\"skills\": {}, \"officers\": { \"capacity\": 1, \"data\": [] }, \"artifacts\": { \"capacity\": 1, \"data\": [] }, \"improves\": { \"capacity\": 1, \"data\": [] }, " +
+            "\"ship\": { \"type\": 4, \"minibots\": 10, \"weapons\": [] }, \"position\": { \"type\": 1, \"baseId\": 1 } }], \"bases\""));
+        DLC.Instance.Init(); // as LoginController does at login
+        StandInEngine.RegisterScene("fight", () =>
+        {
+            StandInEngine.Place<FightGUIView>("FightGUI");
+            StandInEngine.Place<FightView>("Fight");
+            StandInEngine.Place<Camera>("FightGUI/Camera");
+            StandInEngine.Place<UICamera>("FightGUI/Camera");
+            StandInEngine.Place<BattleClient>("BattleClient");
+            // The container's art: a small diamond asteroid.
+            GameObject asteroid = (GameObject)Resources.Load("Asteroids/SmallDiamond", typeof(GameObject));
+            Art(StandInEngine.Place<BattleResourceContainer>("BattleResourceContainer"), "_smallDiamondAsteroidPrefabPool", new PoolItem[] { asteroid.AddComponent<PoolItemByName>() });
+            StandInEngine.Place<Camera>("BattleCamera");
+            StandInEngine.Place<AstroLords.Battle.BattleCameraController>("BattleCamera");
+            StandInEngine.Place<BattleGUIView>("FightGUI/_battleGUIParent/BattleGUI");
+            StandInEngine.Place<ArenaButtons>("FightGUI/_arenaGUIParent/ArenaButtons");
+            StandInEngine.Place<BattleMessages>("FightGUI/_battleGUIParent/BattleMessages");
+            StandInEngine.Place<WaitForPlayersTip>("FightGUI/_battleGUIParent/WaitForPlayersTip");
+        });
+        ShipPrefab("Player/CRUISER");
+        ShipPrefab("Player/SCOUT");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    // The editor's wiring of a serialized field, for art the stand-in's blank placeholders lack.
+    private static void Art(object script, string field, object value)
+    {
+        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
+    }
+
+    // A popup's prefab under the interface's Resources folder, with its script.
+    private static T Popup<T>(string name) where T : Component
+    {
+        GameObject prefab = (GameObject)Resources.Load(PopUpController.UIPath + name, typeof(GameObject));
+        StandInEngine.AddResource(PopUpController.UIPath + name, prefab);
+        return prefab.AddComponent<T>();
+    }
+
+    // A ship's prefab as DLC loads it from Resources: its scripts, and the shield sphere's outer shell that ShipView.Awake takes.
+    private static void ShipPrefab(string name)
+    {
+        GameObject prefab = (GameObject)Resources.Load("Ships/Battle/" + name, typeof(GameObject));
+        StandInEngine.AddResource("Ships/Battle/" + name, prefab);
+        ShipView view = prefab.AddComponent<ShipView>();
+        Art(prefab.AddComponent<ShipBase>(), "_view", view);
+        Transform shield = prefab.transform.Find("_shieldSphere");
+        shield.Find("outer");
+        Art(view, "_shieldSphere", shield);
+    }
+
+    private void Log(string message, string stack, LogType type)
+    {
+        try { _out.WriteLine(type + ": " + message + (type == LogType.Exception || type == LogType.Error ? "\n" + stack : "")); } catch { }
+    }
+
+    public void Dispose()
+    {
+        StandInEngine.LogMessage -= Log;
+        NetworkCommandsProcessor.onCommandSent = null;
+        BaseLogin.LogOut();
+    }
+
+    private static JsonData DataFile(string name)
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Path.Combine(BaseLogin.DataDir, name + ".json")));
+    }
+
+    private static void Deliver(JsonData message)
+    {
+        if (!message.ContainsKey("messageId")) message["messageId"] = string.Empty;
+        message["servt"] = AppGlobalVariables.ServerTick;
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(message.ToJson()));
+    }
+
+    private static void Push(string name) { Deliver(DataFile(name)); }
+
+    private CommandData Sent(ServerCommand cmd)
+    {
+        return _sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
+    // The stand-in's answer to the last request of a command: its own fields, its data file's, then the file's pushes.
+    private bool Answer(ServerCommand cmd)
+    {
+        CommandData request = Sent(cmd);
+        if (request == null) return false;
+        JsonData reply = JsonMapper.ToObject(request.ToJson());
+        var pushes = new List<string>();
+        foreach (string path in Directory.GetFiles(BaseLogin.DataDir, "*.json"))
+        {
+            JsonData file = JsonMapper.ToObject(File.ReadAllText(path));
+            if (!file.IsObject || !file.ContainsKey("cmd") || (int)file["cmd"] != (int)cmd) continue;
+            foreach (string key in file.Keys)
+                if (key == "push") { if (file[key].IsArray) for (int i = 0; i < file[key].Count; i++) pushes.Add((string)file[key][i]); else pushes.Add((string)file[key]); }
+                else reply[key] = file[key];
+            break;
+        }
+        reply["success"] = true;
+        Deliver(reply);
+        foreach (string push in pushes) Push(push);
+        return true;
+    }
+
+    private bool RunUntilSent(ServerCommand cmd)
+    {
+        return StandInEngine.RunUntil(() => _sent.Any(c => c.GetServerCommand() == cmd), 5f);
+    }
+
+    private void EnterFromPush()
+    {
+        Push("StartBattle");
+        Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
+        Answer(ServerCommand.GetBattleConfig);
+        Assert.True(RunUntilSent(ServerCommand.GetBattleData));
+        Answer(ServerCommand.BattleSyncronize);
+        Answer(ServerCommand.GetBattleData);
+        Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
+    }
+
+    [Fact]
+    public void TheStartBattlePushEntersTheBattleAndTheAwakePushStartsIt()
+    {
+        EnterFromPush();
+        CommandData ready = Sent(ServerCommand.PlayerReadyToAwakeBattle);
+        Answer(ServerCommand.PlayerReadyToAwakeBattle);
+
+        Assert.Equal("battle-1", ready.GetString("battleId"));
+        Assert.Equal(1, ready.GetLong("lordId"));
+        Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
+        Assert.Equal("PILOT", BattleInstance.CurrentShip.ShownShipName);
+        Assert.Single(BattleClient.Instance.asteroidManager.Asteroids);
+        Assert.True(BattleClient.Instance.PreAwaken);
+        Assert.InRange(AppGlobalVariables.ServerTick, 1800000000000, 1800000060000); // the battle clock of the config and the sync
+        Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
+    }
+
+    private void EnterAndAwake()
+    {
+        EnterFromPush();
+        Answer(ServerCommand.PlayerReadyToAwakeBattle);
+        Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
+    }
+
+    [Fact]
+    public void AShotGoesToTheServerAndTheDamageEventItAnswersHitsTheEnemy()
+    {
+        EnterAndAwake();
+        ShipBase enemy = BattleInstance.Instance.shipManager.GetShip(2);
+
+        Assert.True(BattleInstance.CurrentShip.Shoot(1, 45, 60));
+        CommandData shot = Sent(ServerCommand.Shoot);
+        Answer(ServerCommand.Shoot);
+        StandInEngine.RunFrames(2, 0.02f);
+
+        Assert.Equal(1, shot.GetInt("slot"));
+        Assert.Equal(60, shot.GetInt("power"));
+        Assert.Equal(1, shot.GetLong("lordId"));
+        Assert.Equal("battle-1", shot.GetString("battleId"));
+        Assert.Equal(550, enemy.CurrHP);
+        Assert.Equal(0, enemy.CurrShieldHP);
+    }
+
+    [Fact]
+    public void AutopilotAndAutoShootingAreSwitchedOnThroughTheServerAndAShotSwitchesThemOff()
+    {
+        EnterAndAwake();
+
+        BattleGUIView.Instance.OnAutoPilotCheckedChanged();
+        CommandData autopilot = Sent(ServerCommand.ActivateAutopilot);
+        Answer(ServerCommand.ActivateAutopilot);
+        BattleGUIView.Instance.OnAutoShootingCheckedChanged();
+        CommandData autoShooting = Sent(ServerCommand.EnableAutoShooting);
+        Answer(ServerCommand.EnableAutoShooting);
+
+        Assert.Equal(1, autopilot.GetLong("shipId"));
+        Assert.Equal("battle-1", autopilot.GetString("battleId"));
+        Assert.True(autoShooting.GetBool("enabled"));
+        Assert.True(AutopilotController.AutopilotOn);
+        Assert.True(AutopilotController.AutoShootingOn);
+
+        BattleInstance.CurrentShip.Shoot(1, 45, 60);
+        Assert.False(AutopilotController.AutopilotOn);
+        Assert.False(AutopilotController.AutoShootingOn);
+    }
+
+    [Fact]
+    public void ADestroyedShipIsOfferedARespawnAndTheServersRespawnEventBringsItBack()
+    {
+        Popup<RespawnWindow>("Battle/RespawnPopup");
+        EnterAndAwake();
+
+        Push("BattleEventOwnShipDestroyed");
+        StandInEngine.RunFrames(2, 0.02f);
+        Assert.True(BattleInstance.CurrentShip.IsDestroyed);
+        RespawnWindow window = PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>();
+        window.SendMessage("OnRespawnPressed");
+        CommandData respawn = Sent(ServerCommand.RespawnInBattle);
+        Answer(ServerCommand.RespawnInBattle);
+        StandInEngine.RunFrames(2, 0.02f);
+
+        Assert.Equal("battle-1", respawn.GetString("battleId"));
+        Assert.False(BattleInstance.CurrentShip.IsDestroyed);
+        Assert.Equal(1000, BattleInstance.CurrentShip.CurrHP);
+    }
+
+    [Fact]
+    public void TheLeavePopupRetreatsOrLeavesTheShipOnAutopilotAndShowsTheArena()
+    {
+        Popup<LeaveBattlePopup>("Battle/LeaveBattlePopup");
+        EnterAndAwake();
+
+        BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
+        PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().RetreatClick();
+        Assert.Equal(1, Sent(ServerCommand.RetreatFromBattle).GetLong("lordId"));
+        BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
+        PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().ActivateAndLeaveAutopilotClick();
+
+        Assert.True(Answer(ServerCommand.LeaveGeneralInBattle));
+        Assert.False(BattleClient.BattleEntered);
+        Assert.Null(BattleInstance.Instance);
+        Assert.True(FightGUIView.Instance._arenaGUIParent.activeSelf);
+        Assert.False(FightGUIView.Instance._battleGUIParent.activeSelf);
+    }
+
+    [Fact]
+    public void LeavingFromTheRespawnWindowExitsTheBattleOnTheServersAnswer()
+    {
+        Popup<RespawnWindow>("Battle/RespawnPopup");
+        EnterAndAwake();
+        Push("BattleEventOwnShipDestroyed");
+        StandInEngine.RunFrames(2, 0.02f);
+
+        PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>().OnLeavePressed();
+        CommandData exit = Sent(ServerCommand.BattleFightExit);
+        Assert.True(BattleClient.BattleEntered);
+        Answer(ServerCommand.BattleFightExit);
+
+        Assert.Equal("battle-1", exit.GetString("battleId"));
+        Assert.Equal(1, exit.GetLong("lordId"));
+        Assert.False(BattleClient.BattleEntered);
+        Assert.True(FightGUIView.Instance._arenaGUIParent.activeSelf);
+    }
+
+    [Fact]
+    public void WithNoAwakeInTimeTheWaitLeavesTheBattleOnceAndEntersTheCaptainsFightOnce()
+    {
+        EnterFromPush();
+
+        Assert.True(StandInEngine.RunUntil(() => !BattleClient.BattleEntered, 10f, 0.3f));
+        StandInEngine.RunFrames(5, 0.3f);
+
+        CommandData enter = _sent.Single(c => c.GetServerCommand() == ServerCommand.EnterGeneralsBattle);
+        Assert.Equal(1, enter.GetLong("lordId"));
+    }
+
+    [Fact]
+    public void TheFinishedBattlesResultsShowInTheirWindowAndAddTheLordsExperienceOnce()
+    {
+        Popup<BattleResultWindow>("Battle/BattleResultWindow");
+        EnterAndAwake();
+
+        Push("BattleEventGameOver");
+        StandInEngine.RunFrames(2, 0.02f);
+        Push("FinishBattle");
+
+        GameObject window = PopUpController.Instance.getActivePopUp();
+        Assert.NotNull(window.GetComponent<BattleResultWindow>());
+        Assert.Equal(50, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
+    }
+
+    private void JoinListed(string id, ServerCommand join, ServerCommand users)
+    {
+        ArenaController.UpdateBattles();
+        Answer(ServerCommand.GetBattles);
+        ArenaController.JoinBattle(id);
+        Answer(join);
+        Answer(users);
+    }
+
+    [Fact]
+    public void TheArenaTeamLobbyRunsFromTheListThroughReadyInviteKickStartAndLeave()
+    {
+        JoinListed("team-1", ServerCommand.JoinTeam, ServerCommand.GetBattleUsersTeam);
+        Assert.Equal(2, ArenaModel.ArenaBattlesCount);
+        Assert.Equal("team-1", ArenaModel.JoinedBattleId);
+        Assert.Equal(3, ArenaModel.PlayersCount);
+
+        ArenaController.SendGetReady(1);
+        Answer(ServerCommand.LordTeamReady);
+        Assert.Equal(1, Sent(ServerCommand.LordTeamReady).GetLong("lordId"));
+        Assert.Equal(ArenaController.JoinedBattleState.SearchingOpponents, ArenaController.GetState());
+
+        ArenaController.Invite("ACE");
+        Answer(ServerCommand.BattleTeamInviteUser);
+        Assert.Equal("ACE", Sent(ServerCommand.BattleTeamInviteUser).GetString("name"));
+        ArenaController.Kick("WINGMAN");
+        Answer(ServerCommand.DeleteUserFormBattle);
+        Assert.Equal(2, ArenaModel.PlayersCount);
+
+        bool? started = null;
+        ArenaController.StartImmediately(ok => started = ok);
+        Answer(ServerCommand.BattleTeamImmediateStartAction);
+        Assert.Equal("team-1", Sent(ServerCommand.BattleTeamImmediateStartAction).GetString("battleTeamId"));
+        Assert.True(started);
+
+        ArenaController.LeaveBattle("team-1");
+        Answer(ServerCommand.LordLeaveTeam);
+        Assert.Equal("team-1", Sent(ServerCommand.LordLeaveTeam).GetString("battleTeamId"));
+        Assert.Null(ArenaModel.JoinedBattle);
+    }
+
+    [Fact]
+    public void AListedBattleJoinedAndReadyIsEnteredWhenTheServerStartsIt()
+    {
+        JoinListed("battle-1", ServerCommand.JoinBattle, ServerCommand.GetBattleUsers);
+        ArenaController.SendGetReady(1);
+        Answer(ServerCommand.BattleGeneralReady);
+        Assert.Equal("battle-1", Sent(ServerCommand.BattleGeneralReady).GetString("battleId"));
+
+        EnterFromPush();
+
+        Assert.Null(ArenaModel.JoinedBattle);
+        Assert.Equal("battle-1", Sent(ServerCommand.GetBattleData).GetString("battleId"));
+        Assert.Equal(1, BattleInstance.CurrentShip.LordId);
+    }
+
+    [Fact]
+    public void TheProfilesReplaysAreListedSavedAndDeleted()
+    {
+        ProfileController profile = StandInEngine.Place<ProfileController>("UI Root/Profile");
+        profile.Init(null, true);
+        Answer(ServerCommand.ProfileGetBattleRepeats);
+        Assert.Equal("First win", profile.Model.SavedRepeats.Single().name);
+        Assert.Equal("battle-0", profile.Model.RecentlyFinishedRepeats.Single().id);
+        _sent.Clear();
+
+        ProfileController.SaveBattleRepeat("battle-0", "Close one");
+        CommandData save = Sent(ServerCommand.ProfileSaveBattleRepeat);
+        Answer(ServerCommand.ProfileSaveBattleRepeat);
+        Assert.Equal("Close one", save.GetString("name"));
+        Assert.NotNull(Sent(ServerCommand.ProfileGetBattleRepeats));
+
+        ProfileController.DeleteBattleRepeat(profile.Model.SavedRepeats.Single());
+        Answer(ServerCommand.ProfileDeleteBattleRepeat);
+        Assert.Equal("battle-1", Sent(ServerCommand.ProfileDeleteBattleRepeat).GetString("battleId"));
+        Assert.Empty(profile.Model.SavedRepeats);
+    }
+
+    [Fact]
+    public void AReplayPlaysItsBattleWithItsEventsAndShowsItsResults()
+    {
+        Popup<BattleResultWindow>("Battle/BattleResultWindow");
+
+        Assert.True(BattleRepeatController.Instance.PlayBattleRepeatRequest("battle-1", string.Empty, null));
+        Answer(ServerCommand.PlayBattleRepeat);
+        Assert.True(StandInEngine.RunUntil(() => BattleInstance.Instance != null && BattleClient.Awaken, 10f));
+        ShipBase enemy = BattleInstance.Instance.shipManager.GetShip(2);
+        Assert.True(StandInEngine.RunUntil(() => PopUpController.Instance.getActivePopUp() != null, 10f));
+
+        Assert.True(BattleRepeatController.ReplayIsPlaying);
+        Assert.Equal(550, enemy.CurrHP);
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<BattleResultWindow>());
+        Assert.Equal(0, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
+        Assert.Null(_sent.FirstOrDefault(c => c.GetServerCommand() == ServerCommand.PlayerReadyToAwakeBattle));
+    }
+}
