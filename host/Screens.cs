@@ -21,8 +21,10 @@ namespace Host
             { "loading", new[] { "LoadingSceneView" } },
             { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView",
                 "BaseNavigationPanel", "SceneButtonsView" } },
-            { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUIView", "FightView", "BattleResourceContainer", "BattleMessages", "BattleGUI", "BattleGUIView",
-                "WaitForPlayersTip", "ArenaStarbaseView", "ArenaButtons", "ArenaNavigationPanel", "ShellTrajectoryPreview", "BattleClient", "BaseNavigationPanel", "SceneButtonsView", "CaptainsPanel" } },
+            { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUI: FightGUIView", "Fight: FightView", "FightGUI/Camera: Camera, UICamera", "BattleClient", "BattleResourceContainer",
+                "FightGUI/_battleGUIParent/BattleGUI: BattleGUIView", "FightGUI/_battleGUIParent/BattleMessages: BattleMessages",
+                "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
+                "ShellTrajectoryPreview", "BaseNavigationPanel", "SceneButtonsView" } },
             { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
                 "HangarNavigationPanel", "HangarWeaponPanel" } },
             { "debugPanel", new string[0] },
@@ -80,11 +82,17 @@ namespace Host
             { "Tutorial/HistoryTutorialPopup", "TutorialPopupView" }, { "Tutorial/IntroduceTutorialPopupNew", "TutorialPopupView" }, { "Tutorial/MainTutorialPopup", "TutorialPopupView" },
         };
 
-        // Serialized lists of art objects that the scripts read by index: the blank items the art holds.
+        // The ships' prefabs that the battle loads from Resources ("Ships/Battle/Player/TYPE" and its premium "TYPE prem").
+        static readonly string[] PlayerShips = { "SCOUT", "FRIGATE", "DESTROYER", "CRUISER", "BATTLESHIP", "TITAN", "ATLANTIS" };
+
+        // Serialized lists of art objects that the scripts read by index: the blank items the art holds
+        // (each holding the script named last, where the list's own type is abstract).
         static readonly string[,] ArtLists =
         {
-            { "DailyPrizeView", "slotParents", "5" }, { "PopupListWithIcons", "_itemsInPopup", "1" },
-            { "HireLordView", "_lordsPositionsIcons", "7" }, { "HireLordView", "_lordsPositionsTypeNames", "7" }, { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6" },
+            { "DailyPrizeView", "slotParents", "5", "" }, { "PopupListWithIcons", "_itemsInPopup", "1", "" },
+            { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
+            { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
+            { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" },
         };
 
         static Assembly game;
@@ -99,13 +107,20 @@ namespace Host
                 StandInEngine.RegisterScene(scene.Key, () => PlaceScene(objects));
             }
             for (int i = 0; i < Popups.GetLength(0); i++)
+                AddPrefab(Popups[i, 1], "UI/Popups/" + Popups[i, 0], "MobileUI/Popups/" + Popups[i, 0]);
+            foreach (string ship in PlayerShips)
             {
-                GameObject prefab = StandInEngine.Prefab(Popups[i, 0].Substring(Popups[i, 0].LastIndexOf('/') + 1));
-                foreach (string script in Popups[i, 1].Split(','))
-                    FillArtLists(prefab.AddComponent(Script(script.Trim())));
-                StandInEngine.AddResource("UI/Popups/" + Popups[i, 0], prefab);
-                StandInEngine.AddResource("MobileUI/Popups/" + Popups[i, 0], prefab);
+                AddPrefab("ShipBase", "Ships/Battle/Player/" + ship);
+                AddPrefab("ShipBase", "Ships/Battle/Player/" + ship + " prem");
             }
+        }
+
+        static void AddPrefab(string scripts, params string[] paths)
+        {
+            GameObject prefab = StandInEngine.Prefab(paths[0].Substring(paths[0].LastIndexOf('/') + 1));
+            foreach (string script in scripts.Split(','))
+                FillArtLists(prefab.AddComponent(Script(script.Trim())));
+            foreach (string path in paths) StandInEngine.AddResource(path, prefab);
         }
 
         public static void PlaceLoginScene() { PlaceScene(Scenes["login"]); }
@@ -119,7 +134,7 @@ namespace Host
                 foreach (string script in (colon < 0 ? entry : entry.Substring(colon + 1)).Split(','))
                 {
                     Component component = StandInEngine.Place(Script(script.Trim()), name);
-                    if (component is Camera && name != "UI Root") component.gameObject.tag = "MainCamera";
+                    if (component is Camera && !entry.Contains("UICamera")) component.gameObject.tag = "MainCamera";
                     FillArtLists(component);
                 }
             }
@@ -132,7 +147,7 @@ namespace Host
         {
             for (int i = 0; i < ArtLists.GetLength(0); i++)
                 if (component != null && component.GetType().Name == ArtLists[i, 0])
-                    StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]));
+                    StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
         }
 
         static Type Script(string name)

@@ -152,10 +152,14 @@ namespace UnityEngine
             return c;
         }
 
+        static int autoAdding;
         internal static Component AutoAdd(GameObject go, Type type)
         {
             if (!go.placeholder || go.destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return null;
-            return AddComponent(go, type, 1);
+            // A blank component's wiring wakes blank scripts that ask for more: past a few levels they come unwired.
+            autoAdding++;
+            try { return AddComponent(go, type, autoAdding > 3 ? -1 : 1); }
+            finally { autoAdding--; }
         }
 
         internal static void Refresh(MonoBehaviour mb)

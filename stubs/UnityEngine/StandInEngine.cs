@@ -64,8 +64,8 @@ namespace UnityEngine
         public static void AddResource(string path, Object asset) { Resources.assets[path] = asset; }
         // A prefab of the missing art: a blank object outside the scene, to which the host adds the prefab's scripts.
         public static GameObject Prefab(string name) { return new GameObject(name, true); }
-        // Gives a serialized list or array of the art `count` blank items, children named after the field.
-        public static void FillList(Component owner, string field, int count)
+        // Gives a serialized list or array of the art `count` blank items (holding `script`), children named after the field.
+        public static void FillList(Component owner, string field, int count, Type script = null)
         {
             var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             Type item = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
@@ -75,7 +75,7 @@ namespace UnityEngine
                 if (!typeof(Object).IsAssignableFrom(item)) { items.Add(Activator.CreateInstance(item)); continue; }
                 var child = new GameObject(field + i, !owner.go.inScene) { placeholder = true };
                 child.transform.SetParent(owner.transform, false);
-                items.Add(item == typeof(GameObject) ? child : (object)(child.GetComponent(item) ?? child.AddComponent(item)));
+                items.Add(item == typeof(GameObject) ? child : (object)(child.GetComponent(script ?? item) ?? child.AddComponent(script ?? item)));
             }
             if (f.FieldType.IsArray) f.SetValue(owner, items.ToArray(item));
             else { var list = (System.Collections.IList)Activator.CreateInstance(f.FieldType); foreach (var o in items) list.Add(o); f.SetValue(owner, list); }

@@ -31,52 +31,7 @@ public class BattleFightJobTests : IDisposable
             "\"skills\": {}, \"officers\": { \"capacity\": 1, \"data\": [] }, \"artifacts\": { \"capacity\": 1, \"data\": [] }, \"improves\": { \"capacity\": 1, \"data\": [] }, " +
             "\"ship\": { \"type\": 4, \"minibots\": 10, \"weapons\": [] }, \"position\": { \"type\": 1, \"baseId\": 1 } }], \"bases\""));
         DLC.Instance.Init(); // as LoginController does at login
-        StandInEngine.RegisterScene("fight", () =>
-        {
-            StandInEngine.Place<FightGUIView>("FightGUI");
-            StandInEngine.Place<FightView>("Fight");
-            StandInEngine.Place<Camera>("FightGUI/Camera");
-            StandInEngine.Place<UICamera>("FightGUI/Camera");
-            StandInEngine.Place<BattleClient>("BattleClient");
-            // The container's art: a small diamond asteroid.
-            GameObject asteroid = (GameObject)Resources.Load("Asteroids/SmallDiamond", typeof(GameObject));
-            Art(StandInEngine.Place<BattleResourceContainer>("BattleResourceContainer"), "_smallDiamondAsteroidPrefabPool", new PoolItem[] { asteroid.AddComponent<PoolItemByName>() });
-            StandInEngine.Place<Camera>("BattleCamera");
-            StandInEngine.Place<AstroLords.Battle.BattleCameraController>("BattleCamera");
-            StandInEngine.Place<BattleGUIView>("FightGUI/_battleGUIParent/BattleGUI");
-            StandInEngine.Place<ArenaButtons>("FightGUI/_arenaGUIParent/ArenaButtons");
-            StandInEngine.Place<BattleMessages>("FightGUI/_battleGUIParent/BattleMessages");
-            StandInEngine.Place<WaitForPlayersTip>("FightGUI/_battleGUIParent/WaitForPlayersTip");
-        });
-        ShipPrefab("Player/CRUISER");
-        ShipPrefab("Player/SCOUT");
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
-    }
-
-    // The editor's wiring of a serialized field, for art the stand-in's blank placeholders lack.
-    private static void Art(object script, string field, object value)
-    {
-        script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(script, value);
-    }
-
-    // A popup's prefab under the interface's Resources folder, with its script.
-    private static T Popup<T>(string name) where T : Component
-    {
-        GameObject prefab = (GameObject)Resources.Load(PopUpController.UIPath + name, typeof(GameObject));
-        StandInEngine.AddResource(PopUpController.UIPath + name, prefab);
-        return prefab.AddComponent<T>();
-    }
-
-    // A ship's prefab as DLC loads it from Resources: its scripts, and the shield sphere's outer shell that ShipView.Awake takes.
-    private static void ShipPrefab(string name)
-    {
-        GameObject prefab = (GameObject)Resources.Load("Ships/Battle/" + name, typeof(GameObject));
-        StandInEngine.AddResource("Ships/Battle/" + name, prefab);
-        ShipView view = prefab.AddComponent<ShipView>();
-        Art(prefab.AddComponent<ShipBase>(), "_view", view);
-        Transform shield = prefab.transform.Find("_shieldSphere");
-        shield.Find("outer");
-        Art(view, "_shieldSphere", shield);
     }
 
     private void Log(string message, string stack, LogType type)
@@ -217,7 +172,6 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void ADestroyedShipIsOfferedARespawnAndTheServersRespawnEventBringsItBack()
     {
-        Popup<RespawnWindow>("Battle/RespawnPopup");
         EnterAndAwake();
 
         Push("BattleEventOwnShipDestroyed");
@@ -237,7 +191,6 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void TheLeavePopupRetreatsOrLeavesTheShipOnAutopilotAndShowsTheArena()
     {
-        Popup<LeaveBattlePopup>("Battle/LeaveBattlePopup");
         EnterAndAwake();
 
         BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
@@ -256,7 +209,6 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void LeavingFromTheRespawnWindowExitsTheBattleOnTheServersAnswer()
     {
-        Popup<RespawnWindow>("Battle/RespawnPopup");
         EnterAndAwake();
         Push("BattleEventOwnShipDestroyed");
         StandInEngine.RunFrames(2, 0.02f);
@@ -287,7 +239,6 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void TheFinishedBattlesResultsShowInTheirWindowAndAddTheLordsExperienceOnce()
     {
-        Popup<BattleResultWindow>("Battle/BattleResultWindow");
         EnterAndAwake();
 
         Push("BattleEventGameOver");
@@ -380,7 +331,6 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void AReplayPlaysItsBattleWithItsEventsAndShowsItsResults()
     {
-        Popup<BattleResultWindow>("Battle/BattleResultWindow");
 
         Assert.True(BattleRepeatController.Instance.PlayBattleRepeatRequest("battle-1", string.Empty, null));
         Answer(ServerCommand.PlayBattleRepeat);
