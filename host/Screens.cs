@@ -63,7 +63,7 @@ namespace Host
             { "Hangar/SkillInfoPopup", "SkillInfoView" }, { "Hangar/StarbaseInfoPopup", "StarbasePopup" }, { "Hangar/WeaponInfoPopup", "WeaponInfoPopup" },
             { "Hangar/WeaponTransactionPopup", "WeaponTransactionView" }, { "Hangar/ZoomedShipPopup", "ZoomedShipPopup" },
             { "InternalMail/MailPopup", "MailPopupView" },
-            { "Market/MarketAutopurchasePopup", "MakeAutoPurchasePopUpObserver" }, { "Market/MarketBuyPopup", "MakePurchasePopUpObserver" }, { "Market/MarketSellPopup", "MakeSalePopUpObserver" },
+            { "Market/MarketAutopurchasePopup", "MakeAutoPurchasePopUpObserver" }, { "Market/MarketPopup", "TradeController" }, { "Market/MarketBuyPopup", "MakePurchasePopUpObserver" }, { "Market/MarketSellPopup", "MakeSalePopUpObserver" },
             { "Missions/Espionage/send_spy_window", "SendSpiesPopUpObserver" }, { "Missions/Explorers/send_explorers_popup", "SendExplorersPopUpDataBehaviour" },
             { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" },
             { "Missions/SendCyborgsPopup", "SendMissionWithCyborgsPopup" }, { "Missions/attack_results_pop_up", "MissionDetailPopUpObserver" },
@@ -89,11 +89,18 @@ namespace Host
         // (each holding the script named last, where the list's own type is abstract).
         static readonly string[,] ArtLists =
         {
-            { "DailyPrizeView", "slotParents", "5", "" }, { "PopupListWithIcons", "_itemsInPopup", "1", "" },
+            { "DailyPrizeView", "slotParents", "5", "" }, { "DailyPrizeView", "dayStateLabel", "5", "" }, { "DailyPrizeView", "dayStateBlackout", "5", "" },
+            { "DailyPrizeView", "dayStateShineness", "5", "" }, { "DailyPrizeView", "dayStateEmptyCellSprite", "5", "" }, { "DailyPrizeView", "dayStateActivateButtons", "4", "" },
+            { "DailyPrizeView", "dayActivateLabel", "4", "" }, { "DailyPrizeView", "dayActivateButton", "4", "" }, { "DailyPrizeView", "multiplierPrices", "2", "" },
+            { "DailyPrizeView", "_multiplyButtons", "2", "" }, { "DailyPrizeView", "_multiplyButtonDims", "2", "" }, { "DailyPrizeView", "_multiplyButtonAnimations", "2", "" },
+            { "DailyPrizeView", "_blocks", "6", "" }, { "PopupListWithIcons", "_itemsInPopup", "1", "" },
             { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
             { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" },
         };
+
+        // Serialized fields whose art holds a subclass of the field's type: the script it holds.
+        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" } };
 
         static Assembly game;
 
@@ -117,9 +124,8 @@ namespace Host
 
         static void AddPrefab(string scripts, params string[] paths)
         {
-            GameObject prefab = StandInEngine.Prefab(paths[0].Substring(paths[0].LastIndexOf('/') + 1));
-            foreach (string script in scripts.Split(','))
-                FillArtLists(prefab.AddComponent(Script(script.Trim())));
+            GameObject prefab = StandInEngine.Prefab(paths[0].Substring(paths[0].LastIndexOf('/') + 1), scripts.Split(',').Select(script => Script(script.Trim())).ToArray());
+            FillArtLists(prefab.transform);
             foreach (string path in paths) StandInEngine.AddResource(path, prefab);
         }
 
@@ -143,11 +149,16 @@ namespace Host
             StandInEngine.Place<UICamera>("UI Root/Camera");
         }
 
-        static void FillArtLists(Component component)
+        static void FillArtLists(Component placed)
         {
-            for (int i = 0; i < ArtLists.GetLength(0); i++)
-                if (component != null && component.GetType().Name == ArtLists[i, 0])
-                    StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
+            foreach (MonoBehaviour component in placed == null ? new MonoBehaviour[0] : placed.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                for (int i = 0; i < ArtLists.GetLength(0); i++)
+                    if (component.GetType().Name == ArtLists[i, 0])
+                        StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
+                for (int i = 0; i < ArtScripts.GetLength(0); i++)
+                    if (component.GetType().Name == ArtScripts[i, 0]) StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
+            }
         }
 
         static Type Script(string name)

@@ -62,8 +62,21 @@ namespace UnityEngine
         }
 
         public static void AddResource(string path, Object asset) { Resources.assets[path] = asset; }
-        // A prefab of the missing art: a blank object outside the scene, to which the host adds the prefab's scripts.
-        public static GameObject Prefab(string name) { return new GameObject(name, true); }
+        // A prefab of the missing art: a blank object outside the scene holding the prefab's scripts, wired as the editor would.
+        public static GameObject Prefab(string name, params Type[] scripts)
+        {
+            var prefab = new GameObject(name, true);
+            foreach (var script in scripts) Engine.AddComponent(prefab, script, 1);
+            return prefab;
+        }
+        // Gives a serialized field of the art a blank child holding `script`, where the art holds a subclass of the field's type.
+        public static void SetArt(Component owner, string field, Type script)
+        {
+            var child = new GameObject(field, !owner.go.inScene) { placeholder = true };
+            child.transform.SetParent(owner.transform, false);
+            owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(owner, child.AddComponent(script));
+        }
         // Gives a serialized list or array of the art `count` blank items (holding `script`), children named after the field.
         public static void FillList(Component owner, string field, int count, Type script = null)
         {

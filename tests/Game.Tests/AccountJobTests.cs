@@ -26,12 +26,14 @@ public class AccountJobTests : IDisposable
         + " \"User canceled.\": \"Purchase cancelled.\"}}";
 
     private readonly List<CommandData> _sent = new List<CommandData>();
+    private readonly GameObject _atLogin; // the daily prize window that the login opens
 
     public AccountJobTests()
     {
         BaseLogin.LogIn();
         // A popup controller that an earlier test left among the singletons went with the engine's objects.
         if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        _atLogin = ActivePopUp;
         LoadTexts();
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
     }
@@ -262,7 +264,7 @@ public class AccountJobTests : IDisposable
         ActivePopUp.GetComponent<ConfirmationPopup>().OnYesPressed();
 
         Assert.Equal(new[] { false, true }, answers);
-        Assert.Null(ActivePopUp);
+        Assert.Equal(_atLogin, ActivePopUp);
     }
 
     [Fact]
@@ -276,6 +278,6 @@ public class AccountJobTests : IDisposable
         ActivePopUp.GetComponent<InputStringPopup>().ClosePopup();
 
         Assert.Equal(new[] { "Ace", "" }, answers);
-        Assert.Null(ActivePopUp);
+        Assert.Equal(_atLogin, ActivePopUp);
     }
 }

@@ -30,6 +30,7 @@ public class BuildingJobTests : IDisposable
     private const string BuildingsJson = @"{""instantCompletionPricePerMinute"": 2, ""buildings"": [
         {""type"": ""MAIN_BUILDING"", ""levels"": [{}]},
         {""type"": ""STARBASE"", ""levels"": [{}]},
+        {""type"": ""MARKET"", ""switchable"": true, ""levels"": [{}]}, {""type"": ""LABORATORY"", ""switchable"": true, ""levels"": [{}]},
         {""type"": ""MINE"", ""switchable"": true, ""salvagePossible"": true, ""levels"": [
             {""upgrade"": {""price"": {""MINERALS"": 100}, ""points"": 200}, ""salvage"": {""points"": 300}, ""salvagePayback"": {""MINERALS"": 40},
              ""canBeMoved"": true, ""movingPrice"": {""MINERALS"": 10},

@@ -17,8 +17,7 @@ using UnityEngine;
 using Xunit;
 
 // Jobs of the market, the shop, premium services and the daily prize, on the state the stand-in's
-// ServerReady leaves (BaseLogin). The stand-in's market, shop-price and premium configs are empty, so the
-// configs are downloaded again through the program's loader with those files filled in.
+// ServerReady leaves (BaseLogin) and its configs.
 [Collection("Engine")]
 public class TradeShopJobTests : IDisposable
 {
@@ -27,12 +26,6 @@ public class TradeShopJobTests : IDisposable
     public TradeShopJobTests()
     {
         BaseLogin.LogIn();
-        ReloadConfigs(
-            "ConfigMarket", "{\"tax\": 0.1, \"initialMarketCapacity\": 1000, \"initialLotCapacity\": 1000, \"initialLotsLimit\": 5, \"GlobalMarketUpdatePrice\": 0,"
-                + " \"increasingExtraLotsQuantityPriceInDeuterium\": 0, \"increasingAutoPurchaseSlotLimitPriceInDeuterium\": 0,"
-                + " \"lotConfigs\": {\"MINERALS\": {\"packSize\": 10, \"minPrice\": 1, \"maxPrice\": 100, \"recommendedPrice\": 20}}}",
-            "ConfigShopPrices", "{\"prices\": {\"MINERALS\": {\"buy\": {\"CREDITS\": 2}, \"sell\": {\"CREDITS\": 1}}}}",
-            "ConfigPremiumServices", "{\"services\": [{\"name\": \"PREMIUM_ACCOUNT\", \"durable\": true, \"intervals\": {\"WEEK\": 4}}]}");
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
     }
 
@@ -40,23 +33,6 @@ public class TradeShopJobTests : IDisposable
     {
         NetworkCommandsProcessor.onCommandSent = null;
         BaseLogin.LogOut();
-    }
-
-    // Downloads the stand-in's configs again, with the named files' text replaced.
-    private static void ReloadConfigs(params string[] namesAndTexts)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "trade-configs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        try
-        {
-            foreach (string file in Directory.GetFiles(BaseLogin.DataDir, "*.json")) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            for (int i = 0; i < namesAndTexts.Length; i += 2) File.WriteAllText(Path.Combine(dir, namesAndTexts[i] + ".json"), namesAndTexts[i + 1]);
-            ConfigController.ClearConfigs();
-            AppGlobalVariables.ConfigServer = new Uri(dir).AbsoluteUri;
-            ConfigController.Instance.DownloadConfigs();
-            Assert.True(StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f));
-        }
-        finally { Directory.Delete(dir, true); }
     }
 
     private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
@@ -206,22 +182,5 @@ public class TradeShopJobTests : IDisposable
         Assert.NotNull(Assets.Scripts.Base.Logic.BaseModel.PremiumServices.GetPremiumAccountService());
 
         Assert.True(StandInEngine.RunUntil(() => Assets.Scripts.Base.Logic.BaseModel.PremiumServices.GetPremiumAccountService() == null, 3f, 0.1f));
-    }
-
-    [Fact]
-    public void CollectingTheDailyPrizeGivesTheRolledPrizesToTheFirstBase()
-    {
-        BaseLogin.LogOut();
-        BaseLogin.LogIn(text => text.Replace("\"dailyGiftSlotContent\": {}",
-            "\"dailyGiftSlotContent\": {\"day\": 1, \"dailyGiftSlots\": [{\"resources\": {\"MINERALS\": 40}}, {\"resources\": {\"CREDITS\": 5}}]}"));
-        bool collected = false;
-        DailyPrizeController.OnBonusCollected += () => collected = true;
-
-        DailyPrizeController.Instance.SendDailyBonusCollectRequest(null);
-        Reply(Last(ServerCommand.DailyBonusCollect), "{}");
-
-        Assert.True(collected);
-        Assert.Equal(1000 + 40, Minerals);
-        Assert.Equal(1000 + 5, Credits);
     }
 }

@@ -65,6 +65,8 @@ namespace AstroLords.UI.DailyPrize
 
 		public static void OnLogout()
 		{
+			if (_instance != null)
+				_instance.UnsubscribeHandlers();
 			_instance = null;
 		}
 

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Base.Logic;
+using Assets.Scripts.AstroLords.Net;
+using Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts;
+using AstroLords.Buildings.View;
+using AstroLords.Domain;
+using AstroLords.Player;
+using AstroLords.Premium;
+using AstroLords.Services;
+using AstroLords.Shop;
+using AstroLords.UI;
+using AstroLords.UI.DailyPrize;
+using Astrolords.Datatypes;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// Jobs of science, the auction, the market, the shop, premium and the daily prize from their screens: the
+// host's popup prefabs with their scripts are registered before the login, and requests are answered with
+// the server stand-in's own data files, as it answers them.
+[Collection("Engine")]
+public class ScreenJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+    private readonly List<string> _alerts = new List<string>();
+    private readonly Action<string, string, LogType> _log;
+
+    public ScreenJobTests()
+    {
+        BaseLogin.LogIn(text =>
+        {
+            Screens.Register(typeof(GameController).Assembly);
+            StandInEngine.Place<UIRoot>("UI Root"); // the scene's NGUI root and camera
+            StandInEngine.Place<Camera>("UI Root/Camera");
+            StandInEngine.Place<UICamera>("UI Root/Camera");
+            return text;
+        });
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+        _log = (message, stack, type) => { if (message.StartsWith("Alert: ")) _alerts.Add(message.Substring(7)); };
+        StandInEngine.LogMessage += _log;
+    }
+
+    public void Dispose()
+    {
+        StandInEngine.LogMessage -= _log;
+        NetworkCommandsProcessor.onCommandSent = null;
+        UnityEngine.Object.Destroy(DailyPrizeView.Instance.gameObject); // as leaving the scene does: it stops listening
+        StandInEngine.RunFrames(1, 0.02f);
+        BaseLogin.LogOut();
+    }
+
+    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
+
+    private static string Data(string file) { return File.ReadAllText(Path.Combine(BaseLogin.DataDir, file + ".json")); }
+
+    // The reply to the request: the JSON given, or the stand-in's data file of that name.
+    private static void Answer(CommandData request, string jsonOrFile)
+    {
+        CommandData reply = BaseLogin.Reply(jsonOrFile.StartsWith("{") ? jsonOrFile : Data(jsonOrFile));
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        if (request.ContainsKey("messageId")) reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    private static void Push(string file) { NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(Data(file))); }
+
+    private static T Popup<T>() where T : Component { return PopUpController.Instance.getActivePopUp().GetComponent<T>(); }
+
+    private static int Count(EntityType type) { return PlayerModel.CurrPlayer.EntitiesCount(type); }
+    private static int Minerals { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1); } }
+
+    private static ScienceInfo Espionage { get { return ScienceService.instance.Storage.scienceByName("espionage"); } }
+
+    [Fact]
+    public void AScienceLearnedFromItsInfoPopupCompletesOnItsPushAndIsActivatedAfterTheConfirmation()
+    {
+        ScienceViewPopup.Show();
+        ScienceItemView.ShowPopup(Espionage);
+        Popup<ScienceItemView>().OnLearnPressed();
+        Answer(Last(ServerCommand.ScienceStudy), "ScienceStudy");
+        Assert.Equal("espionage", ScienceService.StudiedScience);
+        StandInEngine.RunFrames(60, 0.02f); // the study's clock runs at the laboratory's rate
+
+        Push("ScienceNotificationCompleteResearch");
+        Assert.Null(ScienceService.instance.Storage.studiedScience);
+        Assert.False(Espionage.isActivated);
+        ScienceItemView.ShowPopup(Espionage);
+        Popup<ScienceItemView>().OnActivatePressed();
+        Popup<ConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ScienceActivate), "{}");
+
+        Assert.Equal(1, Espionage.level);
+        Assert.True(Espionage.isActivated);
+    }
+
+    [Fact]
+    public void AnOutbidPushGivesTheOwnBidBack()
+    {
+        Assert.NotNull(AuctionService.instance);
+        StandInEngine.RunFrames(2, 0.02f);
+        AuctionService.instance.GetAuctionData();
+        Answer(Last(ServerCommand.AuctionGet), "AuctionGet");
+
+        Push("AuctionOutBidNotification");
+
+        Assert.Equal(1000 + 20, Count(EntityType.Credits));
+        Assert.True(AuctionService.instance.statistics.outBid);
+    }
+
+    private TradeController OpenMarket()
+    {
+        BuildingPopup.OpenMarket();
+        StandInEngine.RunFrames(2, 0.02f); // the base is selected on the next frame
+        Answer(Last(ServerCommand.TradeGetMarket), "TradeGetMarket");
+        return TradeController.Instance;
+    }
+
+    [Fact]
+    public void TheMarketOpensOnTheBaseWithAMarketAndPaysForExtraLotsAutoPurchaseSlotsAndARefresh()
+    {
+        TradeController trade = OpenMarket();
+        Assert.Equal(100, trade.model.CurrentMarket.purchaseLotsMap[EntityType.Minerals].Single().quantity);
+
+        trade.IncreaseExtraLotLimit(1);
+        Answer(Last(ServerCommand.TradeIncreaseExtraLotsQuantity), "{}");
+        trade.IncreaseAutoPurchaseSlotLimit();
+        Answer(Last(ServerCommand.TradeIncreaseAutoPurchaseSlotLimit), "{}");
+        trade.OnUpdateGlobalMarketPressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.MarketGlobalLotsUpdate), "{}");
+
+        Assert.Equal(1, trade.model.CurrentMarket.extraLots);
+        Assert.Equal(10 - 2 - 3 - 1, Count(EntityType.Deuterium));
+        Assert.NotNull(Last(ServerCommand.TradeGetMarket));
+    }
+
+    [Fact]
+    public void TheShopWindowBuysAllItsLotsAndRenewsItsAssortmentForDeuterium()
+    {
+        ShopView2.Show();
+        Answer(Last(ServerCommand.ShopGet), "ShopGet");
+        Popup<ShopView2>().OnBuyAllPressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ShopBuy), "{\"resources\": {\"MINERALS\": 50}}");
+        StandInEngine.RunFrames(2, 0.02f);
+        Answer(Last(ServerCommand.ShopBuy), "{\"resources\": {\"MINERALS\": 30}}");
+        Assert.Equal(1000 + 80, Minerals);
+        Assert.Equal(1000 - 100 - 60, Count(EntityType.Credits));
+
+        Popup<ShopView2>().OnUpdateAssortmentPressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ShopUpdate), "ShopUpdate");
+
+        Assert.NotNull(ShopModel2.Instance.GetLotById(13));
+        Assert.Equal(10 - 1, Count(EntityType.Deuterium));
+    }
+
+    [Fact]
+    public void AnOpenedSurpriseBoxAddsItsContentToTheShownBase()
+    {
+        InventorySlot.OnActivateSurprizeClick();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ProfileActivateSerprise), "ProfileActivateSerprise");
+
+        Assert.Equal(1000 + 25, Minerals);
+    }
+
+    [Fact]
+    public void APromoCodeIsSentAndItsActivationAlerted()
+    {
+        PremiumServicesController.Instance.ApplyPromocode(" GIFT ");
+        CommandData sent = Last(ServerCommand.PromocodeActivate);
+        Answer(sent, "PromocodeActivate");
+
+        Assert.Equal("GIFT", sent.GetString("code"));
+        Assert.Contains("PREMIUM_PROMOCODE_ACTIVATED", _alerts);
+    }
+
+    [Fact]
+    public void TritiumTypedInTheConverterBecomesDeuteriumAtTheConfiguredRate()
+    {
+        var converter = StandInEngine.Place<TritiumToDeuteriumConverter>("UI Root/TritiumConverter");
+        StandInEngine.RunFrames(1, 0.02f);
+        converter.transform.Find("_inputText").GetComponent<UIInput>().text = "3";
+        converter.transform.Find("_okButton").gameObject.SendMessage("OnClick");
+        Answer(Last(ServerCommand.ConverTritiumToDeuterium), "ConverTritiumToDeuterium");
+
+        Assert.Equal(3, Last(ServerCommand.ConverTritiumToDeuterium).GetInt("tritium"));
+        Assert.Equal(5 - 3, Count(EntityType.Tritium));
+        Assert.Equal(10 + 30, Count(EntityType.Deuterium));
+    }
+
+    // The daily prize window that the login opens.
+    private static DailyPrizeView DailyPrize()
+    {
+        DailyPrizeView view = DailyPrizeView.Instance;
+        StandInEngine.RunFrames(5, 0.1f);
+        return view;
+    }
+
+    [Fact]
+    public void TheDailyPrizeWindowRollsMultipliesRerollsAndCollectsTheMultipliedPrizes()
+    {
+        DailyPrizeView view = DailyPrize();
+        view.OnRollPressed();
+        StandInEngine.RunFrames(100, 0.1f);
+        view.OnMultiplier0Pressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.DailyGiftMultiply), "DailyGiftMultiply");
+        StandInEngine.RunFrames(100, 0.1f);
+        view.OnRollAgainPressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.DailyBonusReroll), "DailyBonusReroll");
+        StandInEngine.RunFrames(100, 0.1f);
+        view.OnCollectPressed();
+        Answer(Last(ServerCommand.DailyBonusCollect), "{}");
+
+        Assert.Equal(10 - 1 - 1, Count(EntityType.Deuterium));
+        Assert.Equal(1000 + 60 * 2, Minerals);
+        Assert.Equal(1000 + 8 * 2, Count(EntityType.Credits));
+    }
+
+    [Fact]
+    public void TheNextDayOpensForDeuteriumWithItsOwnPrizes()
+    {
+        DailyPrizeView view = DailyPrize();
+        view.OnActivateNextSlotPressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.DailyBonusActivateNextDay), "DailyBonusActivateNextDay");
+        StandInEngine.RunFrames(5, 0.1f);
+        view.OnCollectPressed();
+        Answer(Last(ServerCommand.DailyBonusCollect), "{}");
+
+        Assert.Equal(10 - 1 + 1, Count(EntityType.Deuterium));
+        Assert.Equal(1000 + 80, Minerals);
+    }
+}
