@@ -68,12 +68,12 @@ public class MissionConfig : BaseDataConfigInfo
     }
 
     /// <summary>
-    /// The deuterium price of accelerating a mission of the type; 0 when not set.
+    /// The deuterium price of accelerating a mission of the type; -1 (the popups' "no acceleration") when not set.
     /// </summary>
     public static int GetAcceleratePrice(MissionType type)
     {
         int price;
-        return Instance.missionTypeToAccelerationPriceInDeuterium.TryGetValue(type, out price) ? price : 0;
+        return Instance.missionTypeToAccelerationPriceInDeuterium.TryGetValue(type, out price) ? price : -1;
     }
 
     public static string LocalizedMissionType(MissionType type)
