@@ -266,9 +266,9 @@ public static class AppUtils
 
     /// <summary>
     /// Makes the list hold exactly count views: missing ones are made from the prefab under the
-    /// parent and extra ones destroyed from the end. Views are named by their index plus
-    /// sortingOffset, so that a table sorting its children by name keeps them in order. With
-    /// enable every kept view is activated.
+    /// parent and shown (callers hide the prefab, their template), extra ones destroyed from the end.
+    /// Views are named by their index plus sortingOffset, so that a table sorting its children by
+    /// name keeps them in order. With enable every kept view is activated.
     /// </summary>
     public static void AdjustViewsCount<T>(List<T> views, GameObject parent, T prefab, int count, bool enable = false, int sortingOffset = 0) where T : Component
     {
@@ -286,6 +286,7 @@ public static class AppUtils
         while (views.Count < count)
         {
             GameObject instance = NGUITools.AddChild(parent, prefab.gameObject);
+            instance.SetActive(true);
             views.Add(instance.GetComponent<T>());
         }
         for (int i = 0; i < views.Count; i++)

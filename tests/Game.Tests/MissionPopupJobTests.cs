@@ -4,6 +4,7 @@ using System.Linq;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
+using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
 using AstroLords.Player;
@@ -23,8 +24,10 @@ public class MissionPopupJobTests : IDisposable
         + " \"officers\": {\"capacity\": 1, \"data\": []}, \"artifacts\": {\"capacity\": 1, \"data\": []}, \"improves\": {\"capacity\": 1, \"data\": []},"
         + " \"ship\": {}, \"position\": {\"type\": 1, \"baseId\": 1}}";
     private const string Relations = "\"wars\": [{\"username\": \"Enemy\", \"bases\": [{\"id\": 7, \"name\": \"Fortress\", \"type\": 0, \"location\": {\"lng\": 12, \"lat\": 8}},"
-        + " {\"id\": 17, \"name\": \"Outpost\", \"type\": 0, \"location\": {\"lng\": 60, \"lat\": 40}}]}],"
+        + " {\"id\": 17, \"name\": \"Outpost\", \"type\": 10, \"location\": {\"lng\": 60, \"lat\": 40}}]}],"
         + " \"unions\": [{\"username\": \"Ally\", \"bases\": [{\"id\": 8, \"name\": \"Haven\", \"type\": 0, \"location\": {\"lng\": -6, \"lat\": 4}}]}],";
+
+    private const string AllysAttack = "\"ownership\": { \"type\": 2, \"playerName\": \"Ally\" }, \"sourceBase\": { \"id\": 8 }, \"destination\": { \"username\": \"Enemy\"";
 
     private readonly List<CommandData> _sent = new List<CommandData>();
     private readonly bool _mobileUI = AppGlobalVariables.MobileUI;
@@ -32,8 +35,12 @@ public class MissionPopupJobTests : IDisposable
     public MissionPopupJobTests()
     {
         BaseLogin.LogIn(text => text.Replace("\"personalData\"", "\"lords\": [" + Lord + "], \"personalData\"")
-            .Replace("\"diplomacy\": {", "\"diplomacy\": {" + Relations));
+            .Replace("\"diplomacy\": {", "\"diplomacy\": {" + Relations)
+            .Replace(AllysAttack, "\"nextUpdateDate\": 1766000600000, " + AllysAttack)); // it arrives in 10 minutes
         if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        // The stand-in's ConfigLord has no levels; a captain's microchip upkeep reads its level's.
+        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
+            + "\"1\": {\"consumeMicrochipsPerHour\": 36, \"requirements\": {\"experience\": 0}}, \"2\": {\"requirements\": {\"experience\": 20}}}}"));
         AppGlobalVariables.MobileUI = true;
         AppGlobalVariables.SyncWithServerTime(1766000000000); // as the connection does with each reply's servt
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
@@ -43,6 +50,7 @@ public class MissionPopupJobTests : IDisposable
     {
         NetworkCommandsProcessor.onCommandSent = null;
         AppGlobalVariables.MobileUI = _mobileUI;
+        ConfigLord.LevelDictionary.Clear();
         AppGlobalVariables.SyncWithServerTime(AppGlobalVariables.ClientTick);
         AppFacade.DestroyMonoSingleton();
         BaseLogin.LogOut();
@@ -168,5 +176,54 @@ public class MissionPopupJobTests : IDisposable
         Assert.IsType<CounterEspionageOnAllyMissionInfo>(mission);
         Assert.Equal("ENEMY", help.GetString("banishingUserName"));
         Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
+    }
+
+    private SendMissionWithCaptainsPopup CaptainsPopup { get { return ActivePopUp.GetComponent<SendMissionWithCaptainsPopup>(); } }
+
+    [Fact]
+    public void AnAttackAndACaptureGoFromTheCaptainsPopupWithTheFirstCaptainSelected()
+    {
+        SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Enemy", PlayerType.USER, BaseOf("Enemy", 7)));
+        CaptainsPopup.OnSendPressed();
+        CommandData rob = Last(ServerCommand.MissionCreateRobbery);
+        MissionInfo robbery = Created(ServerCommand.MissionCreateRobbery, "m-new-rob", 2, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
+
+        Assert.Equal(7, rob.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(new object[] { 7L }, rob.GetArray("lords").Cast<object>().Select(Convert.ToInt64).Cast<object>().ToArray());
+        Assert.IsType<RobberyMissionInfo>(robbery);
+        Assert.Null(ActivePopUp);
+
+        // A station (not a main or secondary base) may be robbed or captured: the popup offers both.
+        SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Enemy", PlayerType.USER, BaseOf("Enemy", 17)));
+        ActivePopUp.transform.Find("_accessibleMissionTypes").GetComponent<PopupListWithIcons>().SelectedInd = 1;
+        CaptainsPopup.OnMissionTypeChanged();
+        CaptainsPopup.OnSendPressed();
+
+        Assert.Equal(17, Last(ServerCommand.MissionCreateCapture).GetCommandData("destination").GetLong("baseId"));
+        Assert.IsType<RobberyMissionInfo>(Created(ServerCommand.MissionCreateCapture, "m-new-capture", 3, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}, \"lords\": []"));
+    }
+
+    [Fact]
+    public void AnAllysAttackIsAssistedWithoutAccelerationAndItIsSupportedWithTheLongestStay()
+    {
+        MissionUIController.ShowJoinMissionWindow(Missions.getMissionById("m-ally-rob") as RobberyMissionInfo); // the list's "join"
+        Assert.True(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf); // ConfigMissons prices no assist
+        CaptainsPopup.OnSendPressed();
+        CommandData assist = Last(ServerCommand.MissionCreateAssistance);
+        MissionInfo assisting = Created(ServerCommand.MissionCreateAssistance, "m-new-assist", 4, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
+
+        Assert.Equal("m-ally-rob", assist.GetString("missionId"));
+        Assert.Equal(1, assist.GetArray("lords").Count);
+        Assert.IsType<AssistMissionInfo>(assisting);
+
+        DiplomacyController.ShowUnionTransportLordsPopup((UnionInfo)DiplomacyService.instance.getRelation("Ally"));
+        Assert.False(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf);
+        CaptainsPopup.OnSendPressed();
+        CommandData help = Last(ServerCommand.MissionCreateHelp);
+        MissionInfo support = Created(ServerCommand.MissionCreateHelp, "m-new-support", 5, ", \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}, \"lords\": [7], \"retreatPercentage\": 0, \"assistanceTime\": 0");
+
+        Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(ConfigGeneralVisualization.Instance.SupportDurations.Last(), help.GetLong("assistanceTime"));
+        Assert.IsType<SupportMissionInfo>(support);
     }
 }
