@@ -226,4 +226,29 @@ public class MissionPopupJobTests : IDisposable
         Assert.Equal(ConfigGeneralVisualization.Instance.SupportDurations.Last(), help.GetLong("assistanceTime"));
         Assert.IsType<SupportMissionInfo>(support);
     }
+
+    [Fact]
+    public void AMissionIsCancelledAndAFinishedOneDeletedFromTheList()
+    {
+        var list = StandInEngine.Place<MissionController>("UI Root/MissionsWindow"); // the desktop list
+        StandInEngine.RunFrames(2, 0.02f);
+        list.cancelMission(Missions.getMissionById("m-esp-1"));
+        Reply(Last(ServerCommand.MissionCancel), "{\"data\": {\"nextUpdateDate\": 4102444800000}}");
+        CommandData reload = Last(ServerCommand.MissionGetSingle);
+        Reply(reload, "{\"data\": {\"id\": \"m-esp-1\", \"type\": 1, \"status\": 1, \"accelerated\": false, \"canceled\": true, \"nextUpdateDate\": 4102444800000,"
+            + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}}}");
+
+        Assert.Equal("m-esp-1", Last(ServerCommand.MissionCancel).GetString("missionId"));
+        Assert.Equal("m-esp-1", reload.GetString("missionId"));
+        Assert.True(Missions.getMissionById("m-esp-1").canceled);
+
+        list.removeMission(Missions.getMissionById("m-pirate-1"));
+        Reply(Last(ServerCommand.MissionRemove), "{}");
+        UnityEngine.Object.Destroy(list.gameObject);
+        StandInEngine.RunFrames(1, 0.02f);
+
+        Assert.Equal(new object[] { "m-pirate-1" }, Last(ServerCommand.MissionRemove).GetArray("missions").ToArray());
+        Assert.Null(Missions.getMissionById("m-pirate-1"));
+        Assert.NotNull(Missions.getMissionById("m-rob-1"));
+    }
 }
