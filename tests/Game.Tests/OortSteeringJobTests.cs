@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Base;
+using UnityEngine;
+using Xunit;
+
+// Steering the own asteroid (base 1 of the stand-in's ServerReady, BaseLogin) as the cloud's asteroid panel
+// (OortAsteroidUIView) does through AsteroidMovementView: a new course (2601), a flight to a point priced by
+// the server (2604) and started (2605); each started manoeuvre loads the base again.
+[Collection("Engine")]
+public class OortSteeringJobTests : IDisposable
+{
+    private readonly List<CommandData> _sent = new List<CommandData>();
+
+    public OortSteeringJobTests()
+    {
+        BaseLogin.LogIn();
+        StandInEngine.Place<OortHighlightManager>("OortHighlightManager"); // the cloud scene's, which the course preview reads
+        StandInEngine.Place<TrajectoryPreview>("TrajectoryPreview");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        AsteroidMovementView.Destroy();
+        BaseLogin.LogOut();
+    }
+
+    private CommandData Last(ServerCommand cmd)
+    {
+        return _sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
+    private static void Reply(CommandData request, string json)
+    {
+        CommandData reply = BaseLogin.Reply(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    [Fact]
+    public void ANewCourseAndAFlightToAPricedPointAreSentAndTheBaseLoadedAgain()
+    {
+        AsteroidMovementView.SetPlannedAngle(90);
+        bool? turned = null;
+        AsteroidMovementView.StartNormalManeur(1, AsteroidMovementView.plannedManeuver, ok => turned = ok);
+        CommandData turn = Last(ServerCommand.OortMakeManeuver);
+        Reply(turn, "{}");
+
+        Assert.Equal(90, turn.GetInt("bearing"));
+        Assert.True(turned);
+        Assert.Null(AsteroidMovementView.plannedManeuver);
+
+        long priced = -1;
+        Action<long, int, int> onPrice = (duration, energy, minerals) => priced = minerals;
+        AsteroidMovementView.OnFlightPriceFromServerReceived += onPrice;
+        try
+        {
+            AsteroidMovementView.SetDestinationCoo(new OortLocationModel(5f, 6f));
+            AsteroidMovementView.StartWaitingToUpdatePriceToPoint(null);
+            Assert.True(StandInEngine.RunUntil(() => { AsteroidMovementView.UpdateWaitingToUpdatePriceToPoint(); return Last(ServerCommand.GetTimeForManeuverToSpecificPoint) != null; }, 3f));
+            Reply(Last(ServerCommand.GetTimeForManeuverToSpecificPoint), "{\"data\": {\"endTime\": 4102444800000, \"energy\": 30, \"minerals\": 40}}");
+        }
+        finally
+        {
+            AsteroidMovementView.OnFlightPriceFromServerReceived -= onPrice;
+        }
+        Assert.Equal(40, priced);
+        Assert.Equal(40, AsteroidMovementView.CalcManeurMineralsPrice());
+
+        int loads = _sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count;
+        AsteroidMovementView.StartFlightToCoo(1, AsteroidMovementView.plannedManeuver.TargetLocation, null);
+        CommandData flight = Last(ServerCommand.CreateManeuverToSpecificPoint);
+        Reply(flight, "{}");
+
+        Assert.Equal(5f, flight.GetFloat("lng"));
+        Assert.Equal(6f, flight.GetFloat("lat"));
+        Assert.True(_sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count > loads);
+    }
+}
