@@ -1,0 +1,256 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
+using AstroLords.Domain;
+using AstroLords.Domain.Diplomacy;
+using AstroLords.Domain.Missions;
+using AstroLords.Player;
+using AstroLords.Services;
+using UnityEngine;
+using Xunit;
+
+// Missions sent from their popups (the phone's SendCyborgsPopup and SendMissionWithCaptains) after logging in
+// on the stand-in's ServerReady (BaseLogin: 10 spies and 6 pilots on base 1, its missions), with a war
+// against "Enemy" (base 7), a union with "Ally" (base 8) and a captain (lord 7) on base 1. Each send is
+// answered as the stand-in's files answer it (the create command names the new mission, MissionGetSingle
+// brings it), and the new mission shows in the list.
+[Collection("Engine")]
+public class MissionPopupJobTests : IDisposable
+{
+    private const string Lord = "{\"lordId\": 7, \"exp\": 0, \"type\": \"LORD\", \"level\": 1, \"name\": \"Rex\", \"freeSkillPoints\": 0, \"skills\": {},"
+        + " \"officers\": {\"capacity\": 1, \"data\": []}, \"artifacts\": {\"capacity\": 1, \"data\": []}, \"improves\": {\"capacity\": 1, \"data\": []},"
+        + " \"ship\": {}, \"position\": {\"type\": 1, \"baseId\": 1}}";
+    private const string Relations = "\"wars\": [{\"username\": \"Enemy\", \"bases\": [{\"id\": 7, \"name\": \"Fortress\", \"type\": 0, \"location\": {\"lng\": 12, \"lat\": 8}},"
+        + " {\"id\": 17, \"name\": \"Outpost\", \"type\": 10, \"location\": {\"lng\": 60, \"lat\": 40}}]}],"
+        + " \"unions\": [{\"username\": \"Ally\", \"bases\": [{\"id\": 8, \"name\": \"Haven\", \"type\": 0, \"location\": {\"lng\": -6, \"lat\": 4}}]}],";
+
+    private const string AllysAttack = "\"ownership\": { \"type\": 2, \"playerName\": \"Ally\" }, \"sourceBase\": { \"id\": 8 }, \"destination\": { \"username\": \"Enemy\"";
+
+    private readonly List<CommandData> _sent = new List<CommandData>();
+    private readonly bool _mobileUI = AppGlobalVariables.MobileUI;
+
+    public MissionPopupJobTests()
+    {
+        BaseLogin.LogIn(text => text.Replace("\n  \"lords\": [", "\n  \"lords\": [" + Lord + ",")
+            .Replace("\"diplomacy\": {", "\"diplomacy\": {" + Relations)
+            .Replace(AllysAttack, "\"nextUpdateDate\": 1766000600000, " + AllysAttack)); // it arrives in 10 minutes
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        StandInEngine.RunFrames(2, 0.02f);
+        PopUpController.Instance.closeAllPopups(); // the daily prize window that the login opens
+        // The stand-in's ConfigLord has no levels; a captain's microchip upkeep reads its level's.
+        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
+            + "\"1\": {\"consumeMicrochipsPerHour\": 36, \"requirements\": {\"experience\": 0}}, \"2\": {\"requirements\": {\"experience\": 20}}}}"));
+        AppGlobalVariables.MobileUI = true;
+        AppGlobalVariables.SyncWithServerTime(1766000000000); // as the connection does with each reply's servt
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+    }
+
+    public void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        AppGlobalVariables.MobileUI = _mobileUI;
+        ConfigLord.LevelDictionary.Clear();
+        AppGlobalVariables.SyncWithServerTime(AppGlobalVariables.ClientTick);
+        AppFacade.DestroyMonoSingleton();
+        BaseLogin.LogOut();
+    }
+
+    private static MissionsModel Missions { get { return PlayerModel.CurrPlayer.Missions; } }
+    private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
+
+    private CommandData Last(ServerCommand cmd)
+    {
+        return _sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
+    private static void Reply(CommandData request, string json)
+    {
+        CommandData reply = BaseLogin.Reply(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    // The create command's reply names the new mission; the client asks for it (1305) and gets it.
+    private MissionInfo Created(ServerCommand create, string id, int type, string fields)
+    {
+        Reply(Last(create), "{\"data\": {\"id\": \"" + id + "\", \"nextUpdateDate\": 4102444800000}}");
+        CommandData get = Last(ServerCommand.MissionGetSingle);
+        Assert.Equal(id, get.GetString("missionId"));
+        Reply(get, "{\"data\": {\"id\": \"" + id + "\", \"type\": " + type + ", \"status\": 0, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
+            + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}" + fields + "}}");
+        return Missions.getMissionById(id);
+    }
+
+    private static DiplomacyBaseInfo BaseOf(string user, long baseId)
+    {
+        return DiplomacyService.instance.getRelation(user).baseById(baseId);
+    }
+
+    [Fact]
+    public void AnAcceleratedPirateRaidIsConfirmedSentChargedAndShown()
+    {
+        SendMissionWithCyborgsPopup.ShowSendPirateRaid(1);
+        ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendAcceleratedPressed();
+        ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData raid = Last(ServerCommand.MissionCreatePirateRaid);
+
+        MissionInfo mission = Created(ServerCommand.MissionCreatePirateRaid, "m-new-pirate", 0, ", \"spies\": 5, \"destination\": {\"username\": \"Pirates\", \"base\": {\"id\": 9}}");
+
+        Assert.Equal(5, raid.GetInt("spies"));
+        Assert.True(raid.GetBool("accelerated"));
+        Assert.IsType<PirateMissionInfo>(mission);
+        Assert.Equal(10 - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium)); // ConfigMissons: PIRATE_RAID 2
+        Assert.Null(ActivePopUp);
+    }
+
+    // The radar of base 1, as the cloud scene loads it (OortController2, RadarGetDynamicContent): Enemy's base 7 in range.
+    private void LoadRadar()
+    {
+        bool loaded = false;
+        AstroLords.OortCloud.OortController2.SendUpdateRadarContents(1, () => loaded = true);
+        Reply(Last(ServerCommand.RadarGetDynamicContent), "{\"data\": {\"radarRange\": 2, \"hexes\": ["
+            + "{\"id\": 2, \"index\": 2, \"items\": [{\"type\": 10, \"username\": \"Enemy\", \"baseId\": 7}]},"
+            + "{\"id\": 3, \"index\": 3, \"items\": [{\"type\": 0}]}]}}");
+        Assert.True(loaded);
+    }
+
+    [Fact]
+    public void SpiesGoInRadarRangeAsTheyAreAndOutOfItAfterThePriceIsConfirmed()
+    {
+        LoadRadar();
+        SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 17));
+        ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+        ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed(); // ConfigMissons' out-of-range price
+        CommandData far = Last(ServerCommand.MissionCreateEspionageOutOfRadarRange);
+        MissionInfo mission = Created(ServerCommand.MissionCreateEspionageOutOfRadarRange, "m-new-esp", 1, ", \"spies\": 5, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}");
+
+        Assert.Equal(17, far.GetCommandData("destination").GetLong("baseId"));
+        Assert.IsType<EspionageMissionInfo>(mission);
+        Assert.Equal(5 - 5, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Tritium));
+        Assert.Null(Last(ServerCommand.MissionCreateEspionage));
+
+        SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 7));
+        ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+
+        Assert.Equal(7, Last(ServerCommand.MissionCreateEspionage).GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(5, Last(ServerCommand.MissionCreateEspionage).GetInt("spies"));
+    }
+
+    [Fact]
+    public void ExplorersAreSentToTheSectorFromThePhonePopup()
+    {
+        SendMissionWithCyborgsPopup.ShowSendExplorers(1, 3);
+        ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+        CommandData explore = Last(ServerCommand.MissionCreateExploration);
+
+        MissionInfo mission = Created(ServerCommand.MissionCreateExploration, "m-new-exp", 10, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}");
+
+        Assert.Equal(3, explore.GetInt("pilots"));
+        Assert.Equal(3, explore.GetLong("sectorId"));
+        Assert.IsType<ExplorationMissionInfo>(mission);
+        Assert.Null(ActivePopUp);
+    }
+
+    [Fact]
+    public void CounterEspionageBanishesTheSpiesOnTheBaseAndForAnAllySendsSpiesToItsBase()
+    {
+        SendMissionWithCyborgsPopup.ShowCounterEspionage(1, null);
+        ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+        CommandData banish = Last(ServerCommand.DiplomacyCounterEspionage);
+        Reply(banish, "{\"data\": {\"lostedSpies\": 1, \"enemyLostedSpies\": 2}}");
+
+        Assert.Equal("ENEMY", banish.GetString("interactingUserName").ToUpper());
+        Assert.Equal(5, banish.GetInt("spies"));
+        Assert.Equal(10 - 1, PlayerModel.CurrPlayer.GetBaseModel(1).EntitiesCountOnBase(EntityType.Spy));
+        PopUpController.Instance.closeAllPopups();
+
+        SendMissionWithCyborgsPopup.ShowSendCounterEspionageToAlly(1, BaseOf("Ally", 8));
+        Reply(Last(ServerCommand.EspionageGetCounterEspionageTarget), "{\"data\": {\"username\": \"Enemy\", \"spies\": 3}}");
+        ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+        CommandData help = Last(ServerCommand.MissionCreateUnionCounterEspionage);
+
+        MissionInfo mission = Created(ServerCommand.MissionCreateUnionCounterEspionage, "m-new-counter", 6, ", \"spies\": 4, \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}");
+
+        Assert.IsType<CounterEspionageOnAllyMissionInfo>(mission);
+        Assert.Equal("ENEMY", help.GetString("banishingUserName"));
+        Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
+    }
+
+    private SendMissionWithCaptainsPopup CaptainsPopup { get { return ActivePopUp.GetComponent<SendMissionWithCaptainsPopup>(); } }
+
+    [Fact]
+    public void AnAttackAndACaptureGoFromTheCaptainsPopupWithTheFirstCaptainSelected()
+    {
+        SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Enemy", PlayerType.USER, BaseOf("Enemy", 7)));
+        CaptainsPopup.OnSendPressed();
+        CommandData rob = Last(ServerCommand.MissionCreateRobbery);
+        MissionInfo robbery = Created(ServerCommand.MissionCreateRobbery, "m-new-rob", 2, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
+
+        Assert.Equal(7, rob.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(new object[] { 1L }, rob.GetArray("lords").Cast<object>().Select(Convert.ToInt64).Cast<object>().ToArray());
+        Assert.IsType<RobberyMissionInfo>(robbery);
+        Assert.Null(ActivePopUp);
+
+        // A station (not a main or secondary base) may be robbed or captured: the popup offers both.
+        SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Enemy", PlayerType.USER, BaseOf("Enemy", 17)));
+        ActivePopUp.transform.Find("_accessibleMissionTypes").GetComponent<PopupListWithIcons>().SelectedInd = 1;
+        CaptainsPopup.OnMissionTypeChanged();
+        CaptainsPopup.OnSendPressed();
+
+        Assert.Equal(17, Last(ServerCommand.MissionCreateCapture).GetCommandData("destination").GetLong("baseId"));
+        Assert.IsType<RobberyMissionInfo>(Created(ServerCommand.MissionCreateCapture, "m-new-capture", 3, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}, \"lords\": []"));
+    }
+
+    [Fact]
+    public void AnAllysAttackIsAssistedWithoutAccelerationAndItIsSupportedWithTheLongestStay()
+    {
+        MissionUIController.ShowJoinMissionWindow(Missions.getMissionById("m-ally-rob") as RobberyMissionInfo); // the list's "join"
+        Assert.True(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf); // ConfigMissons prices no assist
+        CaptainsPopup.OnSendPressed();
+        CommandData assist = Last(ServerCommand.MissionCreateAssistance);
+        MissionInfo assisting = Created(ServerCommand.MissionCreateAssistance, "m-new-assist", 4, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
+
+        Assert.Equal("m-ally-rob", assist.GetString("missionId"));
+        Assert.Equal(1, assist.GetArray("lords").Count);
+        Assert.IsType<AssistMissionInfo>(assisting);
+
+        DiplomacyController.ShowUnionTransportLordsPopup((UnionInfo)DiplomacyService.instance.getRelation("Ally"));
+        Assert.False(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf);
+        CaptainsPopup.OnSendPressed();
+        CommandData help = Last(ServerCommand.MissionCreateHelp);
+        MissionInfo support = Created(ServerCommand.MissionCreateHelp, "m-new-support", 5, ", \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}, \"lords\": [7], \"retreatPercentage\": 0, \"assistanceTime\": 0");
+
+        Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(ConfigGeneralVisualization.Instance.SupportDurations.Last(), help.GetLong("assistanceTime"));
+        Assert.IsType<SupportMissionInfo>(support);
+    }
+
+    [Fact]
+    public void AMissionIsCancelledAndAFinishedOneDeletedFromTheList()
+    {
+        var list = StandInEngine.Place<MissionController>("UI Root/MissionsWindow"); // the desktop list
+        StandInEngine.RunFrames(2, 0.02f);
+        list.cancelMission(Missions.getMissionById("m-esp-1"));
+        Reply(Last(ServerCommand.MissionCancel), "{\"data\": {\"nextUpdateDate\": 4102444800000}}");
+        CommandData reload = Last(ServerCommand.MissionGetSingle);
+        Reply(reload, "{\"data\": {\"id\": \"m-esp-1\", \"type\": 1, \"status\": 1, \"accelerated\": false, \"canceled\": true, \"nextUpdateDate\": 4102444800000,"
+            + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}}}");
+
+        Assert.Equal("m-esp-1", Last(ServerCommand.MissionCancel).GetString("missionId"));
+        Assert.Equal("m-esp-1", reload.GetString("missionId"));
+        Assert.True(Missions.getMissionById("m-esp-1").canceled);
+
+        list.removeMission(Missions.getMissionById("m-pirate-1"));
+        Reply(Last(ServerCommand.MissionRemove), "{}");
+        UnityEngine.Object.Destroy(list.gameObject);
+        StandInEngine.RunFrames(1, 0.02f);
+
+        Assert.Equal(new object[] { "m-pirate-1" }, Last(ServerCommand.MissionRemove).GetArray("missions").ToArray());
+        Assert.Null(Missions.getMissionById("m-pirate-1"));
+        Assert.NotNull(Missions.getMissionById("m-rob-1"));
+    }
+}
