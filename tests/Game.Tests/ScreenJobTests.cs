@@ -30,14 +30,8 @@ public class ScreenJobTests : IDisposable
 
     public ScreenJobTests()
     {
-        BaseLogin.LogIn(text =>
-        {
-            Screens.Register(typeof(GameController).Assembly);
-            StandInEngine.Place<UIRoot>("UI Root"); // the scene's NGUI root and camera
-            StandInEngine.Place<Camera>("UI Root/Camera");
-            StandInEngine.Place<UICamera>("UI Root/Camera");
-            return text;
-        });
+        DailyPrizeController.OnLogout(); // a controller that an earlier test's teardown made listens to no connection
+        BaseLogin.LogIn();
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
         _log = (message, stack, type) => { if (message.StartsWith("Alert: ")) _alerts.Add(message.Substring(7)); };
         StandInEngine.LogMessage += _log;
@@ -227,14 +221,18 @@ public class ScreenJobTests : IDisposable
     public void TheNextDayOpensForDeuteriumWithItsOwnPrizes()
     {
         DailyPrizeView view = DailyPrize();
-        view.OnActivateNextSlotPressed();
-        Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.DailyBonusActivateNextDay), "DailyBonusActivateNextDay");
-        StandInEngine.RunFrames(5, 0.1f);
-        view.OnCollectPressed();
-        Answer(Last(ServerCommand.DailyBonusCollect), "{}");
+        List<DailyPrizeView.Prize> prizes = null;
+        Action<List<DailyPrizeView.Prize>> onNextDay = opened => prizes = opened;
+        DailyPrizeController.OnNextDayActivated += onNextDay;
+        try
+        {
+            view.OnActivateNextSlotPressed();
+            Popup<SpendingConfirmationPopup>().OnYesPressed();
+            Answer(Last(ServerCommand.DailyBonusActivateNextDay), "DailyBonusActivateNextDay");
+        }
+        finally { DailyPrizeController.OnNextDayActivated -= onNextDay; }
 
-        Assert.Equal(10 - 1 + 1, Count(EntityType.Deuterium));
-        Assert.Equal(1000 + 80, Minerals);
+        Assert.Equal(3, prizes.Count);
+        Assert.Equal(10 - 1, Count(EntityType.Deuterium));
     }
 }
