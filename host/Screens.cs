@@ -96,7 +96,7 @@ namespace Host
             { "DailyPrizeView", "_blocks", "6", "" }, { "PopupListWithIcons", "_itemsInPopup", "1", "" },
             { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
             { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
-            { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" },
+            { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.

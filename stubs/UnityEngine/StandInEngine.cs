@@ -88,6 +88,7 @@ namespace UnityEngine
                 if (!typeof(Object).IsAssignableFrom(item)) { items.Add(Activator.CreateInstance(item)); continue; }
                 var child = new GameObject(field + i, !owner.go.inScene) { placeholder = true };
                 child.transform.SetParent(owner.transform, false);
+                if (item == typeof(GameObject) && script != null) child.AddComponent(script);
                 items.Add(item == typeof(GameObject) ? child : (object)(child.GetComponent(script ?? item) ?? child.AddComponent(script ?? item)));
             }
             if (f.FieldType.IsArray) f.SetValue(owner, items.ToArray(item));
