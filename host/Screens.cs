@@ -100,7 +100,8 @@ namespace Host
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
-        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" } };
+        // (with "own": the script on the same object, as the ship's view on the ship.)
+        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" } };
 
         static Assembly game;
 
@@ -157,7 +158,9 @@ namespace Host
                     if (component.GetType().Name == ArtLists[i, 0])
                         StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
                 for (int i = 0; i < ArtScripts.GetLength(0); i++)
-                    if (component.GetType().Name == ArtScripts[i, 0]) StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
+                    if (component.GetType().Name != ArtScripts[i, 0]) continue;
+                    else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
+                    else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             }
         }
 

@@ -77,6 +77,14 @@ namespace UnityEngine
             owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(owner, child.AddComponent(script));
         }
+        // Points a serialized field of the art at the component of its type on the owner's own object.
+        public static void SetOwnArt(Component owner, string field)
+        {
+            var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var blank = f.GetValue(owner) as Component;
+            if (blank != null && blank.go != owner.go) Engine.DestroyNow(blank.go);
+            f.SetValue(owner, owner.go.components.FirstOrDefault(f.FieldType.IsInstanceOfType) ?? Engine.AddComponent(owner.go, f.FieldType, 1));
+        }
         // Gives a serialized list or array of the art `count` blank items (holding `script`), children named after the field.
         public static void FillList(Component owner, string field, int count, Type script = null)
         {
