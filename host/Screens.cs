@@ -103,12 +103,12 @@ namespace Host
         // (with "own": the script on the same object, as the ship's view on the ship.)
         static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" } };
 
-        static Assembly game;
+        static Type[] gameTypes;
 
-        // Registers every scene but login (the host's own start places it) and every popup prefab.
+        // Registers every scene but login (the host's own start places it), every popup prefab and the ships' prefabs.
         public static void Register(Assembly gameAssembly)
         {
-            game = gameAssembly;
+            gameTypes = gameAssembly.GetTypes();
             foreach (var scene in Scenes.Where(s => s.Key != "login"))
             {
                 string[] objects = scene.Value;
@@ -166,7 +166,7 @@ namespace Host
 
         static Type Script(string name)
         {
-            Type type = game.GetTypes().FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
+            Type type = gameTypes.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
                 ?? typeof(Camera).Assembly.GetType("UnityEngine." + name) ?? typeof(UICamera).Assembly.GetType(name);
             if (type == null) throw new ArgumentException("No script " + name);
             return type;
