@@ -5,6 +5,7 @@ using Assets.Scripts.Client;
 using GameServerStandIn;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;
+using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Base.Logic;
 using Assets.Scripts.Common;
 using Assets.Scripts.Utilities;
@@ -24,6 +25,23 @@ static class BaseLogin
         data.SetBool("success", true);
         if (!data.ContainsKey("servt")) data.SetLong("servt", AppGlobalVariables.ServerTick);
         return data;
+    }
+
+    // The server's answer to a request the client sent: its command and message id.
+    public static void Answer(CommandData request, string json)
+    {
+        CommandData reply = Reply(json);
+        reply.SetInt("cmd", request.GetInt("cmd"));
+        reply.SetString("messageId", request.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
+    }
+
+    // A push of the server's.
+    public static void Push(ServerCommand cmd, string json)
+    {
+        CommandData push = Reply(json);
+        push.SetInt("cmd", (int)cmd);
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
     }
 
     public static void LogIn(Func<string, string> editServerReady = null)

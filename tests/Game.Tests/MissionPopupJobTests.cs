@@ -66,21 +66,13 @@ public class MissionPopupJobTests : IDisposable
         return _sent.FindLast(c => c.GetServerCommand() == cmd);
     }
 
-    private static void Reply(CommandData request, string json)
-    {
-        CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
     // The create command's reply names the new mission; the client asks for it (1305) and gets it.
     private MissionInfo Created(ServerCommand create, string id, int type, string fields)
     {
-        Reply(Last(create), "{\"data\": {\"id\": \"" + id + "\", \"nextUpdateDate\": 4102444800000}}");
+        BaseLogin.Answer(Last(create), "{\"data\": {\"id\": \"" + id + "\", \"nextUpdateDate\": 4102444800000}}");
         CommandData get = Last(ServerCommand.MissionGetSingle);
         Assert.Equal(id, get.GetString("missionId"));
-        Reply(get, "{\"data\": {\"id\": \"" + id + "\", \"type\": " + type + ", \"status\": 0, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
+        BaseLogin.Answer(get, "{\"data\": {\"id\": \"" + id + "\", \"type\": " + type + ", \"status\": 0, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
             + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}" + fields + "}}");
         return Missions.getMissionById(id);
     }
@@ -112,7 +104,7 @@ public class MissionPopupJobTests : IDisposable
     {
         bool loaded = false;
         AstroLords.OortCloud.OortController2.SendUpdateRadarContents(1, () => loaded = true);
-        Reply(Last(ServerCommand.RadarGetDynamicContent), "{\"data\": {\"radarRange\": 2, \"hexes\": ["
+        BaseLogin.Answer(Last(ServerCommand.RadarGetDynamicContent), "{\"data\": {\"radarRange\": 2, \"hexes\": ["
             + "{\"id\": 2, \"index\": 2, \"items\": [{\"type\": 10, \"username\": \"Enemy\", \"baseId\": 7}]},"
             + "{\"id\": 3, \"index\": 3, \"items\": [{\"type\": 0}]}]}}");
         Assert.True(loaded);
@@ -161,7 +153,7 @@ public class MissionPopupJobTests : IDisposable
         SendMissionWithCyborgsPopup.ShowCounterEspionage(1, null);
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         CommandData banish = Last(ServerCommand.DiplomacyCounterEspionage);
-        Reply(banish, "{\"data\": {\"lostedSpies\": 1, \"enemyLostedSpies\": 2}}");
+        BaseLogin.Answer(banish, "{\"data\": {\"lostedSpies\": 1, \"enemyLostedSpies\": 2}}");
 
         Assert.Equal("ENEMY", banish.GetString("interactingUserName").ToUpper());
         Assert.Equal(5, banish.GetInt("spies"));
@@ -169,7 +161,7 @@ public class MissionPopupJobTests : IDisposable
         PopUpController.Instance.closeAllPopups();
 
         SendMissionWithCyborgsPopup.ShowSendCounterEspionageToAlly(1, BaseOf("Ally", 8));
-        Reply(Last(ServerCommand.EspionageGetCounterEspionageTarget), "{\"data\": {\"username\": \"Enemy\", \"spies\": 3}}");
+        BaseLogin.Answer(Last(ServerCommand.EspionageGetCounterEspionageTarget), "{\"data\": {\"username\": \"Enemy\", \"spies\": 3}}");
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         CommandData help = Last(ServerCommand.MissionCreateUnionCounterEspionage);
 
@@ -235,9 +227,9 @@ public class MissionPopupJobTests : IDisposable
         var list = StandInEngine.Place<MissionController>("UI Root/MissionsWindow"); // the desktop list
         StandInEngine.RunFrames(2, 0.02f);
         list.cancelMission(Missions.getMissionById("m-esp-1"));
-        Reply(Last(ServerCommand.MissionCancel), "{\"data\": {\"nextUpdateDate\": 4102444800000}}");
+        BaseLogin.Answer(Last(ServerCommand.MissionCancel), "{\"data\": {\"nextUpdateDate\": 4102444800000}}");
         CommandData reload = Last(ServerCommand.MissionGetSingle);
-        Reply(reload, "{\"data\": {\"id\": \"m-esp-1\", \"type\": 1, \"status\": 1, \"accelerated\": false, \"canceled\": true, \"nextUpdateDate\": 4102444800000,"
+        BaseLogin.Answer(reload, "{\"data\": {\"id\": \"m-esp-1\", \"type\": 1, \"status\": 1, \"accelerated\": false, \"canceled\": true, \"nextUpdateDate\": 4102444800000,"
             + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}}}");
 
         Assert.Equal("m-esp-1", Last(ServerCommand.MissionCancel).GetString("missionId"));
@@ -245,7 +237,7 @@ public class MissionPopupJobTests : IDisposable
         Assert.True(Missions.getMissionById("m-esp-1").canceled);
 
         list.removeMission(Missions.getMissionById("m-pirate-1"));
-        Reply(Last(ServerCommand.MissionRemove), "{}");
+        BaseLogin.Answer(Last(ServerCommand.MissionRemove), "{}");
         UnityEngine.Object.Destroy(list.gameObject);
         StandInEngine.RunFrames(1, 0.02f);
 

@@ -34,14 +34,6 @@ public class OortSteeringJobTests : IDisposable
         return _sent.FindLast(c => c.GetServerCommand() == cmd);
     }
 
-    private static void Reply(CommandData request, string json)
-    {
-        CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
     [Fact]
     public void ANewCourseAndAFlightToAPricedPointAreSentAndTheBaseLoadedAgain()
     {
@@ -49,7 +41,7 @@ public class OortSteeringJobTests : IDisposable
         bool? turned = null;
         AsteroidMovementView.StartNormalManeur(1, AsteroidMovementView.plannedManeuver, ok => turned = ok);
         CommandData turn = Last(ServerCommand.OortMakeManeuver);
-        Reply(turn, "{}");
+        BaseLogin.Answer(turn, "{}");
 
         Assert.Equal(90, turn.GetInt("bearing"));
         Assert.True(turned);
@@ -63,7 +55,7 @@ public class OortSteeringJobTests : IDisposable
             AsteroidMovementView.SetDestinationCoo(new OortLocationModel(5f, 6f));
             AsteroidMovementView.StartWaitingToUpdatePriceToPoint(null);
             Assert.True(StandInEngine.RunUntil(() => { AsteroidMovementView.UpdateWaitingToUpdatePriceToPoint(); return Last(ServerCommand.GetTimeForManeuverToSpecificPoint) != null; }, 3f));
-            Reply(Last(ServerCommand.GetTimeForManeuverToSpecificPoint), "{\"data\": {\"endTime\": 4102444800000, \"energy\": 30, \"minerals\": 40}}");
+            BaseLogin.Answer(Last(ServerCommand.GetTimeForManeuverToSpecificPoint), "{\"data\": {\"endTime\": 4102444800000, \"energy\": 30, \"minerals\": 40}}");
         }
         finally
         {
@@ -75,7 +67,7 @@ public class OortSteeringJobTests : IDisposable
         int loads = _sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count;
         AsteroidMovementView.StartFlightToCoo(1, AsteroidMovementView.plannedManeuver.TargetLocation, null);
         CommandData flight = Last(ServerCommand.CreateManeuverToSpecificPoint);
-        Reply(flight, "{}");
+        BaseLogin.Answer(flight, "{}");
 
         Assert.Equal(5f, flight.GetFloat("lng"));
         Assert.Equal(6f, flight.GetFloat("lat"));

@@ -31,27 +31,12 @@ public class ProfileQuestJobTests : IDisposable
 
     private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
 
-    private static void Reply(CommandData request, string json)
-    {
-        CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
-    private static void Push(ServerCommand cmd, string json)
-    {
-        CommandData push = BaseLogin.Reply(json);
-        push.SetInt("cmd", (int)cmd);
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
-    }
-
     [Fact]
     public void AnotherPlayersProfileIsFetchedByTheUpperCaseNameAndKeptWithItsGifts()
     {
         ProfileController2.GetOtherProfile("Rival");
         CommandData get = Last(ServerCommand.ProfileGetOtherProfile);
-        Reply(get, "{\"data\": {\"statistics\": {}, \"gifts\": [{\"type\": \"ROSE\", \"senderUserName\": \"PILOT\", \"text\": \"hi\"}]}}");
+        BaseLogin.Answer(get, "{\"data\": {\"statistics\": {}, \"gifts\": [{\"type\": \"ROSE\", \"senderUserName\": \"PILOT\", \"text\": \"hi\"}]}}");
 
         Assert.Equal("RIVAL", get.GetString("interactingUserName"));
         Assert.NotNull(PlayerModel.GetPlayer("RIVAL"));
@@ -65,7 +50,7 @@ public class ProfileQuestJobTests : IDisposable
 
         profile.SendUserGift("RIVAL", "ROSE", default(GiftCategory), "hi", 3);
         CommandData gift = Last(ServerCommand.ProfileSendUserGift);
-        Reply(gift, "{}");
+        BaseLogin.Answer(gift, "{}");
 
         Assert.Equal("RIVAL", gift.GetString("interactingUserName"));
         Assert.Equal(10 - 3, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
@@ -79,13 +64,13 @@ public class ProfileQuestJobTests : IDisposable
         ProfileService.OnGiftReceived += onGift;
         try
         {
-            Push(ServerCommand.ProfileGiftNotification, "{\"data\": {\"id\": \"e2\", \"type\": 22, \"time\": 20, \"senderUserName\": \"RIVAL\", \"text\": \"hello\"}}");
+            BaseLogin.Push(ServerCommand.ProfileGiftNotification, "{\"data\": {\"id\": \"e2\", \"type\": 22, \"time\": 20, \"senderUserName\": \"RIVAL\", \"text\": \"hello\"}}");
             Assert.Equal("RIVAL", received.senderUserName);
             Assert.Equal(new[] { "e2", "e1" }, EventService.instance.Events.Select(e => e.id));
 
             EventService.instance.deleteEvent("e1");
             CommandData delete = Last(ServerCommand.EventDelete);
-            Reply(delete, "{}");
+            BaseLogin.Answer(delete, "{}");
 
             Assert.Equal("e1", delete.GetArray("events")[0]);
             Assert.Equal(new[] { "e2" }, EventService.instance.Events.Select(e => e.id));
@@ -98,7 +83,7 @@ public class ProfileQuestJobTests : IDisposable
     {
         QuestsController.Instance.SendClaimRewardRequest(31);
         CommandData claim = Last(ServerCommand.ClaimCompletedQuestReward);
-        Reply(claim, "{}");
+        BaseLogin.Answer(claim, "{}");
 
         Assert.Equal(31, claim.GetLong("id"));
         Assert.Equal(1000 + 250, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
@@ -108,14 +93,14 @@ public class ProfileQuestJobTests : IDisposable
     [Fact]
     public void AQuestStatePushChangesTheQuestAndTheViewedMarksGoOutInOneRequestOnTheTick()
     {
-        Push(ServerCommand.QuestStateChangeNotification, "{\"data\": {\"id\": 32, \"status\": " + (int)QuestStatus.Completed + "}}");
+        BaseLogin.Push(ServerCommand.QuestStateChangeNotification, "{\"data\": {\"id\": 32, \"status\": " + (int)QuestStatus.Completed + "}}");
         Assert.Equal(QuestStatus.Completed, QuestsModel.Instance.GetQuestById(32).Status);
 
         QuestsController.Instance.EnqueueQuestViewedRequest(31);
         QuestsController.Instance.EnqueueQuestViewedRequest(32);
         StandInEngine.RunFrames(2, 0.02f);
         CommandData viewed = Last(ServerCommand.SetQuestViewed);
-        Reply(viewed, "{}");
+        BaseLogin.Answer(viewed, "{}");
 
         Assert.Equal(2, viewed.GetArray("ids").Count);
         Assert.True(QuestsModel.Instance.GetQuestById(31).Viewed && QuestsModel.Instance.GetQuestById(32).Viewed);

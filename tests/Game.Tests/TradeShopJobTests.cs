@@ -37,21 +37,6 @@ public class TradeShopJobTests : IDisposable
 
     private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
 
-    private static void Reply(CommandData request, string json)
-    {
-        CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
-    private static void Push(ServerCommand cmd, string json)
-    {
-        CommandData push = BaseLogin.Reply(json);
-        push.SetInt("cmd", (int)cmd);
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
-    }
-
     private static int Credits { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits); } }
     private static int Minerals { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1); } }
 
@@ -60,7 +45,7 @@ public class TradeShopJobTests : IDisposable
     {
         TradeController trade = StandInEngine.Place<TradeController>("UI Root/Trade");
         StandInEngine.RunFrames(2, 0.02f); // the base is selected on the next frame
-        Reply(Last(ServerCommand.TradeGetMarket), "{\"data\": [{\"baseId\": 1, \"extraLots\": 0, " + lots + "}]}");
+        BaseLogin.Answer(Last(ServerCommand.TradeGetMarket), "{\"data\": [{\"baseId\": 1, \"extraLots\": 0, " + lots + "}]}");
         return trade;
     }
 
@@ -73,7 +58,7 @@ public class TradeShopJobTests : IDisposable
 
         trade.OnProcessPurchase(purchase);
         CommandData sent = Last(ServerCommand.TradeMakePurchase);
-        Reply(sent, "{}");
+        BaseLogin.Answer(sent, "{}");
 
         Assert.Equal(30, sent.GetLong("quantity"));
         Assert.Equal(9, sent.GetCommandData("location").GetLong("baseId"));
@@ -103,11 +88,11 @@ public class TradeShopJobTests : IDisposable
 
         trade.OnSellClick(sale, ok => created = ok);
         CommandData sell = Last(ServerCommand.TradeAddMarketLot);
-        Reply(sell, "{\"data\": {\"lotId\": 77}}");
+        BaseLogin.Answer(sell, "{\"data\": {\"lotId\": 77}}");
         int afterSale = Minerals;
         SellingTradeLotInfo lot = trade.model.CurrentMarket.sellingLotsMap[EntityType.Minerals].Single();
         trade.OnCancelLotClick(lot);
-        Reply(Last(ServerCommand.TradeCancelMarketLot), "{}");
+        BaseLogin.Answer(Last(ServerCommand.TradeCancelMarketLot), "{}");
 
         Assert.True(created);
         Assert.Equal(100, sell.GetInt("quantity"));
@@ -123,8 +108,8 @@ public class TradeShopJobTests : IDisposable
         var order = new AutoPurchasePopUpData(EntityType.Minerals, trade.model.CurrentBase) { currentQuantity = 50, currentPrice = 4 };
 
         trade.OnMakeAutoPurchaseClick(order);
-        Reply(Last(ServerCommand.TradeAddAutoPurchaseSlot), "{\"data\": {\"id\": 3, \"type\": " + (int)EntityType.Minerals + ", \"quantity\": 50, \"price\": 0.4, \"purchasedQuantity\": 0}}");
-        Push(ServerCommand.TradeNotificationAutoPurchase, "{\"purchases\": [{\"slotId\": 3, \"baseId\": 1, \"type\": \"MINERALS\", \"quantity\": 20, \"lastBuyerUserName\": \"Seller\"}]}");
+        BaseLogin.Answer(Last(ServerCommand.TradeAddAutoPurchaseSlot), "{\"data\": {\"id\": 3, \"type\": " + (int)EntityType.Minerals + ", \"quantity\": 50, \"price\": 0.4, \"purchasedQuantity\": 0}}");
+        BaseLogin.Push(ServerCommand.TradeNotificationAutoPurchase, "{\"purchases\": [{\"slotId\": 3, \"baseId\": 1, \"type\": \"MINERALS\", \"quantity\": 20, \"lastBuyerUserName\": \"Seller\"}]}");
 
         Assert.Equal(1000 - 50 * 4 / 10, Credits);
         Assert.Equal(1000 + 20, Minerals);
@@ -136,7 +121,7 @@ public class TradeShopJobTests : IDisposable
     {
         TradeController trade = OpenMarket("\"sellingLots\": [{\"id\": 8, \"type\": \"MINERALS\", \"price\": 3, \"quantity\": 50}]");
 
-        Push(ServerCommand.TradeNotificationSale, "{\"lotId\": 8, \"quantity\": 20, \"profit\": 60, \"lastBuyerUserName\": \"Buyer\"}");
+        BaseLogin.Push(ServerCommand.TradeNotificationSale, "{\"lotId\": 8, \"quantity\": 20, \"profit\": 60, \"lastBuyerUserName\": \"Buyer\"}");
 
         Assert.Equal(1000 + 60, Credits);
         Assert.Equal(30, trade.model.CurrentMarket.sellingLotsMap[EntityType.Minerals].Single().quantity);
@@ -148,12 +133,12 @@ public class TradeShopJobTests : IDisposable
     public void BuyingAShopLotAddsWhatTheServerGaveAndPaysItsPriceAndTheLotLeavesTheShop()
     {
         ShopController2.Instance.SendUpdateRequest(null);
-        Reply(Last(ServerCommand.ShopGet), ShopWithMinerals);
+        BaseLogin.Answer(Last(ServerCommand.ShopGet), ShopWithMinerals);
         ShopLot lot = ShopModel2.Instance.GetLotById(11);
 
         ShopController2.Instance.SendBuyFromShopItemRequest(lot, 1, CurrencyType.CREDITS);
         CommandData buy = Last(ServerCommand.ShopBuy);
-        Reply(buy, "{\"resources\": {\"MINERALS\": 50}}");
+        BaseLogin.Answer(buy, "{\"resources\": {\"MINERALS\": 50}}");
 
         Assert.Equal(11, buy.GetLong("lotId"));
         Assert.Equal(1000 + 50, Minerals);
@@ -166,7 +151,7 @@ public class TradeShopJobTests : IDisposable
     {
         ShopController2.Instance.SendSellToShopItemRequest(1, EntityType.Minerals, 300, 0, null, CurrencyType.CREDITS);
         CommandData sell = Last(ServerCommand.ShopSell);
-        Reply(sell, "{}");
+        BaseLogin.Answer(sell, "{}");
 
         Assert.Equal(300, sell.GetInt("value"));
         Assert.Equal(1000 - 300, Minerals);
@@ -177,7 +162,7 @@ public class TradeShopJobTests : IDisposable
     public void AnActivatedPremiumServicePaysItsIntervalAndTheClientTickRemovesItOnceExpired()
     {
         Assert.True(PremiumServicesController.Instance.Activate(PremiumServicesConfig.PremiumAccountName, "WEEK"));
-        Reply(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 4, \"name\": \"PREMIUM_ACCOUNT\", \"endTime\": " + (AppGlobalVariables.ServerTick + 300) + "}}");
+        BaseLogin.Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 4, \"name\": \"PREMIUM_ACCOUNT\", \"endTime\": " + (AppGlobalVariables.ServerTick + 300) + "}}");
         Assert.Equal(10 - 4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
         Assert.NotNull(Assets.Scripts.Base.Logic.BaseModel.PremiumServices.GetPremiumAccountService());
 
