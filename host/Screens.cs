@@ -43,7 +43,7 @@ namespace Host
             { "Battle/RespawnPopup", "RespawnWindow" }, { "Battle/UsedWeaponsPopup", "UsedWeaponsPopup" },
             { "Chat/Chat", "ChatView" }, { "Chat/ChatManage", "ChatManageUI" }, { "Chat/ChatSettings", "ChatSettingsView" },
             { "Clan/ClanCreationPopup", "CreateClanView" }, { "Clan/ClanInvitationsPopup", "ClanInvitationsView" }, { "Clan/ClanMemberPopup", "ClanMemberView" }, { "Clan/ClanPopup", "ClanView" },
-            { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
+            { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/IAPPopup", "IAPView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
             { "Diplomacy/DiplomacyPopup", "DiplomacyPopup" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
             { "Diplomacy/Espionage/contr_espionage_pop_up", "CounterEspionagePopUpObserver" }, { "Diplomacy/Espionage/espionage_pop_up", "EspionagePopUpBehaviour" },
             { "Diplomacy/SabotagePopup", "SabotagePopUpObserver" }, { "Diplomacy/SendMissionWithCaptains", "SendMissionWithCaptainsPopup" },
