@@ -74,6 +74,7 @@ namespace Host
             { "Profile/ProfileAccountSettingsPopup", "AccountSettingsView2, AccountSettingsBehaviour" }, { "Profile/ProfileChangeNamePopUp", "ProfileChangeNamePopUp" }, { "Profile/ProfileAwardInfoPopUp", "AchievementView" }, { "Profile/ProfileChooseGiftPopUp", "ChooseGiftView" },
             { "Profile/ProfileGiftInfoPopUp", "GiftView" }, { "Profile/ProfileGiftSendPopUp", "GiftConfigView" }, { "Profile/ProfileInventoryPopUp", "InventoryPopup" },
             { "Profile/ProfilePopup", "ProfileController, ProfileView2" }, { "Profile/ReplaysPopup", "ReplaysView" },
+            { "Profile/ProfileBattlesReplayPopUp", "BattleRepliesPopUpController" },
             { "Rating/Rating", "RatingView" }, { "Rating/RatingSearch", "SearchView" },
             { "Science/SciencePopup", "ScienceViewPopup" }, { "Science/ScienceInfoPopup", "ScienceItemView" },
             { "Shop/BuyItemFromShopPopup", "ShopBuyLotPopup" }, { "Shop/SellToShopPopup", "ShopSellLotPopup" }, { "Shop/ShopItemInfoPopup", "ShopItemInfoPopup" }, { "Shop/ShopView", "ShopView2" },
