@@ -44,7 +44,7 @@ namespace Host
             { "Chat/Chat", "ChatView" }, { "Chat/ChatManage", "ChatManageUI" }, { "Chat/ChatSettings", "ChatSettingsView" },
             { "Clan/ClanCreationPopup", "CreateClanView" }, { "Clan/ClanInvitationsPopup", "ClanInvitationsView" }, { "Clan/ClanMemberPopup", "ClanMemberView" }, { "Clan/ClanPopup", "ClanView" },
             { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
-            { "Diplomacy/DiplomacyPopup", "DiplomacyPopup" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
+            { "Diplomacy/DiplomacyPopup", "DiplomacyPopup, DiplomacyController, DiplomacyRelationsView" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
             { "Diplomacy/Espionage/contr_espionage_pop_up", "CounterEspionagePopUpObserver" }, { "Diplomacy/Espionage/espionage_pop_up", "EspionagePopUpBehaviour" },
             { "Diplomacy/SabotagePopup", "SabotagePopUpObserver" }, { "Diplomacy/SendMissionWithCaptains", "SendMissionWithCaptainsPopup" },
             { "Diplomacy/Unions/Ally_scan_pop_up ", "InspectUnionBasesObserver" }, { "Diplomacy/Unions/contr_espionage_allice_hel_pop_up", "UnionCounterEspionageObserver" },
@@ -98,6 +98,8 @@ namespace Host
             { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
             { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
+            { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
+            { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
