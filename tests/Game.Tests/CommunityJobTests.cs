@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using AstroLords.Clans;
 using AstroLords.Domain;
@@ -226,5 +227,108 @@ public class CommunityJobTests : IDisposable
 
         Assert.Equal("additionalMembers", buy.GetString("skillName"));
         Assert.Equal(2, syncs);
+    }
+
+    [Fact]
+    public void TheMailPopupMarksADialogViewedIgnoresAndDeletesItAndANewLetterPushStartsItAgain()
+    {
+        AstroLords.InternalMail.MailPopupView.Show();
+        GameObject popUp = PopUpController.Instance.getActivePopUp();
+        var dialog = popUp.transform.Find("_dialogsTable/000").GetComponent<AstroLords.InternalMail.MailDialogView>();
+
+        dialog.OnDetailsPressed();
+        Answer(Last(ServerCommand.InternalMailSetChecked));
+        var details = popUp.transform.Find("_dialogDetails").GetComponent<AstroLords.InternalMail.MailDialogView>();
+        details.OnAddToIgnorePressed();
+        Answer(Last(ServerCommand.InternalMailAddContact));
+        popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().ShowDialogs();
+        popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().OnEditPressed();
+        dialog.transform.Find("_selection").GetComponent<UICheckbox>().isChecked = true;
+        popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().OnDeletePressed();
+        Answer(Last(ServerCommand.InternalMailDelete));
+        Answer(Last(ServerCommand.InternalMailDelete));
+
+        Assert.Equal("L1", Last(ServerCommand.InternalMailSetChecked).GetString("letterId"));
+        Assert.Contains("RIVAL", AstroLords.InternalMail.MailModel.Instance.IgnoreList);
+        Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.InternalMailDelete));
+        Assert.Empty(AstroLords.InternalMail.MailModel.Instance.DialogPlayerNames);
+
+        Push("InternalMailNotification");
+        Assert.Equal("A letter for you", AstroLords.InternalMail.MailModel.Instance.GetDialog("RIVAL").Single().Text);
+    }
+
+    [Fact]
+    public void ALetterToTheAdministrationAndAMassLetterGoOutUnderTheirOwnCommands()
+    {
+        AstroLords.InternalMail.MailController.SendMailToAdmins("spam", "IMAIL_COMPLAINT_SPAM", null);
+        CommandData admins = Last(ServerCommand.InternalMailAdministration);
+        Answer(admins, "InternalMailAdministration");
+        AstroLords.InternalMail.MailController.SendMassMail("to all", null);
+        CommandData mass = Last(ServerCommand.InternalMailFromAdministration);
+
+        Assert.Equal("IMAIL_COMPLAINT_SPAM", admins.GetString("destinationType"));
+        Assert.Equal("ADMINISTRATION", admins.GetString("interactingUserName"));
+        Assert.Single(AstroLords.InternalMail.MailModel.Instance.GetDialog("ADMINISTRATION"));
+        Assert.True(mass.GetBool("massMailing"));
+    }
+
+    [Fact]
+    public void APrivateChatSendsToItsPlayerAndTheBroadcastPastItsRateOffersTheUnlimitedChatWhichThenSends()
+    {
+        Answer(Last(ServerCommand.ChatSubscribe)); // the login's subscription to the broadcast chat
+        ChatController.CreatePrivateChat("Rival");
+        ChatView.Show();
+        var chat = PopUpController.Instance.getActivePopUp().GetComponent<ChatView>();
+        UIInput input = chat.transform.Find("_input").GetComponent<UIInput>();
+        input.text = "hi";
+        chat.OnSendPressed();
+        Assert.Equal("RIVAL", Last(ServerCommand.SendMessageOnChat).GetString("to"));
+        Push("PushChatMessagePrivate");
+        Assert.Equal("A word in private", ChatModel.SelectedChatChanel.MessagesList.Single().TextMessage);
+
+        ChatModel.SelectedChatChanel = ChatModel.GetChannel(ChatController.ChatType.Broadcast); // its tab
+        for (int i = 0; i < 10; i++) Push("PushChatMessage"); // ten messages in the last minute: the broadcast's limit
+        int sent = _sent.Count(c => c.GetServerCommand() == ServerCommand.SendMessageOnChat);
+        input.text = "more";
+        chat.OnSendPressed();
+        Assert.Equal(sent, _sent.Count(c => c.GetServerCommand() == ServerCommand.SendMessageOnChat));
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        BaseLogin.Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 7, \"name\": \"UNLIMITED_CHAT_MODE\", \"endTime\": " + (AppGlobalVariables.ServerTick + 60000) + "}}");
+        input.text = "more";
+        chat.OnSendPressed();
+
+        Assert.Equal("more", Last(ServerCommand.SendMessageOnChat).GetString("body"));
+        Assert.Equal(sent + 1, _sent.Count(c => c.GetServerCommand() == ServerCommand.SendMessageOnChat));
+    }
+
+    [Fact]
+    public void AnOfferedUnionIsAcceptedAnOwnOfferWithdrawnAndAUnionBrokenEachFollowedByTheOverview()
+    {
+        var diplomacy = StandInEngine.Place<DiplomacyController>("UI Root/Diplomacy");
+        var offer = StandInEngine.Place<DiplomacyRelationView>("UI Root/Diplomacy/Offer");
+        StandInEngine.RunFrames(2, 0.02f);
+
+        offer.ShowUnionOffer("ROOKIE", true);
+        offer.OnClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        CommandData answer = Last(ServerCommand.DiplomacyUnionRespondToOffer);
+        Answer(answer);
+        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        offer.ShowUnionOffer("DRIFTER", false);
+        offer.OnClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        CommandData withdraw = Last(ServerCommand.DiplomacyCancelUnionOffer);
+        Answer(withdraw);
+        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        diplomacy.OnAcceptUnionBreakClick("RIVAL");
+        CommandData breaking = Last(ServerCommand.DiplomacyUnionBreak);
+        Answer(breaking);
+
+        Assert.Equal("ROOKIE", answer.GetString("interactingUserName"));
+        Assert.True(answer.GetBool("accepted"));
+        Assert.Equal("DRIFTER", withdraw.GetString("interactingUserName"));
+        Assert.Equal("RIVAL", breaking.GetString("interactingUserName"));
+        Assert.Equal(3, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
+        Assert.Equal(new[] { "RIVAL" }, diplomacy.model.unions.Select(u => u.userName));
     }
 }

@@ -105,4 +105,48 @@ public class ProfileQuestJobTests : IDisposable
         Assert.Equal(2, viewed.GetArray("ids").Count);
         Assert.True(QuestsModel.Instance.GetQuestById(31).Viewed && QuestsModel.Instance.GetQuestById(32).Viewed);
     }
+
+    [Fact]
+    public void AnOfferedQuestIsAcceptedAndAQuestCardIsActivatedAndLeavesTheCards()
+    {
+        QuestsController.Instance.AcceptQuest(33);
+        CommandData accept = Last(ServerCommand.SetQuestState);
+        BaseLogin.Answer(accept, "{}");
+        Assert.Equal((int)QuestStatus.Started, accept.GetInt("status"));
+        Assert.Equal(QuestStatus.Started, QuestsModel.Instance.GetQuestById(33).Status);
+
+        int cards = PlayerModel.CurrPlayer.Cards.Count;
+        AppService.ProfileService.ActivateQuest(6);
+        CommandData card = Last(ServerCommand.ProfileActivateQuest);
+        BaseLogin.Answer(card, "{}");
+        Assert.Equal(6, card.GetLong("id"));
+        Assert.Equal(cards - 1, PlayerModel.CurrPlayer.Cards.Count);
+    }
+
+    [Fact]
+    public void TheOwnProfileShowsTheOwnDataAndAChosenAvatarReachesTheOwnAvatarViews()
+    {
+        ProfileController.Show(PlayerModel.CurrPlayer.Name);
+        StandInEngine.RunFrames(2, 0.02f);
+        BaseLogin.Answer(Last(ServerCommand.ProfileGetPersonalData), "{\"data\": {\"name\": \"Pilot\", \"email\": \"pilot@127.0.0.1\"}}");
+        BaseLogin.Answer(Last(ServerCommand.ProfileGetProfileData), "{\"data\": {\"statistics\": {\"playerPlace\": 2, \"clanName\": \"\"}, \"awards\": [], \"gifts\": []}}");
+        Assert.True(ProfileController.Instance.IsOwnProfile);
+        Assert.Equal("2", PopUpController.Instance.getActivePopUp().transform.Find("_overallRating").GetComponent<UILabel>().text);
+
+        int changes = 0;
+        Action onChanged = () => changes++;
+        PlayerShortInfoManager.OnOwnAvatarChanged += onChanged;
+        try
+        {
+            ChangeAvatarController.SelectAvatar("5", null);
+            BaseLogin.Answer(Last(ServerCommand.ProfileChangeUserAvatar), "{}");
+            // the own short info is asked for anew, then the new avatar is kept and told
+            Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.ProfileGetOtherUserAvatars) != null, 3f));
+            BaseLogin.Answer(Last(ServerCommand.ProfileGetOtherUserAvatars), "{\"data\": [{\"name\": \"Pilot\", \"avatar\": \"1\"}]}");
+            Assert.True(StandInEngine.RunUntil(() => changes == 1, 3f));
+            Assert.Equal("5", Last(ServerCommand.ProfileChangeUserAvatar).GetString("avatar"));
+            Assert.Equal(1, changes);
+        }
+        finally { PlayerShortInfoManager.OnOwnAvatarChanged -= onChanged; }
+    }
 }
