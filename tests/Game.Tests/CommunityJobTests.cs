@@ -331,4 +331,51 @@ public class CommunityJobTests : IDisposable
         Assert.Equal(3, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
         Assert.Equal(new[] { "RIVAL" }, diplomacy.model.unions.Select(u => u.userName));
     }
+
+    [Fact]
+    public void AnInspectionLoadsTheOthersBasesACounterEspionageCostsItsLostSpiesAndASabotageAsksForTheOverview()
+    {
+        AstroLords.Base.BaseController2.SendInspectBase("Raider", false, null);
+        Answer(Last(ServerCommand.DiplomacyGetInspectionData), "DiplomacyGetInspectionData");
+        Assert.True(PlayerModel.GetPlayer("RAIDER").ContainsBaseModel(201));
+
+        DiplomacyService.instance.CreateCounterEspionage(1, 2, "Enemy", null);
+        CommandData counter = Last(ServerCommand.DiplomacyCounterEspionage);
+        int spies = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1);
+        Answer(counter, "DiplomacyCounterEspionage");
+        Assert.Equal("Enemy", counter.GetString("interactingUserName"));
+        Assert.Equal(spies - 1, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1));
+        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+
+        DiplomacyService.instance.CreateSabotage("Raider", 201, SabotageType.HABITAT);
+        CommandData sabotage = Last(ServerCommand.DiplomacyCreateSabotage);
+        Answer(sabotage);
+        Assert.Equal(201, sabotage.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
+    }
+
+    [Fact]
+    public void ClanInvitesAreSentWithdrawnAndAcceptedAndAKickOrALeaveFetchesTheClanAgain()
+    {
+        ClanController.SendInvite("Drifter", null);
+        Answer(Last(ServerCommand.ClanInvite));
+        Assert.Contains("DRIFTER", ClansModel.Instance.InvitesOutcoming);
+        ClanController.SendInviteWithdraw("DRIFTER", null);
+        Answer(Last(ServerCommand.ClanInviteWithdraw));
+        Assert.DoesNotContain("DRIFTER", ClansModel.Instance.InvitesOutcoming);
+
+        bool? accepted = null;
+        ClanController.SendInviteAccept("Stars", ok => accepted = ok);
+        Answer(Last(ServerCommand.ClanInviteAccept));
+        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        Assert.True(accepted);
+        Assert.Equal("Stars", ClansModel.Instance.CurrClan.Name);
+
+        ClanController.SendKick("Rival", null);
+        Answer(Last(ServerCommand.ClanMemberKick));
+        ClanController.SendLeave(null);
+        Answer(Last(ServerCommand.ClanMemberLeave));
+        Assert.Equal("Rival", Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
+        Assert.Equal(3, _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData));
+    }
 }
