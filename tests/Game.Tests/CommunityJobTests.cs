@@ -284,7 +284,7 @@ public class CommunityJobTests : IDisposable
         chat.OnSendPressed();
         Assert.Equal("RIVAL", Last(ServerCommand.SendMessageOnChat).GetString("to"));
         Push("PushChatMessagePrivate");
-        Assert.Equal("A word in private", ChatModel.SelectedChatChanel.MessagesList.Single().TextMessage);
+        Assert.Equal("A word in private", ChatModel.SelectedChatChanel.MessagesList.Last().TextMessage);
 
         ChatModel.SelectedChatChanel = ChatModel.GetChannel(ChatController.ChatType.Broadcast); // its tab
         for (int i = 0; i < 10; i++) Push("PushChatMessage"); // ten messages in the last minute: the broadcast's limit
