@@ -44,7 +44,7 @@ namespace Host
             { "Chat/Chat", "ChatView" }, { "Chat/ChatManage", "ChatManageUI" }, { "Chat/ChatSettings", "ChatSettingsView" },
             { "Clan/ClanCreationPopup", "CreateClanView" }, { "Clan/ClanInvitationsPopup", "ClanInvitationsView" }, { "Clan/ClanMemberPopup", "ClanMemberView" }, { "Clan/ClanPopup", "ClanView" },
             { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/IAPPopup", "IAPView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
-            { "Diplomacy/DiplomacyPopup", "DiplomacyPopup" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
+            { "Diplomacy/DiplomacyPopup", "DiplomacyPopup, DiplomacyController, DiplomacyRelationsView" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
             { "Diplomacy/Espionage/contr_espionage_pop_up", "CounterEspionagePopUpObserver" }, { "Diplomacy/Espionage/espionage_pop_up", "EspionagePopUpBehaviour" },
             { "Diplomacy/SabotagePopup", "SabotagePopUpObserver" }, { "Diplomacy/SendMissionWithCaptains", "SendMissionWithCaptainsPopup" },
             { "Diplomacy/Unions/Ally_scan_pop_up ", "InspectUnionBasesObserver" }, { "Diplomacy/Unions/contr_espionage_allice_hel_pop_up", "UnionCounterEspionageObserver" },
@@ -74,6 +74,7 @@ namespace Host
             { "Profile/ProfileAccountSettingsPopup", "AccountSettingsView2, AccountSettingsBehaviour" }, { "Profile/ProfileChangeNamePopUp", "ProfileChangeNamePopUp" }, { "Profile/ProfileAwardInfoPopUp", "AchievementView" }, { "Profile/ProfileChooseGiftPopUp", "ChooseGiftView" },
             { "Profile/ProfileGiftInfoPopUp", "GiftView" }, { "Profile/ProfileGiftSendPopUp", "GiftConfigView" }, { "Profile/ProfileInventoryPopUp", "InventoryPopup" },
             { "Profile/ProfilePopup", "ProfileController, ProfileView2" }, { "Profile/ReplaysPopup", "ReplaysView" },
+            { "Profile/ProfileBattlesReplayPopUp", "BattleRepliesPopUpController" },
             { "Rating/Rating", "RatingView" }, { "Rating/RatingSearch", "SearchView" },
             { "Science/SciencePopup", "ScienceViewPopup" }, { "Science/ScienceInfoPopup", "ScienceItemView" },
             { "Shop/BuyItemFromShopPopup", "ShopBuyLotPopup" }, { "Shop/SellToShopPopup", "ShopSellLotPopup" }, { "Shop/ShopItemInfoPopup", "ShopItemInfoPopup" }, { "Shop/ShopView", "ShopView2" },
@@ -97,6 +98,8 @@ namespace Host
             { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
             { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
+            { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
+            { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
