@@ -101,7 +101,10 @@ namespace Host
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
         // (with "own": the script on the same object, as the ship's view on the ship.)
-        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" } };
+        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" },
+            { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
+            { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
+            { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" } };
 
         static Type[] gameTypes;
 
