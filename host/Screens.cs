@@ -33,7 +33,7 @@ namespace Host
         // Popup prefabs (the names the code opens) and the scripts each holds.
         static readonly string[,] Popups =
         {
-            { "Arena/BattleLobbyPopup", "BattleLobbyView" }, { "Arena/HireLordView", "HireLordView" }, { "Arena/InviteConfirmationPopup", "InvitationArrivedWindow" },
+            { "Arena/BattleLobbyPopup", "BattleLobbyView, InviteButtonOnArena" }, { "Arena/HireLordView", "HireLordView" }, { "Arena/InviteConfirmationPopup", "InvitationArrivedWindow" },
             { "Auction/AuctionPopup", "AuctionController" },
             { "Base/Buildings/AsteroidPopup", "AsteroidPopup" }, { "Base/Buildings/BuildingPopup", "BuildingPopup" }, { "Base/Buildings/BuildingSelectPlacePopup", "BuildingSelectPlaceView" },
             { "Base/Buildings/ConstructionWindow", "UIConstructionWindow" }, { "Base/Buildings/SelectBranch", "SelectBranchPopup" }, { "Base/Buildings/UpgradePopup", "UpgradeBuildingView" },
@@ -100,11 +100,12 @@ namespace Host
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
-        // (with "own": the script on the same object, as the ship's view on the ship.)
+        // (with "own": the script on the same object, as the ship's view on the ship; with "inner": the field's object
+        // inside an object of its own, as the arena's invitation count label sits in its badge.)
         static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" },
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
-            { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" } };
+            { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" } };
 
         static Type[] gameTypes;
 
@@ -163,8 +164,16 @@ namespace Host
                 for (int i = 0; i < ArtScripts.GetLength(0); i++)
                     if (component.GetType().Name != ArtScripts[i, 0]) continue;
                     else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
+                    else if (ArtScripts[i, 2] == "inner") Nest((Component)component.GetType().GetField(ArtScripts[i, 1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component));
                     else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             }
+        }
+
+        static void Nest(Component art)
+        {
+            var holder = new GameObject(art.name + "Parent");
+            holder.transform.SetParent(art.transform.parent, false);
+            art.transform.SetParent(holder.transform, false);
         }
 
         static Type Script(string name)
