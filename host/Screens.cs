@@ -73,7 +73,7 @@ namespace Host
             { "Premium/ManagePremiumServicePopup", "ManagePremiumServicePopup" }, { "Premium/PremiumServicesView", "PremiumServicesView" },
             { "Profile/ProfileAccountSettingsPopup", "AccountSettingsView2, AccountSettingsBehaviour" }, { "Profile/ProfileChangeNamePopUp", "ProfileChangeNamePopUp" }, { "Profile/ProfileAwardInfoPopUp", "AchievementView" }, { "Profile/ProfileChooseGiftPopUp", "ChooseGiftView" },
             { "Profile/ProfileGiftInfoPopUp", "GiftView" }, { "Profile/ProfileGiftSendPopUp", "GiftConfigView" }, { "Profile/ProfileInventoryPopUp", "InventoryPopup" },
-            { "Profile/ProfilePopup", "ProfileController, ProfileView2" }, { "Profile/ReplaysPopup", "ReplaysView" },
+            { "Profile/ProfilePopup", "ProfileController, ProfileView2" }, { "Profile/ReplaysPopup", "ReplaysView" }, { "Profile/ProfileBattlesReplayPopUp", "BattleRepliesPopUpController" },
             { "Rating/Rating", "RatingView" }, { "Rating/RatingSearch", "SearchView" },
             { "Science/SciencePopup", "ScienceViewPopup" }, { "Science/ScienceInfoPopup", "ScienceItemView" },
             { "Shop/BuyItemFromShopPopup", "ShopBuyLotPopup" }, { "Shop/SellToShopPopup", "ShopSellLotPopup" }, { "Shop/ShopItemInfoPopup", "ShopItemInfoPopup" }, { "Shop/ShopView", "ShopView2" },
@@ -97,6 +97,7 @@ namespace Host
             { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
             { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
+            { "ReplayTeamView", "_shipViews", "5", "" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
