@@ -177,6 +177,7 @@ public class BattleFightJobTests : IDisposable
         Push("BattleEventOwnShipDestroyed");
         StandInEngine.RunFrames(2, 0.02f);
         Assert.True(BattleInstance.CurrentShip.IsDestroyed);
+        Assert.Single(BattleInstance.Instance.shipManager.ShipsAlive); // the explosion's art in the fight scene
         RespawnWindow window = PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>();
         window.SendMessage("OnRespawnPressed");
         CommandData respawn = Sent(ServerCommand.RespawnInBattle);
@@ -186,6 +187,7 @@ public class BattleFightJobTests : IDisposable
         Assert.Equal("battle-1", respawn.GetString("battleId"));
         Assert.False(BattleInstance.CurrentShip.IsDestroyed);
         Assert.Equal(1000, BattleInstance.CurrentShip.CurrHP);
+        Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
     }
 
     [Fact]
@@ -196,6 +198,9 @@ public class BattleFightJobTests : IDisposable
         BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
         PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().RetreatClick();
         Assert.Equal(1, Sent(ServerCommand.RetreatFromBattle).GetLong("lordId"));
+        Answer(ServerCommand.RetreatFromBattle);
+        StandInEngine.RunFrames(2, 0.02f);
+        Assert.True(BattleInstance.CurrentShip.IsRetreating);
         BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
         PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().ActivateAndLeaveAutopilotClick();
 
@@ -292,6 +297,17 @@ public class BattleFightJobTests : IDisposable
     }
 
     [Fact]
+    public void TheArenasCreateLobbyCreatesATeamBattle()
+    {
+        BattleLobbyView.ShowFromCreateBattle(); // the arena's create icon
+        PopUpController.Instance.getActivePopUp().GetComponent<BattleLobbyView>().ToTeamBattlePressed();
+        Answer(ServerCommand.CreateTeam);
+
+        Assert.Equal("team-2", ArenaModel.JoinedBattleId);
+        Assert.Equal("team-2", Sent(ServerCommand.GetBattleUsersTeam).GetString("battleTeamId"));
+    }
+
+    [Fact]
     public void AListedBattleJoinedAndReadyIsEnteredWhenTheServerStartsIt()
     {
         JoinListed("battle-1", ServerCommand.JoinBattle, ServerCommand.GetBattleUsers);
@@ -309,23 +325,27 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void TheProfilesReplaysAreListedSavedAndDeleted()
     {
-        ProfileController profile = StandInEngine.Place<ProfileController>("UI Root/Profile");
-        profile.Init(null, true);
+        ProfileController.Show(AstroLords.Player.PlayerModel.CurrPlayer.Name, true);
+        BattleRepliesPopUpController replays = PopUpController.Instance.getActivePopUp().GetComponent<BattleRepliesPopUpController>();
         Answer(ServerCommand.ProfileGetBattleRepeats);
-        Assert.Equal("First win", profile.Model.SavedRepeats.Single().name);
-        Assert.Equal("battle-0", profile.Model.RecentlyFinishedRepeats.Single().id);
-        _sent.Clear();
+        Assert.Equal("battle-0", ProfileController.Instance.Model.RecentlyFinishedRepeats.Single().id);
 
-        ProfileController.SaveBattleRepeat("battle-0", "Close one");
+        replays.OnLastClick();
+        replays.GetComponentsInChildren<BattleRepeatSlot>().Single().OnSaveClick();
+        InputStringPopup input = PopUpController.Instance.getActivePopUp().GetComponent<InputStringPopup>();
+        input.transform.Find("_input").GetComponent<UIInput>().text = "Close one";
+        input.OnApplyClick();
         CommandData save = Sent(ServerCommand.ProfileSaveBattleRepeat);
         Answer(ServerCommand.ProfileSaveBattleRepeat);
+        Assert.Equal("battle-0", save.GetString("battleId"));
         Assert.Equal("Close one", save.GetString("name"));
-        Assert.NotNull(Sent(ServerCommand.ProfileGetBattleRepeats));
 
-        ProfileController.DeleteBattleRepeat(profile.Model.SavedRepeats.Single());
+        replays.OnSavedClick();
+        replays.GetComponentsInChildren<BattleRepeatSlot>().Single().OnDeleteClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
         Answer(ServerCommand.ProfileDeleteBattleRepeat);
         Assert.Equal("battle-1", Sent(ServerCommand.ProfileDeleteBattleRepeat).GetString("battleId"));
-        Assert.Empty(profile.Model.SavedRepeats);
+        Assert.Empty(ProfileController.Instance.Model.SavedRepeats);
     }
 
     [Fact]
