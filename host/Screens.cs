@@ -33,7 +33,7 @@ namespace Host
         // Popup prefabs (the names the code opens) and the scripts each holds.
         static readonly string[,] Popups =
         {
-            { "Arena/BattleLobbyPopup", "BattleLobbyView" }, { "Arena/HireLordView", "HireLordView" }, { "Arena/InviteConfirmationPopup", "InvitationArrivedWindow" },
+            { "Arena/BattleLobbyPopup", "BattleLobbyView, InviteButtonOnArena" }, { "Arena/HireLordView", "HireLordView" }, { "Arena/InviteConfirmationPopup", "InvitationArrivedWindow" },
             { "Auction/AuctionPopup", "AuctionController" },
             { "Base/Buildings/AsteroidPopup", "AsteroidPopup" }, { "Base/Buildings/BuildingPopup", "BuildingPopup" }, { "Base/Buildings/BuildingSelectPlacePopup", "BuildingSelectPlaceView" },
             { "Base/Buildings/ConstructionWindow", "UIConstructionWindow" }, { "Base/Buildings/SelectBranch", "SelectBranchPopup" }, { "Base/Buildings/UpgradePopup", "UpgradeBuildingView" },
@@ -73,8 +73,7 @@ namespace Host
             { "Premium/ManagePremiumServicePopup", "ManagePremiumServicePopup" }, { "Premium/PremiumServicesView", "PremiumServicesView" },
             { "Profile/ProfileAccountSettingsPopup", "AccountSettingsView2, AccountSettingsBehaviour" }, { "Profile/ProfileChangeNamePopUp", "ProfileChangeNamePopUp" }, { "Profile/ProfileAwardInfoPopUp", "AchievementView" }, { "Profile/ProfileChooseGiftPopUp", "ChooseGiftView" },
             { "Profile/ProfileGiftInfoPopUp", "GiftView" }, { "Profile/ProfileGiftSendPopUp", "GiftConfigView" }, { "Profile/ProfileInventoryPopUp", "InventoryPopup" },
-            { "Profile/ProfilePopup", "ProfileController, ProfileView2" }, { "Profile/ReplaysPopup", "ReplaysView" },
-            { "Profile/ProfileBattlesReplayPopUp", "BattleRepliesPopUpController" },
+            { "Profile/ProfilePopup", "ProfileController, ProfileView2" }, { "Profile/ReplaysPopup", "ReplaysView" }, { "Profile/ProfileBattlesReplayPopUp", "BattleRepliesPopUpController" },
             { "Rating/Rating", "RatingView" }, { "Rating/RatingSearch", "SearchView" },
             { "Science/SciencePopup", "ScienceViewPopup" }, { "Science/ScienceInfoPopup", "ScienceItemView" },
             { "Shop/BuyItemFromShopPopup", "ShopBuyLotPopup" }, { "Shop/SellToShopPopup", "ShopSellLotPopup" }, { "Shop/ShopItemInfoPopup", "ShopItemInfoPopup" }, { "Shop/ShopView", "ShopView2" },
@@ -100,11 +99,16 @@ namespace Host
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
             { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
+            { "ReplayTeamView", "_shipViews", "5", "" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
-        // (with "own": the script on the same object, as the ship's view on the ship.)
-        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" } };
+        // (with "own": the script on the same object, as the ship's view on the ship; with "inner": the field's object
+        // inside an object of its own, as the arena's invitation count label sits in its badge.)
+        static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" },
+            { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
+            { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
+            { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" } };
 
         static Type[] gameTypes;
 
@@ -163,8 +167,16 @@ namespace Host
                 for (int i = 0; i < ArtScripts.GetLength(0); i++)
                     if (component.GetType().Name != ArtScripts[i, 0]) continue;
                     else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
+                    else if (ArtScripts[i, 2] == "inner") Nest((Component)component.GetType().GetField(ArtScripts[i, 1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component));
                     else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             }
+        }
+
+        static void Nest(Component art)
+        {
+            var holder = new GameObject(art.name + "Parent");
+            holder.transform.SetParent(art.transform.parent, false);
+            art.transform.SetParent(holder.transform, false);
         }
 
         static Type Script(string name)
