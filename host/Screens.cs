@@ -99,6 +99,10 @@ namespace Host
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
         };
 
+        // Settings of the art's list items where they differ from the script's defaults (an enum by its member's name):
+        // the daily prize's reels are tables laid out upwards.
+        static readonly string[,] ArtValues = { { "DailyPrizeView", "slotParents", "direction", "Up" } };
+
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
         // (with "own": the script on the same object, as the ship's view on the ship.)
         static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" } };
@@ -157,6 +161,13 @@ namespace Host
                 for (int i = 0; i < ArtLists.GetLength(0); i++)
                     if (component.GetType().Name == ArtLists[i, 0])
                         StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
+                for (int i = 0; i < ArtValues.GetLength(0); i++)
+                    if (component.GetType().Name == ArtValues[i, 0])
+                        foreach (object item in (System.Collections.IEnumerable)component.GetType().GetField(ArtValues[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component))
+                        {
+                            FieldInfo value = item.GetType().GetField(ArtValues[i, 2]);
+                            value.SetValue(item, value.FieldType.IsEnum ? Enum.Parse(value.FieldType, ArtValues[i, 3]) : Convert.ChangeType(ArtValues[i, 3], value.FieldType));
+                        }
                 for (int i = 0; i < ArtScripts.GetLength(0); i++)
                     if (component.GetType().Name != ArtScripts[i, 0]) continue;
                     else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);

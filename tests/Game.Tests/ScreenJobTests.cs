@@ -90,6 +90,39 @@ public class ScreenJobTests : IDisposable
         Assert.True(Espionage.isActivated);
     }
 
+    private static List<string> Queue() { return ScienceService.instance.Storage.studiedQueue.Select(q => q.science.name).ToList(); }
+
+    [Fact]
+    public void SciencesQueuedFromTheirInfoPopupsMoveAndLeaveTheQueueAndTheAccelerationIsBoughtForTheBase()
+    {
+        ScienceViewPopup.Show();
+        ScienceItemView.ShowPopup(Espionage);
+        Popup<ScienceItemView>().OnLearnPressed();
+        Answer(Last(ServerCommand.ScienceStudy), "ScienceStudy");
+        foreach (string name in new[] { "unions", "pirateraid" })
+        {
+            ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName(name));
+            Popup<ScienceItemView>().OnEnqueuePressed();
+            Answer(Last(ServerCommand.ScienceUpdateQueue), "{}");
+        }
+        ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName("unions"));
+        Popup<ScienceItemView>().OnMoveRightPressed();
+        Answer(Last(ServerCommand.ScienceUpdateQueue), "{}");
+        Assert.Equal(new[] { "pirateraid", "unions" }, Queue());
+        ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName("pirateraid"));
+        Popup<ScienceItemView>().OnRemoveFromQueuePressed();
+        Answer(Last(ServerCommand.ScienceUpdateQueue), "{}");
+        Assert.Equal(new[] { "unions" }, Queue());
+        Assert.Equal(1, ScienceViewPopup.Instance.transform.Find("_queueItemsParent").Cast<Transform>().Count(t => t.gameObject.activeSelf));
+
+        ScienceViewPopup.Instance.OnBuyScienceAcceleratePressed();
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 5, \"name\": \"ACCELERATE_SCIENCE\", \"baseId\": 1, \"endTime\": 4102444800000}}");
+
+        Assert.True(Assets.Scripts.Base.Logic.BaseModel.PremiumServices.IsActiveOnBase(PremiumServicesConfig.AccelerateScienceServiceName, 1));
+        Assert.Equal(10 - 2, Count(EntityType.Deuterium));
+    }
+
     [Fact]
     public void AnOutbidPushGivesTheOwnBidBack()
     {

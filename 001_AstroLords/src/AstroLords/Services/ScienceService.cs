@@ -440,10 +440,8 @@ namespace AstroLords.Services
 
 		private void fireScienceStorageUpdated()
 		{
-			if (OnScienceStorageUpdated == null)
-				return;
-
-			OnScienceStorageUpdated ();
+			if (OnScienceStorageUpdated != null)
+				OnScienceStorageUpdated ();
 			_scienceObservable.NotifyObservers ();
 		}
 	}
