@@ -44,6 +44,7 @@ namespace Host
             { "Chat/Chat", "ChatView" }, { "Chat/ChatManage", "ChatManageUI" }, { "Chat/ChatSettings", "ChatSettingsView" },
             { "Clan/ClanCreationPopup", "CreateClanView" }, { "Clan/ClanInvitationsPopup", "ClanInvitationsView" }, { "Clan/ClanMemberPopup", "ClanMemberView" }, { "Clan/ClanPopup", "ClanView" },
             { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
+            { "DeuteriumExchangeGUI/IAPPopup", "IAPView" }, { "DeuteriumExchangeGUI/TritiumConverterPopup", "TritiumToDeuteriumConverter" },
             { "Diplomacy/DiplomacyPopup", "DiplomacyPopup" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
             { "Diplomacy/Espionage/contr_espionage_pop_up", "CounterEspionagePopUpObserver" }, { "Diplomacy/Espionage/espionage_pop_up", "EspionagePopUpBehaviour" },
             { "Diplomacy/SabotagePopup", "SabotagePopUpObserver" }, { "Diplomacy/SendMissionWithCaptains", "SendMissionWithCaptainsPopup" },
