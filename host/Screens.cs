@@ -43,7 +43,8 @@ namespace Host
             { "Battle/RespawnPopup", "RespawnWindow" }, { "Battle/UsedWeaponsPopup", "UsedWeaponsPopup" },
             { "Chat/Chat", "ChatView" }, { "Chat/ChatManage", "ChatManageUI" }, { "Chat/ChatSettings", "ChatSettingsView" },
             { "Clan/ClanCreationPopup", "CreateClanView" }, { "Clan/ClanInvitationsPopup", "ClanInvitationsView" }, { "Clan/ClanMemberPopup", "ClanMemberView" }, { "Clan/ClanPopup", "ClanView" },
-            { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/IAPPopup", "IAPView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
+            { "DailyPrize/DailyPrizePopup", "DailyPrizeView" }, { "DeuteriumExchangeGUI/PaymentMethodSelectionPopup", "PaymentMethodSelection" },
+            { "DeuteriumExchangeGUI/IAPPopup", "IAPView" }, { "DeuteriumExchangeGUI/TritiumConverterPopup", "TritiumToDeuteriumConverter" },
             { "Diplomacy/DiplomacyPopup", "DiplomacyPopup, DiplomacyController, DiplomacyRelationsView" }, { "Diplomacy/DiplomacyRelationPopup", "DiplomacyRelationView" },
             { "Diplomacy/Espionage/contr_espionage_pop_up", "CounterEspionagePopUpObserver" }, { "Diplomacy/Espionage/espionage_pop_up", "EspionagePopUpBehaviour" },
             { "Diplomacy/SabotagePopup", "SabotagePopUpObserver" }, { "Diplomacy/SendMissionWithCaptains", "SendMissionWithCaptainsPopup" },
@@ -101,6 +102,10 @@ namespace Host
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
             { "ReplayTeamView", "_shipViews", "5", "" },
         };
+
+        // Settings of the art's list items where they differ from the script's defaults (an enum by its member's name):
+        // the daily prize's reels are tables laid out upwards.
+        static readonly string[,] ArtValues = { { "DailyPrizeView", "slotParents", "direction", "Up" } };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
         // (with "own": the script on the same object, as the ship's view on the ship; with "inner": the field's object
@@ -164,6 +169,13 @@ namespace Host
                 for (int i = 0; i < ArtLists.GetLength(0); i++)
                     if (component.GetType().Name == ArtLists[i, 0])
                         StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
+                for (int i = 0; i < ArtValues.GetLength(0); i++)
+                    if (component.GetType().Name == ArtValues[i, 0])
+                        foreach (object item in (System.Collections.IEnumerable)component.GetType().GetField(ArtValues[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component))
+                        {
+                            FieldInfo value = item.GetType().GetField(ArtValues[i, 2]);
+                            value.SetValue(item, value.FieldType.IsEnum ? Enum.Parse(value.FieldType, ArtValues[i, 3]) : Convert.ChangeType(ArtValues[i, 3], value.FieldType));
+                        }
                 for (int i = 0; i < ArtScripts.GetLength(0); i++)
                     if (component.GetType().Name != ArtScripts[i, 0]) continue;
                     else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
