@@ -100,20 +100,26 @@ namespace Host
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
             { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
-            { "ReplayTeamView", "_shipViews", "5", "" },
+            { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" },
         };
 
-        // Settings of the art's list items where they differ from the script's defaults (an enum by its member's name):
-        // the daily prize's reels are tables laid out upwards.
-        static readonly string[,] ArtValues = { { "DailyPrizeView", "slotParents", "direction", "Up" } };
+        // Serialized values the art sets where they differ from the script's defaults: script (under a script: "Above/Script"),
+        // field (through the art's script or list a field holds: "field.field"), value (an enum by its member's name; "null":
+        // none). The daily prize's reels are tables laid out upwards; an avatar's clan badge is a ClanView with its name only.
+        static readonly string[,] ArtValues =
+        {
+            { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
+            { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
+        };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
-        // (with "own": the script on the same object, as the ship's view on the ship; with "inner": the field's object
-        // inside an object of its own, as the arena's invitation count label sits in its badge.)
+        // (with "own": the script on the same object or the nearest above, as the ship's view on the ship, a quest row's list;
+        // with "inner": the field's object inside an object of its own, as the arena's invitation count label sits in its badge.)
         static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" },
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
-            { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" } };
+            { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" },
+            { "QuestView", "QuestsTabViewObject", "own" } };
 
         static Type[] gameTypes;
 
@@ -121,6 +127,8 @@ namespace Host
         public static void Register(Assembly gameAssembly)
         {
             gameTypes = gameAssembly.GetTypes();
+            StandInEngine.Art = FillArt;
+            StandInEngine.LeftEmpty = LeftEmpty;
             foreach (var scene in Scenes.Where(s => s.Key != "login"))
             {
                 string[] objects = scene.Value;
@@ -138,7 +146,6 @@ namespace Host
         static void AddPrefab(string scripts, params string[] paths)
         {
             GameObject prefab = StandInEngine.Prefab(paths[0].Substring(paths[0].LastIndexOf('/') + 1), scripts.Split(',').Select(script => Script(script.Trim())).ToArray());
-            FillArtLists(prefab.transform);
             foreach (string path in paths) StandInEngine.AddResource(path, prefab);
         }
 
@@ -154,7 +161,6 @@ namespace Host
                 {
                     Component component = StandInEngine.Place(Script(script.Trim()), name);
                     if (component is Camera && !entry.Contains("UICamera")) component.gameObject.tag = "MainCamera";
-                    FillArtLists(component);
                 }
             }
             StandInEngine.Place<UIRoot>("UI Root");
@@ -162,26 +168,47 @@ namespace Host
             StandInEngine.Place<UICamera>("UI Root/Camera");
         }
 
-        static void FillArtLists(Component placed)
+        // The art of each script the engine adds to a blank object.
+        static void FillArt(Component component)
         {
-            foreach (MonoBehaviour component in placed == null ? new MonoBehaviour[0] : placed.GetComponentsInChildren<MonoBehaviour>(true))
+            if (!(component is MonoBehaviour)) return;
+            for (int i = 0; i < ArtLists.GetLength(0); i++)
+                if (component.GetType().Name == ArtLists[i, 0])
+                    StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
+            for (int i = 0; i < ArtScripts.GetLength(0); i++)
+                if (component.GetType().Name != ArtScripts[i, 0]) continue;
+                else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
+                else if (ArtScripts[i, 2] == "inner") Nest((Component)Field(component.GetType(), ArtScripts[i, 1]).GetValue(component));
+                else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
+            for (int i = 0; i < ArtValues.GetLength(0); i++)
+                if (Is(component, ArtValues[i, 0]) && ArtValues[i, 2] != "null") SetValue(component, ArtValues[i, 1].Split('.'), 0, ArtValues[i, 2]);
+        }
+
+        // The fields the art leaves empty, which the engine doesn't fill with blanks.
+        static bool LeftEmpty(Component component, string field)
+        {
+            for (int i = 0; i < ArtValues.GetLength(0); i++)
+                if (ArtValues[i, 1] == field && ArtValues[i, 2] == "null" && Is(component, ArtValues[i, 0])) return true;
+            return false;
+        }
+
+        static bool Is(Component component, string script)
+        {
+            string[] names = script.Split('/');
+            return component.GetType().Name == names.Last() && (names.Length == 1 || component.transform.parent != null && component.transform.parent.GetComponent(names[0]) != null);
+        }
+
+        static void SetValue(object art, string[] path, int step, string value)
+        {
+            if (art is System.Collections.IList)
             {
-                for (int i = 0; i < ArtLists.GetLength(0); i++)
-                    if (component.GetType().Name == ArtLists[i, 0])
-                        StandInEngine.FillList(component, ArtLists[i, 1], int.Parse(ArtLists[i, 2]), ArtLists[i, 3] == "" ? null : Script(ArtLists[i, 3]));
-                for (int i = 0; i < ArtValues.GetLength(0); i++)
-                    if (component.GetType().Name == ArtValues[i, 0])
-                        foreach (object item in (System.Collections.IEnumerable)component.GetType().GetField(ArtValues[i, 1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component))
-                        {
-                            FieldInfo value = item.GetType().GetField(ArtValues[i, 2]);
-                            value.SetValue(item, value.FieldType.IsEnum ? Enum.Parse(value.FieldType, ArtValues[i, 3]) : Convert.ChangeType(ArtValues[i, 3], value.FieldType));
-                        }
-                for (int i = 0; i < ArtScripts.GetLength(0); i++)
-                    if (component.GetType().Name != ArtScripts[i, 0]) continue;
-                    else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
-                    else if (ArtScripts[i, 2] == "inner") Nest((Component)component.GetType().GetField(ArtScripts[i, 1], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(component));
-                    else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
+                foreach (object item in (System.Collections.IList)art) SetValue(item, path, step, value);
+                return;
             }
+            FieldInfo field = art == null ? null : Field(art.GetType(), path[step]);
+            if (field == null) return;
+            if (step < path.Length - 1) SetValue(field.GetValue(art), path, step + 1, value);
+            else field.SetValue(art, value == "null" ? null : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value) : Convert.ChangeType(value, field.FieldType));
         }
 
         static void Nest(Component art)
@@ -189,6 +216,11 @@ namespace Host
             var holder = new GameObject(art.name + "Parent");
             holder.transform.SetParent(art.transform.parent, false);
             art.transform.SetParent(holder.transform, false);
+        }
+
+        static FieldInfo Field(Type type, string name)
+        {
+            return type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         }
 
         static Type Script(string name)

@@ -140,7 +140,7 @@ namespace UnityEngine
             for (var t = target.GetType(); t != null && t.Assembly != engineAssembly && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!IsSerialized(f)) continue;
+                    if (!IsSerialized(f) || target is Component && StandInEngine.LeftEmpty != null && StandInEngine.LeftEmpty((Component)target, f.Name)) continue;
                     var cur = f.GetValue(target);
                     // A serializable plain object that the script makes itself holds art references too.
                     if (cur != null && !(cur is Object) && !(cur is string) && !(cur is IEnumerable) && cur.GetType().IsClass && cur.GetType().IsSerializable)

@@ -143,6 +143,7 @@ namespace UnityEngine
             c.go = go;
             go.components.Add(c);
             if (wireDepth >= 0) Wire(c, go, wireDepth);
+            if (wireDepth >= 0 && StandInEngine.Art != null) StandInEngine.Art(c);
             var mb = c as MonoBehaviour;
             if (mb != null && go.inScene)
             {

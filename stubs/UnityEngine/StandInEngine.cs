@@ -61,6 +61,11 @@ namespace UnityEngine
             return existing != null ? existing : Engine.AddComponent(go, type, 1);
         }
 
+        // Called with each script the engine adds wired to a blank object, to set what the missing art would hold.
+        public static Action<Component> Art;
+        // Tells the serialized fields of a script that the missing art leaves empty.
+        public static Func<Component, string, bool> LeftEmpty;
+
         public static void AddResource(string path, Object asset) { Resources.assets[path] = asset; }
         // A prefab of the missing art: a blank object outside the scene holding the prefab's scripts, wired as the editor would.
         public static GameObject Prefab(string name, params Type[] scripts)
@@ -77,13 +82,15 @@ namespace UnityEngine
             owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(owner, child.AddComponent(script));
         }
-        // Points a serialized field of the art at the component of its type on the owner's own object.
+        // Points a serialized field of the art at the component of its type on the owner's own object, or the nearest above it.
         public static void SetOwnArt(Component owner, string field)
         {
             var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             var blank = f.GetValue(owner) as Component;
             if (blank != null && blank.go != owner.go) Engine.DestroyNow(blank.go);
-            f.SetValue(owner, owner.go.components.FirstOrDefault(f.FieldType.IsInstanceOfType) ?? Engine.AddComponent(owner.go, f.FieldType, 1));
+            Component held = null;
+            for (var t = owner.transform; t != null && held == null; t = t.parentT) held = t.gameObject.components.FirstOrDefault(f.FieldType.IsInstanceOfType);
+            f.SetValue(owner, held ?? Engine.AddComponent(owner.go, f.FieldType, 1));
         }
         // Gives a serialized list or array of the art `count` blank items (holding `script`), children named after the field.
         public static void FillList(Component owner, string field, int count, Type script = null)
