@@ -1,17 +1,19 @@
 /*
  * The asteroid model of the base screen (or, small, of the hangar): it suits the base types it
- * lists, carries the hex map, and keeps one Building object for each building of the shown base.
+ * lists, carries the hex map, and keeps one Building object for each building of the shown base,
+ * following the base's buildings as they are added or removed.
  */
 using System.Collections.Generic;
 using Assets.Scripts.Clean.Configuration;
 using AstroLords.Base;
 using AstroLords.Base.Buildings;
+using AstroLords.Observers;
 using AstroLords.Player;
 using UnityEngine;
 
 namespace Assets.Scripts.Base
 {
-    public class BaseAsteroid : MonoBehaviour
+    public class BaseAsteroid : MonoBehaviour, IObserver
     {
         public List<BasesConfig.BaseType> possibleTypes = new List<BasesConfig.BaseType>();
 
@@ -23,6 +25,7 @@ namespace Assets.Scripts.Base
 
         private HexBuilder _hexBuilder;
         private readonly Dictionary<long, Building> _buildingViews = new Dictionary<long, Building>();
+        private IObservable _observedBuildings;
 
         public long AsteroidId { get; set; }
 
@@ -68,6 +71,13 @@ namespace Assets.Scripts.Base
         {
             IReadonlyBaseModel shownBase = BaseView2.ShownBase;
             var shownIds = new HashSet<long>();
+            IObservable buildings = shownBase == null ? null : shownBase.BuildingsObservable;
+            if (buildings != _observedBuildings)
+            {
+                if (_observedBuildings != null) _observedBuildings.RemoveObserver(this);
+                if (buildings != null) buildings.AddObserver(this);
+                _observedBuildings = buildings;
+            }
             if (shownBase != null)
             {
                 foreach (IReadonlyBuildingModel building in shownBase.Buildings)
@@ -91,6 +101,11 @@ namespace Assets.Scripts.Base
                     RemoveBuildingView(id);
                 }
             }
+        }
+
+        void IObserver.UpdateData(IObservable data)
+        {
+            if (this != null) UpdateBuildingViews();
         }
 
         private void CreateBuildingView(IReadonlyBuildingModel building, IReadonlyBaseModel baseModel)
@@ -150,6 +165,8 @@ namespace Assets.Scripts.Base
         /// </summary>
         public void Destroy()
         {
+            if (_observedBuildings != null) _observedBuildings.RemoveObserver(this);
+            _observedBuildings = null;
             foreach (long id in new List<long>(_buildingViews.Keys))
             {
                 RemoveBuildingView(id);
