@@ -2,6 +2,7 @@
  * The panel that names the asteroid the player works with, and its place among the shown
  * player's asteroids ("2/3"). That is the shown base, or, in the Oort cloud, the asteroid chosen
  * there as the source of a mission. Model changes refresh it through UpdateAsteroidSelectionPanel.
+ * A click on it opens the asteroid's popup; its arrows select the next or previous base.
  */
 using AstroLords.OortCloud;
 using AstroLords.Player;
@@ -41,6 +42,21 @@ namespace AstroLords.Base
         private void OnEnable()
         {
             Show();
+        }
+
+        private void OnClick()
+        {
+            AstroLords.Buildings.View.AsteroidPopup.Show();
+        }
+
+        public void OnNextPressed()
+        {
+            Assets.Scripts.Base.Logic.BaseModel.SelectBase(BaseView2.ShownPlayer.GetBaseIdByIndex((BaseView2.ShownBase.Index + 1) % BaseView2.ShownPlayer.BasesCount));
+        }
+
+        public void OnPreviousPressed()
+        {
+            Assets.Scripts.Base.Logic.BaseModel.SelectBase(BaseView2.ShownPlayer.GetBaseIdByIndex((BaseView2.ShownPlayer.BasesCount + BaseView2.ShownBase.Index - 1) % BaseView2.ShownPlayer.BasesCount));
         }
 
         private void OnDestroy()
