@@ -156,4 +156,63 @@ public class BaseJobTests : IDisposable
         Assert.Equal(10 - 3, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
         Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
     }
+
+    // The base screen's asteroid keeps one object per building of the shown base: a destroyed building's goes too.
+    [Fact]
+    public void ADestroyedBuildingLeavesTheAsteroidOfTheBaseScreen()
+    {
+        LogInWith("\"buildingType\": 116", "\"buildingType\": 107"); // no starbase, whose object is made from the scene's art
+        var asteroid = new GameObject("Asteroid").AddComponent<Assets.Scripts.Base.BaseAsteroid>();
+        asteroid.UpdateBuildingViews(); // as the base scene's ShowAsteroid does
+        Assert.NotNull(asteroid.GetBuildingView(13));
+
+        BuildingModificationConveyorController.SendDestroyBuilding(13, 1, PlayerModel.CurrPlayer.Id);
+        Reply("{}");
+        StandInEngine.RunFrames(1, 0.02f);
+
+        Assert.Null(asteroid.GetBuildingView(13));
+        Assert.NotNull(asteroid.GetBuildingView(12));
+    }
+
+    // The build menu lists the buildable kinds; an item opens the construction popup of its kind, whose placing
+    // on a free hex orders the building.
+    [Fact]
+    public void AMineChosenInTheBuildMenuIsOrderedOnTheHexPicked()
+    {
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        UIConstructionWindow.Show();
+        GameObject item = PopUpController.Instance.getActivePopUp().GetComponentsInChildren<AstroLords.Buildings.View.UIBuildingPreview>()
+            .Single(preview => preview.name == "MINE").gameObject;
+        item.SendMessage("OnClick");
+        var popup = PopUpController.Instance.getActivePopUp().GetComponent<AstroLords.Buildings.View.UpgradeBuildingView>();
+        Assert.True(popup != null && popup.Building == null); // a construction, not an upgrade
+
+        var hexes = new GameObject("Asteroid").AddComponent<HexBuilder>(); // the base screen's hex map
+        hexes.Build(3);
+        hexes.StartPlacing(EntityType.Mine); // as the popup's build button does through the shown asteroid
+        hexes.GetHex(2, 2).SendMessage("OnClick");
+        PopUpController.Instance.getActivePopUp().GetComponent<BuildingSelectPlaceView>().OnBuildPressed();
+        Assert.Equal((int)ServerCommand.BuildBuilding, _sent.GetInt("cmd"));
+        Assert.Equal((int)EntityType.Mine, _sent.GetInt("type"));
+        Reply("{\"building\": {\"id\": 41, \"buildingType\": 102, \"level\": 0, \"position\": {\"hexes\": [{\"line\": 2, \"linePosition\": 2}]}},"
+            + " \"conveyer\": {\"line\": [{\"id\": 641, \"buildingId\": 41, \"processType\": \"CONSTRUCTION\", \"points\": 0}], \"queue\": []}}");
+
+        Assert.Equal(Assets.Scripts.Datatypes.ProcessType.CONSTRUCTION, PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(41).CurrentProcessType);
+        Assert.Equal("2;2", PlayerModel.CurrPlayer.GetBaseModel(1).GetBuildingById(41).Positions[0].ToString());
+    }
+
+    // The asteroid panel's arrow shows the next base, and a click on the panel opens that asteroid's popup.
+    [Fact]
+    public void TheAsteroidPanelsArrowShowsTheNextBaseAndItsClickOpensTheAsteroidPopup()
+    {
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        var panel = new GameObject("AsteroidSelectionPanelView").AddComponent<AstroLords.Base.AsteroidSelectionPanelView>();
+        panel.OnNextPressed();
+        Assert.Equal(1, Assets.Scripts.Base.Logic.BaseModel.CurrentIndexBase);
+
+        panel.SendMessage("OnClick");
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<AstroLords.Buildings.View.AsteroidPopup>());
+        panel.OnPreviousPressed();
+        Assert.Equal(0, Assets.Scripts.Base.Logic.BaseModel.CurrentIndexBase);
+    }
 }
