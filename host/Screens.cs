@@ -65,7 +65,7 @@ namespace Host
             { "InternalMail/MailPopup", "MailPopupView" },
             { "Market/MarketAutopurchasePopup", "MakeAutoPurchasePopUpObserver" }, { "Market/MarketPopup", "TradeController" }, { "Market/MarketBuyPopup", "MakePurchasePopUpObserver" }, { "Market/MarketSellPopup", "MakeSalePopUpObserver" },
             { "Missions/Espionage/send_spy_window", "SendSpiesPopUpObserver" }, { "Missions/Explorers/send_explorers_popup", "SendExplorersPopUpDataBehaviour" },
-            { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" },
+            { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" }, { "Missions/PirateRaid/send_spy_popupInProgess", "SendSpiesInProgressObserver" },
             { "Missions/SendCyborgsPopup", "SendMissionWithCyborgsPopup" }, { "Missions/attack_results_pop_up", "MissionDetailPopUpObserver" },
             { "News/NewsPopup", "NewsView" },
             { "OortCloud/AsteroidManeuringPopup", "OortAsteroidUIView" }, { "OortCloud/ManeuverToPointConfirmation", "ManeuverToPointConfirmation" },
@@ -97,6 +97,7 @@ namespace Host
             { "HireLordView", "_lordsPositionsIcons", "7", "" }, { "HireLordView", "_lordsPositionsTypeNames", "7", "" },
             { "WorkersVisualizationSettings", "MaxShownWorkersByQualityLevel", "6", "" },
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
+            { "OortEntityView", "_lods", "1", "" }, { "ContentSlider", "_contents", "2", "" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.

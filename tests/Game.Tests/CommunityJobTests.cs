@@ -136,10 +136,10 @@ public class CommunityJobTests : IDisposable
         Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
 
         Assert.Equal("Drifter", offer.GetString("interactingUserName"));
-        Assert.Equal(new[] { "RIVAL" }, diplomacy.model.unions.Select(u => u.userName));
+        Assert.Equal(new[] { "RIVAL", "ALLY" }, diplomacy.model.unions.Select(u => u.userName));
         Assert.Contains(diplomacy.model.unionOffers, o => o.Username == "DRIFTER" && !o.OfferToMe);
-        Assert.Equal(new[] { "RAIDER" }, diplomacy.model.wars.Select(w => w.userName));
-        Assert.Equal(3, diplomacy.model.unionsAndPropositionsCount);
+        Assert.Equal(new[] { "RAIDER", "ENEMY" }, diplomacy.model.wars.Select(w => w.userName));
+        Assert.Equal(4, diplomacy.model.unionsAndPropositionsCount);
         Assert.Equal(DiplomacyRelationship.UNION, DiplomacyService.instance.getDiplomacyRelation("RIVAL").relationship);
 
         int asked = _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet);

@@ -13,8 +13,8 @@ using UnityEngine;
 using Xunit;
 
 // Missions sent from their popups (the phone's SendCyborgsPopup and SendMissionWithCaptains) after logging in
-// on the stand-in's ServerReady (BaseLogin: 10 spies and 6 pilots on base 1, its missions), with a war
-// against "Enemy" (base 7), a union with "Ally" (base 8) and a captain (lord 7) on base 1. Each send is
+// on the stand-in's ServerReady (BaseLogin: 10 spies and 6 pilots on base 1, its missions, a war against "Enemy"
+// (bases 7, 17), a union with "Ally" (base 8)) and a captain (lord 7) on base 1. Each send is
 // answered as the stand-in's files answer it (the create command names the new mission, MissionGetSingle
 // brings it), and the new mission shows in the list.
 [Collection("Engine")]
@@ -23,10 +23,6 @@ public class MissionPopupJobTests : IDisposable
     private const string Lord = "{\"lordId\": 7, \"exp\": 0, \"type\": \"LORD\", \"level\": 1, \"name\": \"Rex\", \"freeSkillPoints\": 0, \"skills\": {},"
         + " \"officers\": {\"capacity\": 1, \"data\": []}, \"artifacts\": {\"capacity\": 1, \"data\": []}, \"improves\": {\"capacity\": 1, \"data\": []},"
         + " \"ship\": {}, \"position\": {\"type\": 1, \"baseId\": 1}}";
-    private const string Relations = "\"wars\": [{\"username\": \"Enemy\", \"bases\": [{\"id\": 7, \"name\": \"Fortress\", \"type\": 0, \"location\": {\"lng\": 12, \"lat\": 8}},"
-        + " {\"id\": 17, \"name\": \"Outpost\", \"type\": 10, \"location\": {\"lng\": 60, \"lat\": 40}}]}],"
-        + " \"unions\": [{\"username\": \"Ally\", \"bases\": [{\"id\": 8, \"name\": \"Haven\", \"type\": 0, \"location\": {\"lng\": -6, \"lat\": 4}}]}],";
-
     private const string AllysAttack = "\"ownership\": { \"type\": 2, \"playerName\": \"Ally\" }, \"sourceBase\": { \"id\": 8 }, \"destination\": { \"username\": \"Enemy\"";
 
     private readonly List<CommandData> _sent = new List<CommandData>();
@@ -35,7 +31,6 @@ public class MissionPopupJobTests : IDisposable
     public MissionPopupJobTests()
     {
         BaseLogin.LogIn(text => text.Replace("\n  \"lords\": [", "\n  \"lords\": [" + Lord + ",")
-            .Replace("\"diplomacy\": {", "\"diplomacy\": {" + Relations)
             .Replace(AllysAttack, "\"nextUpdateDate\": 1766000600000, " + AllysAttack)); // it arrives in 10 minutes
         if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
         StandInEngine.RunFrames(2, 0.02f);
