@@ -240,4 +240,70 @@ public class MissionPopupJobTests : IDisposable
         Assert.Null(Missions.getMissionById("m-pirate-1"));
         Assert.NotNull(Missions.getMissionById("m-rob-1"));
     }
+
+    [Fact]
+    public void LordsAreRelocatedToTheOtherOwnBase()
+    {
+        SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, 1, null, null); // the cloud's own asteroid panel
+        CaptainsPopup.OnSendPressed();
+        CommandData relocate = Last(ServerCommand.MissionCreateLordsRelocation);
+        MissionInfo mission = Created(ServerCommand.MissionCreateLordsRelocation, "m-new-reloc", 12, ", \"destination\": {\"id\": 2, \"name\": \"Outpost\"}, \"lords\": [7]");
+
+        Assert.Equal(2, relocate.GetLong("destinationBaseId"));
+        Assert.Equal(1, relocate.GetArray("lords").Count);
+        Assert.Equal(MissionType.LORDS_RELOCATION, mission.type);
+        Assert.Null(ActivePopUp);
+    }
+
+    [Fact]
+    public void SpiesAreEvacuatedFromAnEnemyBaseAndKilledThereWhenItsStarbaseIsDown()
+    {
+        DiplomacyRelationView.ShowRelation(DiplomacyService.instance.getRelation("Enemy")); // 2 spies on base 7 (ServerReady)
+        ActivePopUp.GetComponent<DiplomacyRelationView>().OnEvacuationPressed();
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnYesPressed();
+        CommandData evacuate = Last(ServerCommand.MissionCreateSpiesEvacuation);
+        CommandData refused = BaseLogin.Reply("{\"error\": \"OTHER_USER_STARBASE_DISABLED\"}");
+        refused.SetBool("success", false);
+        refused.SetInt("cmd", evacuate.GetInt("cmd"));
+        refused.SetString("messageId", evacuate.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(refused);
+        StandInEngine.Find("UI Root/General/ConfirmPopup").GetComponent<ConfirmationPopup>().OnYesPressed(); // kill them instead (under the refusal's alert)
+        CommandData kill = Last(ServerCommand.MissionCreateSpiesKillEvacuation);
+
+        Assert.Equal(7, evacuate.GetCommandData("source").GetLong("baseId"));
+        Assert.Equal(7, kill.GetCommandData("source").GetLong("baseId"));
+        Assert.Equal("ENEMY", kill.GetCommandData("source").GetString("playerName").ToUpper());
+    }
+
+    [Fact]
+    public void ASabotageIsSentAgainstTheChosenTargetOfAWarBase()
+    {
+        SabotagePopUpObserver.Show((AstroLords.Domain.Diplomacy.WarBaseInfo)BaseOf("Enemy", 7));
+        var popup = ActivePopUp.GetComponent<SabotagePopUpObserver>();
+        popup.OnSabotageMineralsPressed();
+        popup.OnSendClick();
+        CommandData sabotage = Last(ServerCommand.DiplomacyCreateSabotage);
+        BaseLogin.Answer(sabotage, "{}");
+
+        Assert.Equal(7, sabotage.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal((int)SabotageType.MINERALS_PRODUCTION, sabotage.GetInt("type"));
+        Assert.NotNull(Last(ServerCommand.DiplomacyDiplomacyGet)); // the diplomacy is asked again
+    }
+
+    [Fact]
+    public void TheMissionBattleLobbyShowsBothSidesAndJoinsWithAServerChosenCaptain()
+    {
+        InGame.Missions.MissionBattleLobbyView.Show("m-in-1");
+        var lobby = ActivePopUp.GetComponent<InGame.Missions.MissionBattleLobbyView>();
+        BaseLogin.Answer(Last(ServerCommand.MissionGetLordsInvolvedToBattle), "{\"data\": {\"attackers\": [" + Lord.Replace("\"lordId\": 7", "\"lordId\": 70").Replace("\"Rex\"", "\"Brute\"").Replace("{\"lordId\"", "{\"playerName\": \"Enemy\", \"lordId\"")
+            + "], \"defenders\": [" + Lord + "]}}");
+
+        Assert.Equal("m-in-1", Last(ServerCommand.MissionGetLordsInvolvedToBattle).GetString("missionId"));
+        Assert.Equal(70, lobby.Attackers.Single().Id);
+        Assert.Same(PlayerModel.CurrPlayer.GetGeneralById(7, false), lobby.Defenders.Single());
+
+        lobby.OnJoinPressed();
+        Assert.False(Last(ServerCommand.MissionJoinBattle).ContainsKey("lordId")); // the server picks
+        Assert.Equal("m-in-1", Last(ServerCommand.MissionJoinBattle).GetString("missionId"));
+    }
 }

@@ -39,6 +39,7 @@ namespace AstroLords.Domain.Diplomacy
             {
                 return;
             }
+            relationship = DiplomacyService.instance.getRelation(PlayerModel.CurrPlayerName);
             index = ownBase.index;
             name = ownBase.name;
             Type = ownBase.Type;
