@@ -8,7 +8,7 @@ using Xunit;
 
 // Steering the own asteroid (base 1 of the stand-in's ServerReady, BaseLogin) as the cloud's asteroid panel
 // (OortAsteroidUIView) does through AsteroidMovementView: a new course (2601), a flight to a point priced by
-// the server (2604) and started (2605); each started manoeuvre loads the base again.
+// the server (2604) and started (2605), the course under way accelerated (2602); each started manoeuvre loads the base again.
 [Collection("Engine")]
 public class OortSteeringJobTests : IDisposable
 {
@@ -16,7 +16,8 @@ public class OortSteeringJobTests : IDisposable
 
     public OortSteeringJobTests()
     {
-        BaseLogin.LogIn();
+        BaseLogin.LogIn(text => text.Replace("\"location\": { \"lng\": 0, \"lat\": 0 },", "\"movementStorage\": { \"location\": { \"lng\": 0, \"lat\": 0 }, \"movement\": { \"maneuver\": {" // a turn under way
+            + " \"initialSpeed\": 0, \"initialBearing\": 0, \"accelerated\": false, \"bearing\": 90, \"speed\": 10, \"endTime\": 4102444800000, \"steps\": { \"4102444800000\": { \"speed\": 10, \"bearing\": 90 } } } } },"));
         StandInEngine.Place<OortHighlightManager>("OortHighlightManager"); // the cloud scene's, which the course preview reads
         StandInEngine.Place<TrajectoryPreview>("TrajectoryPreview");
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
@@ -71,6 +72,22 @@ public class OortSteeringJobTests : IDisposable
 
         Assert.Equal(5f, flight.GetFloat("lng"));
         Assert.Equal(6f, flight.GetFloat("lat"));
+        Assert.True(_sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count > loads);
+    }
+
+    [Fact]
+    public void TheCourseUnderWayIsAcceleratedAfterConfirmation()
+    {
+        Assert.NotNull(AstroLords.Player.PlayerModel.CurrPlayer.GetBaseModel(1).Movement.CurrManeur);
+        bool? accelerated = null;
+        AsteroidMovementView.AccelerateManeurAfterConfirmation(ok => accelerated = ok); // the asteroid panel's accelerate
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        CommandData accelerate = Last(ServerCommand.OortAccelerateManeuver);
+        int loads = _sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count;
+        BaseLogin.Answer(accelerate, "{}");
+
+        Assert.Equal(1, accelerate.GetLong("baseId"));
+        Assert.True(accelerated);
         Assert.True(_sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count > loads);
     }
 }
