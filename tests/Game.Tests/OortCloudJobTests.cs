@@ -35,7 +35,7 @@ public class OortCloudJobTests : IDisposable
     {
         Scene.LoadScene("oortCloud");
         Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "oortCloud" && OortView2.Instance != null, 10f));
-        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.OortGetData), System.IO.File.ReadAllText(System.IO.Path.Combine(BaseLogin.DataDir, "OortGetData.json")));
+        StandInEngine.RunFrames(2, 0.02f); // the scene starts: a view for each asteroid
 
         OortEntityView outpost = OortView2.Instance.GetView(PlayerModel.CurrPlayerName, 2);
         outpost.transform.GetChild(outpost.transform.childCount - 1).gameObject.SendMessage("OnClick"); // its shown look, as NGUI's click
