@@ -306,4 +306,17 @@ public class MissionPopupJobTests : IDisposable
         Assert.False(Last(ServerCommand.MissionJoinBattle).ContainsKey("lordId")); // the server picks
         Assert.Equal("m-in-1", Last(ServerCommand.MissionJoinBattle).GetString("missionId"));
     }
+
+    [Fact]
+    public void AnAllysLordSupportingTheBaseIsSentBackFromItsPanel()
+    {
+        var ally = new LordInfo(JobConfigs.Json(Lord.Replace("\"lordId\": 7", "\"lordId\": 80").Replace("{\"lordId\"", "{\"playerName\": \"Ally\", \"lordId\"")));
+        var panel = StandInEngine.Place<StatisticsPanel>("UI Root/Hangar/CaptainInfoPopup/_statisticsView"); // the captain popup's
+        panel.Show(ally);
+        panel.OnBanishAllyClick();
+
+        CommandData banish = Last(ServerCommand.MissionBanishSupportLord);
+        Assert.Equal("m-ally-sup", banish.GetString("missionId"));
+        Assert.Equal(80, banish.GetLong("lordId"));
+    }
 }
