@@ -66,7 +66,7 @@ namespace Host
             { "InternalMail/MailPopup", "MailPopupView" },
             { "Market/MarketAutopurchasePopup", "MakeAutoPurchasePopUpObserver" }, { "Market/MarketPopup", "TradeController" }, { "Market/MarketBuyPopup", "MakePurchasePopUpObserver" }, { "Market/MarketSellPopup", "MakeSalePopUpObserver" },
             { "Missions/Espionage/send_spy_window", "SendSpiesPopUpObserver" }, { "Missions/Explorers/send_explorers_popup", "SendExplorersPopUpDataBehaviour" },
-            { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" },
+            { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" }, { "Missions/PirateRaid/send_spy_popupInProgess", "SendSpiesInProgressObserver" },
             { "Missions/SendCyborgsPopup", "SendMissionWithCyborgsPopup" }, { "Missions/attack_results_pop_up", "MissionDetailPopUpObserver" },
             { "News/NewsPopup", "NewsView" },
             { "OortCloud/AsteroidManeuringPopup", "OortAsteroidUIView" }, { "OortCloud/ManeuverToPointConfirmation", "ManeuverToPointConfirmation" },
@@ -100,7 +100,7 @@ namespace Host
             { "BattleResourceContainer", "_smallDiamondAsteroidPrefabPool", "1", "PoolItemByName" }, { "ArenaStarbaseView", "Portals", "8", "MeshRenderer" },
             { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
-            { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" },
+            { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" }, { "OortEntityView", "_lods", "1", "" },
         };
 
         // Serialized values the art sets where they differ from the script's defaults: script (under a script: "Above/Script"),

@@ -13,8 +13,8 @@ using UnityEngine;
 using Xunit;
 
 // Missions sent from their popups (the phone's SendCyborgsPopup and SendMissionWithCaptains) after logging in
-// on the stand-in's ServerReady (BaseLogin: 10 spies and 6 pilots on base 1, its missions), with a war
-// against "Enemy" (base 7), a union with "Ally" (base 8) and a captain (lord 7) on base 1. Each send is
+// on the stand-in's ServerReady (BaseLogin: 10 spies and 6 pilots on base 1, its missions, a war against "Enemy"
+// (bases 7, 17), a union with "Ally" (base 8)) and a captain (lord 7) on base 1. Each send is
 // answered as the stand-in's files answer it (the create command names the new mission, MissionGetSingle
 // brings it), and the new mission shows in the list.
 [Collection("Engine")]
@@ -23,10 +23,6 @@ public class MissionPopupJobTests : IDisposable
     private const string Lord = "{\"lordId\": 7, \"exp\": 0, \"type\": \"LORD\", \"level\": 1, \"name\": \"Rex\", \"freeSkillPoints\": 0, \"skills\": {},"
         + " \"officers\": {\"capacity\": 1, \"data\": []}, \"artifacts\": {\"capacity\": 1, \"data\": []}, \"improves\": {\"capacity\": 1, \"data\": []},"
         + " \"ship\": {}, \"position\": {\"type\": 1, \"baseId\": 1}}";
-    private const string Relations = "\"wars\": [{\"username\": \"Enemy\", \"bases\": [{\"id\": 7, \"name\": \"Fortress\", \"type\": 0, \"location\": {\"lng\": 12, \"lat\": 8}},"
-        + " {\"id\": 17, \"name\": \"Outpost\", \"type\": 10, \"location\": {\"lng\": 60, \"lat\": 40}}]}],"
-        + " \"unions\": [{\"username\": \"Ally\", \"bases\": [{\"id\": 8, \"name\": \"Haven\", \"type\": 0, \"location\": {\"lng\": -6, \"lat\": 4}}]}],";
-
     private const string AllysAttack = "\"ownership\": { \"type\": 2, \"playerName\": \"Ally\" }, \"sourceBase\": { \"id\": 8 }, \"destination\": { \"username\": \"Enemy\"";
 
     private readonly List<CommandData> _sent = new List<CommandData>();
@@ -35,7 +31,6 @@ public class MissionPopupJobTests : IDisposable
     public MissionPopupJobTests()
     {
         BaseLogin.LogIn(text => text.Replace("\n  \"lords\": [", "\n  \"lords\": [" + Lord + ",")
-            .Replace("\"diplomacy\": {", "\"diplomacy\": {" + Relations)
             .Replace(AllysAttack, "\"nextUpdateDate\": 1766000600000, " + AllysAttack)); // it arrives in 10 minutes
         if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
         StandInEngine.RunFrames(2, 0.02f);
@@ -244,5 +239,84 @@ public class MissionPopupJobTests : IDisposable
         Assert.Equal(new object[] { "m-pirate-1" }, Last(ServerCommand.MissionRemove).GetArray("missions").ToArray());
         Assert.Null(Missions.getMissionById("m-pirate-1"));
         Assert.NotNull(Missions.getMissionById("m-rob-1"));
+    }
+
+    [Fact]
+    public void LordsAreRelocatedToTheOtherOwnBase()
+    {
+        SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, 1, null, null); // the cloud's own asteroid panel
+        CaptainsPopup.OnSendPressed();
+        CommandData relocate = Last(ServerCommand.MissionCreateLordsRelocation);
+        MissionInfo mission = Created(ServerCommand.MissionCreateLordsRelocation, "m-new-reloc", 12, ", \"destination\": {\"id\": 2, \"name\": \"Outpost\"}, \"lords\": [7]");
+
+        Assert.Equal(2, relocate.GetLong("destinationBaseId"));
+        Assert.Equal(1, relocate.GetArray("lords").Count);
+        Assert.Equal(MissionType.LORDS_RELOCATION, mission.type);
+        Assert.Null(ActivePopUp);
+    }
+
+    [Fact]
+    public void SpiesAreEvacuatedFromAnEnemyBaseAndKilledThereWhenItsStarbaseIsDown()
+    {
+        DiplomacyRelationView.ShowRelation(DiplomacyService.instance.getRelation("Enemy")); // 2 spies on base 7 (ServerReady)
+        ActivePopUp.GetComponent<DiplomacyRelationView>().OnEvacuationPressed();
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnYesPressed();
+        CommandData evacuate = Last(ServerCommand.MissionCreateSpiesEvacuation);
+        CommandData refused = BaseLogin.Reply("{\"error\": \"OTHER_USER_STARBASE_DISABLED\"}");
+        refused.SetBool("success", false);
+        refused.SetInt("cmd", evacuate.GetInt("cmd"));
+        refused.SetString("messageId", evacuate.GetString("messageId"));
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(refused);
+        StandInEngine.Find("UI Root/General/ConfirmPopup").GetComponent<ConfirmationPopup>().OnYesPressed(); // kill them instead (under the refusal's alert)
+        CommandData kill = Last(ServerCommand.MissionCreateSpiesKillEvacuation);
+
+        Assert.Equal(7, evacuate.GetCommandData("source").GetLong("baseId"));
+        Assert.Equal(7, kill.GetCommandData("source").GetLong("baseId"));
+        Assert.Equal("ENEMY", kill.GetCommandData("source").GetString("playerName").ToUpper());
+    }
+
+    [Fact]
+    public void ASabotageIsSentAgainstTheChosenTargetOfAWarBase()
+    {
+        SabotagePopUpObserver.Show((AstroLords.Domain.Diplomacy.WarBaseInfo)BaseOf("Enemy", 7));
+        var popup = ActivePopUp.GetComponent<SabotagePopUpObserver>();
+        popup.OnSabotageMineralsPressed();
+        popup.OnSendClick();
+        CommandData sabotage = Last(ServerCommand.DiplomacyCreateSabotage);
+        BaseLogin.Answer(sabotage, "{}");
+
+        Assert.Equal(7, sabotage.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal((int)SabotageType.MINERALS_PRODUCTION, sabotage.GetInt("type"));
+        Assert.NotNull(Last(ServerCommand.DiplomacyDiplomacyGet)); // the diplomacy is asked again
+    }
+
+    [Fact]
+    public void TheMissionBattleLobbyShowsBothSidesAndJoinsWithAServerChosenCaptain()
+    {
+        InGame.Missions.MissionBattleLobbyView.Show("m-in-1");
+        var lobby = ActivePopUp.GetComponent<InGame.Missions.MissionBattleLobbyView>();
+        BaseLogin.Answer(Last(ServerCommand.MissionGetLordsInvolvedToBattle), "{\"data\": {\"attackers\": [" + Lord.Replace("\"lordId\": 7", "\"lordId\": 70").Replace("\"Rex\"", "\"Brute\"").Replace("{\"lordId\"", "{\"playerName\": \"Enemy\", \"lordId\"")
+            + "], \"defenders\": [" + Lord + "]}}");
+
+        Assert.Equal("m-in-1", Last(ServerCommand.MissionGetLordsInvolvedToBattle).GetString("missionId"));
+        Assert.Equal(70, lobby.Attackers.Single().Id);
+        Assert.Same(PlayerModel.CurrPlayer.GetGeneralById(7, false), lobby.Defenders.Single());
+
+        lobby.OnJoinPressed();
+        Assert.False(Last(ServerCommand.MissionJoinBattle).ContainsKey("lordId")); // the server picks
+        Assert.Equal("m-in-1", Last(ServerCommand.MissionJoinBattle).GetString("missionId"));
+    }
+
+    [Fact]
+    public void AnAllysLordSupportingTheBaseIsSentBackFromItsPanel()
+    {
+        var ally = new LordInfo(JobConfigs.Json(Lord.Replace("\"lordId\": 7", "\"lordId\": 80").Replace("{\"lordId\"", "{\"playerName\": \"Ally\", \"lordId\"")));
+        var panel = StandInEngine.Place<StatisticsPanel>("UI Root/Hangar/CaptainInfoPopup/_statisticsView"); // the captain popup's
+        panel.Show(ally);
+        panel.OnBanishAllyClick();
+
+        CommandData banish = Last(ServerCommand.MissionBanishSupportLord);
+        Assert.Equal("m-ally-sup", banish.GetString("missionId"));
+        Assert.Equal(80, banish.GetLong("lordId"));
     }
 }
