@@ -329,7 +329,7 @@ public class CommunityJobTests : IDisposable
         Assert.Equal("DRIFTER", withdraw.GetString("interactingUserName"));
         Assert.Equal("RIVAL", breaking.GetString("interactingUserName"));
         Assert.Equal(3, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
-        Assert.Equal(new[] { "RIVAL" }, diplomacy.model.unions.Select(u => u.userName));
+        Assert.Equal(new[] { "RIVAL", "ALLY" }, diplomacy.model.unions.Select(u => u.userName));
     }
 
     [Fact]
