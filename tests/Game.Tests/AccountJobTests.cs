@@ -236,7 +236,8 @@ public class AccountJobTests : IDisposable
 
         Assert.False(IAPController.Instance.isIAPActive);
         Assert.Equal("Purchase cancelled.", Label(ActivePopUp, "_alertLabel"));
-        Assert.Empty(_sent);
+        // Only the hourly sync of the bases' positions may go out meanwhile.
+        Assert.DoesNotContain(_sent, c => !c.ToString().Contains("basesPosition"));
     }
 
     [Fact]

@@ -89,7 +89,7 @@ public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
         ScienceService.instance.SendMoveForwardInQueue("unions", ok => answer = ok);
 
         Assert.False(answer);
-        Assert.Empty(_sent);
+        Assert.DoesNotContain(_sent, c => !c.ToString().Contains("basesPosition"));
     }
 
     private const string Lots = "{\"data\": {\"lastUpdateTime\": 0, \"lots\": ["
