@@ -26,7 +26,7 @@ namespace Host
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
                 "ShellTrajectoryPreview", "BaseNavigationPanel", "SceneButtonsView" } },
             { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
-                "HangarNavigationPanel", "HangarWeaponPanel" } },
+                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel" } },
             { "debugPanel", new string[0] },
         };
 
