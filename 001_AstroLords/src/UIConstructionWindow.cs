@@ -36,10 +36,9 @@ public class UIConstructionWindow : MonoBehaviour
             }
         }
         _itemPrefab.gameObject.SetActive(false);
-        AppUtils.AdjustViewsCount(_items, _grid.gameObject, _itemPrefab, _types.Count);
+        AppUtils.AdjustViewsCount(_items, _grid.gameObject, _itemPrefab, _types.Count, true);
         for (int i = 0; i < _types.Count; i++)
         {
-            _items[i].gameObject.SetActive(true);
             _items[i].name = Entity.EntityTypeToName(_types[i]);
             _items[i].InitializeChangeBranch(_types[i], 1);
             UIEventListener.Get(_items[i].gameObject).onClick = OnBuildingClick;
