@@ -141,7 +141,58 @@ namespace Host
                 if (go == null) { Console.WriteLine("[host] no active object in: " + rest); return false; }
                 go.SendMessage(rest.Substring(last + 1), SendMessageOptions.RequireReceiver);
             }
-            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | send <object path> <method> | quit");
+            else if (verb == "mouse") return Mouse(rest);
+            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | send <object path> <method> | mouse down|move|up [<object path> | X Y] | quit");
+            return false;
+        }
+
+        // The left mouse button as the engine reports it and NGUI's UICamera takes it. "down"/"move" put the cursor on the active
+        // object at PATH (at its screen point, hovered as the collider NGUI's raycast hits there) or on the screen point X Y (over no
+        // interface); "down" presses over it (OnPress, selected), "up" releases (OnPress false; OnClick when still over the pressed object).
+        static GameObject pressed;
+        static bool Mouse(string rest)
+        {
+            int space = rest.IndexOf(' ');
+            string action = space < 0 ? rest : rest.Substring(0, space), target = space < 0 ? "" : rest.Substring(space + 1);
+            if (target.Length > 0)
+            {
+                GameObject go = null;
+                string[] xy = target.Split(' ');
+                float x, y;
+                if (xy.Length == 2 && float.TryParse(xy[0], out x) && float.TryParse(xy[1], out y)) StandInEngine.SetMousePosition(new Vector3(x, y, 0f));
+                else if ((go = StandInEngine.Find(target)) == null) { Console.WriteLine("[host] no active object at " + target); return false; }
+                else
+                {
+                    // Drawn by the UI camera of its root (an NGUI root holds its camera), else by the main camera.
+                    UICamera ui = go.transform.root.GetComponentInChildren<UICamera>();
+                    Camera camera = ui != null ? ui.cachedCamera : Camera.main;
+                    StandInEngine.SetMousePosition(camera != null ? camera.WorldToScreenPoint(go.transform.position) : Vector3.zero);
+                }
+                if (UICamera.hoveredObject != go)
+                {
+                    if (UICamera.hoveredObject != null) UICamera.hoveredObject.SendMessage("OnHover", false, SendMessageOptions.DontRequireReceiver);
+                    UICamera.hoveredObject = go;
+                    UICamera.lastHit = new RaycastHit { collider = go != null ? go.GetComponent<Collider>() : null };
+                    if (go != null) go.SendMessage("OnHover", true, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            if (action == "down")
+            {
+                StandInEngine.SetMouseButton(0, true);
+                pressed = UICamera.hoveredObject;
+                if (pressed != null) { pressed.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); UICamera.selectedObject = pressed; }
+            }
+            else if (action == "up")
+            {
+                StandInEngine.SetMouseButton(0, false);
+                if (pressed != null)
+                {
+                    pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                    if (pressed == UICamera.hoveredObject) pressed.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                }
+                pressed = null;
+            }
+            else if (action != "move") Console.WriteLine("[host] mouse down|move|up [<object path> | X Y]");
             return false;
         }
     }

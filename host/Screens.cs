@@ -101,6 +101,7 @@ namespace Host
             { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
             { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" }, { "OortEntityView", "_lods", "1", "" },
+            { "BattleWeaponButtonView", "_colliders", "1", "BoxCollider" },
         };
 
         // Serialized values the art sets where they differ from the script's defaults: script (under a script: "Above/Script"),

@@ -4,7 +4,7 @@
  * and zoom have inertia: speeds given to them fade out. The current Parameters bound the distance
  * and the elevation angle; a distance beyond the far bound glides back to it, which is how the
  * intro move flies in. The static helpers tell whether a screen point lies over the interface and
- * which collider is under the cursor.
+ * which collider of the interface is under the cursor.
  */
 using System;
 using Assets.Scripts.Common;
@@ -179,19 +179,11 @@ public class InertialCameraManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The collider of the scene under the cursor, seen through the main camera; null when there
+    /// The collider of the interface under the cursor, as NGUI's hover found it; null when there
     /// is none.
     /// </summary>
     public static Collider GetColliderUnderCursor()
     {
-        Camera camera = MainCamera.Instance != null && MainCamera.Instance.InertialCamera != null
-            ? MainCamera.Instance.InertialCamera.CurrCamera
-            : Camera.main;
-        if (camera == null)
-        {
-            return null;
-        }
-        RaycastHit hit;
-        return Physics.Raycast(camera.ScreenPointToRay(AstroInput.mousePosition), out hit) ? hit.collider : null;
+        return UICamera.hoveredObject != null ? UICamera.lastHit.collider : null;
     }
 }

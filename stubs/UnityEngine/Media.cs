@@ -141,7 +141,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
+        Vector3[] points = new Vector3[2]; // two positions, as the engine gives a new line
         float startWidth = 1f, endWidth = 1f;
         Color startColor = Color.white, endColor = Color.white;
         public void SetVertexCount(int count) { Array.Resize(ref points, Math.Max(0, count)); }

@@ -128,17 +128,30 @@ public class BattleFightJobTests : IDisposable
     }
 
     [Fact]
-    public void AShotGoesToTheServerAndTheDamageEventItAnswersHitsTheEnemy()
+    public void AShotDraggedFromAWeaponSlotGoesToTheServerAndTheDamageEventItAnswersHitsTheEnemy()
     {
         EnterAndAwake();
         ShipBase enemy = BattleInstance.Instance.shipManager.GetShip(2);
+        Collider slot = ShipControllingGUI.InstanceWithWeaponSlots.transform.Find("_weaponSlotsParent/001/_colliders0").GetComponent<Collider>();
 
-        Assert.True(BattleInstance.CurrentShip.Shoot(1, 45, 60));
+        // The mouse pressed over slot 1's collider (NGUI's hover), dragged off the interface to a point of the field, released.
+        UICamera.hoveredObject = slot.gameObject;
+        UICamera.lastHit = new RaycastHit { collider = slot };
+        StandInEngine.SetMouseButton(0, true);
+        StandInEngine.RunFrames(2, 0.02f);
+        Assert.Equal(1, ShipControllingGUI.SelectedSlotIndex);
+        UICamera.hoveredObject = null;
+        UICamera.lastHit = new RaycastHit();
+        StandInEngine.SetMousePosition(new Vector3(Screen.width / 2 + 170, Screen.height / 2 + 170, 0)); // the ship is seen at the centre
+        StandInEngine.RunFrames(2, 0.02f);
+        StandInEngine.SetMouseButton(0, false);
+        StandInEngine.RunFrames(2, 0.02f);
         CommandData shot = Sent(ServerCommand.Shoot);
         Answer(ServerCommand.Shoot);
         StandInEngine.RunFrames(2, 0.02f);
 
         Assert.Equal(1, shot.GetInt("slot"));
+        Assert.Equal(45, shot.GetInt("angle"));
         Assert.Equal(60, shot.GetInt("power"));
         Assert.Equal(1, shot.GetLong("lordId"));
         Assert.Equal("battle-1", shot.GetString("battleId"));
