@@ -321,12 +321,19 @@ public class BattleFightJobTests : IDisposable
     }
 
     [Fact]
-    public void AListedBattleJoinedAndReadyIsEnteredWhenTheServerStartsIt()
+    public void AListedBattleJoinedAndReadyFromItsLobbyIsEnteredWhenTheServerStartsIt()
     {
-        JoinListed("battle-1", ServerCommand.JoinBattle, ServerCommand.GetBattleUsers);
-        ArenaController.SendGetReady(1);
+        ArenaController.UpdateBattles();
+        Answer(ServerCommand.GetBattles);
+        ArenaButtons.OnSomeBattleClick(ArenaModel.ArenaAccessibleBattles.First(b => b.BattleId == "battle-1")); // its icon
+        Answer(ServerCommand.JoinBattle);
+        Answer(ServerCommand.GetBattleUsers);
+        BattleLobbyView.Instance.OnPrevCaptainPressed(); // lord 1, of the lords 2 and 1 the lobby offers
+        BattleLobbyView.Instance.OnReadyPressed(); // lord 1 holds enough minibots
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().SendMessage("OnYesPressed"); // few shells: go
         Answer(ServerCommand.BattleGeneralReady);
         Assert.Equal("battle-1", Sent(ServerCommand.BattleGeneralReady).GetString("battleId"));
+        Assert.Equal(1, Sent(ServerCommand.BattleGeneralReady).GetLong("lordId"));
 
         EnterFromPush();
 
