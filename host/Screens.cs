@@ -101,6 +101,7 @@ namespace Host
             { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
             { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" }, { "OortEntityView", "_lods", "1", "" },
+            { "MakeSalePopUpObserver", "_listeners", "1", "" },
         };
 
         // Serialized values the art sets where they differ from the script's defaults: script (under a script: "Above/Script"),
@@ -110,6 +111,7 @@ namespace Host
         {
             { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
+            { "PremiumServiceSwitch", "_serviceName", "UNLIMITED_CHAT_MODE" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -119,7 +121,23 @@ namespace Host
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" },
-            { "QuestView", "QuestsTabViewObject", "own" } };
+            { "QuestView", "QuestsTabViewObject", "own" }, { "GlobalPremiumServicesTabView", "_activatedItemPrefab", "prefab" } };
+
+        // The art's objects that no field names, with the script each holds: script, object path below it (a field's blank
+        // object is moved there), script on it, its key (observers), message to the script's object (a data button's
+        // function; for a list, the function its items' buttons send with their element). The market's lot tables, the
+        // input labels of its popups that show their data, the premium window's tab and switch.
+        static readonly string[,] ArtObjects =
+        {
+            { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
+            { "TradeController", "SellingLots", "DataListObserverBehaviour", "CurrentMarket.sellingLots", "OnCancelLotClick" },
+            { "TradeController", "AutoLots", "DataListObserverBehaviour", "CurrentMarket.autoLots", "OnCancelAutoPurchaseLotClick" },
+            { "MakePurchasePopUpObserver", "_input", "LabelObserverBehaviour", "currentQuantity", "" },
+            { "MakeSalePopUpObserver", "_listeners0/_quantityInput", "LabelObserverBehaviour", "currentQuantity", "" },
+            { "MakeSalePopUpObserver", "_listeners0/_priceInput", "LabelObserverBehaviour", "currentPrice", "" },
+            { "PremiumServicesView", "GlobalServices", "GlobalPremiumServicesTabView", "", "" },
+            { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },
+        };
 
         static Type[] gameTypes;
 
@@ -179,10 +197,54 @@ namespace Host
                 if (component.GetType().Name != ArtScripts[i, 0]) continue;
                 else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
                 else if (ArtScripts[i, 2] == "inner") Nest((Component)Field(component.GetType(), ArtScripts[i, 1]).GetValue(component));
+                else if (ArtScripts[i, 2] == "prefab") AsPrefab(component, FieldOf(component.GetType(), ArtScripts[i, 1]));
                 else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             for (int i = 0; i < ArtValues.GetLength(0); i++)
                 if (Is(component, ArtValues[i, 0]) && ArtValues[i, 2] != "null") SetValue(component, ArtValues[i, 1].Split('.'), 0, ArtValues[i, 2]);
+            for (int i = 0; i < ArtObjects.GetLength(0); i++)
+                if (Is(component, ArtObjects[i, 0])) AddObject(component, ArtObjects[i, 1], Script(ArtObjects[i, 2]), ArtObjects[i, 3], ArtObjects[i, 4]);
         }
+
+        static void AddObject(Component owner, string path, Type script, string key, string message)
+        {
+            int slash = path.LastIndexOf('/');
+            FieldInfo field = FieldOf(owner.GetType(), path.Substring(slash + 1));
+            var blank = field == null ? null : field.GetValue(owner) as Component;
+            if (blank != null && slash > 0) blank.transform.SetParent(owner.transform.Find(path.Substring(0, slash)), false);
+            Component art = StandInEngine.AddArt(owner, path, script);
+            if (art is BaseObserverBehaviour) SetField(art, "_key", key);
+            if (art is DataListObserverBehaviour && message != "")
+            {
+                // the list's item: a template in the art's hierarchy whose button sends its element to the owner
+                var item = (GameObject)FieldOf(art.GetType(), "_prefabItem").GetValue(art);
+                item.SetActive(false);
+                AddButton(StandInEngine.AddArt(art, item.name, typeof(DataButtonObserverBehaviour)), owner.gameObject, message);
+            }
+            else if (art is DataButtonObserverBehaviour) AddButton(art, owner.gameObject, message);
+        }
+
+        static void AddButton(Component button, GameObject target, string message)
+        {
+            SetField(button, "_target", target);
+            SetField(button, "_functionName", message);
+        }
+
+        // A field the art holds as a prefab of its own (not a child of the script's object).
+        static void AsPrefab(Component owner, FieldInfo field)
+        {
+            var blank = (Component)field.GetValue(owner);
+            blank.gameObject.SetActive(false);
+            field.SetValue(owner, StandInEngine.Prefab(field.Name, field.FieldType).GetComponent(field.FieldType));
+        }
+
+        static FieldInfo FieldOf(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+                if (Field(type, name) != null) return Field(type, name);
+            return null;
+        }
+
+        static void SetField(object target, string name, object value) { FieldOf(target.GetType(), name).SetValue(target, value); }
 
         // The fields the art leaves empty, which the engine doesn't fill with blanks.
         static bool LeftEmpty(Component component, string field)
