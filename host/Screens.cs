@@ -125,8 +125,9 @@ namespace Host
 
         // The art's objects that no field names, with the script each holds: script, object path below it (a field's blank
         // object is moved there), script on it, its key (observers), message to the script's object (a data button's
-        // function; for a list, the function its items' buttons send with their element). The market's lot tables, the
-        // input labels of its popups that show their data, the premium window's tab and switch.
+        // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
+        // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
+        // builds its drop-down), the premium window's tab and switch.
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -135,6 +136,7 @@ namespace Host
             { "MakePurchasePopUpObserver", "_input", "LabelObserverBehaviour", "currentQuantity", "" },
             { "MakeSalePopUpObserver", "_listeners0/_quantityInput", "LabelObserverBehaviour", "currentQuantity", "" },
             { "MakeSalePopUpObserver", "_listeners0/_priceInput", "LabelObserverBehaviour", "currentPrice", "" },
+            { "AuctionController", "Lots", "DataListObserverBehaviour", "lots", "./Build" }, { "AuctionController", "Lots/_prefabItem", "AuctionDropDownSlotBuilder", "", "" },
             { "PremiumServicesView", "GlobalServices", "GlobalPremiumServicesTabView", "", "" },
             { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },
         };
@@ -218,7 +220,7 @@ namespace Host
                 // the list's item: a template in the art's hierarchy whose button sends its element to the owner
                 var item = (GameObject)FieldOf(art.GetType(), "_prefabItem").GetValue(art);
                 item.SetActive(false);
-                AddButton(StandInEngine.AddArt(art, item.name, typeof(DataButtonObserverBehaviour)), owner.gameObject, message);
+                AddButton(StandInEngine.AddArt(art, item.name, typeof(DataButtonObserverBehaviour)), message.StartsWith("./") ? item : owner.gameObject, message.Replace("./", ""));
             }
             else if (art is DataButtonObserverBehaviour) AddButton(art, owner.gameObject, message);
         }
