@@ -213,14 +213,14 @@ namespace Host
             FieldInfo field = FieldOf(owner.GetType(), path.Substring(slash + 1));
             var blank = field == null ? null : field.GetValue(owner) as Component;
             if (blank != null && slash > 0) blank.transform.SetParent(owner.transform.Find(path.Substring(0, slash)), false);
-            Component art = StandInEngine.AddArt(owner, path, script);
+            Component art = owner.transform.Find(path).gameObject.GetComponent(script); // a prefab's blank art: made where missing
             if (art is BaseObserverBehaviour) SetField(art, "_key", key);
             if (art is DataListObserverBehaviour && message != "")
             {
                 // the list's item: a template in the art's hierarchy whose button sends its element to the owner
                 var item = (GameObject)FieldOf(art.GetType(), "_prefabItem").GetValue(art);
                 item.SetActive(false);
-                AddButton(StandInEngine.AddArt(art, item.name, typeof(DataButtonObserverBehaviour)), message.StartsWith("./") ? item : owner.gameObject, message.Replace("./", ""));
+                AddButton(item.GetComponent(typeof(DataButtonObserverBehaviour)), message.StartsWith("./") ? item : owner.gameObject, message.Replace("./", ""));
             }
             else if (art is DataButtonObserverBehaviour) AddButton(art, owner.gameObject, message);
         }

@@ -92,18 +92,6 @@ namespace UnityEngine
             for (var t = owner.transform; t != null && held == null; t = t.parentT) held = t.gameObject.components.FirstOrDefault(f.FieldType.IsInstanceOfType);
             f.SetValue(owner, held ?? Engine.AddComponent(owner.go, f.FieldType, 1));
         }
-        // Puts `script` on the art's blank object at `path` below `owner` (made where missing), wired as the editor would.
-        public static Component AddArt(Component owner, string path, Type script)
-        {
-            var t = owner.transform;
-            foreach (var name in path.Split('/'))
-            {
-                var next = t.children.Find(c => !c.destroyed && c.name == name);
-                if (next == null) (next = new GameObject(name, !owner.go.inScene) { placeholder = true }.transform).SetParent(t, false);
-                t = next;
-            }
-            return t.go.Live.FirstOrDefault(script.IsInstanceOfType) ?? Engine.AddComponent(t.go, script, 1);
-        }
         // Gives a serialized list or array of the art `count` blank items (holding `script`), children named after the field.
         public static void FillList(Component owner, string field, int count, Type script = null)
         {

@@ -165,6 +165,50 @@ public class ScreenJobTests : IDisposable
     }
 
     [Fact]
+    public void TheMarketsLotRowsOpenABuyPopupThatBuysTheQuantityItsLabelShowsAndCancelTheirLots()
+    {
+        TradeController trade = OpenMarket();
+        StandInEngine.RunFrames(1, 0.02f);
+
+        trade.transform.Find("PurchaseLots/000 _prefabItem").SendMessage("OnClick");
+        var buy = Popup<AstroLords.UI.Oort.MakePurchasePopUpObserver>();
+        Assert.Equal("10", buy.transform.Find("_input").GetComponent<UILabel>().text);
+        buy.OnProcessPurchase();
+        Answer(Last(ServerCommand.TradeMakePurchase), "{}");
+        trade.transform.Find("SellingLots/000 _prefabItem").SendMessage("OnClick");
+        Answer(Last(ServerCommand.TradeCancelMarketLot), "{}");
+
+        Assert.Equal(10, Last(ServerCommand.TradeMakePurchase).GetLong("quantity"));
+        Assert.Equal(1000 - 20, Count(EntityType.Credits));
+        Assert.Equal(8, Last(ServerCommand.TradeCancelMarketLot).GetLong("lotId"));
+        Assert.Empty(trade.model.CurrentMarket.sellingLots);
+    }
+
+    [Fact]
+    public void AServiceBoughtFromThePremiumWindowsSwitchIsSuspendedByItAndProlongedFromItsItem()
+    {
+        PremiumServicesView.Show();
+        StandInEngine.RunFrames(1, 0.02f);
+        GameObject window = PopUpController.Instance.getActivePopUp();
+        GameObject chatMode = window.transform.Find("ChatModeSwitch").gameObject;
+
+        chatMode.SendMessage("OnClick");
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 6, \"name\": \"UNLIMITED_CHAT_MODE\", \"endTime\": 4102444800000}}");
+        var service = (DurablePremiumService)BaseModel.PremiumServices.GetService(6);
+        Assert.True(service.Active);
+        chatMode.SendMessage("OnClick");
+        Answer(Last(ServerCommand.ChangePremiumServiceSuspendState), "{}");
+        window.GetComponentInChildren<PremiumServiceActivatedItemView>().OnManageClicked();
+        Popup<ManagePremiumServicePopup>().OnProlongPressed();
+        Answer(Last(ServerCommand.ProlongPremiumService), "{}");
+
+        Assert.True(service.IsSuspended);
+        Assert.Equal(4102444800000 + DurablePremiumService.GetIntervalDuration("DAY"), service.EndTime);
+        Assert.Equal(10 - 2 - 2, Count(EntityType.Deuterium));
+    }
+
+    [Fact]
     public void TheShopWindowBuysAllItsLotsAndRenewsItsAssortmentForDeuterium()
     {
         ShopView2.Show();
