@@ -213,7 +213,9 @@ namespace Host
             FieldInfo field = FieldOf(owner.GetType(), path.Substring(slash + 1));
             var blank = field == null ? null : field.GetValue(owner) as Component;
             if (blank != null && slash > 0) blank.transform.SetParent(owner.transform.Find(path.Substring(0, slash)), false);
-            Component art = owner.transform.Find(path).gameObject.GetComponent(script); // a prefab's blank art: made where missing
+            Transform place = owner.transform.Find(path); // a prefab's blank art: made where missing
+            if (place == null) return;
+            Component art = place.gameObject.GetComponent(script);
             if (art is BaseObserverBehaviour) SetField(art, "_key", key);
             if (art is DataListObserverBehaviour && message != "")
             {
