@@ -224,7 +224,6 @@ namespace Host
                 item.SetActive(false);
                 AddButton(item.GetComponent(typeof(DataButtonObserverBehaviour)), message.StartsWith("./") ? item : owner.gameObject, message.Replace("./", ""));
             }
-            else if (art is DataButtonObserverBehaviour) AddButton(art, owner.gameObject, message);
         }
 
         static void AddButton(Component button, GameObject target, string message)
