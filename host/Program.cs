@@ -141,7 +141,26 @@ namespace Host
                 if (go == null) { Console.WriteLine("[host] no active object in: " + rest); return false; }
                 go.SendMessage(rest.Substring(last + 1), SendMessageOptions.RequireReceiver);
             }
-            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | send <object path> <method> | quit");
+            else if (verb == "drag")
+            {
+                // The two paths part at the first space after which both objects are found.
+                GameObject from = null, to = null;
+                for (int i = rest.IndexOf(' '); i >= 0 && to == null; i = rest.IndexOf(' ', i + 1))
+                {
+                    from = StandInEngine.Find(rest.Substring(0, i));
+                    to = from == null ? null : StandInEngine.Find(rest.Substring(i + 1));
+                }
+                if (to == null) { Console.WriteLine("[host] no two active objects in: " + rest); return false; }
+                // As NGUI's UICamera does for a press on the first object, a drag, and a release over the second:
+                // press, drag, the pointer over the second, release, then the drop on the object under the pointer.
+                from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                UICamera.selectedObject = from;
+                from.SendMessage("OnDrag", new Vector2(1f, 1f), SendMessageOptions.DontRequireReceiver);
+                UICamera.hoveredObject = to;
+                from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
+            }
+            else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | send <object path> <method> | drag <from path> <to path> | quit");
             return false;
         }
     }

@@ -26,7 +26,7 @@ namespace Host
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
                 "ShellTrajectoryPreview", "BaseNavigationPanel", "SceneButtonsView" } },
             { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
-                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel" } },
+                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel", "hangarProtectionButtons/_starbaseView: StarbaseCannonsView" } },
             { "debugPanel", new string[0] },
         };
 
@@ -110,7 +110,13 @@ namespace Host
         {
             { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
+            { "UIButtonMessage", "target", "null" },
         };
+
+        // Buttons of the art that no script's field names: on the field's object (or a child so named), the button's script
+        // sending the function to the script's object (a UIButtonMessage's target and functionName, or a data button's).
+        static readonly string[,] ArtButtons = { { "BuildingChooseBranchView", "_iconPrefab", "UIButtonMessage", "OnBranchClick" },
+            { "StarbaseRepairPopUpObserver", "_repairButton", "DataButtonObserverBehaviour", "RepairEquipment" } };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
         // (with "own": the script on the same object or the nearest above, as the ship's view on the ship, a quest row's list;
@@ -182,6 +188,18 @@ namespace Host
                 else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             for (int i = 0; i < ArtValues.GetLength(0); i++)
                 if (Is(component, ArtValues[i, 0]) && ArtValues[i, 2] != "null") SetValue(component, ArtValues[i, 1].Split('.'), 0, ArtValues[i, 2]);
+            for (int i = 0; i < ArtButtons.GetLength(0); i++)
+                if (component.GetType().Name == ArtButtons[i, 0]) AddButton(component, ArtButtons[i, 1], Script(ArtButtons[i, 2]), ArtButtons[i, 3]);
+        }
+
+        static void AddButton(Component owner, string field, Type script, string function)
+        {
+            FieldInfo named = Field(owner.GetType(), field);
+            GameObject holder = named != null ? ((Component)named.GetValue(owner)).gameObject : StandInEngine.Prefab(field);
+            if (named == null) holder.transform.SetParent(owner.transform, false);
+            Component button = holder.AddComponent(script);
+            (Field(script, "target") ?? Field(script, "_target")).SetValue(button, owner.gameObject);
+            (Field(script, "functionName") ?? Field(script, "_functionName")).SetValue(button, function);
         }
 
         // The fields the art leaves empty, which the engine doesn't fill with blanks.

@@ -110,8 +110,8 @@ public class UIButtonMessage : MonoBehaviour
     public Trigger trigger = Trigger.OnClick;
     public bool includeChildren;
 
-    // Receives the call; this object when none is set. Left unset by placeholders, as in a scene.
-    public GameObject target { get; set; }
+    // Receives the call; this object when none is set. Serialized, so a copy of the art keeps it (the host's art tables leave it unset).
+    public GameObject target;
 
     void OnHover(bool isOver)
     {
