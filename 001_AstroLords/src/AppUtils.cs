@@ -268,10 +268,12 @@ public static class AppUtils
     /// Makes the list hold exactly count views: missing ones are made from the prefab under the
     /// parent and shown (callers hide the prefab, their template), extra ones destroyed from the end.
     /// Views are named by their index plus sortingOffset, so that a table sorting its children by
-    /// name keeps them in order. With enable every kept view is activated.
+    /// name keeps them in order. With enable every kept view is activated. Views destroyed meanwhile
+    /// (a dragged item destroys itself on its drop) are dropped from the list and made anew.
     /// </summary>
     public static void AdjustViewsCount<T>(List<T> views, GameObject parent, T prefab, int count, bool enable = false, int sortingOffset = 0) where T : Component
     {
+        views.RemoveAll(view => view == null);
         count = Math.Max(0, count);
         while (views.Count > count)
         {

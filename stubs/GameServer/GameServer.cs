@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using LitJson;
 
@@ -314,7 +315,9 @@ namespace GameServerStandIn
         {
             try
             {
-                return JsonMapper.ToObject(File.ReadAllText(path));
+                // A value "{now+MS}" ("{now}", "{now-MS}") is this server's time MS later: a time the client counts down from now.
+                return JsonMapper.ToObject(Regex.Replace(File.ReadAllText(path), "\"\\{now([+-][0-9]+)?\\}\"",
+                    m => (ServerTime() + (m.Groups[1].Success ? long.Parse(m.Groups[1].Value) : 0)).ToString()));
             }
             catch (Exception e)
             {
