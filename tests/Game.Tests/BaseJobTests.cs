@@ -157,6 +157,39 @@ public class BaseJobTests : IDisposable
         Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
     }
 
+    // In the starbase popup's cards tab a stored card dragged onto the starbase's cards goes on it (2801), and dragged
+    // back onto the store comes off (2802): each dropped item destroys itself and its list is made anew.
+    [Fact]
+    public void ACardDraggedOntoTheStarbasesCardsGoesOnItAndDraggedBackComesOff()
+    {
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+        AstroLords.Buildings.View.BuildingPopup.Show(2); // the mobile interface's starbase popup
+        PopUpController.Instance.getActivePopUp().GetComponent<StarbasePopup>().OnCardsTabShown();
+        var cards = PopUpController.Instance.getActivePopUp().GetComponentInChildren<CardsDraggingView>().transform;
+
+        Drag(cards.Find("_inventoryView/_itemsParent/000").gameObject, cards.Find("_inUseDragTarget").gameObject);
+        Assert.Equal((int)ServerCommand.StarbaseSetCard, _sent.GetInt("cmd"));
+        long id = _sent.GetLong("cardId");
+        Reply("{}");
+        Assert.NotNull(Starbase.CardsHolder.GetCard(id));
+        Assert.Null(PlayerModel.CurrPlayer.GetCard(id));
+
+        Drag(cards.Find("_cardsInUseView/_itemsParent/000").gameObject, cards.Find("_inventoryDragTarget").gameObject);
+        Assert.Equal((int)ServerCommand.StarbaseUnsetCard, _sent.GetInt("cmd"));
+        Reply("{}");
+        Assert.Null(Starbase.CardsHolder.GetCard(id));
+        Assert.NotNull(PlayerModel.CurrPlayer.GetCard(id));
+    }
+
+    // As NGUI delivers a press on the item, a drag, and its release over the target.
+    private static void Drag(GameObject item, GameObject target)
+    {
+        item.SendMessage("OnPress", true);
+        item.SendMessage("OnDrag", new Vector2(1f, 1f));
+        UICamera.hoveredObject = target;
+        item.SendMessage("OnPress", false);
+    }
+
     // The base screen's asteroid keeps one object per building of the shown base: a destroyed building's goes too.
     [Fact]
     public void ADestroyedBuildingLeavesTheAsteroidOfTheBaseScreen()
@@ -186,6 +219,7 @@ public class BaseJobTests : IDisposable
         item.SendMessage("OnClick");
         var popup = PopUpController.Instance.getActivePopUp().GetComponent<AstroLords.Buildings.View.UpgradeBuildingView>();
         Assert.True(popup != null && popup.Building == null); // a construction, not an upgrade
+        Assert.Contains(popup.GetComponentsInChildren<UISprite>(), icon => icon.name == "MINE"); // its branch icons, at level 0
 
         var hexes = new GameObject("Asteroid").AddComponent<HexBuilder>(); // the base screen's hex map
         hexes.Build(3);

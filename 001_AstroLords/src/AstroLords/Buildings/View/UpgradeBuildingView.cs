@@ -280,14 +280,14 @@ namespace AstroLords.Buildings.View
                 if (_upgradeIconsWithBranches != null)
                 {
                     _upgradeIconsWithBranches.gameObject.SetActive(true);
-                    _upgradeIconsWithBranches.Init(root, _selectedBranch, _building.Level);
+                    _upgradeIconsWithBranches.Init(root, _selectedBranch, BuildingLevel);
                 }
 
                 if (_upgradeIconsChooseBranchSmall != null)
                     _upgradeIconsChooseBranchSmall.gameObject.SetActive(false);
 			    
                 if (_upgradeIconsChooseBranchBig != null)
-                    _upgradeIconsChooseBranchBig.Init(root, _building.Level, _selectedBranch);
+                    _upgradeIconsChooseBranchBig.Init(root, BuildingLevel, _selectedBranch);
             }
             else
             {
