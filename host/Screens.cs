@@ -26,7 +26,7 @@ namespace Host
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
                 "ShellTrajectoryPreview", "BaseNavigationPanel", "SceneButtonsView" } },
             { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
-                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel" } },
+                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel", "hangarProtectionButtons/_starbaseView: StarbaseCannonsView" } },
             { "debugPanel", new string[0] },
         };
 
@@ -113,6 +113,7 @@ namespace Host
             { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
             { "PremiumServiceSwitch", "_serviceName", "UNLIMITED_CHAT_MODE" },
+            { "UIButtonMessage", "target", "null" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -125,10 +126,10 @@ namespace Host
             { "QuestView", "QuestsTabViewObject", "own" }, { "GlobalPremiumServicesTabView", "_activatedItemPrefab", "prefab" } };
 
         // The art's objects that no field names, with the script each holds: script, object path below it (a field's blank
-        // object is moved there), script on it, its key (observers), message to the script's object (a data button's
+        // object is moved there), script on it, its key (observers), message to the script's object (a button's
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
-        // builds its drop-down), the premium window's tab and switch.
+        // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button.
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -140,6 +141,8 @@ namespace Host
             { "AuctionController", "Lots", "DataListObserverBehaviour", "lots", "./Build" }, { "AuctionController", "Lots/_prefabItem", "AuctionDropDownSlotBuilder", "", "" },
             { "PremiumServicesView", "GlobalServices", "GlobalPremiumServicesTabView", "", "" },
             { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },
+            { "BuildingChooseBranchView", "_iconPrefab", "UIButtonMessage", "", "OnBranchClick" },
+            { "StarbaseRepairPopUpObserver", "_repairButton", "DataButtonObserverBehaviour", "", "RepairEquipment" },
         };
 
         static Type[] gameTypes;
@@ -225,12 +228,13 @@ namespace Host
                 item.SetActive(false);
                 AddButton(item.GetComponent(typeof(DataButtonObserverBehaviour)), message.StartsWith("./") ? item : owner.gameObject, message.Replace("./", ""));
             }
+            else if (message != "") AddButton(art, owner.gameObject, message);
         }
 
         static void AddButton(Component button, GameObject target, string message)
         {
-            SetField(button, "_target", target);
-            SetField(button, "_functionName", message);
+            SetField(button, button is UIButtonMessage ? "target" : "_target", target);
+            SetField(button, button is UIButtonMessage ? "functionName" : "_functionName", message);
         }
 
         // A field the art holds as a prefab of its own (not a child of the script's object).
