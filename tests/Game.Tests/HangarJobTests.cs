@@ -178,6 +178,33 @@ public class HangarJobTests : IDisposable
         Assert.Equal(5000 + 700, PlayerModel.CurrPlayer.GetBaseModel(1).GetStorageCapacity(EntityCategory.Resource));
     }
 
+    [Fact]
+    public void CaptainsOnTheBaseEatItsMicrochipsOnTheClientTick()
+    {
+        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
+            + "\"1\": {\"consumeMicrochipsPerHour\": 3600, \"requirements\": {\"experience\": 0}}}}"));
+        int chips = PlayerModel.CurrPlayer.GetBaseModel(1).EntitiesCountOnBase(EntityType.Microchip);
+
+        StandInEngine.RunFrames(6, 0.2f);
+
+        Assert.Equal(chips - 2, PlayerModel.CurrPlayer.GetBaseModel(1).EntitiesCountOnBase(EntityType.Microchip)); // one each for lords 1 and 2
+        Assert.False(Lord(1).IsHungry);
+    }
+
+    [Fact]
+    public void ABattlesExperienceRaisesTheCaptainsLevelAndShowsTheLevelUp()
+    {
+        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
+            + "\"1\": {\"requirements\": {\"experience\": 0}}, \"2\": {\"requirements\": {\"experience\": 50}}}}"));
+        StandInEngine.Place<FlurryController>("FlurryController");
+
+        GeneralController.AddExperianceFromEndOfFightCommand((CommandData)BaseLogin.Reply(DataFile("FinishBattle")).GetArray("data")[0]);
+
+        Assert.Equal(2, Lord(1).level);
+        Assert.Equal(50, Lord(1).exp);
+        Assert.NotNull(ActivePopUp.GetComponent<GeneralLevelUpPopup>());
+    }
+
     private static int Deuterium { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium); } }
 
     [Fact]
