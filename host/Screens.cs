@@ -20,7 +20,9 @@ namespace Host
                 "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView" } },
             { "loading", new[] { "LoadingSceneView" } },
             { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView",
-                "BaseNavigationPanel", "SceneButtonsView" } },
+                "BaseNavigationPanel", "SceneButtonsView",
+                "OortController/Filter/Enemy: OortFilterObserver", "OortController/HexInfo: HexInfoObserverBehaviour", "OortController/HexInfo/_sectorItemsPanel/Items: UIDraggablePanel",
+                "OortController/HexInfo/_sectorItemsPanel/Items/Table: ExtendedUITable", "OortController/HexInfo/_sectorItemsPanel/Items/Table/SelectedItem: RadarSectorItemObserverBehaviour" } },
             { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUI: FightGUIView", "Fight: FightView", "FightGUI/Camera: Camera, UICamera", "BattleClient", "BattleResourceContainer",
                 "FightGUI/_battleGUIParent/BattleGUI: BattleGUIView", "FightGUI/_battleGUIParent/BattleMessages: BattleMessages",
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
@@ -110,6 +112,9 @@ namespace Host
         {
             { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
+            { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },
+            { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
+            { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -119,7 +124,8 @@ namespace Host
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" },
-            { "QuestView", "QuestsTabViewObject", "own" } };
+            { "QuestView", "QuestsTabViewObject", "own" }, { "HexInfoObserverBehaviour", "_obsAsteroidDetails", "StarObserverBehaviour" },
+            { "RadarSectorItemObserverBehaviour", "_baseInfoGO", "StarObserverBehaviour" } };
 
         static Type[] gameTypes;
 
@@ -208,7 +214,19 @@ namespace Host
             FieldInfo field = art == null ? null : Field(art.GetType(), path[step]);
             if (field == null) return;
             if (step < path.Length - 1) SetValue(field.GetValue(art), path, step + 1, value);
-            else field.SetValue(art, value == "null" ? null : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value) : Convert.ChangeType(value, field.FieldType));
+            else if (field.FieldType.IsArray) // a list of values: "A+B"
+            {
+                string[] items = value.Split('+');
+                Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(Parse(items[i], field.FieldType.GetElementType()), i);
+                field.SetValue(art, array);
+            }
+            else field.SetValue(art, value == "null" ? null : Parse(value, field.FieldType));
+        }
+
+        static object Parse(string value, Type type)
+        {
+            return type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type);
         }
 
         static void Nest(Component art)
@@ -220,7 +238,9 @@ namespace Host
 
         static FieldInfo Field(Type type, string name)
         {
-            return type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            FieldInfo field = null;
+            for (; field == null && type != null; type = type.BaseType) field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); // a base script's own fields too
+            return field;
         }
 
         static Type Script(string name)

@@ -133,14 +133,23 @@ namespace UnityEngine
         public static void TypeText(string text) { Input.typedPending += text; }
 
         // The active object at a path from a root, as GameObject.Find; a name may hold '/': at each step the longest child name that fits wins.
+        // A step "name[n]" takes the n-th (from 1) active child of that name.
         public static GameObject Find(string path)
         {
             path = path.TrimStart('/');
             IEnumerable<Transform> level = Engine.gameObjects.Where(g => g.transform.parentT == null).Select(g => g.transform);
             while (true)
             {
-                var next = level.Where(t => !t.destroyed && t.go.activeInHierarchy && (path == t.name || path.StartsWith(t.name + "/")))
+                var active = level.Where(t => !t.destroyed && t.go.activeInHierarchy).ToList();
+                var next = active.Where(t => path == t.name || path.StartsWith(t.name + "/") || path.StartsWith(t.name + "["))
                     .OrderByDescending(t => t.name.Length).FirstOrDefault();
+                int close = next == null || path.Length == next.name.Length || path[next.name.Length] != '[' ? -1 : path.IndexOf(']', next.name.Length);
+                if (close > 0)
+                {
+                    string name = next.name;
+                    next = active.Where(t => t.name == name).ElementAtOrDefault(int.Parse(path.Substring(name.Length + 1, close - name.Length - 1)) - 1);
+                    path = name + path.Substring(close + 1);
+                }
                 if (next == null || path == next.name) return next == null ? null : next.go;
                 path = path.Substring(next.name.Length + 1);
                 level = next.children;
