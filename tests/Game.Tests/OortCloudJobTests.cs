@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Astrolords.Datatypes;
+using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
+using AstroLords.Domain.OortCloud;
 using AstroLords.OortCloud;
 using AstroLords.Player;
+using AstroLords.UI;
+using AstroLords.UI.Oort;
 using UnityEngine;
 using Xunit;
 
@@ -16,37 +20,119 @@ public class OortCloudJobTests : IDisposable
 {
     private readonly List<CommandData> _sent = new List<CommandData>();
 
+    private readonly bool _mobileUI = AppGlobalVariables.MobileUI;
+
     public OortCloudJobTests()
     {
         BaseLogin.LogIn();
+        AppGlobalVariables.MobileUI = false; // the host's desktop settings (DevelopmentSettings)
         NetworkCommandsProcessor.onCommandSent = _sent.Add;
     }
 
     public void Dispose()
     {
         NetworkCommandsProcessor.onCommandSent = null;
+        AppGlobalVariables.MobileUI = _mobileUI;
         Application.LoadLevel(Scene.UnitTest); // out of the cloud, whose old controller lacks the sun's art here (DLC) and can't log out
         StandInEngine.RunFrames(2, 0.02f);
         BaseLogin.LogOut();
     }
 
-    [Fact]
-    public void PressingTheOtherOwnAsteroidShowsItsRadarAndSelectsItsSector()
+    // The radar of base 1 (RadarGetDynamicContent): Enemy's base 7 in sector 2, an explored fragment in sector 3.
+    private const string Radar = "{\"data\": {\"radarRange\": 2, \"hexes\": [{\"id\": 1, \"index\": 1, \"items\": [{\"type\": 2, \"username\": \"Pilot\", \"baseId\": 1}]},"
+        + "{\"id\": 2, \"index\": 2, \"items\": [{\"type\": 10, \"username\": \"Enemy\", \"baseId\": 7}]}, {\"id\": 3, \"index\": 3, \"items\": [{\"type\": 6, \"explored\": true}]}]}}";
+
+    private void OpenCloud()
     {
+        DLC.Instance.Init(); // the bundles' loader, which the login starts (LoginController) and the cloud's sun comes from
         Scene.LoadScene("oortCloud");
         Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "oortCloud" && OortView2.Instance != null, 10f));
         StandInEngine.RunFrames(2, 0.02f); // the scene starts: a view for each asteroid
+        PopUpController.Instance.closeAllPopups(); // the daily prize window that the login opens
+    }
+
+    private static void Press(OortEntityView view)
+    {
+        view.transform.GetChild(view.transform.childCount - 1).gameObject.SendMessage("OnClick"); // its shown look, as NGUI's click
+    }
+
+    [Fact]
+    public void PressingTheOtherOwnAsteroidShowsItsRadarAndSelectsItsSector()
+    {
+        OpenCloud();
 
         OortEntityView outpost = OortView2.Instance.GetView(PlayerModel.CurrPlayerName, 2);
-        outpost.transform.GetChild(outpost.transform.childCount - 1).gameObject.SendMessage("OnClick"); // its shown look, as NGUI's click
+        Press(outpost);
         CommandData radar = _sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent);
         BaseLogin.Answer(radar, "{\"data\": {\"radarRange\": 2, \"hexes\": [{\"id\": 5, \"index\": 5, \"x\": 0, \"y\": 0, \"items\": [{\"type\": 2, \"username\": \"Pilot\", \"baseId\": 2}]}]}}");
-        outpost.transform.GetChild(outpost.transform.childCount - 1).gameObject.SendMessage("OnClick");
+        Press(outpost);
 
         Assert.Equal(2, radar.GetLong("baseId"));
         Assert.Equal(2, OortView2.Instance.RadarOwningBaseId);
         Assert.Same(outpost, OortView2.Instance.SelectedObject);
         Assert.Equal(5, OortModel2.Instance.SelectedHexInd);
+        Assert.Equal(OortCameraController.DistanceState.Inspection, OortView2.Instance.DistanceState);
+    }
+
+    // The filter's checkbox (OortFilterObserver) leaves the enemies out of the cloud's filter and keeps the choice.
+    [Fact]
+    public void UncheckingTheEnemiesFilterDropsThemFromTheFilterAndKeepsIt()
+    {
+        OpenCloud();
+        GameObject enemies = StandInEngine.Find("OortController/Filter/Enemy");
+        Assert.True(enemies.GetComponent<UICheckbox>().isChecked);
+
+        enemies.SendMessage("OnClick");
+
+        Assert.Equal((FilterOortBasesFlags)0, OortModel.Instance.filterFlag & (FilterOortBasesFlags.Enemy | FilterOortBasesFlags.All));
+        Assert.NotEqual((FilterOortBasesFlags)0, OortModel.Instance.filterFlag & FilterOortBasesFlags.Own);
+        Assert.Equal((int)OortModel.Instance.filterFlag, PlayerPrefs.GetInt("FilterOortGridKey"));
+    }
+
+    // Pressing the enemy's asteroid shows its radar sector in the sector's panel (HexInfoObserverBehaviour), whose
+    // item (RadarSectorItemObserverBehaviour) attacks it: the captains' popup sends the robbery to base 7.
+    [Fact]
+    public void TheEnemysSectorShowsInItsPanelAndItsItemSendsAnAttack()
+    {
+        OpenCloud();
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent), Radar);
+        StandInEngine.RunFrames(2, 0.02f);
+        Press(OortView2.Instance.GetView("Enemy", 7));
+
+        var sector = StandInEngine.Find("OortController/HexInfo").GetComponent<HexInfoObserverBehaviour>().GetData;
+        GameObject item = StandInEngine.Find("OortController/HexInfo/_sectorItemsPanel/Items/Table/SelectedItem");
+        Assert.Equal(2, sector.id);
+        Assert.Equal(OortEntityType.ENEMY_ASTEROID, item.GetComponent<RadarSectorItemObserverBehaviour>().GetData.type);
+
+        item.SendMessage("onAttackEnemyClick");
+        PopUpController.Instance.getActivePopUp().GetComponent<SendMissionWithCaptainsPopup>().OnSendPressed();
+
+        CommandData attack = _sent.Last(c => c.GetServerCommand() == ServerCommand.MissionCreateRobbery);
+        Assert.Equal(7, attack.GetCommandData("destination").GetLong("baseId"));
+    }
+
+    // A finished exploration's "view sector" (MissionController.onViewOortSectorClick, the desktop missions list's)
+    // opens the cloud and selects the explored object of its sector.
+    [Fact]
+    public void ViewingAnExplorationsSectorSelectsItsExploredObjectInTheCloud()
+    {
+        bool loaded = false;
+        OortController2.SendUpdateRadarContents(1, () => loaded = true);
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent), Radar);
+        Assert.True(loaded);
+        var mission = (AstroLords.Domain.Missions.ExplorationMissionInfo)PlayerModel.CurrPlayer.Missions.getMissionById("m-exp-1");
+
+        int asked = _sent.Count;
+        var missions = StandInEngine.Place<MissionController>("MissionController");
+        StandInEngine.RunFrames(1, 0.02f);
+        missions.onViewOortSectorClick(mission);
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "oortCloud" && OortView2.Instance != null, 10f));
+        StandInEngine.RunFrames(2, 0.02f);
+        foreach (CommandData radar in _sent.Skip(asked).Where(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent).ToList())
+            BaseLogin.Answer(radar, Radar); // the scene's own and the one the view asks for
+
+        Assert.IsType<OortExploredEntity>(OortView2.Instance.SelectedObject.Model);
+        Assert.Equal(3, OortModel2.Instance.SelectedHexInd);
         Assert.Equal(OortCameraController.DistanceState.Inspection, OortView2.Instance.DistanceState);
     }
 }
