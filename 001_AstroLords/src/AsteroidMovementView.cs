@@ -289,7 +289,8 @@ public class AsteroidMovementView : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends the command; on success the base is loaded again, so that its new course shows.
+    /// Sends the command; on success the plan starts again from the asteroid's course and the base is
+    /// loaded again, so that its new course shows.
     /// </summary>
     private static void Send(Command command, long baseId, Action<bool> onResponse)
     {
@@ -302,6 +303,7 @@ public class AsteroidMovementView : MonoBehaviour
         }).AddResponder<Response>(response =>
         {
             SetPlannedManeuver(null);
+            GeneratePlannedManeurIfNotExist();
             SyncCommand.SendUpdateBase(baseId);
             if (onResponse != null)
             {

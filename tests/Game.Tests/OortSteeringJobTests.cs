@@ -39,6 +39,7 @@ public class OortSteeringJobTests : IDisposable
     public void ANewCourseAndAFlightToAPricedPointAreSentAndTheBaseLoadedAgain()
     {
         AsteroidMovementView.SetPlannedAngle(90);
+        ManeurModel planned = AsteroidMovementView.plannedManeuver;
         bool? turned = null;
         AsteroidMovementView.StartNormalManeur(1, AsteroidMovementView.plannedManeuver, ok => turned = ok);
         CommandData turn = Last(ServerCommand.OortMakeManeuver);
@@ -46,7 +47,8 @@ public class OortSteeringJobTests : IDisposable
 
         Assert.Equal(90, turn.GetInt("bearing"));
         Assert.True(turned);
-        Assert.Null(AsteroidMovementView.plannedManeuver);
+        Assert.NotSame(planned, AsteroidMovementView.plannedManeuver); // a new plan from the asteroid's course, for the panel's next plan
+        Assert.Equal(AsteroidMovementView.plannedManeuver.StartBearing, AsteroidMovementView.plannedManeuver.EndBearing);
 
         long priced = -1;
         Action<long, int, int> onPrice = (duration, energy, minerals) => priced = minerals;
