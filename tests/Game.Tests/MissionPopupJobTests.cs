@@ -241,6 +241,16 @@ public class MissionPopupJobTests : IDisposable
         Assert.NotNull(Missions.getMissionById("m-rob-1"));
     }
 
+    // The list's details of a finished robbery ask for its battle's replay (PlayBattleRepeat), which plays as the profile's do.
+    [Fact]
+    public void AFinishedRobberysReplayIsAskedFromItsDetailsInTheList()
+    {
+        MissionsPopup.Show(Missions.getMissionById("m-rob-done"));
+        ActivePopUp.transform.Find("_details").GetComponent<MissionView2>().OnPlayReplayPressed();
+
+        Assert.Equal("B1", Last(ServerCommand.PlayBattleRepeat).GetString("battleId"));
+    }
+
     [Fact]
     public void LordsAreRelocatedToTheOtherOwnBase()
     {

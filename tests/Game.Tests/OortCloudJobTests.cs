@@ -123,8 +123,8 @@ public class OortCloudJobTests : IDisposable
         var mission = (AstroLords.Domain.Missions.ExplorationMissionInfo)PlayerModel.CurrPlayer.Missions.getMissionById("m-exp-1");
 
         int asked = _sent.Count;
-        var missions = StandInEngine.Place<MissionController>("MissionController");
-        StandInEngine.RunFrames(1, 0.02f);
+        var missions = StandInEngine.Place<MissionController>("UI Root/MissionsWindow"); // the desktop list
+        StandInEngine.RunFrames(2, 0.02f);
         missions.onViewOortSectorClick(mission);
         Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "oortCloud" && OortView2.Instance != null, 10f));
         StandInEngine.RunFrames(2, 0.02f);
