@@ -20,7 +20,9 @@ namespace Host
                 "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView" } },
             { "loading", new[] { "LoadingSceneView" } },
             { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView",
-                "BaseNavigationPanel", "SceneButtonsView" } },
+                "BaseNavigationPanel", "SceneButtonsView",
+                "OortController/Filter/Enemy: OortFilterObserver", "OortController/HexInfo: HexInfoObserverBehaviour", "OortController/HexInfo/_sectorItemsPanel/Items: UIDraggablePanel",
+                "OortController/HexInfo/_sectorItemsPanel/Items/Table: ExtendedUITable", "OortController/HexInfo/_sectorItemsPanel/Items/Table/SelectedItem: RadarSectorItemObserverBehaviour" } },
             { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUI: FightGUIView", "Fight: FightView", "FightGUI/Camera: Camera, UICamera", "BattleClient", "BattleResourceContainer",
                 "FightGUI/_battleGUIParent/BattleGUI: BattleGUIView", "FightGUI/_battleGUIParent/BattleMessages: BattleMessages",
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
@@ -114,6 +116,9 @@ namespace Host
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
             { "PremiumServiceSwitch", "_serviceName", "UNLIMITED_CHAT_MODE" },
             { "UIButtonMessage", "target", "null" },
+            { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },
+            { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
+            { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -123,7 +128,9 @@ namespace Host
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" },
-            { "QuestView", "QuestsTabViewObject", "own" }, { "GlobalPremiumServicesTabView", "_activatedItemPrefab", "prefab" } };
+            { "QuestView", "QuestsTabViewObject", "own" }, { "GlobalPremiumServicesTabView", "_activatedItemPrefab", "prefab" },
+            { "HexInfoObserverBehaviour", "_obsAsteroidDetails", "StarObserverBehaviour" },
+            { "RadarSectorItemObserverBehaviour", "_baseInfoGO", "StarObserverBehaviour" } };
 
         // The art's objects that no field names, with the script each holds: script, object path below it (a field's blank
         // object is moved there), script on it, its key (observers), message to the script's object (a button's
@@ -203,7 +210,7 @@ namespace Host
                 if (component.GetType().Name != ArtScripts[i, 0]) continue;
                 else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
                 else if (ArtScripts[i, 2] == "inner") Nest((Component)Field(component.GetType(), ArtScripts[i, 1]).GetValue(component));
-                else if (ArtScripts[i, 2] == "prefab") AsPrefab(component, FieldOf(component.GetType(), ArtScripts[i, 1]));
+                else if (ArtScripts[i, 2] == "prefab") AsPrefab(component, Field(component.GetType(), ArtScripts[i, 1]));
                 else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             for (int i = 0; i < ArtValues.GetLength(0); i++)
                 if (Is(component, ArtValues[i, 0]) && ArtValues[i, 2] != "null") SetValue(component, ArtValues[i, 1].Split('.'), 0, ArtValues[i, 2]);
@@ -214,7 +221,7 @@ namespace Host
         static void AddObject(Component owner, string path, Type script, string key, string message)
         {
             int slash = path.LastIndexOf('/');
-            FieldInfo field = FieldOf(owner.GetType(), path.Substring(slash + 1));
+            FieldInfo field = Field(owner.GetType(), path.Substring(slash + 1));
             var blank = field == null ? null : field.GetValue(owner) as Component;
             if (blank != null && slash > 0) blank.transform.SetParent(owner.transform.Find(path.Substring(0, slash)), false);
             Transform place = owner.transform.Find(path); // a prefab's blank art: made where missing
@@ -224,7 +231,7 @@ namespace Host
             if (art is DataListObserverBehaviour && message != "")
             {
                 // the list's item: a template in the art's hierarchy whose button sends its element to the owner
-                var item = (GameObject)FieldOf(art.GetType(), "_prefabItem").GetValue(art);
+                var item = (GameObject)Field(art.GetType(), "_prefabItem").GetValue(art);
                 item.SetActive(false);
                 AddButton(item.GetComponent(typeof(DataButtonObserverBehaviour)), message.StartsWith("./") ? item : owner.gameObject, message.Replace("./", ""));
             }
@@ -245,14 +252,7 @@ namespace Host
             field.SetValue(owner, StandInEngine.Prefab(field.Name, field.FieldType).GetComponent(field.FieldType));
         }
 
-        static FieldInfo FieldOf(Type type, string name)
-        {
-            for (; type != null; type = type.BaseType)
-                if (Field(type, name) != null) return Field(type, name);
-            return null;
-        }
-
-        static void SetField(object target, string name, object value) { FieldOf(target.GetType(), name).SetValue(target, value); }
+        static void SetField(object target, string name, object value) { Field(target.GetType(), name).SetValue(target, value); }
 
         // The fields the art leaves empty, which the engine doesn't fill with blanks.
         static bool LeftEmpty(Component component, string field)
@@ -278,7 +278,19 @@ namespace Host
             FieldInfo field = art == null ? null : Field(art.GetType(), path[step]);
             if (field == null) return;
             if (step < path.Length - 1) SetValue(field.GetValue(art), path, step + 1, value);
-            else field.SetValue(art, value == "null" ? null : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, value) : Convert.ChangeType(value, field.FieldType));
+            else if (field.FieldType.IsArray) // a list of values: "A+B"
+            {
+                string[] items = value.Split('+');
+                Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(Parse(items[i], field.FieldType.GetElementType()), i);
+                field.SetValue(art, array);
+            }
+            else field.SetValue(art, value == "null" ? null : Parse(value, field.FieldType));
+        }
+
+        static object Parse(string value, Type type)
+        {
+            return type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type);
         }
 
         static void Nest(Component art)
@@ -290,7 +302,9 @@ namespace Host
 
         static FieldInfo Field(Type type, string name)
         {
-            return type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            FieldInfo field = null;
+            for (; field == null && type != null; type = type.BaseType) field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); // a base script's own fields too
+            return field;
         }
 
         static Type Script(string name)
