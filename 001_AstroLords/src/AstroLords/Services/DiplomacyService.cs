@@ -1019,6 +1019,13 @@ namespace AstroLords.Services
             _diplomacyRelationsMap.Clear();
             _espionageActivityStorages.Clear();
             _extraWarSlots = diplomacyData.ContainsKey("extraWarSlots") ? diplomacyData.GetInt("extraWarSlots") : _extraWarSlots;
+            foreach (string relationsKey in new[] { "aggressions", "wars", "unions", "conflicts" })
+            {
+                foreach (CommandData relationData in diplomacyData.GetArray(relationsKey, new System.Collections.ArrayList()))
+                {
+                    PlayerModelDeserializer.CreateOrUpdatePlayerFromDiplomacyRelations(relationData, relationsKey == "unions" ? AstroLords.Domain.Missions.Result.ObtainedAccessLevel.SECONDARY_ASTEROIDS : AstroLords.Domain.Missions.Result.ObtainedAccessLevel.NONE);
+                }
+            }
 
             _agressions = CommandDataUtils.convertArrayToList<AgressionInfo>(diplomacyData, "aggressions");
             _wars = CommandDataUtils.convertArrayToList<WarInfo>(diplomacyData, "wars");
