@@ -114,12 +114,14 @@ namespace Host
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
         // (with "own": the script on the same object or the nearest above, as the ship's view on the ship, a quest row's list;
-        // with "inner": the field's object inside an object of its own, as the arena's invitation count label sits in its badge.)
+        // with "inner": the field's object inside an object of its own, as the arena's invitation count label sits in its badge;
+        // with "child SCRIPT": the field's object holds a child with that script, as the selection popup's item holds its icon.)
         static readonly string[,] ArtScripts = { { "StorageView", "_countableItemViewPrefab", "ShopSlotView" }, { "ShipBase", "_view", "own" },
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" },
-            { "QuestView", "QuestsTabViewObject", "own" } };
+            { "QuestView", "QuestsTabViewObject", "own" }, { "ElementSelectionPopup", "_itemPrefab", "child UISprite" },
+            { "MailPopupView", "_contactsParent", "child MailContactsView" } };
 
         static Type[] gameTypes;
 
@@ -179,6 +181,7 @@ namespace Host
                 if (component.GetType().Name != ArtScripts[i, 0]) continue;
                 else if (ArtScripts[i, 2] == "own") StandInEngine.SetOwnArt(component, ArtScripts[i, 1]);
                 else if (ArtScripts[i, 2] == "inner") Nest((Component)Field(component.GetType(), ArtScripts[i, 1]).GetValue(component));
+                else if (ArtScripts[i, 2].StartsWith("child ")) Child(Field(component.GetType(), ArtScripts[i, 1]).GetValue(component), ArtScripts[i, 2].Substring(6));
                 else StandInEngine.SetArt(component, ArtScripts[i, 1], Script(ArtScripts[i, 2]));
             for (int i = 0; i < ArtValues.GetLength(0); i++)
                 if (Is(component, ArtValues[i, 0]) && ArtValues[i, 2] != "null") SetValue(component, ArtValues[i, 1].Split('.'), 0, ArtValues[i, 2]);
@@ -216,6 +219,12 @@ namespace Host
             var holder = new GameObject(art.name + "Parent");
             holder.transform.SetParent(art.transform.parent, false);
             art.transform.SetParent(holder.transform, false);
+        }
+
+        static void Child(object art, string script)
+        {
+            GameObject holder = art as GameObject ?? ((Component)art).gameObject;
+            StandInEngine.Prefab(script, Script(script)).transform.SetParent(holder.transform, false);
         }
 
         static FieldInfo Field(Type type, string name)

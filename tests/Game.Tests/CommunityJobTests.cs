@@ -258,6 +258,41 @@ public class CommunityJobTests : IDisposable
     }
 
     [Fact]
+    public void TheMailContactsPanelAddsAFoundContactAndDeletesFromTheIgnoreListItShows()
+    {
+        AstroLords.InternalMail.MailPopupView.Show();
+        PopUpController.Instance.getActivePopUp().GetComponent<AstroLords.InternalMail.MailPopupView>().OnContactsPressed();
+        var contacts = PopUpController.Instance.getActivePopUp().GetComponentInChildren<AstroLords.InternalMail.MailContactsView>();
+        contacts.OnAddContactPressed();
+        SearchView.Instance.OnSearchItemClick("Drifter");
+        Answer(Last(ServerCommand.InternalMailAddContact));
+        contacts.transform.Find("_contactsTypeSelection").GetComponent<PopupListWithIcons>().SelectedInd = 2; // IGNORE
+        contacts.OnContactTypeComboboxChanged();
+        contacts.OnEditPressed();
+        contacts.transform.Find("_contactsGrid/000/_selection").GetComponent<UICheckbox>().isChecked = true; // ROOKIE's row
+        contacts.OnDeletePressed();
+        CommandData removed = Last(ServerCommand.InternalMailDeleteContact);
+        Answer(removed);
+
+        Assert.Equal(new[] { "RIVAL", "Drifter" }, AstroLords.InternalMail.MailModel.Instance.Contacts.ToArray());
+        Assert.Equal((int)AstroLords.ContactListType.IGNORE, removed.GetInt("contactListTypeId"));
+        Assert.Empty(AstroLords.InternalMail.MailModel.Instance.IgnoreList);
+    }
+
+    [Fact]
+    public void TheDiplomacyOverviewShowsTheAllysBaseLoadedWithTheDiplomacyAndTheRelationsAfterIt()
+    {
+        DiplomacyPopup.Show();
+        StandInEngine.RunFrames(2, 0.02f);
+        Transform items = PopUpController.Instance.getActivePopUp().transform.Find("_itemsParent");
+
+        Assert.True(PlayerModel.GetPlayer("ALLY").ContainsBaseModel(8));
+        Assert.Equal("ALLY", items.Find("001/_playerInfo").GetComponent<AvatarView>().Username);
+        Assert.Equal("0", items.Find("001/_starbaseLvl").GetComponent<UILabel>().text); // the ally's base model, no starbase built
+        Assert.Equal("ENEMY", items.Find("006/_playerInfo").GetComponent<AvatarView>().Username);
+    }
+
+    [Fact]
     public void ALetterToTheAdministrationAndAMassLetterGoOutUnderTheirOwnCommands()
     {
         AstroLords.InternalMail.MailController.SendMailToAdmins("spam", "IMAIL_COMPLAINT_SPAM", null);

@@ -210,7 +210,14 @@ namespace AstroLords.InternalMail{
 						
 				string name = namesToDelete[namesToDelete.Count - 1];
 				namesToDelete.RemoveAt(namesToDelete.Count - 1);
-				MailController.RemoveFromContacts(name, success => RemoveContacts(namesToDelete, onComplete));
+				if (ShownContactType == ContactListType.COMMON)
+				{
+					MailController.RemoveFromContacts(name, success => RemoveContacts(namesToDelete, onComplete));
+				}
+				else
+				{
+					MailController.RemoveFromIgnore(name, success => RemoveContacts(namesToDelete, onComplete));
+				}
 		}
 		#endregion
 	}
