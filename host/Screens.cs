@@ -114,6 +114,7 @@ namespace Host
         {
             { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
+            { "QuestView", "QuestsTabViewObject", "null" },
             { "PremiumServiceSwitch", "_serviceName", "UNLIMITED_CHAT_MODE" },
             { "UIButtonMessage", "target", "null" },
             { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },

@@ -83,6 +83,7 @@ namespace UnityEngine
                 .SetValue(owner, child.AddComponent(script));
         }
         // Points a serialized field of the art at the component of its type on the owner's own object, or the nearest above it.
+        // (none where neither holds one)
         public static void SetOwnArt(Component owner, string field)
         {
             var f = owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
@@ -90,7 +91,7 @@ namespace UnityEngine
             if (blank != null && blank.go != owner.go) Engine.DestroyNow(blank.go);
             Component held = null;
             for (var t = owner.transform; t != null && held == null; t = t.parentT) held = t.gameObject.components.FirstOrDefault(f.FieldType.IsInstanceOfType);
-            f.SetValue(owner, held ?? Engine.AddComponent(owner.go, f.FieldType, 1));
+            f.SetValue(owner, held);
         }
         // Gives a serialized list or array of the art `count` blank items (holding `script`), children named after the field.
         public static void FillList(Component owner, string field, int count, Type script = null)
