@@ -104,7 +104,7 @@ namespace Host
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
             { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" }, { "OortEntityView", "_lods", "1", "" },
             { "BattleWeaponButtonView", "_colliders", "1", "BoxCollider" },
-            { "MakeSalePopUpObserver", "_listeners", "1", "" },
+            { "MakeSalePopUpObserver", "_listeners", "1", "" }, { "MakeAutoPurchasePopUpObserver", "_listeners", "1", "" },
         };
 
         // Serialized values the art sets where they differ from the script's defaults: script (under a script: "Above/Script"),
@@ -120,6 +120,8 @@ namespace Host
             { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },
             { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
             { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
+            { "MakeAutoPurchasePopUpObserver/DataButtonObserverBehaviour", "_functionName", "OnMakeAutoPurchaseClick" },
+            { "MakeAutoPurchasePopUpObserver/DataButtonObserverBehaviour", "_target", "null" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -148,6 +150,7 @@ namespace Host
             { "MakePurchasePopUpObserver", "_input", "LabelObserverBehaviour", "currentQuantity", "" },
             { "MakeSalePopUpObserver", "_listeners0/_quantityInput", "LabelObserverBehaviour", "currentQuantity", "" },
             { "MakeSalePopUpObserver", "_listeners0/_priceInput", "LabelObserverBehaviour", "currentPrice", "" },
+            { "MakeAutoPurchasePopUpObserver", "_listeners0", "DataButtonObserverBehaviour", "", "" },
             { "AuctionController", "Lots", "DataListObserverBehaviour", "lots", "./Build" }, { "AuctionController", "Lots/_prefabItem", "AuctionDropDownSlotBuilder", "", "" },
             { "PremiumServicesView", "GlobalServices", "GlobalPremiumServicesTabView", "", "" },
             { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },

@@ -1,6 +1,8 @@
 /*
  * A button that observes a value: on a click (or when told to Send, as UIButtonMessage is) it
- * sends the target the function message with the value it shows.
+ * sends the target the function message with the value it shows; a button whose art sets no target
+ * (a popup's button, whose prefab can't point at the scene's controller) sends it to
+ * AppFacade.UiSendMessageReceiver, as the game's other observer buttons do.
  */
 using UnityEngine;
 
@@ -21,10 +23,11 @@ public class DataButtonObserverBehaviour : BaseDataObserverBehaviour
 
     public void Send()
     {
-        if (_target == null || string.IsNullOrEmpty(_functionName))
+        GameObject target = _target != null ? _target : AppFacade.UiSendMessageReceiver;
+        if (target == null || string.IsNullOrEmpty(_functionName))
         {
             return;
         }
-        _target.SendMessage(_functionName, Data, SendMessageOptions.DontRequireReceiver);
+        target.SendMessage(_functionName, Data, SendMessageOptions.DontRequireReceiver);
     }
 }
