@@ -185,6 +185,24 @@ public class ScreenJobTests : IDisposable
     }
 
     [Fact]
+    public void TheMarketsAddAutoPurchaseButtonOpensItsPopupWhoseDataButtonMakesTheSlot()
+    {
+        TradeController trade = OpenMarket();
+        trade.SendMessage("OnAddAutoPurchaseLotClick");
+        var order = StandInEngine.Find("UI Root/Market/MarketAutopurchasePopup").transform; // under the mobile UI's product selection
+        GameObject plus = order.Find("_countPlusMinus/_plusButton").gameObject;
+        plus.SendMessage("OnPress", true);
+        plus.SendMessage("OnPress", false);
+        order.Find("_listeners0").SendMessage("OnClick"); // the popup's button: no target, so the scene's receiver
+        CommandData sent = Last(ServerCommand.TradeAddAutoPurchaseSlot);
+        Answer(sent, "TradeAddAutoPurchaseSlot");
+
+        Assert.Equal(10, sent.GetLong("quantity"));
+        Assert.Equal(1000 - (int)sent.GetLong("price"), Count(EntityType.Credits)); // one pack of 10
+        Assert.Equal("3,21", string.Join(",", trade.model.CurrentMarket.autoLots.Select(l => l.id.ToString()).ToArray()));
+    }
+
+    [Fact]
     public void AServiceBoughtFromThePremiumWindowsSwitchIsSuspendedByItAndProlongedFromItsItem()
     {
         PremiumServicesView.Show();

@@ -117,6 +117,27 @@ public class TradeShopJobTests : IDisposable
     }
 
     [Fact]
+    public void AtTheirLimitsTheMarketsAddButtonsSellMoreSlotsAsPremiumServicesAndTheLotsOneReloadsTheMarket()
+    {
+        string lot = "{\"id\": 8, \"type\": \"MINERALS\", \"price\": 3, \"quantity\": 50, \"purchasedQuantity\": 0}";
+        TradeController trade = OpenMarket("\"sellingLots\": [" + string.Join(",", Enumerable.Repeat(lot, 5).ToArray()) + "], \"autoPurchaseSlots\": [" + lot + ", " + lot + "]");
+        Assert.Equal(2, trade.model.AutoSlotsLimit); // the market building's buff
+
+        trade.SendMessage("OnAddAutoPurchaseLotClick");
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        BaseLogin.Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 7, \"name\": \"INCREASING_AUTO_PURCHASE_SLOTS_LIMIT\", \"endTime\": 4102444800000}}");
+        Assert.Equal("INCREASING_AUTO_PURCHASE_SLOTS_LIMIT", Last(ServerCommand.ActivatePremiumService).GetString("name"));
+        _sent.Clear();
+        trade.SendMessage("OnAddSellingLotClick");
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        BaseLogin.Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 8, \"name\": \"INCREASING_SELLING_SLOTS_LIMIT\", \"endTime\": 4102444800000}}");
+
+        Assert.Equal("INCREASING_SELLING_SLOTS_LIMIT", Last(ServerCommand.ActivatePremiumService).GetString("name"));
+        Assert.Equal(10 - 3 - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+        Assert.NotNull(Last(ServerCommand.TradeGetMarket));
+    }
+
+    [Fact]
     public void ASalePushPaysTheProfitAndShrinksTheSoldLot()
     {
         TradeController trade = OpenMarket("\"sellingLots\": [{\"id\": 8, \"type\": \"MINERALS\", \"price\": 3, \"quantity\": 50}]");
