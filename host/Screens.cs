@@ -17,7 +17,7 @@ namespace Host
         {
             { "login", new[] { "FacebookController", "TwitterController", "VKController", "SteamController", "IAPController", "TapJoyController", "StatsController", "Pushwoosh: PushNotificationsController" } },
             { "base", new[] { "MainCameraOnBase: Camera, InertialCameraManager, MainCameraOnBase", "UINotificationController", "LogOutButton", "BuildingsPoolManager",
-                "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView" } },
+                "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView", "TutorialView" } },
             { "loading", new[] { "LoadingSceneView" } },
             { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView",
                 "BaseNavigationPanel", "SceneButtonsView",
@@ -120,6 +120,7 @@ namespace Host
             { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },
             { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
             { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
+            { "QuestNotificationView/TutorialButtonControl", "Id", "1" }, { "QuestView", "_tutorialControl.Id", "10" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -139,7 +140,8 @@ namespace Host
         // object is moved there), script on it, its key (observers), message to the script's object (a button's
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
-        // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button.
+        // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
+        // the quest notification's open button (a tutorial button), the contacts panel's type list (its items' button, its receiver).
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -153,6 +155,9 @@ namespace Host
             { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },
             { "BuildingChooseBranchView", "_iconPrefab", "UIButtonMessage", "", "OnBranchClick" },
             { "StarbaseRepairPopUpObserver", "_repairButton", "DataButtonObserverBehaviour", "", "RepairEquipment" },
+            { "QuestNotificationView", "_openButton", "UIButtonMessage", "", "OnOpenPressed" }, { "QuestNotificationView", "_openButton", "TutorialButtonControl", "", "" },
+            { "MailContactsView/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" },
+            { "MailContactsView", "_contactsTypeSelection", "PopupListWithIcons", "", "OnContactTypeComboboxChanged" },
         };
 
         static Type[] gameTypes;
@@ -244,7 +249,7 @@ namespace Host
 
         static void AddButton(Component button, GameObject target, string message)
         {
-            SetField(button, button is UIButtonMessage ? "target" : "_target", target);
+            SetField(button, button is UIButtonMessage ? "target" : Field(button.GetType(), "_eventReceiver") != null ? "_eventReceiver" : "_target", target); // a popup list's receiver
             SetField(button, button is UIButtonMessage ? "functionName" : "_functionName", message);
         }
 
