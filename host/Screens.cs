@@ -156,7 +156,7 @@ namespace Host
             { "BuildingChooseBranchView", "_iconPrefab", "UIButtonMessage", "", "OnBranchClick" },
             { "StarbaseRepairPopUpObserver", "_repairButton", "DataButtonObserverBehaviour", "", "RepairEquipment" },
             { "QuestNotificationView", "_openButton", "UIButtonMessage", "", "OnOpenPressed" }, { "QuestNotificationView", "_openButton", "TutorialButtonControl", "", "" },
-            { "MailContactsView/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" },
+            { "MailContactsView/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" }, { "MailContactsView/PopupListWithIcons", "_itemsInPopup0", "UIButtonMessage", "", "OnItemClicked" },
             { "MailContactsView", "_contactsTypeSelection", "PopupListWithIcons", "", "OnContactTypeComboboxChanged" },
         };
 
