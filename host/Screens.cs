@@ -121,6 +121,7 @@ namespace Host
             { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
             { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
             { "QuestNotificationView/TutorialButtonControl", "Id", "1" }, { "QuestView", "_tutorialControl.Id", "10" },
+            { "EventsTableObserverBuilder", "DynamicContentPanel", "null" }, { "EventSlotObserverBuilder", "_description", "null" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -155,6 +156,7 @@ namespace Host
             { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },
             { "BuildingChooseBranchView", "_iconPrefab", "UIButtonMessage", "", "OnBranchClick" },
             { "StarbaseRepairPopUpObserver", "_repairButton", "DataButtonObserverBehaviour", "", "RepairEquipment" },
+            { "EventsQuestsView", "EventsTab", "EventsMainObserverBuilder", "", "" },
             { "QuestNotificationView", "_openButton", "UIButtonMessage", "", "OnOpenPressed" }, { "QuestNotificationView", "_openButton", "TutorialButtonControl", "", "" },
             { "MailContactsView/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" }, { "MailContactsView/PopupListWithIcons", "_itemsInPopup0", "UIButtonMessage", "", "OnItemClicked" },
             { "MailContactsView", "_contactsTypeSelection", "PopupListWithIcons", "", "OnContactTypeComboboxChanged" },

@@ -365,6 +365,9 @@ namespace AstroLords.Quests
                 }
                 _advisorFilterCombobox.SetItems(imagesNames, advisorsNames, 0);
             }
+            EventsModel eventsModel = new EventsModel();
+            EventsTab.GetComponent<EventsMainObserverBuilder>().InitWithModel(eventsModel);
+            eventsModel.NotifyObservers();
         }
 
         private static string GetLocalizedAdvisor(Advisors advisor)
