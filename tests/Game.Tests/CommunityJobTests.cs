@@ -266,8 +266,7 @@ public class CommunityJobTests : IDisposable
         contacts.OnAddContactPressed();
         SearchView.Instance.OnSearchItemClick("Drifter");
         Answer(Last(ServerCommand.InternalMailAddContact));
-        contacts.transform.Find("_contactsTypeSelection").GetComponent<PopupListWithIcons>().SelectedInd = 2; // IGNORE
-        contacts.OnContactTypeComboboxChanged();
+        contacts.transform.Find("_contactsTypeSelection/_itemsGrid/002").SendMessage("OnClick"); // the type list's IGNORE item
         contacts.OnEditPressed();
         contacts.transform.Find("_contactsGrid/000/_selection").GetComponent<UICheckbox>().isChecked = true; // ROOKIE's row
         contacts.OnDeletePressed();

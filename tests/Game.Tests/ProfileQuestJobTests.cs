@@ -57,6 +57,24 @@ public class ProfileQuestJobTests : IDisposable
     }
 
     [Fact]
+    public void TheEventsTabListsTheEventsAndDeletesTheOnesSelectedInItsEditMode()
+    {
+        EventsQuestsView.Show(false); // the events tab
+        Transform table = EventsQuestsView.Instance.EventsTab.transform.Find("_tabBuilder");
+        Assert.Equal(new[] { "e1" }, table.GetComponentsInChildren<AstroLords.UI.Events.EventSlotObserverBuilder>().Select(s => s.EventId));
+
+        EditModeView edit = table.Find("_editModeView").GetComponent<EditModeView>();
+        edit.OnEditPressed();
+        table.Find("_parent/000/_selection").GetComponent<UICheckbox>().isChecked = true;
+        edit.OnDeletePressed();
+        CommandData delete = Last(ServerCommand.EventDelete);
+        BaseLogin.Answer(delete, "{}");
+
+        Assert.Equal("e1", delete.GetArray("events")[0]);
+        Assert.Empty(table.GetComponentsInChildren<AstroLords.UI.Events.EventSlotObserverBuilder>());
+    }
+
+    [Fact]
     public void AGiftPushReachesTheProfileAndTopsTheEventsAndADeletedEventLeavesTheList()
     {
         ProfileGift received = null;
