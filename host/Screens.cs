@@ -139,7 +139,7 @@ namespace Host
         // object is moved there), script on it, its key (observers), message to the script's object (a button's
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
-        // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button.
+        // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button, the espionage popups' send buttons.
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -153,6 +153,9 @@ namespace Host
             { "PremiumServicesView", "ChatModeSwitch", "PremiumServiceSwitch", "", "" },
             { "BuildingChooseBranchView", "_iconPrefab", "UIButtonMessage", "", "OnBranchClick" },
             { "StarbaseRepairPopUpObserver", "_repairButton", "DataButtonObserverBehaviour", "", "RepairEquipment" },
+            { "EspionagePopUpBehaviour", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "OnSendSpiesBtnClick" },
+            { "SendSpiesPopUpObserver", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "onSendSpiesPopUpClick" },
+            { "SendSpiesPopUpObserver", "_teleportSpiesButton", "DataButtonObserverBehaviour", "", "onTeleportSpiesPopUpClick" },
         };
 
         static Type[] gameTypes;
