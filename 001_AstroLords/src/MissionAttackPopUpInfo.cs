@@ -115,8 +115,8 @@ public class MissionAttackPopUpInfo
             VictimBasesInfo = DiplomacyService.instance.getAvailableDestinationBases(VictimName, playerType);
         CurrentDestinationBase = destinationDefault;
         // With no default destination, radar bases are merged into the victim's relation and its
-        // first base is picked. If the relation is missing or has no bases, the destination stays
-        // null.
+        // first base is picked; where it has none (an empty asteroid), the first base handed in.
+        // If the relation is missing, the destination stays null.
         if(CurrentDestinationBase == null)
         {
             DiplomacyRelationInfo relation = DiplomacyService.instance.getRelation(VictimName, PlayerType.USER);
@@ -125,6 +125,8 @@ public class MissionAttackPopUpInfo
                 relation.AddBasesFromRadar();
                 if (relation.bases.Count > 0)
                     CurrentDestinationBase = relation.bases[0];
+                else if (VictimBasesInfo.Count > 0)
+                    CurrentDestinationBase = VictimBasesInfo[0];
             }
         }
 
