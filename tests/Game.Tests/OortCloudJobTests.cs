@@ -111,6 +111,27 @@ public class OortCloudJobTests : IDisposable
         Assert.Equal(7, attack.GetCommandData("destination").GetLong("baseId"));
     }
 
+    // An ownerless asteroid of the cloud's data (OortGetData) is an empty one: its sector's item captures it, and the
+    // captains' popup sends the capture of that asteroid (before: no destination, the popup threw as it opened).
+    [Fact]
+    public void AnEmptyAsteroidsSectorItemSendsItsCapture()
+    {
+        OpenCloud();
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.OortGetData),
+            "{\"data\": [{\"username\": \"\", \"bases\": [{\"id\": 11, \"name\": \"Rock\", \"type\": 0, \"location\": {\"lng\": 14, \"lat\": 10}}]}]}");
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent),
+            "{\"data\": {\"radarRange\": 2, \"hexes\": [{\"id\": 4, \"index\": 4, \"items\": [{\"type\": 1, \"id\": \"empty-11\", \"username\": \"\", \"baseId\": 11}]}]}}");
+        StandInEngine.RunFrames(2, 0.02f);
+        Press(OortView2.Instance.GetView("", 11));
+
+        GameObject item = StandInEngine.Find("OortController/HexInfo/_sectorItemsPanel/Items/Table/SelectedItem");
+        Assert.IsType<EmptyAsteroidInfo>(item.GetComponent<RadarSectorItemObserverBehaviour>().GetData);
+        item.SendMessage("onAttackEmptyAsteroid");
+        PopUpController.Instance.getActivePopUp().GetComponent<SendMissionWithCaptainsPopup>().OnSendPressed();
+
+        Assert.Equal("empty-11", _sent.Last(c => c.GetServerCommand() == ServerCommand.MissionCreateCaptureEmptyAsteroid).GetString("asteroidId"));
+    }
+
     // A finished exploration's "view sector" (MissionController.onViewOortSectorClick, the desktop missions list's)
     // opens the cloud and selects the explored object of its sector.
     [Fact]
