@@ -29,6 +29,7 @@ public class OortJobTests : IDisposable, IClassFixture<JobConfigs>
         OortService.instance.stopMonitoring();
         PlayerModel.DestroyAll();
         CommandProcessor.Instance.Reset();
+        AppFacade.DestroyMonoSingleton(); // the services start anew, as at the next login (the cloud's OortController reads OortService's)
         StandInEngine.Reset();
     }
 
