@@ -144,7 +144,8 @@ namespace Host
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
         // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
-        // the quest notification's open button (a tutorial button), the contacts panel's type list (its items' button, its receiver).
+        // the quest notification's open button (a tutorial button), the contacts panel's type list (its items' button, its receiver),
+        // the espionage popups' send buttons.
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -163,6 +164,9 @@ namespace Host
             { "QuestNotificationView", "_openButton", "UIButtonMessage", "", "OnOpenPressed" }, { "QuestNotificationView", "_openButton", "TutorialButtonControl", "", "" },
             { "MailContactsView/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" }, { "MailContactsView/PopupListWithIcons", "_itemsInPopup0", "UIButtonMessage", "", "OnItemClicked" },
             { "MailContactsView", "_contactsTypeSelection", "PopupListWithIcons", "", "OnContactTypeComboboxChanged" },
+            { "EspionagePopUpBehaviour", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "OnSendSpiesBtnClick" },
+            { "SendSpiesPopUpObserver", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "onSendSpiesPopUpClick" },
+            { "SendSpiesPopUpObserver", "_teleportSpiesButton", "DataButtonObserverBehaviour", "", "onTeleportSpiesPopUpClick" },
         };
 
         static Type[] gameTypes;
