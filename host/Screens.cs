@@ -144,7 +144,7 @@ namespace Host
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
         // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
-        // the quest notification's open button (a tutorial button), the contacts panel's type list (its items' button, its receiver),
+        // the quest notification's open button (a tutorial button), the contacts panel's and captains popup's type lists (items' button, receiver),
         // the espionage popups' send buttons.
         static readonly string[,] ArtObjects =
         {
@@ -164,6 +164,9 @@ namespace Host
             { "QuestNotificationView", "_openButton", "UIButtonMessage", "", "OnOpenPressed" }, { "QuestNotificationView", "_openButton", "TutorialButtonControl", "", "" },
             { "MailContactsView/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" }, { "MailContactsView/PopupListWithIcons", "_itemsInPopup0", "UIButtonMessage", "", "OnItemClicked" },
             { "MailContactsView", "_contactsTypeSelection", "PopupListWithIcons", "", "OnContactTypeComboboxChanged" },
+            { "SendMissionWithCaptainsPopup/PopupListWithIcons", "_selectedItemView", "UIButtonMessage", "", "OnItemClicked" },
+            { "SendMissionWithCaptainsPopup/PopupListWithIcons", "_itemsInPopup0", "UIButtonMessage", "", "OnItemClicked" },
+            { "SendMissionWithCaptainsPopup", "_accessibleMissionTypes", "PopupListWithIcons", "", "OnMissionTypeChanged" },
             { "EspionagePopUpBehaviour", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "OnSendSpiesBtnClick" },
             { "SendSpiesPopUpObserver", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "onSendSpiesPopUpClick" },
             { "SendSpiesPopUpObserver", "_teleportSpiesButton", "DataButtonObserverBehaviour", "", "onTeleportSpiesPopUpClick" },

@@ -103,7 +103,7 @@ public class AccountJobTests : IDisposable
     [Fact]
     public void TwoSyncsInARowFromTheSettingsReenterTheBaseWithTheNewData()
     {
-        string serverReady = File.ReadAllText(Path.Combine(BaseLogin.DataDir, "ServerReady.json"));
+        string serverReady = BaseLogin.ServerReady();
         foreach (string name in new[] { "Ace", "Bold" })
         {
             _sent.Clear();

@@ -134,7 +134,7 @@ public class BaseJobTests : IDisposable
         SyncCommand.Send();
         Assert.Equal((int)ServerCommand.LoadBasesData, _sent.GetInt("cmd"));
         // The bases and storage as ServerReady holds them, without its missions, which the login has already made.
-        Reply(File.ReadAllText(Path.Combine(BaseLogin.DataDir, "ServerReady.json")).Replace("\"MINERALS\": 1000", "\"MINERALS\": 1234").Replace("\"missions\":", "\"loginMissions\":"));
+        Reply(BaseLogin.ServerReady().Replace("\"MINERALS\": 1000", "\"MINERALS\": 1234").Replace("\"missions\":", "\"loginMissions\":"));
 
         Assert.Equal(1234, PlayerModel.CurrPlayer.GetBaseModel(1).EntitiesCountOnBase(EntityType.Minerals));
     }

@@ -92,8 +92,15 @@ static class BaseLogin
         });
         Application.LoadLevel(Scene.UnitTest);
         StandInEngine.RunFrames(2, 0.02f);
-        string serverReady = File.ReadAllText(Path.Combine(DataDir, "ServerReady.json"));
+        string serverReady = ServerReady();
         BaseModel.OnRerverReadyReceived(Reply(editServerReady == null ? serverReady : editServerReady(serverReady)));
+    }
+
+    // ServerReady.json as the stand-in sends it, a "{now+MS}" the time MS from now.
+    public static string ServerReady()
+    {
+        return System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Path.Combine(DataDir, "ServerReady.json")),
+            "\"\\{now\\+([0-9]+)\\}\"", m => (AppGlobalVariables.ServerTick + long.Parse(m.Groups[1].Value)).ToString());
     }
 
     public static void LogOut()
