@@ -151,18 +151,23 @@ namespace Host
                     to = from == null ? null : StandInEngine.Find(rest.Substring(i + 1));
                 }
                 if (to == null) { Console.WriteLine("[host] no two active objects in: " + rest); return false; }
-                // As NGUI's UICamera does for a press on the first object, a drag, and a release over the second:
-                // press, drag, the pointer over the second, release, then the drop on the object under the pointer.
-                from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-                UICamera.selectedObject = from;
-                from.SendMessage("OnDrag", new Vector2(1f, 1f), SendMessageOptions.DontRequireReceiver);
-                UICamera.hoveredObject = to;
-                from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-                to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
+                Drag(from, to);
             }
             else if (verb == "mouse") return Mouse(rest);
             else if (verb.Length > 0) Console.WriteLine("[host] lines: click <object path> | type <object path> <text> | send <object path> <method> | drag <from path> <to path> | mouse down|move|up [<object path> | X Y] | quit");
             return false;
+        }
+
+        // As NGUI's UICamera does for a press on the first object, a drag, and a release over the second:
+        // press, drag, the pointer over the second, release, then the drop on the object under the pointer.
+        public static void Drag(GameObject from, GameObject to)
+        {
+            from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            UICamera.selectedObject = from;
+            from.SendMessage("OnDrag", new Vector2(1f, 1f), SendMessageOptions.DontRequireReceiver);
+            UICamera.hoveredObject = to;
+            from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
         }
 
         // The left mouse button as the engine reports it and NGUI's UICamera takes it. "down"/"move" put the cursor on the active

@@ -306,7 +306,7 @@ namespace Host
                 for (int i = 0; i < items.Length; i++) array.SetValue(Parse(items[i], field.FieldType.GetElementType()), i);
                 field.SetValue(art, array);
             }
-            else field.SetValue(art, value == "null" ? null : Parse(value, field.FieldType));
+            else field.SetValue(art, Parse(value, field.FieldType));
         }
 
         static object Parse(string value, Type type)

@@ -311,13 +311,17 @@ namespace GameServerStandIn
             return data != null && data.IsObject ? data : null;
         }
 
+        // A data file's value "{now+MS}" ("{now}", "{now-MS}") is the time MS after now: a time the client counts down from now.
+        public static string WithTimes(string json, long now)
+        {
+            return Regex.Replace(json, "\"\\{now([+-][0-9]+)?\\}\"", m => (now + (m.Groups[1].Success ? long.Parse(m.Groups[1].Value) : 0)).ToString());
+        }
+
         private JsonData ReadJson(string path)
         {
             try
             {
-                // A value "{now+MS}" ("{now}", "{now-MS}") is this server's time MS later: a time the client counts down from now.
-                return JsonMapper.ToObject(Regex.Replace(File.ReadAllText(path), "\"\\{now([+-][0-9]+)?\\}\"",
-                    m => (ServerTime() + (m.Groups[1].Success ? long.Parse(m.Groups[1].Value) : 0)).ToString()));
+                return JsonMapper.ToObject(WithTimes(File.ReadAllText(path), ServerTime()));
             }
             catch (Exception e)
             {

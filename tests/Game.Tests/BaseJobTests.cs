@@ -167,27 +167,18 @@ public class BaseJobTests : IDisposable
         PopUpController.Instance.getActivePopUp().GetComponent<StarbasePopup>().OnCardsTabShown();
         var cards = PopUpController.Instance.getActivePopUp().GetComponentInChildren<CardsDraggingView>().transform;
 
-        Drag(cards.Find("_inventoryView/_itemsParent/000").gameObject, cards.Find("_inUseDragTarget").gameObject);
+        Host.Program.Drag(cards.Find("_inventoryView/_itemsParent/000").gameObject, cards.Find("_inUseDragTarget").gameObject);
         Assert.Equal((int)ServerCommand.StarbaseSetCard, _sent.GetInt("cmd"));
         long id = _sent.GetLong("cardId");
         Reply("{}");
         Assert.NotNull(Starbase.CardsHolder.GetCard(id));
         Assert.Null(PlayerModel.CurrPlayer.GetCard(id));
 
-        Drag(cards.Find("_cardsInUseView/_itemsParent/000").gameObject, cards.Find("_inventoryDragTarget").gameObject);
+        Host.Program.Drag(cards.Find("_cardsInUseView/_itemsParent/000").gameObject, cards.Find("_inventoryDragTarget").gameObject);
         Assert.Equal((int)ServerCommand.StarbaseUnsetCard, _sent.GetInt("cmd"));
         Reply("{}");
         Assert.Null(Starbase.CardsHolder.GetCard(id));
         Assert.NotNull(PlayerModel.CurrPlayer.GetCard(id));
-    }
-
-    // As NGUI delivers a press on the item, a drag, and its release over the target.
-    private static void Drag(GameObject item, GameObject target)
-    {
-        item.SendMessage("OnPress", true);
-        item.SendMessage("OnDrag", new Vector2(1f, 1f));
-        UICamera.hoveredObject = target;
-        item.SendMessage("OnPress", false);
     }
 
     // The base screen's asteroid keeps one object per building of the shown base: a destroyed building's goes too.

@@ -99,8 +99,7 @@ static class BaseLogin
     // ServerReady.json as the stand-in sends it, a "{now+MS}" the time MS from now.
     public static string ServerReady()
     {
-        return System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Path.Combine(DataDir, "ServerReady.json")),
-            "\"\\{now\\+([0-9]+)\\}\"", m => (AppGlobalVariables.ServerTick + long.Parse(m.Groups[1].Value)).ToString());
+        return GameServer.WithTimes(File.ReadAllText(Path.Combine(DataDir, "ServerReady.json")), AppGlobalVariables.ServerTick);
     }
 
     public static void LogOut()
