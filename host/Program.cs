@@ -72,6 +72,8 @@ namespace Host
                     server.SetValue(settings, Enum.Parse(server.FieldType, "Localhost"));
                     // No quality override: the field's default (2) names no entry of the game's two resource qualities.
                     settings.GetType().GetField("OverridenQualityLevel").SetValue(settings, -1);
+                    // The inspector's layout: the phone's when HOST_MOBILE_UI is 1, else the desktop's.
+                    script.GetField("MobileUI").SetValue(component, Environment.GetEnvironmentVariable("HOST_MOBILE_UI") == "1");
                     StandInEngine.Place<HostSettings>(script.Name);
                 }
             });

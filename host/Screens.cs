@@ -19,7 +19,7 @@ namespace Host
             { "base", new[] { "MainCameraOnBase: Camera, InertialCameraManager, MainCameraOnBase", "UINotificationController", "LogOutButton", "BuildingsPoolManager",
                 "BaseNavigationPanel", "SceneButtonsView", "RatingController", "ControlPanel", "WorkersVisualizationSettings", "AsteroidSelectionPanelView", "TutorialView" } },
             { "loading", new[] { "LoadingSceneView" } },
-            { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView",
+            { "oortCloud", new[] { "Main Camera: Camera, ExtendedTBDragOrbit", "OortGUIView", "OortHighlightManager", "OortController", "OortView2", "SelectedOortObjectsView", "TrajectoryPreview",
                 "BaseNavigationPanel", "SceneButtonsView",
                 "OortController/Filter/Enemy: OortFilterObserver", "OortController/HexInfo: HexInfoObserverBehaviour", "OortController/HexInfo/_sectorItemsPanel/Items: UIDraggablePanel",
                 "OortController/HexInfo/_sectorItemsPanel/Items/Table: ExtendedUITable", "OortController/HexInfo/_sectorItemsPanel/Items/Table/SelectedItem: RadarSectorItemObserverBehaviour" } },

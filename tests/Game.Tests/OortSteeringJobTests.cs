@@ -8,7 +8,7 @@ using Xunit;
 
 // Steering the own asteroid (base 1 of the stand-in's ServerReady, BaseLogin) as the cloud's asteroid panel
 // (OortAsteroidUIView) does through AsteroidMovementView: a new course (2601), a flight to a point priced by
-// the server (2604) and started (2605), the course under way accelerated (2602); each started manoeuvre loads the base again.
+// the server (2604) and started (2605), the course under way accelerated (2602); each started manoeuvre loads the base again, whose reply sets its course.
 [Collection("Engine")]
 public class OortSteeringJobTests : IDisposable
 {
@@ -44,9 +44,13 @@ public class OortSteeringJobTests : IDisposable
         AsteroidMovementView.StartNormalManeur(1, AsteroidMovementView.plannedManeuver, ok => turned = ok);
         CommandData turn = Last(ServerCommand.OortMakeManeuver);
         BaseLogin.Answer(turn, "{}");
+        BaseLogin.Answer(Last(ServerCommand.LoadBasesData), "{\"isPartial\": true, \"data\": [{\"movementStorage\": {\"location\": {\"lng\": 3, \"lat\": 4}, \"movement\": {\"bearing\": 90, \"speed\": 5}}}]}");
 
         Assert.Equal(90, turn.GetInt("bearing"));
         Assert.True(turned);
+        IReadonlyBaseModel reloaded = AstroLords.Player.PlayerModel.CurrPlayer.GetBaseModel(1); // the new course shows
+        Assert.Equal(new[] { 90, 5 }, new[] { reloaded.Movement.CurrBearing, reloaded.Movement.CurrSpeed });
+        Assert.Equal(3f, reloaded.Location.Longitude);
         Assert.NotSame(planned, AsteroidMovementView.plannedManeuver); // a new plan from the asteroid's course, for the panel's next plan
         Assert.Equal(AsteroidMovementView.plannedManeuver.StartBearing, AsteroidMovementView.plannedManeuver.EndBearing);
 

@@ -286,7 +286,7 @@ namespace AstroLords.Base
 
         public static void UpdateBaseFromCommandData(long id, CommandData data)
         {
-            Debug.LogError("BaseModelDeserializer.UpdateBaseFromCommandData");
+            (AstroLords.Player.PlayerModel.CurrPlayer.GetBaseModel(id) as BaseModel2).UpdateMovementAndLocation(data);
         }
     }
 }
