@@ -317,16 +317,46 @@ public class MissionPopupJobTests : IDisposable
         Assert.Equal("m-in-1", Last(ServerCommand.MissionJoinBattle).GetString("missionId"));
     }
 
-    [Fact]
-    public void AnAllysLordSupportingTheBaseIsSentBackFromItsPanel()
+    // The transport popup that the scene buttons open: its type list (workers, pilots, spies, minerals, ...), amount and sends.
+    private static void Transport(int type, string quantity, bool improved)
     {
-        var ally = new LordInfo(JobConfigs.Json(Lord.Replace("\"lordId\": 7", "\"lordId\": 80").Replace("{\"lordId\"", "{\"playerName\": \"Ally\", \"lordId\"")));
-        var panel = StandInEngine.Place<StatisticsPanel>("UI Root/Hangar/CaptainInfoPopup/_statisticsView"); // the captain popup's
-        panel.Show(ally);
-        panel.OnBanishAllyClick();
+        AstroLords.UI.Oort.OortUiController.OpenTransportationPopupIfPossible();
+        var popup = ActivePopUp.GetComponent<AstroLords.UI.Oort.TransportationPopUpObserver>();
+        popup.transform.Find("_typeSelection").GetComponent<PopupListWithIcons>().SetSelected(type);
+        popup.transform.Find("_quantityInput").GetComponent<UIInput>().text = quantity;
+        if (improved) popup.OnSendImprovedPressed();
+        else popup.OnSendPressed();
+    }
+
+    [Fact]
+    public void SpiesTravelToTheOtherBaseAsAMissionAndMineralsGoAtOnce()
+    {
+        Transport(2, "3", false);
+        CommandData cyborgs = Last(ServerCommand.MissionCreateCyborgsTransportation);
+        MissionInfo mission = Created(ServerCommand.MissionCreateCyborgsTransportation, "m-new-cyb", 11, ", \"destination\": {\"id\": 2}, \"cyborgs\": [{\"type\": 22, \"quantity\": 3}]");
+
+        Assert.Equal(new long[] { 1, 2 }, new[] { cyborgs.GetLong("sourceBaseId"), cyborgs.GetLong("destinationBaseId") });
+        Assert.Equal(3, ((CommandData)cyborgs.GetArray("cyborgs")[0]).GetInt("quantity"));
+        Assert.IsType<CyborgsTransportationInfo>(mission);
+        Assert.Equal(10 - 3, AppUtils.entityCountByBase(1, EntityType.Spy));
+        Assert.Null(Last(ServerCommand.BaseTransportResources));
+
+        Transport(3, "100", true);
+        CommandData goods = Last(ServerCommand.BaseTransportResources);
+        Assert.True(goods.GetBool("improved"));
+        Assert.Equal((int)EntityType.Minerals, ((CommandData)goods.GetArray("resources")[0]).GetInt("type"));
+        Assert.Null(ActivePopUp);
+    }
+
+    [Fact]
+    public void AnAllysLordSupportingTheBaseIsSentBackFromItsCaptainPopup()
+    {
+        var support = (SupportMissionInfo)Missions.getMissions.First(m => m.id == "m-ally-sup");
+        CaptainView.OnCaptainPressed(support.Lords.Single()); // the lord's view in the support mission's row
+        ActivePopUp.GetComponentInChildren<StatisticsPanel>().OnBanishAllyClick();
 
         CommandData banish = Last(ServerCommand.MissionBanishSupportLord);
         Assert.Equal("m-ally-sup", banish.GetString("missionId"));
-        Assert.Equal(80, banish.GetLong("lordId"));
+        Assert.Equal(41, banish.GetLong("lordId"));
     }
 }
