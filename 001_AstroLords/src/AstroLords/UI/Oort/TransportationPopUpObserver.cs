@@ -73,7 +73,8 @@ namespace AstroLords.UI.Oort
 			EntityType type = Transported[_typeSelection.SelectedInd];
 			int quantity;
 			int.TryParse(_quantityInput.text, out quantity);
-			List<ResourceInfo> sent = new List<ResourceInfo> { new ResourceInfo(type, quantity) };
+			// As the cyborgs popup's slider, the amount goes up to what the source base holds.
+			List<ResourceInfo> sent = new List<ResourceInfo> { new ResourceInfo(type, Mathf.Min(quantity, AppUtils.entityCountByBase(sourceBaseId, type))) };
 
 			PopUpController.Instance.closePopup();
 			if (System.Array.IndexOf(Cyborgs, type) >= 0)
