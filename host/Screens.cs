@@ -144,7 +144,7 @@ namespace Host
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
         // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
-        // the quest notification's open button (a tutorial button), the contacts panel's and captains popup's type lists (items' button, receiver),
+        // the quest notification's open button (a tutorial button), a popup list's items (buttons) and the receivers of the contacts panel's, captains popup's and missions list's type lists,
         // the espionage popups' send buttons.
         static readonly string[,] ArtObjects =
         {

@@ -16,7 +16,6 @@ namespace AstroLords.UI.Oort
 	public class TransportationPopUpObserver : BaseDataTypeObserverBehaviour<TransportationPopUpData>
 	{
 		private static readonly EntityType[] Transported = { EntityType.Worker, EntityType.Pilot, EntityType.Spy, EntityType.Minerals, EntityType.Minibot, EntityType.Microchip };
-		private static readonly EntityType[] Cyborgs = { EntityType.Worker, EntityType.Pilot, EntityType.Spy };
 
 		[SerializeField]
 		private PopupListWithIcons _sourceAsterSelection;
@@ -77,7 +76,7 @@ namespace AstroLords.UI.Oort
 			List<ResourceInfo> sent = new List<ResourceInfo> { new ResourceInfo(type, Mathf.Min(quantity, AppUtils.entityCountByBase(sourceBaseId, type))) };
 
 			PopUpController.Instance.closePopup();
-			if (System.Array.IndexOf(Cyborgs, type) >= 0)
+			if (Entity.EntityTypeToCategory(type) == EntityCategory.People)
 			{
 				PlayerModel.CurrPlayer.Missions.createCyborgsTranspotation(sourceBaseId, destinationBaseId, sent, improved, null);
 			}
