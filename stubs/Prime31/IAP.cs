@@ -1,4 +1,4 @@
-// Stands in for Prime31's In-App Billing combo for Google Play (IAP, IAPProduct, GoogleIABManager, GooglePurchase): billing is unavailable, so nothing is for sale and every purchase fails unpaid.
+// Stands in for Prime31's In-App Billing combo for Google Play (IAP, IAPProduct, GoogleIABManager, GooglePurchase): the store lists the products asked for, and every purchase is cancelled unpaid.
 using System;
 using System.Collections.Generic;
 
@@ -58,12 +58,17 @@ public static class IAP
     {
     }
 
-    // The product query fails without a billing service: the handler gets no list.
+    // The store answers each sku asked for with a product of that id.
     public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
     {
+        var products = new List<IAPProduct>();
+        foreach (string sku in androidSkus)
+        {
+            products.Add(new IAPProduct { productId = sku, description = sku });
+        }
         if (completionHandler != null)
         {
-            completionHandler(null);
+            completionHandler(products);
         }
     }
 

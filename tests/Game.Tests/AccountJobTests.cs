@@ -227,13 +227,19 @@ public class AccountJobTests : IDisposable
     }
 
     [Fact]
-    public void AnUnpaidGooglePlayPurchaseShowsTheStoresErrorAndEndsWithoutValidation()
+    public void AnUnpaidGooglePlayPurchaseFromTheDeuteriumPopupShowsTheStoresErrorAndEndsWithoutValidation()
     {
         StandInEngine.Place<IAPController>("IAPController");
         StandInEngine.RunFrames(1, 0.02f);
+        IAPController.RequestProductData(); // as the end of the config download does
+        int deuterium = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
 
-        IAPController.MakePurchase("deuterium_1");
+        ControlPanel.ShowBuyDeuterium();
+        IAPItemView[] rows = UnityEngine.Object.FindObjectsOfType<IAPItemView>();
+        Assert.Equal(new[] { "deuterium_100", "deuterium_500", "deuterium_1200" }, rows.Select(r => r.Product.productId));
+        rows[0].OnManageClicked();
 
+        Assert.Equal(deuterium, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
         Assert.False(IAPController.Instance.isIAPActive);
         Assert.Equal("Purchase cancelled.", Label(ActivePopUp, "_alertLabel"));
         // Only the hourly sync of the bases' positions may go out meanwhile.
