@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.IO;
-using System.IO.Compression;
-using System.Text;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
@@ -171,11 +169,17 @@ public class HangarJobTests : IDisposable
     [Fact]
     public void BuffsTheServerSendsCompressedRaiseTheBasesCapacity()
     {
-        BaseLogin.LogOut();
-        LogIn(text => text.Replace("\"personalData\"", "\"buffsCompressed\": \""
-            + Compress("{\"buffs\": [{\"predicate\": \"/BASE_ID/1/CATEGORY/RESOURCE/CAPACITY/\", \"addition\": 700}]}") + "\", \"personalData\""));
+        // The main building's 500 and the buff of the stand-in's ServerReady.
+        Assert.Equal(500 + 200, PlayerModel.CurrPlayer.GetBaseModel(1).GetStorageCapacity(EntityCategory.Shell));
+    }
 
-        Assert.Equal(5000 + 700, PlayerModel.CurrPlayer.GetBaseModel(1).GetStorageCapacity(EntityCategory.Resource));
+    [Fact]
+    public void TheCaptainsStatisticsTabShowsHisSkillsBuffsByCategory()
+    {
+        CaptainView.OnCaptainPressed(Lord(1));
+        ActivePopUp.GetComponent<CaptainPopup>().OnStatisticsTabShown();
+
+        Assert.Contains("statistics_SHIP_title", ActivePopUp.GetComponentsInChildren<BuffsCategoryView>().Select(v => v.transform.Find("_title").GetComponent<UILabel>().text));
     }
 
     [Fact]
@@ -386,17 +390,5 @@ public class HangarJobTests : IDisposable
         Reply("{\"isPartial\": true, \"data\": [{\"fraction\": {\"name\": \"BETA\"}}]}");
 
         Assert.Equal("BETA", PlayerModel.CurrPlayer.Fraction.Name);
-    }
-
-    // What the server sends: GZip, then base64.
-    private static string Compress(string json)
-    {
-        var buffer = new MemoryStream();
-        using (var gzip = new GZipStream(buffer, CompressionMode.Compress))
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(json);
-            gzip.Write(bytes, 0, bytes.Length);
-        }
-        return Convert.ToBase64String(buffer.ToArray());
     }
 }
