@@ -111,6 +111,25 @@ public class BaseJobTests : IDisposable
     }
 
     [Fact]
+    public void ACaptainsRenameCostsTheDeuteriumOfItsPriceAndIsRefusedWithoutIt()
+    {
+        bool? renamed = null;
+        CaptainPopup.ChangeCaptainName(1, ok => renamed = ok);
+        PopUpController.Instance.getActivePopUp().transform.Find("_input").GetComponent<UIInput>().text = "Max";
+        PopUpController.Instance.getActivePopUp().GetComponent<InputStringPopup>().OnApplyClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        Reply("{}");
+        Assert.True(renamed);
+        Assert.Equal(10 - 6, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));
+        _sent = null;
+
+        CaptainPopup.ChangeCaptainName(1, ok => renamed = ok);
+
+        Assert.False(renamed);
+        Assert.Null(_sent);
+    }
+
+    [Fact]
     public void SwitchingToTheSecondBaseShowsItAndItsAsteroidCanBeRenamed()
     {
         Assets.Scripts.Base.Logic.BaseModel.SelectBase(2);
