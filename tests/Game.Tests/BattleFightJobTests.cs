@@ -268,20 +268,13 @@ public class BattleFightJobTests : IDisposable
         Assert.Equal(50, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
     }
 
-    private void JoinListed(string id, ServerCommand join, ServerCommand users)
-    {
-        ArenaController.UpdateBattles();
-        Answer(ServerCommand.GetBattles);
-        ArenaController.JoinBattle(id);
-        Answer(join);
-        Answer(users);
-    }
-
     [Fact]
-    public void TheArenaTeamLobbyRunsFromTheListThroughReadyInviteKickStartAndLeave()
+    public void TheArenaTeamLobbyRunsFromAnInvitationThroughReadyInviteKickStartAndLeave()
     {
-        JoinListed("team-1", ServerCommand.JoinTeam, ServerCommand.GetBattleUsersTeam);
-        Assert.Equal(2, ArenaModel.ArenaBattlesCount);
+        Push("TeamInviteNotification");
+        ArenaController.JoinBattle(ArenaModel.Invitations.Single().ExistingId); // the invitation item's join
+        Answer(ServerCommand.JoinTeam);
+        Answer(ServerCommand.GetBattleUsersTeam);
         Assert.Equal("team-1", ArenaModel.JoinedBattleId);
         Assert.Equal(3, ArenaModel.PlayersCount);
 
