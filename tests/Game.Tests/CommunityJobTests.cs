@@ -371,7 +371,7 @@ public class CommunityJobTests : IDisposable
     {
         AstroLords.Base.BaseController2.SendInspectBase("Raider", false, null);
         Answer(Last(ServerCommand.DiplomacyGetInspectionData), "DiplomacyGetInspectionData");
-        Assert.True(PlayerModel.GetPlayer("RAIDER").ContainsBaseModel(201));
+        Assert.True(PlayerModel.GetPlayer("RAIDER").ContainsBaseModel(31));
 
         DiplomacyService.instance.CreateCounterEspionage(1, 2, "Enemy", null);
         CommandData counter = Last(ServerCommand.DiplomacyCounterEspionage);
@@ -381,10 +381,10 @@ public class CommunityJobTests : IDisposable
         Assert.Equal(spies - 1, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1));
         Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
 
-        DiplomacyService.instance.CreateSabotage("Raider", 201, SabotageType.HABITAT);
+        DiplomacyService.instance.CreateSabotage("Raider", 31, SabotageType.HABITAT);
         CommandData sabotage = Last(ServerCommand.DiplomacyCreateSabotage);
         Answer(sabotage);
-        Assert.Equal(201, sabotage.GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(31, sabotage.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
     }
 
