@@ -70,6 +70,8 @@ namespace Host
                     object settings = script.GetField("_buildSettingsFromLoginScene").GetValue(component);
                     FieldInfo server = settings.GetType().GetField("Server");
                     server.SetValue(settings, Enum.Parse(server.FieldType, "Localhost"));
+                    // The build's number, which the build fills in.
+                    settings.GetType().GetField("VersionNumber").SetValue(settings, "1.0.0");
                     // No quality override: the field's default (2) names no entry of the game's two resource qualities.
                     settings.GetType().GetField("OverridenQualityLevel").SetValue(settings, -1);
                     // The inspector's layout: the phone's when HOST_MOBILE_UI is 1, else the desktop's.

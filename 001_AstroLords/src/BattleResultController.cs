@@ -37,11 +37,6 @@ public class BattleResultController
         Instance = null;
     }
 
-    public int WaitingResultsCount
-    {
-        get { return _results.Count; }
-    }
-
     public void FinishBattleResponse(CommandData data)
     {
         if (data == null)

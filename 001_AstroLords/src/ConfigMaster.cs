@@ -149,6 +149,7 @@ public class ConfigMaster
                 return;
             }
         }
+        else //Then this is socket data
         {
             //Get proper config
             masterData = data.GetCommandDataOrNull(AppGlobalVariables.MasterConfigId);

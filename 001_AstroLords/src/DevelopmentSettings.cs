@@ -40,7 +40,7 @@ public class DevelopmentSettings : MonoBehaviour
         public bool UseDLC = false;
         public bool UseExternalDLC = false;
         public int DLCVersion = 1;
-        public string VersionNumber = "1.0.0";
+        public string VersionNumber = "BUILD_NUMBER";
         public bool UnitTestsEnabled = true;
         public bool TutorialEnabled;
         public bool LoggingNetworkEnabled;

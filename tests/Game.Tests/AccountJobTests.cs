@@ -205,7 +205,7 @@ public class AccountJobTests : IDisposable
         ActivePopUp.transform.Find("_nameInput").GetComponent<UIInput>().text = "Ace";
         ActivePopUp.GetComponent<ProfileChangeNamePopUp>().OnChangePressed();
         Reply("{\"data\": {\"deuterium\": 4}}");
-        EconomyJobTests.Push(ServerCommand.ProfileChangeUserName, "{\"oldName\": \"pilot\", \"name\": \"ace\"}");
+        BaseLogin.Push(ServerCommand.ProfileChangeUserName, "{\"oldName\": \"pilot\", \"name\": \"ace\"}");
 
         Assert.Equal("Ace", _sent[0].GetString("name"));
         Assert.Equal(10 - 4, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium));

@@ -11,6 +11,7 @@ using Assets.Scripts.Common;
 using Assets.Scripts.Utilities;
 using AstroLords.Configs;
 using UnityEngine;
+using Xunit;
 
 // Logs in as the game does once the base scene has loaded: the configs come through the game's config
 // download from the server stand-in's data files, the base scene's objects are placed, and the stand-in's
@@ -22,17 +23,30 @@ static class BaseLogin
     public static CommandData Reply(string json)
     {
         CommandData data = CommandDataConverter.FromJsonStringToCommandData(json, "test");
-        data.SetBool("success", true);
+        if (!data.ContainsKey("success")) data.SetBool("success", true);
         if (!data.ContainsKey("servt")) data.SetLong("servt", AppGlobalVariables.ServerTick);
         return data;
     }
 
-    // The server's answer to a request the client sent: its command and message id.
-    public static void Answer(CommandData request, string json)
+    // The stand-in's data file of that name, a "{now+MS}" the time MS from now.
+    public static string DataFile(string name)
     {
-        CommandData reply = Reply(json);
+        return GameServer.WithTimes(File.ReadAllText(Path.Combine(DataDir, name + ".json")), AppGlobalVariables.ServerTick);
+    }
+
+    // The last request of the command that the client sent.
+    public static CommandData Last(this List<CommandData> sent, ServerCommand cmd)
+    {
+        return sent.FindLast(c => c.GetServerCommand() == cmd);
+    }
+
+    // The server's answer to a request the client sent, its command and message id: the JSON given, or the
+    // stand-in's data file of that name.
+    public static void Answer(CommandData request, string jsonOrFile)
+    {
+        CommandData reply = Reply(jsonOrFile.StartsWith("{") ? jsonOrFile : DataFile(jsonOrFile));
         reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
+        if (request.ContainsKey("messageId")) reply.SetString("messageId", request.GetString("messageId"));
         NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
     }
 
@@ -42,6 +56,12 @@ static class BaseLogin
         CommandData push = Reply(json);
         push.SetInt("cmd", (int)cmd);
         NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
+    }
+
+    // A push as the stand-in sends it: its data file, which names the command.
+    public static void Push(string file)
+    {
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(Reply(DataFile(file)));
     }
 
     public static void LogIn(Func<string, string> editServerReady = null)
@@ -99,7 +119,7 @@ static class BaseLogin
     // ServerReady.json as the stand-in sends it, a "{now+MS}" the time MS from now.
     public static string ServerReady()
     {
-        return GameServer.WithTimes(File.ReadAllText(Path.Combine(DataDir, "ServerReady.json")), AppGlobalVariables.ServerTick);
+        return DataFile("ServerReady");
     }
 
     public static void LogOut()
@@ -110,5 +130,33 @@ static class BaseLogin
         ConfigController.ClearConfigs();
         ConfigMaster.Reset();
         AppGlobalVariables.ConfigServer = string.Empty;
+    }
+}
+
+// The configs the job tests need, read once per test class by the program's own loader from the
+// stand-in's data; cleared afterwards (with the texts taken from them) for the classes that follow.
+public sealed class JobConfigs : IDisposable
+{
+    public JobConfigs()
+    {
+        StandInEngine.Reset();
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        ConfigController.ClearConfigs();
+        AppGlobalVariables.ConfigServer = new Uri(BaseLogin.DataDir).AbsoluteUri;
+        ConfigController.Instance.DownloadConfigs();
+        Assert.True(StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f));
+        AppGlobalVariables.ConfigServer = string.Empty;
+        StandInEngine.Reset();
+    }
+
+    public void Dispose()
+    {
+        ConfigController.ClearConfigs();
+        AstroLordsLocalization.updateLanguage();
+    }
+
+    public static CommandData Json(string json)
+    {
+        return CommandDataConverter.FromJsonStringToCommandData(json, "test");
     }
 }

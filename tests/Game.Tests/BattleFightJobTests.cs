@@ -48,7 +48,7 @@ public class BattleFightJobTests : IDisposable
 
     private static JsonData DataFile(string name)
     {
-        return JsonMapper.ToObject(File.ReadAllText(Path.Combine(BaseLogin.DataDir, name + ".json")));
+        return JsonMapper.ToObject(BaseLogin.DataFile(name));
     }
 
     private static void Deliver(JsonData message)
@@ -58,17 +58,10 @@ public class BattleFightJobTests : IDisposable
         NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(message.ToJson()));
     }
 
-    private static void Push(string name) { Deliver(DataFile(name)); }
-
-    private CommandData Sent(ServerCommand cmd)
-    {
-        return _sent.FindLast(c => c.GetServerCommand() == cmd);
-    }
-
     // The stand-in's answer to the last request of a command: its own fields, its data file's, then the file's pushes.
     private bool Answer(ServerCommand cmd)
     {
-        CommandData request = Sent(cmd);
+        CommandData request = _sent.Last(cmd);
         if (request == null) return false;
         JsonData reply = JsonMapper.ToObject(request.ToJson());
         var pushes = new List<string>();
@@ -83,7 +76,7 @@ public class BattleFightJobTests : IDisposable
         }
         reply["success"] = true;
         Deliver(reply);
-        foreach (string push in pushes) Push(push);
+        foreach (string push in pushes) BaseLogin.Push(push);
         return true;
     }
 
@@ -94,7 +87,7 @@ public class BattleFightJobTests : IDisposable
 
     private void EnterFromPush()
     {
-        Push("StartBattle");
+        BaseLogin.Push("StartBattle");
         Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
         Answer(ServerCommand.GetBattleConfig);
         Assert.True(RunUntilSent(ServerCommand.GetBattleData));
@@ -107,7 +100,7 @@ public class BattleFightJobTests : IDisposable
     public void TheStartBattlePushEntersTheBattleAndTheAwakePushStartsIt()
     {
         EnterFromPush();
-        CommandData ready = Sent(ServerCommand.PlayerReadyToAwakeBattle);
+        CommandData ready = _sent.Last(ServerCommand.PlayerReadyToAwakeBattle);
         Answer(ServerCommand.PlayerReadyToAwakeBattle);
 
         Assert.Equal("battle-1", ready.GetString("battleId"));
@@ -146,7 +139,7 @@ public class BattleFightJobTests : IDisposable
         StandInEngine.RunFrames(2, 0.02f);
         StandInEngine.SetMouseButton(0, false);
         StandInEngine.RunFrames(2, 0.02f);
-        CommandData shot = Sent(ServerCommand.Shoot);
+        CommandData shot = _sent.Last(ServerCommand.Shoot);
         Answer(ServerCommand.Shoot);
         StandInEngine.RunFrames(2, 0.02f);
 
@@ -165,10 +158,10 @@ public class BattleFightJobTests : IDisposable
         EnterAndAwake();
 
         BattleGUIView.Instance.OnAutoPilotCheckedChanged();
-        CommandData autopilot = Sent(ServerCommand.ActivateAutopilot);
+        CommandData autopilot = _sent.Last(ServerCommand.ActivateAutopilot);
         Answer(ServerCommand.ActivateAutopilot);
         BattleGUIView.Instance.OnAutoShootingCheckedChanged();
-        CommandData autoShooting = Sent(ServerCommand.EnableAutoShooting);
+        CommandData autoShooting = _sent.Last(ServerCommand.EnableAutoShooting);
         Answer(ServerCommand.EnableAutoShooting);
 
         Assert.Equal(1, autopilot.GetLong("shipId"));
@@ -187,13 +180,13 @@ public class BattleFightJobTests : IDisposable
     {
         EnterAndAwake();
 
-        Push("BattleEventOwnShipDestroyed");
+        BaseLogin.Push("BattleEventOwnShipDestroyed");
         StandInEngine.RunFrames(2, 0.02f);
         Assert.True(BattleInstance.CurrentShip.IsDestroyed);
         Assert.Single(BattleInstance.Instance.shipManager.ShipsAlive); // the explosion's art in the fight scene
         RespawnWindow window = PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>();
         window.SendMessage("OnRespawnPressed");
-        CommandData respawn = Sent(ServerCommand.RespawnInBattle);
+        CommandData respawn = _sent.Last(ServerCommand.RespawnInBattle);
         Answer(ServerCommand.RespawnInBattle);
         StandInEngine.RunFrames(2, 0.02f);
 
@@ -210,7 +203,7 @@ public class BattleFightJobTests : IDisposable
 
         BattleGUIView.Instance.SendMessage("LeaveButtonPressed");
         PopUpController.Instance.getActivePopUp().GetComponent<LeaveBattlePopup>().RetreatClick();
-        Assert.Equal(1, Sent(ServerCommand.RetreatFromBattle).GetLong("lordId"));
+        Assert.Equal(1, _sent.Last(ServerCommand.RetreatFromBattle).GetLong("lordId"));
         Answer(ServerCommand.RetreatFromBattle);
         StandInEngine.RunFrames(2, 0.02f);
         Assert.True(BattleInstance.CurrentShip.IsRetreating);
@@ -228,11 +221,11 @@ public class BattleFightJobTests : IDisposable
     public void LeavingFromTheRespawnWindowExitsTheBattleOnTheServersAnswer()
     {
         EnterAndAwake();
-        Push("BattleEventOwnShipDestroyed");
+        BaseLogin.Push("BattleEventOwnShipDestroyed");
         StandInEngine.RunFrames(2, 0.02f);
 
         PopUpController.Instance.getActivePopUp().GetComponent<RespawnWindow>().OnLeavePressed();
-        CommandData exit = Sent(ServerCommand.BattleFightExit);
+        CommandData exit = _sent.Last(ServerCommand.BattleFightExit);
         Assert.True(BattleClient.BattleEntered);
         Answer(ServerCommand.BattleFightExit);
 
@@ -259,9 +252,9 @@ public class BattleFightJobTests : IDisposable
     {
         EnterAndAwake();
 
-        Push("BattleEventGameOver");
+        BaseLogin.Push("BattleEventGameOver");
         StandInEngine.RunFrames(2, 0.02f);
-        Push("FinishBattle");
+        BaseLogin.Push("FinishBattle");
 
         GameObject window = PopUpController.Instance.getActivePopUp();
         Assert.NotNull(window.GetComponent<BattleResultWindow>());
@@ -287,12 +280,12 @@ public class BattleFightJobTests : IDisposable
 
         ArenaController.SendGetReady(1);
         Answer(ServerCommand.LordTeamReady);
-        Assert.Equal(1, Sent(ServerCommand.LordTeamReady).GetLong("lordId"));
+        Assert.Equal(1, _sent.Last(ServerCommand.LordTeamReady).GetLong("lordId"));
         Assert.Equal(ArenaController.JoinedBattleState.SearchingOpponents, ArenaController.GetState());
 
         ArenaController.Invite("ACE");
         Answer(ServerCommand.BattleTeamInviteUser);
-        Assert.Equal("ACE", Sent(ServerCommand.BattleTeamInviteUser).GetString("name"));
+        Assert.Equal("ACE", _sent.Last(ServerCommand.BattleTeamInviteUser).GetString("name"));
         ArenaController.Kick("WINGMAN");
         Answer(ServerCommand.DeleteUserFormBattle);
         Assert.Equal(2, ArenaModel.PlayersCount);
@@ -300,12 +293,12 @@ public class BattleFightJobTests : IDisposable
         bool? started = null;
         ArenaController.StartImmediately(ok => started = ok);
         Answer(ServerCommand.BattleTeamImmediateStartAction);
-        Assert.Equal("team-1", Sent(ServerCommand.BattleTeamImmediateStartAction).GetString("battleTeamId"));
+        Assert.Equal("team-1", _sent.Last(ServerCommand.BattleTeamImmediateStartAction).GetString("battleTeamId"));
         Assert.True(started);
 
         ArenaController.LeaveBattle("team-1");
         Answer(ServerCommand.LordLeaveTeam);
-        Assert.Equal("team-1", Sent(ServerCommand.LordLeaveTeam).GetString("battleTeamId"));
+        Assert.Equal("team-1", _sent.Last(ServerCommand.LordLeaveTeam).GetString("battleTeamId"));
         Assert.Null(ArenaModel.JoinedBattle);
     }
 
@@ -317,7 +310,7 @@ public class BattleFightJobTests : IDisposable
         Answer(ServerCommand.CreateTeam);
 
         Assert.Equal("team-2", ArenaModel.JoinedBattleId);
-        Assert.Equal("team-2", Sent(ServerCommand.GetBattleUsersTeam).GetString("battleTeamId"));
+        Assert.Equal("team-2", _sent.Last(ServerCommand.GetBattleUsersTeam).GetString("battleTeamId"));
     }
 
     [Fact]
@@ -332,13 +325,13 @@ public class BattleFightJobTests : IDisposable
         BattleLobbyView.Instance.OnReadyPressed(); // lord 1 holds enough minibots
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().SendMessage("OnYesPressed"); // few shells: go
         Answer(ServerCommand.BattleGeneralReady);
-        Assert.Equal("battle-1", Sent(ServerCommand.BattleGeneralReady).GetString("battleId"));
-        Assert.Equal(1, Sent(ServerCommand.BattleGeneralReady).GetLong("lordId"));
+        Assert.Equal("battle-1", _sent.Last(ServerCommand.BattleGeneralReady).GetString("battleId"));
+        Assert.Equal(1, _sent.Last(ServerCommand.BattleGeneralReady).GetLong("lordId"));
 
         EnterFromPush();
 
         Assert.Null(ArenaModel.JoinedBattle);
-        Assert.Equal("battle-1", Sent(ServerCommand.GetBattleData).GetString("battleId"));
+        Assert.Equal("battle-1", _sent.Last(ServerCommand.GetBattleData).GetString("battleId"));
         Assert.Equal(1, BattleInstance.CurrentShip.LordId);
     }
 
@@ -355,7 +348,7 @@ public class BattleFightJobTests : IDisposable
         InputStringPopup input = PopUpController.Instance.getActivePopUp().GetComponent<InputStringPopup>();
         input.transform.Find("_input").GetComponent<UIInput>().text = "Close one";
         input.OnApplyClick();
-        CommandData save = Sent(ServerCommand.ProfileSaveBattleRepeat);
+        CommandData save = _sent.Last(ServerCommand.ProfileSaveBattleRepeat);
         Answer(ServerCommand.ProfileSaveBattleRepeat);
         Assert.Equal("battle-0", save.GetString("battleId"));
         Assert.Equal("Close one", save.GetString("name"));
@@ -364,7 +357,7 @@ public class BattleFightJobTests : IDisposable
         replays.GetComponentsInChildren<BattleRepeatSlot>().Single().OnDeleteClick();
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
         Answer(ServerCommand.ProfileDeleteBattleRepeat);
-        Assert.Equal("battle-1", Sent(ServerCommand.ProfileDeleteBattleRepeat).GetString("battleId"));
+        Assert.Equal("battle-1", _sent.Last(ServerCommand.ProfileDeleteBattleRepeat).GetString("battleId"));
         Assert.Empty(ProfileController.Instance.Model.SavedRepeats);
     }
 

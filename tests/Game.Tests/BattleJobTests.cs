@@ -36,23 +36,10 @@ public class BattleJobTests : IDisposable, IClassFixture<JobConfigs>
         StandInEngine.Reset();
     }
 
-    private CommandData Last(ServerCommand cmd)
-    {
-        return _sent.FindLast(c => c.GetServerCommand() == cmd);
-    }
-
-    private static void Reply(CommandData request, string json)
-    {
-        CommandData reply = JobConfigs.Json(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
     private void ListBattles(string battles)
     {
         ArenaController.UpdateBattles();
-        Reply(Last(ServerCommand.GetBattles), "{\"success\":true,\"data\":[" + battles + "]}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.GetBattles), "{\"success\":true,\"data\":[" + battles + "]}");
     }
 
     [Fact]
@@ -83,8 +70,8 @@ public class BattleJobTests : IDisposable, IClassFixture<JobConfigs>
         bool? joined = null;
 
         ArenaController.JoinBattle("b1", ok => joined = ok);
-        CommandData join = Last(ServerCommand.JoinBattle);
-        Reply(join, "{\"success\":true,\"battleId\":\"b1\",\"type\":0}");
+        CommandData join = _sent.Last(ServerCommand.JoinBattle);
+        BaseLogin.Answer(join, "{\"success\":true,\"battleId\":\"b1\",\"type\":0}");
 
         Assert.Equal("b1", join.GetString("battleId"));
         Assert.True(joined);
@@ -98,6 +85,6 @@ public class BattleJobTests : IDisposable, IClassFixture<JobConfigs>
 
         BattleClient.SendRetreat();
 
-        Assert.Equal(42, Last(ServerCommand.RetreatFromBattle).GetLong("lordId"));
+        Assert.Equal(42, _sent.Last(ServerCommand.RetreatFromBattle).GetLong("lordId"));
     }
 }

@@ -44,8 +44,6 @@ public class CommunityJobTests : IDisposable
         BaseLogin.LogOut();
     }
 
-    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
-
     private static void Answer(CommandData request, string dataFile = null)
     {
         JsonData reply = JsonMapper.ToObject(request.ToJson());
@@ -71,11 +69,6 @@ public class CommunityJobTests : IDisposable
         NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(reply.ToJson()));
     }
 
-    private static void Push(string dataFile)
-    {
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json"))));
-    }
-
     private static string RowLabel(RatingView view, int row, string field)
     {
         return view.RowsGrid.transform.GetChild(row).Find(field).GetComponent<UILabel>().text;
@@ -86,7 +79,7 @@ public class CommunityJobTests : IDisposable
     {
         StandInEngine.Place<RatingController>("RatingController");
         RatingView.Show(null);
-        Answer(Last(ServerCommand.GetCurrentUserInRating), "GetCurrentUserInRating");
+        Answer(_sent.Last(ServerCommand.GetCurrentUserInRating), "GetCurrentUserInRating");
         RatingView view = RatingView.Instance;
         Assert.Equal("3", view.PagesCountLabel.text);
         Assert.Equal("1520", RowLabel(view, 0, "_tabRow"));
@@ -94,19 +87,19 @@ public class CommunityJobTests : IDisposable
         Assert.True(view.RowsGrid.transform.GetChild(1).Find("_highlightSprite").gameObject.activeSelf); // the player's own row
 
         view.OnNextPagePressed();
-        CommandData range = Last(ServerCommand.GetRatingRange);
+        CommandData range = _sent.Last(ServerCommand.GetRatingRange);
         Answer(range, "GetRatingRange");
         Assert.Equal(14, range.GetInt("startPosition"));
         Assert.Equal("2", view.ShownPageLabel.text);
 
         view.FilterEnemiesCheckbox.isChecked = true;
         view.OnFilterEnemiesPressed();
-        CommandData filtered = Last(ServerCommand.GetCurrentUserInRating);
+        CommandData filtered = _sent.Last(ServerCommand.GetCurrentUserInRating);
         Answer(filtered, "GetCurrentUserInRating");
         Assert.Equal((int)RatingFilter.ENEMIES, filtered.GetInt("ratingFilter"));
 
         view.OnVictoriesTabPressed();
-        CommandData sorted = Last(ServerCommand.GetCurrentUserInRating);
+        CommandData sorted = _sent.Last(ServerCommand.GetCurrentUserInRating);
         Answer(sorted, "GetCurrentUserInRating");
         Assert.Equal((int)RatingField.ARENA_WINS, sorted.GetInt("sortingFieldId"));
         Assert.Equal("9", RowLabel(view, 0, "_tabRow"));
@@ -115,12 +108,12 @@ public class CommunityJobTests : IDisposable
         SearchView search = SearchView.Instance;
         search.userName.text = "riv";
         search.OnFindContactsClick();
-        Answer(Last(ServerCommand.ProfileFindUserNamesByPattern), "ProfileFindUserNamesByPattern");
+        Answer(_sent.Last(ServerCommand.ProfileFindUserNamesByPattern), "ProfileFindUserNamesByPattern");
         search.OnSearchItemClick("Rival");
-        CommandData found = Last(ServerCommand.GetPointedUserInRating);
+        CommandData found = _sent.Last(ServerCommand.GetPointedUserInRating);
         Answer(found, "GetPointedUserInRating");
 
-        Assert.Equal("RIV", Last(ServerCommand.ProfileFindUserNamesByPattern).GetString("name"));
+        Assert.Equal("RIV", _sent.Last(ServerCommand.ProfileFindUserNamesByPattern).GetString("name"));
         Assert.Equal("RIVAL", found.GetString("name"));
         Assert.True(view.RowsGrid.transform.GetChild(0).Find("_highlightSprite").gameObject.activeSelf); // the found player's row
     }
@@ -132,9 +125,9 @@ public class CommunityJobTests : IDisposable
         StandInEngine.RunFrames(2, 0.02f);
 
         diplomacy.OnUnionOfferBtn(new DiplomacyRelationInfo("Drifter", PlayerType.USER, DiplomacyRelationship.NEUTRAL));
-        CommandData offer = Last(ServerCommand.DiplomacyCreateUnionOffer);
+        CommandData offer = _sent.Last(ServerCommand.DiplomacyCreateUnionOffer);
         Answer(offer);
-        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
 
         Assert.Equal("Drifter", offer.GetString("interactingUserName"));
         Assert.Equal(new[] { "RIVAL", "ALLY" }, diplomacy.model.unions.Select(u => u.userName));
@@ -144,7 +137,7 @@ public class CommunityJobTests : IDisposable
         Assert.Equal(DiplomacyRelationship.UNION, DiplomacyService.instance.getDiplomacyRelation("RIVAL").relationship);
 
         int asked = _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet);
-        Push("UnionNotificationAcceptOffer");
+        BaseLogin.Push("UnionNotificationAcceptOffer");
         Assert.Equal(asked + 1, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
         Assert.Equal("U2", EventService.instance.Events[0].id);
     }
@@ -156,7 +149,7 @@ public class CommunityJobTests : IDisposable
         Assert.True(StandInEngine.RunUntil(() => PopUpController.Instance.getActivePopUp() != null, 3f));
         GameObject popUp = PopUpController.Instance.getActivePopUp();
         popUp.GetComponent<NewsView>(); // the news prefab's script
-        CommandData viewed = Last(ServerCommand.InternalMailSetChecked);
+        CommandData viewed = _sent.Last(ServerCommand.InternalMailSetChecked);
         Answer(viewed);
 
         Assert.Equal("Sector news", popUp.transform.Find("_title").GetComponent<UILabel>().text);
@@ -173,7 +166,7 @@ public class CommunityJobTests : IDisposable
 
         view.OnFinishNowPressed();
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
-        CommandData finish = Last(ServerCommand.CompleteQuestForMoney);
+        CommandData finish = _sent.Last(ServerCommand.CompleteQuestForMoney);
         Answer(finish);
 
         Assert.Equal(32, finish.GetLong("id"));
@@ -210,18 +203,18 @@ public class CommunityJobTests : IDisposable
         create.transform.Find("_name").GetComponent<UIInput>().text = "Stars";
         create.OnCreatePressed();
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ClanCreate));
-        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        Answer(_sent.Last(ServerCommand.ClanCreate));
+        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
 
         ClanModel clan = ClansModel.Instance.CurrClan;
-        Assert.Equal("Stars", Last(ServerCommand.ClanCreate).GetString("clanName"));
+        Assert.Equal("Stars", _sent.Last(ServerCommand.ClanCreate).GetString("clanName"));
         Assert.Equal("PILOT", clan.LeaderName);
         Assert.Equal(new[] { "COMETS" }, ClansModel.Instance.InvitesIncoming.Select(n => n.ToUpper()));
 
         ClanView.Show(clan);
         PopUpController.Instance.getActivePopUp().GetComponent<ClanView>().OnEnlargeClanClick();
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
-        CommandData buy = Last(ServerCommand.ClanBuySkill);
+        CommandData buy = _sent.Last(ServerCommand.ClanBuySkill);
         Answer(buy);
         int syncs = _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData);
 
@@ -237,23 +230,23 @@ public class CommunityJobTests : IDisposable
         var dialog = popUp.transform.Find("_dialogsTable/000").GetComponent<AstroLords.InternalMail.MailDialogView>();
 
         dialog.OnDetailsPressed();
-        Answer(Last(ServerCommand.InternalMailSetChecked));
+        Answer(_sent.Last(ServerCommand.InternalMailSetChecked));
         var details = popUp.transform.Find("_dialogDetails").GetComponent<AstroLords.InternalMail.MailDialogView>();
         details.OnAddToIgnorePressed();
-        Answer(Last(ServerCommand.InternalMailAddContact));
+        Answer(_sent.Last(ServerCommand.InternalMailAddContact));
         popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().ShowDialogs();
         popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().OnEditPressed();
         dialog.transform.Find("_selection").GetComponent<UICheckbox>().isChecked = true;
         popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().OnDeletePressed();
-        Answer(Last(ServerCommand.InternalMailDelete));
-        Answer(Last(ServerCommand.InternalMailDelete));
+        Answer(_sent.Last(ServerCommand.InternalMailDelete));
+        Answer(_sent.Last(ServerCommand.InternalMailDelete));
 
-        Assert.Equal("L1", Last(ServerCommand.InternalMailSetChecked).GetString("letterId"));
+        Assert.Equal("L1", _sent.Last(ServerCommand.InternalMailSetChecked).GetString("letterId"));
         Assert.Contains("RIVAL", AstroLords.InternalMail.MailModel.Instance.IgnoreList);
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.InternalMailDelete));
         Assert.Empty(AstroLords.InternalMail.MailModel.Instance.DialogPlayerNames);
 
-        Push("InternalMailNotification");
+        BaseLogin.Push("InternalMailNotification");
         Assert.Equal("A letter for you", AstroLords.InternalMail.MailModel.Instance.GetDialog("RIVAL").Single().Text);
     }
 
@@ -265,12 +258,12 @@ public class CommunityJobTests : IDisposable
         var contacts = PopUpController.Instance.getActivePopUp().GetComponentInChildren<AstroLords.InternalMail.MailContactsView>();
         contacts.OnAddContactPressed();
         SearchView.Instance.OnSearchItemClick("Drifter");
-        Answer(Last(ServerCommand.InternalMailAddContact));
+        Answer(_sent.Last(ServerCommand.InternalMailAddContact));
         contacts.transform.Find("_contactsTypeSelection/_itemsGrid/002").SendMessage("OnClick"); // the type list's IGNORE item
         contacts.OnEditPressed();
         contacts.transform.Find("_contactsGrid/000/_selection").GetComponent<UICheckbox>().isChecked = true; // ROOKIE's row
         contacts.OnDeletePressed();
-        CommandData removed = Last(ServerCommand.InternalMailDeleteContact);
+        CommandData removed = _sent.Last(ServerCommand.InternalMailDeleteContact);
         Answer(removed);
 
         Assert.Equal(new[] { "RIVAL", "Drifter" }, AstroLords.InternalMail.MailModel.Instance.Contacts.ToArray());
@@ -295,10 +288,10 @@ public class CommunityJobTests : IDisposable
     public void ALetterToTheAdministrationAndAMassLetterGoOutUnderTheirOwnCommands()
     {
         AstroLords.InternalMail.MailController.SendMailToAdmins("spam", "IMAIL_COMPLAINT_SPAM", null);
-        CommandData admins = Last(ServerCommand.InternalMailAdministration);
+        CommandData admins = _sent.Last(ServerCommand.InternalMailAdministration);
         Answer(admins, "InternalMailAdministration");
         AstroLords.InternalMail.MailController.SendMassMail("to all", null);
-        CommandData mass = Last(ServerCommand.InternalMailFromAdministration);
+        CommandData mass = _sent.Last(ServerCommand.InternalMailFromAdministration);
 
         Assert.Equal("IMAIL_COMPLAINT_SPAM", admins.GetString("destinationType"));
         Assert.Equal("ADMINISTRATION", admins.GetString("interactingUserName"));
@@ -309,29 +302,29 @@ public class CommunityJobTests : IDisposable
     [Fact]
     public void APrivateChatSendsToItsPlayerAndTheBroadcastPastItsRateOffersTheUnlimitedChatWhichThenSends()
     {
-        Answer(Last(ServerCommand.ChatSubscribe)); // the login's subscription to the broadcast chat
+        Answer(_sent.Last(ServerCommand.ChatSubscribe)); // the login's subscription to the broadcast chat
         ChatController.CreatePrivateChat("Rival");
         ChatView.Show();
         var chat = PopUpController.Instance.getActivePopUp().GetComponent<ChatView>();
         UIInput input = chat.transform.Find("_input").GetComponent<UIInput>();
         input.text = "hi";
         chat.OnSendPressed();
-        Assert.Equal("RIVAL", Last(ServerCommand.SendMessageOnChat).GetString("to"));
-        Push("PushChatMessagePrivate");
+        Assert.Equal("RIVAL", _sent.Last(ServerCommand.SendMessageOnChat).GetString("to"));
+        BaseLogin.Push("PushChatMessagePrivate");
         Assert.Equal("A word in private", ChatModel.SelectedChatChanel.MessagesList.Last().TextMessage);
 
         ChatModel.SelectedChatChanel = ChatModel.GetChannel(ChatController.ChatType.Broadcast); // its tab
-        for (int i = 0; i < 10; i++) Push("PushChatMessage"); // ten messages in the last minute: the broadcast's limit
+        for (int i = 0; i < 10; i++) BaseLogin.Push("PushChatMessage"); // ten messages in the last minute: the broadcast's limit
         int sent = _sent.Count(c => c.GetServerCommand() == ServerCommand.SendMessageOnChat);
         input.text = "more";
         chat.OnSendPressed();
         Assert.Equal(sent, _sent.Count(c => c.GetServerCommand() == ServerCommand.SendMessageOnChat));
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
-        BaseLogin.Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 7, \"name\": \"UNLIMITED_CHAT_MODE\", \"endTime\": " + (AppGlobalVariables.ServerTick + 60000) + "}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 7, \"name\": \"UNLIMITED_CHAT_MODE\", \"endTime\": " + (AppGlobalVariables.ServerTick + 60000) + "}}");
         input.text = "more";
         chat.OnSendPressed();
 
-        Assert.Equal("more", Last(ServerCommand.SendMessageOnChat).GetString("body"));
+        Assert.Equal("more", _sent.Last(ServerCommand.SendMessageOnChat).GetString("body"));
         Assert.Equal(sent + 1, _sent.Count(c => c.GetServerCommand() == ServerCommand.SendMessageOnChat));
     }
 
@@ -345,17 +338,17 @@ public class CommunityJobTests : IDisposable
         offer.ShowUnionOffer("ROOKIE", true);
         offer.OnClick();
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
-        CommandData answer = Last(ServerCommand.DiplomacyUnionRespondToOffer);
+        CommandData answer = _sent.Last(ServerCommand.DiplomacyUnionRespondToOffer);
         Answer(answer);
-        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
         offer.ShowUnionOffer("DRIFTER", false);
         offer.OnClick();
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
-        CommandData withdraw = Last(ServerCommand.DiplomacyCancelUnionOffer);
+        CommandData withdraw = _sent.Last(ServerCommand.DiplomacyCancelUnionOffer);
         Answer(withdraw);
-        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
         diplomacy.OnAcceptUnionBreakClick("RIVAL");
-        CommandData breaking = Last(ServerCommand.DiplomacyUnionBreak);
+        CommandData breaking = _sent.Last(ServerCommand.DiplomacyUnionBreak);
         Answer(breaking);
 
         Assert.Equal("ROOKIE", answer.GetString("interactingUserName"));
@@ -370,19 +363,19 @@ public class CommunityJobTests : IDisposable
     public void AnInspectionLoadsTheOthersBasesACounterEspionageCostsItsLostSpiesAndASabotageAsksForTheOverview()
     {
         AstroLords.Base.BaseController2.SendInspectBase("Raider", false, null);
-        Answer(Last(ServerCommand.DiplomacyGetInspectionData), "DiplomacyGetInspectionData");
+        Answer(_sent.Last(ServerCommand.DiplomacyGetInspectionData), "DiplomacyGetInspectionData");
         Assert.True(PlayerModel.GetPlayer("RAIDER").ContainsBaseModel(201));
 
         DiplomacyService.instance.CreateCounterEspionage(1, 2, "Enemy", null);
-        CommandData counter = Last(ServerCommand.DiplomacyCounterEspionage);
+        CommandData counter = _sent.Last(ServerCommand.DiplomacyCounterEspionage);
         int spies = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1);
         Answer(counter, "DiplomacyCounterEspionage");
         Assert.Equal("Enemy", counter.GetString("interactingUserName"));
         Assert.Equal(spies - 1, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1));
-        Answer(Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
 
         DiplomacyService.instance.CreateSabotage("Raider", 201, SabotageType.HABITAT);
-        CommandData sabotage = Last(ServerCommand.DiplomacyCreateSabotage);
+        CommandData sabotage = _sent.Last(ServerCommand.DiplomacyCreateSabotage);
         Answer(sabotage);
         Assert.Equal(201, sabotage.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
@@ -392,24 +385,24 @@ public class CommunityJobTests : IDisposable
     public void ClanInvitesAreSentWithdrawnAndAcceptedAndAKickOrALeaveFetchesTheClanAgain()
     {
         ClanController.SendInvite("Drifter", null);
-        Answer(Last(ServerCommand.ClanInvite));
+        Answer(_sent.Last(ServerCommand.ClanInvite));
         Assert.Contains("DRIFTER", ClansModel.Instance.InvitesOutcoming);
         ClanController.SendInviteWithdraw("DRIFTER", null);
-        Answer(Last(ServerCommand.ClanInviteWithdraw));
+        Answer(_sent.Last(ServerCommand.ClanInviteWithdraw));
         Assert.DoesNotContain("DRIFTER", ClansModel.Instance.InvitesOutcoming);
 
         bool? accepted = null;
         ClanController.SendInviteAccept("Stars", ok => accepted = ok);
-        Answer(Last(ServerCommand.ClanInviteAccept));
-        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        Answer(_sent.Last(ServerCommand.ClanInviteAccept));
+        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
         Assert.True(accepted);
         Assert.Equal("Stars", ClansModel.Instance.CurrClan.Name);
 
         ClanController.SendKick("Rival", null);
-        Answer(Last(ServerCommand.ClanMemberKick));
+        Answer(_sent.Last(ServerCommand.ClanMemberKick));
         ClanController.SendLeave(null);
-        Answer(Last(ServerCommand.ClanMemberLeave));
-        Assert.Equal("Rival", Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
+        Answer(_sent.Last(ServerCommand.ClanMemberLeave));
+        Assert.Equal("Rival", _sent.Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
         Assert.Equal(3, _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData));
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Configs;
 using GameServerStandIn;
@@ -40,25 +41,6 @@ public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
         StandInEngine.Reset();
     }
 
-    // The server's answer to the last command sent: the JSON's fields, success and its messageId.
-    internal static void Reply(List<CommandData> sent, string json)
-    {
-        CommandData request = sent[sent.Count - 1];
-        CommandData reply = CommandDataConverter.FromJsonStringToCommandData(json, "test reply");
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetBool("success", true);
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
-    internal static void Push(ServerCommand cmd, string json)
-    {
-        CommandData push = CommandDataConverter.FromJsonStringToCommandData(json, "test push");
-        push.SetInt("cmd", (int)cmd);
-        push.SetBool("success", true);
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(push);
-    }
-
     private static void LoginSciences(string sciences)
     {
         ScienceService.instance.OnLogin();
@@ -72,7 +54,7 @@ public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
 
         ScienceService.instance.SendLearnScience("espionage");
         CommandData item = _sent[0].GetCommandData("scienceItem");
-        Reply(_sent, "{\"data\": {\"name\": \"espionage\", \"level\": 1}}");
+        BaseLogin.Answer(_sent.Last(), "{\"data\": {\"name\": \"espionage\", \"level\": 1}}");
 
         Assert.Equal(ServerCommand.ScienceStudy, _sent[0].GetServerCommand());
         Assert.Equal("espionage", item.GetString("name"));
@@ -117,11 +99,11 @@ public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
         List<LotInfo> lots = null;
         AuctionService.OnAuctionUpdate = list => lots = list;
         StartAuction();
-        Reply(_sent, Lots);
+        BaseLogin.Answer(_sent.Last(), Lots);
 
         AuctionService.instance.MakeBid(lots[1], 50, null);
         CommandData bid = _sent[1];
-        Reply(_sent, "{}");
+        BaseLogin.Answer(_sent.Last(), "{}");
 
         Assert.Equal(ServerCommand.AuctionBid, bid.GetServerCommand());
         Assert.Equal("L2", bid.GetString("lotId"));
@@ -135,9 +117,9 @@ public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
     {
         AuctionService.OnAuctionUpdate = null;
         StartAuction();
-        Reply(_sent, Lots);
+        BaseLogin.Answer(_sent.Last(), Lots);
 
-        Push(ServerCommand.AuctionWinNotification, "{\"lotId\": \"L1\", \"tritium\": 7}");
+        BaseLogin.Push(ServerCommand.AuctionWinNotification, "{\"lotId\": \"L1\", \"tritium\": 7}");
 
         Assert.Equal(7, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Tritium));
         Assert.True(AuctionService.instance.statistics.win);

@@ -59,13 +59,6 @@ public class HangarJobTests : IDisposable
         NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
     }
 
-    // The stand-in's data file for a reply or a push.
-    private static string DataFile(string name) { return File.ReadAllText(Path.Combine(BaseLogin.DataDir, name + ".json")); }
-
-    private static void Push(string name) { NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(DataFile(name))); }
-
-    private CommandData Last(ServerCommand cmd) { return _all.FindLast(c => c.GetInt("cmd") == (int)cmd); }
-
     private static LordInfo Lord(long id) { return PlayerModel.CurrPlayer.GetGeneralById(id, false); }
 
     private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
@@ -198,7 +191,7 @@ public class HangarJobTests : IDisposable
             + "\"1\": {\"requirements\": {\"experience\": 0}}, \"2\": {\"requirements\": {\"experience\": 50}}}}"));
         StandInEngine.Place<FlurryController>("FlurryController");
 
-        GeneralController.AddExperianceFromEndOfFightCommand((CommandData)BaseLogin.Reply(DataFile("FinishBattle")).GetArray("data")[0]);
+        GeneralController.AddExperianceFromEndOfFightCommand((CommandData)BaseLogin.Reply(BaseLogin.DataFile("FinishBattle")).GetArray("data")[0]);
 
         Assert.Equal(2, Lord(1).level);
         Assert.Equal(50, Lord(1).exp);
@@ -226,7 +219,7 @@ public class HangarJobTests : IDisposable
         ShipHangarController.RemoveAllShellsFromShip(1, answers.Add);
         CommandData batch = _sent;
         Reply("{}");
-        Push("GeneralChangeNotification");
+        BaseLogin.Push("GeneralChangeNotification");
 
         Assert.Equal(new[] { (int)ServerCommand.HangarSetWeapon, (int)ServerCommand.HangarSetShipBots, (int)ServerCommand.CommandsBatch },
             new[] { load.GetInt("cmd"), bots.GetInt("cmd"), batch.GetInt("cmd") });
@@ -301,7 +294,7 @@ public class HangarJobTests : IDisposable
         InventorySlot.OnActivateSurprizeClick();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
         Assert.Equal((int)ServerCommand.ProfileActivateSerprise, _sent.GetInt("cmd"));
-        Reply(DataFile("ProfileActivateSerprise"));
+        Reply(BaseLogin.DataFile("ProfileActivateSerprise"));
 
         Assert.Equal(10 - 2, Deuterium);
         Assert.Equal(0, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Surprise));
@@ -324,10 +317,10 @@ public class HangarJobTests : IDisposable
     {
         SelfRepairingController.Perform(null);
         Assert.Equal((int)ServerCommand.MissionEraseInteraction, _sent.GetInt("cmd"));
-        Reply(DataFile("MissionEraseInteraction"));
+        Reply(BaseLogin.DataFile("MissionEraseInteraction"));
 
         Assert.NotNull(ActivePopUp);
-        Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.ServerReady) != null, 10f, 0.1f));
+        Assert.True(StandInEngine.RunUntil(() => _all.Last(ServerCommand.ServerReady) != null, 10f, 0.1f));
     }
 
     [Fact]
@@ -351,7 +344,7 @@ public class HangarJobTests : IDisposable
         GeneralController.DismissCaptain(2, ok => dismissed = ok);
         Assert.Equal((int)ServerCommand.FireGeneral, _sent.GetInt("cmd"));
         Reply("{}");
-        Reply(DataFile("HangarGetLords"), Last(ServerCommand.HangarGetLords));
+        Reply(BaseLogin.DataFile("HangarGetLords"), _all.Last(ServerCommand.HangarGetLords));
 
         Assert.True(dismissed);
         Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits));

@@ -93,6 +93,7 @@ public class LoginFlowTests : IDisposable
             object settings = typeof(DevelopmentSettings).GetField("_buildSettingsFromLoginScene").GetValue(development);
             FieldInfo server = settings.GetType().GetField("Server");
             server.SetValue(settings, Enum.Parse(server.FieldType, "Localhost"));
+            settings.GetType().GetField("VersionNumber").SetValue(settings, "1.0.0");
             settings.GetType().GetField("OverridenQualityLevel").SetValue(settings, -1);
             StandInEngine.Place<HostSettings>("DevelopmentSettings").MasterConfigUrl = _server.ConfigServerUrl + "/config/master/configMaster.json";
             foreach (string name in LoginScene) StandInEngine.Place(game.GetType(name, true), name);

@@ -51,19 +51,6 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         PlayerModel.CurrPlayer.InitMissions(_missions);
     }
 
-    private CommandData Last(ServerCommand cmd)
-    {
-        return _sent.FindLast(c => c.GetServerCommand() == cmd);
-    }
-
-    private static void Reply(CommandData request, string json)
-    {
-        CommandData reply = JobConfigs.Json(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
     [Fact]
     public void TheTickReloadsAMissionWhoseUpdateTimeHasComeAndAppliesTheReply()
     {
@@ -72,9 +59,9 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         MissionInfo changed = null;
         _missions.OnMissionsChange += m => changed = m;
 
-        Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.MissionGetSingle) != null, 5f, 0.25f));
-        CommandData get = Last(ServerCommand.MissionGetSingle);
-        Reply(get, "{\"success\":true,\"data\":" + Espionage("m1", 2, 0).Replace("}}}", "}},\"result\":{\"obtainedAccessLevel\":1}}") + "}");
+        Assert.True(StandInEngine.RunUntil(() => _sent.Last(ServerCommand.MissionGetSingle) != null, 5f, 0.25f));
+        CommandData get = _sent.Last(ServerCommand.MissionGetSingle);
+        BaseLogin.Answer(get, "{\"success\":true,\"data\":" + Espionage("m1", 2, 0).Replace("}}}", "}},\"result\":{\"obtainedAccessLevel\":1}}") + "}");
 
         Assert.Equal("m1", get.GetString("missionId"));
         Assert.Same(_missions.getMissionById("m1"), changed);
@@ -90,11 +77,11 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         bool? answered = null;
 
         _missions.cancelMission("m1", ok => answered = ok);
-        Reply(Last(ServerCommand.MissionCancel), "{\"success\":true,\"data\":{\"nextUpdateDate\":5}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionCancel), "{\"success\":true,\"data\":{\"nextUpdateDate\":5}}");
 
-        Assert.Equal("m1", Last(ServerCommand.MissionCancel).GetString("missionId"));
+        Assert.Equal("m1", _sent.Last(ServerCommand.MissionCancel).GetString("missionId"));
         Assert.True(answered);
-        Assert.Equal("m1", Last(ServerCommand.MissionGetSingle).GetString("missionId"));
+        Assert.Equal("m1", _sent.Last(ServerCommand.MissionGetSingle).GetString("missionId"));
     }
 
     [Fact]
@@ -103,8 +90,8 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         LogIn(Espionage("m1", 2, 0), Espionage("m2", 2, 0), Espionage("m3", 0, long.MaxValue));
 
         _missions.removeMission(new List<string> { "m1", "m2" });
-        CommandData remove = Last(ServerCommand.MissionRemove);
-        Reply(remove, "{\"success\":true}");
+        CommandData remove = _sent.Last(ServerCommand.MissionRemove);
+        BaseLogin.Answer(remove, "{\"success\":true}");
 
         Assert.Equal(new object[] { "m1", "m2" }, remove.GetArray("missions").ToArray());
         Assert.Equal(new[] { "m3" }, _missions.getMissions.ConvertAll(m => m.id));
@@ -116,7 +103,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         LogIn(Espionage("m1", 0, long.MaxValue));
 
         _missions.ForceUpdateMission(_missions.getMissionById("m1"));
-        Reply(Last(ServerCommand.MissionGetSingle), "{\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
 
         Assert.Null(_missions.getMissionById("m1"));
     }
@@ -127,9 +114,9 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         MissionInfo created = null;
 
         _missions.createEspionage(1, 3, false, new MissionDestinationBaseInfo("ENEMY", 7), m => created = m);
-        CommandData create = Last(ServerCommand.MissionCreateEspionage);
-        Reply(create, "{\"success\":true,\"data\":{\"id\":\"m9\",\"nextUpdateDate\":0}}");
-        Reply(Last(ServerCommand.MissionGetSingle), "{\"success\":true,\"data\":" + Espionage("m9", 0, long.MaxValue) + "}");
+        CommandData create = _sent.Last(ServerCommand.MissionCreateEspionage);
+        BaseLogin.Answer(create, "{\"success\":true,\"data\":{\"id\":\"m9\",\"nextUpdateDate\":0}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":true,\"data\":" + Espionage("m9", 0, long.MaxValue) + "}");
 
         Assert.Equal(3, create.GetInt("spies"));
         Assert.Equal(7, create.GetCommandData("destination").GetLong("baseId"));
@@ -145,7 +132,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         NetworkCommandsProcessor.Instance.ProcessServerCommand(JobConfigs.Json(
             "{\"cmd\":1310,\"success\":true,\"data\":{\"missionId\":\"a1\",\"ownership\":{\"type\":1}}}"));
 
-        CommandData get = Last(ServerCommand.MissionGetSingle);
+        CommandData get = _sent.Last(ServerCommand.MissionGetSingle);
         Assert.Equal("a1", get.GetString("missionId"));
         Assert.Equal((int)MissionAccessory.INCOMING_ATTACK, get.GetInt("ownership"));
     }
@@ -157,8 +144,8 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         bool? joined = null;
 
         MissionController.SendJoinMissionBattle(5, "m1", ok => joined = ok);
-        CommandData join = Last(ServerCommand.MissionJoinBattle);
-        Reply(join, "{\"success\":true}");
+        CommandData join = _sent.Last(ServerCommand.MissionJoinBattle);
+        BaseLogin.Answer(join, "{\"success\":true}");
 
         Assert.Equal(5, join.GetLong("lordId"));
         Assert.True(joined);
@@ -174,33 +161,5 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
 
         Assert.Equal(3, model.page);
         Assert.Equal(3, model.maxPages);
-    }
-}
-
-// The configs the job tests need, read once per test class by the program's own loader from the
-// stand-in's data; cleared afterwards (with the texts taken from them) for the classes that follow.
-public sealed class JobConfigs : IDisposable
-{
-    public JobConfigs()
-    {
-        StandInEngine.Reset();
-        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
-        ConfigController.ClearConfigs();
-        AppGlobalVariables.ConfigServer = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data")).AbsoluteUri;
-        ConfigController.Instance.DownloadConfigs();
-        Assert.True(StandInEngine.RunUntil(() => ConfigController.Instance.IsDownloadedAllConfigs, 20f, 0.01f));
-        AppGlobalVariables.ConfigServer = string.Empty;
-        StandInEngine.Reset();
-    }
-
-    public void Dispose()
-    {
-        ConfigController.ClearConfigs();
-        AstroLordsLocalization.updateLanguage();
-    }
-
-    public static CommandData Json(string json)
-    {
-        return CommandDataConverter.FromJsonStringToCommandData(json, "test");
     }
 }

@@ -56,16 +56,11 @@ public class MissionPopupJobTests : IDisposable
     private static MissionsModel Missions { get { return PlayerModel.CurrPlayer.Missions; } }
     private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
 
-    private CommandData Last(ServerCommand cmd)
-    {
-        return _sent.FindLast(c => c.GetServerCommand() == cmd);
-    }
-
     // The create command's reply names the new mission; the client asks for it (1305) and gets it.
     private MissionInfo Created(ServerCommand create, string id, int type, string fields)
     {
-        BaseLogin.Answer(Last(create), "{\"data\": {\"id\": \"" + id + "\", \"nextUpdateDate\": 4102444800000}}");
-        CommandData get = Last(ServerCommand.MissionGetSingle);
+        BaseLogin.Answer(_sent.Last(create), "{\"data\": {\"id\": \"" + id + "\", \"nextUpdateDate\": 4102444800000}}");
+        CommandData get = _sent.Last(ServerCommand.MissionGetSingle);
         Assert.Equal(id, get.GetString("missionId"));
         BaseLogin.Answer(get, "{\"data\": {\"id\": \"" + id + "\", \"type\": " + type + ", \"status\": 0, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
             + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}" + fields + "}}");
@@ -83,7 +78,7 @@ public class MissionPopupJobTests : IDisposable
         SendMissionWithCyborgsPopup.ShowSendPirateRaid(1);
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendAcceleratedPressed();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
-        CommandData raid = Last(ServerCommand.MissionCreatePirateRaid);
+        CommandData raid = _sent.Last(ServerCommand.MissionCreatePirateRaid);
 
         MissionInfo mission = Created(ServerCommand.MissionCreatePirateRaid, "m-new-pirate", 0, ", \"spies\": 5, \"destination\": {\"username\": \"Pirates\", \"base\": {\"id\": 9}}");
 
@@ -99,7 +94,7 @@ public class MissionPopupJobTests : IDisposable
     {
         bool loaded = false;
         AstroLords.OortCloud.OortController2.SendUpdateRadarContents(1, () => loaded = true);
-        BaseLogin.Answer(Last(ServerCommand.RadarGetDynamicContent), "{\"data\": {\"radarRange\": 2, \"hexes\": ["
+        BaseLogin.Answer(_sent.Last(ServerCommand.RadarGetDynamicContent), "{\"data\": {\"radarRange\": 2, \"hexes\": ["
             + "{\"id\": 2, \"index\": 2, \"items\": [{\"type\": 10, \"username\": \"Enemy\", \"baseId\": 7}]},"
             + "{\"id\": 3, \"index\": 3, \"items\": [{\"type\": 0}]}]}}");
         Assert.True(loaded);
@@ -112,19 +107,19 @@ public class MissionPopupJobTests : IDisposable
         SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 17));
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed(); // ConfigMissons' out-of-range price
-        CommandData far = Last(ServerCommand.MissionCreateEspionageOutOfRadarRange);
+        CommandData far = _sent.Last(ServerCommand.MissionCreateEspionageOutOfRadarRange);
         MissionInfo mission = Created(ServerCommand.MissionCreateEspionageOutOfRadarRange, "m-new-esp", 1, ", \"spies\": 5, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}");
 
         Assert.Equal(17, far.GetCommandData("destination").GetLong("baseId"));
         Assert.IsType<EspionageMissionInfo>(mission);
         Assert.Equal(5 - 5, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Tritium));
-        Assert.Null(Last(ServerCommand.MissionCreateEspionage));
+        Assert.Null(_sent.Last(ServerCommand.MissionCreateEspionage));
 
         SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 7));
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
 
-        Assert.Equal(7, Last(ServerCommand.MissionCreateEspionage).GetCommandData("destination").GetLong("baseId"));
-        Assert.Equal(5, Last(ServerCommand.MissionCreateEspionage).GetInt("spies"));
+        Assert.Equal(7, _sent.Last(ServerCommand.MissionCreateEspionage).GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(5, _sent.Last(ServerCommand.MissionCreateEspionage).GetInt("spies"));
     }
 
     [Fact]
@@ -132,7 +127,7 @@ public class MissionPopupJobTests : IDisposable
     {
         SendMissionWithCyborgsPopup.ShowSendExplorers(1, 3);
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
-        CommandData explore = Last(ServerCommand.MissionCreateExploration);
+        CommandData explore = _sent.Last(ServerCommand.MissionCreateExploration);
 
         MissionInfo mission = Created(ServerCommand.MissionCreateExploration, "m-new-exp", 10, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}");
 
@@ -147,7 +142,7 @@ public class MissionPopupJobTests : IDisposable
     {
         SendMissionWithCyborgsPopup.ShowCounterEspionage(1, null);
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
-        CommandData banish = Last(ServerCommand.DiplomacyCounterEspionage);
+        CommandData banish = _sent.Last(ServerCommand.DiplomacyCounterEspionage);
         BaseLogin.Answer(banish, "{\"data\": {\"lostedSpies\": 1, \"enemyLostedSpies\": 2}}");
 
         Assert.Equal("ENEMY", banish.GetString("interactingUserName").ToUpper());
@@ -156,9 +151,9 @@ public class MissionPopupJobTests : IDisposable
         PopUpController.Instance.closeAllPopups();
 
         SendMissionWithCyborgsPopup.ShowSendCounterEspionageToAlly(1, BaseOf("Ally", 8));
-        BaseLogin.Answer(Last(ServerCommand.EspionageGetCounterEspionageTarget), "{\"data\": {\"username\": \"Enemy\", \"spies\": 3}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.EspionageGetCounterEspionageTarget), "{\"data\": {\"username\": \"Enemy\", \"spies\": 3}}");
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
-        CommandData help = Last(ServerCommand.MissionCreateUnionCounterEspionage);
+        CommandData help = _sent.Last(ServerCommand.MissionCreateUnionCounterEspionage);
 
         MissionInfo mission = Created(ServerCommand.MissionCreateUnionCounterEspionage, "m-new-counter", 6, ", \"spies\": 4, \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}");
 
@@ -174,7 +169,7 @@ public class MissionPopupJobTests : IDisposable
     {
         SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Enemy", PlayerType.USER, BaseOf("Enemy", 7)));
         CaptainsPopup.OnSendPressed();
-        CommandData rob = Last(ServerCommand.MissionCreateRobbery);
+        CommandData rob = _sent.Last(ServerCommand.MissionCreateRobbery);
         MissionInfo robbery = Created(ServerCommand.MissionCreateRobbery, "m-new-rob", 2, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
 
         Assert.Equal(7, rob.GetCommandData("destination").GetLong("baseId"));
@@ -188,7 +183,7 @@ public class MissionPopupJobTests : IDisposable
         CaptainsPopup.OnMissionTypeChanged();
         CaptainsPopup.OnSendPressed();
 
-        Assert.Equal(17, Last(ServerCommand.MissionCreateCapture).GetCommandData("destination").GetLong("baseId"));
+        Assert.Equal(17, _sent.Last(ServerCommand.MissionCreateCapture).GetCommandData("destination").GetLong("baseId"));
         Assert.IsType<RobberyMissionInfo>(Created(ServerCommand.MissionCreateCapture, "m-new-capture", 3, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}, \"lords\": []"));
     }
 
@@ -198,7 +193,7 @@ public class MissionPopupJobTests : IDisposable
         MissionUIController.ShowJoinMissionWindow(Missions.getMissionById("m-ally-rob") as RobberyMissionInfo); // the list's "join"
         Assert.True(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf); // ConfigMissons prices no assist
         CaptainsPopup.OnSendPressed();
-        CommandData assist = Last(ServerCommand.MissionCreateAssistance);
+        CommandData assist = _sent.Last(ServerCommand.MissionCreateAssistance);
         MissionInfo assisting = Created(ServerCommand.MissionCreateAssistance, "m-new-assist", 4, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
 
         Assert.Equal("m-ally-rob", assist.GetString("missionId"));
@@ -208,7 +203,7 @@ public class MissionPopupJobTests : IDisposable
         DiplomacyController.ShowUnionTransportLordsPopup((UnionInfo)DiplomacyService.instance.getRelation("Ally"));
         Assert.False(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf);
         CaptainsPopup.OnSendPressed();
-        CommandData help = Last(ServerCommand.MissionCreateHelp);
+        CommandData help = _sent.Last(ServerCommand.MissionCreateHelp);
         MissionInfo support = Created(ServerCommand.MissionCreateHelp, "m-new-support", 5, ", \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}, \"lords\": [7], \"retreatPercentage\": 0, \"assistanceTime\": 0");
 
         Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
@@ -222,21 +217,21 @@ public class MissionPopupJobTests : IDisposable
         var list = StandInEngine.Place<MissionController>("UI Root/MissionsWindow"); // the desktop list
         StandInEngine.RunFrames(2, 0.02f);
         list.cancelMission(Missions.getMissionById("m-esp-1"));
-        BaseLogin.Answer(Last(ServerCommand.MissionCancel), "{\"data\": {\"nextUpdateDate\": 4102444800000}}");
-        CommandData reload = Last(ServerCommand.MissionGetSingle);
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionCancel), "{\"data\": {\"nextUpdateDate\": 4102444800000}}");
+        CommandData reload = _sent.Last(ServerCommand.MissionGetSingle);
         BaseLogin.Answer(reload, "{\"data\": {\"id\": \"m-esp-1\", \"type\": 1, \"status\": 1, \"accelerated\": false, \"canceled\": true, \"nextUpdateDate\": 4102444800000,"
             + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}}}");
 
-        Assert.Equal("m-esp-1", Last(ServerCommand.MissionCancel).GetString("missionId"));
+        Assert.Equal("m-esp-1", _sent.Last(ServerCommand.MissionCancel).GetString("missionId"));
         Assert.Equal("m-esp-1", reload.GetString("missionId"));
         Assert.True(Missions.getMissionById("m-esp-1").canceled);
 
         list.removeMission(Missions.getMissionById("m-pirate-1"));
-        BaseLogin.Answer(Last(ServerCommand.MissionRemove), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionRemove), "{}");
         UnityEngine.Object.Destroy(list.gameObject);
         StandInEngine.RunFrames(1, 0.02f);
 
-        Assert.Equal(new object[] { "m-pirate-1" }, Last(ServerCommand.MissionRemove).GetArray("missions").ToArray());
+        Assert.Equal(new object[] { "m-pirate-1" }, _sent.Last(ServerCommand.MissionRemove).GetArray("missions").ToArray());
         Assert.Null(Missions.getMissionById("m-pirate-1"));
         Assert.NotNull(Missions.getMissionById("m-rob-1"));
     }
@@ -248,7 +243,7 @@ public class MissionPopupJobTests : IDisposable
         MissionsPopup.Show(Missions.getMissionById("m-rob-done"));
         ActivePopUp.transform.Find("_details").GetComponent<MissionView2>().OnPlayReplayPressed();
 
-        Assert.Equal("B1", Last(ServerCommand.PlayBattleRepeat).GetString("battleId"));
+        Assert.Equal("B1", _sent.Last(ServerCommand.PlayBattleRepeat).GetString("battleId"));
     }
 
     [Fact]
@@ -256,7 +251,7 @@ public class MissionPopupJobTests : IDisposable
     {
         SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, 1, null, null); // the cloud's own asteroid panel
         CaptainsPopup.OnSendPressed();
-        CommandData relocate = Last(ServerCommand.MissionCreateLordsRelocation);
+        CommandData relocate = _sent.Last(ServerCommand.MissionCreateLordsRelocation);
         MissionInfo mission = Created(ServerCommand.MissionCreateLordsRelocation, "m-new-reloc", 12, ", \"destination\": {\"id\": 2, \"name\": \"Outpost\"}, \"lords\": [7]");
 
         Assert.Equal(2, relocate.GetLong("destinationBaseId"));
@@ -271,14 +266,14 @@ public class MissionPopupJobTests : IDisposable
         DiplomacyRelationView.ShowRelation(DiplomacyService.instance.getRelation("Enemy")); // 2 spies on base 7 (ServerReady)
         ActivePopUp.GetComponent<DiplomacyRelationView>().OnEvacuationPressed();
         ActivePopUp.GetComponent<ConfirmationPopup>().OnYesPressed();
-        CommandData evacuate = Last(ServerCommand.MissionCreateSpiesEvacuation);
+        CommandData evacuate = _sent.Last(ServerCommand.MissionCreateSpiesEvacuation);
         CommandData refused = BaseLogin.Reply("{\"error\": \"OTHER_USER_STARBASE_DISABLED\"}");
         refused.SetBool("success", false);
         refused.SetInt("cmd", evacuate.GetInt("cmd"));
         refused.SetString("messageId", evacuate.GetString("messageId"));
         NetworkCommandsProcessor.Instance.ProcessServerCommand(refused);
         StandInEngine.Find("UI Root/General/ConfirmPopup").GetComponent<ConfirmationPopup>().OnYesPressed(); // kill them instead (under the refusal's alert)
-        CommandData kill = Last(ServerCommand.MissionCreateSpiesKillEvacuation);
+        CommandData kill = _sent.Last(ServerCommand.MissionCreateSpiesKillEvacuation);
 
         Assert.Equal(7, evacuate.GetCommandData("source").GetLong("baseId"));
         Assert.Equal(7, kill.GetCommandData("source").GetLong("baseId"));
@@ -292,12 +287,12 @@ public class MissionPopupJobTests : IDisposable
         var popup = ActivePopUp.GetComponent<SabotagePopUpObserver>();
         popup.OnSabotageMineralsPressed();
         popup.OnSendClick();
-        CommandData sabotage = Last(ServerCommand.DiplomacyCreateSabotage);
+        CommandData sabotage = _sent.Last(ServerCommand.DiplomacyCreateSabotage);
         BaseLogin.Answer(sabotage, "{}");
 
         Assert.Equal(7, sabotage.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal((int)SabotageType.MINERALS_PRODUCTION, sabotage.GetInt("type"));
-        Assert.NotNull(Last(ServerCommand.DiplomacyDiplomacyGet)); // the diplomacy is asked again
+        Assert.NotNull(_sent.Last(ServerCommand.DiplomacyDiplomacyGet)); // the diplomacy is asked again
     }
 
     [Fact]
@@ -305,16 +300,16 @@ public class MissionPopupJobTests : IDisposable
     {
         InGame.Missions.MissionBattleLobbyView.Show("m-in-1");
         var lobby = ActivePopUp.GetComponent<InGame.Missions.MissionBattleLobbyView>();
-        BaseLogin.Answer(Last(ServerCommand.MissionGetLordsInvolvedToBattle), "{\"data\": {\"attackers\": [" + Lord.Replace("\"lordId\": 7", "\"lordId\": 70").Replace("\"Rex\"", "\"Brute\"").Replace("{\"lordId\"", "{\"playerName\": \"Enemy\", \"lordId\"")
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetLordsInvolvedToBattle), "{\"data\": {\"attackers\": [" + Lord.Replace("\"lordId\": 7", "\"lordId\": 70").Replace("\"Rex\"", "\"Brute\"").Replace("{\"lordId\"", "{\"playerName\": \"Enemy\", \"lordId\"")
             + "], \"defenders\": [" + Lord + "]}}");
 
-        Assert.Equal("m-in-1", Last(ServerCommand.MissionGetLordsInvolvedToBattle).GetString("missionId"));
+        Assert.Equal("m-in-1", _sent.Last(ServerCommand.MissionGetLordsInvolvedToBattle).GetString("missionId"));
         Assert.Equal(70, lobby.Attackers.Single().Id);
         Assert.Same(PlayerModel.CurrPlayer.GetGeneralById(7, false), lobby.Defenders.Single());
 
         lobby.OnJoinPressed();
-        Assert.False(Last(ServerCommand.MissionJoinBattle).ContainsKey("lordId")); // the server picks
-        Assert.Equal("m-in-1", Last(ServerCommand.MissionJoinBattle).GetString("missionId"));
+        Assert.False(_sent.Last(ServerCommand.MissionJoinBattle).ContainsKey("lordId")); // the server picks
+        Assert.Equal("m-in-1", _sent.Last(ServerCommand.MissionJoinBattle).GetString("missionId"));
     }
 
     // The transport popup that the scene buttons open: its type list (workers, pilots, spies, minerals, ...), amount and sends.
@@ -332,17 +327,17 @@ public class MissionPopupJobTests : IDisposable
     public void SpiesTravelToTheOtherBaseAsAMissionAndMineralsGoAtOnce()
     {
         Transport(2, "3", false);
-        CommandData cyborgs = Last(ServerCommand.MissionCreateCyborgsTransportation);
+        CommandData cyborgs = _sent.Last(ServerCommand.MissionCreateCyborgsTransportation);
         MissionInfo mission = Created(ServerCommand.MissionCreateCyborgsTransportation, "m-new-cyb", 11, ", \"destination\": {\"id\": 2}, \"cyborgs\": [{\"type\": 22, \"quantity\": 3}]");
 
         Assert.Equal(new long[] { 1, 2 }, new[] { cyborgs.GetLong("sourceBaseId"), cyborgs.GetLong("destinationBaseId") });
         Assert.Equal(3, ((CommandData)cyborgs.GetArray("cyborgs")[0]).GetInt("quantity"));
         Assert.IsType<CyborgsTransportationInfo>(mission);
         Assert.Equal(10 - 3, AppUtils.entityCountByBase(1, EntityType.Spy));
-        Assert.Null(Last(ServerCommand.BaseTransportResources));
+        Assert.Null(_sent.Last(ServerCommand.BaseTransportResources));
 
         Transport(3, "100", true);
-        CommandData goods = Last(ServerCommand.BaseTransportResources);
+        CommandData goods = _sent.Last(ServerCommand.BaseTransportResources);
         Assert.True(goods.GetBool("improved"));
         Assert.Equal((int)EntityType.Minerals, ((CommandData)goods.GetArray("resources")[0]).GetInt("type"));
         Assert.Null(ActivePopUp);
@@ -355,7 +350,7 @@ public class MissionPopupJobTests : IDisposable
         CaptainView.OnCaptainPressed(support.Lords.Single()); // the lord's view in the support mission's row
         ActivePopUp.GetComponentInChildren<StatisticsPanel>().OnBanishAllyClick();
 
-        CommandData banish = Last(ServerCommand.MissionBanishSupportLord);
+        CommandData banish = _sent.Last(ServerCommand.MissionBanishSupportLord);
         Assert.Equal("m-ally-sup", banish.GetString("missionId"));
         Assert.Equal(41, banish.GetLong("lordId"));
     }

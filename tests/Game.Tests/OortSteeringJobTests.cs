@@ -30,11 +30,6 @@ public class OortSteeringJobTests : IDisposable
         BaseLogin.LogOut();
     }
 
-    private CommandData Last(ServerCommand cmd)
-    {
-        return _sent.FindLast(c => c.GetServerCommand() == cmd);
-    }
-
     [Fact]
     public void ANewCourseAndAFlightToAPricedPointAreSentAndTheBaseLoadedAgain()
     {
@@ -42,9 +37,9 @@ public class OortSteeringJobTests : IDisposable
         ManeurModel planned = AsteroidMovementView.plannedManeuver;
         bool? turned = null;
         AsteroidMovementView.StartNormalManeur(1, AsteroidMovementView.plannedManeuver, ok => turned = ok);
-        CommandData turn = Last(ServerCommand.OortMakeManeuver);
+        CommandData turn = _sent.Last(ServerCommand.OortMakeManeuver);
         BaseLogin.Answer(turn, "{}");
-        BaseLogin.Answer(Last(ServerCommand.LoadBasesData), "{\"isPartial\": true, \"data\": [{\"movementStorage\": {\"location\": {\"lng\": 3, \"lat\": 4}, \"movement\": {\"bearing\": 90, \"speed\": 5}}}]}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.LoadBasesData), "{\"isPartial\": true, \"data\": [{\"movementStorage\": {\"location\": {\"lng\": 3, \"lat\": 4}, \"movement\": {\"bearing\": 90, \"speed\": 5}}}]}");
 
         Assert.Equal(90, turn.GetInt("bearing"));
         Assert.True(turned);
@@ -61,8 +56,8 @@ public class OortSteeringJobTests : IDisposable
         {
             AsteroidMovementView.SetDestinationCoo(new OortLocationModel(5f, 6f));
             AsteroidMovementView.StartWaitingToUpdatePriceToPoint(null);
-            Assert.True(StandInEngine.RunUntil(() => { AsteroidMovementView.UpdateWaitingToUpdatePriceToPoint(); return Last(ServerCommand.GetTimeForManeuverToSpecificPoint) != null; }, 3f));
-            BaseLogin.Answer(Last(ServerCommand.GetTimeForManeuverToSpecificPoint), "{\"data\": {\"endTime\": 4102444800000, \"energy\": 30, \"minerals\": 40}}");
+            Assert.True(StandInEngine.RunUntil(() => { AsteroidMovementView.UpdateWaitingToUpdatePriceToPoint(); return _sent.Last(ServerCommand.GetTimeForManeuverToSpecificPoint) != null; }, 3f));
+            BaseLogin.Answer(_sent.Last(ServerCommand.GetTimeForManeuverToSpecificPoint), "{\"data\": {\"endTime\": 4102444800000, \"energy\": 30, \"minerals\": 40}}");
         }
         finally
         {
@@ -73,7 +68,7 @@ public class OortSteeringJobTests : IDisposable
 
         int loads = _sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count;
         AsteroidMovementView.StartFlightToCoo(1, AsteroidMovementView.plannedManeuver.TargetLocation, null);
-        CommandData flight = Last(ServerCommand.CreateManeuverToSpecificPoint);
+        CommandData flight = _sent.Last(ServerCommand.CreateManeuverToSpecificPoint);
         BaseLogin.Answer(flight, "{}");
 
         Assert.Equal(5f, flight.GetFloat("lng"));
@@ -88,7 +83,7 @@ public class OortSteeringJobTests : IDisposable
         bool? accelerated = null;
         AsteroidMovementView.AccelerateManeurAfterConfirmation(ok => accelerated = ok); // the asteroid panel's accelerate
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
-        CommandData accelerate = Last(ServerCommand.OortAccelerateManeuver);
+        CommandData accelerate = _sent.Last(ServerCommand.OortAccelerateManeuver);
         int loads = _sent.FindAll(c => c.GetServerCommand() == ServerCommand.LoadBasesData).Count;
         BaseLogin.Answer(accelerate, "{}");
 

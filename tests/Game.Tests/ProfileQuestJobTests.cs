@@ -29,13 +29,11 @@ public class ProfileQuestJobTests : IDisposable
         BaseLogin.LogOut();
     }
 
-    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
-
     [Fact]
     public void AnotherPlayersProfileIsFetchedByTheUpperCaseNameAndKeptWithItsGifts()
     {
         ProfileController2.GetOtherProfile("Rival");
-        CommandData get = Last(ServerCommand.ProfileGetOtherProfile);
+        CommandData get = _sent.Last(ServerCommand.ProfileGetOtherProfile);
         BaseLogin.Answer(get, "{\"data\": {\"statistics\": {}, \"gifts\": [{\"type\": \"ROSE\", \"senderUserName\": \"PILOT\", \"text\": \"hi\"}]}}");
 
         Assert.Equal("RIVAL", get.GetString("interactingUserName"));
@@ -49,7 +47,7 @@ public class ProfileQuestJobTests : IDisposable
         ProfileController profile = StandInEngine.Place<ProfileController>("UI Root/Profile");
 
         profile.SendUserGift("RIVAL", "ROSE", default(GiftCategory), "hi", 3);
-        CommandData gift = Last(ServerCommand.ProfileSendUserGift);
+        CommandData gift = _sent.Last(ServerCommand.ProfileSendUserGift);
         BaseLogin.Answer(gift, "{}");
 
         Assert.Equal("RIVAL", gift.GetString("interactingUserName"));
@@ -67,7 +65,7 @@ public class ProfileQuestJobTests : IDisposable
         edit.OnEditPressed();
         table.Find("_parent/000/_selection").GetComponent<UICheckbox>().isChecked = true;
         edit.OnDeletePressed();
-        CommandData delete = Last(ServerCommand.EventDelete);
+        CommandData delete = _sent.Last(ServerCommand.EventDelete);
         BaseLogin.Answer(delete, "{}");
 
         Assert.Equal("e1", delete.GetArray("events")[0]);
@@ -87,7 +85,7 @@ public class ProfileQuestJobTests : IDisposable
             Assert.Equal(new[] { "e2", "e1" }, EventService.instance.Events.Select(e => e.id));
 
             EventService.instance.deleteEvent("e1");
-            CommandData delete = Last(ServerCommand.EventDelete);
+            CommandData delete = _sent.Last(ServerCommand.EventDelete);
             BaseLogin.Answer(delete, "{}");
 
             Assert.Equal("e1", delete.GetArray("events")[0]);
@@ -100,7 +98,7 @@ public class ProfileQuestJobTests : IDisposable
     public void ClaimingACompletedQuestGivesItsRewardToTheShownBaseAndMarksItClaimed()
     {
         QuestsController.Instance.SendClaimRewardRequest(31);
-        CommandData claim = Last(ServerCommand.ClaimCompletedQuestReward);
+        CommandData claim = _sent.Last(ServerCommand.ClaimCompletedQuestReward);
         BaseLogin.Answer(claim, "{}");
 
         Assert.Equal(31, claim.GetLong("id"));
@@ -117,7 +115,7 @@ public class ProfileQuestJobTests : IDisposable
         QuestsController.Instance.EnqueueQuestViewedRequest(31);
         QuestsController.Instance.EnqueueQuestViewedRequest(32);
         StandInEngine.RunFrames(2, 0.02f);
-        CommandData viewed = Last(ServerCommand.SetQuestViewed);
+        CommandData viewed = _sent.Last(ServerCommand.SetQuestViewed);
         BaseLogin.Answer(viewed, "{}");
 
         Assert.Equal(2, viewed.GetArray("ids").Count);
@@ -128,14 +126,14 @@ public class ProfileQuestJobTests : IDisposable
     public void AnOfferedQuestIsAcceptedAndAQuestCardIsActivatedAndLeavesTheCards()
     {
         QuestsController.Instance.AcceptQuest(33);
-        CommandData accept = Last(ServerCommand.SetQuestState);
+        CommandData accept = _sent.Last(ServerCommand.SetQuestState);
         BaseLogin.Answer(accept, "{}");
         Assert.Equal((int)QuestStatus.Started, accept.GetInt("status"));
         Assert.Equal(QuestStatus.Started, QuestsModel.Instance.GetQuestById(33).Status);
 
         int cards = PlayerModel.CurrPlayer.Cards.Count;
         AppService.ProfileService.ActivateQuest(6);
-        CommandData card = Last(ServerCommand.ProfileActivateQuest);
+        CommandData card = _sent.Last(ServerCommand.ProfileActivateQuest);
         BaseLogin.Answer(card, "{}");
         Assert.Equal(6, card.GetLong("id"));
         Assert.Equal(cards - 1, PlayerModel.CurrPlayer.Cards.Count);
@@ -146,8 +144,8 @@ public class ProfileQuestJobTests : IDisposable
     {
         ProfileController.Show(PlayerModel.CurrPlayer.Name);
         StandInEngine.RunFrames(2, 0.02f);
-        BaseLogin.Answer(Last(ServerCommand.ProfileGetPersonalData), "{\"data\": {\"name\": \"Pilot\", \"email\": \"pilot@127.0.0.1\"}}");
-        BaseLogin.Answer(Last(ServerCommand.ProfileGetProfileData), "{\"data\": {\"statistics\": {\"playerPlace\": 2, \"clanName\": \"\"}, \"awards\": [], \"gifts\": []}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ProfileGetPersonalData), "{\"data\": {\"name\": \"Pilot\", \"email\": \"pilot@127.0.0.1\"}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ProfileGetProfileData), "{\"data\": {\"statistics\": {\"playerPlace\": 2, \"clanName\": \"\"}, \"awards\": [], \"gifts\": []}}");
         Assert.True(ProfileController.Instance.IsOwnProfile);
         Assert.Equal("2", PopUpController.Instance.getActivePopUp().transform.Find("_overallRating").GetComponent<UILabel>().text);
 
@@ -157,12 +155,12 @@ public class ProfileQuestJobTests : IDisposable
         try
         {
             ChangeAvatarController.SelectAvatar("5", null);
-            BaseLogin.Answer(Last(ServerCommand.ProfileChangeUserAvatar), "{}");
+            BaseLogin.Answer(_sent.Last(ServerCommand.ProfileChangeUserAvatar), "{}");
             // the own short info is asked for anew, then the new avatar is kept and told
-            Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.ProfileGetOtherUserAvatars) != null, 3f));
-            BaseLogin.Answer(Last(ServerCommand.ProfileGetOtherUserAvatars), "{\"data\": [{\"name\": \"Pilot\", \"avatar\": \"1\"}]}");
+            Assert.True(StandInEngine.RunUntil(() => _sent.Last(ServerCommand.ProfileGetOtherUserAvatars) != null, 3f));
+            BaseLogin.Answer(_sent.Last(ServerCommand.ProfileGetOtherUserAvatars), "{\"data\": [{\"name\": \"Pilot\", \"avatar\": \"1\"}]}");
             Assert.True(StandInEngine.RunUntil(() => changes == 1, 3f));
-            Assert.Equal("5", Last(ServerCommand.ProfileChangeUserAvatar).GetString("avatar"));
+            Assert.Equal("5", _sent.Last(ServerCommand.ProfileChangeUserAvatar).GetString("avatar"));
             Assert.Equal(1, changes);
         }
         finally { PlayerShortInfoManager.OnOwnAvatarChanged -= onChanged; }

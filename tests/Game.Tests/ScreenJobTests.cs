@@ -46,21 +46,6 @@ public class ScreenJobTests : IDisposable
         BaseLogin.LogOut();
     }
 
-    private CommandData Last(ServerCommand cmd) { return _sent.FindLast(c => c.GetServerCommand() == cmd); }
-
-    private static string Data(string file) { return File.ReadAllText(Path.Combine(BaseLogin.DataDir, file + ".json")); }
-
-    // The reply to the request: the JSON given, or the stand-in's data file of that name.
-    private static void Answer(CommandData request, string jsonOrFile)
-    {
-        CommandData reply = BaseLogin.Reply(jsonOrFile.StartsWith("{") ? jsonOrFile : Data(jsonOrFile));
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        if (request.ContainsKey("messageId")) reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
-    private static void Push(string file) { NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(Data(file))); }
-
     private static T Popup<T>() where T : Component { return PopUpController.Instance.getActivePopUp().GetComponent<T>(); }
 
     private static int Count(EntityType type) { return PlayerModel.CurrPlayer.EntitiesCount(type); }
@@ -74,17 +59,17 @@ public class ScreenJobTests : IDisposable
         ScienceViewPopup.Show();
         ScienceItemView.ShowPopup(Espionage);
         Popup<ScienceItemView>().OnLearnPressed();
-        Answer(Last(ServerCommand.ScienceStudy), "ScienceStudy");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceStudy), "ScienceStudy");
         Assert.Equal("espionage", ScienceService.StudiedScience);
         StandInEngine.RunFrames(60, 0.02f); // the study's clock runs at the laboratory's rate
 
-        Push("ScienceNotificationCompleteResearch");
+        BaseLogin.Push("ScienceNotificationCompleteResearch");
         Assert.Null(ScienceService.instance.Storage.studiedScience);
         Assert.False(Espionage.isActivated);
         ScienceItemView.ShowPopup(Espionage);
         Popup<ScienceItemView>().OnActivatePressed();
         Popup<ConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ScienceActivate), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceActivate), "{}");
 
         Assert.Equal(1, Espionage.level);
         Assert.True(Espionage.isActivated);
@@ -98,26 +83,26 @@ public class ScreenJobTests : IDisposable
         ScienceViewPopup.Show();
         ScienceItemView.ShowPopup(Espionage);
         Popup<ScienceItemView>().OnLearnPressed();
-        Answer(Last(ServerCommand.ScienceStudy), "ScienceStudy");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceStudy), "ScienceStudy");
         foreach (string name in new[] { "unions", "pirateraid" })
         {
             ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName(name));
             Popup<ScienceItemView>().OnEnqueuePressed();
-            Answer(Last(ServerCommand.ScienceUpdateQueue), "{}");
+            BaseLogin.Answer(_sent.Last(ServerCommand.ScienceUpdateQueue), "{}");
         }
         ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName("unions"));
         Popup<ScienceItemView>().OnMoveRightPressed();
-        Answer(Last(ServerCommand.ScienceUpdateQueue), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceUpdateQueue), "{}");
         Assert.Equal(new[] { "pirateraid", "unions" }, Queue());
         ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName("pirateraid"));
         Popup<ScienceItemView>().OnRemoveFromQueuePressed();
-        Answer(Last(ServerCommand.ScienceUpdateQueue), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceUpdateQueue), "{}");
         Assert.Equal(new[] { "unions" }, Queue());
         Assert.Equal(1, ScienceViewPopup.Instance.transform.Find("_queueItemsParent").Cast<Transform>().Count(t => t.gameObject.activeSelf));
 
         ScienceViewPopup.Instance.OnBuyScienceAcceleratePressed();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 5, \"name\": \"ACCELERATE_SCIENCE\", \"baseId\": 1, \"endTime\": 4102444800000}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 5, \"name\": \"ACCELERATE_SCIENCE\", \"baseId\": 1, \"endTime\": 4102444800000}}");
 
         Assert.True(Assets.Scripts.Base.Logic.BaseModel.PremiumServices.IsActiveOnBase(PremiumServicesConfig.AccelerateScienceServiceName, 1));
         Assert.Equal(10 - 2, Count(EntityType.Deuterium));
@@ -129,9 +114,9 @@ public class ScreenJobTests : IDisposable
         Assert.NotNull(AuctionService.instance);
         StandInEngine.RunFrames(2, 0.02f);
         AuctionService.instance.GetAuctionData();
-        Answer(Last(ServerCommand.AuctionGet), "AuctionGet");
+        BaseLogin.Answer(_sent.Last(ServerCommand.AuctionGet), "AuctionGet");
 
-        Push("AuctionOutBidNotification");
+        BaseLogin.Push("AuctionOutBidNotification");
 
         Assert.Equal(1000 + 20, Count(EntityType.Credits));
         Assert.True(AuctionService.instance.statistics.outBid);
@@ -141,7 +126,7 @@ public class ScreenJobTests : IDisposable
     {
         BuildingPopup.OpenMarket();
         StandInEngine.RunFrames(2, 0.02f); // the base is selected on the next frame
-        Answer(Last(ServerCommand.TradeGetMarket), "TradeGetMarket");
+        BaseLogin.Answer(_sent.Last(ServerCommand.TradeGetMarket), "TradeGetMarket");
         return TradeController.Instance;
     }
 
@@ -152,16 +137,16 @@ public class ScreenJobTests : IDisposable
         Assert.Equal(100, trade.model.CurrentMarket.purchaseLotsMap[EntityType.Minerals].Single().quantity);
 
         trade.IncreaseExtraLotLimit(1);
-        Answer(Last(ServerCommand.TradeIncreaseExtraLotsQuantity), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.TradeIncreaseExtraLotsQuantity), "{}");
         trade.IncreaseAutoPurchaseSlotLimit();
-        Answer(Last(ServerCommand.TradeIncreaseAutoPurchaseSlotLimit), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.TradeIncreaseAutoPurchaseSlotLimit), "{}");
         trade.OnUpdateGlobalMarketPressed();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.MarketGlobalLotsUpdate), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MarketGlobalLotsUpdate), "{}");
 
         Assert.Equal(1, trade.model.CurrentMarket.extraLots);
         Assert.Equal(10 - 2 - 3 - 1, Count(EntityType.Deuterium));
-        Assert.NotNull(Last(ServerCommand.TradeGetMarket));
+        Assert.NotNull(_sent.Last(ServerCommand.TradeGetMarket));
     }
 
     [Fact]
@@ -174,13 +159,13 @@ public class ScreenJobTests : IDisposable
         var buy = Popup<AstroLords.UI.Oort.MakePurchasePopUpObserver>();
         Assert.Equal("10", buy.transform.Find("_input").GetComponent<UILabel>().text);
         buy.OnProcessPurchase();
-        Answer(Last(ServerCommand.TradeMakePurchase), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.TradeMakePurchase), "{}");
         trade.transform.Find("SellingLots/000 _prefabItem").SendMessage("OnClick");
-        Answer(Last(ServerCommand.TradeCancelMarketLot), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.TradeCancelMarketLot), "{}");
 
-        Assert.Equal(10, Last(ServerCommand.TradeMakePurchase).GetLong("quantity"));
+        Assert.Equal(10, _sent.Last(ServerCommand.TradeMakePurchase).GetLong("quantity"));
         Assert.Equal(1000 - 20, Count(EntityType.Credits));
-        Assert.Equal(8, Last(ServerCommand.TradeCancelMarketLot).GetLong("lotId"));
+        Assert.Equal(8, _sent.Last(ServerCommand.TradeCancelMarketLot).GetLong("lotId"));
         Assert.Empty(trade.model.CurrentMarket.sellingLots);
     }
 
@@ -194,8 +179,8 @@ public class ScreenJobTests : IDisposable
         plus.SendMessage("OnPress", true);
         plus.SendMessage("OnPress", false);
         order.Find("_listeners0").SendMessage("OnClick"); // the popup's button: no target, so the scene's receiver
-        CommandData sent = Last(ServerCommand.TradeAddAutoPurchaseSlot);
-        Answer(sent, "TradeAddAutoPurchaseSlot");
+        CommandData sent = _sent.Last(ServerCommand.TradeAddAutoPurchaseSlot);
+        BaseLogin.Answer(sent, "TradeAddAutoPurchaseSlot");
 
         Assert.Equal(10, sent.GetLong("quantity"));
         Assert.Equal(1000 - (int)sent.GetLong("price"), Count(EntityType.Credits)); // one pack of 10
@@ -212,14 +197,14 @@ public class ScreenJobTests : IDisposable
 
         chatMode.SendMessage("OnClick");
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 6, \"name\": \"UNLIMITED_CHAT_MODE\", \"endTime\": 4102444800000}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ActivatePremiumService), "{\"premiumService\": {\"id\": 6, \"name\": \"UNLIMITED_CHAT_MODE\", \"endTime\": 4102444800000}}");
         var service = (DurablePremiumService)BaseModel.PremiumServices.GetService(6);
         Assert.True(service.Active);
         chatMode.SendMessage("OnClick");
-        Answer(Last(ServerCommand.ChangePremiumServiceSuspendState), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ChangePremiumServiceSuspendState), "{}");
         window.GetComponentInChildren<PremiumServiceActivatedItemView>().OnManageClicked();
         Popup<ManagePremiumServicePopup>().OnProlongPressed();
-        Answer(Last(ServerCommand.ProlongPremiumService), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ProlongPremiumService), "{}");
 
         Assert.True(service.IsSuspended);
         Assert.Equal(4102444800000 + DurablePremiumService.GetIntervalDuration("DAY"), service.EndTime);
@@ -230,18 +215,18 @@ public class ScreenJobTests : IDisposable
     public void TheShopWindowBuysAllItsLotsAndRenewsItsAssortmentForDeuterium()
     {
         ShopView2.Show();
-        Answer(Last(ServerCommand.ShopGet), "ShopGet");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ShopGet), "ShopGet");
         Popup<ShopView2>().OnBuyAllPressed();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ShopBuy), "{\"resources\": {\"MINERALS\": 50}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ShopBuy), "{\"resources\": {\"MINERALS\": 50}}");
         StandInEngine.RunFrames(2, 0.02f);
-        Answer(Last(ServerCommand.ShopBuy), "{\"resources\": {\"MINERALS\": 30}}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ShopBuy), "{\"resources\": {\"MINERALS\": 30}}");
         Assert.Equal(1000 + 80, Minerals);
         Assert.Equal(1000 - 100 - 60, Count(EntityType.Credits));
 
         Popup<ShopView2>().OnUpdateAssortmentPressed();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ShopUpdate), "ShopUpdate");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ShopUpdate), "ShopUpdate");
 
         Assert.NotNull(ShopModel2.Instance.GetLotById(13));
         Assert.Equal(10 - 1, Count(EntityType.Deuterium));
@@ -252,7 +237,7 @@ public class ScreenJobTests : IDisposable
     {
         InventorySlot.OnActivateSurprizeClick();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.ProfileActivateSerprise), "ProfileActivateSerprise");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ProfileActivateSerprise), "ProfileActivateSerprise");
 
         Assert.Equal(1000 + 25, Minerals);
     }
@@ -261,8 +246,8 @@ public class ScreenJobTests : IDisposable
     public void APromoCodeIsSentAndItsActivationAlerted()
     {
         PremiumServicesController.Instance.ApplyPromocode(" GIFT ");
-        CommandData sent = Last(ServerCommand.PromocodeActivate);
-        Answer(sent, "PromocodeActivate");
+        CommandData sent = _sent.Last(ServerCommand.PromocodeActivate);
+        BaseLogin.Answer(sent, "PromocodeActivate");
 
         Assert.Equal("GIFT", sent.GetString("code"));
         Assert.Contains("PREMIUM_PROMOCODE_ACTIVATED", _alerts);
@@ -275,9 +260,9 @@ public class ScreenJobTests : IDisposable
         StandInEngine.RunFrames(1, 0.02f);
         converter.transform.Find("_inputText").GetComponent<UIInput>().text = "3";
         converter.transform.Find("_okButton").gameObject.SendMessage("OnClick");
-        Answer(Last(ServerCommand.ConverTritiumToDeuterium), "ConverTritiumToDeuterium");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ConverTritiumToDeuterium), "ConverTritiumToDeuterium");
 
-        Assert.Equal(3, Last(ServerCommand.ConverTritiumToDeuterium).GetInt("tritium"));
+        Assert.Equal(3, _sent.Last(ServerCommand.ConverTritiumToDeuterium).GetInt("tritium"));
         Assert.Equal(5 - 3, Count(EntityType.Tritium));
         Assert.Equal(10 + 30, Count(EntityType.Deuterium));
     }
@@ -298,14 +283,14 @@ public class ScreenJobTests : IDisposable
         StandInEngine.RunFrames(100, 0.1f);
         view.OnMultiplier0Pressed();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.DailyGiftMultiply), "DailyGiftMultiply");
+        BaseLogin.Answer(_sent.Last(ServerCommand.DailyGiftMultiply), "DailyGiftMultiply");
         StandInEngine.RunFrames(100, 0.1f);
         view.OnRollAgainPressed();
         Popup<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(Last(ServerCommand.DailyBonusReroll), "DailyBonusReroll");
+        BaseLogin.Answer(_sent.Last(ServerCommand.DailyBonusReroll), "DailyBonusReroll");
         StandInEngine.RunFrames(100, 0.1f);
         view.OnCollectPressed();
-        Answer(Last(ServerCommand.DailyBonusCollect), "{}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.DailyBonusCollect), "{}");
 
         Assert.Equal(10 - 1 - 1, Count(EntityType.Deuterium));
         Assert.Equal(1000 + 60 * 2, Minerals);
@@ -323,7 +308,7 @@ public class ScreenJobTests : IDisposable
         {
             view.OnActivateNextSlotPressed();
             Popup<SpendingConfirmationPopup>().OnYesPressed();
-            Answer(Last(ServerCommand.DailyBonusActivateNextDay), "DailyBonusActivateNextDay");
+            BaseLogin.Answer(_sent.Last(ServerCommand.DailyBonusActivateNextDay), "DailyBonusActivateNextDay");
         }
         finally { DailyPrizeController.OnNextDayActivated -= onNextDay; }
 

@@ -40,11 +40,11 @@ public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
     public void ALetterSentAfterTheStorageLoadedJoinsTheDialogWithItsAddressee()
     {
         MailController.OnLogin();
-        EconomyJobTests.Reply(_sent, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "InternalMailGetStorage.json")));
+        BaseLogin.Answer(_sent.Last(), "InternalMailGetStorage");
         bool? answer = null;
 
         MailController.SendMail("Rival", "hello", false, false, ok => answer = ok);
-        EconomyJobTests.Reply(_sent, "{\"data\": {\"letterId\": \"L1\", \"username\": \"Rival\", \"text\": \"hello\", \"date\": 5, \"checked\": false}}");
+        BaseLogin.Answer(_sent.Last(), "{\"data\": {\"letterId\": \"L1\", \"username\": \"Rival\", \"text\": \"hello\", \"date\": 5, \"checked\": false}}");
 
         Assert.Equal(ServerCommand.InternalMailSend, _sent[1].GetServerCommand());
         Assert.Equal("Rival", _sent[1].GetString("interactingUserName"));
@@ -59,9 +59,9 @@ public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
         bool? answer = null;
 
         ClanController.SendCreate("Stars", ok => answer = ok);
-        EconomyJobTests.Reply(_sent, "{}");
+        BaseLogin.Answer(_sent.Last(), "{}");
         bool answeredBeforeSync = answer.HasValue;
-        EconomyJobTests.Reply(_sent, "{\"isPartial\": true, \"data\": [{}]}");
+        BaseLogin.Answer(_sent.Last(), "{\"isPartial\": true, \"data\": [{}]}");
 
         Assert.Equal(ServerCommand.ClanCreate, _sent[0].GetServerCommand());
         Assert.Equal("Stars", _sent[0].GetString("clanName"));
@@ -90,7 +90,7 @@ public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
     public void SubscribingToTheBroadcastChatSendsTheJoinMessageOnceSubscribed()
     {
         ChatController.SubscribeForChanel(true);
-        EconomyJobTests.Reply(_sent, "{}");
+        BaseLogin.Answer(_sent.Last(), "{}");
 
         Assert.Equal(ServerCommand.ChatSubscribe, _sent[0].GetServerCommand());
         Assert.Equal(ServerCommand.SendMessageOnChat, _sent[1].GetServerCommand());

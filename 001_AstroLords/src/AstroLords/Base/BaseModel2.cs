@@ -111,11 +111,6 @@ namespace AstroLords.Base
             get { return _name; }
         }
 
-        public bool IsDiplomacyBase
-        {
-            get { return _isDiplomacyBase; }
-        }
-
         public void ChangeName(string newName)
         {
             _name = newName;
@@ -156,12 +151,6 @@ namespace AstroLords.Base
         public long NextUpdateInspectionTime
         {
             get { return _nextUpdateInspectionTime; }
-        }
-
-        public void SetNextUpdateInspectionTime(long time)
-        {
-            _nextUpdateInspectionTime = time;
-            NotifyObservers();
         }
 
         #endregion

@@ -37,11 +37,6 @@ namespace AstroLords.Base
             ids.RemoveAll(id => id == -1);
         }
 
-        public long ConveyersBuildingId
-        {
-            get { return _conveyersBuildingId; }
-        }
-
         public bool QueueContains(long id)
         {
             return _queue.Contains(id);

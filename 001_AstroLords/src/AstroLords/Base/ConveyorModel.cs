@@ -535,13 +535,6 @@ namespace AstroLords.Base
             NotifyObservers();
         }
 
-        public void EnterQueue()
-        {
-            UpdatePoints();
-            _inQueue = true;
-            NotifyObservers();
-        }
-
         /// <summary>
         /// Gives the factory slot a new order of the count, started at the time.
         /// </summary>

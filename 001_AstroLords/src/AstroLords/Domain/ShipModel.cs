@@ -97,11 +97,6 @@ namespace AstroLords.Domain
             return !ShipBase.IsDrone(type);
         }
 
-        public List<ShipWeaponInfo> WeaponPreset
-        {
-            get { return _weaponPreset; }
-        }
-
         #region Buffed values
 
         private PredicatesCollection Predicates

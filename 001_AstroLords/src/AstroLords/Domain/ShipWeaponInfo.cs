@@ -22,14 +22,5 @@ namespace AstroLords.Domain
         {
             slotIndex = data.GetInt("slotId");
         }
-
-        public CommandData ToCommandData()
-        {
-            var data = new CommandData();
-            data.SetInt("slotId", slotIndex);
-            data.SetInt("type", (int)type);
-            data.SetInt("quantity", quantity);
-            return data;
-        }
     }
 }

@@ -25,12 +25,6 @@ namespace AstroLords.OortCloud
 			}
 		}
 
-		public bool IsExternalView {
-			get {
-				return _isExternalView;
-			}
-		}
-
 		public OortEntityLodView GetLodPrefab (int ind)
 		{
 			return ind >= 0 && ind < _lods.Count ? _lods [ind] : null;

@@ -23,11 +23,6 @@ namespace AstroLords.Premium
 
         protected abstract List<PremiumService> GetShownPremiumServices();
 
-        public List<string> ProposedServicesNames
-        {
-            get { return GetProposedServicesNames(); }
-        }
-
         protected virtual void OnEnable()
         {
             if (BaseModel.PremiumServices != null)

@@ -583,7 +583,7 @@ namespace AstroLords.Services
         {
             Command.ExecuteWithUIResponder(new MissionCancelCommand(missionId), null)
                 .AddResponderWithCommand<BaseMissionActionCommand>(onMissionActionCommand)
-                .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }, null));
+                .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }));
         }
 
         public void removeMission(List<string> missionIds, Action<bool> onResponse = null)
@@ -593,7 +593,7 @@ namespace AstroLords.Services
 
             Command.ExecuteWithUIResponder(new MissionRemoveCommand(missionIds), null)
                 .AddResponderWithCommand<MissionRemoveCommand>(onMissionRemoveCommand)
-                 .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }, null));
+                 .AddResponder(new BareCommandDataResponder((responseData, requestData) => { if (onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData)); }));
         }
 
         public void teleportMission(string missionId)

@@ -50,11 +50,6 @@ namespace Battle.TrajectoryMath
             get { return _id; }
         }
 
-        public int TravelDuration
-        {
-            get { return _travelDuration; }
-        }
-
         /// <summary>
         /// The point of the loop at the given server time.
         /// </summary>
