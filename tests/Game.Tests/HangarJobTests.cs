@@ -50,14 +50,8 @@ public class HangarJobTests : IDisposable
         BaseLogin.LogOut();
     }
 
-    private void Reply(string json, CommandData request = null)
-    {
-        request = request ?? _sent;
-        CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
+    // The reply to the last request: the JSON given, or the stand-in's data file of that name.
+    private void Reply(string jsonOrFile) { BaseLogin.Answer(_sent, jsonOrFile); }
 
     private static LordInfo Lord(long id) { return PlayerModel.CurrPlayer.GetGeneralById(id, false); }
 
@@ -294,7 +288,7 @@ public class HangarJobTests : IDisposable
         InventorySlot.OnActivateSurprizeClick();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
         Assert.Equal((int)ServerCommand.ProfileActivateSerprise, _sent.GetInt("cmd"));
-        Reply(BaseLogin.DataFile("ProfileActivateSerprise"));
+        Reply("ProfileActivateSerprise");
 
         Assert.Equal(10 - 2, Deuterium);
         Assert.Equal(0, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Surprise));
@@ -317,7 +311,7 @@ public class HangarJobTests : IDisposable
     {
         SelfRepairingController.Perform(null);
         Assert.Equal((int)ServerCommand.MissionEraseInteraction, _sent.GetInt("cmd"));
-        Reply(BaseLogin.DataFile("MissionEraseInteraction"));
+        Reply("MissionEraseInteraction");
 
         Assert.NotNull(ActivePopUp);
         Assert.True(StandInEngine.RunUntil(() => _all.Last(ServerCommand.ServerReady) != null, 10f, 0.1f));
@@ -344,7 +338,7 @@ public class HangarJobTests : IDisposable
         GeneralController.DismissCaptain(2, ok => dismissed = ok);
         Assert.Equal((int)ServerCommand.FireGeneral, _sent.GetInt("cmd"));
         Reply("{}");
-        Reply(BaseLogin.DataFile("HangarGetLords"), _all.Last(ServerCommand.HangarGetLords));
+        BaseLogin.Answer(_all.Last(ServerCommand.HangarGetLords), "HangarGetLords");
 
         Assert.True(dismissed);
         Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits));
