@@ -160,3 +160,26 @@ public sealed class JobConfigs : IDisposable
         return CommandDataConverter.FromJsonStringToCommandData(json, "test");
     }
 }
+
+// Jobs of a player with the configs and no login: what the client sends is kept in _sent.
+public abstract class PlayerJobTests : IClassFixture<JobConfigs>, IDisposable
+{
+    protected readonly List<CommandData> _sent = new List<CommandData>();
+
+    protected PlayerJobTests()
+    {
+        StandInEngine.Reset();
+        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
+        NetworkCommandsProcessor.onCommandSent = _sent.Add;
+        AstroLords.Player.PlayerModel.Reset("Pilot");
+    }
+
+    public virtual void Dispose()
+    {
+        NetworkCommandsProcessor.onCommandSent = null;
+        AstroLords.Commands.CommandProcessor.Instance.Reset();
+        AstroLords.Player.PlayerModel.DestroyAll();
+        AppFacade.DestroyMonoSingleton();
+        StandInEngine.Reset();
+    }
+}

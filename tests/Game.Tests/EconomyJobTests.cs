@@ -20,27 +20,8 @@ using Xunit;
 // Jobs of the economy (science, auction). Configs come from the server
 // stand-in's data; replies and pushes go through NetworkCommandsProcessor as the server's would.
 [Collection("Engine")]
-public class EconomyJobTests : IClassFixture<JobConfigs>, IDisposable
+public class EconomyJobTests : PlayerJobTests
 {
-    private readonly List<CommandData> _sent = new List<CommandData>();
-
-    public EconomyJobTests(JobConfigs configs)
-    {
-        StandInEngine.Reset();
-        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
-        NetworkCommandsProcessor.onCommandSent = _sent.Add;
-        PlayerModel.Reset("Pilot");
-    }
-
-    public void Dispose()
-    {
-        NetworkCommandsProcessor.onCommandSent = null;
-        CommandProcessor.Instance.Reset();
-        PlayerModel.DestroyAll();
-        AppFacade.DestroyMonoSingleton();
-        StandInEngine.Reset();
-    }
-
     private static void LoginSciences(string sciences)
     {
         ScienceService.instance.OnLogin();

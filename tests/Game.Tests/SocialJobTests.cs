@@ -12,28 +12,14 @@ using UnityEngine;
 using Xunit;
 
 // Jobs of the social side: mail, clans, chat. Requests go out through NetworkCommandsProcessor;
-// the server's replies come back by their messageId, as in EconomyJobTests.
+// the server's replies come back by their messageId.
 [Collection("Engine")]
-public class SocialJobTests : IClassFixture<JobConfigs>, IDisposable
+public class SocialJobTests : PlayerJobTests
 {
-    private readonly List<CommandData> _sent = new List<CommandData>();
-
-    public SocialJobTests(JobConfigs configs)
+    public override void Dispose()
     {
-        StandInEngine.Reset();
-        StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
-        NetworkCommandsProcessor.onCommandSent = _sent.Add;
-        PlayerModel.Reset("Pilot");
-    }
-
-    public void Dispose()
-    {
-        NetworkCommandsProcessor.onCommandSent = null;
         MailController.OnLogout();
-        CommandProcessor.Instance.Reset();
-        PlayerModel.DestroyAll();
-        AppFacade.DestroyMonoSingleton();
-        StandInEngine.Reset();
+        base.Dispose();
     }
 
     [Fact]
