@@ -24,7 +24,7 @@ namespace Host
                 "OortController/Filter/Enemy: OortFilterObserver", "OortController/HexInfo: HexInfoObserverBehaviour", "OortController/HexInfo/_sectorItemsPanel/Items: UIDraggablePanel",
                 "OortController/HexInfo/_sectorItemsPanel/Items/Table: ExtendedUITable", "OortController/HexInfo/_sectorItemsPanel/Items/Table/SelectedItem: RadarSectorItemObserverBehaviour" } },
             { "fight", new[] { "Main Camera: Camera, BattleCameraController", "FightGUI: FightGUIView", "Fight: FightView", "FightGUI/Camera: Camera, UICamera", "BattleClient", "BattleResourceContainer",
-                "FightGUI/_battleGUIParent/BattleGUI: BattleGUIView", "FightGUI/_battleGUIParent/BattleMessages: BattleMessages",
+                "FightGUI/_battleGUIParent/BattleGUI: BattleGUIView, BattleGUI", "FightGUI/_battleGUIParent/BattleMessages: BattleMessages",
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
                 "ShellTrajectoryPreview", "BaseNavigationPanel", "SceneButtonsView" } },
             { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
@@ -103,7 +103,7 @@ namespace Host
             { "DiplomacyRelationsView", "_itemPrefabsBySizes", "2", "" }, { "DiplomacyRelationsView", "_scaleValues", "2", "" }, { "DiplomacyRelationsView", "_unionPositions", "12", "" },
             { "DiplomacyRelationsView", "_pirateRaidPositions", "12", "" }, { "DiplomacyRelationsView", "_espionagePositions", "12", "" }, { "DiplomacyRelationsView", "_agressionPositions", "12", "" },
             { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" }, { "OortEntityView", "_lods", "1", "" },
-            { "BattleWeaponButtonView", "_colliders", "1", "BoxCollider" },
+            { "BattleWeaponButtonView", "_colliders", "1", "BoxCollider" }, { "CurrentShipGui", "_weaponSlots", "12", "" }, { "CurrentShipGui", "_tutorialBlinkers", "12", "" }, { "HotkeysBattleView", "_slots", "12", "UILabel" },
             { "MakeSalePopUpObserver", "_listeners", "1", "" }, { "MakeAutoPurchasePopUpObserver", "_listeners", "1", "" },
         };
 
@@ -134,7 +134,7 @@ namespace Host
             { "BattleResourceContainer", "defaultExplosionPrefab", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_teleportEffectPrefab", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipIsDestroyEffect", "TimeoutPoolItemDestructor" }, { "BattleResourceContainer", "_shipExplosionMedium", "TimeoutPoolItemDestructor" },
             { "BattleResourceContainer", "_shipExplosionSmall", "TimeoutPoolItemDestructor" }, { "ArenaButtons", "_invitationsCountLabel", "inner" },
-            { "QuestView", "QuestsTabViewObject", "own" }, { "GlobalPremiumServicesTabView", "_activatedItemPrefab", "prefab" },
+            { "QuestView", "QuestsTabViewObject", "own" }, { "GlobalPremiumServicesTabView", "_activatedItemPrefab", "prefab" }, { "BattleGUIView", "_userRowPrefab", "prefab" },
             { "HexInfoObserverBehaviour", "_obsAsteroidDetails", "StarObserverBehaviour" },
             { "RadarSectorItemObserverBehaviour", "_baseInfoGO", "StarObserverBehaviour" }, { "ElementSelectionPopup", "_itemPrefab", "child UISprite" },
             { "MailPopupView", "_contactsParent", "child MailContactsView" } };

@@ -17,7 +17,7 @@ public class UserRow : UnityEngine.MonoBehaviour
 	
 	private ShipBase GetShip()
 	{
-		return BattleInstance.Instance.shipManager.GetShip(_shipId, true);
+		return ShipManager.Instance.GetShip(_shipId, true);
 	}
 
 	public void Show(long shipId)

@@ -268,6 +268,18 @@ public class BattleFightJobTests : IDisposable
         Assert.Equal(50, AstroLords.Player.PlayerModel.CurrPlayer.GetGeneralById(1, false).exp);
     }
 
+    [Fact]
+    public void TheGameOverEventShowsTheBattleGUIsBattleOverPanelAfterItsPause()
+    {
+        EnterAndAwake();
+
+        Push("BattleEventGameOver");
+        StandInEngine.RunFrames(70, 0.1f);
+
+        Assert.True(BattleGUI.Instance.transform.Find("_battleOverGUIParent").gameObject.activeSelf);
+        Assert.False(BattleGUI.Instance.currentShipGui.gameObject.activeSelf);
+    }
+
     private void JoinListed(string id, ServerCommand join, ServerCommand users)
     {
         ArenaController.UpdateBattles();
