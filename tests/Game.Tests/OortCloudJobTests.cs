@@ -132,6 +132,21 @@ public class OortCloudJobTests : IDisposable
         Assert.Equal("empty-11", _sent.Last(c => c.GetServerCommand() == ServerCommand.MissionCreateCaptureEmptyAsteroid).GetString("asteroidId"));
     }
 
+    // The own robbery waiting to join its battle (m-rob-join) gets a join button in the scene's waiting battles view
+    // (WaitingMissionBattlesView): its lobby asks for the battle's lords (1372) and joins (1370).
+    [Fact]
+    public void AMissionWaitingForItsBattleJoinsItFromItsButton()
+    {
+        OpenCloud();
+        Assert.True(StandInEngine.RunUntil(() => StandInEngine.Find("WaitingMissionBattlesView/_table/_itemPrefab") != null, 5f));
+
+        StandInEngine.Find("WaitingMissionBattlesView/_table/_itemPrefab").SendMessage("OnJoinBattleClick");
+        Assert.Equal("m-rob-join", _sent.Last(c => c.GetServerCommand() == ServerCommand.MissionGetLordsInvolvedToBattle).GetString("missionId"));
+        PopUpController.Instance.getActivePopUp().SendMessage("OnJoinPressed");
+
+        Assert.Equal("m-rob-join", _sent.Last(c => c.GetServerCommand() == ServerCommand.MissionJoinBattle).GetString("missionId"));
+    }
+
     // A finished exploration's "view sector" (MissionController.onViewOortSectorClick, the desktop missions list's)
     // opens the cloud and selects the explored object of its sector.
     [Fact]
