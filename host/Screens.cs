@@ -28,7 +28,8 @@ namespace Host
                 "FightGUI/_battleGUIParent/WaitForPlayersTip: WaitForPlayersTip", "FightGUI/_arenaGUIParent/ArenaButtons: ArenaButtons", "ArenaStarbaseView", "ArenaNavigationPanel",
                 "ShellTrajectoryPreview", "BaseNavigationPanel", "SceneButtonsView", "WaitingMissionBattlesView" } },
             { "hangar", new[] { "Main Camera: Camera, SwitchableCameraManager", "hangarProtectionButtons", "HangarView2", "HangarUiController: UINotificationController, PopUpController, HangarUiController, HangarController",
-                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel", "hangarProtectionButtons/_starbaseView: StarbaseCannonsView" } },
+                "HangarNavigationPanel", "HangarWeaponPanel", "CaptainsPanel", "hangarProtectionButtons/_starbaseView: StarbaseCannonsView",
+                "HangarUiController/General: GeneralObserver" } },
             { "debugPanel", new string[0] },
         };
 
@@ -119,7 +120,7 @@ namespace Host
             { "UIButtonMessage", "target", "null" },
             { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },
             { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
-            { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
+            { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" }, { "GeneralObserver", "_key", "currentLord" },
             { "MakeAutoPurchasePopUpObserver/DataButtonObserverBehaviour", "_functionName", "OnMakeAutoPurchaseClick" },
             { "MakeAutoPurchasePopUpObserver/DataButtonObserverBehaviour", "_target", "null" },
             { "QuestNotificationView/TutorialButtonControl", "Id", "1" }, { "QuestView", "_tutorialControl.Id", "10" },

@@ -207,6 +207,26 @@ public class HangarJobTests : IDisposable
 
     private static int Deuterium { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium); } }
 
+    // The hangar as the host places it: the shown captain's observer (GeneralObserver) unloads all his shells in one batch (9999).
+    [Fact]
+    public void UnloadAllTakesTheShownCaptainsShellsOffHisShip()
+    {
+        DLC.Instance.Init(); // the bundles' loader, which the login starts (LoginController) and the hangar's asteroid comes from
+        Scene.LoadScene(Scene.Hangar);
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == Scene.Hangar && HangarUiController.Instance != null, 10f));
+        StandInEngine.RunFrames(2, 0.02f);
+
+        StandInEngine.Find("HangarUiController/General").SendMessage("OnUnloadAllShellsPressed");
+        CommandData unload = (CommandData)_sent.GetArray("commands")[0];
+        Reply("{}");
+        Push("GeneralChangeNotificationShellsUnloaded");
+
+        Assert.Equal((int)ServerCommand.HangarUnsetWeapon, unload.GetInt("cmd"));
+        Assert.Equal(5, unload.GetInt("quantity"));
+        Assert.Equal(0, Lord(1).ship.GetWeaponQuantity(0));
+        Assert.Equal(55, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Missile, 1));
+    }
+
     [Fact]
     public void ShellsAndMinibotsPutOnAShipShowOnItWhenTheShipChangedPushComes()
     {
