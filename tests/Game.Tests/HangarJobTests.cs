@@ -225,6 +225,8 @@ public class HangarJobTests : IDisposable
         Assert.Equal(5, unload.GetInt("quantity"));
         Assert.Equal(0, Lord(1).ship.GetWeaponQuantity(0));
         Assert.Equal(55, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Missile, 1));
+        Application.LoadLevel(Scene.UnitTest); // out of the hangar, whose captains panel can't log out
+        StandInEngine.RunFrames(2, 0.02f);
     }
 
     [Fact]
