@@ -174,7 +174,8 @@ namespace Host
 
         // The left mouse button as the engine reports it and NGUI's UICamera takes it. "down"/"move" put the cursor on the active
         // object at PATH (at its screen point, hovered as the collider NGUI's raycast hits there) or on the screen point X Y (over no
-        // interface); "down" presses over it (OnPress, selected), "up" releases (OnPress false; OnClick when still over the pressed object).
+        // interface); "down" presses over it (OnPress, selected), "move" while pressed drags the pressed object (OnDrag), "up"
+        // releases (OnPress false; OnClick when still over the pressed object).
         static GameObject pressed;
         static bool Mouse(string rest)
         {
@@ -194,6 +195,9 @@ namespace Host
                     Camera camera = ui != null ? ui.cachedCamera : Camera.main;
                     StandInEngine.SetMousePosition(camera != null ? camera.WorldToScreenPoint(go.transform.position) : Vector3.zero);
                 }
+                Vector2 delta = (Vector2)Input.mousePosition - UICamera.currentTouch.pos;
+                UICamera.currentTouch.pos = Input.mousePosition;
+                if (action == "move" && pressed != null) pressed.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
                 if (UICamera.hoveredObject != go)
                 {
                     if (UICamera.hoveredObject != null) UICamera.hoveredObject.SendMessage("OnHover", false, SendMessageOptions.DontRequireReceiver);

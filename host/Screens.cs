@@ -105,18 +105,20 @@ namespace Host
             { "ReplayTeamView", "_shipViews", "5", "" }, { "ContentSlider", "_contents", "4", "" }, { "OortEntityView", "_lods", "1", "" },
             { "BattleWeaponButtonView", "_colliders", "1", "BoxCollider" },
             { "MakeSalePopUpObserver", "_listeners", "1", "" }, { "MakeAutoPurchasePopUpObserver", "_listeners", "1", "" },
+            { "ShipViewNotBattle", "_slots", "12", "" },
         };
 
-        // Serialized values the art sets where they differ from the script's defaults: script (under a script: "Above/Script"),
+        // Serialized values the art sets where they differ from the script's defaults: script (under a script, or on the popup of that name: "Above/Script"),
         // field (through the art's script or list a field holds: "field.field"), value (an enum by its member's name; "null":
-        // none). The daily prize's reels are tables laid out upwards; an avatar's clan badge is a ClanView with its name only.
+        // none). The daily prize's reels are tables laid out upwards; an avatar's clan badge is a ClanView with its name only;
+        // the science info popup shows a science in full.
         static readonly string[,] ArtValues =
         {
             { "DailyPrizeView", "slotParents.direction", "Up" }, { "EventsQuestsView", "_advisorFilterCombobox._useSelectionPopup", "true" },
             { "QuestsTabView", "_pageSize", "5" }, { "AvatarView/ClanView", "_leaderView", "null" }, { "AvatarView/ClanView", "_membersParent", "null" },
             { "QuestView", "QuestsTabViewObject", "null" },
             { "PremiumServiceSwitch", "_serviceName", "UNLIMITED_CHAT_MODE" },
-            { "UIButtonMessage", "target", "null" },
+            { "UIButtonMessage", "target", "null" }, { "UISlider", "eventReceiver", "null" }, { "UIInput", "eventReceiver", "null" },
             { "OortFilterObserver", "_key", "filterFlag" }, { "OortFilterObserver", "_listenFlags", "Enemy" }, { "HexInfoObserverBehaviour", "_key", "selectedSector" },
             { "HexInfoObserverBehaviour", "_obsAsteroidDetails._key", "selectedSector.selectedItem.baseInfo" },
             { "RadarSectorItemObserverBehaviour", "_key", "selectedItem" },
@@ -124,6 +126,7 @@ namespace Host
             { "MakeAutoPurchasePopUpObserver/DataButtonObserverBehaviour", "_target", "null" },
             { "QuestNotificationView/TutorialButtonControl", "Id", "1" }, { "QuestView", "_tutorialControl.Id", "10" },
             { "EventsTableObserverBuilder", "DynamicContentPanel", "null" }, { "EventSlotObserverBuilder", "_description", "null" },
+            { "ScienceInfoPopup/ScienceItemView", "_shortView", "false" },
         };
 
         // Serialized fields whose art holds a subclass of the field's type: the script it holds.
@@ -145,6 +148,7 @@ namespace Host
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
         // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
         // the quest notification's open button (a tutorial button), a popup list's items (buttons) and the receivers of the contacts panel's, captains popup's and missions list's type lists,
+        // of the settings' quality list and of the cyborgs and captains popups' destination lists, the sliders' and count inputs' receivers,
         // the espionage popups' send buttons.
         static readonly string[,] ArtObjects =
         {
@@ -166,6 +170,12 @@ namespace Host
             { "MailContactsView", "_contactsTypeSelection", "PopupListWithIcons", "", "OnContactTypeComboboxChanged" },
             { "SendMissionWithCaptainsPopup", "_accessibleMissionTypes", "PopupListWithIcons", "", "OnMissionTypeChanged" },
             { "MissionsPopup", "_missionTypeSelection", "PopupListWithIcons", "", "OnFilterChanged" },
+            { "GraphicsSettingBehaviour", "_qualityList", "PopupListWithIcons", "", "OnSelectionChange" },
+            { "SendMissionWithCyborgsPopup", "_destAsterSelection", "PopupListWithIcons", "", "OnDestChanged" },
+            { "SendMissionWithCaptainsPopup", "_destinationCombobox", "PopupListWithIcons", "", "OnDestinationBaseChanged" },
+            { "GraphicsSettingBehaviour", "_soundSlider", "UISlider", "", "OnSoundSliderChange" }, { "GraphicsSettingBehaviour", "_musicSlider", "UISlider", "", "OnMusicSliderChange" },
+            { "PopUpLordTraining", "_intervalSlider", "UISlider", "", "OnSliderChangedFromGUI" }, { "OortAsteroidUIView", "_plannedManeurDestSpeed", "UISlider", "", "OnPlannedSpeedSliderChanged" },
+            { "WeaponTransactionView", "_input", "UIInput", "", "OnCountChangedFromInput" }, { "ShopSellLotPopup", "_countToSell", "UIInput", "", "OnInputSellCount" },
             { "EspionagePopUpBehaviour", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "OnSendSpiesBtnClick" },
             { "SendSpiesPopUpObserver", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "onSendSpiesPopUpClick" },
             { "SendSpiesPopUpObserver", "_teleportSpiesButton", "DataButtonObserverBehaviour", "", "onTeleportSpiesPopUpClick" },
@@ -214,7 +224,11 @@ namespace Host
                 }
             }
             StandInEngine.Place<UIRoot>("UI Root");
-            StandInEngine.Place<Camera>("UI Root/Camera");
+            Camera camera = StandInEngine.Place<Camera>("UI Root/Camera");
+            camera.orthographic = true; // NGUI's interface camera
+            camera.orthographicSize = 1f;
+            camera.nearClipPlane = -10f;
+            camera.farClipPlane = 10f;
             StandInEngine.Place<UICamera>("UI Root/Camera");
         }
 
@@ -260,8 +274,9 @@ namespace Host
 
         static void AddButton(Component button, GameObject target, string message)
         {
-            SetField(button, button is UIButtonMessage ? "target" : Field(button.GetType(), "_eventReceiver") != null ? "_eventReceiver" : "_target", target); // a popup list's receiver
-            SetField(button, button is UIButtonMessage ? "functionName" : "_functionName", message);
+            bool ngui = Field(button.GetType(), "functionName") != null; // an NGUI button's, slider's or input's
+            SetField(button, button is UIButtonMessage ? "target" : ngui ? "eventReceiver" : Field(button.GetType(), "_eventReceiver") != null ? "_eventReceiver" : "_target", target); // a popup list's receiver
+            SetField(button, ngui ? "functionName" : "_functionName", message);
         }
 
         // A field the art holds as a prefab of its own (not a child of the script's object).
@@ -285,7 +300,7 @@ namespace Host
         static bool Is(Component component, string script)
         {
             string[] names = script.Split('/');
-            return component.GetType().Name == names.Last() && (names.Length == 1 || component.transform.parent != null && component.transform.parent.GetComponent(names[0]) != null);
+            return component.GetType().Name == names.Last() && (names.Length == 1 || component.name == names[0] || component.transform.parent != null && component.transform.parent.GetComponent(names[0]) != null);
         }
 
         static void SetValue(object art, string[] path, int step, string value)

@@ -316,8 +316,8 @@ public class UISlider : MonoBehaviour
     float rawValue = 1f;
     Vector2 mSize = Vector2.zero;
 
-    // Receives functionName with the new value.
-    public GameObject eventReceiver { get; set; }
+    // Receives functionName with the new value. Serialized, so a copy of the art keeps it (the host's art tables set it).
+    public GameObject eventReceiver;
 
     // The value in 0..1, snapped to the nearest step when there are steps.
     public float sliderValue
@@ -340,6 +340,22 @@ public class UISlider : MonoBehaviour
     public void ForceUpdate() { Set(rawValue, true); }
 
     void Start() { Set(rawValue, true); }
+
+    // As NGUI's: a press or drag over the slider sets its value from the pointer's place along its full size
+    // (its collider's where none is given), from its left edge.
+    void OnPress(bool pressed) { if (enabled && pressed) UpdateDrag(); }
+
+    void OnDrag(Vector2 delta) { if (enabled) UpdateDrag(); }
+
+    void UpdateDrag()
+    {
+        BoxCollider col = GetComponent<BoxCollider>();
+        if (UICamera.currentCamera == null || (mSize == Vector2.zero && col == null)) return;
+        Vector2 size = mSize != Vector2.zero ? mSize : (Vector2)col.size;
+        float left = (col != null ? col.center.x : 0f) - size.x * 0.5f;
+        Vector3 cursor = transform.InverseTransformPoint(UICamera.currentCamera.ScreenToWorldPoint(UICamera.currentTouch.pos));
+        Set((cursor.x - left) / size.x, false);
+    }
 
     void Set(float input, bool force)
     {
@@ -373,8 +389,9 @@ public class UIInput : MonoBehaviour
     Color mDefaultColor = Color.white;
     bool mDoInit = true;
 
-    // Receives functionName with the text on submit; this object when none is set.
-    public GameObject eventReceiver { get; set; }
+    // Receives functionName with the text on a change and on submit (this object on submit when none is set).
+    // Serialized, so a copy of the art keeps it (the host's art tables set it).
+    public GameObject eventReceiver;
 
     // Shown by the label while the input is empty and not selected.
     public string defaultText
@@ -466,18 +483,19 @@ public class UIInput : MonoBehaviour
         if (changed) AfterChange();
     }
 
+    // A change is told to this object and, with the text, to the receiver the art gives.
     void AfterChange()
     {
         UpdateLabel();
         SendMessage("OnInputChanged", this, SendMessageOptions.DontRequireReceiver);
+        if (eventReceiver != null) eventReceiver.SendMessage(functionName, mText, SendMessageOptions.DontRequireReceiver);
     }
 
     // Reports the text to onSubmit and to eventReceiver's functionName (this object when none), then deselects.
     void Submit()
     {
         if (onSubmit != null) onSubmit(mText);
-        if (eventReceiver == null) eventReceiver = gameObject;
-        eventReceiver.SendMessage(functionName, mText, SendMessageOptions.DontRequireReceiver);
+        (eventReceiver ?? gameObject).SendMessage(functionName, mText, SendMessageOptions.DontRequireReceiver);
         selected = false;
     }
 

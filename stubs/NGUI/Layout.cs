@@ -195,6 +195,13 @@ public class UIRoot : MonoBehaviour
     void Awake() { list.Add(this); }
 
     void OnDestroy() { list.Remove(this); }
+
+    // A unit of its objects is a pixel of its active height, which its orthographic camera of size 1 spans.
+    void Update()
+    {
+        float size = 2f / (Mathf.Max(2, Screen.height) * pixelSizeAdjustment);
+        if (transform.localScale.x != size) transform.localScale = new Vector3(size, size, size);
+    }
 }
 
 public class UIStretch : MonoBehaviour
