@@ -1,7 +1,7 @@
 /*
  * A captain's ship outside battle (hangar, captain popups) with its weapon slots. It watches the
- * shown lord and refreshes on its changes; a click on slot i, or an item dropped on it, goes to
- * the callbacks given with the lord. GetSlotScreenPos tells where slot i is on screen.
+ * shown lord and refreshes on its changes; a click on slot i, or slot i's item dropped on a container,
+ * goes to the callbacks given with the lord. GetSlotScreenPos tells where slot i is on screen.
  */
 using System;
 using System.Collections.Generic;
@@ -97,11 +97,11 @@ public class ShipViewNotBattle : MonoBehaviour, IObserver
                     _onShipShellsItemClicked(slotIndex);
                 }
             };
-            listener.onDrop += (go, dragged) =>
+            slot.GetComponent<DragDropItem>().OnDrop += target =>
             {
                 if (_onDragItemDrop != null)
                 {
-                    _onDragItemDrop(slot, slotIndex);
+                    _onDragItemDrop(target, slotIndex);
                 }
             };
         }
