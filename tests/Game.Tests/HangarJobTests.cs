@@ -226,6 +226,21 @@ public class HangarJobTests : IDisposable
     }
 
     [Fact]
+    public void ShellsDraggedFromAShipSlotOfTheCaptainPopupToTheStorageAreUnloadedByTheTypedCount()
+    {
+        CaptainPopup.ShowPopup(Lord(1)); // its ship's slot 0 holds 5 missiles
+        Transform popup = ActivePopUp.transform;
+        Host.Program.Drag(popup.Find("_captainView/_shipView/_slots0").gameObject, popup.Find("_storageDropSurface").gameObject);
+        UICamera.selectedObject = ActivePopUp.transform.Find("_input").gameObject;
+        StandInEngine.TypeText("\b2"); // over the 5 it shows
+        StandInEngine.RunFrames(1, 0.02f);
+        ActivePopUp.GetComponent<WeaponTransactionView>().PerformTransactionClick();
+
+        Assert.Equal((int)ServerCommand.HangarUnsetWeapon, _sent.GetInt("cmd"));
+        Assert.Equal(new[] { 0, 2 }, new[] { _sent.GetInt("slotId"), _sent.GetInt("quantity") });
+    }
+
+    [Fact]
     public void ACardPutOnACaptainFromItsPopupLeavesTheStoreAndTakingItOffBringsItBack()
     {
         CardModel relic = PlayerModel.CurrPlayer.GetCard(6);

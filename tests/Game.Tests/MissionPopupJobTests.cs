@@ -104,7 +104,8 @@ public class MissionPopupJobTests : IDisposable
     public void SpiesGoInRadarRangeAsTheyAreAndOutOfItAfterThePriceIsConfirmed()
     {
         LoadRadar();
-        SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 17));
+        SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 7));
+        ActivePopUp.transform.Find("_destAsterSelection/_itemsGrid/001").SendMessage("OnClick"); // the list's base 17
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed(); // ConfigMissons' out-of-range price
         CommandData far = _sent.Last(ServerCommand.MissionCreateEspionageOutOfRadarRange);

@@ -90,6 +90,8 @@ public class ScreenJobTests : IDisposable
             Popup<ScienceItemView>().OnEnqueuePressed();
             BaseLogin.Answer(_sent.Last(ServerCommand.ScienceUpdateQueue), "{}");
         }
+        ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName("auction"));
+        Assert.False(Popup<ScienceItemView>().transform.Find("_inQueueButton").GetComponent<UIButton>().isEnabled); // the queue is full (maxCountQueue)
         ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName("unions"));
         Popup<ScienceItemView>().OnMoveRightPressed();
         BaseLogin.Answer(_sent.Last(ServerCommand.ScienceUpdateQueue), "{}");
