@@ -266,7 +266,7 @@ public class BattleFightJobTests : IDisposable
     {
         EnterAndAwake();
 
-        Push("BattleEventGameOver");
+        BaseLogin.Push("BattleEventGameOver");
         StandInEngine.RunFrames(70, 0.1f);
 
         Assert.True(BattleGUI.Instance.transform.Find("_battleOverGUIParent").gameObject.activeSelf);

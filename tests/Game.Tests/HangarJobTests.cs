@@ -206,7 +206,7 @@ public class HangarJobTests : IDisposable
         StandInEngine.Find("HangarUiController/General").SendMessage("OnUnloadAllShellsPressed");
         CommandData unload = (CommandData)_sent.GetArray("commands")[0];
         Reply("{}");
-        Push("GeneralChangeNotificationShellsUnloaded");
+        BaseLogin.Push("GeneralChangeNotificationShellsUnloaded");
 
         Assert.Equal((int)ServerCommand.HangarUnsetWeapon, unload.GetInt("cmd"));
         Assert.Equal(5, unload.GetInt("quantity"));
