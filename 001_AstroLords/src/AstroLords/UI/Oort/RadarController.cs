@@ -19,6 +19,7 @@ namespace AstroLords.UI.Oort
 		private long _baseId = -1;
 		private RadarModel _shownRadar;
 
+		// No push carries a radar: the shown one follows its base's contents each frame (Update).
 		public void registerNotifications ()
 		{
 		}
