@@ -1682,11 +1682,11 @@ public class LoginClient : MonoBehaviour
     public static void OnStartSceneLoaded()
     {
         CommandData data = ServerReadyData;
-        ServerReadyData = null;
         if (data != null)
         {
             BaseModel.OnRerverReadyReceived(data);
         }
+        ServerReadyData = null;
     }
 
     static void LoginIfServerReadyAndRegisterReceived()

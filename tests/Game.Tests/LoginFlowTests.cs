@@ -9,6 +9,7 @@ using Assets.Scripts.AstroLords.Config;
 using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.Client;
 using Assets.Scripts.Common;
+using AstroLords.Tutorial;
 using AstroLords.UI;
 using GameServerStandIn;
 using UnityEngine;
@@ -153,6 +154,18 @@ public class LoginFlowTests : IDisposable
         Assert.True(StandInEngine.RunUntil(() => BasesService.instance.isExistBaseById(1), 10f));
         Assert.Equal(Scene.Base, Application.loadedLevelName);
         Assert.Equal("pilot", _sent.Find(c => c.GetServerCommand() == ServerCommand.Login).GetString("name"));
+    }
+
+    [Fact]
+    public void TheTutorialGoesOnAfterTheStepsServerReadySaysDone()
+    {
+        StartServer();
+        LoadLoginScene();
+
+        LogIn();
+
+        Assert.True(StandInEngine.RunUntil(() => BasesService.instance.isExistBaseById(1), 60f));
+        Assert.Equal("PICK_QUEST", TutorialController.PlayedChapter.CurrentStep.Name); // ServerReady's tutorialStep 1
     }
 
     [Fact]
