@@ -12,6 +12,7 @@ using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
+using AstroLords.UI.DailyPrize;
 using UnityEngine;
 using Xunit;
 
@@ -98,6 +99,19 @@ public class AccountJobTests : IDisposable
         Assert.Null(PlayerModel.CurrPlayer);
         Assert.Null(ActivePopUp);
         Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "login", 5f));
+    }
+
+    [Fact]
+    public void TheDailyPrizeWindowOfTheNextLoginShowsItsConfigsPrices()
+    {
+        AppGlobalVariables.MobileUI = false;
+        StandInEngine.Place<LogOutButton>("ControlPanel/LogOut").SendMessage("OnClick");
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnNoPressed();
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "login", 5f));
+
+        BaseLogin.LogIn();
+
+        Assert.Equal(DailyRewardConfig.Instance.GetMultiplierPrice(0).Deuterium.ToString(), DailyPrizeView.Instance.multiplierPrices[0].text);
     }
 
     [Fact]

@@ -863,6 +863,7 @@ namespace Assets.Scripts.Base.Logic
 			if (scene == "login")
 			{
 				PlayerModel.DestroyAll();
+				DailyPrizeController.OnLogout(); // the old base's daily prize view asked for one as it was destroyed
 			}
 		}
 
