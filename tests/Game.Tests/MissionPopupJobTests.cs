@@ -30,6 +30,7 @@ public class MissionPopupJobTests : IDisposable
 
     public MissionPopupJobTests()
     {
+        NetworkCommandsProcessor.onCommandSent = _sent.Add; // the login's own requests (the radars) too
         BaseLogin.LogIn(text => text.Replace("\n  \"lords\": [", "\n  \"lords\": [" + Lord + ",")
             .Replace(AllysAttack, "\"nextUpdateDate\": 1766000600000, " + AllysAttack)); // it arrives in 10 minutes
         if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
@@ -40,7 +41,6 @@ public class MissionPopupJobTests : IDisposable
             + "\"1\": {\"consumeMicrochipsPerHour\": 36, \"requirements\": {\"experience\": 0}}, \"2\": {\"requirements\": {\"experience\": 20}}}}"));
         AppGlobalVariables.MobileUI = true;
         AppGlobalVariables.SyncWithServerTime(1766000000000); // as the connection does with each reply's servt
-        NetworkCommandsProcessor.onCommandSent = _sent.Add;
     }
 
     public void Dispose()
@@ -94,15 +94,13 @@ public class MissionPopupJobTests : IDisposable
         Assert.Null(ActivePopUp);
     }
 
-    // The radar of base 1, as the cloud scene loads it (OortController2, RadarGetDynamicContent): Enemy's base 7 in range.
+    // The radar of base 1, asked for at login (OortModel2.UpdateObservedRadars, RadarGetDynamicContent): Enemy's base 7 in range.
     private void LoadRadar()
     {
-        bool loaded = false;
-        AstroLords.OortCloud.OortController2.SendUpdateRadarContents(1, () => loaded = true);
-        BaseLogin.Answer(Last(ServerCommand.RadarGetDynamicContent), "{\"data\": {\"radarRange\": 2, \"hexes\": ["
+        BaseLogin.Answer(_sent.Find(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent && c.GetLong("baseId") == 1),
+            "{\"data\": {\"radarRange\": 2, \"hexes\": ["
             + "{\"id\": 2, \"index\": 2, \"items\": [{\"type\": 10, \"username\": \"Enemy\", \"baseId\": 7}]},"
             + "{\"id\": 3, \"index\": 3, \"items\": [{\"type\": 0}]}]}}");
-        Assert.True(loaded);
     }
 
     [Fact]

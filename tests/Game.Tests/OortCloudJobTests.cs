@@ -95,7 +95,7 @@ public class OortCloudJobTests : IDisposable
     public void TheEnemysSectorShowsInItsPanelAndItsItemSendsAnAttack()
     {
         OpenCloud();
-        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent), Radar);
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent && c.GetLong("baseId") == 1), Radar);
         StandInEngine.RunFrames(2, 0.02f);
         Press(OortView2.Instance.GetView("Enemy", 7));
 
@@ -119,7 +119,7 @@ public class OortCloudJobTests : IDisposable
         OpenCloud();
         BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.OortGetData),
             "{\"data\": [{\"username\": \"\", \"bases\": [{\"id\": 11, \"name\": \"Rock\", \"type\": 0, \"location\": {\"lng\": 14, \"lat\": 10}}]}]}");
-        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent),
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.RadarGetDynamicContent && c.GetLong("baseId") == 1),
             "{\"data\": {\"radarRange\": 2, \"hexes\": [{\"id\": 4, \"index\": 4, \"items\": [{\"type\": 1, \"id\": \"empty-11\", \"username\": \"\", \"baseId\": 11}]}]}}");
         StandInEngine.RunFrames(2, 0.02f);
         Press(OortView2.Instance.GetView("", 11));

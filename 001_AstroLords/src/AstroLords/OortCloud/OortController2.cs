@@ -81,9 +81,6 @@ namespace AstroLords.OortCloud
 				return;
 			}
 			starbase.SetRadar (radarData, new RadarModel (baseId, radarData));
-			if (OortModel2.Instance != null) {
-				OortModel2.Instance.AddObservedRadar (baseId);
-			}
 		}
 
 		private static void OnCloudChanged (BasicCommandResult result)

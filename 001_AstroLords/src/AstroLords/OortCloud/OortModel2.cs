@@ -1,7 +1,7 @@
 /*
  * The cloud as the Oort scene knows it for the logged-in player: the asteroids received from
- * the server with their bases, the radars that have been looked at, and which radar hex and
- * which object in it are selected. It lives from login to logout.
+ * the server with their bases, and which radar hex and which object in it are selected. It
+ * lives from login to logout.
  */
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,6 @@ namespace AstroLords.OortCloud
 
 		private readonly Dictionary<string, DiplomacyBaseInfo> _bases = new Dictionary<string, DiplomacyBaseInfo> ();
 		private readonly Dictionary<string, OortAsteroidModel> _asteroids = new Dictionary<string, OortAsteroidModel> ();
-		private readonly HashSet<long> _observedRadars = new HashSet<long> ();
 		private readonly Observable _selectedHexObservable = new Observable ();
 		private readonly Observable _selectedItemInHexObservable = new Observable ();
 		private long _selectedRadarBaseId = -1;
@@ -42,17 +41,15 @@ namespace AstroLords.OortCloud
 		}
 
 		/// <summary>
-		/// Asks again for the contents of every own radar looked at since login.
+		/// Asks again for the contents of every own base's radar.
 		/// </summary>
 		public static void UpdateObservedRadars ()
 		{
 			if (Instance == null || PlayerModel.CurrPlayer == null) {
 				return;
 			}
-			foreach (long baseId in new List<long> (Instance._observedRadars)) {
-				if (PlayerModel.CurrPlayer.ContainsBaseModel (baseId)) {
-					OortController2.SendUpdateRadarContents (baseId, null);
-				}
+			foreach (IReadonlyBaseModel baseModel in PlayerModel.CurrPlayer.Bases) {
+				OortController2.SendUpdateRadarContents (baseModel.Id, null);
 			}
 		}
 
@@ -97,11 +94,6 @@ namespace AstroLords.OortCloud
 			get {
 				return _asteroids.Values;
 			}
-		}
-
-		public void AddObservedRadar (long baseId)
-		{
-			_observedRadars.Add (baseId);
 		}
 
 		#region Selection
