@@ -74,9 +74,10 @@ public class OortCloudJobTests : IDisposable
         Assert.Equal(OortCameraController.DistanceState.Inspection, OortView2.Instance.DistanceState);
     }
 
-    // The filter's checkbox (OortFilterObserver) leaves the enemies out of the cloud's filter and keeps the choice.
+    // The filter's checkbox (OortFilterObserver) leaves the enemies out of the cloud's filter and keeps the choice;
+    // the cloud hides their asteroids.
     [Fact]
-    public void UncheckingTheEnemiesFilterDropsThemFromTheFilterAndKeepsIt()
+    public void UncheckingTheEnemiesFilterHidesTheirAsteroidsAndKeepsTheChoice()
     {
         OpenCloud();
         GameObject enemies = StandInEngine.Find("OortController/Filter/Enemy");
@@ -87,6 +88,8 @@ public class OortCloudJobTests : IDisposable
         Assert.Equal((FilterOortBasesFlags)0, OortModel.Instance.filterFlag & (FilterOortBasesFlags.Enemy | FilterOortBasesFlags.All));
         Assert.NotEqual((FilterOortBasesFlags)0, OortModel.Instance.filterFlag & FilterOortBasesFlags.Own);
         Assert.Equal((int)OortModel.Instance.filterFlag, PlayerPrefs.GetInt("FilterOortGridKey"));
+        Assert.False(OortView2.Instance.GetView("Enemy", 7).gameObject.activeSelf);
+        Assert.True(OortView2.Instance.GetView("Ally", 8).gameObject.activeSelf);
     }
 
     // Pressing the enemy's asteroid shows its radar sector in the sector's panel (HexInfoObserverBehaviour), whose

@@ -88,12 +88,24 @@ namespace AstroLords.OortCloud
 			}
 		}
 
+		/// <summary>
+		/// Shows the grid and the asteroids whose owners the cloud's filter lets through.
+		/// </summary>
 		public static void UpdateGridEnabled ()
 		{
 			if (OortGUIView.Instance == null || OortGUIView.Instance.gridView == null || OortModel.Instance == null) {
 				return;
 			}
 			OortGUIView.Instance.gridView.SetActive ((OortModel.Instance.filterFlag & FilterOortBasesFlags.Grid) != 0);
+			if (Instance == null) {
+				return;
+			}
+			foreach (KeyValuePair<OortEntityModel, OortEntityView> view in Instance._views) {
+				DiplomacyBaseInfo baseInfo = view.Key is OortAsteroidModel ? (view.Key as OortAsteroidModel).BaseModel : null;
+				if (baseInfo != null) {
+					view.Value.gameObject.SetActive (OortUtils.isFilterFlag (OortModel.Instance.filterFlag, baseInfo.relationship.relationship));
+				}
+			}
 		}
 
 		#region Views
@@ -132,6 +144,7 @@ namespace AstroLords.OortCloud
 		public void OnNubesReceived ()
 		{
 			UpdateAsteroidViews ();
+			UpdateGridEnabled ();
 		}
 
 		private void UpdateAsteroidViews ()
