@@ -165,6 +165,18 @@ public class ScreenJobTests : IDisposable
     }
 
     [Fact]
+    public void ThePremiumAccountOfferedByTheMarketCostsItsFirstIntervalsPrice()
+    {
+        OpenMarket().SendMessage("OnBuyPremiumAccountClick");
+        Popup<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData activate = Last(ServerCommand.ActivatePremiumService);
+        Answer(activate, "{\"premiumService\": {\"id\": 4, \"name\": \"PREMIUM_ACCOUNT\", \"endTime\": 4102444800000}}");
+
+        Assert.Equal("WEEK", activate.GetString("intervalName"));
+        Assert.Equal(10 - 4, Count(EntityType.Deuterium)); // ConfigPremiumServices: PREMIUM_ACCOUNT's WEEK
+    }
+
+    [Fact]
     public void TheMarketsLotRowsOpenABuyPopupThatBuysTheQuantityItsLabelShowsAndCancelTheirLots()
     {
         TradeController trade = OpenMarket();

@@ -46,6 +46,7 @@ namespace AstroLords.Premium
             public readonly int Price;
             public readonly int MaxQuantity;
             public readonly string AutoProlongIntervalName;
+            public readonly string FirstIntervalName;
             public readonly List<string> Services;
             public readonly List<AstroLords.Buffs.BuffConfig> Buffs = new List<AstroLords.Buffs.BuffConfig>();
             private readonly Dictionary<string, int> _pricesPerInterval = new Dictionary<string, int>();
@@ -68,6 +69,7 @@ namespace AstroLords.Premium
                     foreach (string interval in intervals.GetKeys())
                     {
                         _pricesPerInterval[interval] = intervals.GetInt(interval);
+                        FirstIntervalName = FirstIntervalName ?? interval;
                     }
                 }
             }

@@ -84,7 +84,7 @@ namespace AstroLords.Premium
                 }
                 return;
             }
-            string intervalName = string.IsNullOrEmpty(config.AutoProlongIntervalName) ? null : config.AutoProlongIntervalName;
+            string intervalName = string.IsNullOrEmpty(config.AutoProlongIntervalName) ? config.FirstIntervalName : config.AutoProlongIntervalName;
             string question = string.IsNullOrEmpty(message)
                 ? string.Format(AstroLordsLocalization.getValue("PREMIUM_BUY_SERVICE_QUESTION"), config.GetLocalizedTitle())
                 : message;
