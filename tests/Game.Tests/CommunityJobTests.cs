@@ -252,6 +252,7 @@ public class CommunityJobTests : IDisposable
         Assert.Contains("RIVAL", AstroLords.InternalMail.MailModel.Instance.IgnoreList);
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.InternalMailDelete));
         Assert.Empty(AstroLords.InternalMail.MailModel.Instance.DialogPlayerNames);
+        Assert.False(dialog.gameObject.activeSelf); // the window heard of it
 
         Push("InternalMailNotification");
         Assert.Equal("A letter for you", AstroLords.InternalMail.MailModel.Instance.GetDialog("RIVAL").Single().Text);

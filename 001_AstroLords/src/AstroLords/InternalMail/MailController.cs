@@ -305,6 +305,7 @@ namespace AstroLords.InternalMail
 						{
 							MailModel.Instance.RemoveLetter(id);
 						}
+						MailModel.Instance.NotifyObservers();
 
 						MailModel.Instance.EndBatchChange();
 					}
