@@ -390,6 +390,24 @@ public class CommunityJobTests : IDisposable
     }
 
     [Fact]
+    public void AMemberExpelledFromHisPopupClosesItOnceTheClanIsFetchedAndTheClanWindowStays()
+    {
+        ClanController.SendInviteAccept("Stars", null);
+        Answer(Last(ServerCommand.ClanInviteAccept));
+        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        ClanView.Show(ClansModel.Instance.CurrClan);
+        PopUpController.Instance.getActivePopUp().GetComponentsInChildren<ClanMemberView>()[1].SendMessage("OnInfoPressed"); // Rival's row
+
+        PopUpController.Instance.getActivePopUp().SendMessage("OnExpellPressed");
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        Answer(Last(ServerCommand.ClanMemberKick));
+        Answer(Last(ServerCommand.LoadBasesData), "LoadBasesData");
+
+        Assert.Equal("RIVAL", Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<ClanView>());
+    }
+
+    [Fact]
     public void ClanInvitesAreSentWithdrawnAndAcceptedAndAKickOrALeaveFetchesTheClanAgain()
     {
         ClanController.SendInvite("Drifter", null);

@@ -96,8 +96,6 @@ namespace AstroLords.Clans
             }
 
             ClanController.SendKick(_member.Name, OnKickResponse);
-            // Closes the popup right after sending, without waiting for the kick response.
-            OnClosePressed();
         }
 
         private void OnKickResponse(bool success) {
