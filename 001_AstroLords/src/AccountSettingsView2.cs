@@ -23,7 +23,8 @@ public class AccountSettingsView2 : MonoBehaviour
 
     public static void Show(Tabs tab)
     {
-        var win = PopUpController.Instance.showPopUp("Profile/ProfileAccountSettingsPopup").GetComponent<AccountSettingsView2>();
+        var win = PopUpController.Instance.showPopUpWithData("Profile/ProfileAccountSettingsPopup",
+            ProfileController2.GetPersonalData(AstroLords.Player.PlayerModel.CurrPlayerName)).GetComponent<AccountSettingsView2>();
         win._tabs.SetSelected((int)tab);
     }
 }

@@ -212,6 +212,19 @@ public class AccountJobTests : IDisposable
     }
 
     [Fact]
+    public void TheAccountSettingsShowTheOwnNameAndEmailAndHandTheNameToTheChangeNamePopup()
+    {
+        ProfileController2.SendGetPersonalData(); // as the own profile loads it
+        Reply("{\"name\": \"PILOT\", \"email\": \"pilot@example.com\"}");
+
+        AccountSettingsView2.Show();
+        Assert.Equal("pilot@example.com", Label(ActivePopUp, "_email"));
+        ActivePopUp.GetComponent<AccountSettingsBehaviour>().OnChangeNameBtnClick();
+
+        Assert.Equal("PILOT", ActivePopUp.transform.Find("_nameInput").GetComponent<UIInput>().text);
+    }
+
+    [Fact]
     public void ChangingTheNameFromTheAccountSettingsPaysThePriceAndTheServersPushRenamesThePlayer()
     {
         AccountSettingsView2.Show();
