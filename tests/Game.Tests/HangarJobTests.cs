@@ -50,21 +50,8 @@ public class HangarJobTests : IDisposable
         BaseLogin.LogOut();
     }
 
-    private void Reply(string json, CommandData request = null)
-    {
-        request = request ?? _sent;
-        CommandData reply = BaseLogin.Reply(json);
-        reply.SetInt("cmd", request.GetInt("cmd"));
-        reply.SetString("messageId", request.GetString("messageId"));
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
-    }
-
-    // The stand-in's data file for a reply or a push.
-    private static string DataFile(string name) { return File.ReadAllText(Path.Combine(BaseLogin.DataDir, name + ".json")); }
-
-    private static void Push(string name) { NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(DataFile(name))); }
-
-    private CommandData Last(ServerCommand cmd) { return _all.FindLast(c => c.GetInt("cmd") == (int)cmd); }
+    // The reply to the last request: the JSON given, or the stand-in's data file of that name.
+    private void Reply(string jsonOrFile) { BaseLogin.Answer(_sent, jsonOrFile); }
 
     private static LordInfo Lord(long id) { return PlayerModel.CurrPlayer.GetGeneralById(id, false); }
 
@@ -198,7 +185,7 @@ public class HangarJobTests : IDisposable
             + "\"1\": {\"requirements\": {\"experience\": 0}}, \"2\": {\"requirements\": {\"experience\": 50}}}}"));
         StandInEngine.Place<FlurryController>("FlurryController");
 
-        GeneralController.AddExperianceFromEndOfFightCommand((CommandData)BaseLogin.Reply(DataFile("FinishBattle")).GetArray("data")[0]);
+        GeneralController.AddExperianceFromEndOfFightCommand((CommandData)BaseLogin.Reply(BaseLogin.DataFile("FinishBattle")).GetArray("data")[0]);
 
         Assert.Equal(2, Lord(1).level);
         Assert.Equal(50, Lord(1).exp);
@@ -206,6 +193,28 @@ public class HangarJobTests : IDisposable
     }
 
     private static int Deuterium { get { return PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium); } }
+
+    // The hangar as the host places it: the shown captain's observer (GeneralObserver) unloads all his shells in one batch (9999).
+    [Fact]
+    public void UnloadAllTakesTheShownCaptainsShellsOffHisShip()
+    {
+        DLC.Instance.Init(); // the bundles' loader, which the login starts (LoginController) and the hangar's asteroid comes from
+        Scene.LoadScene(Scene.Hangar);
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == Scene.Hangar && HangarUiController.Instance != null, 10f));
+        StandInEngine.RunFrames(2, 0.02f);
+
+        StandInEngine.Find("HangarUiController/General").SendMessage("OnUnloadAllShellsPressed");
+        CommandData unload = (CommandData)_sent.GetArray("commands")[0];
+        Reply("{}");
+        BaseLogin.Push("GeneralChangeNotificationShellsUnloaded");
+
+        Assert.Equal((int)ServerCommand.HangarUnsetWeapon, unload.GetInt("cmd"));
+        Assert.Equal(5, unload.GetInt("quantity"));
+        Assert.Equal(0, Lord(1).ship.GetWeaponQuantity(0));
+        Assert.Equal(55, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Missile, 1));
+        Application.LoadLevel(Scene.UnitTest); // out of the hangar, whose captains panel can't log out
+        StandInEngine.RunFrames(2, 0.02f);
+    }
 
     [Fact]
     public void ShellsAndMinibotsPutOnAShipShowOnItWhenTheShipChangedPushComes()
@@ -226,7 +235,7 @@ public class HangarJobTests : IDisposable
         ShipHangarController.RemoveAllShellsFromShip(1, answers.Add);
         CommandData batch = _sent;
         Reply("{}");
-        Push("GeneralChangeNotification");
+        BaseLogin.Push("GeneralChangeNotification");
 
         Assert.Equal(new[] { (int)ServerCommand.HangarSetWeapon, (int)ServerCommand.HangarSetShipBots, (int)ServerCommand.CommandsBatch },
             new[] { load.GetInt("cmd"), bots.GetInt("cmd"), batch.GetInt("cmd") });
@@ -301,7 +310,7 @@ public class HangarJobTests : IDisposable
         InventorySlot.OnActivateSurprizeClick();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
         Assert.Equal((int)ServerCommand.ProfileActivateSerprise, _sent.GetInt("cmd"));
-        Reply(DataFile("ProfileActivateSerprise"));
+        Reply("ProfileActivateSerprise");
 
         Assert.Equal(10 - 2, Deuterium);
         Assert.Equal(0, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Surprise));
@@ -324,10 +333,10 @@ public class HangarJobTests : IDisposable
     {
         SelfRepairingController.Perform(null);
         Assert.Equal((int)ServerCommand.MissionEraseInteraction, _sent.GetInt("cmd"));
-        Reply(DataFile("MissionEraseInteraction"));
+        Reply("MissionEraseInteraction");
 
         Assert.NotNull(ActivePopUp);
-        Assert.True(StandInEngine.RunUntil(() => Last(ServerCommand.ServerReady) != null, 10f, 0.1f));
+        Assert.True(StandInEngine.RunUntil(() => _all.Last(ServerCommand.ServerReady) != null, 10f, 0.1f));
     }
 
     [Fact]
@@ -351,7 +360,7 @@ public class HangarJobTests : IDisposable
         GeneralController.DismissCaptain(2, ok => dismissed = ok);
         Assert.Equal((int)ServerCommand.FireGeneral, _sent.GetInt("cmd"));
         Reply("{}");
-        Reply(DataFile("HangarGetLords"), Last(ServerCommand.HangarGetLords));
+        BaseLogin.Answer(_all.Last(ServerCommand.HangarGetLords), "HangarGetLords");
 
         Assert.True(dismissed);
         Assert.Equal(1000 - 100, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Credits));
