@@ -12,6 +12,7 @@ using AstroLords.Configs;
 using AstroLords.Domain;
 using AstroLords.Player;
 using AstroLords.Services;
+using AstroLords.UI.DailyPrize;
 using UnityEngine;
 using Xunit;
 
@@ -98,6 +99,19 @@ public class AccountJobTests : IDisposable
         Assert.Null(PlayerModel.CurrPlayer);
         Assert.Null(ActivePopUp);
         Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "login", 5f));
+    }
+
+    [Fact]
+    public void TheDailyPrizeWindowOfTheNextLoginShowsItsConfigsPrices()
+    {
+        AppGlobalVariables.MobileUI = false;
+        StandInEngine.Place<LogOutButton>("ControlPanel/LogOut").SendMessage("OnClick");
+        ActivePopUp.GetComponent<ConfirmationPopup>().OnNoPressed();
+        Assert.True(StandInEngine.RunUntil(() => Scene.CurrentSceneName == "login", 5f));
+
+        BaseLogin.LogIn();
+
+        Assert.Equal(DailyRewardConfig.Instance.GetMultiplierPrice(0).Deuterium.ToString(), DailyPrizeView.Instance.multiplierPrices[0].text);
     }
 
     [Fact]
@@ -195,6 +209,19 @@ public class AccountJobTests : IDisposable
         Assert.Equal(ServerCommand.ProfileChangeUserEmail, _sent[1].GetServerCommand());
         Assert.Equal("new@example.com", _sent[1].GetString("email"));
         Assert.Equal("new@example.com", ProfileView2.ShownPersonalData.email);
+    }
+
+    [Fact]
+    public void TheAccountSettingsShowTheOwnNameAndEmailAndHandTheNameToTheChangeNamePopup()
+    {
+        ProfileController2.SendGetPersonalData(); // as the own profile loads it
+        Reply("{\"name\": \"PILOT\", \"email\": \"pilot@example.com\"}");
+
+        AccountSettingsView2.Show();
+        Assert.Equal("pilot@example.com", Label(ActivePopUp, "_email"));
+        ActivePopUp.GetComponent<AccountSettingsBehaviour>().OnChangeNameBtnClick();
+
+        Assert.Equal("PILOT", ActivePopUp.transform.Find("_nameInput").GetComponent<UIInput>().text);
     }
 
     [Fact]

@@ -245,6 +245,7 @@ public class CommunityJobTests : IDisposable
         Assert.Contains("RIVAL", AstroLords.InternalMail.MailModel.Instance.IgnoreList);
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.InternalMailDelete));
         Assert.Empty(AstroLords.InternalMail.MailModel.Instance.DialogPlayerNames);
+        Assert.False(dialog.gameObject.activeSelf); // the window heard of it
 
         BaseLogin.Push("InternalMailNotification");
         Assert.Equal("A letter for you", AstroLords.InternalMail.MailModel.Instance.GetDialog("RIVAL").Single().Text);
@@ -379,6 +380,24 @@ public class CommunityJobTests : IDisposable
         Answer(sabotage);
         Assert.Equal(31, sabotage.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
+    }
+
+    [Fact]
+    public void AMemberExpelledFromHisPopupClosesItOnceTheClanIsFetchedAndTheClanWindowStays()
+    {
+        ClanController.SendInviteAccept("Stars", null);
+        Answer(_sent.Last(ServerCommand.ClanInviteAccept));
+        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        ClanView.Show(ClansModel.Instance.CurrClan);
+        PopUpController.Instance.getActivePopUp().GetComponentsInChildren<ClanMemberView>()[1].SendMessage("OnInfoPressed"); // Rival's row
+
+        PopUpController.Instance.getActivePopUp().SendMessage("OnExpellPressed");
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        Answer(_sent.Last(ServerCommand.ClanMemberKick));
+        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
+
+        Assert.Equal("RIVAL", _sent.Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
+        Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<ClanView>());
     }
 
     [Fact]
