@@ -1,7 +1,8 @@
 /*
- * A captain's ship outside battle (hangar, captain popups) with its weapon slots. It watches the
- * shown lord and refreshes on its changes; a click on slot i, or slot i's item dropped on a container,
- * goes to the callbacks given with the lord. GetSlotScreenPos tells where slot i is on screen.
+ * A captain's ship outside battle (hangar, captain popups) with its weapon slots and its minibots.
+ * It watches the shown lord and refreshes on its changes; a click on slot i, or slot i's item dropped
+ * on a container, goes to the callbacks given with the lord (the minibots as slot -1). GetSlotScreenPos
+ * tells where slot i is on screen.
  */
 using System;
 using System.Collections.Generic;
@@ -13,6 +14,8 @@ public class ShipViewNotBattle : MonoBehaviour, IObserver
 {
     [SerializeField]
     private List<DragDropContainer> _slots = new List<DragDropContainer>();
+    [SerializeField]
+    private DragDropContainer _minibots;
 
     private LordInfo _lord;
     private Action<DragDropContainer, int> _onDragItemDrop;
@@ -81,14 +84,14 @@ public class ShipViewNotBattle : MonoBehaviour, IObserver
             return;
         }
         _listenersAdded = true;
-        for (int i = 0; i < _slots.Count; i++)
+        for (int i = -1; i < _slots.Count; i++)
         {
-            if (_slots[i] == null)
+            DragDropContainer slot = i < 0 ? _minibots : _slots[i];
+            if (slot == null)
             {
                 continue;
             }
             int slotIndex = i;
-            DragDropContainer slot = _slots[i];
             UIEventListener listener = UIEventListener.Get(slot.gameObject);
             listener.onClick += go =>
             {
