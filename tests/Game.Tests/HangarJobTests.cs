@@ -267,6 +267,23 @@ public class HangarJobTests : IDisposable
     }
 
     [Fact]
+    public void MinibotsOverTheLimitDraggedFromTheCaptainPopupToTheStorageAreUnloaded()
+    {
+        CaptainPopup.ShowPopup(Lord(2)); // 55 minibots over his limit of 50
+        Transform popup = ActivePopUp.transform;
+        Host.Program.Drag(popup.Find("_captainView/_shipView/_minibots").gameObject, popup.Find("_storageDropSurface").gameObject);
+        UICamera.selectedObject = ActivePopUp.transform.Find("_input").gameObject;
+        StandInEngine.TypeText("\b5");
+        StandInEngine.RunFrames(1, 0.02f);
+        ActivePopUp.GetComponent<WeaponTransactionView>().PerformTransactionClick();
+        Assert.Equal(new[] { (int)ServerCommand.HangarUnsetShipBots, 5 }, new[] { _sent.GetInt("cmd"), _sent.GetInt("quantity") });
+        Reply("{}");
+        BaseLogin.Push("GeneralChangeNotificationMinibotsUnloaded");
+
+        Assert.Equal(new[] { 50, 45 }, new[] { Lord(2).ship.minibotCurrent, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minibot, 1) });
+    }
+
+    [Fact]
     public void ACardPutOnACaptainFromItsPopupLeavesTheStoreAndTakingItOffBringsItBack()
     {
         CardModel relic = PlayerModel.CurrPlayer.GetCard(6);
