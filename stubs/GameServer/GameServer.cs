@@ -34,6 +34,7 @@ namespace GameServerStandIn
             HttpPort = httpPort;
             TcpPort = tcpPort;
             Log = Console.WriteLine;
+            Now = ServerTime;
         }
 
         public string DataDir { get; private set; }
@@ -43,6 +44,8 @@ namespace GameServerStandIn
         public int TcpPort { get; private set; }
         public string ConfigServerUrl { get { return "http://127.0.0.1:" + HttpPort; } }
         public Action<string> Log { get; set; }
+        /// <summary>The server's time in Unix milliseconds (servt, a data file's "{now}").</summary>
+        public Func<long> Now { get; set; }
 
         public void Start()
         {
@@ -151,9 +154,29 @@ namespace GameServerStandIn
                 Log("Request without cmd: " + line);
                 return;
             }
-            int cmd = (int)request["cmd"];
             Log("<- " + Masked(request).ToJson());
 
+            List<string> pushNames;
+            Send(connection, Reply(request, out pushNames));
+            foreach (string name in pushNames)
+            {
+                JsonData push = ReadDataFile(name);
+                if (push == null)
+                {
+                    Log("No data file for push " + name);
+                    continue;
+                }
+                SendPush(connection, push);
+            }
+        }
+
+        /// <summary>
+        /// The reply to a request (an object with an int "cmd"): the request's fields (a login's client id), then
+        /// its command's data file's; and the names of the data files pushed after it.
+        /// </summary>
+        public JsonData Reply(JsonData request, out List<string> pushNames)
+        {
+            int cmd = (int)request["cmd"];
             var reply = NewObject();
             reply["success"] = true;
             if (LoginCommands.Contains(cmd))
@@ -170,7 +193,7 @@ namespace GameServerStandIn
             }
 
             JsonData data = ReadDataFile(FindDataFile(cmd));
-            var pushNames = new List<string>();
+            pushNames = new List<string>();
             if (data != null)
             {
                 foreach (string key in data.Keys)
@@ -214,20 +237,9 @@ namespace GameServerStandIn
                 }
             }
             reply["cmd"] = cmd;
-            reply["servt"] = ServerTime();
+            reply["servt"] = Now();
             reply["messageId"] = request.ContainsKey("messageId") ? request["messageId"] : new JsonData(string.Empty);
-            Send(connection, reply);
-
-            foreach (string name in pushNames)
-            {
-                JsonData push = ReadDataFile(name);
-                if (push == null)
-                {
-                    Log("No data file for push " + name);
-                    continue;
-                }
-                SendPush(connection, push);
-            }
+            return reply;
         }
 
         private void SendPush(Connection connection, JsonData push)
@@ -237,7 +249,7 @@ namespace GameServerStandIn
             {
                 message[key] = push[key];
             }
-            message["servt"] = ServerTime();
+            message["servt"] = Now();
             // The client reads messageId from every message; a push answers no request of its own.
             if (!message.ContainsKey("messageId"))
             {
@@ -321,7 +333,7 @@ namespace GameServerStandIn
         {
             try
             {
-                return JsonMapper.ToObject(WithTimes(File.ReadAllText(path), ServerTime()));
+                return JsonMapper.ToObject(WithTimes(File.ReadAllText(path), Now()));
             }
             catch (Exception e)
             {

@@ -50,6 +50,17 @@ static class BaseLogin
         NetworkCommandsProcessor.Instance.ProcessServerCommand(reply);
     }
 
+    private static readonly GameServer StandIn = new GameServer(DataDir) { Log = _ => { }, Now = () => AppGlobalVariables.ServerTick };
+
+    // The stand-in's answer to a request the client sent, built by the stand-in's own reply from its data files, then
+    // the pushes it names.
+    public static void Answer(CommandData request)
+    {
+        List<string> pushes;
+        NetworkCommandsProcessor.Instance.ProcessServerCommand(Reply(StandIn.Reply(LitJson.JsonMapper.ToObject(request.ToJson()), out pushes).ToJson()));
+        foreach (string name in pushes) Push(name);
+    }
+
     // A push of the server's.
     public static void Push(ServerCommand cmd, string json)
     {

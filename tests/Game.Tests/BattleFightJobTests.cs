@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Astrolords.Datatypes;
@@ -51,33 +50,12 @@ public class BattleFightJobTests : IDisposable
         return JsonMapper.ToObject(BaseLogin.DataFile(name));
     }
 
-    private static void Deliver(JsonData message)
-    {
-        if (!message.ContainsKey("messageId")) message["messageId"] = string.Empty;
-        message["servt"] = AppGlobalVariables.ServerTick;
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(message.ToJson()));
-    }
-
-    // The stand-in's answer to the last request of a command: its own fields, its data file's, then the file's pushes.
+    // The stand-in's answer to the last request of a command.
     private bool Answer(ServerCommand cmd)
     {
         CommandData request = _sent.Last(cmd);
-        if (request == null) return false;
-        JsonData reply = JsonMapper.ToObject(request.ToJson());
-        var pushes = new List<string>();
-        foreach (string path in Directory.GetFiles(BaseLogin.DataDir, "*.json"))
-        {
-            JsonData file = JsonMapper.ToObject(File.ReadAllText(path));
-            if (!file.IsObject || !file.ContainsKey("cmd") || (int)file["cmd"] != (int)cmd) continue;
-            foreach (string key in file.Keys)
-                if (key == "push") { if (file[key].IsArray) for (int i = 0; i < file[key].Count; i++) pushes.Add((string)file[key][i]); else pushes.Add((string)file[key]); }
-                else reply[key] = file[key];
-            break;
-        }
-        reply["success"] = true;
-        Deliver(reply);
-        foreach (string push in pushes) BaseLogin.Push(push);
-        return true;
+        if (request != null) BaseLogin.Answer(request);
+        return request != null;
     }
 
     private bool RunUntilSent(ServerCommand cmd)

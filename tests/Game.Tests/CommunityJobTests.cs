@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Astrolords.Datatypes;
 using Assets.Scripts.AstroLords.Config;
@@ -15,7 +14,6 @@ using AstroLords.Services;
 using AstroLords.Tutorial;
 using AstroLords.UI.InternalMail;
 using AstroLords.UI.Rating;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -34,7 +32,7 @@ public class CommunityJobTests : IDisposable
         StandInEngine.RunFrames(2, 0.02f);
         foreach (CommandData storage in _sent.Where(c => c.GetServerCommand() == ServerCommand.InternalMailGetStorage).ToList())
         {
-            Answer(storage, "InternalMailGetStorage"); // asked at login by the mail and by the news
+            BaseLogin.Answer(storage); // asked at login by the mail and by the news
         }
     }
 
@@ -42,31 +40,6 @@ public class CommunityJobTests : IDisposable
     {
         NetworkCommandsProcessor.onCommandSent = null;
         BaseLogin.LogOut();
-    }
-
-    private static void Answer(CommandData request, string dataFile = null)
-    {
-        JsonData reply = JsonMapper.ToObject(request.ToJson());
-        JsonData data = JsonMapper.ToObject(dataFile == null ? "{}" : File.ReadAllText(Path.Combine(BaseLogin.DataDir, dataFile + ".json")));
-        foreach (string key in data.Keys)
-        {
-            if (key != "push" && key != "eachOf" && key != "items") reply[key] = data[key];
-        }
-        if (data.Keys.Contains("eachOf")) // per element of the request's array, the first item whose "when" fields it has
-        {
-            JsonData items = new JsonData();
-            items.SetJsonType(JsonType.Array);
-            foreach (JsonData element in request.GetArray((string)data["eachOf"]).Cast<CommandData>().Select(e => JsonMapper.ToObject(e.ToJson())))
-            {
-                JsonData item = data["items"].Cast<JsonData>().First(i => i["when"].Keys.All(k => element.Keys.Contains(k) && element[k].ToJson() == i["when"][k].ToJson()));
-                JsonData answer = new JsonData();
-                answer.SetJsonType(JsonType.Object);
-                foreach (string key in item.Keys.Where(k => k != "when")) answer[key] = item[key];
-                items.Add(answer);
-            }
-            reply["data"] = items;
-        }
-        NetworkCommandsProcessor.Instance.ProcessServerCommand(BaseLogin.Reply(reply.ToJson()));
     }
 
     private static string RowLabel(RatingView view, int row, string field)
@@ -79,7 +52,7 @@ public class CommunityJobTests : IDisposable
     {
         StandInEngine.Place<RatingController>("RatingController");
         RatingView.Show(null);
-        Answer(_sent.Last(ServerCommand.GetCurrentUserInRating), "GetCurrentUserInRating");
+        BaseLogin.Answer(_sent.Last(ServerCommand.GetCurrentUserInRating));
         RatingView view = RatingView.Instance;
         Assert.Equal("3", view.PagesCountLabel.text);
         Assert.Equal("1520", RowLabel(view, 0, "_tabRow"));
@@ -88,19 +61,19 @@ public class CommunityJobTests : IDisposable
 
         view.OnNextPagePressed();
         CommandData range = _sent.Last(ServerCommand.GetRatingRange);
-        Answer(range, "GetRatingRange");
+        BaseLogin.Answer(range);
         Assert.Equal(14, range.GetInt("startPosition"));
         Assert.Equal("2", view.ShownPageLabel.text);
 
         view.FilterEnemiesCheckbox.isChecked = true;
         view.OnFilterEnemiesPressed();
         CommandData filtered = _sent.Last(ServerCommand.GetCurrentUserInRating);
-        Answer(filtered, "GetCurrentUserInRating");
+        BaseLogin.Answer(filtered);
         Assert.Equal((int)RatingFilter.ENEMIES, filtered.GetInt("ratingFilter"));
 
         view.OnVictoriesTabPressed();
         CommandData sorted = _sent.Last(ServerCommand.GetCurrentUserInRating);
-        Answer(sorted, "GetCurrentUserInRating");
+        BaseLogin.Answer(sorted);
         Assert.Equal((int)RatingField.ARENA_WINS, sorted.GetInt("sortingFieldId"));
         Assert.Equal("9", RowLabel(view, 0, "_tabRow"));
 
@@ -108,10 +81,10 @@ public class CommunityJobTests : IDisposable
         SearchView search = SearchView.Instance;
         search.userName.text = "riv";
         search.OnFindContactsClick();
-        Answer(_sent.Last(ServerCommand.ProfileFindUserNamesByPattern), "ProfileFindUserNamesByPattern");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ProfileFindUserNamesByPattern));
         search.OnSearchItemClick("Rival");
         CommandData found = _sent.Last(ServerCommand.GetPointedUserInRating);
-        Answer(found, "GetPointedUserInRating");
+        BaseLogin.Answer(found);
 
         Assert.Equal("RIV", _sent.Last(ServerCommand.ProfileFindUserNamesByPattern).GetString("name"));
         Assert.Equal("RIVAL", found.GetString("name"));
@@ -126,8 +99,8 @@ public class CommunityJobTests : IDisposable
 
         diplomacy.OnUnionOfferBtn(new DiplomacyRelationInfo("Drifter", PlayerType.USER, DiplomacyRelationship.NEUTRAL));
         CommandData offer = _sent.Last(ServerCommand.DiplomacyCreateUnionOffer);
-        Answer(offer);
-        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        BaseLogin.Answer(offer);
+        BaseLogin.Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet));
 
         Assert.Equal("Drifter", offer.GetString("interactingUserName"));
         Assert.Equal(new[] { "RIVAL", "ALLY" }, diplomacy.model.unions.Select(u => u.userName));
@@ -150,7 +123,7 @@ public class CommunityJobTests : IDisposable
         GameObject popUp = PopUpController.Instance.getActivePopUp();
         popUp.GetComponent<NewsView>(); // the news prefab's script
         CommandData viewed = _sent.Last(ServerCommand.InternalMailSetChecked);
-        Answer(viewed);
+        BaseLogin.Answer(viewed);
 
         Assert.Equal("Sector news", popUp.transform.Find("_title").GetComponent<UILabel>().text);
         Assert.Equal("N1", viewed.GetString("letterId"));
@@ -167,7 +140,7 @@ public class CommunityJobTests : IDisposable
         view.OnFinishNowPressed();
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
         CommandData finish = _sent.Last(ServerCommand.CompleteQuestForMoney);
-        Answer(finish);
+        BaseLogin.Answer(finish);
 
         Assert.Equal(32, finish.GetLong("id"));
         Assert.True(finish.GetBool("deuterium"));
@@ -203,8 +176,8 @@ public class CommunityJobTests : IDisposable
         create.transform.Find("_name").GetComponent<UIInput>().text = "Stars";
         create.OnCreatePressed();
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
-        Answer(_sent.Last(ServerCommand.ClanCreate));
-        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanCreate));
+        BaseLogin.Answer(_sent.Last(ServerCommand.LoadBasesData));
 
         ClanModel clan = ClansModel.Instance.CurrClan;
         Assert.Equal("Stars", _sent.Last(ServerCommand.ClanCreate).GetString("clanName"));
@@ -215,7 +188,7 @@ public class CommunityJobTests : IDisposable
         PopUpController.Instance.getActivePopUp().GetComponent<ClanView>().OnEnlargeClanClick();
         PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
         CommandData buy = _sent.Last(ServerCommand.ClanBuySkill);
-        Answer(buy);
+        BaseLogin.Answer(buy);
         int syncs = _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData);
 
         Assert.Equal("additionalMembers", buy.GetString("skillName"));
@@ -230,16 +203,16 @@ public class CommunityJobTests : IDisposable
         var dialog = popUp.transform.Find("_dialogsTable/000").GetComponent<AstroLords.InternalMail.MailDialogView>();
 
         dialog.OnDetailsPressed();
-        Answer(_sent.Last(ServerCommand.InternalMailSetChecked));
+        BaseLogin.Answer(_sent.Last(ServerCommand.InternalMailSetChecked));
         var details = popUp.transform.Find("_dialogDetails").GetComponent<AstroLords.InternalMail.MailDialogView>();
         details.OnAddToIgnorePressed();
-        Answer(_sent.Last(ServerCommand.InternalMailAddContact));
+        BaseLogin.Answer(_sent.Last(ServerCommand.InternalMailAddContact));
         popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().ShowDialogs();
         popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().OnEditPressed();
         dialog.transform.Find("_selection").GetComponent<UICheckbox>().isChecked = true;
         popUp.GetComponent<AstroLords.InternalMail.MailPopupView>().OnDeletePressed();
-        Answer(_sent.Last(ServerCommand.InternalMailDelete));
-        Answer(_sent.Last(ServerCommand.InternalMailDelete));
+        BaseLogin.Answer(_sent.Last(ServerCommand.InternalMailDelete));
+        BaseLogin.Answer(_sent.Last(ServerCommand.InternalMailDelete));
 
         Assert.Equal("L1", _sent.Last(ServerCommand.InternalMailSetChecked).GetString("letterId"));
         Assert.Contains("RIVAL", AstroLords.InternalMail.MailModel.Instance.IgnoreList);
@@ -259,13 +232,13 @@ public class CommunityJobTests : IDisposable
         var contacts = PopUpController.Instance.getActivePopUp().GetComponentInChildren<AstroLords.InternalMail.MailContactsView>();
         contacts.OnAddContactPressed();
         SearchView.Instance.OnSearchItemClick("Drifter");
-        Answer(_sent.Last(ServerCommand.InternalMailAddContact));
+        BaseLogin.Answer(_sent.Last(ServerCommand.InternalMailAddContact));
         contacts.transform.Find("_contactsTypeSelection/_itemsGrid/002").SendMessage("OnClick"); // the type list's IGNORE item
         contacts.OnEditPressed();
         contacts.transform.Find("_contactsGrid/000/_selection").GetComponent<UICheckbox>().isChecked = true; // ROOKIE's row
         contacts.OnDeletePressed();
         CommandData removed = _sent.Last(ServerCommand.InternalMailDeleteContact);
-        Answer(removed);
+        BaseLogin.Answer(removed);
 
         Assert.Equal(new[] { "RIVAL", "Drifter" }, AstroLords.InternalMail.MailModel.Instance.Contacts.ToArray());
         Assert.Equal((int)AstroLords.ContactListType.IGNORE, removed.GetInt("contactListTypeId"));
@@ -290,7 +263,7 @@ public class CommunityJobTests : IDisposable
     {
         AstroLords.InternalMail.MailController.SendMailToAdmins("spam", "IMAIL_COMPLAINT_SPAM", null);
         CommandData admins = _sent.Last(ServerCommand.InternalMailAdministration);
-        Answer(admins, "InternalMailAdministration");
+        BaseLogin.Answer(admins);
         AstroLords.InternalMail.MailController.SendMassMail("to all", null);
         CommandData mass = _sent.Last(ServerCommand.InternalMailFromAdministration);
 
@@ -303,7 +276,7 @@ public class CommunityJobTests : IDisposable
     [Fact]
     public void APrivateChatSendsToItsPlayerAndTheBroadcastPastItsRateOffersTheUnlimitedChatWhichThenSends()
     {
-        Answer(_sent.Last(ServerCommand.ChatSubscribe)); // the login's subscription to the broadcast chat
+        BaseLogin.Answer(_sent.Last(ServerCommand.ChatSubscribe)); // the login's subscription to the broadcast chat
         ChatController.CreatePrivateChat("Rival");
         ChatView.Show();
         var chat = PopUpController.Instance.getActivePopUp().GetComponent<ChatView>();
@@ -340,17 +313,17 @@ public class CommunityJobTests : IDisposable
         offer.OnClick();
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
         CommandData answer = _sent.Last(ServerCommand.DiplomacyUnionRespondToOffer);
-        Answer(answer);
-        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        BaseLogin.Answer(answer);
+        BaseLogin.Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet));
         offer.ShowUnionOffer("DRIFTER", false);
         offer.OnClick();
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
         CommandData withdraw = _sent.Last(ServerCommand.DiplomacyCancelUnionOffer);
-        Answer(withdraw);
-        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        BaseLogin.Answer(withdraw);
+        BaseLogin.Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet));
         diplomacy.OnAcceptUnionBreakClick("RIVAL");
         CommandData breaking = _sent.Last(ServerCommand.DiplomacyUnionBreak);
-        Answer(breaking);
+        BaseLogin.Answer(breaking);
 
         Assert.Equal("ROOKIE", answer.GetString("interactingUserName"));
         Assert.True(answer.GetBool("accepted"));
@@ -364,20 +337,20 @@ public class CommunityJobTests : IDisposable
     public void AnInspectionLoadsTheOthersBasesACounterEspionageCostsItsLostSpiesAndASabotageAsksForTheOverview()
     {
         AstroLords.Base.BaseController2.SendInspectBase("Raider", false, null);
-        Answer(_sent.Last(ServerCommand.DiplomacyGetInspectionData), "DiplomacyGetInspectionData");
+        BaseLogin.Answer(_sent.Last(ServerCommand.DiplomacyGetInspectionData));
         Assert.True(PlayerModel.GetPlayer("RAIDER").ContainsBaseModel(31));
 
         DiplomacyService.instance.CreateCounterEspionage(1, 2, "Enemy", null);
         CommandData counter = _sent.Last(ServerCommand.DiplomacyCounterEspionage);
         int spies = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1);
-        Answer(counter, "DiplomacyCounterEspionage");
+        BaseLogin.Answer(counter);
         Assert.Equal("Enemy", counter.GetString("interactingUserName"));
         Assert.Equal(spies - 1, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Spy, 1));
-        Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet), "GetDiplomacy");
+        BaseLogin.Answer(_sent.Last(ServerCommand.DiplomacyDiplomacyGet));
 
         DiplomacyService.instance.CreateSabotage("Raider", 31, SabotageType.HABITAT);
         CommandData sabotage = _sent.Last(ServerCommand.DiplomacyCreateSabotage);
-        Answer(sabotage);
+        BaseLogin.Answer(sabotage);
         Assert.Equal(31, sabotage.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal(2, _sent.Count(c => c.GetServerCommand() == ServerCommand.DiplomacyDiplomacyGet));
     }
@@ -386,15 +359,15 @@ public class CommunityJobTests : IDisposable
     public void AMemberExpelledFromHisPopupClosesItOnceTheClanIsFetchedAndTheClanWindowStays()
     {
         ClanController.SendInviteAccept("Stars", null);
-        Answer(_sent.Last(ServerCommand.ClanInviteAccept));
-        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanInviteAccept));
+        BaseLogin.Answer(_sent.Last(ServerCommand.LoadBasesData));
         ClanView.Show(ClansModel.Instance.CurrClan);
         PopUpController.Instance.getActivePopUp().GetComponentsInChildren<ClanMemberView>()[1].SendMessage("OnInfoPressed"); // Rival's row
 
         PopUpController.Instance.getActivePopUp().SendMessage("OnExpellPressed");
         PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
-        Answer(_sent.Last(ServerCommand.ClanMemberKick));
-        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanMemberKick));
+        BaseLogin.Answer(_sent.Last(ServerCommand.LoadBasesData));
 
         Assert.Equal("RIVAL", _sent.Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
         Assert.NotNull(PopUpController.Instance.getActivePopUp().GetComponent<ClanView>());
@@ -404,23 +377,23 @@ public class CommunityJobTests : IDisposable
     public void ClanInvitesAreSentWithdrawnAndAcceptedAndAKickOrALeaveFetchesTheClanAgain()
     {
         ClanController.SendInvite("Drifter", null);
-        Answer(_sent.Last(ServerCommand.ClanInvite));
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanInvite));
         Assert.Contains("DRIFTER", ClansModel.Instance.InvitesOutcoming);
         ClanController.SendInviteWithdraw("DRIFTER", null);
-        Answer(_sent.Last(ServerCommand.ClanInviteWithdraw));
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanInviteWithdraw));
         Assert.DoesNotContain("DRIFTER", ClansModel.Instance.InvitesOutcoming);
 
         bool? accepted = null;
         ClanController.SendInviteAccept("Stars", ok => accepted = ok);
-        Answer(_sent.Last(ServerCommand.ClanInviteAccept));
-        Answer(_sent.Last(ServerCommand.LoadBasesData), "LoadBasesData");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanInviteAccept));
+        BaseLogin.Answer(_sent.Last(ServerCommand.LoadBasesData));
         Assert.True(accepted);
         Assert.Equal("Stars", ClansModel.Instance.CurrClan.Name);
 
         ClanController.SendKick("Rival", null);
-        Answer(_sent.Last(ServerCommand.ClanMemberKick));
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanMemberKick));
         ClanController.SendLeave(null);
-        Answer(_sent.Last(ServerCommand.ClanMemberLeave));
+        BaseLogin.Answer(_sent.Last(ServerCommand.ClanMemberLeave));
         Assert.Equal("Rival", _sent.Last(ServerCommand.ClanMemberKick).GetString("interactingUserName"));
         Assert.Equal(3, _sent.Count(c => c.GetServerCommand() == ServerCommand.LoadBasesData));
     }
