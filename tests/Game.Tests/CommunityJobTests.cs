@@ -336,9 +336,9 @@ public class CommunityJobTests : IDisposable
     [Fact]
     public void AnInspectionLoadsTheOthersBasesACounterEspionageCostsItsLostSpiesAndASabotageAsksForTheOverview()
     {
-        AstroLords.Base.BaseController2.SendInspectBase("Raider", false, null);
+        AstroLords.Base.BaseController2.SendInspectBase("ENEMY", false, null); // as the diplomacy's row names him
         BaseLogin.Answer(_sent.Last(ServerCommand.DiplomacyGetInspectionData));
-        Assert.True(PlayerModel.GetPlayer("RAIDER").ContainsBaseModel(31));
+        Assert.Equal("Fortress", PlayerModel.GetPlayer("ENEMY").GetBaseModel(7).Name); // the base the inspection shows
 
         DiplomacyService.instance.CreateCounterEspionage(1, 2, "Enemy", null);
         CommandData counter = _sent.Last(ServerCommand.DiplomacyCounterEspionage);
