@@ -301,7 +301,10 @@ namespace GameServerStandIn
         /// <summary>Name (file name less .json) of the top-level data file whose "cmd" is this number.</summary>
         private string FindDataFile(int cmd)
         {
-            foreach (string path in Directory.GetFiles(DataDir, "*.json"))
+            // By name, so that of a request's file and its pushes' (LoadBasesData, LoadBasesDataOverCapacity) the request's comes first.
+            string[] paths = Directory.GetFiles(DataDir, "*.json");
+            Array.Sort(paths, StringComparer.Ordinal);
+            foreach (string path in paths)
             {
                 JsonData data = ReadJson(path);
                 if (data != null && data.IsObject && data.ContainsKey("cmd") && data["cmd"].IsInt && (int)data["cmd"] == cmd)

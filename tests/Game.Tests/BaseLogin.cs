@@ -81,6 +81,7 @@ static class BaseLogin
         Host.Screens.Register(typeof(GameController).Assembly); // the scenes' scripts and popup prefabs, as the host's start gives them
         // The login scene's objects that outlive it (the host's login scene, less its login form).
         StandInEngine.Place<GoogleAnalytics>("GoogleAnalytics");
+        StandInEngine.Place<FlurryController>("FlurryController");
         StandInEngine.Place<MonoBehaviourInstance>("MonoBehaviourInstance");
         StandInEngine.Place<GameController>("GameController");
         StandInEngine.Place<SoundController>("SoundController");
