@@ -8,7 +8,6 @@ using Assets.Scripts.AstroLords.Net;
 using Assets.Scripts.AstroLords.Config;
 using Arena;
 using Battle;
-using LitJson;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -43,11 +42,6 @@ public class BattleFightJobTests : IDisposable
         StandInEngine.LogMessage -= Log;
         NetworkCommandsProcessor.onCommandSent = null;
         BaseLogin.LogOut();
-    }
-
-    private static JsonData DataFile(string name)
-    {
-        return JsonMapper.ToObject(BaseLogin.DataFile(name));
     }
 
     // The stand-in's answer to the last request of a command.
