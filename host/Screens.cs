@@ -148,9 +148,8 @@ namespace Host
         // function; for a list, the function its items' buttons send with their element; "./" sends it to the item itself).
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
         // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
-        // the quest notification's open button (a tutorial button), a popup list's items (buttons) and the receivers of the contacts panel's, captains popup's and missions list's type lists,
-        // of the settings' quality list and of the cyborgs and captains popups' destination lists, the sliders' and count inputs' receivers,
-        // the espionage popups' send buttons.
+        // the quest notification's open button (a tutorial button), a popup list's items (buttons), the receivers of the popup lists,
+        // sliders and inputs whose change the art reports, the espionage popups' send buttons.
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -177,6 +176,34 @@ namespace Host
             { "GraphicsSettingBehaviour", "_soundSlider", "UISlider", "", "OnSoundSliderChange" }, { "GraphicsSettingBehaviour", "_musicSlider", "UISlider", "", "OnMusicSliderChange" },
             { "PopUpLordTraining", "_intervalSlider", "UISlider", "", "OnSliderChangedFromGUI" }, { "OortAsteroidUIView", "_plannedManeurDestSpeed", "UISlider", "", "OnPlannedSpeedSliderChanged" },
             { "WeaponTransactionView", "_input", "UIInput", "", "OnCountChangedFromInput" }, { "ShopSellLotPopup", "_countToSell", "UIInput", "", "OnInputSellCount" },
+            { "WeaponTransactionView", "_slider", "UISlider", "", "OnCountChangedFromSlider" },
+            { "DiplomacyRelationView", "_asteroidSelectionCombobox", "PopupListWithIcons", "", "OnBaseSelectionChanged" },
+            { "CurrencySelectionCombobox", "currencyCombobox", "PopupListWithIcons", "", "OnSelectedCurrencyChangedFromGUI" },
+            { "ShopView2", "_currencySelection", "CurrencySelectionCombobox", "", "OnCurrencyChangedFromGUI" }, { "ShopBuyLotPopup", "_currencySelection", "CurrencySelectionCombobox", "", "OnCurrencyChanged" },
+            { "EventsQuestsView", "_advisorFilterCombobox", "PopupListWithIcons", "", "OnFilterComboboxChanged" },
+            { "RatingView", "_filterSelection", "PopupListWithIcons", "", "OnFilterComboboxValueChanged" }, { "RatingView", "_tabSelection", "PopupListWithIcons", "", "OnTabComboboxValueChanged" },
+            { "SendMissionWithCaptainsPopup", "_assistanceDuration", "PopupListWithIcons", "", "OnSupportDurationChanged" },
+            { "SendMissionWithCaptainsPopup", "_departureCombobox", "PopupListWithIcons", "", "OnSourceBaseChanged" },
+            { "SendMissionWithCyborgsPopup", "_sourceAsterSelection", "PopupListWithIcons", "", "OnSourceChanged" },
+            { "ShopView2", "_asteroidSelectionCombobox", "PopupListWithIcons", "", "OnAsteroidSelectionChanged" },
+            { "StorageView", "_premiumShellSelection", "PopupListWithIcons", "", "OnPremiumOrCommonSelectionChange" },
+            { "StorageView", "_shellCategorySelection", "PopupListWithIcons", "", "OnShellCategorySelectionChange" },
+            { "StorageView", "_cardTypeSelection", "PopupListWithIcons", "", "OnCardTypeSelectionChanged" }, { "StorageView", "_buffTypeSelection", "PopupListWithIcons", "", "OnBuffsTypeSelectionChanged" },
+            { "CardsDraggingView", "_cardTypeSelection", "PopupListWithIcons", "", "OnCardTypeSelectionChanged" }, { "CardsDraggingView", "_buffTypeSelection", "PopupListWithIcons", "", "OnBuffsTypeSelectionChanged" },
+            { "InventoryPopup", "_cardTypeSelection", "PopupListWithIcons", "", "OnCardTypeSelectionChanged" }, { "InventoryPopup", "_buffTypeSelection", "PopupListWithIcons", "", "OnBuffsTypeSelectionChanged" },
+            { "InventoryPopup", "_ownerSelection", "PopupListWithIcons", "", "OnOwnerTypeSelectionChanged" },
+            { "QuestsTabView", "_statusFilterCombobox", "PopupListWithIcons", "", "OnTabComboboxChanged" },
+            { "SetUnsetCardPopup", "_contractDurationsFilter", "PopupListWithIcons", "", "OnContractsDurationFilterChanged" },
+            { "TradeController", "_productsFilterCombobox", "PopupListWithIcons", "", "OnProductFilterChanged" },
+            { "DiplomacyRelationsView", "_filterCombobox", "PopupListWithIcons", "", "OnFilterChanged" },
+            { "MissionsPopup", "_missionStatusSelection", "PopupListWithIcons", "", "OnFilterChanged" },
+            { "ShopSellLotPopup", "_quantitySlider", "UISlider", "", "OnCountChanged" }, { "SendMissionWithCyborgsPopup", "_slider", "UISlider", "", "OnSliderChanged" },
+            { "StorageSellSlot", "CountSlider", "UISlider", "", "OnSliderChange" }, { "PaginationView", "_slider", "UISlider", "", "OnSliderChanged" },
+            { "HangarAmmoLoadPanel", "_slider", "UISlider", "", "OnSliderChange" }, { "TritiumToDeuteriumConverter", "_slider", "UISlider", "", "OnTritiumConverterSliderChanged" },
+            { "PaginationView", "_currPageInput", "UIInput", "", "OnPageInputChanged" },
+            { "SendExplorersPopUpDataBehaviour", "_pilotsInput", "UIInput", "", "OnPilotsInputChanged" },
+            { "AsteroidPopup", "_name", "UIInput", "", "OnAsteroidNameChanged" },
+            { "TritiumToDeuteriumConverter", "_inputText", "UIInput", "", "OnInputKeyPressed" },
             { "EspionagePopUpBehaviour", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "OnSendSpiesBtnClick" },
             { "SendSpiesPopUpObserver", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "onSendSpiesPopUpClick" },
             { "SendSpiesPopUpObserver", "_teleportSpiesButton", "DataButtonObserverBehaviour", "", "onTeleportSpiesPopUpClick" },
@@ -275,9 +302,9 @@ namespace Host
 
         static void AddButton(Component button, GameObject target, string message)
         {
-            bool ngui = Field(button.GetType(), "functionName") != null; // an NGUI button's, slider's or input's
-            SetField(button, button is UIButtonMessage ? "target" : ngui ? "eventReceiver" : Field(button.GetType(), "_eventReceiver") != null ? "_eventReceiver" : "_target", target); // a popup list's receiver
-            SetField(button, ngui ? "functionName" : "_functionName", message);
+            // an NGUI button's, slider's or input's receiver, a currency list's, a popup list's, a data button's
+            SetField(button, new[] { "target", "eventReceiver", "_eventReceiver", "_target" }.First(name => Field(button.GetType(), name) != null), target);
+            SetField(button, new[] { "functionName", "eventReceiverFunctionName", "_functionName" }.First(name => Field(button.GetType(), name) != null), message);
         }
 
         // A field the art holds as a prefab of its own (not a child of the script's object).

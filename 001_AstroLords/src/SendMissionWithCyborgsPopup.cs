@@ -152,7 +152,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
     {
         int maxAmountToSend = this.GetMaxAmountToSend();
         this._amountToSend = maxAmountToSend / 2;
-        this._slider.numberOfSteps = maxAmountToSend;
+        this._slider.numberOfSteps = maxAmountToSend + 1;
     }
 
     private void InitView()
@@ -312,9 +312,9 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
             this._flightDuration.text = ticks.ToDayHourMinutesSecondsString(3);
             this._acceleratedFlightDuration.text = num.ToDayHourMinutesSecondsString(3);
         }
-        if (this._slider.numberOfSteps > 0)
+        if (this._slider.numberOfSteps > 1)
         {
-            this._slider.sliderValue = (float)this._amountToSend / (float)this._slider.numberOfSteps;
+            this._slider.SetIntValue(this._amountToSend);
         }
         this._amountToSendLabel.text = this._amountToSend.ToString();
         this._amountOnSourceBase.text = (this.GetMaxAmountToSend() - this._amountToSend).ToString();
@@ -474,7 +474,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 
     public void OnSliderChanged()
     {
-        int newAmount = Mathf.RoundToInt(this._slider.sliderValue * (float)this._slider.numberOfSteps);
+        int newAmount = this._slider.IntValue();
         if (this._amountToSend == newAmount)
         {
             return;

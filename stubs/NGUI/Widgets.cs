@@ -130,7 +130,7 @@ public class UISprite : UIWidget
 {
     public enum Type { Simple, Sliced, Tiled, Filled }
 
-    UIAtlas mAtlas;
+    [SerializeField] UIAtlas mAtlas; // the art's atlas, kept by a copy
     string mSpriteName = "";
     Type mType = Type.Simple;
     float mFillAmount = 1f;

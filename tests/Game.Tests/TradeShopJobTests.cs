@@ -138,6 +138,19 @@ public class TradeShopJobTests : IDisposable
     }
 
     [Fact]
+    public void TheAutoPurchaseSlotsServiceBoughtAtTheLimitRaisesTheMarketsLimit()
+    {
+        string lot = "{\"id\": 8, \"type\": \"MINERALS\", \"price\": 3, \"quantity\": 50, \"purchasedQuantity\": 0}";
+        TradeController trade = OpenMarket("\"autoPurchaseSlots\": [" + lot + ", " + lot + "]");
+
+        trade.SendMessage("OnAddAutoPurchaseLotClick");
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        BaseLogin.Answer(Last(ServerCommand.ActivatePremiumService));
+
+        Assert.Equal(3, trade.model.AutoSlotsLimit); // ConfigPremiumServices: the service's buff adds 1
+    }
+
+    [Fact]
     public void ASalePushPaysTheProfitAndShrinksTheSoldLot()
     {
         TradeController trade = OpenMarket("\"sellingLots\": [{\"id\": 8, \"type\": \"MINERALS\", \"price\": 3, \"quantity\": 50}]");

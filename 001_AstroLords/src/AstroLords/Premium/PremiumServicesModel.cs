@@ -1,18 +1,30 @@
 using System.Collections;
 using System.Collections.Generic;
 using Astrolords.Datatypes;
+using AstroLords.Buffs;
 using AstroLords.Observers;
+using AstroLords.Player;
 using AstroLords.Premium.Controller;
 
 namespace AstroLords.Premium
 {
     /// <summary>
     /// The player's premium services by id. A service is active while it has not expired and is
-    /// not suspended. Observers hear when services come, go or change.
+    /// not suspended. Observers hear when services come, go or change; the player's buffs hear it first.
     /// </summary>
-    public class PremiumServicesModel : Observable, IPremiumServiceModelControllable
+    public class PremiumServicesModel : Observable, IPremiumServiceModelControllable, IObserver
     {
         private readonly Dictionary<long, PremiumService> _services = new Dictionary<long, PremiumService>();
+
+        public PremiumServicesModel()
+        {
+            AddObserver(this);
+        }
+
+        void IObserver.UpdateData(IObservable data)
+        {
+            BuffsController.AddAllPremiumServicesBuffs(PlayerModel.CurrPlayer.Id);
+        }
 
         public Dictionary<long, PremiumService> Services
         {
