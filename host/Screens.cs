@@ -68,6 +68,7 @@ namespace Host
             { "Hangar/WeaponTransactionPopup", "WeaponTransactionView" }, { "Hangar/ZoomedShipPopup", "ZoomedShipPopup" },
             { "InternalMail/MailPopup", "MailPopupView" },
             { "Market/MarketAutopurchasePopup", "MakeAutoPurchasePopUpObserver" }, { "Market/MarketPopup", "TradeController" }, { "Market/MarketBuyPopup", "MakePurchasePopUpObserver" }, { "Market/MarketSellPopup", "MakeSalePopUpObserver" },
+            { "Missions/Espionage/EspionageResultsPopup", "EspionageArrivedPopUpObserver" },
             { "Missions/Espionage/send_spy_window", "SendSpiesPopUpObserver" }, { "Missions/Explorers/send_explorers_popup", "SendExplorersPopUpDataBehaviour" },
             { "Missions/MissionBattleLobbyPopup", "MissionBattleLobbyView" }, { "Missions/MissionsPopup", "MissionsPopup" }, { "Missions/PirateRaid/send_spy_popup", "SendSpiesPopUpObserver" }, { "Missions/PirateRaid/send_spy_popupInProgess", "SendSpiesInProgressObserver" },
             { "Missions/SendCyborgsPopup", "SendMissionWithCyborgsPopup" }, { "Missions/attack_results_pop_up", "MissionDetailPopUpObserver" },
@@ -149,7 +150,7 @@ namespace Host
         // The market's lot tables, the input labels of its popups that show their data, the auction's lots (a lot clicked
         // builds its drop-down), the premium window's tab and switch, the branch icon's button, the repair popup's data button,
         // the quest notification's open button (a tutorial button), a popup list's items (buttons), the receivers of the popup lists,
-        // sliders and inputs whose change the art reports, the espionage popups' send buttons.
+        // sliders and inputs whose change the art reports, the espionage popups' send buttons, the espionage results' buttons.
         static readonly string[,] ArtObjects =
         {
             { "TradeController", "PurchaseLots", "DataListObserverBehaviour", "CurrentMarket.purchaseLots", "OnMakePurchaseClick" },
@@ -207,6 +208,9 @@ namespace Host
             { "EspionagePopUpBehaviour", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "OnSendSpiesBtnClick" },
             { "SendSpiesPopUpObserver", "_sendSpiesButton", "DataButtonObserverBehaviour", "", "onSendSpiesPopUpClick" },
             { "SendSpiesPopUpObserver", "_teleportSpiesButton", "DataButtonObserverBehaviour", "", "onTeleportSpiesPopUpClick" },
+            { "EspionageArrivedPopUpObserver", "_targetButton", "DataButtonObserverBehaviour", "", "onAttackClick" },
+            { "EspionageArrivedPopUpObserver", "_pirateRaidButton", "DataButtonObserverBehaviour", "", "onCreatePirateRaidClick" },
+            { "EspionageArrivedPopUpObserver", "_inspectBaseButton", "DataButtonObserverBehaviour", "", "onInspectAlienBaseClick" },
         };
 
         static Type[] gameTypes;

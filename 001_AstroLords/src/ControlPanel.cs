@@ -132,7 +132,7 @@ public class ControlPanel : MonoBehaviour
             PopUpController.Instance.showAlertWithMessageKey("AUCTION_NOT_ENABLED");
             return;
         }
-        PopUpController.Instance.showPopUp("auction");
+        PopUpController.Instance.showPopUp("Auction/AuctionPopup");
     }
 
     private void OnDiplomacyButtonClick(GameObject go)

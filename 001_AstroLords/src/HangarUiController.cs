@@ -295,7 +295,7 @@ public class HangarUiController : BaseBehaviour
 
     public void onOpenAuctionClick()
     {
-        PopUpController.Instance.showPopUp("auction");
+        AuctionView.Show();
     }
 
     public void onAnimationCompleteCloseDisabledWindows(Component component)

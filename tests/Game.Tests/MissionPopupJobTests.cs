@@ -7,6 +7,8 @@ using Assets.Scripts.AstroLords.Net;
 using AstroLords.Domain;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Missions;
+using AstroLords.Domain.OortCloud;
+using AstroLords.UI.Missions;
 using AstroLords.Player;
 using AstroLords.Services;
 using UnityEngine;
@@ -137,6 +139,31 @@ public class MissionPopupJobTests : IDisposable
     }
 
     [Fact]
+    public void TheDesktopsExplorersTeleportAsksTheDeuteriumPriceAndSendsOnlyOnYes()
+    {
+        AppGlobalVariables.MobileUI = false;
+        OortModel oort = new OortModel { selectedSector = new RadarSectorInfo(3, 3) }; // the cloud's selected hex, as its scene's controller holds it
+        SendMissionWithCyborgsPopup.ShowSendExplorers(1, 3);
+        SendExplorersPopUpDataBehaviour explorers = ActivePopUp.GetComponent<SendExplorersPopUpDataBehaviour>();
+        explorers.OnSendPilotsInput("3");
+        explorers.onTeleportPilotsPopUpClick();
+        ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnNoPressed();
+
+        Assert.Same(explorers.gameObject, ActivePopUp);
+        Assert.Null(_sent.Last(ServerCommand.MissionCreateExploration));
+
+        explorers.onTeleportPilotsPopUpClick();
+        ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+        CommandData explore = _sent.Last(ServerCommand.MissionCreateExploration);
+
+        Assert.True(explore.GetBool("accelerated"));
+        Assert.Equal(3, explore.GetInt("pilots"));
+        Assert.IsType<ExplorationMissionInfo>(Created(ServerCommand.MissionCreateExploration, "m-new-exp", 10, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}"));
+        Assert.Equal(10 - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium)); // ConfigMissons: EXPLORATION 2
+        oort.Dealloc();
+    }
+
+    [Fact]
     public void CounterEspionageBanishesTheSpiesOnTheBaseAndForAnAllySendsSpiesToItsBase()
     {
         SendMissionWithCyborgsPopup.ShowCounterEspionage(1, null);
@@ -159,6 +186,23 @@ public class MissionPopupJobTests : IDisposable
         Assert.IsType<CounterEspionageOnAllyMissionInfo>(mission);
         Assert.Equal("ENEMY", help.GetString("banishingUserName"));
         Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
+    }
+
+    [Fact]
+    public void TheDesktopsResultsOfAnArrivedPirateRaidShowItAndItsAttackGoesToTheSpiedBase()
+    {
+        AppGlobalVariables.MobileUI = false;
+        PopUpController.Instance.PopupsInitedNotBetweenScene = true; // as the base scene's loading leaves it
+        BaseLogin.Push("MissionNotificationPirateRaidArrived");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle));
+        EspionageArrivedPopUpObserver results = ActivePopUp.GetComponent<EspionageArrivedPopUpObserver>();
+
+        Assert.Equal("m-pirate-1", results.GetData.id);
+
+        results.onAttackClick(results.GetData);
+        CaptainsPopup.OnSendPressed();
+
+        Assert.Equal(9, _sent.Last(ServerCommand.MissionCreateRobbery).GetCommandData("destination").GetLong("baseId"));
     }
 
     private SendMissionWithCaptainsPopup CaptainsPopup { get { return ActivePopUp.GetComponent<SendMissionWithCaptainsPopup>(); } }

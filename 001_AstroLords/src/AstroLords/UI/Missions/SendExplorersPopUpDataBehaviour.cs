@@ -85,19 +85,25 @@ namespace AstroLords.UI.Missions
 
         public void onTeleportPilotsPopUpClick()
         {
-            PopUpController.Instance.showPopUpWithData("Premium/Deuterium_confirm", ConfigController.Instance.getConfig<MissionConfig>().accelerateMissionPremiumService(MissionType.EXPLORATION, GetData, this.gameObject));
+            OneTimePremiumPopUpData premium = ConfigController.Instance.getConfig<MissionConfig>().accelerateMissionPremiumService(MissionType.EXPLORATION, GetData, this.gameObject);
+            SpendingConfirmationPopup.Show(confirmed =>
+            {
+                if (confirmed)
+                {
+                    onOneTimePremiumAcceptClick(premium);
+                }
+            }, AstroLordsLocalization.getValue("ACCELERATE_MISSION"), premium.deuterium, CurrencyType.DEUTERIUM);
         }
 
         public void onOneTimePremiumAcceptClick(OneTimePremiumPopUpData data)
         {
-            // The confirmation may carry other data types; only explorer data is handled, and the
-            // confirmation is closed first.
+            // The confirmation may carry other data types; only explorer data is handled. The
+            // confirmation has closed itself.
             if(!(data.data is SendExplorersPopUpData))
             {
                 return;
             }
 
-            PopUpController.Instance.closePopup();
             createMission(data.data as SendExplorersPopUpData, true);
         }
 
