@@ -132,6 +132,7 @@ public class AppFacade
             return;
 
         _monoInstances.Clear();
+        GameObject.Destroy(_monoInstance);
         _monoInstance = null;
     }
 
