@@ -123,7 +123,8 @@ public static class ArenaController
 		CommandData data = new CommandData (ServerCommand.BattleCreateFromCard);
 		data.SetLong ("cardId", bossCard.id);
 		NetworkCommandsProcessor.SendToServer (data, OnCreateBattleResponseIfBattleSerialized, (responseData, requestData) => {
-			PlayerModel.CurrPlayer.RemoveCard(bossCard.id);
+			if(NetworkCommandsProcessor.GetSuccess(responseData))
+				PlayerModel.CurrPlayer.RemoveCard(bossCard.id);
 			NetworkCommandsProcessor.ShowErrorIfExists(responseData);
 			if(onResponse != null) onResponse(NetworkCommandsProcessor.GetSuccess(responseData));
 		});

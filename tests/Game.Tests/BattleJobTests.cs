@@ -79,6 +79,21 @@ public class BattleJobTests : IDisposable, IClassFixture<JobConfigs>
     }
 
     [Fact]
+    public void ABossCardStaysWithThePlayerWhenTheServerRefusesToCreateItsBattle()
+    {
+        var boss = (AstroLords.Cards.BossCardModel)AstroLords.Cards.CardModel.CreateCard(EntityType.Boss, JobConfigs.Json("{\"id\":7,\"name\":\"BOSS\",\"level\":3}"), false);
+        PlayerModel.CurrPlayer.AddCard(boss);
+        bool? created = null;
+
+        ArenaController.CreateBattle(boss, ok => created = ok); // the boss cards window's slot
+        BaseLogin.Answer(_sent.Last(ServerCommand.BattleCreateFromCard), "{\"success\":false,\"error\":\"ALREADY_IN_BATTLE\"}");
+
+        Assert.False(created);
+        Assert.Null(ArenaModel.JoinedBattle);
+        Assert.Same(boss, PlayerModel.CurrPlayer.GetCard(7));
+    }
+
+    [Fact]
     public void RetreatNamesTheCaptainChosenForTheBattle()
     {
         ArenaController.SetGeneralForBattle(42);
