@@ -137,6 +137,7 @@ namespace Assets.Scripts.AstroLords.Net
                             { ServerCommand.LoginViaLauncherEvvitra, OnLoginViaLauncherHandler },
 			    #endregion
                 { ServerCommand.SaveExternalInvite, OnSaveExternalInviteHandler },
+                { ServerCommand.ActivateExternalInviteAward, OnActivateExternalInviteAwardHandler },
                 { ServerCommand.Register, OnRegisterHandler},
                 { ServerCommand.SetOnceFacebookId, OnSetOnceFacebookIdHandler},
                 { ServerCommand.ResetExternalIdLink, OnResetExternalIdLinkHandler},
