@@ -799,9 +799,11 @@ namespace Assets.Scripts.Base.Logic
 			}
 			BaseClient.DestroyAllDontDestroyOnLoadObjects();
 			UnsubscribeServerNotifications();
-			SoundController.Instance.RemoveQuestsSoundSource(QuestsController.Instance);
+			if (null != SoundController.Instance)
+				SoundController.Instance.RemoveQuestsSoundSource(QuestsController.Instance);
 			TutorialController.OnLogout();
-			SoundController.Instance.RemoveScienceSoundSource(ScienceService.instance);
+			if (null != SoundController.Instance)
+				SoundController.Instance.RemoveScienceSoundSource(ScienceService.instance);
 			NotificationManager.UnRegisterHandlers();
 			if (gotoLoginScene)
 				{ SoundController.Reset(); }
