@@ -65,6 +65,7 @@ namespace Assets.Scripts.Base
 				}
 				Pool.Instance.Push(_model);
 				_model = null;
+				_weaponsView = null;
 			}
 
 			int weaponsCount = StarbaseBase.GetStarbaseWeaponsCountByLevel(Level, StarbaseModel.BuildingType);
