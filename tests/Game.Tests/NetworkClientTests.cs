@@ -113,4 +113,26 @@ public class NetworkClientTests : IDisposable
         Assert.Single(_received);
         Assert.Equal("m3", _received[0].GetString("messageId"));
     }
+
+    [Fact]
+    public void ALoginSentWithNetworkLoggingOnKeepsItsPasswordForAResend()
+    {
+        ConnectToListener();
+        AppGlobalVariables.LoggingNetworkEnabled = true;
+        try
+        {
+            var login = new CommandData(ServerCommand.Login);
+            login.SetString("password", "secret1");
+            NetworkCommandsProcessor.SendToServer(login);
+            Func<CommandContainer> stored = () => login.ContainsKey("messageId") ? NetworkClient.Instance.GetCommandWaitingResponse(login.GetString("messageId")) : null;
+            Assert.True(StandInEngine.RunUntil(() => stored() != null, 5f));
+
+            // The stored command is the one that a reconnection sends again.
+            Assert.Equal("secret1", stored().SentCommandData.GetString("password"));
+        }
+        finally
+        {
+            AppGlobalVariables.LoggingNetworkEnabled = false;
+        }
+    }
 }

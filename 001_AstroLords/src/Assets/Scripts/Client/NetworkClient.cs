@@ -66,6 +66,7 @@ namespace Assets.Scripts.Client
         private bool TryingToGetConfigMaster = false;
         private bool _isTransportFreezed;
         private TcpClient _newTcpClient;
+        private volatile bool _sendFailed;
 
         private NetworkClient()
         {
@@ -204,7 +205,7 @@ namespace Assets.Scripts.Client
                 tryInd++;
                 currUrlInd = ++currUrlInd < urls.Count ? currUrlInd : 0;
                
-                if (tryInd >= MAX_COUNT_TRIES)
+                if (tryInd >= MAX_COUNT_TRIES && !string.IsNullOrEmpty(www.Error))
                 {
                     string error = "MASTER_CONFIG_DOWNLOAD_TRIES_COUNT_EXCEEDED";
                     Debug.Log("Tried to download master config " + tryInd + " times with no luck");
@@ -298,6 +299,11 @@ namespace Assets.Scripts.Client
                     }
                 }
                 return;
+            }
+            if (_sendFailed)
+            {
+                _sendFailed = false;
+                if (_tcpClients.Count > 0) Disconnect(_tcpClients[_tcpClients.Count - 1], true);
             }
             for (var i = _tcpClients.Count - 1; i >= 0; i--)
             {
@@ -489,8 +495,10 @@ namespace Assets.Scripts.Client
                 if (AppGlobalVariables.LoggingNetworkEnabled)
                 {
                     ServerCommand serverCommand = (ServerCommand)data.GetInt("cmd");
+                    string password = data.ContainsKey("password") ? data.GetString("password") : null;
                     HidePassword(data);
                     AppUtils.HugeLog(string.Format("[{0}] ({1}) Sent: {2}", DateTime.Now.ToString("HH:mm:ss:fff"), serverCommand.ToString(), data.ToJson()));
+                    if (password != null) data.SetString("password", password);
                 }
 
             }
@@ -705,7 +713,7 @@ namespace Assets.Scripts.Client
                             AppUtils.HugeLog("Error parsing JSON from server, JSON=" + bufferText);
                         }
                     }
-                    OnCommandDataReceivedFromServer(commandData);
+                    if (commandData != null) OnCommandDataReceivedFromServer(commandData);
                     ++packageNumber;
                 }
             }
@@ -941,14 +949,14 @@ namespace Assets.Scripts.Client
                 else
                 {
                     Debug.Log(string.Format("Socket write failed, it's not possible to write in stream, perform disconnect"));
-                    Disconnect(_tcpClients[_tcpClients.Count - 1], true);
+                    _sendFailed = true;
                 }
             }
             catch
             {
                 Debug.Log(string.Format("Socket write failed, perform Disconnect"));
                 Debug.LogError("Socket write failed, disconnecting");
-                Disconnect(_tcpClients[_tcpClients.Count - 1], true);
+                _sendFailed = true;
             }
         }
 
@@ -995,6 +1003,7 @@ namespace Assets.Scripts.Client
                 Debug.Log("Can't resolve host, possible connection problems");
                 EndConnecting();
                 DisableNetworkUpdate();
+                onResponse(false, "CANT_CONNECT_TO_ANY_GAME_SERVER");
                 yield break;
             }
 
@@ -1062,6 +1071,7 @@ namespace Assets.Scripts.Client
         private void TryConnectToIp()
         {
             var tcp = TcpClientFactory();
+            SslStream ssl = null;
             try
             {
                 Debug.Log(string.Format("TRYING TO CONNECT TO GAME SERVER ({0}:{1})", AppGlobalVariables.ResolvedIp, AppGlobalVariables.Port));
@@ -1070,7 +1080,7 @@ namespace Assets.Scripts.Client
 
                 if (AppGlobalVariables.SSL_CONNECTION)
                 {
-                    SslStream ssl = new SslStream(tcp.GetStream(), false, TrustAllCertificatesCallback);
+                    ssl = new SslStream(tcp.GetStream(), false, TrustAllCertificatesCallback);
                     SslIsStartConnect = true;
                     ssl.AuthenticateAsClient(AppGlobalVariables.GameServerDomainName);
                     if (!_connectionDictionary.ContainsKey(tcp))
@@ -1101,6 +1111,10 @@ namespace Assets.Scripts.Client
             {
                 Debug.Log(string.Format("Can't connect to {0} ({1}:{2})\n{3}", AppGlobalVariables.GameServerDomainName, AppGlobalVariables.ResolvedIp.ToString(), AppGlobalVariables.Port, ex.ToString()));
                 Disconnect(tcp, true);
+                SslIsStartConnect = false;
+                if (ssl != null) ssl.Close();
+                _connectionDictionary.Remove(tcp);
+                tcp.Close();
                 _connectTrySuccess = false;
                 return;
             }
@@ -1156,8 +1170,8 @@ namespace Assets.Scripts.Client
             {
                 if (tcpClient != null)
                 {
-                    SslStream ssl = _connectionDictionary[tcpClient];
-                    ssl.Close();
+                    SslStream ssl;
+                    if (_connectionDictionary.TryGetValue(tcpClient, out ssl)) ssl.Close();
                     _connectionDictionary.Remove(tcpClient);
                     tcpClient.Close();
                     _tcpClients.Remove(tcpClient);
@@ -1341,13 +1355,18 @@ namespace Assets.Scripts.Client
             catch (Exception ex)
             {
                 Debug.LogError("Can't connect to Domain:" + AppGlobalVariables.GameServerDomainName + ", iP:" + AppGlobalVariables.ResolvedIp + ":" + port + " " + Environment.NewLine + ex);
+                SslIsStartConnect = false;
+                _isTransportFreezed = false;
+                _connectionDictionary.Remove(tcp);
+                tcp.Close();
                 return;
             }
 
             _tcpClients.Add(tcp);
-            SslStream sslTemp = _connectionDictionary[tcp];
+            SslStream sslTemp;
+            _connectionDictionary.TryGetValue(tcp, out sslTemp);
 
-            if (tcp.Connected && sslTemp.IsAuthenticated)
+            if (tcp.Connected && (!AppGlobalVariables.SSL_CONNECTION || sslTemp.IsAuthenticated))
             {
                 Debug.Log(string.Format("Server changed successfully, new IP:{0}, new port:{1}", AppGlobalVariables.GameServerDomainName, AppGlobalVariables.Port));
             }
