@@ -281,6 +281,21 @@ public class ScreenJobTests : IDisposable
         Assert.Equal(10 + 30, Count(EntityType.Deuterium));
     }
 
+    [Fact]
+    public void AConversionAnsweredAfterTheConverterIsReopenedConvertsTheSentTritium()
+    {
+        var converter = StandInEngine.Place<TritiumToDeuteriumConverter>("UI Root/TritiumConverter");
+        StandInEngine.RunFrames(1, 0.02f);
+        converter.transform.Find("_inputText").GetComponent<UIInput>().text = "3";
+        converter.transform.Find("_okButton").gameObject.SendMessage("OnClick");
+        converter.gameObject.SetActive(false); // reopened before the reply: OnEnable resets the amount
+        converter.gameObject.SetActive(true);
+        BaseLogin.Answer(_sent.Last(ServerCommand.ConverTritiumToDeuterium), "ConverTritiumToDeuterium");
+
+        Assert.Equal(5 - 3, Count(EntityType.Tritium));
+        Assert.Equal(10 + 30, Count(EntityType.Deuterium));
+    }
+
     // The daily prize window that the login opens.
     private static DailyPrizeView DailyPrize()
     {

@@ -146,7 +146,8 @@ namespace Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts
 				OnTritiumInput( _inputText.text);
 			}
 
-			AstroLords.Net.NetworkCommandsProcessor.Instance.SendConverTritiumToDeuterium(_tritiumToSell, (response, request) => { OnConvertResponse(response, _tritiumToSell); });
+			int tritiumToSell = _tritiumToSell;
+			AstroLords.Net.NetworkCommandsProcessor.Instance.SendConverTritiumToDeuterium(tritiumToSell, (response, request) => { OnConvertResponse(response, tritiumToSell); });
 			ClosePopup(null);
 		}
 
