@@ -179,7 +179,7 @@ int index = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId).Index;
                                 IReadonlyBuildingModel building = baseModel.GetBuildingById(buildingId);
                                 building.Move(positions);
                                 
-                                building.CurrLevelConfig.MovingPrice.SubtractFromPlayer(baseId, BaseView2.ShownPlayer.Id, false);
+                                building.CurrLevelConfig.MovingPrice.SubtractFromPlayer(baseId, playerId, false);
                         }
                         
                         if (onResponse != null)
@@ -355,7 +355,7 @@ int index = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId).Index;
                                 
                                 long serverTime = responseData.GetLong("servt");
 
-                                if (buildingModificationConveyor != null)
+                                if (buildingModificationConveyor != null && buildingModificationConveyor.Id == conveyorId)
                                 {
                                         if (resume)
                                         {
@@ -364,7 +364,7 @@ int index = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId).Index;
                                         else
                                                 buildingModificationConveyor.ManualPause(serverTime);
                                 }
-                                else
+                                else if (buildingModificationConveyor == null)
                                 {
                                         throw new UnityException("Pause/resume building modification conveyor can't find its target conveyor");
                                 }
@@ -389,7 +389,7 @@ int index = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId).Index;
                 
 
                 CommandData commandData = new CommandData(ServerCommand.CancelConveyor);
-                commandData.SetLong("baseId", BaseView2.ShownBaseId);
+                commandData.SetLong("baseId", baseId);
                 commandData.SetLong("buildingId", mainBuildingId);
                 commandData.SetLong("slotId", conveyorId);
 
