@@ -56,7 +56,7 @@ namespace AstroLords.Base.Buildings
 				_waiting.Hide();
 			// Resets the cached countdown so the timer compares against a fresh value for the new
 			// model and does not keep the previous model's second.
-			_shownRemainingTime = -1;
+			_shownRemainingTime = long.MinValue;
 			UpdateView();
 		}
 
