@@ -60,6 +60,8 @@ namespace AstroLords.Base {
 			_accelerated = accelerated;
 			_targetLocation = targetLocation;
 			_phases = phases;
+			if (BuffableEnergyConsumption != null)
+				BuffableEnergyConsumption.Destroy();
 			BuffableEnergyConsumption = new BuffableInt(0, "MANEUVER/ENERGY_CONSUMPTION", PlayerModel.CurrPlayer.Id, new PredicatesCollection().AddBaseId(BaseModel.ShownBaseModel.BaseId));
 			NotifyObservers ();
 		}
