@@ -112,7 +112,7 @@ namespace AstroLords.Base {
 		/// </summary>
 		public void GetBearingShift(long time, out int speed, out int bearing){
 			int currInd = _steps.Count > 0 ? 0 : -1;
-			while (currInd + 1 < _steps.Count - 1 && _steps[currInd + 1].Time < time)
+			while (currInd + 1 < _steps.Count && _steps[currInd + 1].Time < time)
 				currInd++;
 			if (currInd == -1){
 				speed = this.StartSpeed;
