@@ -56,6 +56,7 @@ namespace AstroLords.Battle
             {
                 if (_keyCodes[i] != key) continue;
                 _keyCodes[i] = KeyCode.None;
+                PlayerPrefs.SetString(GetPrefsKey(i), KeyCode.None.ToString());
                 break;
             }
             _keyCodes[slot] = key;
