@@ -35,7 +35,7 @@ namespace AstroLords.Buffs
 
             if (_appliedBuffsInfoView)
             {
-	            _appliedBuffsInfoView.gameObject.SetActive(buffable.OriginalLongValue != buffable.OriginalFloatValue);
+	            _appliedBuffsInfoView.gameObject.SetActive(buffable.LongValue != buffable.OriginalLongValue);
             }
 
             if (_title != null)
