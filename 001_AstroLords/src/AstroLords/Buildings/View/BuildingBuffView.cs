@@ -37,7 +37,7 @@ namespace AstroLords.Buildings.View
 			_descriptionLabel.text = inDescription;
 			Description = inDescription;
 			Descriptor = descriptor;
-			_valueOrder.text = string.Empty;
+			_valueOrder.text = orderValue;
 
 			// Non-building descriptors leave this null, so they get no highlight and clicking them
 			// does nothing.
