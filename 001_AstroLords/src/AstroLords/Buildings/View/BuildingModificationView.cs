@@ -106,8 +106,8 @@ namespace AstroLords.Buildings.View
     public void Init(IReadonlyBuildingModel building, EntityType buildingType, EntityType selectedBranch)
     {
       this.DisableBlackouts();
-      if (building != null)
-        building.RemoveObserver(this);
+      if (this._building != null)
+        this._building.RemoveObserver(this);
       this._building = building;
       if (this._building != null)
       {
