@@ -95,6 +95,9 @@ namespace AstroLords.Buildings.View {
 
         private void Init(IReadonlyBuildingModel inBuilding, bool initial) {
             if (this == null || gameObject == null) return;
+            if (_building != null) {
+                _building.RemoveObserver(this);
+            }
             _building = inBuilding;
             if (_building != null) {
                 _building.AddObserver(this);
@@ -485,6 +488,7 @@ namespace AstroLords.Buildings.View {
         }
 
         public void OnOverlimitPressed() {
+            _overlimitWarningAlreadyShown = false;
             ShowOverlimitWarningIfNeeded();
         }
 
