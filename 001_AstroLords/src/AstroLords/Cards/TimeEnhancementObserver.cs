@@ -18,13 +18,13 @@ namespace AstroLords.Cards
 				return;
 
 			bool isBeingUsed = data.IsInUse;
-			if (isBeingUsed == _isActive)
-				return;
-
-			if (isBeingUsed)
-				enable();
-			else
-				disable();
+			if (isBeingUsed != _isActive)
+			{
+				if (isBeingUsed)
+					enable();
+				else
+					disable();
+			}
 
 			UpdateRemainingDuration();
 		}
