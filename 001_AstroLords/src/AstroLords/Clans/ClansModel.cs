@@ -79,12 +79,13 @@ namespace AstroLords.Clans
         }
 
         /// <summary>
-        /// Rebuilds both wrappers, so it must run whenever a backing list field is replaced.
+        /// Rebuilds the wrappers, so it must run whenever a backing list field is replaced.
         /// </summary>
         private void UpdateReadonlyLists()
         {
             InvitesIncoming = new ReadonlyList<string>(_invitesIncoming);
             InvitesOutcoming = new ReadonlyList<string>(_invitesOutcoming);
+            KnownClans = new ReadonlyList<ClanModel>(_knownClans);
         }
 
         /// <summary>
