@@ -175,13 +175,13 @@ namespace AstroLords.Domain
             if(LotType == EntityType.Contract)
             {
                 // For contracts, the lot name replaces any time from the data, in milliseconds;
-                // for example, HOUR gives 60*60*1000 = 3,600,000. MONTH's product, 18,144,000,000,
+                // for example, HOUR gives 60*60*1000 = 3,600,000. MONTH's product, 2,592,000,000,
                 // exceeds the int range, so its first factor is a long literal; WEEK's 604,800,000
                 // still fits in an int.
                 if (Name == "HOUR") Time = 60 * 60 * 1000;
                 if (Name == "DAY") Time = 60 * 60 * 24 * 1000;
                 if (Name == "WEEK") Time = 60 * 60 * 24 * 7 * 1000;
-                if (Name == "MONTH") Time = 60L * 60 * 24 * 210 * 1000;
+                if (Name == "MONTH") Time = 60L * 60 * 24 * 30 * 1000;
             }
 
             Count = lotData.ContainsKey("quantity") ? lotData.GetInt("quantity") : 1;
