@@ -75,6 +75,7 @@ namespace AstroLords.Domain
 		public LordInfo(EntityType lordType)
 			: this()
 		{
+			_type = lordType;
 			// initSkills gets no skill data here, so the three trees start without any server
 			// skill data.
 			initSkills();
@@ -278,7 +279,14 @@ namespace AstroLords.Domain
 			// Remaining chip fraction divided by the per-second rate, times 1000. For example,
 			// progress 0.75 at 36 chips an hour (0.01 a second) gives 0.25 * 1000 / 0.01 = 25000.
 			// The result is clamped to 0 once the lord is hungry.
-			get { return MathHlp.Max(0, (long)((1.0f - _microchipConsumptionProgress) * 1000f / ConsumptionPerSecond)); }
+			get
+			{
+				if (ConsumptionPerSecond <= 0f)
+				{
+					return TimeSpan.MaxValue.Ticks / TimeSpan.TicksPerMillisecond;
+				}
+				return MathHlp.Max(0, (long)((1.0f - _microchipConsumptionProgress) * 1000f / ConsumptionPerSecond));
+			}
 		}
 
 		public bool IsAlreadyWinToday
