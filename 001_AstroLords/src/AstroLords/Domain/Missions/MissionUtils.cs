@@ -33,7 +33,7 @@ namespace AstroLords.Domain.Missions
 			if (mission is ExplorationMissionInfo)
 				return (mission as ExplorationMissionInfo).destination.location;
 			var baseIfo = getDestinationByMission (mission);
-			return baseIfo == null ? null : baseIfo.destinationBase.ShownLocationInfo;
+			return baseIfo == null || baseIfo.destinationBase == null ? null : baseIfo.destinationBase.ShownLocationInfo;
 		}
 		
 		public static Color colorByMission (MissionInfo mission)
