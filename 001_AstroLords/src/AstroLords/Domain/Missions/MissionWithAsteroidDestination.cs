@@ -7,7 +7,7 @@ namespace AstroLords.Domain.Missions {
 
 		public override AstroLords.Base.IReadonlyOortLocationModel DestinationLocation {
 			get {
-				return DestinationAsteroid.Location;
+				return DestinationAsteroid == null ? null : DestinationAsteroid.Location;
 			}
 		}
 
