@@ -66,10 +66,10 @@ namespace AstroLords.Domain
         {
             get
             {
-                // The index is capped at 9, so levels above 9 reuse Levels[9], and Level 0 reads
-                // Levels[0].
-                int level = Mathf.Clamp(Level, 0, 9);
-                return GetConfig().Levels[level].buffs;
+                // The current level's buffs, read through currLevelConfig, which clamps levels
+                // beyond the config; Level 0 has no buffs.
+                SkillLevelConfigInfo levelConfig = currLevelConfig;
+                return levelConfig != null ? levelConfig.buffs : new List<BuffInfo>();
             }
         }
         
