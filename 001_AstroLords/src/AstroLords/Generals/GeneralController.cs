@@ -193,7 +193,6 @@ namespace AstroLords.Generals
                 Debug.LogError("ResetSkills cant find general's baseid");
                 return;
             }
-            BuffsController.RemoveAllSkillBuffs(BaseView2.ShownPlayer.Id);
             CommandData data = new CommandData(ServerCommand.ResetGeneralSkills);
             data.SetLong("lordId", lordId);
             NetworkCommandsProcessor.SendToServer(data, delegate(CommandData responseData, CommandData requestData)
@@ -202,6 +201,7 @@ namespace AstroLords.Generals
                 {
                     return;
                 }
+                BuffsController.RemoveAllSkillBuffs(PlayerModel.CurrPlayer.Id);
                 SkillConfig.GetResetSkillsPrice(lord.level).SubtractFromPlayer(baseId, PlayerModel.CurrPlayer.Id, false);
                 SyncCommand.SendUpdateGenerals(null);
             });
