@@ -70,6 +70,10 @@ namespace AstroLords.Hangar
                 if (((model.sector == slotItem.Slot.quarter) && (model.accessibleLevel <= BindingHangarModel.Instance.CurrentStarBase.Level)) && ((model.quantity <= 0) || (model.weaponType == slotItem.Slot.weaponType)))
                 {
                     slot = new ShipSlot(new ShipWeaponInfo(model.weaponType, model.index, model.quantity));
+                    if (model.quantity > 0)
+                    {
+                        return slot;
+                    }
                 }
             }
             return slot;
