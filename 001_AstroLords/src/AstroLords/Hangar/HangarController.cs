@@ -79,7 +79,10 @@ namespace AstroLords.Hangar
             _hangarService = null;
             _popUpController.Dealloc();
             _popUpController = null;
-            _facade.Dealloc();
+            if (_facade != null)
+            {
+                _facade.Dealloc();
+            }
             _facade = null;
             BaseModel.OnLoadBases -= OnLoadBases;
         }
