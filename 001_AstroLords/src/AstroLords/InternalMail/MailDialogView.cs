@@ -232,6 +232,7 @@ namespace AstroLords.InternalMail{
 				string theme = themes[selectedInd];
 				IEnumerable< LetterModel > dialog = MailModel.Instance.GetDialog(_playerName);
 				LetterModel lastLetter = null;
+				if (dialog != null)
 				foreach (LetterModel letter in dialog)
 				{
 					if (letter.Incoming)
