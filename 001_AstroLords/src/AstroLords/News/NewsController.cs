@@ -152,6 +152,7 @@ namespace AstroLords.News
                 icoInText = null;
                 profileUsername = null;
                 icoBig = null;
+                return false;
             }
 
             if (data == null)
