@@ -54,12 +54,12 @@ namespace AstroLords.OortCloud
 				bool isPremium = false;
 				int cannonCount = -1;
 
+				RemoveStarbase ();
 				if (asteroid.BaseModel.starBase != null) {
 					cannonCount = asteroid.BaseModel.starBase.cannonCount;
 					isPremium = asteroid.BaseModel.starBase.type == EntityType.StarbasePremium;
 					var starbasePrefab = OortView2.Instance.GetStarbasePrefab(isAlien, isPremium, cannonCount);
 
-					RemoveStarbase ();
 					if (OortView2.Instance.UsePool) {
 						_starbaseView = Pool.Instance.Pop(starbasePrefab.GetLodPrefab(0)) as OortEntityLodView;
 					} else {
