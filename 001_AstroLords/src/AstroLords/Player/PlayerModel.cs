@@ -81,7 +81,7 @@ namespace AstroLords.Player
                 return null;
             foreach (PlayerModel player in _players.Values)
             {
-                if (player.Name == name)
+                if (player.Name == name.ToUpper())
                     return player;
             }
             return null;
@@ -337,7 +337,7 @@ namespace AstroLords.Player
                 }
             }
 
-            foreach (IReadonlyBaseModel model in BaseView2.ShownPlayer.Bases)
+            foreach (IReadonlyBaseModel model in _bases.Values)
             {
                 IReadonlyStarbaseModel starbase = model.Starbase;
                 foreach (var o in starbase.CardsHolder.GetCardsByType(cardType))
@@ -527,7 +527,7 @@ namespace AstroLords.Player
 
         public void OnResourceChangedOnBase(EntityType type, long baseId)
         {
-            _resourceObservable.NotifyObservers(type, Id);
+            _resourceObservable.NotifyObservers(type, baseId);
         }
 
         public void StartResourceBatchChange()
