@@ -130,19 +130,23 @@ namespace AstroLords.Player
 
 				IReadonlyBaseModel baseModelReadonly = player.GetBaseModel(oldBaseId);
 
-				ObtainedAccessLevel accessLevel = baseModelReadonly.AccessLevel;
-				IReadonlyOortLocationModel baseOortModel = baseModelReadonly.Location;
+				// With no base yet there is no location to build the alien base at.
+				if (baseModelReadonly != null)
+				{
+					ObtainedAccessLevel accessLevel = baseModelReadonly.AccessLevel;
+					IReadonlyOortLocationModel baseOortModel = baseModelReadonly.Location;
 
 
-				// The alien base is built from the "resources" and "starbase" sections rather than
-				// from a "bases" array.
-				BaseModel2 baseModel2 = BaseModelDeserializer.CreateFromAlien(data.GetCommandData("resources"),
-					data.GetCommandData("starbase"), playerName, accessLevel, player.Id, oldBaseId, servt, baseOortModel);
+					// The alien base is built from the "resources" and "starbase" sections rather than
+					// from a "bases" array.
+					BaseModel2 baseModel2 = BaseModelDeserializer.CreateFromAlien(data.GetCommandData("resources"),
+						data.GetCommandData("starbase"), playerName, accessLevel, player.Id, oldBaseId, servt, baseOortModel);
 
-				basesToDeleteIds.Remove(baseModel2.Id);
+					basesToDeleteIds.Remove(baseModel2.Id);
 
-				player.AddOrUpdateBase(baseModel2);
-				baseModel2.Destroy();
+					player.AddOrUpdateBase(baseModel2);
+					baseModel2.Destroy();
+				}
 			}
 
 			// Each leftover base is destroyed as a BaseModel2 before it is removed from the
