@@ -393,7 +393,8 @@ namespace AstroLords.Quests
 
         private void Init(bool questsOrEvents)
         {
-            _advisorFilterCombobox.SelectedInd = (int)Advisors.ALL;
+            if (_advisorFilterCombobox != null)
+                _advisorFilterCombobox.SelectedInd = (int)Advisors.ALL;
             EventsTabHighlight.gameObject.SetActive(false);
             QuestsTabHighlight.gameObject.SetActive(false);
 
