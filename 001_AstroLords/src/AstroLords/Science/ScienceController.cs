@@ -154,7 +154,7 @@ namespace AstroLords.Science
 				BuffsContainer buffContainer = new BuffsContainer(buffDescriptor,
 				                                                  BasesConfig.Instance.GetBaseConfig(baseModelInfo.Type).ResearchPointsGeneration,
 				                                                  0,
-				                                                  new BuildingDescriptor(EntityType.MainBuilding, mainBuildingLevel,mainBuilding.id));
+				                                                  new BuildingDescriptor(EntityType.MainBuilding, mainBuildingLevel, mainBuilding != null ? mainBuilding.id : 0));
 				
 				if (constantBuffsContainerList.Count > 0)
 				{
