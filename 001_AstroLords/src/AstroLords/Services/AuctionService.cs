@@ -87,7 +87,7 @@ namespace AstroLords.Services
         {
             this._statistics.outBid = false;
             this._statistics.win = false;
-            AppService.AuctionService.GetAuctionCommand().AddResponder<AuctionGetCommandResponse>(onGetAuctionResponse);
+            AppService.AuctionService.GetAuctionCommand().AddResponder<AuctionGetCommandResponse>(onGetAuctionResponse, onGetAuctionFail);
         }
 
         public void MakeBid(LotInfo lot, int lotBid, Action onResponse)
@@ -110,6 +110,14 @@ namespace AstroLords.Services
             _onMakeBidResponse = onResponse;
             _makeBidLotId = lot.lotId;
             AppService.AuctionService.MakeBidCommand(lot.lotId, lotBid).AddResponder<AuctionMakeBidResponse>(OnBidSuccess, OnBidFail);
+        }
+
+        private void onGetAuctionFail(ServiceException exception)
+        {
+            // The next try waits one lot generation interval, as after a reply.
+            this._shorterLot = null;
+            _nextGeneration = ConfigController.Instance.auctionConfigByKey("Auction config info").lotGenerationTimeInterval + AppGlobalVariables.ServerTick;
+            this._isLoading = false;
         }
 
         private void OnBidFail(ServiceException exception)
