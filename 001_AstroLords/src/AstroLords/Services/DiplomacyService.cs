@@ -854,7 +854,10 @@ namespace AstroLords.Services
 	            return;
 	        }
 	        _isUpdatedDiplomacy = true;
-			Command.ExecuteWithUIResponder(new GetDiplomacyCommand()).AddResponder(onGetDiplomacy);
+			Command.ExecuteWithUIResponder(new GetDiplomacyCommand()).AddResponder(
+				onGetDiplomacy,
+				(ServiceException e) => { _isUpdatedDiplomacy = false; _relation = null; }
+			);
 	    }
 
         /// <summary>
