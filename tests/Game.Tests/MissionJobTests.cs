@@ -107,6 +107,19 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
 
         Assert.Null(_missions.getMissionById("m1"));
     }
+
+    [Fact]
+    public void AMissionTheServerNoLongerKnowsDoesNotStopTheTickFromReloadingTheOthers()
+    {
+        StandInEngine.Place<GlobalClassesUpdater>("GlobalClassesUpdater");
+        LogIn(Espionage("m1", 0, long.MaxValue), Espionage("m2", 0, AppGlobalVariables.ServerTick + 500));
+
+        _missions.ForceUpdateMission(_missions.getMissionById("m1"));
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
+
+        Assert.True(StandInEngine.RunUntil(() => _sent.Last(ServerCommand.MissionGetSingle).GetString("missionId") == "m2", 5f, 0.25f));
+    }
+
     [Fact]
     public void SendingSpiesSendsTheDestinationAndLoadsTheNewMission()
     {

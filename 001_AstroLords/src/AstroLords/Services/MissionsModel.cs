@@ -150,7 +150,6 @@ namespace AstroLords.Services
 
         public void Destroy()
         {
-            _missionTypesMap = null;
             _missionsMap = null;
             _incomingAttacksMap = null;
             _mission = null;
@@ -1160,7 +1159,6 @@ namespace AstroLords.Services
                 if (AppGlobalVariables.ServerTick >= _mission.nextUpdateDate)
                 {
                     removeMissionFromCache(_mission.id);
-                    _mission = null;
                 }
             }
 
@@ -1185,6 +1183,7 @@ namespace AstroLords.Services
 
         private void onMissionGetFault(ServiceException exception, Action<MissionInfo> onResponse = null)
         {
+            _isLoadingMissions = false;
             if (onResponse != null)
                 onResponse(null);
 
@@ -1203,6 +1202,7 @@ namespace AstroLords.Services
                 loadMissions();
             else
             {
+                _playerName = newName;
                 foreach(var mission in _missionsMap.Values)
                 {
                     MissionUtils.applyOwnUserName(mission, _playerName);
