@@ -32,6 +32,7 @@ public class TradeShopJobTests : IDisposable
     public void Dispose()
     {
         NetworkCommandsProcessor.onCommandSent = null;
+        AppGlobalVariables.SyncWithServerTime(AppGlobalVariables.ClientTick); // a test that moved the server time
         BaseLogin.LogOut();
     }
 
@@ -190,6 +191,24 @@ public class TradeShopJobTests : IDisposable
         Assert.Equal(300, sell.GetInt("value"));
         Assert.Equal(1000 - 300, Minerals);
         Assert.Equal(300, PlayerModel.CurrPlayer.EntitiesCount(EntityType.CreditsDiscount));
+    }
+
+    [Fact]
+    public void AnIntervalShopRefreshAnsweredWithAnErrorIsTriedAgainAfterTheNextInterval()
+    {
+        ShopController2._instance = null; // a fresh controller, as the game's start has: not one holding an earlier test's unanswered refresh
+        long interval = ShopConfig.Instance.AssortmentUpdateInterval;
+        AppGlobalVariables.SyncWithServerTime(AppGlobalVariables.ServerTick + interval + 1000); // as a reply's servt does
+        StandInEngine.RunFrames(1, 0.02f);
+        BaseLogin.Answer(Last(ServerCommand.ShopGet), "{\"success\": false, \"error\": \"INTERNAL_ERROR\"}");
+        _sent.Clear();
+        StandInEngine.RunFrames(2, 0.02f);
+        Assert.Null(Last(ServerCommand.ShopGet));
+
+        AppGlobalVariables.SyncWithServerTime(AppGlobalVariables.ServerTick + interval + 1000);
+        StandInEngine.RunFrames(1, 0.02f);
+        Assert.NotNull(Last(ServerCommand.ShopGet));
+        BaseLogin.Answer(Last(ServerCommand.ShopGet), "ShopGet"); // the refresh done, the interval starts anew
     }
 
     [Fact]

@@ -24,6 +24,7 @@ namespace AstroLords.Shop
 		private System.Action _onUpdateResponse;
 		
 		private bool _isUpdatingShopByInterval = false;
+		private long _nextIntervalUpdateTry;
 		
 		
 		
@@ -112,7 +113,8 @@ namespace AstroLords.Shop
 		{
 			if(NetworkCommandsProcessor.GetError(responseData) != AppGlobalConstants.ErrorCodes.None )
 			{
-				
+				_isUpdatingShopByInterval = false;
+				_nextIntervalUpdateTry = AppGlobalVariables.ServerTick + ShopConfig.Instance.AssortmentUpdateInterval;
 				PopUpController.Instance.showAlertWithMessageKey(NetworkCommandsProcessor.GetError(responseData));
 				return;
 				
@@ -305,7 +307,7 @@ namespace AstroLords.Shop
 
 		public void Update ()
 		{
-			if(_isUpdatingShopByInterval) return;
+			if(_isUpdatingShopByInterval || AppGlobalVariables.ServerTick < _nextIntervalUpdateTry) return;
 			
 			if(ShopModel2.Instance.LastUpdateTime +  ShopConfig.Instance.AssortmentUpdateInterval< AppGlobalVariables.ServerTick)
 			{
