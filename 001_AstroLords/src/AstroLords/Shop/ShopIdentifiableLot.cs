@@ -31,7 +31,6 @@ public class ShopIdentifiableLot: ShopLot {
 	public ShopIdentifiableLot(int id, EntityType type, string name, long remainingDuration, bool inUse, bool isInShop) 
 	: this ((long)id, type, name, remainingDuration, isInShop) {
 		InUse = inUse;
-		InitBuffable();
 	}
 
 
