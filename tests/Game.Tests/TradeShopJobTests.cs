@@ -194,6 +194,22 @@ public class TradeShopJobTests : IDisposable
     }
 
     [Fact]
+    public void TheSellPopupsSliderAtAThirdOfAFourLotSellsTwo()
+    {
+        ShopView2.Show();
+        BaseLogin.Answer(Last(ServerCommand.ShopGet), "ShopGet");
+        ShopSellLotPopup.Show(new ShopCountableLot(EntityType.Minerals, 4, true)); // as the storage's minerals slot does
+        var popup = PopUpController.Instance.getActivePopUp().GetComponent<ShopSellLotPopup>();
+        popup.transform.Find("_quantitySlider").GetComponent<UISlider>().sliderValue = 1f / 3; // dragged: 1..4 over 0..1
+
+        popup.OnOkPressed();
+        PopUpController.Instance.getActivePopUp().GetComponent<SpendingConfirmationPopup>().OnYesPressed();
+
+        Assert.Equal("2", popup.transform.Find("_countToSell").GetComponent<UILabel>().text);
+        Assert.Equal(2, Last(ServerCommand.ShopSell).GetInt("value"));
+    }
+
+    [Fact]
     public void AnIntervalShopRefreshAnsweredWithAnErrorIsTriedAgainAfterTheNextInterval()
     {
         ShopController2._instance = null; // a fresh controller, as the game's start has: not one holding an earlier test's unanswered refresh

@@ -141,7 +141,7 @@ namespace AstroLords.Shop
 				return;
 			}
 
-			_quantityToSell = Mathf.RoundToInt(_quantitySlider.sliderValue * _countable.Count);
+			_quantityToSell = 1 + Mathf.RoundToInt(_quantitySlider.sliderValue * (_countable.Count - 1));
 			UpdateSellCount();
 		}
 
