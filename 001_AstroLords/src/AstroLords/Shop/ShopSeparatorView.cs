@@ -59,9 +59,12 @@ namespace AstroLords.Shop
 				y -= size.y;
 				column = 0;
 			}
-			if (_posibleResourceIcons != null)
+			if (_posibleUniqueResourceIcons != null)
 			{
 				_posibleUniqueResourceIcons.SetActive(titleKey == "SHOP_UNIQUE_RESOURCE_PRODUCTS");
+			}
+			if (_posibleResourceIcons != null)
+			{
 				_posibleResourceIcons.SetActive(titleKey == "SHOP_RESOURCE_PRODUCTS");
 			}
 		}
