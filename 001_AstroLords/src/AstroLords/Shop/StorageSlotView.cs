@@ -223,6 +223,11 @@ namespace AstroLords.Shop
             }
             else
             {
+                _totalDrag = Vector2.zero;
+                if (_disableOnDrag != null)
+                {
+                    _disableOnDrag.ForEach((g) => { g.SetActive(true); });
+                }
                 transform.parent = _parent;
                 NGUITools.MarkParentAsChanged(gameObject);
             }
