@@ -192,6 +192,8 @@ namespace AstroLords.Shop
             if(_baseId != baseId || _playerId != playerId)
                 _observedBaseChangedCurrLoop = true;
 
+            Hide();
+
             _baseId = baseId;
             _playerId = playerId;
 
@@ -223,7 +225,17 @@ namespace AstroLords.Shop
 				_pagination.OnPageChanged += OnPageChanged;
 
 			if(_dataExists)
+			{
+				if (_playerId == PlayerModel.CurrPlayer.Id)
+				{
+					Hide();
+					if (BaseModel != null)
+						BaseModel.AddResourceObserver(this);
+					PlayerModel.GetPlayer(_playerId).AddResourceObserver(this);
+					PlayerModel.GetPlayer(_playerId).Cards.AddObserver(this);
+				}
 				UpdateAll(false);
+			}
         }
 
         private void OnDisable()
@@ -309,7 +321,7 @@ namespace AstroLords.Shop
         
 		public void UpdateAsteroid(long baseId, long playerId)
 		{
-			if(_baseId != -1)
+			if(_baseId != -1 && BaseModel != null)
 				BaseModel.RemoveResourceObserver(this);
 
 			_baseId = baseId;
@@ -490,10 +502,8 @@ namespace AstroLords.Shop
 		{
             if(_resourceView != null)
             {
-                if(_resourceView.Type != EntityType.Minibot)
-					return;
-
-                _resourceView.UpdateValue();
+                if(_resourceView.Type == EntityType.Minibot)
+                    _resourceView.UpdateValue();
             }
 
 			if(_minibotsCountAndCap != null)
@@ -894,7 +904,7 @@ namespace AstroLords.Shop
 					continue;
 				if(category == ProductCategory.UNIQUE && conf != null && !conf.unique)
 					continue;
-                if(shellFilter != WeaponCategory.NONE && conf.category != shellFilter)
+                if(shellFilter != WeaponCategory.NONE && conf != null && conf.category != shellFilter)
 					continue;
 
 				lots.Add(storable);
