@@ -45,7 +45,7 @@ namespace AstroLords.Tutorial
 
       foreach (var building in list)
       {
-        if (building.Level == minLevel)
+        if (building.Level >= minLevel)
           return building;
       }
 
@@ -79,7 +79,7 @@ namespace AstroLords.Tutorial
     private void OnBuildingPressed(long buildingId)
     {
       var building = BaseView2.ShownBase.GetBuildingById(buildingId);
-      if (building.BuildingType == buildingType && building.Level == minLevel)
+      if (building.BuildingType == buildingType && building.Level >= minLevel)
       {
         TutorialController.PlayedChapter.OnStepCompleted(this);
       }
