@@ -30,7 +30,7 @@ namespace AstroLords.Tutorial
       {
         if (string.IsNullOrEmpty(Name) || Name[0] == '-') return -1;
         int ret;
-        int.TryParse(TutorialButtonName, out ret);
+        if (!int.TryParse(TutorialButtonName, out ret)) return -1;
         return ret;
       }
     }
@@ -116,7 +116,7 @@ namespace AstroLords.Tutorial
       GUILayout.EndHorizontal();
 
       GUILayout.BeginHorizontal();
-      tmp1 = !ExploredEnabled ? 1 : IsExplored ? 2 : 0;
+      tmp1 = !ExploredEnabled ? 2 : IsExplored ? 1 : 0;
       tmp1 = GUILayout.Toolbar(tmp1, new[] {"unexplored", "explored", "doesnt matter"});
       switch (tmp1)
       {
