@@ -33,7 +33,9 @@ namespace AstroLords.Tutorial
 
     public override TutorialStep Clone()
     {
-      return new TutorialSendCommandStep(Name, false, false, false, string.Empty, Advisors.ALL, string.Empty, -1f);
+      var clone = (TutorialSendCommandStep)MemberwiseClone();
+      clone._commandIsSending = false;
+      return clone;
     }
 
 
