@@ -35,6 +35,7 @@ namespace AstroLords.UI.Auction
 		private int _bidValue;
 		private int _minBidValue;
 		private LotInfo _lotInfo;
+		private Material _avatarMaterial;
 
 		public void Build(LotInfo info)
 		{
@@ -146,7 +147,11 @@ namespace AstroLords.UI.Auction
             {
                 return;
             }
-			avatar.material = new Material(avatar.shader);
+			if (_avatarMaterial == null)
+			{
+				_avatarMaterial = new Material(avatar.shader);
+			}
+			avatar.material = _avatarMaterial;
             avatar.mainTexture = texture;
                 avatar.MarkAsChanged();
                 avatar.Update();
