@@ -91,6 +91,8 @@ namespace AstroLords.UI.DailyPrize
                     var possibiliites = slotsData.GetArray(j.ToString());
                     foreach (CommandData possibiliity in possibiliites)
                     {
+                        slot = null;
+                        iidSlot = null;
                         if (possibiliity.ContainsKey("enumeratedGifts"))
                         {
                             slot = possibiliity.GetCommandData("enumeratedGifts");
