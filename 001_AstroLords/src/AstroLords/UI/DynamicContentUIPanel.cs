@@ -176,7 +176,7 @@ namespace AstroLords.UI
         private void RemoveItemsDown(int itemsCount)
         {
             var count = _contentSource.RemoveItemsDown(itemsCount);
-            _items.RemoveRange(_items.Count - itemsCount, count);
+            _items.RemoveRange(_items.Count - count, count);
             LogItems();
         }
 
