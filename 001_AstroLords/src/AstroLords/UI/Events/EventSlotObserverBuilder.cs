@@ -127,6 +127,7 @@ namespace AstroLords.UI.Events
 			_advisorIcon.spriteName = AtlasManager.GetAdvisorPicName(buildData.localizationInfo.Advisor);
 			if (_advisorBigIcon != null)
 			{
+				_advisorBigIcon.spriteName = AtlasManager.GetAdvisorPicName(buildData.localizationInfo.Advisor);
 				_advisorBigIcon.MakePixelPerfect();
 				NGUIUtils.ClampSpriteScaleRelatively(_advisorBigIcon, 120f, 120f);
 			}
