@@ -222,6 +222,7 @@ namespace AstroLords.UI.Events
 
 		protected override void UnregisterEventHandlers()
 		{
+			EventService.OnEventsChange -= Reset;
 		}
 
 		void Start()
