@@ -94,27 +94,27 @@ public class MissionExploreInProgress : BaseRecursiveDataTypeObserverBehaviour<E
 			this._returnButton.SetActive(this.GetData.status == ExplorationMissionStatus.MOVING_TO_DESTINATION);
 		if ((UnityEngine.Object)this._arivalDateTime != (UnityEngine.Object)null)
 			this._arivalDateTime.text = string.Format("{0:dd MMM yyyy  HH:mm:ss}", (object)AppUtils.dateByTimestamp(data.arrivalDate));
-		if ((UnityEngine.Object)this._mineralsCount != (UnityEngine.Object)null)
+		if ((UnityEngine.Object)this._mineralsCount != (UnityEngine.Object)null && data.result != null)
 		{
 			this._mineralsCount.text = data.result.GetMineralCount.ToString();
 			this._mineralsCount.transform.parent.gameObject.SetActive(data.result.GetMineralCount != 0);
 		}
-		if ((UnityEngine.Object)this._microchipsCount != (UnityEngine.Object)null)
+		if ((UnityEngine.Object)this._microchipsCount != (UnityEngine.Object)null && data.result != null)
 		{
 			this._microchipsCount.text = data.result.GetMicrochipCount.ToString();
 			this._microchipsCount.transform.parent.gameObject.SetActive(data.result.GetMicrochipCount != 0);
 		}
-		if ((UnityEngine.Object)this._creditsCount != (UnityEngine.Object)null)
+		if ((UnityEngine.Object)this._creditsCount != (UnityEngine.Object)null && data.result != null)
 		{
 			this._creditsCount.text = data.result.GetCreditsCount.ToString();
 			this._creditsCount.transform.parent.gameObject.SetActive(data.result.GetCreditsCount != 0);
 		}
-		if ((UnityEngine.Object)this._tritiumCount != (UnityEngine.Object)null)
+		if ((UnityEngine.Object)this._tritiumCount != (UnityEngine.Object)null && data.result != null)
 		{
 			this._tritiumCount.text = data.result.GetTritiumCount.ToString();
 			this._tritiumCount.transform.parent.gameObject.SetActive(data.result.GetTritiumCount != 0);
 		}
-		if ((UnityEngine.Object)this._surprizeCount != (UnityEngine.Object)null)
+		if ((UnityEngine.Object)this._surprizeCount != (UnityEngine.Object)null && data.result != null)
 		{
 			this._surprizeCount.text = data.result.GetSurprisesCount.ToString();
 			this._surprizeCount.transform.parent.gameObject.SetActive(data.result.GetSurprisesCount != 0);
