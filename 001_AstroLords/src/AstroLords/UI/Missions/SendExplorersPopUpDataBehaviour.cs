@@ -79,7 +79,11 @@ namespace AstroLords.UI.Missions
         public void onSendPilotsPopUpClick()
         {
             // The setter clamps the parsed count to the pilots on the base.
-            GetData.sentPilots = int.Parse(_pilotsInput.label.text);
+            int num;
+            if(int.TryParse(_pilotsInput.label.text, out num))
+            {
+                GetData.sentPilots = num;
+            }
             createMission(GetData, false);
         }
 
@@ -170,18 +174,13 @@ namespace AstroLords.UI.Missions
                 _createMissionWaiting.ShowWaiting();
             }
             // The callback hides both overlays whatever the outcome. A null mission leaves the
-            // popup open. On success the popup closes, and the accelerated path closes one more
-            // popup than the normal path.
+            // popup open. On success the popup closes on both paths.
             PlayerModel.CurrPlayer.Missions.createExploration(data._baseId, data.sentPilots, isAccelerated, data.sector.id, mission =>
             {
                 _createMissionWaiting.Hide();
                 _teleportMissionWaiting.Hide();
                 if(mission != null)
                 {
-                    if (isAccelerated)
-                    {
-                        PopUpController.Instance.closePopup();
-                    }
                     PopUpController.Instance.closePopup();
                 }
             });
