@@ -124,6 +124,25 @@ public class MissionPopupJobTests : IDisposable
     }
 
     [Fact]
+    public void SpiesGoFromThePopupsSourceBaseWhileAnotherBaseIsShown()
+    {
+        LoadRadar();
+        Assets.Scripts.Base.Logic.BaseModel.SelectBase(2); // the player looks at the Outpost (no spies)
+        try
+        {
+            SendMissionWithCyborgsPopup.ShowSendEspionage(1, BaseOf("Enemy", 7));
+            ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSliderDecreased(2); // 5 of base 1's 10, less 2
+            ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
+        }
+        finally { Assets.Scripts.Base.Logic.BaseModel.SelectBase(1); } // the shown base outlives the login
+        CommandData espionage = _sent.Last(ServerCommand.MissionCreateEspionage);
+
+        Assert.NotNull(espionage);
+        Assert.Equal(1, espionage.GetLong("baseId"));
+        Assert.Equal(3, espionage.GetInt("spies"));
+    }
+
+    [Fact]
     public void ExplorersAreSentToTheSectorFromThePhonePopup()
     {
         SendMissionWithCyborgsPopup.ShowSendExplorers(1, 3);

@@ -126,6 +126,14 @@ namespace AstroLords.UI.Missions
 		{
 			SendSpiesPopUpData data = new SendSpiesPopUpData(MissionType.ESPIONAGE, BasesService.instance.ExtendedBases, destination.relationship.userName, new List<BaseInfo> { destination }, null, DiplomacyService.GetPlayerTypeFromName(destination.relationship.userName), destination);
 
+			foreach (var sourceBaseInfo in data.bases)
+			{
+				if (sourceBaseInfo.id == sourceBase)
+				{
+					data.current = sourceBaseInfo;
+					break;
+				}
+			}
 			data.sentSpies = spies;
 			SendSpies(data, accelerated, false, onResponse);
 		}
@@ -359,12 +367,16 @@ namespace AstroLords.UI.Missions
 			// Content shows only when there is a source base; espionage also needs a destination
 			// base and the destination list.
 			bool show = data != null && null != data.current;
-			if(GetData.type == MissionType.ESPIONAGE)
+			if(show && data.type == MissionType.ESPIONAGE)
 			{
 				show = show && (data.destination.destinationBase != null) && (null != data.destinationBases);
 			}
 			GameObjectUtils.setActive(_content, show);
 			GameObjectUtils.setActive(_footer, show);
+			if (data == null)
+			{
+				return;
+			}
 
 			bool needUpdateData = false;
 			
