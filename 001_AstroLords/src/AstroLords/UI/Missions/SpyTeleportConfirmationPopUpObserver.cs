@@ -134,7 +134,7 @@ namespace AstroLords.UI.Missions
         {
             DiplomacyService.instance.updateLastEspionageTime(data.destination);
 
-            PlayerModel.CurrPlayer.Missions.createEspionageOutOfRadarRange(data.current.id, data.sentSpies, isAccelerated, data.destination, null);
+            PlayerModel.CurrPlayer.Missions.createEspionageOutOfRadarRange(data.current.id, data.sentSpies, isAccelerated, data.destination, mission => { if (onResponse != null) onResponse(mission != null); });
         }
 
         private void OnDeiteriumSpendRejectPressed()
