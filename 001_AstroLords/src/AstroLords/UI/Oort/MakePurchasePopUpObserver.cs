@@ -46,7 +46,10 @@ namespace AstroLords.UI.Oort {
         }
 
         public void OnProcessPurchase() {
-            this.GetData.currentQuantity = int.Parse( this._input.text );
+            int quantity;
+            if ( int.TryParse( this._input.text, out quantity ) ) {
+                this.GetData.currentQuantity = quantity;
+            }
             TradeController.Instance.OnProcessPurchase( this.GetData );
         }
 
