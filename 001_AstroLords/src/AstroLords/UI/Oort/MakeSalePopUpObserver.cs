@@ -91,8 +91,12 @@ namespace AstroLords.UI.Oort {
         }
 
         public void OnSellClick() {
-            this.GetData.currentPrice = int.Parse( this._priceInput.processedText );
-            this.GetData.currentQuantity = int.Parse( this._quantityInput.processedText );
+            int price, quantity;
+            if ( !int.TryParse( this._priceInput.processedText, out price ) || !int.TryParse( this._quantityInput.processedText, out quantity ) ) {
+                return;
+            }
+            this.GetData.currentPrice = price;
+            this.GetData.currentQuantity = quantity;
             MarketDefaultPricesManager.SetDefaultPrice( AstroLords.Player.BaseView2.ShownBaseId, this.GetData.type, this.GetData.currentPrice );
             this._buySellWaiting.ShowWaiting();
             TradeController.Instance.OnSellClick( this.GetData, delegate (bool success) {
