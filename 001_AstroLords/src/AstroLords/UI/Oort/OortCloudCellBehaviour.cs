@@ -405,6 +405,11 @@ namespace AstroLords.UI.Oort
 
                 initLineRenderer(ref lineRenderers, "lineRenderer", _width);
             }
+
+            foreach (GameObject go in lineRenderers)
+            {
+                go.GetComponent<LineRenderer>().enabled = false;
+            }
         }
 
         /// <summary>
