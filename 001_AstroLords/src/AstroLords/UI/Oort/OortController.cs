@@ -234,7 +234,7 @@ namespace AstroLords.UI.Oort
 		
 		public DiplomacyBaseInfo getFirstBase(FilterOortBasesFlags filterFlag)
 		{
-			if (AppUtils.isExistCurrentUser)
+			if (AppUtils.isExistCurrentUser && model.relationshipMap.ContainsKey(PlayerModel.CurrPlayer.Name))
 			{
 				var currentBase = model.relationshipMap[PlayerModel.CurrPlayer.Name].baseById(BasesService.instance.CurrentBase.id);
 				if (currentBase != null)
