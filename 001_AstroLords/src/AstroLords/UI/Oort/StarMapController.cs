@@ -378,7 +378,11 @@ namespace AstroLords.UI.Oort
 
             _selectedResource = _starMapResourcesMap[key];
 
-            tryToSelectStartSector(baseInfo);
+            if (tryToSelectStartSector(baseInfo))
+            {
+                positionCurrentZoomedResource(baseInfo.ShownLocationInfo);
+                return;
+            }
 
             _selectedResource.zoomedType = _selectedResource.type == StarMapEntity.USER_ASTEROID
                 ? baseInfo.Type.starMapEntityByBaseType(_baseTypeToStarMapEntityMap)
