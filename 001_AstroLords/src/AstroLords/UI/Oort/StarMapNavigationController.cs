@@ -140,7 +140,7 @@ namespace AstroLords.UI.Oort
             {
                 return;
             }
-            var _highlightedObj = OortView2.Instance.GetOortLocationByScreenCoo(AstroInput.mousePosition, 15f);
+            var _highlightedObj = OortView2.Instance.GetOortLocationByScreenCoo(fingerPos, 15f);
 
             if (_highlightedObj == null) return;
                 
