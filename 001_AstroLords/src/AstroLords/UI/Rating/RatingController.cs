@@ -242,17 +242,18 @@ public class RatingController : MonoBehaviour
 
 	static System.Collections.IEnumerator StartingLoadingAvatar(string url)
 		{
-		WWW loader = new WWW(url);
-
-		yield return loader;
-
-		if (!string.IsNullOrEmpty(loader.error))
+		using (WWW loader = new WWW(url))
 			{
-			Debug.Log(loader.error);
-			}
-		else
-			{
-			OnAvatarLoadingFinished(url, loader.texture);
+			yield return loader;
+
+			if (!string.IsNullOrEmpty(loader.error))
+				{
+				Debug.Log(loader.error);
+				}
+			else
+				{
+				OnAvatarLoadingFinished(url, loader.texture);
+				}
 			}
 		}
 
