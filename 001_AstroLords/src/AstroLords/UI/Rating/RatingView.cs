@@ -696,7 +696,7 @@ namespace AstroLords.UI.Rating
                     break;
             }
 
-			if (_tabSelection != null)
+			if (_tabSelection != null && _tabSelectionItems != null)
 			{
 				_programmaticalChangesEnabled = true;
 
