@@ -210,6 +210,8 @@ public class AvatarDownloadService : BaseService<AvatarDownloadService>
             this._textureMap.Add(name, PlayerShortInfoManager.NoAvatarTexture);
         }
 
+        www.Dispose();
+
         this.FireDownloadedActionByUserName(name);
     }
 
