@@ -11,6 +11,7 @@ using UnityEngine;
     
     private UITexture _mTexture;
     private List<string> _splittedPlayerTypeEventName;
+    private Material _material;
 
     [SerializeField] private AvatarView _view;
 
@@ -26,7 +27,8 @@ using UnityEngine;
         
         Shader shader = Shader.Find("Unlit/Transparent Colored");
         _mTexture.shader = shader;
-        _mTexture.material = new Material(shader);
+        _material = new Material(shader);
+        _mTexture.material = _material;
 
         Renderer renderer = gameObject.GetComponent<Renderer>();
         MeshFilter meshFilter = gameObject.GetComponent<MeshFilter>();
@@ -112,6 +114,12 @@ using UnityEngine;
     public override void OnDisable()
     {
         base.OnDisable();
+        
+        if (_material != null)
+        {
+            Destroy(_material);
+            _material = null;
+        }
         
         if (isDealloced || _mTexture == null) return;
 
