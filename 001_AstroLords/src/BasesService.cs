@@ -134,7 +134,7 @@ public class BasesService : BaseService<BasesService>
 
     public bool isCurrentBaseContainsSpies
     {
-        get { return DiplomacyService.instance.getTotalEnemySpiesOnBase(CurrentBase.id) > 0; }
+        get { return CurrentBase != null && DiplomacyService.instance.getTotalEnemySpiesOnBase(CurrentBase.id) > 0; }
     }
 
     public void AddBase(CommandData data, long baseId, long playerId, int index, string name, BaseType baseType, BaseLocationInfo location)
