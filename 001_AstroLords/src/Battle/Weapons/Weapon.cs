@@ -27,6 +27,7 @@ namespace Battle.Weapons
         {
             _type = weapon.Type;
             _ammo = weapon.Ammo;
+            RoundsPerShot = weapon.RoundsPerShot;
         }
 
         public Weapon(CommandData data)
@@ -90,6 +91,7 @@ namespace Battle.Weapons
         {
             _type = weapon.Type;
             _ammo = weapon.Ammo;
+            RoundsPerShot = weapon.RoundsPerShot;
         }
 
         public void Swap(Weapon weapon)
