@@ -18,7 +18,7 @@ public class BattleAimGoToDestination : BattleAim
         var types = new List<ShipType>();
         var typesString = data.GetArray("shipTypes", null);
         if (typesString != null) foreach (string type in typesString) types.Add((ShipType)Enum.Parse(typeof(ShipType), type));
-        ShipTypes = new ReadonlyList<ShipType>(types);
+        ShipTypes = typesString != null ? new ReadonlyList<ShipType>(types) : null;
     }
 
     public bool ShipFits(ShipBase ship)
