@@ -36,18 +36,19 @@ public class BattleBorder : MonoBehaviour
 
     void Start()
     {
-        _bottom.enabled = false;
-        _top.enabled = false;
-        _left.enabled = false;
-        _right.enabled = false;
         _CurTime = Time.time;
+        _position = new Vector3[8];
 
         if (_bottom == null || _top == null || _right == null || _left == null)
         {
             Debug.LogWarning(name + " have no borders initialized");
+            return;
         }
 
-        _position = new Vector3[8];
+        _bottom.enabled = false;
+        _top.enabled = false;
+        _left.enabled = false;
+        _right.enabled = false;
 
     }
 
