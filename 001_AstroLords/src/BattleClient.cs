@@ -691,7 +691,10 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
         if (Instance != null)
         {
             BattleNetworkCommandsProcessor.OnBattleEvent -= Instance.OnBattleEvent;
+            BattleNetworkCommandsProcessor.OnBattleAwaken -= Instance.OnBattlePreAwakenReceived;
         }
+
+        NetworkClient.Instance.OnLostConnection -= OnLostConnection;
 
         EnteredBattleId = null;
 
