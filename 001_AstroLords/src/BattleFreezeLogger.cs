@@ -133,11 +133,11 @@ public class BattleFreezeLogger : ProblemLogger
 	static void BeginTracing(FreezeDesc freeze)
 	{
 		_tracedFreeze = freeze;
-		_freezeAsync.BeginInvoke(EndTracing, null);
+		_freezeAsync.BeginInvoke(EndTracing, freeze);
 	}
 	static void EndTracing(IAsyncResult result)
 	{
-		_tracedFreeze.NetworkReport = _freezeAsync.EndInvoke(result);
+		((FreezeDesc)result.AsyncState).NetworkReport = _freezeAsync.EndInvoke(result);
 	}
 
 	static string Trace()
