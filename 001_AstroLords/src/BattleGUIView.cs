@@ -362,6 +362,8 @@ public class BattleGUIView : MonoBehaviour, IObserver
 
     public void OnAutoShootingCheckedChanged()
     {
+        if (_programmaticalChangesEnabled)
+            return;
         if (BattleInstance.Instance == null || BattleInstance.Instance.shipManager == null || BattleInstance.Instance.shipManager.CurrentShip == null || BattleInstance.Instance.shipManager.CurrentShip.IsDestroyed)
             return;
         if (BattleInstance.Instance.OnlyAutopilot)
