@@ -615,7 +615,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
     public void OnRemoveRestrictionsInfoPressed()
     {
-        var content = AstroLordsLocalization.getValue("GAME_DOWNLOADING_NEW_CONTENT_13");
+        var content = "GAME_DOWNLOADING_NEW_CONTENT_13";
         PopUpController.Instance.showAlertWithMessageKey(content);
     }
 
@@ -802,10 +802,10 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
     void ShowBet(EntityContainer bet)
     {
-        _shownBet = bet;
         var availableBets = GetAvailableBets();
         if (bet == null)
             bet = new EntityContainer(false);
+        _shownBet = bet;
 
         if (_betParent != null)
             _betParent.SetActive(true);
@@ -1166,7 +1166,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
             _startImmediatelyButtonParent.SetActive(true);
 
             _startImmediatelyDisabledCountdownParent.SetActive(!willJoinAlone && continueCheck);
-            _startImmediatelyDisabledCountdownLabel.text = Mathf.RoundToInt((float)(searchingSince/1000)).ToString();
+            _startImmediatelyDisabledCountdownLabel.text = Mathf.RoundToInt(searchingSince/1000f).ToString();
 
             if (!willJoinAlone)
                 continueCheck = false;
