@@ -60,6 +60,13 @@ public class BattlePresetConfig
 
     public BattlePresetConfig(CommandData commandData)
     {
+        if (commandData == null)
+        {
+            AimsList = new List<BattleAim>();
+            MinTeamMembersForReady = 1;
+            return;
+        }
+
         IsRespawn = commandData.GetBool("respawn");
 
         if (commandData.ContainsKey("cantRetreat"))
