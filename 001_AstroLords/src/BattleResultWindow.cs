@@ -10,6 +10,9 @@ public class BattleResultWindow : GeneralBattleResultWindow
     #region Data
     private Vector3 _winnerPosition;
     private Vector3 _loserPosition;
+    private Vector3 _initialBluePosition;
+    private Vector3 _initialRedPosition;
+    private bool _initialPositionsStored;
 
     [SerializeField]
     private UILabel _battleTypeLabel;
@@ -58,8 +61,14 @@ public class BattleResultWindow : GeneralBattleResultWindow
     {
         base.DataHasChanged(key, data);
         
-        _winnerPosition = _blueTeam.transform.localPosition;
-        _loserPosition = _redTeam.transform.localPosition;
+        if (!_initialPositionsStored)
+        {
+            _initialBluePosition = _blueTeam.transform.localPosition;
+            _initialRedPosition = _redTeam.transform.localPosition;
+            _initialPositionsStored = true;
+        }
+        _winnerPosition = _initialBluePosition;
+        _loserPosition = _initialRedPosition;
 
         gameObject.transform.localScale = Vector3.one;
         _battleTypeLabel.text = BattleResultView.GetLocalizedBattleTypeTitleInResults(
