@@ -88,7 +88,7 @@ public class BattleResultWindowBF : GeneralBattleResultWindow
 		//Battle Time
 		long time = AppGlobalVariables.ServerTick - data.GetLong("startTime");
 		DateTime date = AppGlobalVariables.LocalDateByTimestamp(time);
-		_battleTimeLabel.text = date.TimeOfDay.ToString().Remove(date.TimeOfDay.ToString().Length - 8, 8);
+		_battleTimeLabel.text = new TimeSpan(date.TimeOfDay.Hours, date.TimeOfDay.Minutes, date.TimeOfDay.Seconds).ToString();
 		
 		// (Winner/Loser object) Who Win/Lose??
 
