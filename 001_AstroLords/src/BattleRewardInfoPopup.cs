@@ -85,12 +85,12 @@ public class BattleRewardInfoPopup : MonoBehaviour
 			long baseId = AstroLords.Player.PlayerModel.CurrPlayer.GetBaseIdByName(baseName);
 			if (baseId == -1)
 			{
-				AtlasManager.GetBuildingPictureName(EntityType.Starbase, 1);
+				_shipIcon.spriteName = AtlasManager.GetBuildingPictureName(EntityType.Starbase, 1);
 			}
 			else
 			{
 				AstroLords.Base.Buildings.IReadonlyStarbaseModel starbase = AstroLords.Player.PlayerModel.CurrPlayer.GetBaseModel(baseId).Starbase;
-				AtlasManager.GetBuildingPictureName(starbase.BuildingType, starbase.Level);
+				_shipIcon.spriteName = AtlasManager.GetBuildingPictureName(starbase.BuildingType, starbase.Level);
 			}
 		}
 
