@@ -28,6 +28,7 @@ public static class BattleStatisticManager
     public static int ReturnQuantity(bool vsAlien, int creditsBet, BattleType type, RespawnableMode respawn, bool isActive)
 	{
 		if (StatisticArray.Count == 0) return 0;
+		int result = 0;
 		
 		foreach(BattleStatisticContainer item in StatisticArray)
 		{
@@ -42,10 +43,10 @@ public static class BattleStatisticManager
             if (isActive != item.IsActiveFight) continue;
             
             
-			return item.Quantity;
+			result += item.Quantity;
 		}
 		
-		return 0;
+		return result;
 	}
 	
 	public static int ReturnTotalQuantity()
