@@ -73,7 +73,8 @@ public class BillboardManager : MonoBehaviour
     private void OnDestroy()
     {
         _billboards.Clear();
-        _instance = null;
+        if (_instance == this)
+            _instance = null;
         _camera = null;
         _isInited = false;
     }
