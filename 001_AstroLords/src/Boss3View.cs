@@ -24,7 +24,7 @@ public class Boss3View : ShipView
 		}
 		_animation[_idleAnimation.name].wrapMode = WrapMode.Loop;
 		_animation[_movingAnimation.name].wrapMode = WrapMode.Loop;
-		_animation[_defendingAnimation.name].wrapMode = WrapMode.Once;
+		_animation[_defendingAnimation.name].wrapMode = WrapMode.ClampForever;
 
 		_animation.Play(_idleAnimation.name);
 	}
