@@ -49,7 +49,7 @@ public class ButtonsResizer : MonoBehaviour
                 HandleSingleButton(lastStretch);
             }
         }
-        else
+        else if (count > 0)
         {
             foreach (var stretch in _stretches)
             {
