@@ -52,8 +52,8 @@ public class CameraSmoothZoom : MonoBehaviour
         Vector3 relativeTargetPos = target.position - transform.position;
         rotation = Quaternion.LookRotation(relativeTargetPos);
         transform.rotation = rotation;
-        xRot = rotation.eulerAngles.x;
-        yRot = rotation.eulerAngles.y;
+        xRot = rotation.eulerAngles.y;
+        yRot = rotation.eulerAngles.x;
 
     }
     float getDistance
@@ -131,7 +131,7 @@ public class CameraSmoothZoom : MonoBehaviour
         }
         else
         {
-            delay = delay - Time.fixedDeltaTime;
+            delay = delay - Time.deltaTime;
         }
 
         if (delay <= 0.1f)
@@ -157,7 +157,7 @@ public class CameraSmoothZoom : MonoBehaviour
 
         if (target && CameraRotation && !AstroInput.anyKey)
         {
-            transform.RotateAround(target.position, Vector3.up, -autoCameraRotationSpeed * Time.fixedDeltaTime);
+            transform.RotateAround(target.position, Vector3.up, -autoCameraRotationSpeed * Time.deltaTime);
             Vector3 euler = transform.eulerAngles;
 
             xRot = euler.y;
