@@ -59,6 +59,14 @@ public class CaptainDisabledAlert : MonoBehaviour, AstroLords.Observers.IObserve
         UpdateView();
     }
 
+    private void OnDestroy()
+    {
+        if (_observedLord != null)
+        {
+            _observedLord.RemoveObserver(this);
+        }
+    }
+
     public void SetIsInProfile()
     {
         _inProfile = true;
