@@ -32,6 +32,10 @@ public class CaptainTrainingView : MonoBehaviour, AstroLords.Observers.IObserver
     public void Init(AstroLords.Domain.LordInfo captain)
     {
         Instance = this;
+        if (_captain != null && gameObject.activeInHierarchy)
+        {
+            _captain.RemoveObserver(this);
+        }
         _captain = captain;
 
         if (gameObject.activeInHierarchy)
