@@ -115,7 +115,7 @@ public class CaptainsMissionDetails : MonoBehaviour
         }
         else
         {
-            _shownLords = _mission.Lords;
+            _shownLords = new List<LordInfo>(_mission.Lords);
         }
         _captainInMissionPrefab.gameObject.SetActive(false);
         AppUtils.AdjustViewsCount(_shownLordViews, _capsParent.gameObject, _captainInMissionPrefab, _shownLords.Count,true);
