@@ -188,7 +188,7 @@ public static class ChatController
 	public static void CreateBattleChanelWithAllUsersInYourCommand(IEnumerable<ShipBase> shipsDictionary, string battleId)
 	{
 		string id = BattleCommandChannelName + "." + battleId;
-		string title = AstroLordsLocalization.getValue("ARENA_CHAT_BATTLE_ALL") + "(#" + battleId + ")";
+		string title = AstroLordsLocalization.getValue(BattleCommandChannelName) + "(#" + battleId + ")";
 		List<string> shipsList = GetRealUsersInMyCommandFromList(shipsDictionary);
 		if (ChatModel.GetChannel(id) == null)
 		{
