@@ -47,7 +47,7 @@ public class BattleMessages : MonoBehaviour {
 
 	private void ShowChatMessage(ChatMessage message)
 	{
-		if(message.SubscriberToMessage.TypeChanel != ChatChanel.ChanelType.AllUsersInBattle 
+		if(message.SubscriberToMessage == null || message.SubscriberToMessage.TypeChanel != ChatChanel.ChanelType.AllUsersInBattle 
 			&& message.SubscriberToMessage.TypeChanel != ChatChanel.ChanelType.BattleTeam)
 		{
 			return;

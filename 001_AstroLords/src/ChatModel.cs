@@ -116,7 +116,7 @@ public class ChatChanel : Observable {
         {
             if (mod.UserName != PlayerModel.CurrPlayer.Name)
             {
-                ChatUser user = new ChatUser(mod.UserName, ClientRoleType.GAMER);
+                ChatUser user = ChatModel.AllChatUsersList.Find(p => p.Name == mod.UserName) ?? new ChatUser(mod.UserName, ClientRoleType.GAMER);
                 ChanelUsersList.Add(user);
             }
         }
@@ -129,7 +129,7 @@ public class ChatChanel : Observable {
         {
             if (name != PlayerModel.CurrPlayer.Name)
             {
-                ChatUser user = new ChatUser(name, ClientRoleType.GAMER);
+                ChatUser user = ChatModel.AllChatUsersList.Find(p => p.Name == name) ?? new ChatUser(name, ClientRoleType.GAMER);
                 ChanelUsersList.Add(user);
             }
         }
@@ -214,7 +214,7 @@ public class ChatMessage
         if (TypeChat == ChatController.ChatType.Personal) {
             if (from == PlayerModel.CurrPlayer.Name)
             {
-                if (CheckChanelIfContains(data.GetString("to"))) SubscriberToMessage = ChatModel.GetChannel(data.GetString("to"));
+                if (CheckChanelIfContains(data.GetString("to").ToUpper())) SubscriberToMessage = ChatModel.GetChannel(data.GetString("to").ToUpper());
                 else SubscriberToMessage = ChatChanel.CreatePrivateChat(data.GetString("to"), this);
             }
 			else {
@@ -249,13 +249,13 @@ public class ChatMessage
 
         }
 
-        if (!SubscriberToMessage.MessagesList.Contains(this)) {
+        if (SubscriberToMessage != null && !SubscriberToMessage.MessagesList.Contains(this)) {
             SubscriberToMessage.AddMessage(this);
         }
 
 		if (ConfigGeneralVisualization.Instance.SpecialMessage != null && TypeChat == ChatController.ChatType.Broadcast
 			&& ConfigGeneralVisualization.Instance.SpecialMessage.CheckSpecMessageRoleForType(Autor.AutorsRole, ConfigGeneralVisualization.SpecMessagesType.InformMessages)
-			&& TextMessage.IndexOf("#") == 0 && TextMessage.LastIndexOf("#") == TextMessage.Length - 1) {
+			&& TextMessage.Length > 1 && TextMessage.IndexOf("#") == 0 && TextMessage.LastIndexOf("#") == TextMessage.Length - 1) {
 
 			string txt = TextMessage;
 			txt = txt.Remove (0, 1);

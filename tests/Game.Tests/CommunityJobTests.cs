@@ -303,6 +303,34 @@ public class CommunityJobTests : IDisposable
     }
 
     [Fact]
+    public void AnAdministratorsBroadcastOfALoneHashIsShownAsItIs()
+    {
+        // the config's administrators' notices, "#text#", from game masters
+        ConfigGeneralVisualization.Instance.SpecialMessage = new ConfigGeneralVisualization.SpecialMessages(JobConfigs.Json("{\"InformMessages\":{\"allowedRoles\":[\"GAME_MASTER\"]}}"));
+
+        ChatMessage shown = null;
+        Action<ChatMessage> onNewMessage = m => shown = m;
+        ChatController.OnNewMessage += onNewMessage;
+        BaseLogin.Push(ServerCommand.PushChatMessage, "{\"type\":0,\"from\":\"Admin\",\"role\":2,\"body\":\"#\"}");
+        ChatController.OnNewMessage -= onNewMessage;
+
+        Assert.Equal("#", shown.TextMessage); // an ordinary message of the broadcast chat
+        Assert.False(shown.SpecialNotificationsFromAdministrator);
+    }
+
+    [Fact]
+    public void AnOwnPrivateMessageEchoedByTheServerGoesToTheOpenPrivateChatOfItsAddressee()
+    {
+        ChatController.CreatePrivateChat("Rival");
+        int channels = ChatModel.ChannelsCount;
+
+        BaseLogin.Push(ServerCommand.PushChatMessage, "{\"type\":1,\"from\":\"Pilot\",\"to\":\"Rival\",\"role\":0,\"body\":\"hi\"}");
+
+        Assert.Equal(channels, ChatModel.ChannelsCount);
+        Assert.Equal("hi", ChatModel.GetChannel("RIVAL").MessagesList.Last().TextMessage);
+    }
+
+    [Fact]
     public void AnOfferedUnionIsAcceptedAnOwnOfferWithdrawnAndAUnionBrokenEachFollowedByTheOverview()
     {
         var diplomacy = StandInEngine.Place<DiplomacyController>("UI Root/Diplomacy");
