@@ -80,7 +80,13 @@ public class ChatSettingsView : MonoBehaviour
 
         _shownLangsPrefab.gameObject.SetActive(false);
         _shownLangs = new List<UISprite>();
-        AppUtils.AdjustViewsCount(_shownLangs, _shownLangsTable.gameObject, _shownLangsPrefab, Mathf.Max(0, ConfigGeneralVisualization.Instance.ChatShownLanguages.Count - 1), false, 0);
+        int shownCount = 0;
+        foreach (string lang in ConfigGeneralVisualization.Instance.ChatShownLanguages)
+        {
+            if (lang != AppGlobalVariables.ClientLanguage)
+                shownCount++;
+        }
+        AppUtils.AdjustViewsCount(_shownLangs, _shownLangsTable.gameObject, _shownLangsPrefab, shownCount, false, 0);
         int i = 0;
         foreach (string lang in ConfigGeneralVisualization.Instance.ChatShownLanguages)
         {
