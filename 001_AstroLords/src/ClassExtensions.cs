@@ -417,7 +417,7 @@ public static class ClassExtensions
 		// Stops after maxPositions units, so the default of 3 drops seconds when days are present.
 		if( currPosition >= maxPositions ) return;
 
-		if( !first )
+		if( !first && sb.Length > 0 )
 		{
 			sb.Append( " " );
 		}
