@@ -7,6 +7,8 @@ public class CometFlight : MonoBehaviour
     public Transform[] path;
     private Transform[] _CurPath;
     private float currentPathPercent;
+    private float startSpeed;
+    private bool flashing;
     public float percentsPerSecond = 0.07f;
     public bool moving = true;
     public GameObject flash;
@@ -16,6 +18,7 @@ public class CometFlight : MonoBehaviour
     {
         SetPath();
         currentPathPercent = 0;
+        startSpeed = percentsPerSecond;
     }
 
     void Update()
@@ -28,14 +31,15 @@ public class CometFlight : MonoBehaviour
                 iTween.LookUpdate(gameObject, iTween.PointOnPath(path, currentPathPercent + 0.01f), 1);
             }
 
-            if (currentPathPercent > .8)
+            if (currentPathPercent > .8 && !flashing)
             {
                 percentsPerSecond = 0.08f; // ускоряемся 
             }
 
-            if (currentPathPercent > .85)
+            if (currentPathPercent > .85 && !flashing)
             {
                 percentsPerSecond = 0.18f;
+                flashing = true;
                 StartCoroutine(Flash());
             }
 
@@ -56,9 +60,11 @@ public class CometFlight : MonoBehaviour
         flash.SetActive(false);
         yield return new WaitForSeconds(1.0f);
         currentPathPercent = 0;
+        percentsPerSecond = startSpeed;
         moving = false;
         yield return new WaitForSeconds(10.0f);
         moving = true;
         flash.SetActive(true);
+        flashing = false;
     }
 }
