@@ -36,7 +36,7 @@ public class ConfigLoadingHints : AstroLords.Domain.BaseDataConfigInfo
 		_oldContentInd ++;
 		if (!AstroLordsLocalization.KeyExists("GAME_DOWNLOADING_NEW_CONTENT_" + _oldContentInd))
 		{
-			_oldContentInd = 1;
+			_oldContentInd = 0;
 			return string.Empty;
 		}
 		return AstroLordsLocalization.getValue("GAME_DOWNLOADING_NEW_CONTENT_" + _oldContentInd);
