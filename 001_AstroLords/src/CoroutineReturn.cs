@@ -119,7 +119,7 @@ public class WaitForAnimation : CoroutineReturn
 		startFrame = Time.frameCount;
 		_go = go;
 		_name = name;
-		_time = Mathf.Clamp01(time);
+		_time = Mathf.Max(0.0f, time);
 		_weight = weight;
 	}
 
