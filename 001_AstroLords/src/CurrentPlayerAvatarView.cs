@@ -9,6 +9,8 @@ public class CurrentPlayerAvatarView : MonoBehaviour
     [SerializeField]
     private WaitingArrowWithBlackout _waiting;
 
+    private Material _createdMaterial;
+
     //—— Unity Methods ———————————————
     private void Start()
     {
@@ -54,7 +56,12 @@ public class CurrentPlayerAvatarView : MonoBehaviour
         {
             return;
         }
-        _avatarTexture.material = new Material(_avatarTexture.shader);
+        if (_createdMaterial != null)
+        {
+            Destroy(_createdMaterial);
+        }
+        _createdMaterial = new Material(_avatarTexture.shader);
+        _avatarTexture.material = _createdMaterial;
         _avatarTexture.mainTexture = texture;
         _avatarTexture.MarkAsChanged();
         _avatarTexture.Update();
