@@ -126,9 +126,9 @@ public class CurrentShipGui : MonoBehaviour
     public void SetDraggingArrowColor(bool canShoot)
     {
         Material color = canShoot ? _greenLine : _redLine;
-        if (_lineRenderer.material != color)
+        if (_lineRenderer.sharedMaterial != color)
         {
-            _lineRenderer.material = color;
+            _lineRenderer.sharedMaterial = color;
         }
     }
 
