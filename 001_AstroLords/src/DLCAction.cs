@@ -69,12 +69,14 @@ public abstract class DLCCompositionAction : DLCAction
 		// Recounts completed steps across all children. With totals 1 and 5 and only the first
 		// child done, Progress becomes 1/6.
 		int numOfActionsCompleted = 0;
+		bool allChildrenFinished = true;
 		foreach (DLCAction childAction in _actions)
 		{
 			numOfActionsCompleted += childAction.ActionsCompleted;
+			allChildrenFinished &= childAction.IsFinished;
 		}
 
 		ActionsCompleted = numOfActionsCompleted;
-		_isFinished = true;
+		_isFinished = allChildrenFinished;
 	}
 }
