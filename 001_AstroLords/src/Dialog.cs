@@ -6,6 +6,7 @@ public class Dialog : MonoBehaviour
 {
         private static readonly ArrayList _dialogs = new ArrayList();
         protected static Dialog _previous = null;
+        private static Dialog _current = null;
  
         public static event EventHandler AllDialogsClosed;
         public static event EventHandler DialogShown;
@@ -118,7 +119,11 @@ public class Dialog : MonoBehaviour
             {
                 return;
             }
-            _previous = this;
+            if (_current != this)
+            {
+                _previous = _current;
+                _current = this;
+            }
             gameObject.SetActive(true);
             AddOpenedDialog(this);
             FireShown();
