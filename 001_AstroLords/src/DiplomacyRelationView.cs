@@ -440,6 +440,8 @@ public class DiplomacyRelationView : MonoBehaviour
                 _playerInfo.SetUser(_unionOfferPlayerName);
             }
 
+            _expireAt = long.MaxValue;
+            UpdateExpiration();
             return;
         }
         else
@@ -557,6 +559,11 @@ public class DiplomacyRelationView : MonoBehaviour
         }
 
         DiplomacyBaseInfo selectedBaseRelationInfo = _relation.baseById(_selectedAsteroidId);
+        if (selectedBaseRelationInfo == null)
+        {
+            _selectedAsteroidId = _relation.GetAsteroidIdWithMaxAccessLevel();
+            selectedBaseRelationInfo = _relation.baseById(_selectedAsteroidId);
+        }
 
         WarBaseInfo warBaseInfo = selectedBaseRelationInfo as WarBaseInfo;
         if (warBaseInfo != null)
@@ -1035,6 +1042,11 @@ public class DiplomacyRelationView : MonoBehaviour
             }
         }
         
+        if (baseInfo == null)
+        {
+            return;
+        }
+
         _unionAsterLaunchedConveyors.text = baseInfo.GetProductionCurrentAndLimit;
         _unionAsterBuildingUpgrades.text = baseInfo.processedBuildingsNumber.ToString();
         _unionAsterCapsCount.text = baseInfo.lordsNumber.ToString();
