@@ -34,6 +34,7 @@ public class DiplomacyRelationsView : MonoBehaviour
 
     private int _currRaidsCount, _currEspionagesCount;
     private int _relationsToDownloadFraction;
+    private int _filterWaitingGeneration;
 
     private string GetFilterTitle(FilterValues val)
     {
@@ -493,15 +494,26 @@ public class DiplomacyRelationsView : MonoBehaviour
     {
         _filterWaiting.ShowWaiting();
         _relationsToDownloadFraction = 0;
+        int generation = ++_filterWaitingGeneration;
+        bool anyArrived = false;
 
         foreach (var relationInfo in DiplomacyService.instance.getAllRelations)
         {
             _relationsToDownloadFraction++;
+            bool missing = PlayerShortInfoManager.GetIfAlreadyDownloaded(relationInfo.userName) == null;
             PlayerShortInfoManager.Get(relationInfo.userName, (PlayerShortInfoManager.PlayerShortModel info) => 
             { 
+                if (generation != _filterWaitingGeneration)
+                    return;
+                if (missing && info != null)
+                    anyArrived = true;
                 _relationsToDownloadFraction--;
                 if(_relationsToDownloadFraction == 0)
+                {
                     _filterWaiting.Hide();
+                    if (anyArrived && (_filter == FilterValues.EnemyFractions || _filter == FilterValues.AllyFractions || _filter == FilterValues.OwnFraction))
+                        UpdateView();
+                }
             });
         }
 
