@@ -60,6 +60,20 @@ public class EffectColorTweener : MonoBehaviour
         }
     }
 
+    private bool IsNearestRecursiveTweener(EffectColorTweener tweener)
+    {
+        var current = tweener.transform;
+        while (current != null)
+        {
+            foreach (var other in current.GetComponents<EffectColorTweener>())
+            {
+                if (other != tweener && other._recursive) return other == this;
+            }
+            current = current.parent;
+        }
+        return false;
+    }
+
     private void SetColorToChildren(System.Action<EffectColorTweener> SettingColorToChild)
     {
         if (_recursive)
@@ -67,10 +81,10 @@ public class EffectColorTweener : MonoBehaviour
             var tweeners = GetComponentsInChildren<EffectColorTweener>();
             foreach (var tweener in tweeners)
             {
-                // GetComponentsInChildren includes this object; nested recursive tweeners are
-                // skipped because their descendants are already in this list.
+                // GetComponentsInChildren includes this object; descendants of nested recursive
+                // tweeners are skipped because those tweeners colour them themselves.
                 if (tweener == this) continue;
-                if (tweener._recursive) continue;
+                if (!IsNearestRecursiveTweener(tweener)) continue;
                 SettingColorToChild.Invoke(tweener);
             }
         }
