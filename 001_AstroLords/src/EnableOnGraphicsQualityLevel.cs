@@ -54,7 +54,7 @@ public class EnableOnGraphicsQualityLevel : MonoBehaviour, IObserver
         {
             enable = false;
         }
-        else if (_requiredScenes != null && !_requiredScenes.Contains(Scene.CurrentScene))
+        else if (_requiredScenes != null && _requiredScenes.Count > 0 && !_requiredScenes.Contains(Scene.CurrentScene))
         {
             enable = false;
         }
