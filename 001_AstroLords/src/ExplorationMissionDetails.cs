@@ -56,12 +56,22 @@ public class ExplorationMissionDetails : MonoBehaviour
         }
         _resultsParent.SetActive(true);
         _lostCount.text = (exploration.result == null) ? "0" : (exploration.pilots - exploration.result.remainingPilots).ToString();
+        if (exploration.result == null)
+        {
+            _foundParent.gameObject.SetActive(false);
+            _resultModel.gameObject.SetActive(false);
+            return;
+        }
         _foundObjectType.text = exploration.result.GetFormatedResultType;
         if (_foundCardView != null)
         {
-            if (exploration.result.Identifiables == null || exploration.result.Identifiables.Count == 0)
+            if ((exploration.result.Identifiables == null || exploration.result.Identifiables.Count == 0) && exploration.result.GetSurprisesCount == 0)
             {
                 _foundCardView.gameObject.SetActive(false);
+            }
+            else
+            {
+                _foundCardView.gameObject.SetActive(true);
             }
         }
         _resultModel.gameObject.SetActive(exploration.result.type != OortEntityType.NOTHING);
