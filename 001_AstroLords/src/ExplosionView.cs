@@ -37,6 +37,6 @@ public class ExplosionView : TimeoutPoolItemDestructor
     private void DisableCollider()
     {
         _colliderTransform.position = -Vector3.one * 1000f;
-        SetUpVector(transform.position);
+        SetUpVector(Vector2.up);
     }
 }
