@@ -22,8 +22,8 @@ public class FacebookView : MonoBehaviour, IObserver, IDynamicContentView
     [SerializeField] private GameObject _noFriendsTip;
     
     /// <summary>
-    /// Static, so other code can read the reward quests without this view. It is replaced only when
-    /// at least one matching quest exists.
+    /// Static, so other code can read the reward quests without this view. It is replaced on every
+    /// friend or quest update, and is empty when no matching quest exists.
     /// </summary>
     public static List<QuestModel> Quests = new List<QuestModel>();
 
@@ -161,10 +161,14 @@ public class FacebookView : MonoBehaviour, IObserver, IDynamicContentView
     public void UpdateData(IObservable data) {
         Debug.Log("FacebookView::UpdateData");
         FacebookModel friends = data as FacebookModel;
-        // Quest notifications also arrive here but fail this cast and return, so quests refresh
-        // only when the friend model changes.
+        // Quest notifications also arrive here but fail this cast; they refresh the quests and
+        // return.
         if (friends == null)
+        {
+            if (data is QuestsModel)
+                UpdateQuests();
             return;
+        }
         _friendIds = new List<string>();
 
         // A sorted copy puts app users ahead of non-users; the model's own list is left as it is.
@@ -192,15 +196,16 @@ public class FacebookView : MonoBehaviour, IObserver, IDynamicContentView
         var allQuests = QuestsModel.Instance.GetQuestsByName("EXTERNAL_INVITE_AWARD", true);
         if (allQuests.Count == 0) {
             Debug.Log("No rewards");
+            Quests = new List<QuestModel>();
             return;
         }
         // Keeps rewards that are not yet claimed and whose type cell equals 1.
         var quests = allQuests.Where(q => q.Status != QuestStatus.Claimed && q.GetIntCellData("type") == 1).ToList();
+        Quests = quests;
         if (quests.Count == 0) {
             Debug.Log("No facebook rewards");
             return;
         }
-        Quests = quests;
 
     }
 
