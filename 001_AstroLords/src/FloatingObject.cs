@@ -45,7 +45,7 @@ public class FloatingObject : MonoBehaviour
             Debug.LogError("_spline == null");
             return;
         }
-        _transform.position = _spline.GetAt(System.Environment.TickCount);
+        _transform.position = _spline.GetAt((uint)System.Environment.TickCount);
     }
 
     private class Spline
