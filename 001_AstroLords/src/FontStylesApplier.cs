@@ -113,7 +113,7 @@ using UnityEngine;
              label.color = r.CurrColor;
          }
 
-         if (ApplyFont && label.font.name != r.FontName)
+         if (ApplyFont && (label.font == null || label.font.name != r.FontName))
          {
              label.font = Resources.Load(FontsFolder + r.FontName, typeof(UIFont)) as UIFont;
          }
