@@ -81,14 +81,15 @@ public class GameController : MonoBehaviour
 
         private void CallMethods()
         {
-            foreach (Action action in _actions)
+            List<Action> actions = new List<Action>(_actions);
+            _actions.Clear();
+            foreach (Action action in actions)
             {
                 if (action != null)
                 {
                     action();
                 }
             }
-            _actions.Clear();
         }
     }
 
