@@ -51,6 +51,7 @@ public class GraphicsSettingBehaviour : MonoBehaviour {
     private UILabel _aboutCreatorsLabel;
 
     private Dictionary<string, Resolution> _resolutions = new Dictionary<string, Resolution>();
+    private bool _buttonsSubscribed;
 
     private string _qualitySettings;
     private Resolution _selectedResolution;
@@ -106,6 +107,7 @@ public class GraphicsSettingBehaviour : MonoBehaviour {
             _resolutions.Clear();
             for (int i = 0; i < resolutions.Length; i++) {
                 string res = GetResolutionString(resolutions[i]);
+                if (_resolutions.ContainsKey(res)) continue;
                 _resolutions.Add(res, resolutions[i]);
                 _resolutionPopUpList.items.Add(res);
             }
@@ -127,15 +129,16 @@ public class GraphicsSettingBehaviour : MonoBehaviour {
         if (_privacyButton != null) {
             SubscribeButtons();
             _moreGamesButton.gameObject.SetActive(!string.IsNullOrEmpty(ConfigMaster.ForumURL));
-            _moreGamesButton.onClick += go => EtceteraAndroid.showWebView(ConfigMaster.ForumURL);
+            if (!_buttonsSubscribed) _moreGamesButton.onClick += go => EtceteraAndroid.showWebView(ConfigMaster.ForumURL);
+            _buttonsSubscribed = true;
         }
     }
 
     private void SubscribeButtons() {
         _privacyButton.gameObject.SetActive(!string.IsNullOrEmpty(ConfigMaster.PrivacyPolicyURL));
-        _privacyButton.onClick += go => EtceteraAndroid.showWebView(ConfigMaster.PrivacyPolicyURL);
+        if (!_buttonsSubscribed) _privacyButton.onClick += go => EtceteraAndroid.showWebView(ConfigMaster.PrivacyPolicyURL);
         _supportButton.gameObject.SetActive(!string.IsNullOrEmpty(ConfigMaster.SupportURL));
-        _supportButton.onClick += go => EtceteraAndroid.showWebView(ConfigMaster.SupportURL);
+        if (!_buttonsSubscribed) _supportButton.onClick += go => EtceteraAndroid.showWebView(ConfigMaster.SupportURL);
     }
 
     public void OnEnable() {
