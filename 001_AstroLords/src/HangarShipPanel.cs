@@ -46,6 +46,13 @@ public class HangarShipPanel : MonoBehaviour
 		
 		NetworkCommandsProcessor.Instance.SendGetMiniBots();
 	}
+
+	void OnDestroy()
+	{
+		NetworkCommandsProcessor.Instance.OnGetShip -= OnGetShip;
+		NetworkCommandsProcessor.Instance.OnGetMiniBots -= OnGetMiniBots;
+		NetworkCommandsProcessor.Instance.OnSetMiniBots -= OnSetMiniBots;
+	}
 	#region Events
 	void OnButtonFix(GameObject go)
 	{
