@@ -864,14 +864,14 @@ public class HangarUiController : BaseBehaviour
         if ( ! switchModel.Accelerated)
         {
             _model.CurrentStarBase.SwitchingEndDate = !switchModel.Enabled
-                ? _model.CurrentStarBase.Config.enablingTime
+                ? _model.CurrentStarBase.Config.enablingTime + AppGlobalVariables.ServerTick
                 : _model.CurrentStarBase.Config.disablingTime + AppGlobalVariables.ServerTick;
             _model.CurrentStarBase.accelerated = false;
         }
         else
         {
             _model.CurrentStarBase.SwitchingEndDate = !switchModel.Enabled
-                ? _model.CurrentStarBase.Config.enablingTime
+                ? _model.CurrentStarBase.Config.enablingTime + AppGlobalVariables.ServerTick
                 : _model.CurrentStarBase.Config.acceleratedDisablingTime + AppGlobalVariables.ServerTick;
             _model.CurrentStarBase.accelerated = true;
 
