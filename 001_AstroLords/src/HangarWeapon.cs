@@ -27,6 +27,7 @@ public class HangarWeapon
 	{
 		_type = weapon.Type;
 		_ammo = weapon.Ammo;
+		InfiniteAmmo = weapon.InfiniteAmmo;
 	}
 	
 	public EntityType Type
@@ -49,6 +50,7 @@ public class HangarWeapon
 	{
 		_type = weapon.Type;
 		_ammo = weapon.Ammo;
+		InfiniteAmmo = weapon.InfiniteAmmo;
 	}
 	
 	public void SwapData(HangarWeapon weapon)

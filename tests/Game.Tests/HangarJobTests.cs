@@ -252,6 +252,20 @@ public class HangarJobTests : IDisposable
     }
 
     [Fact]
+    public void AWeaponOfInfiniteAmmoDroppedOnAShipSlotIsSentAsInfinite()
+    {
+        var infinite = new CommandData();
+        infinite.SetInt("type", (int)EntityType.Bazooka);
+        infinite.SetInt("quantity", -1);
+        HangarWeaponHolder.LOAD_LIMIT = 100;
+        var ship = new HangarWeaponHolder();
+
+        ship.CopyWeaponData(0, new HangarWeapon(infinite)); // as the hangar panel's drop does
+
+        Assert.Equal(-1, ((CommandData)ship.Serialize()[0]).GetInt("quantity"));
+    }
+
+    [Fact]
     public void ShellsDraggedFromAShipSlotOfTheCaptainPopupToTheStorageAreUnloadedByTheTypedCount()
     {
         CaptainPopup.ShowPopup(Lord(1)); // its ship's slot 0 holds 5 missiles
