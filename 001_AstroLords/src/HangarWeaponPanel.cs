@@ -49,6 +49,12 @@ public class HangarWeaponPanel : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		NetworkCommandsProcessor.Instance.OnGetShip -= OnGetShip;
+		NetworkCommandsProcessor.Instance.OnSetShip -= OnSetShip;
+	}
+
 	void OnGetShip(CommandData data)
 	{
 		print("HangarWeaponPanel.OnGetShip");
