@@ -80,7 +80,7 @@ public class HangarWeaponSlot : MonoBehaviour, IHangarSlot
 
 	void ShowAmmoLabel(bool show)
 	{
-		if(_weapon == null || _weapon.InfiniteAmmo)
+		if(_weapon == null || _weapon.InfiniteAmmo || _weapon.Type == EntityType.None)
 		{
 			_ammoLabel.enabled = false;
 		}
