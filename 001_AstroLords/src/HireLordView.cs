@@ -221,6 +221,7 @@ public class HireLordView : BaseDataTypeObserverBehaviour<bool>, IHireLordViewFo
 			{
 				_uniqueSkillNames[i].text = _uniqueSkills[i].GetLocalizedTitle();
                 _uniqueSkillIcons[i].spriteName = _uniqueSkills[i].GetLocalizedPicName(false);
+                _uniqueSkillIcons[i].gameObject.SetActive(true);
             }
 			else
 			{
