@@ -170,6 +170,7 @@ public class ImprovementsPanel : MonoBehaviour {
                                 _skillSlotPrefab.gameObject).GetComponent<SkillSlot>();
                             skillSlot.Init(item);
                             _identifiableItemViews.Add(skillSlot.gameObject);
+                            break;
                         }
                     }
                 }
