@@ -11,9 +11,9 @@ public class InputBehaviour : MonoBehaviour
         _textSize.text = input.text.Length.ToString() + "/" + input.
                                                         maxChars.
                                                         ToString();
-        if (input.text.Length > input.maxChars)
+        if (input.maxChars > 0 && input.text.Length > input.maxChars)
         {
-            input.label.text.Substring(0, input.maxChars);
+            input.text = input.text.Substring(0, input.maxChars);
 
             _textSize.text = input.maxChars.ToString() + "/" + input.maxChars.ToString();
         }
