@@ -49,9 +49,9 @@ public class InputValidator: MonoBehaviour
 	{
 		if(validationType == ValidationType.ByRegexPattern)
 		{
-			if(!Regex.IsMatch(text, validationPattern))
+			if(!Regex.IsMatch(text, validationPattern) && text.Length > 0)
 			{
-				input.text.Substring(text.Length - 1);
+				input.text = text.Remove(text.Length - 1);
 			}
 		}
 		else
