@@ -112,10 +112,15 @@ public class InventorySlot : MonoBehaviour
 				continue;
 			}
 
+			if (statIndex >= _icons.Count)
+			{
+				break;
+			}
+
 			_icons[statIndex].spriteName = item.icon;
 			_icons[statIndex].gameObject.SetActive(true);
 
-			statIndex = Math.Min(statIndex + 1, _icons.Count - 1);
+			statIndex++;
 		}
 
 		for (int i = statIndex; i < _icons.Count; i++)
