@@ -33,7 +33,7 @@ public class InvintationContactItem : MonoBehaviour
     private void SendInviteUserInBattleResponce(bool success)
     {
         _waiting.Hide();
-        _buttonParent.SetActive(false);
+        _buttonParent.SetActive(!success);
     }
 
 }
