@@ -70,7 +70,10 @@ public class InvitationArrivedWindow : MonoBehaviour
         PopUpController.Instance.closePopup();
         ArenaController.JoinBattle(_invitation.ExistingId, delegate(bool success)
         {
-            BattleLobbyView.ShowFromPresetBattle();
+            if (success)
+            {
+                BattleLobbyView.ShowFromPresetBattle();
+            }
         });
     }
 }
