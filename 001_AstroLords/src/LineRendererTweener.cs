@@ -17,6 +17,7 @@ public class LineRendererTweener : MonoBehaviour
     [SerializeField] private string _colorNameInShader;
     [SerializeField] private bool _useEffectColorTweenerColor;
     private EffectColorTweener _colorTweener;
+    private float _startAlpha, _endAlpha;
 
     [SerializeField] private bool _tweenWidth;
     [SerializeField] private float _startWidth, _endWidth;
@@ -32,6 +33,9 @@ public class LineRendererTweener : MonoBehaviour
         {
             _renderer = GetComponent<LineRenderer>();
         }
+
+        _startAlpha = _startColor.a;
+        _endAlpha = _endColor.a;
     }
 
     /// <summary>
@@ -65,14 +69,12 @@ public class LineRendererTweener : MonoBehaviour
         if (_useEffectColorTweenerColor)
         {
             // Both ends take the EffectColorTweener's current colour, with its alpha multiplied by
-            // the alpha the end already held.
-            var alpha = _startColor.a;
+            // the alpha the end was configured with.
             _startColor = _colorTweener.CurrColor;
-            _startColor.a *= alpha;
+            _startColor.a *= _startAlpha;
 
-            alpha = _endColor.a;
             _endColor = _colorTweener.CurrColor;
-            _endColor.a *= alpha;
+            _endColor.a *= _endAlpha;
         }
 
         // Reading material gives this renderer its own material copy, so other beams keep their
