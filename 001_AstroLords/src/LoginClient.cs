@@ -592,6 +592,7 @@ public class LoginClient : MonoBehaviour
     {
         Instance = null;
         NetworkCommandsProcessor.Instance.OnLogin -= OnLogin;
+        NetworkCommandsProcessor.Instance.OnRegister -= OnRegister;
         NetworkCommandsProcessor.Instance.OnServerReady -= OnServerReady;
         NetworkCommandsProcessor.Instance.OnActivateExternalInviteAward -= OnActivateExternalInviteAward;
 
@@ -1248,6 +1249,8 @@ public class LoginClient : MonoBehaviour
         if (!ConfigMaster.LoginAllowed(_username))
         {
             PopUpController.Instance.showAlertWithMessageKey("Login is not allowed");
+            SetLoginStartState();
+            SwitchContent(false);
             return;
         }
 
@@ -1400,7 +1403,7 @@ public class LoginClient : MonoBehaviour
         autoCreate = true;
         _loginClientState = LoginClientState.Registration;
         _username = _registrationLoginInput.text;
-        _password = _registrationPasswordInput.text;
+        _password = _registrationPasswordInput.text.Replace(" ", string.Empty);
         _email = _registrationEmailInput.text;
         _nickname = _registrationNicknameInput.text;
         _loginShouldBeSent = true;
