@@ -158,6 +158,7 @@ public class LoginController
         if (!success)
         {
             _currStates.Add(State.UnresolvableError);
+            PopUpController.Instance.showAlertWithMessageKey(error);
             return;
         }
         OnReadyForLogin();
