@@ -46,8 +46,8 @@ public class MathHlp
 				Vector2.Dot(intersectionSuggestion - circleCenter, halfCircleForward) > 0f)
 			{
 				intersection = intersectionSuggestion;
+				return true;
 			}
-			return true;
 		}
 		return stretchesIntetrsectionExists;
 	}
@@ -59,18 +59,18 @@ public class MathHlp
 	{
 		// x is the parameter along pt1-pt2 where the two lines meet, and t below is the parameter
 		// along pt3-pt4; the segments cross only if both lie in [0,1].
-		float x = ((pt1.y - pt3.y) / (pt4.y - pt3.y) - (pt1.x - pt3.x ) / (pt4.x - pt3.x)) / ((pt2.x - pt1.x) / (pt4.x - pt3.x) - (pt2.y - pt1.y) / (pt4.y - pt3.y));
+		float x = ((pt3.x - pt1.x) * (pt4.y - pt3.y) - (pt3.y - pt1.y) * (pt4.x - pt3.x)) / ((pt2.x - pt1.x) * (pt4.y - pt3.y) - (pt2.y - pt1.y) * (pt4.x - pt3.x));
 		
-		if(x < 0.0f || x > 1.0f)
+		if(!(x >= 0.0f && x <= 1.0f))
 		{
 			stretchesIntersection = Vector2.zero;
 			stretchesIntetrsectionExists = false;
 			return;
 		}
 		
-		float t = ((pt2.x - pt1.x) * x + pt1.x - pt3.x) / (pt4.x - pt3.x);
+		float t = ((pt3.x - pt1.x) * (pt2.y - pt1.y) - (pt3.y - pt1.y) * (pt2.x - pt1.x)) / ((pt2.x - pt1.x) * (pt4.y - pt3.y) - (pt2.y - pt1.y) * (pt4.x - pt3.x));
 		
-		if(t < 0.0f || t > 1.0f)
+		if(!(t >= 0.0f && t <= 1.0f))
 		{
 			stretchesIntersection = Vector2.zero;
 			stretchesIntetrsectionExists = false;
@@ -187,7 +187,7 @@ public class MathHlp
 
 	public static int RoundToInt(double p)
 	{
-		int toInt = (int)p;
+		int toInt = (int)Floor(p);
 		// A fraction of exactly 0.5 rounds down, so 2.5 gives 2 while 2.6 gives 3.
 		return p - toInt > 0.5 ? toInt + 1 : toInt;
 	}
@@ -195,6 +195,7 @@ public class MathHlp
 	public static double Floor(double p)
 	{
 		// The cast to long drops the fraction, so 3.7 gives 3.
-		return (long)p;
+		long f = (long)p;
+		return f > p ? f - 1 : f;
 	}
 }
