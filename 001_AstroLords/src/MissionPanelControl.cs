@@ -90,7 +90,7 @@ public class MissionPanelControl : MonoBehaviour
 		}
 		else if(!sender.GetComponent<UICheckbox>().isChecked)
 		{
-			checkedCount = -2;
+			checkedCount--;
 			_checkAll.GetComponent<UICheckbox>().isChecked = false;
 		}
 		if(sender.GetComponent<UICheckbox>().isChecked && sender.tag == "check_all")
