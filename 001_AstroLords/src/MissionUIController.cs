@@ -163,7 +163,12 @@ public class MissionUIController : BaseInternalController<MissionController>
     }
     public void onInputPage(string pageNumber)
     {
-        controller.model.page = Int32.Parse(pageNumber);
+        int page;
+        if (!Int32.TryParse(pageNumber, out page))
+        {
+            return;
+        }
+        controller.model.page = page;
         controller.applyPageMissions();
     }
 
