@@ -310,6 +310,8 @@ public class MissionView2 : MonoBehaviour
 		this._pirateRaidBack.SetActive(this._pirateRaidBack == gameObject);
 		this._espionageBack.SetActive(this._espionageBack == gameObject);
 		this._robberyBack.SetActive(this._robberyBack == gameObject);
+		this._captureBack.SetActive(this._captureBack == gameObject);
+		this._assistBack.SetActive(this._assistBack == gameObject);
 		this._supportBack.SetActive(this._supportBack == gameObject);
 		this._counterEspionageBack.SetActive(this._counterEspionageBack == gameObject);
 		this._captureEmptyBack.SetActive(this._captureEmptyBack == gameObject);
