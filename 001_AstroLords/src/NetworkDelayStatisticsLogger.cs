@@ -120,7 +120,7 @@ public class NetworkDelayStatisticsLogger : MonoBehaviour
             _statisticsAverageServerTime = (long) PlayerPrefs.GetFloat("StatisticsAverageServerTime");
 
             string statisticsDataText = PlayerPrefs.GetString("CommandsWaitingStatistics");
-            string[] byIP = statisticsDataText.Split(';');
+            string[] byIP = statisticsDataText.Split(new[] {';'}, StringSplitOptions.RemoveEmptyEntries);
             foreach (string str in byIP)
             {
                 string[] splitted = str.Split(':');
@@ -247,6 +247,8 @@ public class NetworkDelayStatisticsLogger : MonoBehaviour
 
     private static void AddLog(string currIP, long cmd, double waitingTime, int count)
     {
+        if (StatisticsByCommandByIP == null)
+            StatisticsByCommandByIP = new Dictionary<string, Dictionary<long, CommandStatistics>>();
         if (!StatisticsByCommandByIP.ContainsKey(currIP))
             StatisticsByCommandByIP.Add(currIP, new Dictionary<long, CommandStatistics>());
         if (!StatisticsByCommandByIP[currIP].ContainsKey(cmd))
