@@ -19,6 +19,7 @@ public class NoiseText : MonoBehaviour
 	void OnEnable()
 	{
 		var clone = new GameObject();
+		transformClone = clone.transform;
 		var label = clone.AddComponent(GetComponent<UILabel>().GetType());
 		var type1 = GetComponent<UILabel>().GetType();
 		var fi = type1.GetFields();
@@ -28,9 +29,10 @@ public class NoiseText : MonoBehaviour
 		}
 	}
 	
-	void OnDiable()
+	void OnDisable()
 	{
-		Destroy(transformClone.gameObject);
+		if (transformClone != null)
+			Destroy(transformClone.gameObject);
 	}
 	
 	
