@@ -93,7 +93,7 @@ public class PageBehaviour : MonoBehaviour
     public void GoToPage(int index)
     {
         index--;
-        if (index > _pages.Count || index < 1)
+        if (index > _pages.Count || index < 0)
             return;
         
         if (index == _pages.Count)
