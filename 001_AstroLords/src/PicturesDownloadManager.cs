@@ -221,6 +221,7 @@ public static class PicturesDownloadManager
                 onResponse(null);
             }
         }
+        www.Dispose();
     }
 
 
