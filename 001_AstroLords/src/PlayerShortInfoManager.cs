@@ -164,6 +164,7 @@ public class PlayerShortInfoManager: MonoBehaviour {
 		getAvatarCommand.SetArray("users", list);
 
 		var requestsInProcess = _playerInfoRequests;
+		_gettingAvatarIdsInProcess = true;
 		NetworkCommandsProcessor.SendToServer(getAvatarCommand, (responseData, requestData) => OnAvatarIdsReceived(responseData, requestData, requestsInProcess));
 
 		_playerInfoRequests = new Dictionary<string, List<Action<PlayerShortModel>>>();
