@@ -21,6 +21,8 @@ public class ShipFlight : MonoBehaviour
 	public GameObject flash;
 	
 	private float currentPathPercent = 0.0f;
+	private float startSpeed;
+	private bool flashing;
 	private Camera _currentCamera;
 	
 	
@@ -34,6 +36,7 @@ public class ShipFlight : MonoBehaviour
 		SetPath();
 		
 		currentPathPercent = 0.0f;
+		startSpeed = percentsPerSecond;
 		
 		foreach(GameObject blowtorch in blowtorches)
 		{
@@ -58,13 +61,14 @@ public class ShipFlight : MonoBehaviour
 		if(Vector3.Distance(transform.position, _currentCamera.transform.position) < 5.0f)
 			iTween.PunchPosition(_currentCamera.gameObject, iTween.Hash("time",2, "amount", new Vector3(3f,3f,3f)));
 
-		if(currentPathPercent > 0.8)
+		if(currentPathPercent > 0.8 && !flashing)
 		{
 			percentsPerSecond = 0.08f;
 		}
-		if(currentPathPercent > 0.85)
+		if(currentPathPercent > 0.85 && !flashing)
 		{
 			percentsPerSecond = 0.18f;
+			flashing = true;
 			StartCoroutine(Flash());
 		}
 	}
@@ -86,9 +90,11 @@ public class ShipFlight : MonoBehaviour
 		flash.GetComponent<ParticleSystem>().Play();
 		yield return new WaitForSeconds(1.0f);
 		currentPathPercent = 0.0f;
+		percentsPerSecond = startSpeed;
 		moving = false;
 		yield return new WaitForSeconds(10.0f);
 		moving = true;
+		flashing = false;
 		StopCoroutine("Flash");
 	}
 	
