@@ -134,7 +134,7 @@ public class CameraSmoothZoom2 : MonoBehaviour
 			delay = countdown;
 			CameraRotation = false;
 		}
-		else delay -= Time.fixedDeltaTime;
+		else delay -= Time.deltaTime;
 		
 		if(delay <= 0.1f) { delay = 0;
 			CameraRotation = true; }
@@ -164,7 +164,7 @@ public class CameraSmoothZoom2 : MonoBehaviour
 		}
 		if(target != null && CameraRotation == true && !AstroInput.anyKey)
 		{
-			transform.RotateAround(target.position, Vector3.up, -autoCameraRotationSpeed * Time.fixedDeltaTime);
+			transform.RotateAround(target.position, Vector3.up, -autoCameraRotationSpeed * Time.deltaTime);
 
 			Vector3 euler = transform.eulerAngles;
 			xRot = euler.y;
