@@ -681,7 +681,8 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
 
         PopUpController.Instance.closeAllPopups();
 
-        SoundController.Instance.RemoveBattleSoundSource(Instance);
+        if (SoundController.Instance != null)
+            SoundController.Instance.RemoveBattleSoundSource(Instance);
 
         if (Instance != null)
         {
