@@ -966,7 +966,7 @@ namespace AstroLords.Services
             PlayerModel.CurrPlayer.GetBaseModel(baseId).SubtractEntitiesCountOnBase(EntityType.Spy, lostedSpies);
             // The enemy's losses are passed first and the player's own losses second, e.g. the
             // alert gets (4, 2) when the enemy lost 4 and the player lost 2.
-            PopUpController.Instance.showAlertWithMessageKey(AstroLordsLocalization.getValue("COUNTER_ESPIONAGE_ALERT"), enemyLostedSpies, lostedSpies);
+            PopUpController.Instance.showAlertWithMessageKey("COUNTER_ESPIONAGE_ALERT", enemyLostedSpies, lostedSpies);
         }
 
         public void CreateSabotage(string userName, long baseId, SabotageType type)
