@@ -181,9 +181,9 @@ public class ShipControllingGUI : ShipGUI
 	public void SetDraggingArrowColor(bool canShoot)
 	{
 		Material mtl = canShoot ? _greenLine : _redLine;
-		if (_dragArrow.material != mtl)
+		if (_dragArrow.sharedMaterial != mtl)
 		{
-			_dragArrow.material = mtl;
+			_dragArrow.sharedMaterial = mtl;
 		}
 	}
 
