@@ -34,6 +34,7 @@ public class CurrenciesView : MonoBehaviour, IObserver
     
     [SerializeField]
     private UITexture _avatarTexture;
+    private Material _createdMaterial;
 
     #region Overrides
 
@@ -219,7 +220,12 @@ public class CurrenciesView : MonoBehaviour, IObserver
 			return;
 		}
 
-		_avatarTexture.material = new Material(_avatarTexture.shader);
+		if (_createdMaterial != null)
+		{
+			Destroy(_createdMaterial);
+		}
+		_createdMaterial = new Material(_avatarTexture.shader);
+		_avatarTexture.material = _createdMaterial;
 		_avatarTexture.mainTexture = texture;
 		_avatarTexture.MarkAsChanged();
 		_avatarTexture.Update();
