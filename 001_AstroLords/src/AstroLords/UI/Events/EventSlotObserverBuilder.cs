@@ -65,6 +65,7 @@ namespace AstroLords.UI.Events
 		public static System.Action<string, GameObject> OnEventShown;
 
 		private bool _destroyed;
+		private Material _avatarMaterial;
 		public static System.Action<string> OnEventTweenButtonPressed;
 		private bool _subscribedToEvent;
 
@@ -263,7 +264,11 @@ namespace AstroLords.UI.Events
 				// Silently skip the texture assignment in such cases.
 			}
 
-			_userAvatar.material = new Material(_userAvatar.shader);
+			if (_avatarMaterial == null)
+			{
+				_avatarMaterial = new Material(_userAvatar.shader);
+			}
+			_userAvatar.material = _avatarMaterial;
 			_userAvatar.mainTexture = texture;
 		}
 
