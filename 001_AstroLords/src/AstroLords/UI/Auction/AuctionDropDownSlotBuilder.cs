@@ -118,12 +118,20 @@ namespace AstroLords.UI.Auction
 		public void OnSubmit(string input)
 		{
 			CheckOnLenghtOfInput(input);
-			_bidValue = System.Convert.ToInt32(input);
+			int bid;
+			if (int.TryParse(input, out bid))
+			{
+				_bidValue = bid;
+			}
 		}
 
 		public void OnApplyClick()
 		{
-			_bidValue = int.Parse(inputLabel.text);
+			int bid;
+			if (int.TryParse(inputLabel.text, out bid))
+			{
+				_bidValue = bid;
+			}
 			_makeBetWaiting.ShowWaiting();
 			AuctionService.instance.MakeBid(_lotInfo, _bidValue, _makeBetWaiting.Hide);
 		}
