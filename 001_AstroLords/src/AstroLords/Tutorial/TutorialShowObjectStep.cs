@@ -19,7 +19,7 @@ namespace AstroLords.Tutorial
 
     public override TutorialStep Clone()
     {
-      return new TutorialShowObjectStep(Name, false, false, false, string.Empty, Advisors.ALL, string.Empty, false, -1f);
+      return new TutorialShowObjectStep(Name, IsMilestone, IsOptional, IsFacultative, OnCurrentTipKey, OnCurrentTipAdvisor, ShowableName, Enabled, Duration);
     }
 
     public override string DefaultDebugName

@@ -30,7 +30,7 @@ namespace AstroLords.Tutorial
 
     public override TutorialStep Clone()
     {
-      return new TutorialShowPopupStep(Name, false, false, false, string.Empty, Advisors.ALL, TutorialPopupType.Advisor, string.Empty, string.Empty, -1f);
+      return new TutorialShowPopupStep(Name, IsMilestone, IsOptional, IsFacultative, OnCurrentTipKey, OnCurrentTipAdvisor, PopupType, TitleKey, TextKey, Duration);
     }
 
     public override string DefaultDebugName
