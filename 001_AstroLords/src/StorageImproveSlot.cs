@@ -99,7 +99,7 @@ public class StorageImproveSlot : UIBuilder
     /// Fills the slots in order with the icons of the stats derived from the buffs, skipping stats
     /// that have no icon, then hides every slot from pos onward. For example, with four slots and
     /// two stats that have icons, slots 0 and 1 show, pos ends at 2, and slots 2 and 3 are hidden.
-    /// The clamp keeps pos from passing the last slot index.
+    /// Filling stops at the last slot.
     /// </summary>
     private void createIcons(List<AstroLords.Buffs.BuffConfig> data)
     {
@@ -113,9 +113,11 @@ public class StorageImproveSlot : UIBuilder
         {
             if(string.IsNullOrEmpty(cfg.icon))
                 continue;
+            if(pos >= _icons.Count)
+                break;
             _icons[pos].spriteName = cfg.icon;
             _icons[pos].enabled = true;
-            pos = Math.Min(pos + 1, _icons.Count - 1);
+            pos++;
         }
         for (int i = pos; i < _icons.Count; ++i)
             _icons[i].enabled = false;
