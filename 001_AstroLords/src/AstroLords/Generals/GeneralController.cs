@@ -260,7 +260,7 @@ namespace AstroLords.Generals
                 }
                 CommandData lord = responseData.GetCommandData("lord");
                 LordInfo captain = new LordInfo(lord, PlayerModel.CurrPlayer.Id);
-                BaseView2.ShownPlayer.AddGeneral(captain);
+                PlayerModel.CurrPlayer.AddGeneral(captain);
                 if (onResponse != null)
                 {
                     onResponse(true);
