@@ -681,7 +681,8 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
 
         PopUpController.Instance.closeAllPopups();
 
-        SoundController.Instance.RemoveBattleSoundSource(Instance);
+        if (SoundController.Instance != null)
+            SoundController.Instance.RemoveBattleSoundSource(Instance);
 
         if (Instance != null)
         {
@@ -691,7 +692,10 @@ public sealed class BattleClient : MonoBehaviour, IBattleSoundSource
         if (Instance != null)
         {
             BattleNetworkCommandsProcessor.OnBattleEvent -= Instance.OnBattleEvent;
+            BattleNetworkCommandsProcessor.OnBattleAwaken -= Instance.OnBattlePreAwakenReceived;
         }
+
+        NetworkClient.Instance.OnLostConnection -= OnLostConnection;
 
         EnteredBattleId = null;
 

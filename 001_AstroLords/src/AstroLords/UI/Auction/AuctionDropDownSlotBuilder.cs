@@ -35,6 +35,7 @@ namespace AstroLords.UI.Auction
 		private int _bidValue;
 		private int _minBidValue;
 		private LotInfo _lotInfo;
+		private Material _avatarMaterial;
 
 		public void Build(LotInfo info)
 		{
@@ -117,12 +118,20 @@ namespace AstroLords.UI.Auction
 		public void OnSubmit(string input)
 		{
 			CheckOnLenghtOfInput(input);
-			_bidValue = System.Convert.ToInt32(input);
+			int bid;
+			if (int.TryParse(input, out bid))
+			{
+				_bidValue = bid;
+			}
 		}
 
 		public void OnApplyClick()
 		{
-			_bidValue = int.Parse(inputLabel.text);
+			int bid;
+			if (int.TryParse(inputLabel.text, out bid))
+			{
+				_bidValue = bid;
+			}
 			_makeBetWaiting.ShowWaiting();
 			AuctionService.instance.MakeBid(_lotInfo, _bidValue, _makeBetWaiting.Hide);
 		}
@@ -146,7 +155,11 @@ namespace AstroLords.UI.Auction
             {
                 return;
             }
-			avatar.material = new Material(avatar.shader);
+			if (_avatarMaterial == null)
+			{
+				_avatarMaterial = new Material(avatar.shader);
+			}
+			avatar.material = _avatarMaterial;
             avatar.mainTexture = texture;
                 avatar.MarkAsChanged();
                 avatar.Update();
