@@ -116,7 +116,7 @@ public class ChatChanel : Observable {
         {
             if (mod.UserName != PlayerModel.CurrPlayer.Name)
             {
-                ChatUser user = ChatModel.AllChatUsersList.Find(p => p.Name == mod.UserName) ?? new ChatUser(mod.UserName, ClientRoleType.GAMER);
+                ChatUser user = ChatController.GetUserOrCreate(mod.UserName);
                 ChanelUsersList.Add(user);
             }
         }
@@ -129,7 +129,7 @@ public class ChatChanel : Observable {
         {
             if (name != PlayerModel.CurrPlayer.Name)
             {
-                ChatUser user = ChatModel.AllChatUsersList.Find(p => p.Name == name) ?? new ChatUser(name, ClientRoleType.GAMER);
+                ChatUser user = ChatController.GetUserOrCreate(name);
                 ChanelUsersList.Add(user);
             }
         }
