@@ -9,7 +9,6 @@ public class BattleFreezeLogger : ProblemLogger
 	bool _freezedNow;
 	FreezeDesc _currFreeze;
 	List<FreezeDesc> _freezes;
-	static FreezeDesc _tracedFreeze;
 
 	static Func<string> _freezeAsync = Trace;
 
@@ -132,7 +131,6 @@ public class BattleFreezeLogger : ProblemLogger
 
 	static void BeginTracing(FreezeDesc freeze)
 	{
-		_tracedFreeze = freeze;
 		_freezeAsync.BeginInvoke(EndTracing, freeze);
 	}
 	static void EndTracing(IAsyncResult result)
