@@ -267,13 +267,20 @@ public class ScreenJobTests : IDisposable
         Assert.Contains("PREMIUM_PROMOCODE_ACTIVATED", _alerts);
     }
 
-    [Fact]
-    public void TritiumTypedInTheConverterBecomesDeuteriumAtTheConfiguredRate()
+    // The converter with 3 tritium typed and OK clicked.
+    private static TritiumToDeuteriumConverter ConvertThreeTritium()
     {
         var converter = StandInEngine.Place<TritiumToDeuteriumConverter>("UI Root/TritiumConverter");
         StandInEngine.RunFrames(1, 0.02f);
         converter.transform.Find("_inputText").GetComponent<UIInput>().text = "3";
         converter.transform.Find("_okButton").gameObject.SendMessage("OnClick");
+        return converter;
+    }
+
+    [Fact]
+    public void TritiumTypedInTheConverterBecomesDeuteriumAtTheConfiguredRate()
+    {
+        ConvertThreeTritium();
         BaseLogin.Answer(_sent.Last(ServerCommand.ConverTritiumToDeuterium), "ConverTritiumToDeuterium");
 
         Assert.Equal(3, _sent.Last(ServerCommand.ConverTritiumToDeuterium).GetInt("tritium"));
@@ -284,10 +291,7 @@ public class ScreenJobTests : IDisposable
     [Fact]
     public void AConversionAnsweredAfterTheConverterIsReopenedConvertsTheSentTritium()
     {
-        var converter = StandInEngine.Place<TritiumToDeuteriumConverter>("UI Root/TritiumConverter");
-        StandInEngine.RunFrames(1, 0.02f);
-        converter.transform.Find("_inputText").GetComponent<UIInput>().text = "3";
-        converter.transform.Find("_okButton").gameObject.SendMessage("OnClick");
+        var converter = ConvertThreeTritium();
         converter.gameObject.SetActive(false); // reopened before the reply: OnEnable resets the amount
         converter.gameObject.SetActive(true);
         BaseLogin.Answer(_sent.Last(ServerCommand.ConverTritiumToDeuterium), "ConverTritiumToDeuterium");
