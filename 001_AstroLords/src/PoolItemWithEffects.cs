@@ -59,7 +59,8 @@ public class PoolItemWithEffects : PoolItemByName
         AftereffectBehaviour[] myEffects = GetComponentsInChildren<AftereffectBehaviour>(true);
         foreach (AftereffectBehaviour myEffect in myEffects)
         {
-            _effects.Add(myEffect);
+            if (!_effects.Contains(myEffect))
+                _effects.Add(myEffect);
         }
 
     }
