@@ -15,12 +15,12 @@ public class PrefabPopUpController : BasePopUpController
 
     public override bool IsPopUpExistByName(string name)
     {
-        // A cached instance that has not been destroyed answers at once, without any loading.
-        if (_cachedPopUp.ContainsKey(name) && (null != _cachedPopUp[name]))
-            return true;
         // For example "A\\B" becomes "A/B", which serves as both the Resources path suffix and the
         // cache key.
         name = name.Replace("\\", "/");
+        // A cached instance that has not been destroyed answers at once, without any loading.
+        if (_cachedPopUp.ContainsKey(name) && (null != _cachedPopUp[name]))
+            return true;
         var prefab = Resources.Load(PopUpController.UIPath + name) as GameObject;
         if (null == prefab)
         {
@@ -54,6 +54,7 @@ public class PrefabPopUpController : BasePopUpController
 
     public override GameObject OpenPopUp(string name, List<GameObject> popUpStack, params object[] args)
     {
+        name = name.Replace("\\", "/");
         if ((_popUpStack.Count > 0))
         {
             if (((_popUpStack[_popUpStack.Count - 1]).name.Equals(name)))
