@@ -34,7 +34,7 @@ public class ProfileController : BaseSceneController, IPopUpHandler, IPopUpStart
 	/// </summary>
 	public static void Show(string playerName, bool openReplays)
 	{ 
-		ProfileView2.ShownPlayer = playerName.ToUpper();
+		ProfileView2.ShownPlayer = (String.IsNullOrEmpty(playerName) ? PlayerModel.CurrPlayer.Name : playerName).ToUpper();
 
 		ProfileController controller = PopUpController.Instance.showPopUp("Profile/ProfilePopup").GetComponent<ProfileController>();
 		controller.Init(playerName, openReplays);
@@ -166,6 +166,7 @@ public class ProfileController : BaseSceneController, IPopUpHandler, IPopUpStart
 
 	static void OnDeleteBattleResponse(DeleteBattlerRepeatResponse response)
 	{
+		if (Instance == null || Instance._model == null) return;
 		Instance._model.SavedRepeats.Remove(response.deletedRepeat);
 		Instance._model.SavedRepeats = Instance._model.SavedRepeats;
 	}

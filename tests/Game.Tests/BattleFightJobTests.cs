@@ -339,6 +339,30 @@ public class BattleFightJobTests : IDisposable
     }
 
     [Fact]
+    public void AReplaysDeleteAnsweredAfterTheProfileIsClosedIsTakenQuietlyAndTheProfileOpensAgain()
+    {
+        ProfileController.Show(AstroLords.Player.PlayerModel.CurrPlayer.Name, true);
+        BattleRepliesPopUpController replays = PopUpController.Instance.getActivePopUp().GetComponent<BattleRepliesPopUpController>();
+        Answer(ServerCommand.ProfileGetBattleRepeats);
+        replays.OnSavedClick();
+        replays.GetComponentsInChildren<BattleRepeatSlot>().Single().OnDeleteClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        replays.OnClosePressed();
+        ProfileController.Instance.OnProfileCloseClick();
+        StandInEngine.RunFrames(2, 0.02f);
+        var exceptions = new List<string>();
+        Action<string, string, LogType> onLog = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        StandInEngine.LogMessage += onLog;
+        Answer(ServerCommand.ProfileDeleteBattleRepeat);
+        StandInEngine.LogMessage -= onLog;
+        Assert.Empty(exceptions);
+
+        ProfileController.Show(AstroLords.Player.PlayerModel.CurrPlayer.Name, true);
+        Answer(ServerCommand.ProfileGetBattleRepeats);
+        Assert.Equal("battle-1", ProfileController.Instance.Model.SavedRepeats.Single().id);
+    }
+
+    [Fact]
     public void AReplayPlaysItsBattleWithItsEventsAndShowsItsResults()
     {
 
