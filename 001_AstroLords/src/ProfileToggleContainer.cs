@@ -41,11 +41,14 @@ public class ProfileToggleContainer : MonoBehaviour
 		if (_currentOpenSlot == item) {
 			if (!_isAlwaysOpenOne) {
 				_currentOpenSlot.OnSlotClick(true);
+				_currentOpenSlot = null;
 			}
 		} else {
 			if (_currentOpenSlot != null) {
 				_currentOpenSlot.OnSlotClick(false);
 				_currentOpenSlot.OnAnimationFinished += OnClickedSlotAnimationFinish;
+			} else {
+				item.OnSlotClick(true);
 			}
 
 			_currentOpenSlot = item;
