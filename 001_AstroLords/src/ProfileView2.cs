@@ -369,7 +369,7 @@ public class ProfileView2 : MonoBehaviour, IObserver
             DiplomacyService.instance.UnionBreak(ShownPlayer, success =>
                 {
                     _contactsUnionWaiting.Hide();
-                    PopUpController.Instance.showLocalizedMessage("UNION_IS_BREAK");
+                    if (success) PopUpController.Instance.showLocalizedMessage("UNION_IS_BREAK");
                     UpdateUnionButtonLabel();
                 });
         }
@@ -382,7 +382,7 @@ public class ProfileView2 : MonoBehaviour, IObserver
                 DiplomacyService.instance.UnionCreateOffer(ShownPlayer, success =>
                     {
                         _contactsUnionWaiting.Hide();
-                        PopUpController.Instance.showLocalizedMessage("PROFILE_UNION_SEND");
+                        if (success) PopUpController.Instance.showLocalizedMessage("PROFILE_UNION_SEND");
                         UpdateUnionButtonLabel();
                     });
             }

@@ -115,6 +115,22 @@ public class CommunityJobTests : IDisposable
         Assert.Equal("U2", EventService.instance.Events[0].id);
     }
 
+    // The union button of a contact's profile (ProfileView2) offers him a union; of an offer the server refuses the
+    // alert tells the refusal, not PROFILE_UNION_SEND.
+    [Fact]
+    public void AUnionOfferFromAContactsProfileThatTheServerRefusesIsNotToldAsSent()
+    {
+        ProfileController.Show("Rival");
+        BaseLogin.Answer(_sent.Last(ServerCommand.ProfileGetOtherProfile), "{\"data\": {\"statistics\": {}, \"awards\": [], \"gifts\": []}}");
+
+        PopUpController.Instance.getActivePopUp().SendMessage("OnOfferUnionClick");
+        CommandData offer = _sent.Last(ServerCommand.DiplomacyCreateUnionOffer);
+        BaseLogin.Answer(offer, "{\"success\":false,\"error\":\"INTERNAL_ERROR\"}");
+
+        Assert.Equal("RIVAL", offer.GetString("interactingUserName"));
+        Assert.Equal(AstroLordsLocalization.getValue("INTERNAL_ERROR"), PopUpController.Instance.getActivePopUp().transform.Find("_alertLabel").GetComponent<UILabel>().text);
+    }
+
     [Fact]
     public void TheNewsLetterOfTheMailStorageOpensTheNewsAfterLoginAndShowingItMarksItViewed()
     {
