@@ -109,12 +109,13 @@ public class PushNotificationsController : MonoBehaviour
         }
 
         pushwoosh.Call("setListTag", tagName, tagValuesJava);
+        tagValuesJava.Dispose();
     }
 
     public string[] getPushHistory() {
         AndroidJavaObject jArray = pushwoosh.Call<AndroidJavaObject>("getPushHistory");
         //convert AndroidJavaObject into System.String[]
-        if (jArray.GetRawObject().ToInt32() == 0)
+        if (jArray.GetRawObject() == IntPtr.Zero)
             return new string[0];
 
         String[] jStrArr = AndroidJNIHelper.ConvertFromJNIArray<string[]>(jArray.GetRawObject());
