@@ -46,6 +46,7 @@ public class RateGameController {
     {       
         // Only the latest id is kept, and OnOpenMarket reports that one.
         _savedId = savedId;
+        EtceteraAndroidManager.askForReviewWillOpenMarketEvent -= OnOpenMarket;
         EtceteraAndroidManager.askForReviewWillOpenMarketEvent += OnOpenMarket;
         EtceteraAndroid.askForReviewNow(AstroLordsLocalization.getValue("MISSIONS_RATE_GAME_TITLE"), "It will really make me happy if you do...", false);
     }
