@@ -30,7 +30,7 @@ public class ResolutionControler : MonoBehaviour
 			gameObject.transform.localScale = new Vector3( _scalePercent/100, _scalePercent/100, _scalePercent/100 );
 		}
 		
-		if( (Screen.height > 800) && (Screen.width > 1200) )
+		if( (Screen.height >= 800) && (Screen.width >= 1200) )
 		{
 			gameObject.transform.localScale = new Vector3( 1f, 1f, 1f );
 		}
