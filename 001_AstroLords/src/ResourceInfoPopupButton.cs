@@ -220,6 +220,10 @@ public class ResourceInfoPopupButton : MonoBehaviour, IObserver
 
     private void UpdateIndissolableTarget()
     {
+        if (BaseView2.ShownBase == null)
+        {
+            return;
+        }
         _indissolableCount.SetTargetValue(CalcTargetCount(), !_inited);
         _inited = true;
     }
