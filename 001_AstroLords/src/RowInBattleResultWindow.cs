@@ -61,6 +61,8 @@ public class RowInBattleResultWindow : MonoBehaviour
 
 	private CommandData _playerData;
 
+	private Material _avatarMaterial;
+
 	private void Awake()
 	{
 		this._nameLabel.text = "0";
@@ -76,8 +78,18 @@ public class RowInBattleResultWindow : MonoBehaviour
 		this._anotherPrizeCollected.text = "0";
 		Shader shader = Shader.Find("Unlit/Transparent Colored");
 		this._avatarTexture.shader = shader;
-		this._avatarTexture.material = new Material(shader);
+		this._avatarMaterial = new Material(shader);
+		this._avatarTexture.material = this._avatarMaterial;
 		base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, 0f);
+	}
+
+	private void OnDestroy()
+	{
+		if (this._avatarMaterial != null)
+		{
+			Destroy(this._avatarMaterial);
+			this._avatarMaterial = null;
+		}
 	}
 
 	public static string ParseShipName(CommandData data)
@@ -139,7 +151,7 @@ public class RowInBattleResultWindow : MonoBehaviour
 		}
 		if (!string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text3) && Entity.EntityTypeToCategory(entityType) == EntityCategory.AlienGeneral)
 		{
-			return string.Format("[{0}]{1}[-]{2} ({3})", new object[]
+			return string.Format("[{0}]{1}[-]\n{2} ({3}) {4}", new object[]
 			{
 				"CCCCCC",
 				text,
