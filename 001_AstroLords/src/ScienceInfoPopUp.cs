@@ -102,7 +102,7 @@ public class ScienceInfoPopUp : BaseRecursiveDataTypeObserverBehaviour<ScienceIn
         {
             return ScienceState.COMPLETED;
         }
-        if (data.state == ScienceState.NOT_INITIALIZED)
+        if (data.state == ScienceState.PROGRESSING)
         {
             return ScienceState.PROGRESSING;
         }

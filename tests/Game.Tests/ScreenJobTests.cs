@@ -75,6 +75,20 @@ public class ScreenJobTests : IDisposable
         Assert.True(Espionage.isActivated);
     }
 
+    [Fact]
+    public void AScienceBeingStudiedIsShownByItsInfoPopupAsProgressingWithoutItsLearnButtons()
+    {
+        ScienceViewPopup.Show();
+        ScienceItemView.ShowPopup(Espionage);
+        Popup<ScienceItemView>().OnLearnPressed();
+        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceStudy), "ScienceStudy");
+
+        ScienceItemView.ShowPopup(Espionage);
+
+        Assert.False(Popup<ScienceItemView>().transform.Find("_learnButtonsParent").gameObject.activeSelf);
+        Assert.Equal(ScienceState.PROGRESSING, Espionage.State);
+    }
+
     private static List<string> Queue() { return ScienceService.instance.Storage.studiedQueue.Select(q => q.science.name).ToList(); }
 
     [Fact]
