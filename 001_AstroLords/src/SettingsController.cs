@@ -215,7 +215,7 @@ public class SettingsController {
         } else {
             _smallFPSDuration = 0;
         }
-        if (_fpsCounterPresize.FPS > ConfigGeneralVisualization.Instance.BigFPSTreshold * 0f && QualitySettings.GetQualityLevel() < QualityResourcesController.GetGraphicsQualityLevelsCountForDevice() - 1) {
+        if (_fpsCounterPresize.FPS > ConfigGeneralVisualization.Instance.BigFPSTreshold && QualitySettings.GetQualityLevel() < QualityResourcesController.GetGraphicsQualityLevelsCountForDevice() - 1) {
             _bigFPSDuration += UnityEngine.Time.deltaTime;
             if (_bigFPSDuration > ConfigGeneralVisualization.Instance.BigFPSDuration) {
                 _bigFPSDuration = 0;
