@@ -97,6 +97,11 @@ public class ShellTrajectoryPreview : MonoBehaviour
             return;
         }
 
+        if (Instance._renderer == null)
+        {
+            return;
+        }
+
         var currentPositionsCount = Instance.CalcPositionsCount();
         if (currentPositionsCount != PositionsCount)
         {
