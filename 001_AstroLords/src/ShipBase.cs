@@ -501,7 +501,7 @@ public class ShipBase : PoolItemByName
 		_shipName = _shipName.Replace(']', '-');
 		int firstSeparatorPos = _shipName.IndexOf('-');
 		int lastSeparatorPos = _shipName.LastIndexOf('-');
-		_playerNameCutFromShipName = (firstSeparatorPos == -1 || lastSeparatorPos == -1) ?
+		_playerNameCutFromShipName = (firstSeparatorPos == -1 || lastSeparatorPos == -1 || firstSeparatorPos == lastSeparatorPos) ?
 			string.Empty :
 			_shipName.Substring(firstSeparatorPos + 1, lastSeparatorPos - 1 - firstSeparatorPos);
 		ShipPreset = data.ContainsKey("preset") ? data.GetString("preset") : string.Empty;
@@ -908,7 +908,10 @@ public class ShipBase : PoolItemByName
 	{
 		var wp = WeaponManager.GetWeapon(shellType);
 		if (wp == null)
+		{
 			Debug.Log("hi");
+			return;
+		}
 		wp.SubtractAmmo(count);
 	}
 

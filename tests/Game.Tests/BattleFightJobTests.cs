@@ -85,6 +85,21 @@ public class BattleFightJobTests : IDisposable
         Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
     }
 
+    [Fact]
+    public void AShipWhoseNameHoldsASingleSeparatorIsSetUpInTheFightLikeAnyOtherShip()
+    {
+        BaseLogin.Push("StartBattle");
+        Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
+        Answer(ServerCommand.GetBattleConfig);
+        Assert.True(RunUntilSent(ServerCommand.GetBattleData));
+        Answer(ServerCommand.BattleSyncronize);
+        BaseLogin.Answer(_sent.Last(ServerCommand.GetBattleData), BaseLogin.DataFile("GetBattleData").Replace("\"ENEMY\"", "\"Space-Cadet\""));
+        Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
+
+        Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
+        Assert.Equal("SPACE-CADET", BattleInstance.Instance.shipManager.GetShip(2).ShownShipName);
+    }
+
     private void EnterAndAwake()
     {
         EnterFromPush();
