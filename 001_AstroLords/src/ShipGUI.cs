@@ -89,7 +89,15 @@ public class ShipGUI : MonoBehaviour {
 		}
 
 		showableName = showableName + "_ARROW";
-		TutorialShowableControl tutorialSizeControl = GetComponent<TutorialShowableControl>();
+		TutorialShowableControl tutorialSizeControl = null;
+		foreach (TutorialShowableControl control in GetComponentsInChildren<TutorialShowableControl>(true))
+		{
+			if (control != tutorialBackgroundSizeControl)
+			{
+				tutorialSizeControl = control;
+				break;
+			}
+		}
 		if (tutorialSizeControl != null)
 		{
 			tutorialSizeControl.SetShowableName(showableName);
