@@ -21,6 +21,8 @@ public class SkillItemObserver : DataObserverBehaviour
 	{
 		_shownSkill = data as SkillInfo;
 		base.DataHasChanged (key, data);
+		if (_shownSkill == null)
+			return;
 		
 		LordInfo currLord = HangarService.Instance.Model.currentLord;
 		bool isPremium = _shownSkill.GetConfig().Category == TreeSkillCategory.PILOT ? currLord.IsShipPremiumByInd(_shownSkill.GetConfig().SkillIndInTree) : false;
