@@ -121,6 +121,8 @@ public class SoundController : MonoBehaviour, IObserver
 
 	private IEnumerator StartFadingOutInMusicOnSceneChange()
 	{
+		// A running fade-in is stopped first so that it does not work against the fade-out.
+		StopCoroutine("PlayMusic");
 		// Waits until the fade-out has lowered the volume to zero, or until the music source has
 		// been cleared.
 		yield return StartCoroutine(StopBackgroundMusic());
@@ -216,7 +218,7 @@ public class SoundController : MonoBehaviour, IObserver
 			DebugLog("LoadMusicClipFromBundleForScene called3");
 			_musicAudioClip = clip;
 			_musicAudioSource.clip = _musicAudioClip;
-			StartCoroutine(PlayMusic());
+			StartCoroutine("PlayMusic");
 		}
 		else
 		{
@@ -360,7 +362,7 @@ public class SoundController : MonoBehaviour, IObserver
 			DebugLog("LoadMusicClipFromBundleForScene called3");
 			_musicAudioClip = clip;
 			_musicAudioSource.clip = _musicAudioClip;
-			StartCoroutine(PlayMusic());
+			StartCoroutine("PlayMusic");
 		} else
 		{
 			DebugLog("Error while loading music clip from music bundle for scene: " + musicPackInfo.SceneName, LogType.Log);
