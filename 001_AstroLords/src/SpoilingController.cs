@@ -38,7 +38,7 @@ public class SpoilingController
 				float delta = GetDeltaSpoiled(overlimit, spoilCoefficient, cyclesCount, preSpoiled);
 				int toSpoil = Mathf.FloorToInt(delta);
 
-				if (delta > 1)
+				if (delta >= 1)
 					SpoilAmount(cat, toSpoil, baseModel);
 
 				baseModel.SetPreSpoiledAmount(cat, Math.Max(0, delta - toSpoil));
@@ -48,7 +48,7 @@ public class SpoilingController
 				baseModel.SetPreSpoiledAmount(cat, 0);
 			}
 		}
-		baseModel.LastSpoilTime = AppGlobalVariables.ServerTick;
+		baseModel.LastSpoilTime = AppGlobalVariables.ServerTick - (AppGlobalVariables.ServerTick - baseModel.LastSpoilTime) % baseModel.SpoilInterval;
 	}
 
 	/// <summary>

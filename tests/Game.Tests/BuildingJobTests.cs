@@ -269,6 +269,16 @@ public class BuildingJobTests : IDisposable
     }
 
     [Fact]
+    public void AnExcessWhoseSpoiledShareIsExactlyOneUnitLosesThatUnitOnTheClientTick()
+    {
+        LogOutAndIn(text => text.Replace("\"MINERALS\": 1000", "\"MINERALS\": 5002"));
+
+        RunFor(1050);
+
+        Assert.Equal(5002 - 2 / 2, Minerals); // one spoiling cycle took half the excess of 2
+    }
+
+    [Fact]
     public void ExtendingTheAsteroidsLifePaysAndMovesItsEndWhileRejectingItBringsTheEndCloser()
     {
         LogOutAndIn(text => text.Replace("\"type\": 0,", "\"type\": 4, \"expireAt\": 10000000,"));
