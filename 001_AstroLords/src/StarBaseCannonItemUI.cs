@@ -44,6 +44,11 @@ public class StarBaseCannonItemUI : MonoBehaviour
             _draggingItem.OnDrop += OnWeaponDropped;
     }
 
+    void OnDestroy()
+    {
+        Destroy();
+    }
+
     void Destroy()
     {
         if (_weaponBtn != null)
@@ -71,7 +76,7 @@ public class StarBaseCannonItemUI : MonoBehaviour
                 return;
             }
             _repairTimeLabel.text = DateUtils.getTimeDate(new System.DateTime().Add(
-                new System.TimeSpan((_endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
+                new System.TimeSpan(System.Math.Max(0L, _endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
             long curTime = AppGlobalVariables.ServerTick - _startRepairingTime;
             long workTime = _endRepairingTime - _startRepairingTime;
             float value = Mathf.Clamp01((float) curTime/workTime);
@@ -79,6 +84,7 @@ public class StarBaseCannonItemUI : MonoBehaviour
         }
         else
         {
+            _weaponBtn.gameObject.SetActive(true);
             _repairProgressbar.gameObject.SetActive(false);
             _repairBtn.gameObject.SetActive(false);
             _finishRepairingBtn.SetActive(false);

@@ -93,6 +93,28 @@ public class BaseJobTests : IDisposable
         Assert.Equal(700, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Minerals, 1));
     }
 
+    // The hangar's starbase view (its scene's StarbaseCannonsView) shows each cannon's item, whose weapon button a broken cannon hides.
+    [Fact]
+    public void ABrokenCannonsItemInTheHangarHidesItsWeaponButtonUntilTheClientTickFinishesItsRepair()
+    {
+        LogInWith("\"cannons\": [ { \"index\": 0", "\"cannons\": [ { \"index\": 0, \"broken\": true, \"repairRequirement\": "
+            + "{ \"points\": 1, \"consumption\": { \"energy\": 0, \"workers\": 0 }, \"price\": { \"countables\": { \"CREDITS\": 0, \"MINERALS\": 300 } } }");
+        HangarService.Instance.UpdateMeliorsStarbaseModelFromNormalModel(); // as the hangar view does on opening
+        var view = StandInEngine.Place<StarbaseCannonsView>("hangarProtectionButtons/_starbaseView");
+        GameObject weapon = view.transform.Find("_cannonsTable/000/_weaponBtn").gameObject;
+        StandInEngine.Frame(0.02f);
+        Assert.False(weapon.activeSelf);
+
+        long now = AppGlobalVariables.ServerTick;
+        HangarService.Instance.RepairCannon(1, 0);
+        Reply("{\"data\":{\"startDate\":" + (now - 1000) + ",\"endDate\":" + (now + 300) + "}}");
+        StandInEngine.RunUntil(() => AppGlobalVariables.ServerTick > now + 400, 2f);
+        StandInEngine.RunFrames(2, 0.02f);
+
+        Assert.False(Starbase.GetCannonByIndex(0).broken);
+        Assert.True(weapon.activeSelf);
+    }
+
     [Fact]
     public void AHiredCaptainJoinsThePlayersLordsAndCanBeRenamed()
     {
