@@ -27,7 +27,7 @@ public class StarBaseRadarItemUI : MonoBehaviour
             _repairBtn.onClick += OnRepairClick;
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         if (_repairBtn != null)
             _repairBtn.onClick -= OnRepairClick;
@@ -57,7 +57,7 @@ public class StarBaseRadarItemUI : MonoBehaviour
                 return;
             }
             _repairTimeLabel.text = DateUtils.getTimeDate(new System.DateTime().Add(
-                new System.TimeSpan((_endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
+                new System.TimeSpan(System.Math.Max(0L, _endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
             long curTime = AppUtils.serverTick - _startRepairingTime;
             long workTime = _endRepairingTime - _startRepairingTime;
             float value = Mathf.Clamp01((float) curTime/workTime);
