@@ -165,7 +165,7 @@ public class StarbaseObserver : BaseRecursiveDataTypeObserverBehaviour<StarBaseI
 			}
 			else
 			{
-				BasesConfig.BaseType baseType = BasesConfig.BaseType.NONE;
+				BasesConfig.BaseType baseType = BaseView2.ShownBase.Type;
 				weapon = CommonResourceContainer.CreateStarbaseWeapon(existingCannons, false, baseType == BasesConfig.BaseType.ALIEN).gameObject;
 				weapon.transform.position = _cannonPositions[existingCannons].position;
 				_cannonModels.Add(weapon);
