@@ -279,7 +279,8 @@ public class SteamController : MonoBehaviour
 
     public void SendUpgradeMainBuidingToLevel (int level)
     {
-        SetAchievement("UpgradeMainBuidingToLevel10");
+        if (level >= 10)
+            SetAchievement("UpgradeMainBuidingToLevel10");
     }
 
     public void SendCompletedQuest (string quest)
@@ -312,6 +313,7 @@ public class SteamController : MonoBehaviour
         {
             localSendedDictionary.Add(achi, 1);
             QuestsController.SaveClientDataOnServer(achi, 1);
+            StoreStats();
         }
     }
 
@@ -463,6 +465,7 @@ public class SteamController : MonoBehaviour
     private static IEnumerator NotifyingServerAboutBoughtDLC(WWW www)
     {
         yield return www;
+        www.Dispose();
     }
 
     public static void OnLogin()
