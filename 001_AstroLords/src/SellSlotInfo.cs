@@ -59,7 +59,9 @@ public class SellSlotInfo
         cardSlot.IconName = this.IconName;
         cardSlot.SlotDescription = this.SlotDescription;
 
-        this.BuffConfigs = AppFacade.ConfigController.enhancementConfigByKey(this.SlotName).BuffsConfig;
+        EnhancementConfigInfo config = AppFacade.ConfigController.enhancementConfigByKey(this.SlotName);
+        if (config != null)
+            this.BuffConfigs = config.BuffsConfig;
         return cardSlot;
 
     }

@@ -32,6 +32,8 @@ public class StorageSellSlot : UIBuilder
 	private UISlicedSprite _bubleSprite;
 	private UISlicedSprite _weaponSprite;
 	private SellSlotInfo _sellSlotInfo;
+	private UISprite _slotIcon;
+	private List<GameObject> _buffLabels = new List<GameObject>();
 
 	private int _basePrice;
 	private int _count;
@@ -52,7 +54,7 @@ public class StorageSellSlot : UIBuilder
 			return;
 		}
 		CountSlider.sliderValue = 0;
-		UpdateFinalPrice (_sellSlotInfo);
+		UpdateFinalPrice (SelectedAmountToSell);
 	}
 
 	public void Build(BaseWeaponSellSlotInfo lotInfo)
@@ -137,6 +139,7 @@ public class StorageSellSlot : UIBuilder
 		slotIcon.spriteName = lotInfo.IconName;
 		slotIcon.transform.localPosition = new Vector3(0,15.8f,-20);
 
+		_slotIcon = slotIcon;
 		_clockSlot.SetActive (true);
 		DateTime date = DateTime.FromFileTime (lotInfo.time);
 		timeLabel.text = date.Hour + ":" + date.Minute + ":" + date.Second;
@@ -166,6 +169,7 @@ public class StorageSellSlot : UIBuilder
 		
 		_clockSlot.SetActive (false);
 
+		_slotIcon = slotIcon;
 		CountSlider.numberOfSteps = 0;
 		UpdateCurrencySelection();
 	}
@@ -189,6 +193,7 @@ public class StorageSellSlot : UIBuilder
 		
 		slotIcon.spriteName = lotInfo.IconName;
 		slotIcon.transform.localPosition = new Vector3(0,15.8f,-20);
+		_slotIcon = slotIcon;
 		_clockSlot.SetActive (false);
 		
 		CountSlider.numberOfSteps = 0;
@@ -211,6 +216,7 @@ public class StorageSellSlot : UIBuilder
 	}
 
 	private void createBuffDescription(List<BuffInfo> buffs){
+		clearBuffViews ();
 
 		if (buffs == null)
 			return;
@@ -223,11 +229,13 @@ public class StorageSellSlot : UIBuilder
 			buffLabel.gameObject.transform.localScale = new Vector3(15,15,1);
 			buffLabel.gameObject.transform.localPosition = new Vector3(108,22 -(buffLabelHeight*i),1);
 			buffLabel.text = AstroLordsLocalization.getFormat("predicate_{0}_description", buffs[i].name);
+			_buffLabels.Add(buffLabel.gameObject);
 			
 			UILabel buffValueLabel = NGUITools.AddChild(gameObject,this.buffValueLabel).GetComponent<UILabel>();
 			buffValueLabel.gameObject.transform.localScale = new Vector3(15,15,1);
 			buffValueLabel.gameObject.transform.localPosition = new Vector3 (70, 22 - (buffLabelHeight * i), 1);
 			buffValueLabel.text = AstroLordsLocalization.getFormat("{0}", buffs[i].getBuffValue);
+			_buffLabels.Add(buffValueLabel.gameObject);
 		}
 	}
 
@@ -261,6 +269,17 @@ public class StorageSellSlot : UIBuilder
 		}
 	}
 	
+	private void clearBuffViews(){
+		foreach(GameObject label in _buffLabels){
+			if (label != null)
+				NGUITools.Destroy(label);
+		}
+		_buffLabels.Clear();
+		if (_slotIcon != null)
+			NGUITools.Destroy(_slotIcon.gameObject);
+		_slotIcon = null;
+	}
+
 	private void findIcons(){
 		GameObject[] gameObjectIcons = iconsParent.recursiveChildsContainsName("item");
 		gameObjectIcons = gameObjectIcons.sortByString(x => x.name);
@@ -354,6 +373,6 @@ public class StorageSellSlot : UIBuilder
 			Currency = CurrencyType.TRITIUM;
 		}
 		_currencyIconGameObject = NGUIToolsHelper.AddUISlicedSprite (bgName, scale, position, currencyPopupList.gameObject, depth).gameObject;
-		UpdateFinalPrice (_sellSlotInfo);
+		UpdateFinalPrice (SelectedAmountToSell);
 	}
 }
