@@ -86,8 +86,11 @@ public class StorageWeapon : UIBuilder
             iconKey = AstroLordsLocalization.getValue("SHOP_UNIC_PATRONS_TITLE");
             bkgIcon = "title_purple";
         }
-        bkgIcon = "seporation_icon";
-        iconKey = AstroLordsLocalization.GetWeaponCategoryName(waponCategory);
+        else
+        {
+            bkgIcon = "seporation_icon";
+            iconKey = AstroLordsLocalization.GetWeaponCategoryName(waponCategory);
+        }
         NGUIToolsHelper.AddUISlicedSprite(bkgIcon, titleIconScale, titleIconPosition, gameObject);
         Name.text = iconKey;
 
