@@ -37,7 +37,7 @@ public class StringUtils
 
 	public static string removeFirstStringIfStart(string source, string strValue)
 	{
-		return source.StartsWith(strValue) ? removeFirstStringBySeparator(source, strValue) : source;
+		return source.StartsWith(strValue) ? source.Substring(strValue.Length) : source;
 	}
 
 	public static string removeRangeBetween(string source, string start, string end)
