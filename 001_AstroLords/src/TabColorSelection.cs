@@ -81,7 +81,7 @@ public class TabColorSelection : MonoBehaviour
 	public void OnHover(GameObject section)
 	{
 		UISprite back = section.transform.FindChild("back").GetComponent<UISprite>();
-		if (!hover_on_checked && back.color != _checked_color)
+		if (hover_on_checked || back.color != _checked_color)
 			back.color = _hover_color;
 	}
 	public void OnOut(GameObject section)
