@@ -91,7 +91,7 @@ public class TabToggleColor : MonoBehaviour {
 		if (selectedInd != -1 && selectedInd < _sprites.Count)
 		{
 			ChangeButtonColor(_sprites[selectedInd], typeOfColor.ACTIVE);
-			_defaultActive = _sprites[selectedInd].gameObject;
+			_defaultActive = _sprites[selectedInd].transform.parent.gameObject;
 		}
 	}
 
