@@ -113,7 +113,7 @@ public class TapJoyController : MonoBehaviour
         Debug.Log("C#: HandleViewOpened of view type " + viewType);
         // Taken whenever any view opens, this count is the baseline that OnLoadBases compares
         // against.
-        prevDeuteriumAmount = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
+        prevDeuteriumAmount = PlayerModel.CurrPlayer != null ? PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium) : 0;
         Debug.Log("prevDeuteriumAmount = " + prevDeuteriumAmount);
         isTapJoyActive = true;
     }
@@ -138,6 +138,7 @@ public class TapJoyController : MonoBehaviour
 
     void OnLoadBases()
     {
+        BaseModel.OnLoadBases -= OnLoadBases;
         var curDeuteriumAmount = PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium);
         // For example, 200 before and 350 after gives a gain of 150, while zero or a loss shows
         // nothing.
@@ -168,7 +169,8 @@ public class TapJoyController : MonoBehaviour
             ProblemLoggerController.SendToDevelopers("tapjoy problem", "tapjoy problem bad name   " + sNickName);
         }
         // Tapjoy identifies the user by the player's name.
-        TapjoyPlugin.SetUserID(PlayerModel.CurrPlayer.Name);
+        if (PlayerModel.CurrPlayer != null)
+            TapjoyPlugin.SetUserID(PlayerModel.CurrPlayer.Name);
         TapjoyPlugin.ShowOffers();
     }
 }
