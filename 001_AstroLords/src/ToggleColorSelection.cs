@@ -60,7 +60,7 @@ public class ToggleColorSelection : MonoBehaviour
 	{
 		UISlicedSprite back = section.transform.FindChild("back").GetComponent<UISlicedSprite>();
 		_before_hover_color = back.color;
-		if (!hover_on_checked && back.color != _checked_color)
+		if (hover_on_checked || back.color != _checked_color)
 			back.color = _hover_color;
 	}
 	public void OnOut(GameObject section)
