@@ -112,7 +112,10 @@ public class TwitterController : MonoBehaviour
 		NameValueCollection parameters = ParseQueryString(kloggedInUser);
 		string kOauth_token= parameters["oauth_token"];
 		string kOauth_token_secret = parameters["oauth_token_secret"];
-		LoginSuccessfulEvent.Invoke(kOauth_token, kOauth_token_secret);
+		if (LoginSuccessfulEvent != null)
+		{
+			LoginSuccessfulEvent.Invoke(kOauth_token, kOauth_token_secret);
+		}
 	}
 	
 	void OnLoginFailed( string error )
