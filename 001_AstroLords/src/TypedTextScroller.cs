@@ -16,6 +16,7 @@ public class TypedTextScroller : MonoBehaviour
 	#region Private Objects
 
 	private Vector3 _startLabelPosition = Vector3.zero;
+	private bool _hasStartLabelPosition = false;
 	
 	#endregion
 
@@ -23,6 +24,7 @@ public class TypedTextScroller : MonoBehaviour
 	void Start()
 	{
 		_startLabelPosition = _textSize.label.transform.localPosition;
+		_hasStartLabelPosition = true;
 	}
 
 	#endregion
@@ -62,7 +64,7 @@ public class TypedTextScroller : MonoBehaviour
 			_textSize.label.pivot = UIWidget.Pivot.TopLeft;
 		}
 		
-		if (_startLabelPosition != Vector3.zero)
+		if (_hasStartLabelPosition)
 		{
 			_textSize.label.transform.localPosition = _startLabelPosition;
 		}
