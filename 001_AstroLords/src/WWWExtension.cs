@@ -35,6 +35,8 @@ public class WWWExtension
 
         while(_currTry < _tries)
         {
+            if (_www != null)
+                _www.Dispose();
             _www = new WWW(_url);
             _currDownloadingTime = 0f;
             bool timedOut = false;
