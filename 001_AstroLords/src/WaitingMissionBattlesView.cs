@@ -24,7 +24,9 @@ public class WaitingMissionBattlesView : MonoBehaviour {
     public void OnEnable() {
         Instance = this;
 
-        _items = new Dictionary<string, WaitingMissionBattleView>();
+        if (_items == null) {
+            _items = new Dictionary<string, WaitingMissionBattleView>();
+        }
         _itemPrefab.gameObject.SetActive(false);
     }
 

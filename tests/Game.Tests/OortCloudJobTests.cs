@@ -150,6 +150,26 @@ public class OortCloudJobTests : IDisposable
         Assert.Equal("m-rob-join", _sent.Last(c => c.GetServerCommand() == ServerCommand.MissionJoinBattle).GetString("missionId"));
     }
 
+    // The waiting battles view hidden and shown again (a panel's switch) keeps the one join button of m-rob-join,
+    // which goes when the server's change of the mission (1310, reloaded) has its battle begun.
+    [Fact]
+    public void AJoinButtonStaysSingleWhenItsViewIsShownAgainAndGoesWithTheBattle()
+    {
+        OpenCloud();
+        Assert.True(StandInEngine.RunUntil(() => StandInEngine.Find("WaitingMissionBattlesView/_table/_itemPrefab") != null, 5f));
+        GameObject view = StandInEngine.Find("WaitingMissionBattlesView");
+        view.SetActive(false);
+        view.SetActive(true);
+
+        Assert.False(StandInEngine.RunUntil(() => StandInEngine.Find("WaitingMissionBattlesView/_table/_itemPrefab[2]") != null, 3f));
+        BaseLogin.Push(ServerCommand.MissionNotificationExternalChange, "{\"data\": {\"missionId\": \"m-rob-join\", \"ownership\": {\"type\": 0}}}");
+        BaseLogin.Answer(_sent.Last(c => c.GetServerCommand() == ServerCommand.MissionGetSingle && c.GetString("missionId") == "m-rob-join"),
+            "{\"data\": {\"id\": \"m-rob-join\", \"type\": 2, \"status\": 3, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
+            + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []}}");
+
+        Assert.True(StandInEngine.RunUntil(() => StandInEngine.Find("WaitingMissionBattlesView/_table/_itemPrefab") == null, 5f));
+    }
+
     // A finished exploration's "view sector" (MissionController.onViewOortSectorClick, the desktop missions list's)
     // opens the cloud and selects the explored object of its sector.
     [Fact]
