@@ -102,7 +102,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
         var weaponConfig = WeaponConfigInfo.GetWeaponConfig(shell);
         if (isStarbase)
         {
-            var baseModel = PlayerModel.GetPlayer(playerId).GetBaseModel(baseId);
+            var baseModel = player != null ? player.GetBaseModel(baseId) : null;
             if (baseModel != null)
             {
                 lordType = baseModel.Starbase.BuildingType;
@@ -138,14 +138,18 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
                 shipType = lord.ship.shipType;
             }
         }
-        return new PredicatesCollection()
+        PredicatesCollection predicates = new PredicatesCollection()
             .AddBaseId(baseId)
             .AddLordId(lordId)
             .AddLordType(lordType)
-            .AddShipType(shipType)
-            .AddWeaponSectorIndex(weaponConfig.sector)
-            .AddWeaponCategory(weaponConfig.category)
-            .AddWeaponType(shell);
+            .AddShipType(shipType);
+        if (weaponConfig != null)
+        {
+            predicates = predicates
+                .AddWeaponSectorIndex(weaponConfig.sector)
+                .AddWeaponCategory(weaponConfig.category);
+        }
+        return predicates.AddWeaponType(shell);
     }
 
     /// <summary>
