@@ -133,7 +133,7 @@ public class Input2 : MonoBehaviour
         for (; ; )
         {
             pos += direction;
-            if (pos <= 0 || pos >= text.Length)
+            if (pos < 0 || pos >= text.Length)
             {
                 break;
             }
@@ -147,7 +147,12 @@ public class Input2 : MonoBehaviour
                 }
             }
         }
-        pos = pos + lineChars;
+        int lineEnd = pos + 1 < text.Length ? text.IndexOf('\n', pos + 1) : -1;
+        if (lineEnd < 0)
+        {
+            lineEnd = text.Length;
+        }
+        pos = Mathf.Min(pos + lineChars, lineEnd);
         MoveCarat(pos - _pos);
     }
 
