@@ -257,7 +257,7 @@ public class PopupListWithIcons : MonoBehaviour
         }
 
         bool opensDown = UICamera.currentCamera.WorldToScreenPoint(transform.position).y > Screen.height/2;
-        if (opensDown == _opensDown && !_directionInited)
+        if (opensDown == _opensDown && _directionInited)
         {
             return;
         }
