@@ -85,6 +85,21 @@ public class BattleFightJobTests : IDisposable
         Assert.True(StandInEngine.RunUntil(() => BattleClient.Awaken, 5f));
     }
 
+    [Fact]
+    public void AShipWhoseNameHoldsASingleSeparatorIsSetUpInTheFightLikeAnyOtherShip()
+    {
+        BaseLogin.Push("StartBattle");
+        Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
+        Answer(ServerCommand.GetBattleConfig);
+        Assert.True(RunUntilSent(ServerCommand.GetBattleData));
+        Answer(ServerCommand.BattleSyncronize);
+        BaseLogin.Answer(_sent.Last(ServerCommand.GetBattleData), BaseLogin.DataFile("GetBattleData").Replace("\"ENEMY\"", "\"Space-Cadet\""));
+        Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
+
+        Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
+        Assert.Equal("SPACE-CADET", BattleInstance.Instance.shipManager.GetShip(2).ShownShipName);
+    }
+
     private void EnterAndAwake()
     {
         EnterFromPush();
@@ -336,6 +351,30 @@ public class BattleFightJobTests : IDisposable
         Answer(ServerCommand.ProfileDeleteBattleRepeat);
         Assert.Equal("battle-1", _sent.Last(ServerCommand.ProfileDeleteBattleRepeat).GetString("battleId"));
         Assert.Empty(ProfileController.Instance.Model.SavedRepeats);
+    }
+
+    [Fact]
+    public void AReplaysDeleteAnsweredAfterTheProfileIsClosedIsTakenQuietlyAndTheProfileOpensAgain()
+    {
+        ProfileController.Show(AstroLords.Player.PlayerModel.CurrPlayer.Name, true);
+        BattleRepliesPopUpController replays = PopUpController.Instance.getActivePopUp().GetComponent<BattleRepliesPopUpController>();
+        Answer(ServerCommand.ProfileGetBattleRepeats);
+        replays.OnSavedClick();
+        replays.GetComponentsInChildren<BattleRepeatSlot>().Single().OnDeleteClick();
+        PopUpController.Instance.getActivePopUp().GetComponent<ConfirmationPopup>().OnYesPressed();
+        replays.OnClosePressed();
+        ProfileController.Instance.OnProfileCloseClick();
+        StandInEngine.RunFrames(2, 0.02f);
+        var exceptions = new List<string>();
+        Action<string, string, LogType> onLog = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+        StandInEngine.LogMessage += onLog;
+        Answer(ServerCommand.ProfileDeleteBattleRepeat);
+        StandInEngine.LogMessage -= onLog;
+        Assert.Empty(exceptions);
+
+        ProfileController.Show(AstroLords.Player.PlayerModel.CurrPlayer.Name, true);
+        Answer(ServerCommand.ProfileGetBattleRepeats);
+        Assert.Equal("battle-1", ProfileController.Instance.Model.SavedRepeats.Single().id);
     }
 
     [Fact]
