@@ -57,14 +57,16 @@ public class BattleFightJobTests : IDisposable
         return StandInEngine.RunUntil(() => _sent.Any(c => c.GetServerCommand() == cmd), 5f);
     }
 
-    private void EnterFromPush()
+    // The fight's data is the stand-in's answer, or the given one.
+    private void EnterFromPush(string battleData = null)
     {
         BaseLogin.Push("StartBattle");
         Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
         Answer(ServerCommand.GetBattleConfig);
         Assert.True(RunUntilSent(ServerCommand.GetBattleData));
         Answer(ServerCommand.BattleSyncronize);
-        Answer(ServerCommand.GetBattleData);
+        if (battleData == null) Answer(ServerCommand.GetBattleData);
+        else BaseLogin.Answer(_sent.Last(ServerCommand.GetBattleData), battleData);
         Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
     }
 
@@ -88,13 +90,7 @@ public class BattleFightJobTests : IDisposable
     [Fact]
     public void AShipWhoseNameHoldsASingleSeparatorIsSetUpInTheFightLikeAnyOtherShip()
     {
-        BaseLogin.Push("StartBattle");
-        Assert.True(RunUntilSent(ServerCommand.GetBattleConfig));
-        Answer(ServerCommand.GetBattleConfig);
-        Assert.True(RunUntilSent(ServerCommand.GetBattleData));
-        Answer(ServerCommand.BattleSyncronize);
-        BaseLogin.Answer(_sent.Last(ServerCommand.GetBattleData), BaseLogin.DataFile("GetBattleData").Replace("\"ENEMY\"", "\"Space-Cadet\""));
-        Assert.True(RunUntilSent(ServerCommand.PlayerReadyToAwakeBattle));
+        EnterFromPush(BaseLogin.DataFile("GetBattleData").Replace("\"ENEMY\"", "\"Space-Cadet\""));
 
         Assert.Equal(2, BattleInstance.Instance.shipManager.ShipsAlive.Count);
         Assert.Equal("SPACE-CADET", BattleInstance.Instance.shipManager.GetShip(2).ShownShipName);

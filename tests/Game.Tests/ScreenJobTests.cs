@@ -53,13 +53,18 @@ public class ScreenJobTests : IDisposable
 
     private static ScienceInfo Espionage { get { return ScienceService.instance.Storage.scienceByName("espionage"); } }
 
-    [Fact]
-    public void AScienceLearnedFromItsInfoPopupCompletesOnItsPushAndIsActivatedAfterTheConfirmation()
+    private void LearnEspionageFromItsInfoPopup()
     {
         ScienceViewPopup.Show();
         ScienceItemView.ShowPopup(Espionage);
         Popup<ScienceItemView>().OnLearnPressed();
         BaseLogin.Answer(_sent.Last(ServerCommand.ScienceStudy), "ScienceStudy");
+    }
+
+    [Fact]
+    public void AScienceLearnedFromItsInfoPopupCompletesOnItsPushAndIsActivatedAfterTheConfirmation()
+    {
+        LearnEspionageFromItsInfoPopup();
         Assert.Equal("espionage", ScienceService.StudiedScience);
         StandInEngine.RunFrames(60, 0.02f); // the study's clock runs at the laboratory's rate
 
@@ -78,10 +83,7 @@ public class ScreenJobTests : IDisposable
     [Fact]
     public void AScienceBeingStudiedIsShownByItsInfoPopupAsProgressingWithoutItsLearnButtons()
     {
-        ScienceViewPopup.Show();
-        ScienceItemView.ShowPopup(Espionage);
-        Popup<ScienceItemView>().OnLearnPressed();
-        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceStudy), "ScienceStudy");
+        LearnEspionageFromItsInfoPopup();
 
         ScienceItemView.ShowPopup(Espionage);
 
@@ -94,10 +96,7 @@ public class ScreenJobTests : IDisposable
     [Fact]
     public void SciencesQueuedFromTheirInfoPopupsMoveAndLeaveTheQueueAndTheAccelerationIsBoughtForTheBase()
     {
-        ScienceViewPopup.Show();
-        ScienceItemView.ShowPopup(Espionage);
-        Popup<ScienceItemView>().OnLearnPressed();
-        BaseLogin.Answer(_sent.Last(ServerCommand.ScienceStudy), "ScienceStudy");
+        LearnEspionageFromItsInfoPopup();
         foreach (string name in new[] { "unions", "pirateraid" })
         {
             ScienceItemView.ShowPopup(ScienceService.instance.Storage.scienceByName(name));
