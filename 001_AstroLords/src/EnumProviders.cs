@@ -88,3 +88,14 @@ public static class ShopConstants
     public const string titel_missile_icon = "weapon-class-icon";
     public const string titel_unique_icon = "title_purple";
 }
+
+public enum RepeatsType
+{
+    SavedFromLast10,
+    Saved
+}
+public struct SellLotInfo
+{
+    public ShopWeaponInfo ShopWeapontInfo;
+    public EntityCategory LotType;
+}

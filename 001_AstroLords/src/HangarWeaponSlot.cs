@@ -94,3 +94,5 @@ public class HangarWeaponSlot : MonoBehaviour, IHangarSlot
     {
     }
 }
+
+public delegate void WeaponSlotDelegate(HangarWeaponSlot slot);
