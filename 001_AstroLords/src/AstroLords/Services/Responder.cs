@@ -1,4 +1,5 @@
 using UnityEngine;
+using Astrolords.Datatypes;
 using AstroLords.Commands;
 
 namespace AstroLords.Services
@@ -65,4 +66,17 @@ namespace AstroLords.Services
 		public Responder(ResponderResultHandler<T> resultHandler) : base(new HandlerAdapter<T>(resultHandler).resultHandler)  {}
 		public Responder(ResponderResultHandler<T> resultHandler, ResponderFaultHandler faultHandler) : base(new HandlerAdapter<T>(resultHandler).resultHandler, faultHandler) {}
 	}
+
+	public delegate void ResponderResultHandler<T>(T response) where T: Response;
+
+	public delegate void ResponderResultHandler(Response response);
+
+	public interface IResultDataAdapter<T>
+	{
+		T AdaptCommandData(CommandData data);
+	}
+	
+	public delegate void ResponderFaultHandler(ServiceException exception);
+	
+	public delegate void ResponderCommandResultHandler<T>(T command) where T: Command;
 }
