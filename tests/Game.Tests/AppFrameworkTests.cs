@@ -8,7 +8,7 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: configs and texts downloaded from the config server (the server stand-in on loopback).
+// Configs and texts downloaded from the config server (the server stand-in on loopback).
 [Collection("Engine")]
 public class ConfigDownloadTests : IClassFixture<ConfigDownloadTests.DownloadedConfigs>
 {
@@ -88,7 +88,7 @@ public class ConfigDownloadTests : IClassFixture<ConfigDownloadTests.DownloadedC
     }
 }
 
-// Issue 5: scene loading and scene controllers placed in the engine.
+// Scene loading and scene controllers placed in the engine.
 [Collection("Engine")]
 public class SceneControllerTests : IDisposable
 {

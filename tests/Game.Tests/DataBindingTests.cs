@@ -6,7 +6,7 @@ using AstroLords.UI.Oort;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: models made by Binding.init report their changes to the observers under their object.
+// Models made by Binding.init report their changes to the observers under their object.
 [Collection("Engine")]
 public class DataBindingTests : IDisposable
 {

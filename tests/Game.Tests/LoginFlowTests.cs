@@ -15,7 +15,7 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the login scene placed as host/Program.cs places it, run against the in-process server stand-in:
+// The login scene placed as host/Program.cs places it, run against the in-process server stand-in:
 // a login and password typed, Play clicked, and the login flow followed to the base or back to the login form.
 [Collection("Engine")]
 public class LoginFlowTests : IDisposable
