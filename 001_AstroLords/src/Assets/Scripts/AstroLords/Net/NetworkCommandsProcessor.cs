@@ -131,8 +131,8 @@ namespace Assets.Scripts.AstroLords.Net
                             { ServerCommand.LoginViaFacebook, OnLoginViaFacebookHandler },
                             { ServerCommand.LoginViaTwitter, OnLoginViaTwitterHandler },
                             { ServerCommand.LoginViaDeviceId, OnLoginViaDeviceIdHandler },
-                            { ServerCommand.SwitchToUserByItsName, OnGameMasterLoginViaLoginHandler },
-                            { ServerCommand.SwitchToUserByItsLogin, OnGameMasterLoginViaPlayerNameHandler },
+                            { ServerCommand.SwitchToUserByItsName, OnGameMasterLoginViaPlayerNameHandler },
+                            { ServerCommand.SwitchToUserByItsLogin, OnGameMasterLoginViaLoginHandler },
                             { ServerCommand.LoginBasedOnWebSessionId, OnLoginViaWebHandler },
                             { ServerCommand.LoginViaLauncherEvvitra, OnLoginViaLauncherHandler },
 			    #endregion
