@@ -1080,7 +1080,7 @@ namespace Assets.Scripts.Client
 
                 if (AppGlobalVariables.SSL_CONNECTION)
                 {
-                    ssl = new SslStream(tcp.GetStream(), false, TrustAllCertificatesCallback);
+                    ssl = new SslStream(tcp.GetStream(), false, ValidateServerCertificate);
                     SslIsStartConnect = true;
                     ssl.AuthenticateAsClient(AppGlobalVariables.GameServerDomainName);
                     if (!_connectionDictionary.ContainsKey(tcp))
@@ -1216,7 +1216,7 @@ namespace Assets.Scripts.Client
         }
 
 
-        public static bool TrustAllCertificatesCallback(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
+        public static bool ValidateServerCertificate(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
         {
             return errors == System.Net.Security.SslPolicyErrors.None;
         }
@@ -1337,7 +1337,7 @@ namespace Assets.Scripts.Client
                 tcp.Connect(AppGlobalVariables.ResolvedIp, AppGlobalVariables.Port);
                 if (AppGlobalVariables.SSL_CONNECTION)
                 {
-                    SslStream ssl = new SslStream(tcp.GetStream(), true, TrustAllCertificatesCallback);
+                    SslStream ssl = new SslStream(tcp.GetStream(), true, ValidateServerCertificate);
                     SslIsStartConnect = true;
                     ssl.AuthenticateAsClient(domain);
                     if (!_connectionDictionary.ContainsKey(tcp))
