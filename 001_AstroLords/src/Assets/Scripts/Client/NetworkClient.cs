@@ -1132,7 +1132,7 @@ namespace Assets.Scripts.Client
 
         private void Disconnect(TcpClient tcpClient, bool canReuse)
         {
-            if (CheckTcpClientForValidElement(tcpClient))
+            if (IsUnknownTcpClient(tcpClient))
             {
                 return;
             }
@@ -1184,7 +1184,7 @@ namespace Assets.Scripts.Client
                 }
             }
         }
-        private bool CheckTcpClientForValidElement(TcpClient tcpClient)
+        private bool IsUnknownTcpClient(TcpClient tcpClient)
         {
             if (tcpClient == null)
             {
