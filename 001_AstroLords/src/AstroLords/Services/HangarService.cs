@@ -284,7 +284,7 @@ namespace AstroLords.Services
 
         public void RepairCannonInstantly(int cannonInd, long baseId, int price)
         {
-            StarbaseController.SendRepairCannonInstantly(
+            StarbaseController.SendRepairEquipmentInstantly(
                 true, cannonInd, baseId, BaseView2.ShownPlayer.Id, price, OnInstantRepairCannonResponse);
         }
         private void OnInstantRepairCannonResponse(CommandData responseData, CommandData requestData)
@@ -294,7 +294,7 @@ namespace AstroLords.Services
 
         public void RepairRadarInstantly(int radarInd, long baseId, int price)
         {
-            StarbaseController.SendRepairCannonInstantly(
+            StarbaseController.SendRepairEquipmentInstantly(
                 false, radarInd, baseId, BaseView2.ShownPlayer.Id, price, OnInstantRepairRadarResponse);
         }
         private void OnInstantRepairRadarResponse(CommandData responseData, CommandData requestData)

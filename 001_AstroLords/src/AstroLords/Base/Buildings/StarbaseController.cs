@@ -66,11 +66,11 @@ namespace AstroLords.Base.Buildings
             }
         }
 
-        public static void SendRepairEqipment(bool isCannonOrRadar, long baseId, long playerId, int equipmentIndex,
+        public static void SendRepairEqipment(bool isCannon, long baseId, long playerId, int equipmentIndex,
             NetworkCommandsProcessor.SendToServerResponseDelegate onResponse)
         {
 
-            CommandData commandData =  new CommandData(isCannonOrRadar ? ServerCommand.StarbaseRepairCannon : ServerCommand.StarbaseRepairRadar);
+            CommandData commandData =  new CommandData(isCannon ? ServerCommand.StarbaseRepairCannon : ServerCommand.StarbaseRepairRadar);
             commandData.SetLong("baseId", baseId);
             commandData.SetLong("index", equipmentIndex);
 
@@ -89,7 +89,7 @@ namespace AstroLords.Base.Buildings
                     StarbaseModel starbase = (StarbaseModel)baseModel.Starbase;
 
                     StarbaseEquipmentModel starbaseEquipment;
-                    if (isCannonOrRadar)
+                    if (isCannon)
                         starbaseEquipment = starbase.GetCannonByIndex(equipmentIndex) as StarbaseEquipmentModel;
                     else
                         starbaseEquipment = starbase.GetRadarByIndex(equipmentIndex) as StarbaseEquipmentModel;
@@ -106,9 +106,9 @@ namespace AstroLords.Base.Buildings
             WaitingTimerPopup.Show();
         }
 
-        public static void SendRepairCannonInstantly(bool isCannonOrRadar, int equipmentInd, long baseId, long playerId, int price, NetworkCommandsProcessor.SendToServerResponseDelegate onResponse = null)
+        public static void SendRepairEquipmentInstantly(bool isCannon, int equipmentInd, long baseId, long playerId, int price, NetworkCommandsProcessor.SendToServerResponseDelegate onResponse = null)
         {
-            CommandData commandData = new CommandData(isCannonOrRadar ? ServerCommand.FinishRepairingCannonInstantly : ServerCommand.FinishRepairingRadarInstantly);
+            CommandData commandData = new CommandData(isCannon ? ServerCommand.FinishRepairingCannonInstantly : ServerCommand.FinishRepairingRadarInstantly);
             commandData.SetLong("baseId", baseId);
             commandData.SetInt("index", equipmentInd);
 
@@ -120,7 +120,7 @@ namespace AstroLords.Base.Buildings
                 {
                     BaseModel2 baseModel = (BaseModel2)PlayerModel.GetPlayer(playerId).GetBaseModel(baseId);
                     StarbaseModel starbase = (StarbaseModel)baseModel.Starbase;
-                    StarbaseEquipmentModel starbaseEquipment = isCannonOrRadar ? (StarbaseEquipmentModel)starbase.GetCannonByIndex(equipmentInd) : (StarbaseEquipmentModel)starbase.GetRadarByIndex(equipmentInd);
+                    StarbaseEquipmentModel starbaseEquipment = isCannon ? (StarbaseEquipmentModel)starbase.GetCannonByIndex(equipmentInd) : (StarbaseEquipmentModel)starbase.GetRadarByIndex(equipmentInd);
                     starbaseEquipment.FinishRepairing();
 
                     baseModel.SubtractEntitiesCountOnBase(EntityType.Deuterium, price);
