@@ -173,11 +173,11 @@ namespace AstroLords.Base.Buildings
                     long acceleratedBusyTime = StarbaseConfig.Instance.acceleratedDisablingTime;
                     int instantActionPrice = StarbaseConfig.Instance.disablingAccelerationPrice.Deuterium;
 
-                    BaseModel2 starbase = (BaseModel2)PlayerModel.GetPlayer(playerId).GetBaseModel(baseId);
-                    starbase.SubtractEntitiesCountOnBase(EntityType.Deuterium, instantActionPrice);
+                    BaseModel2 baseModel = (BaseModel2)PlayerModel.GetPlayer(playerId).GetBaseModel(baseId);
+                    baseModel.SubtractEntitiesCountOnBase(EntityType.Deuterium, instantActionPrice);
 
                     long serverTick = responseData.GetLong("servt");
-                    StarbaseSwitch starbaseSwitch = (StarbaseSwitch)starbase.Starbase.Switch;
+                    StarbaseSwitch starbaseSwitch = (StarbaseSwitch)baseModel.Starbase.Switch;
                     starbaseSwitch.Accelerate(serverTick + acceleratedBusyTime);
                 }
 
