@@ -529,9 +529,9 @@ namespace Assets.Scripts.Base.Logic
 
 	    public static void DeserializeGenerals(CommandData data, long playerId, bool showHireFirstGeneralPopup)
 	    {
-			var generalsSlots = PlayerModel.GetPlayer(playerId);
-			if (generalsSlots != null)
-				PlayerModelDeserializer.UpdateGenerals(generalsSlots, data);
+			var player = PlayerModel.GetPlayer(playerId);
+			if (player != null)
+				PlayerModelDeserializer.UpdateGenerals(player, data);
 			if (Scene.CurrentSceneName == "base" && showHireFirstGeneralPopup)
 				CaptainsPanel.ShowHireFirstGeneralPopupIfNeeded();
         }
