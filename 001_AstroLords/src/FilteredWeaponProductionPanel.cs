@@ -83,7 +83,7 @@ public class FilteredWeaponProductionPanel : FilteredPanel
 
                 // and produced weapon
                 // let's get a production
-                float weaponsPerHour = conveyor.PointsPerSecond*3600;
+                float weaponsPerHour = conveyor.ProductsPerSecond*3600;
                 // The rate is converted from per second to per hour, e.g. 0.0125 per second gives
                 // 45. A paused or unassigned conveyor shows 0 and is left out of the total.
                 if (conveyor.IsPaused || !conveyor.IsAssigned)

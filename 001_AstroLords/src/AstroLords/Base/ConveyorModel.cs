@@ -367,7 +367,7 @@ namespace AstroLords.Base
         /// <summary>
         /// Products made per second while working.
         /// </summary>
-        public float PointsPerSecond
+        public float ProductsPerSecond
         {
             get
             {

@@ -195,7 +195,7 @@ namespace AstroLords.Base
 			get;
 		}
 
-		float PointsPerSecond
+		float ProductsPerSecond
 		{
 			get;
 		}
