@@ -175,7 +175,7 @@ namespace AstroLords.Base {
 		/// </summary>
 		public void GetBearingSpeed(long time, out int speed, out int bearing){
 			ManeurPhaseModel phase = GetPhase(time);
-			phase.GetBearingShift(time, out speed, out bearing);
+			phase.GetBearingSpeed(time, out speed, out bearing);
 		}
 		
 		public int BearingShift{

@@ -1,7 +1,7 @@
 /*
  * Holds one manoeuvre phase: its start and end speed and bearing, its end time, and a time-sorted
  * list of steps. Each step records the speed and bearing in force from its own time.
- * GetBearingShift answers the speed and bearing at a given moment from those steps.
+ * GetBearingSpeed answers the speed and bearing at a given moment from those steps.
  */
 using System;
 using System.Collections.Generic;
@@ -110,7 +110,7 @@ namespace AstroLords.Base {
 		/// values are returned. With steps at 100, 200 and 300, time 150 or time 50 gives the step
 		/// at 100, and time 250 gives the step at 200.
 		/// </summary>
-		public void GetBearingShift(long time, out int speed, out int bearing){
+		public void GetBearingSpeed(long time, out int speed, out int bearing){
 			int currInd = _steps.Count > 0 ? 0 : -1;
 			while (currInd + 1 < _steps.Count && _steps[currInd + 1].Time < time)
 				currInd++;
