@@ -153,8 +153,8 @@ namespace AstroLords.Buildings.View
       this._upgradePriceParent.SetActive(false);
       if (this._cancelButton != null)
       {
-        bool flag = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
-        this._cancelButton.gameObject.SetActive(flag);
+        bool fullControl = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
+        this._cancelButton.gameObject.SetActive(fullControl);
         if (this._resizer != null)
           this._resizer.Resize();
       }
@@ -167,10 +167,10 @@ namespace AstroLords.Buildings.View
     {
       this.UpdateTitle(this.GetProcess());
       this.UpdatePrice();
-      bool flag1 = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
-      GameObjectUtils.setActive(this._queueButton, flag1 && (!this._enoughEnergy || !this._enoughWorkers));
-      GameObjectUtils.setActive(this._buildButton, flag1 && (this._queueButton != null && !this._queueButton.activeSelf) && this._buildingLevel == 0);
-      GameObjectUtils.setActive(this._upgradeButton, flag1);
+      bool fullControl = BaseView2.ShownBase.AccessLevel == ObtainedAccessLevel.FULL_CONTROLL;
+      GameObjectUtils.setActive(this._queueButton, fullControl && (!this._enoughEnergy || !this._enoughWorkers));
+      GameObjectUtils.setActive(this._buildButton, fullControl && (this._queueButton != null && !this._queueButton.activeSelf) && this._buildingLevel == 0);
+      GameObjectUtils.setActive(this._upgradeButton, fullControl);
       if (this._buildUpgradeButtonsRow != null)
         this._buildUpgradeButtonsRow.SetVisible(this._buildButton.activeSelf || this._upgradeButton.activeSelf, this._queueButton != null && this._queueButton.activeSelf);
       GameObjectUtils.setActive(this._upgradePriceParent, true);
@@ -436,11 +436,11 @@ namespace AstroLords.Buildings.View
     private void OnPauseResumeButtonClick()
     {
       IReadonlyConveyorModel currProcessConveyor = this._building.CurrProcessConveyor;
-      bool flag1 = currProcessConveyor.EnoughWorkersWhenActive();
-      bool flag2 = currProcessConveyor.EnoughEnergyWhenActive();
-      if (!flag1 || !flag2)
+      bool enoughWorkers = currProcessConveyor.EnoughWorkersWhenActive();
+      bool enoughEnergy = currProcessConveyor.EnoughEnergyWhenActive();
+      if (!enoughWorkers || !enoughEnergy)
       {
-        if (!flag2)
+        if (!enoughEnergy)
           PopUpController.Instance.showAlertWithMessageKey("NOT_ENOUGH_ENERGY");
         else
           PopUpController.Instance.showAlertWithMessageKey("NOT_ENOUGH_WORKERS");
@@ -487,11 +487,11 @@ namespace AstroLords.Buildings.View
     private void OnInstantCompleteButtonClick()
     {
       IReadonlyConveyorModel currProcessConveyor = this._building.CurrProcessConveyor;
-      bool flag1 = currProcessConveyor.EnoughEnergyWhenActive();
-      bool flag2 = currProcessConveyor.EnoughWorkersWhenActive();
-      if (!flag1 || !flag2)
+      bool enoughEnergy = currProcessConveyor.EnoughEnergyWhenActive();
+      bool enoughWorkers = currProcessConveyor.EnoughWorkersWhenActive();
+      if (!enoughEnergy || !enoughWorkers)
       {
-        UIBuildWindow.ShowNotEnoughWorkersEnergyForConstructionAlert(flag2, flag1, false);
+        UIBuildWindow.ShowNotEnoughWorkersEnergyForConstructionAlert(enoughWorkers, enoughEnergy, false);
       }
       else
       {
