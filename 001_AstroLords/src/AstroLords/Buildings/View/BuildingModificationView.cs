@@ -174,7 +174,7 @@ namespace AstroLords.Buildings.View
       if (this._buildUpgradeButtonsRow != null)
         this._buildUpgradeButtonsRow.SetVisible(this._buildButton.activeSelf || this._upgradeButton.activeSelf, this._queueButton != null && this._queueButton.activeSelf);
       GameObjectUtils.setActive(this._upgradePriceParent, true);
-      GameObjectUtils.setActive((MonoBehaviour) this._buildingProcessParent, false);
+      GameObjectUtils.setActive(this._buildingProcessParent, false);
       GameObjectUtils.setActive(this._moveLeftButton, false);
       GameObjectUtils.setActive(this._moveRightButton, false);
       if (this._resizer != null)
@@ -234,7 +234,7 @@ namespace AstroLords.Buildings.View
       BaseLogic.ProductConfig.ScienceRequirementsForProduct scienceRequirement = this.ScienceRequirement;
       string requiredBuildingName = string.Empty;
       if (scienceRequirement != null)
-        requiredBuildingName = AstroLordsLocalization.getFormat("sciences_{0}_title", new object[1]{ scienceRequirement.Name }) + string.Format(" {0} ", (object) AstroLordsLocalization.getValue("SHORT_LEVEL_TITLE")) + scienceRequirement.Level;
+        requiredBuildingName = AstroLordsLocalization.getFormat("sciences_{0}_title", new object[1]{ scienceRequirement.Name }) + string.Format(" {0} ", AstroLordsLocalization.getValue("SHORT_LEVEL_TITLE")) + scienceRequirement.Level;
       this._scienceRequirementView.UpdateRequirement(requiredBuildingName, this.ScienceRequirementFulfilled, scienceRequirement != null);
     }
 
@@ -469,7 +469,7 @@ namespace AstroLords.Buildings.View
       IReadonlyConveyorModel currProcessConveyor = this._building.CurrProcessConveyor;
       if (currProcessConveyor == null)
       {
-        Debug.LogError((object) ("There is no slot which works on building with UserName: " + this._building.Id));
+        Debug.LogError("There is no slot which works on building with UserName: " + this._building.Id);
       }
       else
       {
@@ -507,7 +507,7 @@ namespace AstroLords.Buildings.View
       IReadonlyConveyorModel currProcessConveyor = this._building.CurrProcessConveyor;
       if (currProcessConveyor == null)
       {
-        Debug.LogError((object) ("There is no slot which works on building with UserName: " + this._building.Id));
+        Debug.LogError("There is no slot which works on building with UserName: " + this._building.Id);
       }
       else
       {
