@@ -40,8 +40,8 @@ namespace AstroLords.Buildings.View
         private bool wasRename;
 
         public static void CalcMainBuildingParameters(int level, out int storageCrystals,
-            out int storageMinibots, out int storageMicrochips, out int labelStorageShells,
-            out int labelStoragePeople, out int labelEnergyProduction, out int labelScienceProduction)
+            out int storageMinibots, out int storageMicrochips, out int storageShells,
+            out int storagePeople, out int energyProduction, out int scienceProduction)
         {
             var levelConfig = BuildingConfig.GetBuildingConfig(EntityType.MainBuilding)
                 .GetLevelConfig(level);
@@ -57,16 +57,16 @@ namespace AstroLords.Buildings.View
                 .GetStorageCapacityBuffClone(EntityCategory.Shell);
             var buffableStoragePeopleStorageCapacity = BaseView2.ShownBase
                 .GetStorageCapacityBuffClone(EntityCategory.People);
-            var buffableEnergyProductionStorageCapacity = BaseView2.ShownBase.EnergyGenerationBuffClone;
-            var buffableScienceProductionStorageCapacity = BaseView2.ShownBase.ScienceGenerationBuffClone;
+            var buffableEnergyProduction = BaseView2.ShownBase.EnergyGenerationBuffClone;
+            var buffableScienceProduction = BaseView2.ShownBase.ScienceGenerationBuffClone;
 
             buffableStorageCrystalStorageCapacity.SetUseOnlyCustomBuffs(true);
             buffableStorageMinibotStorageCapacity.SetUseOnlyCustomBuffs(true);
             buffableStorageMicrochipStorageCapacity.SetUseOnlyCustomBuffs(true);
             buffableStorageShellStorageCapacity.SetUseOnlyCustomBuffs(true);
             buffableStoragePeopleStorageCapacity.SetUseOnlyCustomBuffs(true);
-            buffableEnergyProductionStorageCapacity.SetUseOnlyCustomBuffs(true);
-            buffableScienceProductionStorageCapacity.SetUseOnlyCustomBuffs(true);
+            buffableEnergyProduction.SetUseOnlyCustomBuffs(true);
+            buffableScienceProduction.SetUseOnlyCustomBuffs(true);
 
             var macrosBuffs = new List<Buff>();
             var buffConfigsCopy = levelConfig.GetBuffConfigsCopy();
@@ -80,42 +80,42 @@ namespace AstroLords.Buildings.View
             buffableStorageMicrochipStorageCapacity.AddCustomBuffs(macrosBuffs);
             buffableStorageShellStorageCapacity.AddCustomBuffs(macrosBuffs);
             buffableStoragePeopleStorageCapacity.AddCustomBuffs(macrosBuffs);
-            buffableEnergyProductionStorageCapacity.AddCustomBuffs(macrosBuffs);
-            buffableScienceProductionStorageCapacity.AddCustomBuffs(macrosBuffs);
+            buffableEnergyProduction.AddCustomBuffs(macrosBuffs);
+            buffableScienceProduction.AddCustomBuffs(macrosBuffs);
 
             storageCrystals = buffableStorageCrystalStorageCapacity.Value;
             storageMinibots = buffableStorageMinibotStorageCapacity.Value;
             storageMicrochips = buffableStorageMicrochipStorageCapacity.Value;
-            labelStorageShells = buffableStorageShellStorageCapacity.Value;
-            labelStoragePeople = buffableStoragePeopleStorageCapacity.Value;
-            labelEnergyProduction = buffableEnergyProductionStorageCapacity.Value;
-            labelScienceProduction = buffableScienceProductionStorageCapacity.Value;
+            storageShells = buffableStorageShellStorageCapacity.Value;
+            storagePeople = buffableStoragePeopleStorageCapacity.Value;
+            energyProduction = buffableEnergyProduction.Value;
+            scienceProduction = buffableScienceProduction.Value;
 
             buffableStorageCrystalStorageCapacity.Destroy();
             buffableStorageMinibotStorageCapacity.Destroy();
             buffableStorageMicrochipStorageCapacity.Destroy();
             buffableStorageShellStorageCapacity.Destroy();
             buffableStoragePeopleStorageCapacity.Destroy();
-            buffableEnergyProductionStorageCapacity.Destroy();
-            buffableScienceProductionStorageCapacity.Destroy();
+            buffableEnergyProduction.Destroy();
+            buffableScienceProduction.Destroy();
         }
 
         public void InitLevel(int level)
         {
-            int storageCrystals, storageMinibots, storageMicrochips, labelStorageShells,
-                labelStoragePeople, labelEnergyProduction, labelScienceProduction;
+            int storageCrystals, storageMinibots, storageMicrochips, storageShells,
+                storagePeople, energyProduction, scienceProduction;
 
             CalcMainBuildingParameters(level, out storageCrystals, out storageMinibots, 
-                out storageMicrochips, out labelStorageShells, out labelStoragePeople, 
-                out labelEnergyProduction, out labelScienceProduction);
+                out storageMicrochips, out storageShells, out storagePeople, 
+                out energyProduction, out scienceProduction);
 
             _labelStorageCrystals.text = storageCrystals.ToString();
             _labelStorageMinibots.text = storageMinibots.ToString();
             _labelStorageMicrochips.text = storageMicrochips.ToString();
-            _labelStorageShells.text = labelStorageShells.ToString();
-            _labelStoragePeople.text = labelStoragePeople.ToString();
-            _labelEnergyProduction.text = labelEnergyProduction.ToString();
-            _labelScienceProduction.text = labelScienceProduction.ToString();
+            _labelStorageShells.text = storageShells.ToString();
+            _labelStoragePeople.text = storagePeople.ToString();
+            _labelEnergyProduction.text = energyProduction.ToString();
+            _labelScienceProduction.text = scienceProduction.ToString();
 
             UpdateAsteroidName();
         }
