@@ -204,10 +204,10 @@ namespace AstroLords.AccountSettings
         public static void OnLogin()
         {
             // Runs the first-login bookkeeping and applies the tutorial version on every login.
-            SavePlayerPlatformAndAuthType();
+            SavePlatformPortalAndTutorialVersion();
         }
 
-        private static void SavePlayerPlatformAndAuthType()
+        private static void SavePlatformPortalAndTutorialVersion()
         {
             // Stored only once, so a later login on another platform leaves the first value in
             // place.
