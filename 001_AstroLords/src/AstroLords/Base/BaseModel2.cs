@@ -707,7 +707,7 @@ namespace AstroLords.Base
                 buildings.Add(building.Id, building.Clone());
             }
             var clone = new BaseModel2(_id, _playerId, _index, _name, _type, _expireAt, buildings, _constructionLine.Clone(),
-                _movement.Clone(), (OortLocationModel)_location.Clone(), _accessLevel, _inspectionTime, _resources.Clone(),
+                _movement.Clone(), _location.Clone(), _accessLevel, _inspectionTime, _resources.Clone(),
                 _robbedResources == null ? null : _robbedResources.Clone(), _isDiplomacyBase, _preSpoiled, LastSpoilTime);
             clone.PrevMineralsIncomeUpdate = PrevMineralsIncomeUpdate;
             clone.MineralsIncomeFractional = MineralsIncomeFractional;
