@@ -92,13 +92,11 @@ public class AccordionDraggablePanelCentering : MonoBehaviour
         FindPanel();
         if (_bottomAnchor)
         {
-            float bottomBorder = _panel.clipRange.y - _panel.clipRange.w * 0.5f;
-            return bottomBorder;
+            return _panel.clipRange.y - _panel.clipRange.w * 0.5f;
         }
         else
         {
-            float upperBorder = _panel.clipRange.y + _panel.clipRange.w * 0.5f;
-            return upperBorder;
+            return _panel.clipRange.y + _panel.clipRange.w * 0.5f;
         }
     }
 }
