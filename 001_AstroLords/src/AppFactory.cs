@@ -50,8 +50,7 @@ public class AppFactory
         go.transform.parent = parent;
         go.transform.localScale = Vector3.one;
         go.transform.localPosition = Vector3.zero;
-        var result = go.GetComponent<T>();
-        return result;
+        return go.GetComponent<T>();
     }
 
     virtual public void Dealloc()
@@ -64,9 +63,7 @@ public class AppFactory
     }
     public GameObject createPrefab(GameObject prefab, GameObject parent)
     {
-        GameObject gameObject = NGUITools.AddChild(parent, prefab);
-
-        return gameObject;
+        return NGUITools.AddChild(parent, prefab);
     }
     public Transform createPrefab(Transform prefab, Transform parent)
     {
