@@ -74,8 +74,7 @@ public static class ArenaController
 			return;
 
 		string id = responseData.GetString(PresetBattleModel.GetBattleIdMessageField(PresetBattleModel.DeserializeLobbyType(responseData)));
-		PresetBattleModel battle = new PresetBattleModel(id, PresetBattleModel.DeserializeLobbyType(responseData), type, reward, bet, long.MaxValue, false, -1, vsAliens, string.Empty, resp);
-		OnBattleCreatedOrJoined(battle);
+		OnBattleCreatedOrJoined(new PresetBattleModel(id, PresetBattleModel.DeserializeLobbyType(responseData), type, reward, bet, long.MaxValue, false, -1, vsAliens, string.Empty, resp));
 	}
 
 	static void OnCreateBattleResponseIfBattleSerialized (CommandData responseData, CommandData requestData)
@@ -83,8 +82,7 @@ public static class ArenaController
 		if(NetworkCommandsProcessor.ShowErrorIfExists(responseData))
 			return;
 
-		PresetBattleModel battle = new PresetBattleModel(responseData);
-		OnBattleCreatedOrJoined(battle);
+		OnBattleCreatedOrJoined(new PresetBattleModel(responseData));
 	}
 
 	private static void OnBattleCreatedOrJoined(PresetBattleModel battle)
@@ -230,8 +228,7 @@ public static class ArenaController
 	
 	public static void UpdateBattles(Action OnResponse = null)
 	{
-		CommandData data = new CommandData (ServerCommand.GetBattles);
-		NetworkCommandsProcessor.SendToServer (data, OnUpdateBattlesResponse, (responseData, requestData) => {
+		NetworkCommandsProcessor.SendToServer (new CommandData (ServerCommand.GetBattles), OnUpdateBattlesResponse, (responseData, requestData) => {
 			if(OnResponse != null) OnResponse();
 		});
 	}
@@ -541,8 +538,7 @@ public static class ArenaController
 
 	static void OnInviteReceived(CommandData data)
 	{
-		PresetBattleModel battle = new PresetBattleModel(data);
-		ArenaModel.AddInvitation (battle);
+		ArenaModel.AddInvitation (new PresetBattleModel(data));
 	}
 
 	public static void Kick(string playerName, Action<bool> OnResponse = null)
@@ -995,9 +991,7 @@ public static class ArenaController
 			_playersToPutInTeam.Add(player);
 		}
 		
-		bool result = CreatingTeamsPossibleRecursive ();
-
-		return result;
+		return CreatingTeamsPossibleRecursive ();
 	}
 
 	public static void TestEnoughPlayersToStartImmediately(int teamsCount, int requiredPlayersInTeam, string lobbyIdsInput)
