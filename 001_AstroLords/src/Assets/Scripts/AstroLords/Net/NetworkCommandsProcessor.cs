@@ -365,8 +365,7 @@ namespace Assets.Scripts.AstroLords.Net
                 return false;
             }
 
-            var success = data.GetBool("success");
-            return success;
+            return data.GetBool("success");
         }
 
         public static string GetError(CommandData data)
@@ -379,9 +378,7 @@ namespace Assets.Scripts.AstroLords.Net
             var success = data.GetBool("success");
             if (!success)
             {
-                var error = data.GetString("error");
-
-                return error;
+                return data.GetString("error");
             }
             else
             {
@@ -1556,8 +1553,7 @@ namespace Assets.Scripts.AstroLords.Net
 
         public static CommandData GetSendEraseUserDataCommand()
         {
-            var commandData = new CommandData(ServerCommand.EraseUserdata);
-            return commandData;
+            return new CommandData(ServerCommand.EraseUserdata);
         }
 
         public static CommandData GetRemoveAllInteractiveMissionsFromGamerCommand(string userName)
@@ -1592,20 +1588,17 @@ namespace Assets.Scripts.AstroLords.Net
 
         public static CommandData GetSendSetFakeDataCommand()
         {
-            var commandData = new CommandData(ServerCommand.SetFakeData);
-            return commandData;
+            return new CommandData(ServerCommand.SetFakeData);
         }
 
         public static CommandData GetSendSetNewBaseCommand()
         {
-            var commandData = new CommandData(ServerCommand.SetNewBase);
-            return commandData;
+            return new CommandData(ServerCommand.SetNewBase);
         }
 
         public static CommandData GetSendSetFakeDataForPublishersCommand()
         {
-            var commandData = new CommandData(ServerCommand.SetFakeDataForPublishers);
-            return commandData;
+            return new CommandData(ServerCommand.SetFakeDataForPublishers);
         }
         #endregion
         #region Building level-up commands
@@ -1796,8 +1789,7 @@ namespace Assets.Scripts.AstroLords.Net
 
         public static CommandData GetSendGetGeneralListCommand()
         {
-            var commandData = new CommandData(ServerCommand.GetGenerals);
-            return commandData;
+            return new CommandData(ServerCommand.GetGenerals);
         }
 
         public static CommandData GetSetFakeLordLevelCommand(long lordId, int levelID)
@@ -1900,20 +1892,17 @@ namespace Assets.Scripts.AstroLords.Net
         #region Daily Bonus
         public void SendDailyBonusRerollRequest()
         {
-            var commandData = new CommandData(ServerCommand.DailyBonusReroll);
-            SendToServer(commandData);
+            SendToServer(new CommandData(ServerCommand.DailyBonusReroll));
         }
 
         public void SendDailyBonusCollectRequest(SendToServerResponseDelegate onResponse)
         {
-            var commandData = new CommandData(ServerCommand.DailyBonusCollect);
-            SendToServer(commandData, onResponse);
+            SendToServer(new CommandData(ServerCommand.DailyBonusCollect), onResponse);
         }
 
         public void SendDailyBonusActivateNextDayRequest()
         {
-            var commandData = new CommandData(ServerCommand.DailyBonusActivateNextDay);
-            SendToServer(commandData);
+            SendToServer(new CommandData(ServerCommand.DailyBonusActivateNextDay));
         }
 
         public static CommandData GetSendDailyBonusAddDaysDebugRequestCommand()
@@ -2116,8 +2105,7 @@ namespace Assets.Scripts.AstroLords.Net
 
         public void SendStartDemoBattle(SendToServerResponseDelegate onResponse)
         {
-            var command = new CommandData(ServerCommand.BattleDemo);
-            SendToServer(command, onResponse);
+            SendToServer(new CommandData(ServerCommand.BattleDemo), onResponse);
         }
         #endregion
         #endregion
