@@ -165,8 +165,7 @@ namespace Assets.Scripts.Base
             }
             // GetComponent returns null when the prefab has no BaseAsteroid, and that null is
             // returned as is.
-            BaseAsteroid asteroid = asteroidPrefab.GetComponent<BaseAsteroid>();
-            return asteroid;
+            return asteroidPrefab.GetComponent<BaseAsteroid>();
 
         }
 
@@ -423,9 +422,7 @@ namespace Assets.Scripts.Base
 
             StarbaseWeaponView starbaseWeaponPrefab = prefab.GetComponent<StarbaseWeaponView>();
 
-            StarbaseWeaponView starbaseWeaponInstance = ClassUtils.Instantiate(starbaseWeaponPrefab, false) as StarbaseWeaponView;
-
-            return starbaseWeaponInstance;
+            return ClassUtils.Instantiate(starbaseWeaponPrefab, false) as StarbaseWeaponView;
 
         }
 
@@ -448,9 +445,7 @@ namespace Assets.Scripts.Base
 
             StarbaseWeaponView starbaseWeaponPrefab = prefab.GetComponent<StarbaseWeaponView>();
 
-            StarbaseWeaponView starbaseWeaponInstance = ClassUtils.Instantiate(starbaseWeaponPrefab, true) as StarbaseWeaponView;
-
-            return starbaseWeaponInstance;
+            return ClassUtils.Instantiate(starbaseWeaponPrefab, true) as StarbaseWeaponView;
         }
 
         /// <summary>
@@ -512,8 +507,7 @@ namespace Assets.Scripts.Base
             // StarbaseWeaponView is returned.
             string path = "StarbaseWeapons/Common/Destroyed_Riffle";
 
-            StarbaseWeaponView mo = ((ClassUtils.Instantiate(DLC.Load(path, "StarbaseWeaponsCommon"), false)) as GameObject).GetComponent<StarbaseWeaponView>(); 
-            return mo;
+            return ((ClassUtils.Instantiate(DLC.Load(path, "StarbaseWeaponsCommon"), false)) as GameObject).GetComponent<StarbaseWeaponView>();
         }
         #endregion
     }
