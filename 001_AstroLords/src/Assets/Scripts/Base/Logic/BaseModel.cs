@@ -615,8 +615,7 @@ namespace Assets.Scripts.Base.Logic
 			var arr = Convert.FromBase64String(encoded);
 			var unzipped = AstrolordsArchivator.UnGZipByteArray(arr);
 			var decoded = System.Text.Encoding.UTF8.GetString(unzipped);
-			var data = CommandDataConverter.FromJsonStringToCommandData(decoded, "Error while unzipping");
-            return data;
+			return CommandDataConverter.FromJsonStringToCommandData(decoded, "Error while unzipping");
 		}
 
         private static void OnShipEquipped(CommandData data)
