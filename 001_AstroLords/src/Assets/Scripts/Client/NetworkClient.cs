@@ -574,8 +574,7 @@ namespace Assets.Scripts.Client
                 return;
             }
             _lastHeartbeatTime = Time.realtimeSinceStartup;
-            var data = new CommandData(ServerCommand.Heartbeat);
-            NetworkCommandsProcessor.SendToServer(data);
+            NetworkCommandsProcessor.SendToServer(new CommandData(ServerCommand.Heartbeat));
         }
 
         public void Logout()
@@ -885,8 +884,7 @@ namespace Assets.Scripts.Client
                         break;
                     }
                 } while (true);
-                var zipStruct = new ZipInfo(buffer, position);
-                return zipStruct;
+                return new ZipInfo(buffer, position);
             }
             return null;
         }
@@ -1207,12 +1205,11 @@ namespace Assets.Scripts.Client
 
         private TcpClient TcpClientFactory()
         {
-            TcpClient client = new TcpClient
+            return new TcpClient
             {
                 SendTimeout = 1000,
                 ReceiveTimeout = 1000
             };
-            return client;
         }
 
 
