@@ -12,8 +12,7 @@ namespace Assets.Scripts.Authentication
     {
         public void SignIn(IAuthenticationRequestBuilder authRequestBuilder)
         {
-			CommandData command = authRequestBuilder.BuildNew();
-			NetworkCommandsProcessor.SendToServer(command);
+			NetworkCommandsProcessor.SendToServer(authRequestBuilder.BuildNew());
         }
 
         public void SignOut()
