@@ -128,8 +128,7 @@ namespace Assets.Scripts.GUI.Popups.DeuteriumExchangeGUIScripts
 		{
 			// Rounds down, so a partial unit is never shown or credited: 7 tritium at rate 0.3
 			// gives floor(2.1) = 2.
-			var result = Mathf.FloorToInt(tritiumToSell * _rate);
-			return result;
+			return Mathf.FloorToInt(tritiumToSell * _rate);
 		}
 
 		private void ClosePopup(GameObject go)
