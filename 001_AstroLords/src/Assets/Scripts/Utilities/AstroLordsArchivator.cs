@@ -42,9 +42,7 @@ namespace Assets.Scripts.Utilities
             byte[] uncompressedBytesTotal = UnGZipByteArray (compressedBytes);
             string uncompressedString = System.Text.Encoding.UTF8.GetString (uncompressedBytesTotal);
 
-            Astrolords.Datatypes.CommandData commandData = CommandDataConverter.FromJsonStringToCommandData (uncompressedString, "parsing zipped data");
-
-            return commandData;
+            return CommandDataConverter.FromJsonStringToCommandData (uncompressedString, "parsing zipped data");
         }
 
         public static byte[] UnZipByteArray(byte[] inputByteArray)
