@@ -15,8 +15,7 @@ namespace Assets.Scripts.Utilities
                 if (_instance == null)
                 {
                     // create singleton gameObject
-                    var getInstanceForRootObject = new GameObject("_WWWLoader");
-                    _instance = getInstanceForRootObject.AddComponent(typeof (WWWLoader)) as WWWLoader;
+                    _instance = new GameObject("_WWWLoader").AddComponent(typeof (WWWLoader)) as WWWLoader;
                 }
                 return _instance;
             }
