@@ -104,8 +104,7 @@ public class AsteroidManager : MonoBehaviour
             return null;
         }
         
-        var asteroid = _asteroidsDictionary[asteroidId];
-        return asteroid;
+        return _asteroidsDictionary[asteroidId];
     }
 
     public void ShowAsteroids(bool show)
