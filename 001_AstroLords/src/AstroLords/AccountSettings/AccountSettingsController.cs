@@ -56,8 +56,7 @@ namespace AstroLords.AccountSettings
 
         public static void SendGetLoginRequestForAnalytics()
         {
-            var commandData = new CommandData(ServerCommand.ListAuthTypesPerUser);
-            NetworkCommandsProcessor.SendToServer(commandData, OnAuthTypesReceivedForGa);
+            NetworkCommandsProcessor.SendToServer(new CommandData(ServerCommand.ListAuthTypesPerUser), OnAuthTypesReceivedForGa);
         }
 
         private static void OnAuthTypesReceivedForGa(CommandData responseData, CommandData requestData)
