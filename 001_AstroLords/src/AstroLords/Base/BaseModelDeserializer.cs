@@ -111,7 +111,7 @@ namespace AstroLords.Base
                 }
             }
 
-            var baseModel = new BaseModel2(
+            return new BaseModel2(
                                            baseId: id,
                                            playerId: playerId,
                                            index: index,
@@ -129,7 +129,6 @@ namespace AstroLords.Base
                                            isDiplomacyBase: false,
                                            spoilResources: spoilStats,
                                            lastSpoilUpdate: lastSpoilUpdateFromServ);
-            return baseModel;
         }
 
         public static BaseModel2 CreateFromDiplomacy(CommandData data, long playerId, ObtainedAccessLevel defaultAccessLevel, int baseInd)
@@ -164,7 +163,7 @@ namespace AstroLords.Base
             OortLocationModel location = OortLocationModelDeserializer.Create(data.GetCommandData("location"));
             var constructionLine = new ConstructionLine(loadingLineBuildings, unloadingLineBuildings, id, -1L, playerId);
             EntityContainer resources = new EntityContainer(deserializeIdentifyables: false);
-            BaseModel2 result = new BaseModel2(
+            return new BaseModel2(
                                            baseId: id,
                                            playerId: playerId,
                                            index: index,
@@ -182,8 +181,6 @@ namespace AstroLords.Base
                                            isDiplomacyBase: true,
                                            spoilResources: null,
                                            lastSpoilUpdate: 0L);
-
-            return result;
         }
 
         public static BaseModel2 CreateFromAlien(CommandData robbedResourcesData,
@@ -214,7 +211,7 @@ namespace AstroLords.Base
             buildings.Add(starbase.Id, starbase);
 
             OortLocationModel movementLocation = new OortLocationModel(location.Longitude, location.Latitude);
-            BaseModel2 result = new BaseModel2(
+            return new BaseModel2(
                                                baseId: AIBaseId,
                                                playerId: AIPlayerId,
                                                index: index,
@@ -232,8 +229,6 @@ namespace AstroLords.Base
                                                isDiplomacyBase: false,
                                                spoilResources: null,
                                                lastSpoilUpdate: 0L);
-
-            return result;
         }
 
         
