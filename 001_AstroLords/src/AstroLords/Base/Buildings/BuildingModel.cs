@@ -393,10 +393,8 @@ namespace AstroLords.Base.Buildings
                         conveyorModel = _currProcessConveyor.Clone();
                 }
                 
-                BuildingModel clonedBuildingModel = new BuildingModel(Id, _baseId, _playerId, 
+                return new BuildingModel(Id, _baseId, _playerId, 
                     _buildingType, _positions, _level, _currProcessType, conveyorModel);
-                
-                return clonedBuildingModel;
         }
 
         public static Buff SolveMacrosForBuilding(IReadonlyBuildingModel building, BuffConfig config)
@@ -413,9 +411,7 @@ namespace AstroLords.Base.Buildings
             arguments.Add(BuffConfig.MacrosPredicate.BUILDING_ID, buildingId);
             arguments.Add(BuffConfig.MacrosPredicate.BUILDING_TYPE, (long)buildingType);
 
-            Buff buff = new Buff(config, arguments, (BuffableDescriptor)null);
-
-            return buff;
+            return new Buff(config, arguments, (BuffableDescriptor)null);
         }
 
     }
