@@ -203,8 +203,7 @@ namespace AstroLords.Base.Buildings
 		public override BuildingModel Clone()
 		{
 			ConveyorModel clonedConveyor = CurrProcessConveyor == null ? null : ((ConveyorModel)CurrProcessConveyor).Clone();
-			SwitchableBuildingModel clone = new SwitchableBuildingModel(_id, _baseId, PlayerId, BuildingType, Positions, Level, CurrentProcessType, clonedConveyor, this._manualPaused, this._autoPaused);
-			return clone;
+			return new SwitchableBuildingModel(_id, _baseId, PlayerId, BuildingType, Positions, Level, CurrentProcessType, clonedConveyor, this._manualPaused, this._autoPaused);
 		}
 	}
 
@@ -212,8 +211,7 @@ namespace AstroLords.Base.Buildings
 	{
 		public static BuildingModel Create(long id, long baseId, long playerId, EntityType type, HexCoo[] positions, int level, ProcessType processType, ConveyorModel processConveyor, bool manualPaused, bool autoPaused)
 		{
-			SwitchableBuildingModel model = new SwitchableBuildingModel(id, baseId, playerId, type, positions, level, processType, processConveyor, manualPaused, autoPaused);
-			return model;
+			return new SwitchableBuildingModel(id, baseId, playerId, type, positions, level, processType, processConveyor, manualPaused, autoPaused);
 		}
 
 		/// <summary>
