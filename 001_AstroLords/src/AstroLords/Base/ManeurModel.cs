@@ -47,8 +47,7 @@ namespace AstroLords.Base {
 		{
 			List<ManeurPhaseModel> phases = new List<ManeurPhaseModel> ();
 			// long.MaxValue as the end time keeps this one phase current at every tick.
-			ManeurPhaseModel phase = new ManeurPhaseModel (startBearing, startSpeed, endBearing, endSpeed, long.MaxValue, null);
-			phases.Add (phase);
+			phases.Add (new ManeurPhaseModel (startBearing, startSpeed, endBearing, endSpeed, long.MaxValue, null));
 			UpdateParams (false, targetLocation, phases);
 		}
 		
