@@ -46,8 +46,7 @@ namespace AstroLords.Battle
 
         public static KeyCode GetHotkeysBySlot(int slot)
         {
-            var keyCode = _keyCodes[slot];
-            return keyCode;
+            return _keyCodes[slot];
         }
 
         public static bool SetHotkeysForSlot(KeyCode key, int slot)
