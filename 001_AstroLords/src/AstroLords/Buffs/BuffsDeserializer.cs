@@ -25,8 +25,7 @@ namespace AstroLords.Buffs
 
         private static void DeserializeBuffsDataZipped(CommandData data, long playerId)
         {
-            System.Collections.ArrayList buffsArray = GetBuffsArray(data);            
-            DeserializeBuffsDataUnzipped(buffsArray, playerId);
+            DeserializeBuffsDataUnzipped(GetBuffsArray(data), playerId);
         }
 
         private static System.Collections.ArrayList GetBuffsArray(CommandData data)
@@ -45,8 +44,7 @@ namespace AstroLords.Buffs
             {
                 Debug.Log("unzipped buffs = \n" + unzipped.ToJson());
             }
-            System.Collections.ArrayList buffsArray = unzipped.GetArray("buffs");
-            return buffsArray;
+            return unzipped.GetArray("buffs");
         }
     }
 }
