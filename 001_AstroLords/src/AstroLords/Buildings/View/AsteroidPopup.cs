@@ -250,8 +250,7 @@ namespace AstroLords.Buildings.View
 				return;
 			}
 	        
-			string param1 = name;
-			BaseClient.Instance.SendChangeAsteroidName(param1, BaseView2.ShownBaseId, onResponse);
+			BaseClient.Instance.SendChangeAsteroidName(name, BaseView2.ShownBaseId, onResponse);
 		}
 	}
 }
