@@ -403,17 +403,17 @@ namespace AstroLords.Domain.OortCloud
 
             this.UpdateSelectedAsteroidMovementSubscription();
 
-            bool notEnoughAccessForManeur = this._model.BaseModel.AccessLevel != ObtainedAccessLevel.NONE; 
+            bool enoughAccessForManeur = this._model.BaseModel.AccessLevel != ObtainedAccessLevel.NONE; 
             if (this._notEnoughAccessLevelForManeur != null)
             {
-                this._notEnoughAccessLevelForManeur.SetActive(!notEnoughAccessForManeur);
+                this._notEnoughAccessLevelForManeur.SetActive(!enoughAccessForManeur);
             }
 
             if (this._notEnoughAccessLevelForManeurDisabledParents != null)
             {
                 foreach (GameObject parent in this._notEnoughAccessLevelForManeurDisabledParents)
                 {
-                    parent.SetActive(notEnoughAccessForManeur);
+                    parent.SetActive(enoughAccessForManeur);
                 }
             }
 
