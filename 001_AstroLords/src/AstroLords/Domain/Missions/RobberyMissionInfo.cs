@@ -32,8 +32,8 @@ namespace AstroLords.Domain.Missions
 				MissionResutLordInfo[] att = new MissionResutLordInfo[result.attacker.lords.Count];
 				result.attacker.lords.CopyTo(att);
 				var lords = ListUtils.convertArrayListToList<MissionResutLordInfo> (att);
-				foreach (RobberyMissionAttackerInfo defender in result.attackers) {
-					lords.AddRange ((IEnumerable<MissionResutLordInfo>)defender.lords);
+				foreach (RobberyMissionAttackerInfo attackerSide in result.attackers) {
+					lords.AddRange ((IEnumerable<MissionResutLordInfo>)attackerSide.lords);
 				}
 				
 				_lords = lords;
