@@ -33,7 +33,7 @@ namespace AstroLords.Domain.Missions
 				result.attacker.lords.CopyTo(att);
 				var lords = ListUtils.convertArrayListToList<MissionResutLordInfo> (att);
 				foreach (RobberyMissionAttackerInfo attackerSide in result.attackers) {
-					lords.AddRange ((IEnumerable<MissionResutLordInfo>)attackerSide.lords);
+					lords.AddRange (attackerSide.lords);
 				}
 				
 				_lords = lords;
