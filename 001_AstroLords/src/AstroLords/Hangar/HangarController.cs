@@ -99,22 +99,22 @@ namespace AstroLords.Hangar
 
         public static void SetStarbaseImprovementsCapacity(long baseId, StarBaseInfo info)
         {
-            var PredicatesCollection0 = new PredicatesCollection().AddBaseId(baseId);
-            var PredicatesCollection1 = PredicatesCollection0.Copy().AddLordId(baseId);
-            var PredicatesCollection2 = PredicatesCollection1.Copy().AddLordType(StarBaseInfo.GetStarbaseType(baseId, BaseView2.ShownPlayer.Id));
-            var PredicatesCollection3 = PredicatesCollection2.Copy().AddShipType(ShipType.STARBASE);
+            var basePredicates = new PredicatesCollection().AddBaseId(baseId);
+            var lordPredicates = basePredicates.Copy().AddLordId(baseId);
+            var lordTypePredicates = lordPredicates.Copy().AddLordType(StarBaseInfo.GetStarbaseType(baseId, BaseView2.ShownPlayer.Id));
+            var starbasePredicates = lordTypePredicates.Copy().AddShipType(ShipType.STARBASE);
             string bufferId = "SLOT_LIMIT";
-            var predicates = PredicatesCollection3.Copy().AddCardType(EntityType.Artifact);
+            var predicates = starbasePredicates.Copy().AddCardType(EntityType.Artifact);
             var slotLimit = new BuffableInt(ConfigsController.Instance.getConfig<ShipsConfig>().Ships[ShipType.STARBASE].artefactCapacity, bufferId, BaseView2.ShownPlayer.Id, predicates);
             info.artefactsCapacity = slotLimit.Value;
             slotLimit.Destroy();
 
-            predicates = PredicatesCollection3.Copy().AddCardType(EntityType.Improve);
+            predicates = starbasePredicates.Copy().AddCardType(EntityType.Improve);
             slotLimit = new BuffableInt(ConfigsController.Instance.getConfig<ShipsConfig>().Ships[ShipType.STARBASE].improveCapacity, bufferId, BaseView2.ShownPlayer.Id, predicates);
             info.improvesCapacity = slotLimit.Value;
             slotLimit.Destroy();
 
-            predicates = PredicatesCollection3.Copy().AddCardType(EntityType.Officer);
+            predicates = starbasePredicates.Copy().AddCardType(EntityType.Officer);
             slotLimit = new BuffableInt(ConfigsController.Instance.getConfig<ShipsConfig>().Ships[ShipType.STARBASE].officerCapacity, bufferId, BaseView2.ShownPlayer.Id, predicates);
             info.officersCapacity = slotLimit.Value;
             slotLimit.Destroy();
