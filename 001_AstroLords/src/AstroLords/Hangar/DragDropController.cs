@@ -31,29 +31,29 @@ namespace AstroLords.Hangar
                 list.Add(info);
             }
             ShipSlot[] slotArray = HangarFactory.Instance.generateShipSlotsByWeapons(list);
-            ShipSlot slot = null;
+            ShipSlot emptySlot = null;
             for (int i = 0; i < slotArray.Length; i++)
             {
-                ShipSlot slot2 = slotArray[i];
-                if (slot2.quarter == slotItem.Slot.quarter)
+                ShipSlot shipSlot = slotArray[i];
+                if (shipSlot.quarter == slotItem.Slot.quarter)
                 {
-                    if (slot2.quantity < 0)
+                    if (shipSlot.quantity < 0)
                     {
                         continue;
                     }
-                    if (slot2.quantity == 0)
+                    if (shipSlot.quantity == 0)
                     {
-                        slot = slot2;
+                        emptySlot = shipSlot;
                     }
-                    else if ((slot2.quantity > 0) && slot2.weaponType.Equals(slotItem.Slot.weaponType))
+                    else if ((shipSlot.quantity > 0) && shipSlot.weaponType.Equals(slotItem.Slot.weaponType))
                     {
-                        return slot2;
+                        return shipSlot;
                     }
                 }
             }
-            if (slot != null)
+            if (emptySlot != null)
             {
-                return slot;
+                return emptySlot;
             }
             if (isShowWarningPopup)
             {
@@ -188,8 +188,8 @@ namespace AstroLords.Hangar
             {
                 return true;
             }
-            int num = slot.isStorage ? 1 : -1;
-            WeaponTransactionView.WeaponTransaction transaction = new WeaponTransactionView.WeaponTransaction(0, EntityType.Minibot, slot.quantity * num, slot, BindingHangarModel.Instance.currentLord);
+            int direction = slot.isStorage ? 1 : -1;
+            WeaponTransactionView.WeaponTransaction transaction = new WeaponTransactionView.WeaponTransaction(0, EntityType.Minibot, slot.quantity * direction, slot, BindingHangarModel.Instance.currentLord);
             this.showWeaponPopUp(transaction);
             return true;
         }
@@ -200,9 +200,9 @@ namespace AstroLords.Hangar
             {
                 return false;
             }
-            ShipSlot slot = (ShipSlot) targetSlotItem.Slot;
-            StorageSlot slot2 = slotItem.Slot;
-            if (targetSlotItem.Slot.isUsed && !slot.weaponType.Equals(slot2.weaponType))
+            ShipSlot targetSlot = (ShipSlot) targetSlotItem.Slot;
+            StorageSlot sourceSlot = slotItem.Slot;
+            if (targetSlotItem.Slot.isUsed && !targetSlot.weaponType.Equals(sourceSlot.weaponType))
             {
                 return true;
             }
@@ -215,16 +215,16 @@ namespace AstroLords.Hangar
             if (BindingHangarModel.Instance.currentLord != null)
             {
                 ship = BindingHangarModel.Instance.currentLord.ship;
-                quantity = Math.Min(slot2.quantity, ship.weaponLimit - ship.getCurrentWeaponsCount);
+                quantity = Math.Min(sourceSlot.quantity, ship.weaponLimit - ship.getCurrentWeaponsCount);
             }
             else
             {
-                quantity = Math.Min(slot2.quantity, BindingHangarModel.Instance.CurrentStarBase.WeaponLimit - BindingHangarModel.Instance.CurrentStarBase.getCurrentWeaponsCount);
+                quantity = Math.Min(sourceSlot.quantity, BindingHangarModel.Instance.CurrentStarBase.WeaponLimit - BindingHangarModel.Instance.CurrentStarBase.getCurrentWeaponsCount);
             }
             if (HangarFacade.uiController.IsStarBaseObserv)
             {
                 AstroLords.Base.Buildings.IReadonlyStarbaseModel starbase = BaseView2.ShownBase.Starbase;
-                quantity = Math.Min(slot2.quantity, starbase.WeaponLimit - starbase.ShellsCount);
+                quantity = Math.Min(sourceSlot.quantity, starbase.WeaponLimit - starbase.ShellsCount);
                 if (targetSlotItem.Slot.CannonLevel > BindingHangarModel.Instance.CurrentStarBase.Level)
                 {
                     AppFacade.PopUpController.showFormatMessage("HANGAR_MESSAGE_NO_EMPTY_SLOTS", new object[0]);
@@ -247,34 +247,34 @@ namespace AstroLords.Hangar
                 }
                 return true;
             }
-            bool flag = false;
+            bool weaponTypeAlreadyInShip = false;
             DragDropSlotItem[] itemArray = this._shipSlots;
             for (int i = 0; i < itemArray.Length; i++)
             {
                 DragDropSlotItem item = itemArray[i];
                 if ((null != item) && (item.Slot.weaponType == slotItem.Slot.weaponType))
                 {
-                    flag = true;
+                    weaponTypeAlreadyInShip = true;
                 }
             }
-            if (!HangarFacade.uiController.IsStarBaseObserv && flag)
+            if (!HangarFacade.uiController.IsStarBaseObserv && weaponTypeAlreadyInShip)
             {
-                bool flag2 = false;
-                foreach (ShipWeaponInfo info2 in ship.weapons)
+                bool targetSlotLoaded = false;
+                foreach (ShipWeaponInfo weapon in ship.weapons)
                 {
-                    if (info2.slotIndex == slot.slotIndex)
+                    if (weapon.slotIndex == targetSlot.slotIndex)
                     {
-                        flag2 = true;
+                        targetSlotLoaded = true;
                         break;
                     }
                 }
-                if (!flag2)
+                if (!targetSlotLoaded)
                 {
                     PopUpController.Instance.showAlertWithMessageKey("WEAPON_ALREADY_IN_THE_OTHER_SLOT", new object[0]);
                     return false;
                 }
             }
-            WeaponTransactionView.WeaponTransaction transaction = new WeaponTransactionView.WeaponTransaction(slot.slotIndex, slotItem.Slot.weaponType, quantity, slot2, BindingHangarModel.Instance.currentLord);
+            WeaponTransactionView.WeaponTransaction transaction = new WeaponTransactionView.WeaponTransaction(targetSlot.slotIndex, slotItem.Slot.weaponType, quantity, sourceSlot, BindingHangarModel.Instance.currentLord);
             if (transaction.slot.quarter != this.GetQuarter(transaction.slotIndex, HangarFacade.uiController.IsStarBaseObserv))
             {
                 PopUpController.Instance.showAlertWithMessageKey("FAIL_SET_WEAPON", new object[0]);
@@ -321,12 +321,12 @@ namespace AstroLords.Hangar
 
         public bool StartDrag(DragDropSlotItem slotItem)
         {
-            bool flag = this.IsAccessToStartDrag(slotItem, false);
-            if (flag)
+            bool canStartDrag = this.IsAccessToStartDrag(slotItem, false);
+            if (canStartDrag)
             {
                 this._openShipInfoCollider.enabled = false;
             }
-            return flag;
+            return canStartDrag;
         }
 
         private void showWeaponPopUp(WeaponTransactionView.WeaponTransaction transaction)
