@@ -19,7 +19,7 @@ namespace AstroLords.Domain
     [Serializable]
     public sealed class SkillInfo : ICommandAdapter, IBuffContainer
     {
-        public LordInfo lord1;
+        public LordInfo _lord;
 		/// <summary>
 		/// Every constructor chains here, so a skill starts at level 0 unless a level is given or
 		/// read from data.
@@ -55,11 +55,11 @@ namespace AstroLords.Domain
 				{
 					Debug.Log("111111111111111  "+value);
 				}
-				this.lord1 = value;
+				this._lord = value;
 			}
 			get
 			{
-				return lord1;
+				return _lord;
 			}
 		}
         public List<BuffInfo> Buffs
