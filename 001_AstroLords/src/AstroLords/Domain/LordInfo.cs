@@ -455,7 +455,7 @@ namespace AstroLords.Domain
 			{
 				tempCards.Add(new ImproveModel(card, true));
 			}
-			_iconName = SetNeedImageForLord(type);
+			_iconName = GetLordPictureName(type);
 
 			if (data.ContainsKey("microchips"))
 			{
@@ -734,7 +734,7 @@ namespace AstroLords.Domain
 			get { return Entity.EntityTypeToName(this.type); }
 		}
 
-		public string SetNeedImageForLord(EntityType typeLord)
+		public string GetLordPictureName(EntityType typeLord)
 		{
 			// The picture name comes from this lord's own server type name.
 			string picName = AstroLordsLocalization.getImageFormat("lords_{0}_picture", ServerConventionLordName);
