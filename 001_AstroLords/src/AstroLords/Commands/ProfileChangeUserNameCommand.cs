@@ -8,7 +8,7 @@ namespace AstroLords.Commands
 		public readonly long deuterium;
 		public readonly string changedName;
 		
-		public ProfileChangeUserNameResponse(Command command, CommandData data) : base((Command)command, data) {
+		public ProfileChangeUserNameResponse(Command command, CommandData data) : base(command, data) {
 			CommandData cData = data.GetCommandData("data");
 			deuterium = cData.GetLong("deuterium");
 			changedName = (command as ProfileChangeUserName).name;

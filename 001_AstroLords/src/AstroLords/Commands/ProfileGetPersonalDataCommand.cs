@@ -10,7 +10,7 @@ namespace AstroLords.Commands
 	public sealed class  ProfileGetPersonalDataCommandResponse : Response {
 		public readonly PersonalData personalData;
 		
-		public ProfileGetPersonalDataCommandResponse(Command command, CommandData data) : base( (Command) command, data ){
+		public ProfileGetPersonalDataCommandResponse(Command command, CommandData data) : base( command, data ){
 			personalData = new PersonalData(data);
 		}
 	}
