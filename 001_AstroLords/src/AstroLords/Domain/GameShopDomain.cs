@@ -116,7 +116,7 @@ namespace AstroLords.Domain
             {
                 // Sector number 1 means permanent; any other value, such as 0 or 2, sends the
                 // sector's lots to the dynamic list.
-                var sector = (ShopSector)((sectorData.GetInt("sector") == 1) ? ShopSector.PERMANENT : ShopSector.DYNAMIC);
+                var sector = (sectorData.GetInt("sector") == 1) ? ShopSector.PERMANENT : ShopSector.DYNAMIC;
                 ArrayList lotsData = sectorData.GetArray("lots");
 
                 List<ShopLotInfo> targetArray = (sector == ShopSector.PERMANENT) ? permanent : dynamic;
