@@ -559,8 +559,7 @@ namespace AstroLords.Domain
 		{
 			// Experience earned beyond the total needed to reach shownLevel; for example, exp 1250
 			// at a level total of 1000 gives 250.
-			int res = exp - ConfigLord.LevelDictionary[shownLevel].Requirements.TotalExperience;
-			return res;
+			return exp - ConfigLord.LevelDictionary[shownLevel].Requirements.TotalExperience;
 		}
 
 		public static string GetLocalizedTypeName(EntityType generalType)
@@ -611,8 +610,7 @@ namespace AstroLords.Domain
 					{
 						return null;
 					}
-					IReadonlyBaseModel baseModule = Owner.GetBaseModel(this.position.BaseId);
-					return baseModule;
+					return Owner.GetBaseModel(this.position.BaseId);
 				}
 
 				return null;
@@ -737,8 +735,7 @@ namespace AstroLords.Domain
 		public string GetLordPictureName(EntityType typeLord)
 		{
 			// The picture name comes from this lord's own server type name.
-			string picName = AstroLordsLocalization.getImageFormat("lords_{0}_picture", ServerConventionLordName);
-			return picName;
+			return AstroLordsLocalization.getImageFormat("lords_{0}_picture", ServerConventionLordName);
 		}
 
 		#region Skills
@@ -1278,8 +1275,7 @@ namespace AstroLords.Domain
 				return null;
 			}
 			string missionId = this.position.BaseMissionId;
-			MissionInfo mission = BaseView2.ShownPlayer.Missions.getMissionById(missionId);
-			return mission;
+			return BaseView2.ShownPlayer.Missions.getMissionById(missionId);
 		}
 
 		public int GetVolleyFireLevel(EntityType shell)
@@ -1447,8 +1443,7 @@ namespace AstroLords.Domain
 
 			foreach (var pair in BuffsFromCaptain)
 			{
-				var buff = new Buff(pair.Config, macrosConstants, pair.Desc);
-				buffsFromBattleConfigs.Add(buff);
+				buffsFromBattleConfigs.Add(new Buff(pair.Config, macrosConstants, pair.Desc));
 			}
 			// The ship receives only these captain-derived buffs as its custom buff list.
 			_ship.SetCustomBuffs(buffsFromBattleConfigs);
