@@ -98,8 +98,7 @@ namespace AstroLords.Commands
                     return;
             }
 
-            ICommandHandler commandHandler = _commandHandlers[serverCmd];
-            commandHandler.OnCommandResult(commandData);
+            _commandHandlers[serverCmd].OnCommandResult(commandData);
         }
         
         private void logSendindData(string message){
