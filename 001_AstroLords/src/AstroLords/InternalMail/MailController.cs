@@ -116,8 +116,7 @@ namespace AstroLords.InternalMail
 			List<string> players = new List<string>();
 			foreach (CommandData contactData in contactsData)
 			{
-				string contactName = contactData.GetString("username");
-				players.Add(contactName);
+				players.Add(contactData.GetString("username"));
 			}
 
 			return players;
@@ -409,8 +408,7 @@ namespace AstroLords.InternalMail
 						ArrayList data = responseData.GetArray("data");
 						foreach (CommandData contactInfoData in data)
 						{
-							string contactName = contactInfoData.GetString("name");
-							contacts.Add(contactName);
+							contacts.Add(contactInfoData.GetString("name"));
 						}
 					}
 
