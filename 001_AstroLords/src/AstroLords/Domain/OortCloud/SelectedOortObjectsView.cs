@@ -186,8 +186,7 @@ namespace AstroLords.Domain.OortCloud
 
 				if (OortView2.Instance.SelectedObject != null && OortView2.Instance.SelectedObject.Model != null)
 				{
-					var sectorEntity = SectorEntity.GetSectorEntityForOortEntityModel(OortView2.Instance.SelectedObject.Model);
-					model.AddItem(sectorEntity);
+					model.AddItem(SectorEntity.GetSectorEntityForOortEntityModel(OortView2.Instance.SelectedObject.Model));
 				}
 			}
 
