@@ -20,7 +20,7 @@ namespace AstroLords.Commands {
 
 		public CommandData commandData;
 		
-		public BaseTransportResourcesCommand(long sourceBaseId, long destinationBaseId, List<ResourceInfo> resources, bool improved, float tax) : base(910) {
+		public BaseTransportResourcesCommand(long sourceBaseId, long destinationBaseId, List<ResourceInfo> resources, bool improved, float tax) : base((int)ServerCommand.BaseTransportResources) {
             this.sourceBaseId = sourceBaseId;
             this.destinationBaseId = destinationBaseId;
             this.resources = resources;

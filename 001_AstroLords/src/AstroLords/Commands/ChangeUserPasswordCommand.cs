@@ -8,7 +8,7 @@ namespace AstroLords.Commands
 		public readonly string currentPassword;
 		public readonly string newPassword;
 		
-		public ChangeUserPasswordCommand(string currentPassword, string newPassword) : base(1)
+		public ChangeUserPasswordCommand(string currentPassword, string newPassword) : base((int)ServerCommand.ChangeUserPassword)
 		{
 			this.currentPassword = currentPassword;
 			this.newPassword = newPassword;

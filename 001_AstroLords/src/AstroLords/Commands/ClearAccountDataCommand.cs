@@ -6,7 +6,7 @@ using Astrolords.Datatypes;
 
 namespace AstroLords.Commands {
 	public sealed class ClearAccountDataCommand : TimeoutCommand {
-		public ClearAccountDataCommand() : base(1024) {
+		public ClearAccountDataCommand() : base((int)ServerCommand.EraseUserdata) {
 		}
 
 		protected override void DoPrepareRequest(CommandData data) {

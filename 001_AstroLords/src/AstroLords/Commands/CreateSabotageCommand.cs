@@ -9,7 +9,7 @@ namespace AstroLords.Commands
 		private readonly long baseId;
 		private readonly SabotageType type;
 
-		public CreateSabotageCommand(string userName, long baseId, SabotageType type) : base(1771)
+		public CreateSabotageCommand(string userName, long baseId, SabotageType type) : base((int)ServerCommand.DiplomacyCreateSabotage)
 		{
 			this.userName = userName;
 			this.baseId = baseId;

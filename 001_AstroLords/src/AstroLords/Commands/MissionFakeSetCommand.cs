@@ -9,7 +9,7 @@ namespace AstroLords.Commands
     public class MissionFakeSetCommand : TimeoutCommand
     {
         private readonly string _interactingUserName;
-        public MissionFakeSetCommand(string interactingUserName) : base(1320)
+        public MissionFakeSetCommand(string interactingUserName) : base((int)ServerCommand.MissionFakeSet)
         {
             _interactingUserName = interactingUserName;
         }

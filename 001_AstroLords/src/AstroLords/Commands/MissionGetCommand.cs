@@ -16,7 +16,7 @@ namespace AstroLords.Commands
         public Astrolords.Datatypes.CommandData data;
         
         public MissionGetCommand(string missionId, MissionAccessory accessory)
-            : base(1305)
+            : base((int)ServerCommand.MissionGetSingle)
         {
             this.missionId = missionId;
             this.accessory = accessory;

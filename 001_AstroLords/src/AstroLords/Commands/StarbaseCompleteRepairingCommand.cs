@@ -10,7 +10,7 @@ namespace AstroLords.Commands
 	{
 		public readonly long baseId;
 		
-		public StarbaseCompleteRepairingCommand(long baseId) : base(2822)
+		public StarbaseCompleteRepairingCommand(long baseId) : base((int)ServerCommand.StarbaseCompleteRepairing)
 		{
 			this.baseId = baseId;
 		}

@@ -9,7 +9,7 @@ namespace AstroLords.Commands
 	{
 		private long baseId;
 		
-		public StarbaseCompleteSwitchingStateCommand(long baseId) : base(2812)
+		public StarbaseCompleteSwitchingStateCommand(long baseId) : base((int)ServerCommand.StarbaseCompleteSwitchingState)
 		{
 			this.baseId = baseId;
 		}

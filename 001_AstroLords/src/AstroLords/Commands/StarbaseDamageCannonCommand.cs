@@ -11,7 +11,7 @@ namespace AstroLords.Commands
 		public long baseId;
         public int index;
 		
-		public StarbaseDamageCannonCommand(long baseId, int index):base(2823)
+		public StarbaseDamageCannonCommand(long baseId, int index):base((int)ServerCommand.StarbaseDamageCannon)
 		{
 			this.baseId = baseId;
             this.index = index;

@@ -11,7 +11,7 @@ namespace AstroLords.Commands
 		public long baseId;
 		public int index;
 		
-		public StarbaseDmageRadarCommand(long baseId, int index) : base(2824)
+		public StarbaseDmageRadarCommand(long baseId, int index) : base((int)ServerCommand.StarbaseDamageRadar)
 		{
 			this.baseId = baseId;
 			this.index = index;

@@ -12,7 +12,7 @@ namespace AstroLords.Commands
 		public EntityType weaponType;
 		public int quantity;
 		
-		public StarbaseSetWeaponCommand(long baseId, int index, EntityType weaponType, int quantity):base(2803)
+		public StarbaseSetWeaponCommand(long baseId, int index, EntityType weaponType, int quantity):base((int)ServerCommand.StarbaseSetWeapon)
 		{
 			this.baseId = baseId;
 			this.index = index;

@@ -12,7 +12,7 @@ namespace AstroLords.Commands
 		public int index;
 		public int quantity;
 		
-		public StarbaseUnSetWeaponCommand(long baseId, int index, int quantity):base(2804)
+		public StarbaseUnSetWeaponCommand(long baseId, int index, int quantity):base((int)ServerCommand.StarbaseUnSetWeapon)
 		{
 			this.baseId = baseId;
 			this.index = index;

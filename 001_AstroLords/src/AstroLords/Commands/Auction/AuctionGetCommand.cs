@@ -35,7 +35,7 @@ namespace AstroLords.Commands.Auction {
 	/// Adds no request fields; it only selects its command code and builds the typed response.
 	/// </summary>
 	public class AuctionGetCommand : TimeoutCommand {
-		public AuctionGetCommand() : base(1980) {
+		public AuctionGetCommand() : base((int)ServerCommand.AuctionGet) {
 		}
 
 		protected override Response DoProcessResponse(CommandData data) {

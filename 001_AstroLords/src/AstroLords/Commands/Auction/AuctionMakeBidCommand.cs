@@ -21,7 +21,7 @@ namespace AstroLords.Commands.Auction {
 		public readonly string lotId;
 		public readonly int lotBid;
 
-		public AuctionMakeBidCommand(string lotId, int lotBid) : base(1981) {
+		public AuctionMakeBidCommand(string lotId, int lotBid) : base((int)ServerCommand.AuctionBid) {
 			this.lotId = lotId;
 			this.lotBid = lotBid;
 		}

@@ -9,7 +9,7 @@ namespace AstroLords.Commands.Diplomacy
 		
 		public CommandData data = null;
 		
-		public DiplomacyGetInspectionDataCommand(string interactingUserName) : base(1742)
+		public DiplomacyGetInspectionDataCommand(string interactingUserName) : base((int)ServerCommand.DiplomacyGetInspectionData)
 		{
 			this.interactingUserName = interactingUserName;
 		}

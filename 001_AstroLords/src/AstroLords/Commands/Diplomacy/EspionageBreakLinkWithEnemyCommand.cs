@@ -8,7 +8,7 @@ namespace AstroLords.Commands.Diplomacy
 		public readonly string userName;
 		public readonly PlayerType playerType;
 
-		public EspionageBreakLinkWithEnemyCommand(string userName, PlayerType playerType) : base(1773)
+		public EspionageBreakLinkWithEnemyCommand(string userName, PlayerType playerType) : base((int)ServerCommand.EspionageBreakLinkWithEnemy)
 		{
 			this.userName = userName;
 			this.playerType = playerType;

@@ -10,7 +10,7 @@ namespace AstroLords.Commands.Diplomacy
 		public readonly string userName;
 		public readonly long baseId;
 	
-		public GetUnionCounterEspionageTargetCommand(string userName, long baseId) : base(1772)
+		public GetUnionCounterEspionageTargetCommand(string userName, long baseId) : base((int)ServerCommand.EspionageGetCounterEspionageTarget)
 		{
 			this.baseId = baseId;
 			this.userName = userName;

@@ -11,7 +11,7 @@ namespace AstroLords.Commands.Events
 	{
 		public readonly List<string> ids;		
 		
-		public EventDeleteCommand(List<string> ids) : base(6001)
+		public EventDeleteCommand(List<string> ids) : base((int)ServerCommand.EventDelete)
 		{
 			this.ids = ids;
 		}
@@ -28,7 +28,7 @@ namespace AstroLords.Commands.Events
 	// EventSetFakeCommand
 	public class EventSetFakeCommand : TimeoutCommand
 	{
-		public EventSetFakeCommand() : base(6002)
+		public EventSetFakeCommand() : base((int)ServerCommand.EventSetFake)
 		{
 
 		}

@@ -12,7 +12,7 @@ namespace AstroLords.Commands.Hangar
 		public readonly LordInfo lord;
 		public readonly SkillInfo skill;
 		
-        public HangarLearnLordSkill(LordInfo lord, SkillInfo skill) : base(1025)
+        public HangarLearnLordSkill(LordInfo lord, SkillInfo skill) : base((int)ServerCommand.HangarLearnLordSkill)
         {
 			this.lord = lord;
 			this.skill = skill;

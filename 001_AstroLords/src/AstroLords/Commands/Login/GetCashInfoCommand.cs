@@ -30,7 +30,7 @@ namespace AstroLords.Commands.Login
 
     public sealed class GetCashInfo : TimeoutCommand
     {
-        public GetCashInfo() : base(1800)
+        public GetCashInfo() : base((int)ServerCommand.GetAccountData)
         {
 
         }

@@ -16,7 +16,7 @@ namespace AstroLords.Commands.Mission
         #endregion
 
         public MissionBanishSupportingLord(string missionId, long lordId)
-            : base(1345)
+            : base((int)ServerCommand.MissionBanishSupportLord)
         {
             this.missionId = missionId;
             this.lordId = lordId;

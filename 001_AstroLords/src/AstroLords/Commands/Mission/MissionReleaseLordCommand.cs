@@ -12,7 +12,7 @@ namespace AstroLords.Commands.Mission
         private string username;
 
         public MissionReleaseLordCommand(long lordId, string userName)
-            : base(1346)
+            : base((int)ServerCommand.MissionReleaseLord)
         {
             this.lordId = lordId;
             this.username = userName;

@@ -11,7 +11,7 @@ namespace AstroLords.Commands.OortCloud
 	{
 		public readonly BaseLocationInfo location;
 
-		public CreateAICommand(BaseLocationInfo location) : base(2612)
+		public CreateAICommand(BaseLocationInfo location) : base((int)ServerCommand.CreateAI)
 		{
 			this.location = location;
 		}

@@ -14,7 +14,7 @@ namespace AstroLords.Commands.OortCloud
 		public readonly IReadonlyOortLocationModel location;
 		public readonly bool accelerated;
 
-		public CreateManeuverToSpecificPointCommand( long baseId, IReadonlyOortLocationModel location, bool accelerated ) : base( 2605 )
+		public CreateManeuverToSpecificPointCommand( long baseId, IReadonlyOortLocationModel location, bool accelerated ) : base( (int)ServerCommand.CreateManeuverToSpecificPoint )
 		{
 			this.baseId = baseId;
 			this.location = location;

@@ -9,7 +9,7 @@ namespace AstroLords.Commands.OortCloud
 	{
 		public readonly long baseId;
 
-		public OortAccelerateManeuverCommand( long baseId ) : base( 2602 )
+		public OortAccelerateManeuverCommand( long baseId ) : base( (int)ServerCommand.OortAccelerateManeuver )
 		{
 			this.baseId = baseId;
 		}

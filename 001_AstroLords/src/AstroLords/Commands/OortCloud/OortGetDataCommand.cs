@@ -9,7 +9,7 @@ namespace AstroLords.Commands.OortCloud
 {
 	public class OortGetDataCommand : TimeoutCommand
 	{
-		public OortGetDataCommand() : base( 2610 )
+		public OortGetDataCommand() : base( (int)ServerCommand.OortGetData )
 		{
 		}
 

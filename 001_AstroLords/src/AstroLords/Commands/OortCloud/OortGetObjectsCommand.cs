@@ -6,7 +6,7 @@ namespace AstroLords.Commands.OortCloud
     public class OortGetObjectsCommand : TimeoutCommand
     {
         public OortGetObjectsCommand()
-            : base(2611)
+            : base((int)Astrolords.Datatypes.ServerCommand.OortGetObjects)
         {
         }
     }

@@ -12,7 +12,7 @@ namespace AstroLords.Commands.OortCloud
 		public readonly IReadonlyManeurModel maneuver;
 		public readonly long baseId;
 
-		public OortMakeManeuverCommand( long baseId, IReadonlyManeurModel maneuver ) : base( 2601 )
+		public OortMakeManeuverCommand( long baseId, IReadonlyManeurModel maneuver ) : base( (int)ServerCommand.OortMakeManeuver )
 		{
 			this.baseId = baseId;
 			this.maneuver = maneuver;

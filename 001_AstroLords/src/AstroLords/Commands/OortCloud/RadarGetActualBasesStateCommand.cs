@@ -19,7 +19,7 @@ namespace AstroLords.Commands.OortCloud
         public CommandData data;
 
         public RadarGetActualBasesStateCommand(long baseId, long targetBaseId, PlayerType playerType, string playerName)
-            : base(2702)
+            : base((int)ServerCommand.RadarGetActualBasesState)
         {
             this.baseId = baseId;
             this.playerName = playerName;

@@ -7,7 +7,7 @@ namespace AstroLords.Commands.OortCloud
 		public readonly long baseId;
 		public readonly AstroLords.Domain.Base.BaseLocationInfo location;
 
-		public TeleportBaseCommand(long baseId, AstroLords.Domain.Base.BaseLocationInfo location) : base(2603)
+		public TeleportBaseCommand(long baseId, AstroLords.Domain.Base.BaseLocationInfo location) : base((int)ServerCommand.TeleportBase)
 		{
 			this.baseId = baseId;
 			this.location = location;

@@ -20,7 +20,7 @@ namespace AstroLords.Commands.OortCloud
 		
 		public CommandData commandData;
 		
-		public TradeAddAutoPurchaseSlotCommand(long baseId, long quantity, long price, EntityType type, long packSize) : base(2305)
+		public TradeAddAutoPurchaseSlotCommand(long baseId, long quantity, long price, EntityType type, long packSize) : base((int)ServerCommand.TradeAddAutoPurchaseSlot)
 		{
 			this.baseId = baseId;
 			this.quantity = quantity;

@@ -13,7 +13,7 @@ namespace AstroLords.Commands.OortCloud
 
 		public long lotId;
 
-		public TradeAddMarketLotCommand(long baseId, int quantity, int price, EntityType type) : base(2302)
+		public TradeAddMarketLotCommand(long baseId, int quantity, int price, EntityType type) : base((int)ServerCommand.TradeAddMarketLot)
 		{
 			this.baseId = baseId;
 			this.quantity = quantity;

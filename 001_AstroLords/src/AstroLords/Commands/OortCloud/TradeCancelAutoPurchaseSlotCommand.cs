@@ -10,7 +10,7 @@ namespace AstroLords.Commands.OortCloud
 		public int returnedCreditsQuantity;
 		public CommandData commandData;
 
-		public TradeCancelAutoPurchaseSlotCommand(long baseId, long slotId) : base(2306)
+		public TradeCancelAutoPurchaseSlotCommand(long baseId, long slotId) : base((int)ServerCommand.TradeCancelAutoPurchaseSlot)
 		{
 			this.baseId = baseId;
 			this.slotId = slotId;

@@ -10,7 +10,7 @@ namespace AstroLords.Commands.OortCloud
 		public readonly EntityType type;
 		public readonly long quantity;
 		
-		public TradeCancelMarketLotCommand(long baseId, long lotId, EntityType type, long quantity) : base(2303)
+		public TradeCancelMarketLotCommand(long baseId, long lotId, EntityType type, long quantity) : base((int)ServerCommand.TradeCancelMarketLot)
 		{
 			this.baseId = baseId;
 			this.lotId = lotId;

@@ -6,7 +6,7 @@ namespace AstroLords.Commands.OortCloud
 	{
 		public readonly long baseId;
 		
-		public TradeFakeSetCommand(long baseId) : base(2308)
+		public TradeFakeSetCommand(long baseId) : base((int)ServerCommand.TradeFakeSet)
 		{
 			this.baseId = baseId;
 		}

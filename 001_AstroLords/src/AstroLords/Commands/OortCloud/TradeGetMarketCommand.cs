@@ -7,7 +7,7 @@ namespace AstroLords.Commands.OortCloud
 	{
 
 		public CommandData data;
-		public TradeGetMarketCommand() : base(2300)
+		public TradeGetMarketCommand() : base((int)ServerCommand.TradeGetMarket)
 		{
 		}
 		

@@ -5,7 +5,7 @@ namespace AstroLords.Commands.OortCloud
 	public sealed class TradeIncreaseAutoPurchaseSlotLimitCommand : TimeoutCommand
 	{
 
-		public TradeIncreaseAutoPurchaseSlotLimitCommand() : base(2304)
+		public TradeIncreaseAutoPurchaseSlotLimitCommand() : base((int)ServerCommand.TradeIncreaseAutoPurchaseSlotLimit)
 		{
 		}
 		

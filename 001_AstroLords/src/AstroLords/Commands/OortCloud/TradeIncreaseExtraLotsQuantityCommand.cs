@@ -6,7 +6,7 @@ namespace AstroLords.Commands.OortCloud
 	{
 		public readonly long baseId;
 		
-		public TradeIncreaseExtraLotsQuantityCommand(long baseId) : base(2307)
+		public TradeIncreaseExtraLotsQuantityCommand(long baseId) : base((int)ServerCommand.TradeIncreaseExtraLotsQuantity)
 		{
 			this.baseId = baseId;
 		}

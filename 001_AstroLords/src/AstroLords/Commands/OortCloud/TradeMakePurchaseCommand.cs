@@ -15,7 +15,7 @@ namespace AstroLords.Commands.OortCloud
 		public readonly EntityType type;
 		
 		
-		public TradeMakePurchaseCommand( long quantity, long lotId, string username, long baseId, long playerBaseId, EntityType type ) : base(2301)
+		public TradeMakePurchaseCommand( long quantity, long lotId, string username, long baseId, long playerBaseId, EntityType type ) : base((int)ServerCommand.TradeMakePurchase)
 		{
 			this.quantity = quantity;
 			this.lotId = lotId;
