@@ -12,7 +12,7 @@ namespace AstroLords.Commands
 		public readonly ContractModel contract;
 		public readonly OfficerModel officer;
 		
-		public StarbaseApplyContractCommand(bool officerInStoreOrLord, int baseId, ContractModel contract, OfficerModel officer) : base(officerInStoreOrLord ? 1042 : 2805)
+		public StarbaseApplyContractCommand(bool officerInStoreOrLord, int baseId, ContractModel contract, OfficerModel officer) : base((int)(officerInStoreOrLord ? ServerCommand.HangarApplyContractStore : ServerCommand.StarbaseApplyContract))
 		{
 			this.baseId = baseId;
 			this.contract = contract;

@@ -35,7 +35,7 @@ namespace AstroLords.Commands.Hangar
 		
         public HangarSetShipBotsCommand(long captainId, long baseId, int quantity)
         {
-			_commandId = quantity >= 0 ? 1031 : 1016;
+			_commandId = (int)(quantity >= 0 ? ServerCommand.HangarSetShipBots : ServerCommand.HangarUnsetShipBots);
 			_captainId = captainId;
 			_baseId = baseId;
             this.quantity = Math.Abs(quantity);
