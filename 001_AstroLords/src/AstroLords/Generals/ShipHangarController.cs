@@ -121,7 +121,7 @@ namespace AstroLords.Generals
         {
             LordInfo captain = PlayerModel.CurrPlayer.GetGeneralById(captainId);
             List<Pair<int, int>> equippedWeapons = new List<Pair<int, int>>();
-            for (int i = 0; i < 12; ++i)
+            for (int i = 0; i < HangarConstants.kShipWeaponSlotsCount; ++i)
             {
                 int weaponQuantity = captain.ship.GetWeaponQuantity(i);
                 if (weaponQuantity > 0)
