@@ -56,8 +56,7 @@ namespace AstroLords.AccountSettings
 
         public static void SendGetLoginRequestForAnalytics()
         {
-            var commandData = new CommandData(ServerCommand.ListAuthTypesPerUser);
-            NetworkCommandsProcessor.SendToServer(commandData, OnAuthTypesReceivedForGa);
+            NetworkCommandsProcessor.SendToServer(new CommandData(ServerCommand.ListAuthTypesPerUser), OnAuthTypesReceivedForGa);
         }
 
         private static void OnAuthTypesReceivedForGa(CommandData responseData, CommandData requestData)
@@ -204,10 +203,10 @@ namespace AstroLords.AccountSettings
         public static void OnLogin()
         {
             // Runs the first-login bookkeeping and applies the tutorial version on every login.
-            SavePlayerPlatformAndAuthType();
+            SavePlatformPortalAndTutorialVersion();
         }
 
-        private static void SavePlayerPlatformAndAuthType()
+        private static void SavePlatformPortalAndTutorialVersion()
         {
             // Stored only once, so a later login on another platform leaves the first value in
             // place.

@@ -574,8 +574,7 @@ namespace Assets.Scripts.Client
                 return;
             }
             _lastHeartbeatTime = Time.realtimeSinceStartup;
-            var data = new CommandData(ServerCommand.Heartbeat);
-            NetworkCommandsProcessor.SendToServer(data);
+            NetworkCommandsProcessor.SendToServer(new CommandData(ServerCommand.Heartbeat));
         }
 
         public void Logout()
@@ -885,8 +884,7 @@ namespace Assets.Scripts.Client
                         break;
                     }
                 } while (true);
-                var zipStruct = new ZipInfo(buffer, position);
-                return zipStruct;
+                return new ZipInfo(buffer, position);
             }
             return null;
         }
@@ -1080,7 +1078,7 @@ namespace Assets.Scripts.Client
 
                 if (AppGlobalVariables.SSL_CONNECTION)
                 {
-                    ssl = new SslStream(tcp.GetStream(), false, TrustAllCertificatesCallback);
+                    ssl = new SslStream(tcp.GetStream(), false, ValidateServerCertificate);
                     SslIsStartConnect = true;
                     ssl.AuthenticateAsClient(AppGlobalVariables.GameServerDomainName);
                     if (!_connectionDictionary.ContainsKey(tcp))
@@ -1132,7 +1130,7 @@ namespace Assets.Scripts.Client
 
         private void Disconnect(TcpClient tcpClient, bool canReuse)
         {
-            if (CheckTcpClientForValidElement(tcpClient))
+            if (IsUnknownTcpClient(tcpClient))
             {
                 return;
             }
@@ -1184,7 +1182,7 @@ namespace Assets.Scripts.Client
                 }
             }
         }
-        private bool CheckTcpClientForValidElement(TcpClient tcpClient)
+        private bool IsUnknownTcpClient(TcpClient tcpClient)
         {
             if (tcpClient == null)
             {
@@ -1207,16 +1205,15 @@ namespace Assets.Scripts.Client
 
         private TcpClient TcpClientFactory()
         {
-            TcpClient client = new TcpClient
+            return new TcpClient
             {
                 SendTimeout = 1000,
                 ReceiveTimeout = 1000
             };
-            return client;
         }
 
 
-        public static bool TrustAllCertificatesCallback(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
+        public static bool ValidateServerCertificate(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors errors)
         {
             return errors == System.Net.Security.SslPolicyErrors.None;
         }
@@ -1337,7 +1334,7 @@ namespace Assets.Scripts.Client
                 tcp.Connect(AppGlobalVariables.ResolvedIp, AppGlobalVariables.Port);
                 if (AppGlobalVariables.SSL_CONNECTION)
                 {
-                    SslStream ssl = new SslStream(tcp.GetStream(), true, TrustAllCertificatesCallback);
+                    SslStream ssl = new SslStream(tcp.GetStream(), true, ValidateServerCertificate);
                     SslIsStartConnect = true;
                     ssl.AuthenticateAsClient(domain);
                     if (!_connectionDictionary.ContainsKey(tcp))

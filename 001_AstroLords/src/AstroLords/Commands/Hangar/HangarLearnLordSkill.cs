@@ -12,7 +12,7 @@ namespace AstroLords.Commands.Hangar
 		public readonly LordInfo lord;
 		public readonly SkillInfo skill;
 		
-        public HangarLearnLordSkill(LordInfo lord, SkillInfo skill) : base(1025)
+        public HangarLearnLordSkill(LordInfo lord, SkillInfo skill) : base((int)ServerCommand.HangarLearnLordSkill)
         {
 			this.lord = lord;
 			this.skill = skill;
@@ -35,7 +35,7 @@ namespace AstroLords.Commands.Hangar
 		
         public HangarSetShipBotsCommand(long captainId, long baseId, int quantity)
         {
-			_commandId = quantity >= 0 ? 1031 : 1016;
+			_commandId = (int)(quantity >= 0 ? ServerCommand.HangarSetShipBots : ServerCommand.HangarUnsetShipBots);
 			_captainId = captainId;
 			_baseId = baseId;
             this.quantity = Math.Abs(quantity);

@@ -529,9 +529,9 @@ namespace Assets.Scripts.Base.Logic
 
 	    public static void DeserializeGenerals(CommandData data, long playerId, bool showHireFirstGeneralPopup)
 	    {
-			var generalsSlots = PlayerModel.GetPlayer(playerId);
-			if (generalsSlots != null)
-				PlayerModelDeserializer.UpdateGenerals(generalsSlots, data);
+			var player = PlayerModel.GetPlayer(playerId);
+			if (player != null)
+				PlayerModelDeserializer.UpdateGenerals(player, data);
 			if (Scene.CurrentSceneName == "base" && showHireFirstGeneralPopup)
 				CaptainsPanel.ShowHireFirstGeneralPopupIfNeeded();
         }
@@ -615,8 +615,7 @@ namespace Assets.Scripts.Base.Logic
 			var arr = Convert.FromBase64String(encoded);
 			var unzipped = AstrolordsArchivator.UnGZipByteArray(arr);
 			var decoded = System.Text.Encoding.UTF8.GetString(unzipped);
-			var data = CommandDataConverter.FromJsonStringToCommandData(decoded, "Error while unzipping");
-            return data;
+			return CommandDataConverter.FromJsonStringToCommandData(decoded, "Error while unzipping");
 		}
 
         private static void OnShipEquipped(CommandData data)
