@@ -87,7 +87,7 @@ namespace AstroLords.InternalMail{
 			IEnumerable< LetterModel > lettersToShow = MailModel.Instance.GetDialog(_playerName);
 
 			LetterModel lastLetter = null;
-			bool everyNotViewed = true;
+			bool allViewed = true;
 			if (lettersToShow != null)
 			{
 				foreach (LetterModel letter in lettersToShow)
@@ -95,7 +95,7 @@ namespace AstroLords.InternalMail{
 					lastLetter = letter;
 					if (!letter.Viewed)
 					{
-						everyNotViewed = false;
+						allViewed = false;
 					}
 				}
 			}
@@ -146,7 +146,7 @@ namespace AstroLords.InternalMail{
 			
 			if (_notReadParent != null)
 			{
-				_notReadParent.SetActive(!everyNotViewed);
+				_notReadParent.SetActive(!allViewed);
 			}
 		}
 				
