@@ -343,11 +343,11 @@ namespace AstroLords.News
 
             NetworkCommandsProcessor.SendToServer(
                 commandData,
-                (requestData, responseData) =>
+                (responseData, requestData) =>
                 {
-                    OnSetViewedResponse(requestData, responseData, id);
+                    OnSetViewedResponse(responseData, requestData, id);
                 },
-                (requestData, responseData) =>
+                (responseData, requestData) =>
                 {
                     if (OnComplete != null)
                     {
