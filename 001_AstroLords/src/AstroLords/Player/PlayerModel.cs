@@ -467,9 +467,9 @@ namespace AstroLords.Player
             }
         }
 
-        public int ChangeEntitiesCount(EntityType type, int subtraction)
+        public int ChangeEntitiesCount(EntityType type, int count)
         {
-            return ChangeEntitiesCount(type, subtraction, -1);
+            return ChangeEntitiesCount(type, count, -1);
         }
 
         public int SubtractFromEntitiesCount(EntityType type, int subtraction, long baseId)
