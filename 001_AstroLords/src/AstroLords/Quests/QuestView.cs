@@ -595,7 +595,7 @@ namespace AstroLords.Quests
 
         public void OnCreateBattlePressed()
         {
-            if (AllCapsHaveNoMicrochips())
+            if (AllCaptainsLowOnMinibots())
             {
                 PopUpController.Instance.showAlertWithMessageKey(AppGlobalConstants.ErrorCodes.NotEnoughMinibotsInShip);
                 return;
@@ -611,7 +611,7 @@ namespace AstroLords.Quests
             }
         }
 
-        private bool AllCapsHaveNoMicrochips()
+        private bool AllCaptainsLowOnMinibots()
         {
             foreach (var general in PlayerModel.CurrPlayer.OwnLords)
             {
