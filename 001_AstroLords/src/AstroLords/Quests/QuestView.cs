@@ -675,15 +675,15 @@ namespace AstroLords.Quests
             {
                 return false;
             }
-            bool calculatorNeeded = false;
+            bool generalNeeded = false;
             foreach (var subService in PremiumServicesConfig.GetAllServicesInService(premiumService))
             {
                 if (PremiumServicesConfig.Instance.Configs[subService].Type == PremiumServicesConfig.PremiumServiceType.APPLYABLE_ON_GENERAL)
                 {
-                    calculatorNeeded = true;
+                    generalNeeded = true;
                 }
             }
-            if (!calculatorNeeded)
+            if (!generalNeeded)
             {
                 return false;
             }
