@@ -345,20 +345,20 @@ namespace AstroLords.Quests
 				}
 			}
 
-			var activeQuests = new List<QuestModel>();
+			var questsToShow = new List<QuestModel>();
 			IEnumerable<QuestModel> originalList = _completedTabShown ? QuestsModel.Instance.ArchievedQuests : QuestsModel.Instance.ActiveQuests;
 			foreach (var quest in originalList)
 			{
 				if (QuestFilter(quest, questsAdvisorsEnabled))
 				{
-					activeQuests.Add(quest);
+					questsToShow.Add(quest);
 				}
 			}
-			activeQuests.Sort(delegate(QuestModel p1, QuestModel p2)
+			questsToShow.Sort(delegate(QuestModel p1, QuestModel p2)
 									{
 										return - 1 * (p1.StartTime.CompareTo(p2.StartTime));
 									});
-			return activeQuests;
+			return questsToShow;
 		}
 
 		public void SendViewForNotLocalizedQuests()
