@@ -4,7 +4,7 @@
  * upper-cased user names and a map of per-base espionage storages. It also records the
  * earliest-expiring relation, so the once-a-second update can ask for a new snapshot when that
  * relation lapses. Mission events, server notifications and the result of every diplomacy command
- * all lead into updateDiplomacy, whose _isUpdatedDiplomacy flag allows only one fetch at a time.
+ * all lead into updateDiplomacy, whose _isUpdatingDiplomacy flag allows only one fetch at a time.
  * Lookups upper-case names before reading the map, and static helpers build display titles and
  * slot capacities from config and buffs.
  */
@@ -77,7 +77,7 @@ namespace AstroLords.Services
         /// True from the moment a GetDiplomacyCommand is sent until UpdateDiplomacy finishes.
         /// Further refresh requests in that window are dropped.
         /// </summary>
-        private bool _isUpdatedDiplomacy;
+        private bool _isUpdatingDiplomacy;
         /// <summary>
         /// Carried over between snapshots when the response has no "extraWarSlots" key;
         /// CalcEspionagesCapacity adds it to the configured war slots.
@@ -849,14 +849,14 @@ namespace AstroLords.Services
 	    {
 	        // Drops requests while a fetch is pending; UpdateDiplomacy resets the flag once the
 	        // response has been applied.
-	        if (_isUpdatedDiplomacy)
+	        if (_isUpdatingDiplomacy)
 	        {
 	            return;
 	        }
-	        _isUpdatedDiplomacy = true;
+	        _isUpdatingDiplomacy = true;
 			Command.ExecuteWithUIResponder(new GetDiplomacyCommand()).AddResponder(
 				onGetDiplomacy,
-				(ServiceException e) => { _isUpdatedDiplomacy = false; _relation = null; }
+				(ServiceException e) => { _isUpdatingDiplomacy = false; _relation = null; }
 			);
 	    }
 
@@ -1060,7 +1060,7 @@ namespace AstroLords.Services
             }
             // Reset before the events are raised, so handlers of those events can start another
             // fetch.
-            _isUpdatedDiplomacy = false;
+            _isUpdatingDiplomacy = false;
             if (OnDiplomacyChange != null)
             {
                 OnDiplomacyChange();
@@ -1116,7 +1116,7 @@ namespace AstroLords.Services
         /// </summary>
         private void update()
         {
-            if (_isUpdatedDiplomacy || _relation == null || AppGlobalVariables.ServerTick < _relation.expireAt)
+            if (_isUpdatingDiplomacy || _relation == null || AppGlobalVariables.ServerTick < _relation.expireAt)
             {
                 return;
             }
