@@ -417,7 +417,7 @@ namespace AstroLords.Services
             AsyncToken token = Command.ExecuteWithUIResponder(new MissionCreateEspionage(baseId, spies, accelerated, destination), 
                 exception => onFault(exception as ServiceException, onResponse));
             token.AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, mission =>
+                    response => onMissionCreateResponse(response, mission =>
                     {
                         if (onResponse != null)
                             onResponse(mission);
@@ -465,7 +465,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreatePirateRaid(baseId, spies, accelerated, Astrolords.Datatypes.ServerCommand.MissionCreatePirateRaid),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, mission =>
+                    response => onMissionCreateResponse(response, mission =>
                     {
                         if (onResponse != null)
                             onResponse(mission);
@@ -491,7 +491,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreatePirateRaidFake(baseId, spies, accelerated, userName, Astrolords.Datatypes.ServerCommand.MissionCreatePirateRaidFake),
                  exception => onFault(exception as ServiceException, onResponse))
                  .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -501,7 +501,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateRobberyCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, summConsumption, visibleForAllies),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateRobberyResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -511,7 +511,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateCaptureCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, summConsumption, visibleForAllies),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateCaptureResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -521,7 +521,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateCaptureEmptyAsteroidCommand(baseId, accelerated, asteroidId, lordIds, summConsumption),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -531,7 +531,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateAssistanceMissionCommand(baseId, assistanceMissionId, lordIds, retreatPercentage, summConsumption),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -541,7 +541,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateLordsRelocation(baseId, destinationBaseId, lordIds, accelerated, summConsumption),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -551,7 +551,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateHelpCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, assistencetime, summConsumption),
                 exception => onFault(exception as ServiceException, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
@@ -562,7 +562,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateExploration(baseId, pilots, accelerated, sectorId),
                  exception => onFault(exception as ServiceException, onResponse))
                  .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, mission =>
+                    response => onMissionCreateResponse(response, mission =>
                     {
                         if (onResponse != null)
                             onResponse(mission);
@@ -632,7 +632,7 @@ namespace AstroLords.Services
         {           
             Command.Execute(new MissionCreateSpiesEvacuationCommand(username, playerType, baseId, accelerated))
                 .AddResponder<MissionCreateSpiesEvacuationResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onEvacuateSpiesFault(exception as ServiceException, username, playerType, baseId, accelerated));
         }
 
@@ -685,7 +685,7 @@ namespace AstroLords.Services
                 exception => onFault(exception as ServiceException, onResponse));
 
             result.AddResponder<MissionCreateResponse>(
-                exception => onMissionCreateResponse(exception, onResponse),
+                response => onMissionCreateResponse(response, onResponse),
                 exception => onFault(exception as ServiceException, onResponse));
 
             return result;
@@ -696,7 +696,7 @@ namespace AstroLords.Services
             Command.ExecuteWithUIResponder(new MissionCreateUnionCounterEspionageCommand(baseId, spies, accelerated, banishingUserName,unionName, unionBaseId),
                  exception => onFault(exception as ServiceException, onResponse))
                  .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
+                    response => onMissionCreateResponse(response, onResponse),
                     exception => onFault(exception as ServiceException, onResponse)
                     );
         }
