@@ -415,7 +415,7 @@ namespace AstroLords.Services
         {
             spies = SpoilingController.PreSpoil(spies, EntityType.Spy, baseId);
             AsyncToken token = Command.ExecuteWithUIResponder(new MissionCreateEspionage(baseId, spies, accelerated, destination), 
-                exception => onFault(exception as ServiceException, onResponse));
+                exception => onFault(exception, onResponse));
             token.AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, mission =>
                     {
@@ -428,7 +428,7 @@ namespace AstroLords.Services
                             PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityType.Deuterium, price);
                         }
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
             return token;
         }
@@ -436,7 +436,7 @@ namespace AstroLords.Services
         public void createEspionageOutOfRadarRange(long baseId, int spies, bool accelerated, MissionDestinationBaseInfo destination, Action<MissionInfo> onResponse)
         {
                Command.ExecuteWithUIResponder(new MissionCreateEspionageOutOfRadarRange(baseId, spies, accelerated, destination),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, mission =>
                     {
@@ -455,7 +455,7 @@ namespace AstroLords.Services
                             }
                         }
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -463,7 +463,7 @@ namespace AstroLords.Services
         {
             spies = SpoilingController.PreSpoil(spies, EntityType.Spy, baseId);
             Command.ExecuteWithUIResponder(new MissionCreatePirateRaid(baseId, spies, accelerated, Astrolords.Datatypes.ServerCommand.MissionCreatePirateRaid),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, mission =>
                     {
@@ -476,7 +476,7 @@ namespace AstroLords.Services
                             PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityType.Deuterium, price);
                         }
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -489,70 +489,70 @@ namespace AstroLords.Services
         public void createFakePirateRaid(long baseId, int spies, bool accelerated, string userName, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreatePirateRaidFake(baseId, spies, accelerated, userName, Astrolords.Datatypes.ServerCommand.MissionCreatePirateRaidFake),
-                 exception => onFault(exception as ServiceException, onResponse))
+                 exception => onFault(exception, onResponse))
                  .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createRobbery(long baseId, int retreatPercentage, bool accelerated, MissionDestinationBaseInfo destianation, IEnumerable<long> lordIds, int summConsumption, bool visibleForAllies, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateRobberyCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, summConsumption, visibleForAllies),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateRobberyResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createCapture(long baseId, int retreatPercentage, bool accelerated, MissionDestinationBaseInfo destianation, IEnumerable<long> lordIds, int summConsumption, bool visibleForAllies, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateCaptureCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, summConsumption, visibleForAllies),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateCaptureResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createCaptureEmptyAsteroid(long baseId, bool accelerated, string asteroidId, IEnumerable<long> lordIds, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateCaptureEmptyAsteroidCommand(baseId, accelerated, asteroidId, lordIds, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createAssistance(long baseId, string assistanceMissionId, IEnumerable<long> lordIds, int retreatPercentage, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateAssistanceMissionCommand(baseId, assistanceMissionId, lordIds, retreatPercentage, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createLordsRelocation(long baseId, long destinationBaseId, bool accelerated, IEnumerable<long> lordIds, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateLordsRelocation(baseId, destinationBaseId, lordIds, accelerated, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createHelpMission(long baseId, int retreatPercentage, bool accelerated, MissionDestinationBaseInfo destianation, IEnumerable<long> lordIds, long assistencetime, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateHelpCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, assistencetime, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -560,7 +560,7 @@ namespace AstroLords.Services
         {
             pilots = SpoilingController.PreSpoil(pilots, EntityType.Pilot, baseId);
             Command.ExecuteWithUIResponder(new MissionCreateExploration(baseId, pilots, accelerated, sectorId),
-                 exception => onFault(exception as ServiceException, onResponse))
+                 exception => onFault(exception, onResponse))
                  .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, mission =>
                     {
@@ -574,7 +574,7 @@ namespace AstroLords.Services
                         }
                         
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -633,7 +633,7 @@ namespace AstroLords.Services
             Command.Execute(new MissionCreateSpiesEvacuationCommand(username, playerType, baseId, accelerated))
                 .AddResponder<MissionCreateSpiesEvacuationResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onEvacuateSpiesFault(exception as ServiceException, username, playerType, baseId, accelerated));
+                    exception => onEvacuateSpiesFault(exception, username, playerType, baseId, accelerated));
         }
 
         private void onEvacuateSpiesFault(ServiceException exception, string username, PlayerType playerType, long baseId, bool accelerated)
@@ -682,11 +682,11 @@ namespace AstroLords.Services
                 c.SetQuantity(SpoilingController.PreSpoil(c.quantity, c.type, sourceBaseId));
                 
             AsyncToken result = Command.ExecuteWithUIResponder(new MissionCreateCyborgsTransportationCommand(sourceBaseId, destinationBaseId, cyborgs, improved),
-                exception => onFault(exception as ServiceException, onResponse));
+                exception => onFault(exception, onResponse));
 
             result.AddResponder<MissionCreateResponse>(
                 response => onMissionCreateResponse(response, onResponse),
-                exception => onFault(exception as ServiceException, onResponse));
+                exception => onFault(exception, onResponse));
 
             return result;
         }
@@ -694,10 +694,10 @@ namespace AstroLords.Services
         public void createUnionCounterEspionage(long baseId, int spies, bool accelerated, string banishingUserName, string unionName, long unionBaseId, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateUnionCounterEspionageCommand(baseId, spies, accelerated, banishingUserName,unionName, unionBaseId),
-                 exception => onFault(exception as ServiceException, onResponse))
+                 exception => onFault(exception, onResponse))
                  .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -738,7 +738,7 @@ namespace AstroLords.Services
             Command.Execute(new MissionGetCommand(missionId, accessory))
                 .AddResponderWithCommand<MissionGetCommand>(
                     command => onMissionGet(command, onResponse),
-                    exception => onMissionGetFault(exception as ServiceException, onResponse)
+                    exception => onMissionGetFault(exception, onResponse)
                     );
         }
 
