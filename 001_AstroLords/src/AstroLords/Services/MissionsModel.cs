@@ -781,7 +781,7 @@ namespace AstroLords.Services
             }
         }
 
-        private string GetOldestFinishedMissions()
+        private string GetOldestFinishedMissionId()
         {
             return BubbleSort(GetFinishedMissions())[0].id;
         }
@@ -1176,7 +1176,7 @@ namespace AstroLords.Services
 
             if (mission.IsFinished)
                 if (GetFinishedMissions().Count > ConfigController.Instance.getConfig<MissionConfig>().missionStorageLimit)
-                    removeMissionFromCache(GetOldestFinishedMissions());
+                    removeMissionFromCache(GetOldestFinishedMissionId());
 
             CurrentlyParsedPlayerName = null;
         }
