@@ -1047,7 +1047,7 @@ namespace AstroLords.Services
             CurrentlyParsedPlayerName = _playerName;
 
             string missionSerialized = null;
-            ArrayList missionsMap = null;
+            ArrayList missionsData = null;
 
             //(failed login спутал) В событии missionNotificationExternalChange сервер передает несжатый список, а в missionGetAll сжатый, 
             //Ниже сделал проверку, есть ли у посланного события mission-ы, если нет, то пытаемся извлечь их из "data"
@@ -1059,7 +1059,7 @@ namespace AstroLords.Services
                     if (missions is string)
                         missionSerialized = responseData.GetString("missions");
                     else
-                        missionsMap = missions as ArrayList;
+                        missionsData = missions as ArrayList;
                 }
                 else
                 {
@@ -1071,7 +1071,7 @@ namespace AstroLords.Services
                     var data = missionSerialized.UnzipCompressedString();
                     if (AppGlobalVariables.LoggingNetworkEnabled)
                         UnityEngine.Debug.Log(data.ToJson());
-                    missionsMap = data.GetArray("missions");
+                    missionsData = data.GetArray("missions");
                 }
             }
 
@@ -1079,9 +1079,9 @@ namespace AstroLords.Services
             var idsBefore = new HashSet<string>(_missionsMap.Keys);
             bool updateGenerals = false;
 
-            if (missionsMap != null)
+            if (missionsData != null)
             {
-                foreach (Astrolords.Datatypes.CommandData missionData in missionsMap)
+                foreach (Astrolords.Datatypes.CommandData missionData in missionsData)
                 {
                     MissionInfo mission = addMission(missionData);
                     if (mission.isInProgress && mission.UpdatesGenerals)
