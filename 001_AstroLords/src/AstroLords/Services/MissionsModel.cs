@@ -1216,23 +1216,23 @@ namespace AstroLords.Services
             {
                 if (mission is LordTransportationMissionInfo)
                 {
-                    var transportationlord = mission as LordTransportationMissionInfo;
-                    transportationlord.getLords.Clear();
-                    foreach (var lordId in transportationlord.lordIds)
+                    var transportation = mission as LordTransportationMissionInfo;
+                    transportation.getLords.Clear();
+                    foreach (var lordId in transportation.lordIds)
                     {
                         ExtendedLordInfo lord = GetGeneral(lordId);
                         if (lord != null)
-                            transportationlord.getLords.Add(lord);
+                            transportation.getLords.Add(lord);
                     }
                 }
                 if (mission is CaptureEmptyAsteroidInfo)
                 {
-                    var capturestationlord = mission as CaptureEmptyAsteroidInfo;
-                    capturestationlord.getLords.Clear();
-                    foreach (var lordId in capturestationlord.lordIds)
+                    var capture = mission as CaptureEmptyAsteroidInfo;
+                    capture.getLords.Clear();
+                    foreach (var lordId in capture.lordIds)
                     {
                         ExtendedLordInfo lord = GetGeneral(lordId);
-                        capturestationlord.getLords.Add(lord);
+                        capture.getLords.Add(lord);
                     }
                 }
                 if (mission is SupportMissionInfo)
