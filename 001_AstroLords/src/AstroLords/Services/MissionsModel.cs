@@ -1154,7 +1154,7 @@ namespace AstroLords.Services
             _isLoadingMissions = false;
             calculateStatisticsAndFindNextLoadMission();
 
-            if (_mission != null && _mission == (mission as MissionInfo))
+            if (_mission != null && _mission == mission)
             {
                 if (AppGlobalVariables.ServerTick >= _mission.nextUpdateDate)
                 {
