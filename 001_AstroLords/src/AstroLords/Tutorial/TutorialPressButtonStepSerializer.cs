@@ -38,9 +38,8 @@ namespace AstroLords.Tutorial
       
       DeserializePressButtonParams(data, out controlId, out controlName, out highlightSettings);
 
-      var step = new TutorialPressButtonStep(name, isMilestone, isOptional, isFacultative,
+      return new TutorialPressButtonStep(name, isMilestone, isOptional, isFacultative,
         controlId, controlName, highlightSettings, onCurrentTipKey, onCurrentTipAdvisor, duration);
-      return step;
     }
 
     public static CommandData Serialize(TutorialPressButtonStep step, CommandData data)

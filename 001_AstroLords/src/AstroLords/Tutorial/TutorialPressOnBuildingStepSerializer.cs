@@ -13,9 +13,8 @@ namespace AstroLords.Tutorial
     {
       var controlType = Entity.NameToEntityType(data.GetString("BuildingType"));
       int controlLevel = data.GetInt("MinLevel");
-      var step = new TutorialPressOnBuildingStep(name, isMilestone, isOptional, isFacultative,
+      return new TutorialPressOnBuildingStep(name, isMilestone, isOptional, isFacultative,
         onCurrentTipKey, onCurrentTipAdvisor, controlType, controlLevel, duration);
-      return step;
     }
 
     public static CommandData Serialize(TutorialPressOnBuildingStep step, CommandData data)

@@ -30,9 +30,8 @@ namespace AstroLords.Tutorial
       HighlightSettings highlightSettings;
       TutorialPressButtonStepSerializer.DeserializePressButtonParams(data, out controlId, out controlName, out highlightSettings);
       
-      var step = new TutorialPressOnHexStep(name, isMilestone, isOptional, isFacultative, controlId, controlName, highlightSettings,
+      return new TutorialPressOnHexStep(name, isMilestone, isOptional, isFacultative, controlId, controlName, highlightSettings,
         onCurrentTipKey, onCurrentTipAdvisor, duration, requiredEntity, isExplored, exploredEnabled);
-      return step;
     }
 
 

@@ -12,9 +12,8 @@ namespace AstroLords.Tutorial
     {
       string commandJson = data.GetString("CommandJson");
       
-      var step = new TutorialSendCommandStep(name, isMilestone, isOptional, isFacultative,
+      return new TutorialSendCommandStep(name, isMilestone, isOptional, isFacultative,
         onCurrentTipKey, onCurrentTipAdvisor, commandJson, duration);
-      return step;
     }
 
 

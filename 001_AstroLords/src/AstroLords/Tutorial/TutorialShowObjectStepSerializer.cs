@@ -13,8 +13,7 @@ namespace AstroLords.Tutorial
       string showableName = data.GetString("HideableName");
       bool enabled = data.GetBool("Enabled");
 
-      var step = new TutorialShowObjectStep(name, isMilestone, isOptional, isFacultative, onCurrentTipKey, onCurrentTipAdvisor, showableName, enabled, duration);
-      return step;
+      return new TutorialShowObjectStep(name, isMilestone, isOptional, isFacultative, onCurrentTipKey, onCurrentTipAdvisor, showableName, enabled, duration);
     }
 
     public static CommandData Serialize(TutorialShowObjectStep step, CommandData data)

@@ -16,9 +16,8 @@ namespace AstroLords.Tutorial
       TutorialShowPopupStep.TutorialPopupType type =
         (TutorialShowPopupStep.TutorialPopupType) Enum.Parse(typeof (TutorialShowPopupStep.TutorialPopupType), data.GetString("PopupType"));
       
-      var step = new TutorialShowPopupStep(name, isMilestone, isOptional, isFacultative, onCurrentTipKey, onCurrentTipAdvisor, type,
+      return new TutorialShowPopupStep(name, isMilestone, isOptional, isFacultative, onCurrentTipKey, onCurrentTipAdvisor, type,
         title, text, duration);
-      return step;
     }
 
     public static CommandData Serialize(TutorialShowPopupStep step, CommandData data)
