@@ -251,8 +251,7 @@ namespace AstroLords.News
             string spriteName = data.GetString("spriteName");
             string atlasName = data.ContainsKey("spriteAtlas") ? data.GetString("spriteAtlas") : null;
             string uri = data.ContainsKey("spriteURL") ? data.GetString("spriteURL") : null;
-            ConfigurableSprite icoInList = new ConfigurableSprite(spriteName, atlasName, uri);
-            return icoInList;
+            return new ConfigurableSprite(spriteName, atlasName, uri);
         }
 
         private static void OnNewsReceivedFromMail()

@@ -505,8 +505,7 @@ namespace AstroLords.Services
                 }
                 else
                 {
-                    DiplomacyRelationInfo res = new DiplomacyRelationInfo(userName, PlayerType.USER, DiplomacyRelationship.NEUTRAL);
-                    return res;
+                    return new DiplomacyRelationInfo(userName, PlayerType.USER, DiplomacyRelationship.NEUTRAL);
                 }
             }
         }

@@ -815,8 +815,7 @@ namespace AstroLords.Services
         {
             string id = missionData.GetString("id");
             MissionType missionType = EnumUtils.parse<MissionType>(missionData.GetInt("type"));
-            var res =  (MissionInfo)ClassUtils.createInstance(_missionTypesMap[missionType], new object[1] { missionData });
-            return res;
+            return (MissionInfo)ClassUtils.createInstance(_missionTypesMap[missionType], new object[1] { missionData });
         }
 
         private MissionInfo addMission(string missionId, MissionType missionType)
@@ -1273,9 +1272,7 @@ namespace AstroLords.Services
             LordInfo lord = player.GetGeneralById(lordId);
             if (lord == null)
                 return null;
-            ExtendedLordInfo extendedLord = new ExtendedLordInfo(lord, player.Name, player.Id, PlayerType.USER);
-
-            return extendedLord;
+            return new ExtendedLordInfo(lord, player.Name, player.Id, PlayerType.USER);
         }
 
         private void OnGetHangarResponse()
