@@ -192,8 +192,7 @@ namespace AstroLords.Premium
             {
                 return;
             }
-            string name = _service.Name;
-            PremiumServicesController.Instance.Activate(name, null, -1L, -1L, -1, -1, false, null);
+            PremiumServicesController.Instance.Activate(_service.Name, null, -1L, -1L, -1, -1, false, null);
         }
     }
 }

@@ -633,8 +633,7 @@ namespace AstroLords.Quests
             if (_quest.BattleExists)
             {
                 WaitingTimerPopup.Show();
-                var id = _quest.BattleId;
-                ArenaController.JoinBattle(id, ResponceForCreateBattleFromCard);
+                ArenaController.JoinBattle(_quest.BattleId, ResponceForCreateBattleFromCard);
             }
         }
         void ResponceForCreateBattleFromCard(bool success)
