@@ -97,12 +97,12 @@ namespace AstroLords.Shop
 
 		private void UpdatePrices()
 		{
-			int discountPercent;
-			int discountPrice;
+			int discount;
+			int priceWithDiscount;
 			var nominalPrice = _lot.GetBuyFromShopPriceNoBuffs().GetPriceInCurrency(ShopView2.Instance.SelectedCurrency);
 			var buffedPrice = _lot.GetBuyFromShopPrice().GetPriceInCurrency(ShopView2.Instance.SelectedCurrency);
 
-			_lot.GetBuyPriceAndDiscountWithCurrency(ShopView2.Instance.SelectedCurrency, out discountPercent, out discountPrice);
+			_lot.GetBuyPriceAndDiscountWithCurrency(ShopView2.Instance.SelectedCurrency, out discount, out priceWithDiscount);
 			
 			if(_nominalPrice != null)
 			{
@@ -119,8 +119,8 @@ namespace AstroLords.Shop
 				_buffedPrice.text = buffedPrice.ToString();
 			}
 
-			_discount.text = discountPercent.ToString();
-			_priceWithDiscount.text = discountPrice.ToString();
+			_discount.text = discount.ToString();
+			_priceWithDiscount.text = priceWithDiscount.ToString();
 
 			_currencyIcon.spriteName = AtlasManager.GetCurrencyPicName(ShopView2.Instance.SelectedCurrency, false);
 			_currencyIcon.MakePixelPerfect();
@@ -159,10 +159,10 @@ namespace AstroLords.Shop
 				return;
 			}
 
-			int discountPercent;
-			int discountPrice;
-			_lot.GetBuyPriceAndDiscountWithCurrency(ShopView2.Instance.SelectedCurrency, out discountPercent, out discountPrice);
-			SpendingConfirmationPopup.Show(BuyLot, string.Format(AstroLordsLocalization.getValue("SHOP_CONFIRMAION_QUESTION_BUY"), _lot.GetLocalizedName()), discountPrice, ShopView2.Instance.SelectedCurrency);
+			int discount;
+			int priceWithDiscount;
+			_lot.GetBuyPriceAndDiscountWithCurrency(ShopView2.Instance.SelectedCurrency, out discount, out priceWithDiscount);
+			SpendingConfirmationPopup.Show(BuyLot, string.Format(AstroLordsLocalization.getValue("SHOP_CONFIRMAION_QUESTION_BUY"), _lot.GetLocalizedName()), priceWithDiscount, ShopView2.Instance.SelectedCurrency);
 		}
 
 		public void BuyLot(bool confirm)
