@@ -178,13 +178,13 @@ namespace AstroLords.Shop
 			EntityContainer ec = lot.GetBuyFromShopPrice();
 			CurrencyType playerCurrency = (CurrencyType)Enum.Parse(typeof(CurrencyType), requestData.GetString("currency"));
 			
-			int tritiumDiscount, actualPrice;
-			lot.GetBuyPriceAndDiscountWithCurrency(playerCurrency, out tritiumDiscount, out actualPrice);
+			int discount, actualPrice;
+			lot.GetBuyPriceAndDiscountWithCurrency(playerCurrency, out discount, out actualPrice);
 			
 			PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityContainer.CurrencyTypeToEntityType(playerCurrency), actualPrice, baseId);
 			
-			if(tritiumDiscount > 0)
-				PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityContainer.CurrencyTypeToDiscountEntityType(playerCurrency), tritiumDiscount, baseId);
+			if(discount > 0)
+				PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityContainer.CurrencyTypeToDiscountEntityType(playerCurrency), discount, baseId);
 			
 			baseModel.EndBatchChange();
 		}
