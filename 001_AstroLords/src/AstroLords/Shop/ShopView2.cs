@@ -356,7 +356,7 @@ namespace AstroLords.Shop
 		[SerializeField]
 		private ShopSlotView _identifiableViewPrefab;
 		
-		private void AddShopLots(List<ShopLot> basicLots, List<ShopLot> permanentLots, bool countables)
+		private void AddShopLots(List<ShopLot> permanentLots, List<ShopLot> dynamicLots, bool countables)
 		{
 			
 			if (_shopItemsTable == null)
@@ -377,15 +377,15 @@ namespace AstroLords.Shop
 				views = _shopItemViewsIdentifyable;
 				AppUtils.AdjustViewsCount<ShopSlotView>(_shopItemViewsCountable, _shopItemsTable.gameObject, _identifiableViewPrefab, 0, true, 0);
 			}
-			AppUtils.AdjustViewsCount<ShopSlotView>(views, _shopItemsTable.gameObject, prefab, basicLots.Count + permanentLots.Count, true, 0);
+			AppUtils.AdjustViewsCount<ShopSlotView>(views, _shopItemsTable.gameObject, prefab, permanentLots.Count + dynamicLots.Count, true, 0);
 			
-			for (int num = 0; num < basicLots.Count; num++)
+			for (int num = 0; num < permanentLots.Count; num++)
 			{
-				views[num].Init(basicLots[num], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
+				views[num].Init(permanentLots[num], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
 			}
-			for (int num2 = 0; num2 < permanentLots.Count; num2++)
+			for (int num2 = 0; num2 < dynamicLots.Count; num2++)
 			{
-				views[basicLots.Count + num2].Init(permanentLots[num2], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
+				views[permanentLots.Count + num2].Init(dynamicLots[num2], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
 			}
 			
 			for (int num3 = 0; num3 < views.Count; num3++) {
