@@ -517,17 +517,17 @@ namespace AstroLords.Shop
 			}
 			_asteroidSelectionCombobox.gameObject.SetActive(true);
 			_asteroidListIds = new List<long>();
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			int num = 1;
+			List<string> labels = new List<string>();
+			List<string> iconNames = new List<string>();
+			int baseNumber = 1;
 			foreach (IReadonlyBaseModel readonlyBaseModel in PlayerModel.CurrPlayer.Bases)
 			{
-				list.Add(string.Format("{0}:{1}", num, readonlyBaseModel.Name));
-				list2.Add(string.Empty);
+				labels.Add(string.Format("{0}:{1}", baseNumber, readonlyBaseModel.Name));
+				iconNames.Add(string.Empty);
 				_asteroidListIds.Add(readonlyBaseModel.Id);
-				num++;
+				baseNumber++;
 			}
-			_asteroidSelectionCombobox.SetItems(list2, list, _asteroidListIds.IndexOf(ShownAsteroidId));
+			_asteroidSelectionCombobox.SetItems(iconNames, labels, _asteroidListIds.IndexOf(ShownAsteroidId));
 		}
 		
 		public void OnAsteroidSelectionChanged()
@@ -615,16 +615,16 @@ namespace AstroLords.Shop
 		{
 			if (_shopShown != null)
 			{
-				foreach (GameObject gameObject in _shopShown)
+				foreach (GameObject shopObject in _shopShown)
 				{
-					gameObject.SetActive(!_storageOrShopShown);
+					shopObject.SetActive(!_storageOrShopShown);
 				}
 			}
 			if (_storageShown != null)
 			{
-				foreach (GameObject gameObject2 in _storageShown)
+				foreach (GameObject storageObject in _storageShown)
 				{
-					gameObject2.SetActive(_storageOrShopShown);
+					storageObject.SetActive(_storageOrShopShown);
 				}
 			}
 			if (_showStorageTweener != null)
