@@ -463,9 +463,9 @@ namespace AstroLords.Shop
 
 			if(!_useSeparators && resourceType != EntityType.None)
 			{
-				int min = GetEntitiesCount(resourceType);
-				if(min > 0)
-					lots.Insert(0, new ShopCountableLot(resourceType, min, true));
+				int resourceCount = GetEntitiesCount(resourceType);
+				if(resourceCount > 0)
+					lots.Insert(0, new ShopCountableLot(resourceType, resourceCount, true));
 			}
 
             UpdatePagination(lots.Count, initial);
