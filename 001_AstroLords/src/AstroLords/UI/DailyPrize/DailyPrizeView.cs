@@ -560,9 +560,9 @@ namespace AstroLords.UI.DailyPrize
             }
             var rerollEnabled = !isMultiplying && DailyPrizeController.Instance.MultiplierCount <= 0;
             rerollButtonDim.SetActive(!rerollEnabled);
-            foreach (var enable in dayStateActivateButtons)
+            foreach (var activateButton in dayStateActivateButtons)
             {
-                enable.GetComponent<UIButton>().isEnabled = rerollEnabled;
+                activateButton.GetComponent<UIButton>().isEnabled = rerollEnabled;
             }
         }
         public void OnMultiplier0Pressed()
@@ -630,16 +630,16 @@ namespace AstroLords.UI.DailyPrize
                 StartMultiplierAdvertisingAnimation();
             }
         }
-        private IEnumerator PlayingMultiplierAdvertisingAnimation(bool success, float minDuration)
+        private IEnumerator PlayingMultiplierAdvertisingAnimation(bool multiplied, float minDuration)
         {
             StartMultiplierAdvertisingAnimation();
             yield return new WaitForSeconds(minDuration);
-            while ((!_shownSuccess || !success) && (!_shownFail || success))
+            while ((!_shownSuccess || !multiplied) && (!_shownFail || multiplied))
             {
                 yield return new WaitForEndOfFrame();
             }
             StopMultiplierAdvertisingAnimation();
-            ShowMultipliedPrizes(success);
+            ShowMultipliedPrizes(multiplied);
         }
 
         private float BlockHighlightDuration
