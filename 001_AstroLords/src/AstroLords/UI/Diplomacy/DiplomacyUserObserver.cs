@@ -66,14 +66,14 @@ namespace AstroLords.UI.Diplomacy
 
     private void handleTime()
     {
-      DiplomacyBreakLinkData breakLinkLabel = getBreakLinkData;
+      DiplomacyBreakLinkData breakLinkData = getBreakLinkData;
 
-      var timeToAttack = breakLinkLabel != null ? breakLinkLabel.expireAt - AppUtils.serverTick : 0;
+      var timeToAttack = breakLinkData != null ? breakLinkData.expireAt - AppUtils.serverTick : 0;
       _goTimeToIcnomingAttack.SetActive(timeToAttack > 0);
       if (timeToAttack <= 0)
         return;
 
-      _lblTitleTimer.text = AstroLordsLocalization.getValue(breakLinkLabel.title);
+      _lblTitleTimer.text = AstroLordsLocalization.getValue(breakLinkData.title);
       _lblTimeToIncomingAttack.text = DateUtils.getTimeDate(AppUtils.dateByTimestampWithoutZone(timeToAttack));
     }
 
@@ -102,15 +102,15 @@ namespace AstroLords.UI.Diplomacy
 
               if (GetData is WarInfo)
               {
-                  WarBaseInfo allianceDiplomacyStatusBase = null;
+                  WarBaseInfo earliestExpiringBase = null;
                   long minTimeToAttack = long.MaxValue;
                   foreach (var warBase in (GetData as WarInfo).warBases)
                   {
                       if (warBase.expireAt <= 0 || warBase.expireAt > minTimeToAttack) continue;
-                      allianceDiplomacyStatusBase = warBase;
-                      minTimeToAttack = allianceDiplomacyStatusBase.expireAt;
+                      earliestExpiringBase = warBase;
+                      minTimeToAttack = earliestExpiringBase.expireAt;
                   }
-                  if (allianceDiplomacyStatusBase == null)
+                  if (earliestExpiringBase == null)
                       return null;
                   return new DiplomacyBreakLinkData(minTimeToAttack, "FOR_LOST_LINK_REMAINS");
               }
