@@ -184,7 +184,7 @@ namespace AstroLords.UI.Diplomacy.Domain
         {
             get
             {
-                var a =
+                var acceleratedTime =
                     ConfigController
                         .Instance
                         .getConfig<MissionConfig>()
@@ -192,7 +192,7 @@ namespace AstroLords.UI.Diplomacy.Domain
 
                 var time =
                     (long)
-                    Mathf.Clamp((float)a,
+                    Mathf.Clamp((float)acceleratedTime,
                         ConfigController
                             .Instance
                             .getConfig<MissionConfig>()
