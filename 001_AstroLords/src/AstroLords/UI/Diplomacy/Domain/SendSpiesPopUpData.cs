@@ -192,16 +192,14 @@ namespace AstroLords.UI.Diplomacy.Domain
 
                 var time =
                     (long)
-                    Mathf.Clamp((float)acceleratedTime,
+                    Mathf.Clamp(acceleratedTime,
                         ConfigController
                             .Instance
                             .getConfig<MissionConfig>()
                             .GetMinArrivalTime(MissionType.ESPIONAGE),
                         long.MaxValue);
 
-                var result = AppUtils.dateByTimestampWithoutZone(time);
-
-                return result;
+                return AppUtils.dateByTimestampWithoutZone(time);
             }
         }
     }
