@@ -34,17 +34,17 @@ namespace AstroLords.UI.Diplomacy
       _inactiveBtn.SetActive(!data.isSelected);
       _activeBtn.SetActive(data.isSelected);
     }
-    private void SwitchButtons(bool isActive)
+    private void NotifyLordClicked(bool isActive)
     {
       SendMessageUpwards("OnLordBtnClick",GetData, SendMessageOptions.DontRequireReceiver);
     }
     public void MarkLord()
     {
-      SwitchButtons(false);
+      NotifyLordClicked(false);
     }
     public void UnmarkLord()
     {
-      SwitchButtons(true);
+      NotifyLordClicked(true);
     }
     public void OnGeneralClick()
     {
