@@ -11,10 +11,10 @@ namespace AstroLords.Tutorial
     public static TutorialPressOnBuildingStep Deserialize(string name, bool isMilestone, bool isOptional, bool isFacultative,
       string onCurrentTipKey, Quests.Advisors onCurrentTipAdvisor, float duration, CommandData data)
     {
-      var controlType = Entity.NameToEntityType(data.GetString("BuildingType"));
-      int controlLevel = data.GetInt("MinLevel");
+      var buildingType = Entity.NameToEntityType(data.GetString("BuildingType"));
+      int minLevel = data.GetInt("MinLevel");
       return new TutorialPressOnBuildingStep(name, isMilestone, isOptional, isFacultative,
-        onCurrentTipKey, onCurrentTipAdvisor, controlType, controlLevel, duration);
+        onCurrentTipKey, onCurrentTipAdvisor, buildingType, minLevel, duration);
     }
 
     public static CommandData Serialize(TutorialPressOnBuildingStep step, CommandData data)
