@@ -104,7 +104,7 @@ namespace AstroLords.Tutorial
       GUILayout.EndHorizontal();
       
       GUILayout.BeginHorizontal();
-      var entityTypes = ((Array) Enum.GetValues(typeof (OortEntityType))).ToStringArray();
+      var entityTypes = Enum.GetValues(typeof (OortEntityType)).ToStringArray();
       tmp1 = 0;
       for (int i = 0; i < entityTypes.Length; i++)
       {
