@@ -15,7 +15,7 @@ namespace AstroLords.Notifications
                 && commandData.GetCommandData("data").ContainsKey("mailBoxTypeId"))
             {
                 int mailTypeId = commandData.GetCommandData("data").GetInt("mailBoxTypeId");
-                if (mailTypeId == 4)
+                if (mailTypeId == (int)MailBoxType.NEWS)
                 {
                     return;
                 }
