@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using AstroLords.Fractions;
 using AstroLords.Shop;
 using AstroLords.Domain.Missions;
+using AstroLords.Domain.Diplomacy;
 
 namespace AstroLords.Player
 {
@@ -330,7 +331,7 @@ namespace AstroLords.Player
 		{
 			// A playerType of 1 marks an alien. The name is upper-cased before lookup, so names
 			// that differ only by case resolve to one player.
-			bool isAlien = data.GetInt("playerType") == 1;
+			bool isAlien = (PlayerType)data.GetInt("playerType") == PlayerType.ALIEN;
 			string playerName = data.GetString("playerName").ToUpper();
 
 			PlayerModel player = PlayerModel.GetPlayer(playerName);
