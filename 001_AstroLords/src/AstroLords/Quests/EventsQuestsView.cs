@@ -386,7 +386,7 @@ namespace AstroLords.Quests
             Show(true);
             Instance.OnQuestDetailsPressed(shownQuest);
             // instant
-            Instance._contentSlider.ShowContentInstantly(1);
+            Instance._contentSlider.ShowContentInstantly(QuestDetailsSlidingPanel);
             if (shownQuest.Status == QuestStatus.Started)
                 Instance._questDetails.SetAcceptButton();
         }
