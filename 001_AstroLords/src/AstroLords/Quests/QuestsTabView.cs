@@ -234,8 +234,8 @@ namespace AstroLords.Quests
 					_viewedQuestList.RemoveAt(i);
 				}
 			}
-			active += currentAdvCounts[0];
-			completed += archivedAdvCounts[0];
+			active += currentAdvCounts[(int)Advisors.ALL];
+			completed += archivedAdvCounts[(int)Advisors.ALL];
 			count = active + completed;
 			if (_completedTabShown)
 				EventsQuestsView.Instance.SetCountsForAdvisors(archivedAdvCounts);
