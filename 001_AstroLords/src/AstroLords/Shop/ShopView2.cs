@@ -674,7 +674,7 @@ namespace AstroLords.Shop
 				{
 					Buff buff = enumerator.Current;
 					int predicateInd = buff.Config.GetPredicateInd(BuffConfig.MacrosPredicate.SHOP_OPERATION);
-					if (predicateInd != -1 && !(buff.Config.Name != "SHOP_PRICE") && buff.GetValueByMacrosPredicate(BuffConfig.MacrosPredicate.SHOP_OPERATION) == 0L)
+					if (predicateInd != -1 && !(buff.Config.Name != "SHOP_PRICE") && buff.GetValueByMacrosPredicate(BuffConfig.MacrosPredicate.SHOP_OPERATION) == (long)ShopController2.ShopOperation.BUY_FROM_SHOP)
 					{
 						result = buff;
 					}
