@@ -417,16 +417,16 @@ namespace AstroLords.UI.Missions
             }
 
             long travellingTime;
-			long travellingTimeAccelerated;
-            long travellingTimeAccelerated2;
+			long microchipsConsumptionMultiplier;
+            long travellingTimeAccelerated;
             
             // The first call gives the normal travel time, stored as arrivalDate. The second call,
             // with acceleration on, gives the accelerated time in its first out value, stored as
             // accelerated.
-            MissionPriceCalculator.GetMissionPrice(data.current.id, destinationLocation, GetData.type, null, false, out travellingTime, out travellingTimeAccelerated); // Min duration calculation
-            MissionPriceCalculator.GetMissionPrice(data.current.id, destinationLocation, GetData.type, null, true, out travellingTimeAccelerated2, out travellingTimeAccelerated); // Accelerated duration calculation
+            MissionPriceCalculator.GetMissionPrice(data.current.id, destinationLocation, GetData.type, null, false, out travellingTime, out microchipsConsumptionMultiplier); // Min duration calculation
+            MissionPriceCalculator.GetMissionPrice(data.current.id, destinationLocation, GetData.type, null, true, out travellingTimeAccelerated, out microchipsConsumptionMultiplier); // Accelerated duration calculation
 			
-			GetData.accelerated = travellingTimeAccelerated2;
+			GetData.accelerated = travellingTimeAccelerated;
 			GetData.arrivalDate = travellingTime;
 			SetValueToListener(data, this.gameObject);
 		}
