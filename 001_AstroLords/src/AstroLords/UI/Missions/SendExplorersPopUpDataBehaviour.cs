@@ -51,14 +51,14 @@ namespace AstroLords.UI.Missions
             _isSendingTravellingTime = true;
 
             long timeLeft;
-            long moneyForUrgency;
+            long microchipsConsumptionMultiplier;
             // The same request is made twice, differing only in the acceleration flag. Only the
             // returned times are used, converted to dates for the two arrival fields.
-            MissionPriceCalculator.GetMissionPrice(data._baseId, new OortLocationModel(0f, 0f), MissionType.EXPLORATION, null, false, out timeLeft, out moneyForUrgency);
+            MissionPriceCalculator.GetMissionPrice(data._baseId, new OortLocationModel(0f, 0f), MissionType.EXPLORATION, null, false, out timeLeft, out microchipsConsumptionMultiplier);
 
             long fastTimeLeft;
-            long fastMoneyForUrgency;
-            MissionPriceCalculator.GetMissionPrice(data._baseId, new OortLocationModel(0f, 0f), MissionType.EXPLORATION, null, true, out fastTimeLeft, out fastMoneyForUrgency);
+            long fastMicrochipsConsumptionMultiplier;
+            MissionPriceCalculator.GetMissionPrice(data._baseId, new OortLocationModel(0f, 0f), MissionType.EXPLORATION, null, true, out fastTimeLeft, out fastMicrochipsConsumptionMultiplier);
 
             GetData.acceleratedArrivalDateTime = fastTimeLeft.dateByTimestampWithoutZone();
             GetData.arrivalDateTime = timeLeft.dateByTimestampWithoutZone();
