@@ -72,7 +72,7 @@ namespace AstroLords.UI.Missions
             base.DataHasChanged(key, data);
 
             long delyay = 0;
-            long now = new System.DateTime().Ticks;
+            long lastEspionageDate = new System.DateTime().Ticks;
 
             var relation = DiplomacyService.instance.getRelation(data.destination.username, PlayerType.USER);
 
@@ -80,12 +80,12 @@ namespace AstroLords.UI.Missions
             {
                 var war = DiplomacyService.instance.getWarRelation(data.destination.username);
                 delyay = ConfigController.Instance.getConfig<MissionConfig>().espionageMissionCooldownInterval;
-                now = (war.baseById(data.destination.destinationBase.id) as WarBaseInfo).lastEspionageDate;
+                lastEspionageDate = (war.baseById(data.destination.destinationBase.id) as WarBaseInfo).lastEspionageDate;
             }
 
 
 
-            _nextTeleportTime = MathUtil.Max(now + delyay, AppUtils.serverTick);
+            _nextTeleportTime = MathUtil.Max(lastEspionageDate + delyay, AppUtils.serverTick);
 
             var sendOutRadarRangeEntities = ConfigController.Instance.getConfig<MissionConfig>().espionageMissionSendOutRadarRangePrice.Quantities;
 
