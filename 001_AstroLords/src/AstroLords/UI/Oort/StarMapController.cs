@@ -731,7 +731,7 @@ namespace AstroLords.UI.Oort
             }
 
 
-            var configController = ConfigController.Instance.getConfig<OortCloudConfig>();
+            var oortCloudConfig = ConfigController.Instance.getConfig<OortCloudConfig>();
             foreach (var _other in OortService.instance.oortObjects.Values)
             {
                 _key = _other.keyBySectorEntity();
@@ -759,12 +759,12 @@ namespace AstroLords.UI.Oort
 
                     if (_other is NebulaInfo)
                     {
-                        StarMapUtility.handleNebula(_resource, _other as NebulaInfo, configController);
+                        StarMapUtility.handleNebula(_resource, _other as NebulaInfo, oortCloudConfig);
                     }
                     else
                     {
                         var _baseInfo = StarMapUtility.handleTradeStation(_resource, _other as TradeStationInfo,
-                            configController);
+                            oortCloudConfig);
                         _resource.radius = 15f;
                     }
                 }
