@@ -539,9 +539,9 @@ namespace AstroLords.UI
         public static int GetMaxPrice(long playerId, long baseId, EntityType soldEntity)
         {
             var initialPrice = ConfigController.Instance.getConfig<MarketConfig>().lotConfigs[soldEntity].maxPrice;
-            var buffableMinPrice = new BuffableInt(initialPrice, "MARKET/MAX_PRICE", playerId, new PredicatesCollection().AddBaseId((int)baseId).AddEntityType(soldEntity));
-            int result = buffableMinPrice.Value;
-            buffableMinPrice.Destroy();
+            var buffableMaxPrice = new BuffableInt(initialPrice, "MARKET/MAX_PRICE", playerId, new PredicatesCollection().AddBaseId((int)baseId).AddEntityType(soldEntity));
+            int result = buffableMaxPrice.Value;
+            buffableMaxPrice.Destroy();
             return result;
         }
 
