@@ -578,13 +578,13 @@ namespace AstroLords.UI
 
             _model.AddElementToMap<SellingTradeLotInfo>(_model.CurrentMarket.sellingLotsMap, new SellingTradeLotInfo(command.lotId, priceForUnit, command.quantity, command.type, string.Empty), command.type);
             var taxConfig = ConfigController.Instance.getConfig<MarketConfig>().tax;
-            var type = Entity.EntityTypeToCategory(command.type);
-            var category = Entity.EntityCategoryToName(type);
+            var soldCategory = Entity.EntityTypeToCategory(command.type);
+            var soldCategoryName = Entity.EntityCategoryToName(soldCategory);
             var buffableTax = new BuffableFloat(taxConfig, "MARKET/TAX", BaseView2.ShownPlayer.Id,
                 new PredicatesCollection().AddBaseId(_model.CurrentBase.id));
             var playerBaseId = command.baseId;
-            var unitPrice = PlayerModel.CurrPlayer.GetBaseModel(playerBaseId).EntitiesCountOnBase(command.type);
-            PlayerModel.CurrPlayer.ChangeEntitiesCount(command.type, unitPrice - command.quantity - Mathf.CeilToInt(command.quantity * buffableTax.Value), playerBaseId);
+            var countOnBase = PlayerModel.CurrPlayer.GetBaseModel(playerBaseId).EntitiesCountOnBase(command.type);
+            PlayerModel.CurrPlayer.ChangeEntitiesCount(command.type, countOnBase - command.quantity - Mathf.CeilToInt(command.quantity * buffableTax.Value), playerBaseId);
             buffableTax.Destroy();
             if (_model.SellingSlotsCount >= _model.InitialLotsLimit)
             {
