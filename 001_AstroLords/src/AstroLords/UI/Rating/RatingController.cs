@@ -167,7 +167,7 @@ public class RatingController : MonoBehaviour
 			{
 			PopUpController.Instance.showAlertWithMessageKey(errorCode);
 			_pageRequests.Remove(messageId);
-			OnRatingPageReceivedHandler2(null);
+			PublishReceivedPage(null);
 			return;
 			}
 		
@@ -175,10 +175,10 @@ public class RatingController : MonoBehaviour
 		_pageRequests.Remove(messageId);
 
 		RatingPage ratingPage = new RatingPage(data, pageState, lastReceivedPage, RatingView.Instance.PageSize);
-		OnRatingPageReceivedHandler2(ratingPage);
+		PublishReceivedPage(ratingPage);
 		}
 
-	void OnRatingPageReceivedHandler2(RatingPage receivedPage)
+	void PublishReceivedPage(RatingPage receivedPage)
 		{
 		if (OnRatingPageReceived != null)
 			{
