@@ -151,9 +151,7 @@ public class RatingController : MonoBehaviour
 
 	void OnRatingPageReceivedHandler(CommandData data)
 		{
-		string str = data.GetString("messageId");
-
-		Guid messageId = new Guid(str);
+		Guid messageId = new Guid(data.GetString("messageId"));
 
 		if (!_pageRequests.ContainsKey(messageId))
 			{
