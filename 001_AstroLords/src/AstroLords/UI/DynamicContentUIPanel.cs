@@ -70,14 +70,14 @@ namespace AstroLords.UI
 
             if (_items.Count > 0 && !UpperThanVisible(_items[0]) && _contentSource.CanSpawnUp)
             {
-                var prevFirstItem = _items[_items.Count - 1];
+                var lastItem = _items[_items.Count - 1];
                 SpawnItemsUp(_spawnedItemsCount);
                 RepositionFromBottom();
             }
             else if (_items.Count == 0 || !LowerThanVisible(_items[_items.Count - 1]) && _contentSource.CanSpawnDown)
             {
-                var prevLastItem = _items.Count > 0 ? _items[0] : null;
-                if (prevLastItem == null)
+                var firstItem = _items.Count > 0 ? _items[0] : null;
+                if (firstItem == null)
                 {
                     _draggablePanel.ResetPosition();
                     SpawnItemsDown(_spawnedItemsCount);
