@@ -68,11 +68,11 @@ namespace Battle.Weapons
             base.UpdateConstruction(battleTime);
         }
 
-        public static void Create(long id, Vector3 pos, int radius, long endTime, bool isBlackHoleOrStarbasePortal,
+        public static void Create(long id, Vector3 pos, int radius, long endTime, bool isBlackHole,
                                   AppGlobalConstants.UserTeam team)
         {
             BlackHoleView view;
-            if (isBlackHoleOrStarbasePortal)
+            if (isBlackHole)
             {
                 view = BattleResourceContainer.Instance.GetConstructionBlackHoleGameObject();
             }
