@@ -119,24 +119,24 @@ namespace AstroLords.UI.Oort {
         }
 
         public static void OpenTradeProductSelection( System.Action<EntityType> selectedProduct ) {
-            List<string> list = new List<string>();
-            List<string> list2 = new List<string>();
+            List<string> icons = new List<string>();
+            List<string> titles = new List<string>();
             int selectedIndex = -1;
-            foreach ( var current in MarketConfig.Instance.lotConfigs.Keys ) {
-                list.Add( AtlasManager.GetEntityPicName( current, true ) );
-                list2.Add( AstroLordsLocalization.GetCountableTitle( current ) );
+            foreach ( var lotType in MarketConfig.Instance.lotConfigs.Keys ) {
+                icons.Add( AtlasManager.GetEntityPicName( lotType, true ) );
+                titles.Add( AstroLordsLocalization.GetCountableTitle( lotType ) );
             }
-            ElementSelectionPopup.Show( list, list2, ( List<object> )null, selectedIndex, delegate (int selectedInd) {
-                var selectedProduct2 = EntityType.None;
-                int num = 0;
-                foreach ( var current2 in MarketConfig.Instance.lotConfigs.Keys ) {
-                    if ( num == selectedInd ) {
-                        selectedProduct2 = current2;
+            ElementSelectionPopup.Show( icons, titles, ( List<object> )null, selectedIndex, delegate (int selectedInd) {
+                var selectedType = EntityType.None;
+                int index = 0;
+                foreach ( var lotType in MarketConfig.Instance.lotConfigs.Keys ) {
+                    if ( index == selectedInd ) {
+                        selectedType = lotType;
                         break;
                     }
-                    num++;
+                    index++;
                 }
-                selectedProduct.Invoke( selectedProduct2 );
+                selectedProduct.Invoke( selectedType );
             }, true, "MobileIconsAtlas" );
         }
     }
