@@ -99,13 +99,13 @@ public class HexInfoObserverBehaviour : BaseRecursiveDataTypeObserverBehaviour<R
 			i++;
 		}
 
-		string _popularObjects = OortUtils.hexSubPopUpByItem(data.selectedItem);
+		string hexSubPopUpName = OortUtils.hexSubPopUpByItem(data.selectedItem);
 
-		_popularObjects = data.selectedItem != null &&
+		hexSubPopUpName = data.selectedItem != null &&
 		                  data.selectedItem.type == OortEntityType.USER_ASTEROID &&
 		                  ScienceService.instance.isOwnNube
 			                  ? string.Empty
-			                  : _popularObjects;
+			                  : hexSubPopUpName;
 
 		SetValueToListener(data, gameObject);
 
