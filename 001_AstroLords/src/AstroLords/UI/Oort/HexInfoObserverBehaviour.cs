@@ -94,8 +94,7 @@ public class HexInfoObserverBehaviour : BaseRecursiveDataTypeObserverBehaviour<R
 		foreach (var _entity in data.items)
 		{
 			_entity.isSelected = _entity.Equals(data.selectedItem);
-			int _index = data.index != -1 ? i : -1;
-			_entity.ind = _index;
+			_entity.ind = data.index != -1 ? i : -1;
 			i++;
 		}
 
