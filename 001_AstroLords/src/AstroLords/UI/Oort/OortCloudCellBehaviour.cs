@@ -531,13 +531,13 @@ namespace AstroLords.UI.Oort
         {
             for (float angle = 0f; angle < 2 * Mathf.PI; angle += angleStep)
             {
-                float power = -(angle - Mathf.PI / 2f);
+                float labelAngle = -(angle - Mathf.PI / 2f);
                 if (angle > Mathf.PI)
                 {
-                    power = Mathf.PI - power;
+                    labelAngle = Mathf.PI - labelAngle;
                 }
 
-                int degree = (int)GeometryUtils.getCorrectedHalfAngle(Mathf.Round(power * Mathf.Rad2Deg));
+                int degree = (int)GeometryUtils.getCorrectedHalfAngle(Mathf.Round(labelAngle * Mathf.Rad2Deg));
                 if (angle >= Mathf.PI || angle == 0f)
                 {
                     _leftBorderCircleLabels.Add(createLabel(degree.ToString()));
