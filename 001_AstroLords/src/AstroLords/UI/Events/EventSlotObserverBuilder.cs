@@ -190,7 +190,7 @@ namespace AstroLords.UI.Events
 				float desc_yPos = _description.transform.localPosition.y;
 				float desc_height = _description.relativeSize.y * _description.font.size;
 				float buildTile_y = desc_yPos - desc_height;
-				buildTile_y = Mathf.Min(-150f, buildTile_y);
+				buildTile_y = Mathf.Min(-DEFAULT_TWEENER_HEIGHT, buildTile_y);
 				Vector3 newPos = new Vector3(0, buildTile_y, 0);
 
 				if (_footer != null)
