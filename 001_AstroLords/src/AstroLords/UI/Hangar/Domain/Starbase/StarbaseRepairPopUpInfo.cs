@@ -16,7 +16,7 @@ namespace AstroLords.UI.Hangar.Domain.Starbase {
         public StarbaseRepairPopUpInfo( IReadonlyStarbaseEquipmentModel equipmentInfo ) {
             isRadarInfo = equipmentInfo is StarbaseRadarModel;
             EquipmentInfo = equipmentInfo;
-            _requiredPoints = (long)equipmentInfo.repairRequirementInfo.points;
+            _requiredPoints = equipmentInfo.repairRequirementInfo.points;
             float cannonRepairPerformance = StarbaseConfig.Instance.RepairEquipmentPerformance;
             if ( isRadarInfo ) {
                 _repairPerformance = CalcRadarRepairPerformance();
