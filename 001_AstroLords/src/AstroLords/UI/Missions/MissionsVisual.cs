@@ -53,7 +53,7 @@ public class MissionExploreInProgress : BaseRecursiveDataTypeObserverBehaviour<E
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -155,7 +155,7 @@ public class MissionLordTransportationInProgress : BaseRecursiveDataTypeObserver
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -242,7 +242,7 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -256,7 +256,7 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 	protected override void DataHasChanged(string key, RobberyMissionInfo data)
 	{
 		base.DataHasChanged(key, data);
-		this.SetValueToListener((object)data, (GameObject)this.gameObject);
+		this.SetValueToListener((object)data, this.gameObject);
 		this.OnUpdate();
 		GameObjectUtils.setActive(this._returnButton, this.GetData.status == RobberyMissionStatus.MOVING_TO_DESTINATION && this.GetData.accessory == MissionAccessory.OWN);
 		GameObject[] resultButtons = this._resultButtons;
@@ -385,7 +385,7 @@ public class MissionPirateRaidProgress : BaseRecursiveDataTypeObserverBehaviour<
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -538,7 +538,7 @@ public class MissionSpyEvacuationInProgress : BaseRecursiveDataTypeObserverBehav
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -583,7 +583,7 @@ public class MissionSpyingProgress : BaseRecursiveDataTypeObserverBehaviour<Espi
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -648,7 +648,7 @@ namespace AstroLords.UI.Missions
 		public void OnDisable()
 		{
 			this._observedPlayer.Missions.OnMissionsChange -= OnMissionChange;
-			this._observedPlayer = (PlayerModel)null;
+			this._observedPlayer = null;
 			BaseView2.OnCurrentIndexBaseChanged -= OnMissionsChange;
 		}
 
