@@ -263,14 +263,12 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 		for (int index = 0; index < resultButtons.Length; ++index)
 		{
 			GameObject gameObject = resultButtons[index];
-			bool flag = (data.status == RobberyMissionStatus.FINISHED || data.status == RobberyMissionStatus.RETURNING) && data.result != null;
-			GameObjectUtils.setActive(gameObject, flag);
+			GameObjectUtils.setActive(gameObject, (data.status == RobberyMissionStatus.FINISHED || data.status == RobberyMissionStatus.RETURNING) && data.result != null);
 		}
 		GameObject[] finishedButtons = this._finishedButtons;
 		for (int index = 0; index < finishedButtons.Length; ++index)
 		{
-			GameObject gameObject = finishedButtons[index];
-			GameObjectUtils.setActive(gameObject, data.status == RobberyMissionStatus.FINISHED);
+			GameObjectUtils.setActive(finishedButtons[index], data.status == RobberyMissionStatus.FINISHED);
 		}
 		if (data.destination != null && data.destination.playerType == PlayerType.ALIEN)
 		{
@@ -279,8 +277,7 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 			GameObject[] robbedForAiObject = this._robbedForAIObject;
 			for (int index = 0; index < robbedForAiObject.Length; ++index)
 			{
-				GameObject target = robbedForAiObject[index];
-				GameObjectUtils.setActive(target, true);
+				GameObjectUtils.setActive(robbedForAiObject[index], true);
 			}
 		}
 		if ((UnityEngine.Object)this._robbedObject != (UnityEngine.Object)null)
