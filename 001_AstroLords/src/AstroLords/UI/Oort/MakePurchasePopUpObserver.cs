@@ -27,8 +27,7 @@ namespace AstroLords.UI.Oort {
                 this._titleLabel.text = ( ( !data.info.IsLocal ) ? AstroLordsLocalization.getValue( "OORT_TRADE_GLOBAL_PURCHASE_LABEL" ) : AstroLordsLocalization.getValue( "OORT_TRADE_PURCHASE_LABEL" ) );
             }
             if ( this._item != null ) {
-                ShopCountableLot theContent = new ShopCountableLot( data.info.type, ( int ) data.currentQuantity, false );
-                this._item.Init( theContent, false, null, null );
+                this._item.Init( new ShopCountableLot( data.info.type, ( int ) data.currentQuantity, false ), false, null, null );
             }
             if ( this._seller != null ) {
                 this._seller.SetUser( data.info.username );

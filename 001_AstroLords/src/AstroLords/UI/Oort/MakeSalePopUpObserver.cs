@@ -113,8 +113,7 @@ namespace AstroLords.UI.Oort {
                 if ( product == EntityType.None ) {
                     return;
                 }
-                TradeProductInfo tradeProductInfo = new TradeProductInfo( product );
-                this.OnSelectNewProduct( tradeProductInfo );
+                this.OnSelectNewProduct( new TradeProductInfo( product ) );
             } );
         }
 
