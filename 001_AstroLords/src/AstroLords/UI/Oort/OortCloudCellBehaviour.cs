@@ -489,8 +489,7 @@ namespace AstroLords.UI.Oort
 
         private void addPointInKm(float longitude, float latitude, float radius)
         {
-            Vector3 point = GeometryUtils.getSphereLocation(longitude, latitude, radius);
-            _points.Add(point);
+            _points.Add(GeometryUtils.getSphereLocation(longitude, latitude, radius));
         }
 
         /// <summary>
