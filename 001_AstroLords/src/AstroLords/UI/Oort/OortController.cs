@@ -285,8 +285,7 @@ namespace AstroLords.UI.Oort
 			get {
 				if (!AppUtils.isExistCurrentUser || !model.relationshipMap.ContainsKey(PlayerModel.CurrPlayer.Name))
 					return 0;
-				var relation = this.model.relationshipMap[PlayerModel.CurrPlayer.Name];
-				return relation.bases.Count;
+				return this.model.relationshipMap[PlayerModel.CurrPlayer.Name].bases.Count;
 			}
 		}
 
