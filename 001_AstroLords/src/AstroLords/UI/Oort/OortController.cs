@@ -627,7 +627,7 @@ namespace AstroLords.UI.Oort
 			if (!PlayerPrefs.HasKey("FilterOortGridKey"))
 				return;
 			var preference = PlayerPrefs.GetInt("FilterOortGridKey");
-			preference &= ~2048;
+			preference &= ~(int)FilterOortBasesFlags.Grid;
 			model.filterFlag = (FilterOortBasesFlags)preference;
 		}
 
