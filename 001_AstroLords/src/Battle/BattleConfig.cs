@@ -76,8 +76,7 @@ namespace Battle
 
             if (data.ContainsKey("weapons"))
             {
-                ArrayList tmp = data.GetArray("weapons");
-                DeserializeWeapons(tmp);
+                DeserializeWeapons(data.GetArray("weapons"));
             }
 
             if (data.ContainsKey("waitingForRespawnTime"))

@@ -131,8 +131,7 @@ namespace Battle
 
 		public ShipBase DeserializeAndAddShip(CommandData shipData)
 		{
-			int typeInt = shipData.GetInt("shipType");
-			ShipType type = (ShipType)typeInt;
+			ShipType type = (ShipType)shipData.GetInt("shipType");
 			ShipType botType = type;
 			string botPreset = shipData.GetString("preset", string.Empty);
 			BotPresetVisualization botVisualization = BattleVisualizationConfig.Instance.GetBotPresetVisualization(botPreset);
@@ -207,8 +206,7 @@ namespace Battle
 				}
 				return null;
 			}
-			var ship = _shipsDeadAndAlive[shipId];
-			return ship;
+			return _shipsDeadAndAlive[shipId];
 		}
 
 		public void Destroy()

@@ -18,8 +18,7 @@ namespace Battle.Weapons
                     Debug.LogError("weapon cannot be null");
                     continue;
                 }
-                var weapon = new Weapon(commandData);
-                yield return weapon;
+                yield return new Weapon(commandData);
             }
         }
 
