@@ -35,14 +35,12 @@ namespace Battle.BattleEvents
 
                 foreach (CommandData constructionData in constructions)
                 {
-                    ConstructionDescription descr = new ConstructionDescription(constructionData);
-                    _constructionDescriptions.Add(descr);
+                    _constructionDescriptions.Add(new ConstructionDescription(constructionData));
                 }
             }
             else
             {
-                ConstructionDescription descr = new ConstructionDescription(data);
-                _constructionDescriptions.Add(descr);
+                _constructionDescriptions.Add(new ConstructionDescription(data));
             }
 
             // Without "shellId" the id stays 0, so Execute looks up shell 0.

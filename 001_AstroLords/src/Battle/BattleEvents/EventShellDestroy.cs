@@ -51,8 +51,7 @@ namespace Battle.BattleEvents
 
                 foreach (CommandData epicenter in epicenters)
                 {
-                    Vector2 pos = new Vector2(epicenter.GetFloat("x"), epicenter.GetFloat("y"));
-                    _epicenters.Add(pos);   
+                    _epicenters.Add(new Vector2(epicenter.GetFloat("x"), epicenter.GetFloat("y")));   
                 }
             }
         }

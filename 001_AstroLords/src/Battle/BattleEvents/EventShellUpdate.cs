@@ -20,8 +20,7 @@ namespace Battle.BattleEvents
         public EventShellUpdate(CommandData data, long battleServerTime) : base(data, battleServerTime)
         {
             _shellId = data.GetInt("shellId");
-            CommandData trajectoryData = data.GetCommandData("trajectory");
-            _newTrajectory = Trajectory.CreateTrajectory(trajectoryData, CreationServerTime, null);
+            _newTrajectory = Trajectory.CreateTrajectory(data.GetCommandData("trajectory"), CreationServerTime, null);
         }
 
         public override void Execute()
