@@ -278,13 +278,11 @@ public static class AtlasManager
     }
 
     public static bool GetBuildingPicGlow(EntityType buildingType) {
-        string picname = GetBuildingPicName(buildingType);
-        return picname.Contains(BuildingGlowSuffix);
+        return GetBuildingPicName(buildingType).Contains(BuildingGlowSuffix);
     }
 
     public static string GetBuildingPicNameNoGlow(EntityType buildingType) {
-        var picname = GetBuildingPicName(buildingType);
-        return picname.Replace(BuildingGlowSuffix, string.Empty);
+        return GetBuildingPicName(buildingType).Replace(BuildingGlowSuffix, string.Empty);
     }
     #endregion
     #region Entities

@@ -31,8 +31,7 @@ public class BattleBackPlane : MonoBehaviour
     {
         if (_distortUV > 0) 
         {
-            float time = Time.deltaTime;
-            updateUVdistort(time);
+            updateUVdistort(Time.deltaTime);
         }
 
         _curFOV = _cam.fieldOfView;

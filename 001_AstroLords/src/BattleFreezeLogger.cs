@@ -67,8 +67,7 @@ public class BattleFreezeLogger : ProblemLogger
 
 	static void LogCommand(string command)
 	{
-		string response = CommandPromptInteraction.RunCmd(command);
-		Debug.Log(response);
+		Debug.Log(CommandPromptInteraction.RunCmd(command));
 	}
 	
 	public override void OnStart()
