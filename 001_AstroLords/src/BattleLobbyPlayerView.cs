@@ -115,7 +115,7 @@ public class BattleLobbyPlayerView : MonoBehaviour
 		
 		if (_orderInQueueParent != null)
 		{
-			// no order if player is not ready player (pirate) (#38814)
+			// no order if player is not ready player (pirate)
 			if (_shownPlayer.Status != Arena.BattleLobbyPlayerModel.StatusInBattle.Ready)
 			{
 				_orderInQueueParent.gameObject.SetActive(false);
