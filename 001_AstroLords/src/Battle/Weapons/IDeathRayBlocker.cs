@@ -1,6 +1,5 @@
 /*
- * Interfaces for death ray blockers, given by two points and a forward vector, and for objects
- * updated with battle time.
+ * Interface for death ray blockers, given by two points and a forward vector.
  */
 namespace Battle.Weapons
 {
@@ -11,9 +10,5 @@ namespace Battle.Weapons
 		UnityEngine.Vector2 Pt2 { get; }
 
 		UnityEngine.Vector2 Forward { get; }
-	}
-	public interface IUpdatable
-	{
-		void Update(long battleTime);
 	}
 }

@@ -1,0 +1,7 @@
+namespace Battle.Weapons
+{
+	public interface IUpdatable
+	{
+		void Update(long battleTime);
+	}
+}
