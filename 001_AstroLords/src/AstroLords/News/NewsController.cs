@@ -251,8 +251,7 @@ namespace AstroLords.News
             string spriteName = data.GetString("spriteName");
             string atlasName = data.ContainsKey("spriteAtlas") ? data.GetString("spriteAtlas") : null;
             string uri = data.ContainsKey("spriteURL") ? data.GetString("spriteURL") : null;
-            ConfigurableSprite icoInList = new ConfigurableSprite(spriteName, atlasName, uri);
-            return icoInList;
+            return new ConfigurableSprite(spriteName, atlasName, uri);
         }
 
         private static void OnNewsReceivedFromMail()
@@ -343,11 +342,11 @@ namespace AstroLords.News
 
             NetworkCommandsProcessor.SendToServer(
                 commandData,
-                (requestData, responseData) =>
+                (responseData, requestData) =>
                 {
-                    OnSetViewedResponse(requestData, responseData, id);
+                    OnSetViewedResponse(responseData, requestData, id);
                 },
-                (requestData, responseData) =>
+                (responseData, requestData) =>
                 {
                     if (OnComplete != null)
                     {

@@ -595,7 +595,7 @@ namespace AstroLords.Quests
 
         public void OnCreateBattlePressed()
         {
-            if (AllCapsHaveNoMicrochips())
+            if (AllCaptainsLowOnMinibots())
             {
                 PopUpController.Instance.showAlertWithMessageKey(AppGlobalConstants.ErrorCodes.NotEnoughMinibotsInShip);
                 return;
@@ -611,7 +611,7 @@ namespace AstroLords.Quests
             }
         }
 
-        private bool AllCapsHaveNoMicrochips()
+        private bool AllCaptainsLowOnMinibots()
         {
             foreach (var general in PlayerModel.CurrPlayer.OwnLords)
             {
@@ -633,8 +633,7 @@ namespace AstroLords.Quests
             if (_quest.BattleExists)
             {
                 WaitingTimerPopup.Show();
-                var id = _quest.BattleId;
-                ArenaController.JoinBattle(id, ResponceForCreateBattleFromCard);
+                ArenaController.JoinBattle(_quest.BattleId, ResponceForCreateBattleFromCard);
             }
         }
         void ResponceForCreateBattleFromCard(bool success)
@@ -675,15 +674,15 @@ namespace AstroLords.Quests
             {
                 return false;
             }
-            bool calculatorNeeded = false;
+            bool generalNeeded = false;
             foreach (var subService in PremiumServicesConfig.GetAllServicesInService(premiumService))
             {
                 if (PremiumServicesConfig.Instance.Configs[subService].Type == PremiumServicesConfig.PremiumServiceType.APPLYABLE_ON_GENERAL)
                 {
-                    calculatorNeeded = true;
+                    generalNeeded = true;
                 }
             }
-            if (!calculatorNeeded)
+            if (!generalNeeded)
             {
                 return false;
             }

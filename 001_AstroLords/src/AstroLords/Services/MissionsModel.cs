@@ -415,9 +415,9 @@ namespace AstroLords.Services
         {
             spies = SpoilingController.PreSpoil(spies, EntityType.Spy, baseId);
             AsyncToken token = Command.ExecuteWithUIResponder(new MissionCreateEspionage(baseId, spies, accelerated, destination), 
-                exception => onFault(exception as ServiceException, onResponse));
+                exception => onFault(exception, onResponse));
             token.AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, mission =>
+                    response => onMissionCreateResponse(response, mission =>
                     {
                         if (onResponse != null)
                             onResponse(mission);
@@ -428,7 +428,7 @@ namespace AstroLords.Services
                             PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityType.Deuterium, price);
                         }
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
             return token;
         }
@@ -436,7 +436,7 @@ namespace AstroLords.Services
         public void createEspionageOutOfRadarRange(long baseId, int spies, bool accelerated, MissionDestinationBaseInfo destination, Action<MissionInfo> onResponse)
         {
                Command.ExecuteWithUIResponder(new MissionCreateEspionageOutOfRadarRange(baseId, spies, accelerated, destination),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
                     response => onMissionCreateResponse(response, mission =>
                     {
@@ -455,7 +455,7 @@ namespace AstroLords.Services
                             }
                         }
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -463,9 +463,9 @@ namespace AstroLords.Services
         {
             spies = SpoilingController.PreSpoil(spies, EntityType.Spy, baseId);
             Command.ExecuteWithUIResponder(new MissionCreatePirateRaid(baseId, spies, accelerated, Astrolords.Datatypes.ServerCommand.MissionCreatePirateRaid),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, mission =>
+                    response => onMissionCreateResponse(response, mission =>
                     {
                         if (onResponse != null)
                             onResponse(mission);
@@ -476,7 +476,7 @@ namespace AstroLords.Services
                             PlayerModel.CurrPlayer.SubtractFromEntitiesCount(EntityType.Deuterium, price);
                         }
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -489,70 +489,70 @@ namespace AstroLords.Services
         public void createFakePirateRaid(long baseId, int spies, bool accelerated, string userName, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreatePirateRaidFake(baseId, spies, accelerated, userName, Astrolords.Datatypes.ServerCommand.MissionCreatePirateRaidFake),
-                 exception => onFault(exception as ServiceException, onResponse))
+                 exception => onFault(exception, onResponse))
                  .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createRobbery(long baseId, int retreatPercentage, bool accelerated, MissionDestinationBaseInfo destianation, IEnumerable<long> lordIds, int summConsumption, bool visibleForAllies, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateRobberyCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, summConsumption, visibleForAllies),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateRobberyResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createCapture(long baseId, int retreatPercentage, bool accelerated, MissionDestinationBaseInfo destianation, IEnumerable<long> lordIds, int summConsumption, bool visibleForAllies, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateCaptureCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, summConsumption, visibleForAllies),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateCaptureResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createCaptureEmptyAsteroid(long baseId, bool accelerated, string asteroidId, IEnumerable<long> lordIds, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateCaptureEmptyAsteroidCommand(baseId, accelerated, asteroidId, lordIds, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createAssistance(long baseId, string assistanceMissionId, IEnumerable<long> lordIds, int retreatPercentage, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateAssistanceMissionCommand(baseId, assistanceMissionId, lordIds, retreatPercentage, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createLordsRelocation(long baseId, long destinationBaseId, bool accelerated, IEnumerable<long> lordIds, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateLordsRelocation(baseId, destinationBaseId, lordIds, accelerated, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
         public void createHelpMission(long baseId, int retreatPercentage, bool accelerated, MissionDestinationBaseInfo destianation, IEnumerable<long> lordIds, long assistencetime, int summConsumption, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateHelpCommand(baseId, retreatPercentage, accelerated, destianation, lordIds, assistencetime, summConsumption),
-                exception => onFault(exception as ServiceException, onResponse))
+                exception => onFault(exception, onResponse))
                 .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -560,9 +560,9 @@ namespace AstroLords.Services
         {
             pilots = SpoilingController.PreSpoil(pilots, EntityType.Pilot, baseId);
             Command.ExecuteWithUIResponder(new MissionCreateExploration(baseId, pilots, accelerated, sectorId),
-                 exception => onFault(exception as ServiceException, onResponse))
+                 exception => onFault(exception, onResponse))
                  .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, mission =>
+                    response => onMissionCreateResponse(response, mission =>
                     {
                         if (onResponse != null)
                             onResponse(mission);
@@ -574,7 +574,7 @@ namespace AstroLords.Services
                         }
                         
                     }),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -632,8 +632,8 @@ namespace AstroLords.Services
         {           
             Command.Execute(new MissionCreateSpiesEvacuationCommand(username, playerType, baseId, accelerated))
                 .AddResponder<MissionCreateSpiesEvacuationResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onEvacuateSpiesFault(exception as ServiceException, username, playerType, baseId, accelerated));
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onEvacuateSpiesFault(exception, username, playerType, baseId, accelerated));
         }
 
         private void onEvacuateSpiesFault(ServiceException exception, string username, PlayerType playerType, long baseId, bool accelerated)
@@ -682,11 +682,11 @@ namespace AstroLords.Services
                 c.SetQuantity(SpoilingController.PreSpoil(c.quantity, c.type, sourceBaseId));
                 
             AsyncToken result = Command.ExecuteWithUIResponder(new MissionCreateCyborgsTransportationCommand(sourceBaseId, destinationBaseId, cyborgs, improved),
-                exception => onFault(exception as ServiceException, onResponse));
+                exception => onFault(exception, onResponse));
 
             result.AddResponder<MissionCreateResponse>(
-                exception => onMissionCreateResponse(exception, onResponse),
-                exception => onFault(exception as ServiceException, onResponse));
+                response => onMissionCreateResponse(response, onResponse),
+                exception => onFault(exception, onResponse));
 
             return result;
         }
@@ -694,10 +694,10 @@ namespace AstroLords.Services
         public void createUnionCounterEspionage(long baseId, int spies, bool accelerated, string banishingUserName, string unionName, long unionBaseId, Action<MissionInfo> onResponse)
         {
             Command.ExecuteWithUIResponder(new MissionCreateUnionCounterEspionageCommand(baseId, spies, accelerated, banishingUserName,unionName, unionBaseId),
-                 exception => onFault(exception as ServiceException, onResponse))
+                 exception => onFault(exception, onResponse))
                  .AddResponder<MissionCreateResponse>(
-                    exception => onMissionCreateResponse(exception, onResponse),
-                    exception => onFault(exception as ServiceException, onResponse)
+                    response => onMissionCreateResponse(response, onResponse),
+                    exception => onFault(exception, onResponse)
                     );
         }
 
@@ -738,7 +738,7 @@ namespace AstroLords.Services
             Command.Execute(new MissionGetCommand(missionId, accessory))
                 .AddResponderWithCommand<MissionGetCommand>(
                     command => onMissionGet(command, onResponse),
-                    exception => onMissionGetFault(exception as ServiceException, onResponse)
+                    exception => onMissionGetFault(exception, onResponse)
                     );
         }
 
@@ -781,7 +781,7 @@ namespace AstroLords.Services
             }
         }
 
-        private string GetOldestFinishedMissions()
+        private string GetOldestFinishedMissionId()
         {
             return BubbleSort(GetFinishedMissions())[0].id;
         }
@@ -815,8 +815,7 @@ namespace AstroLords.Services
         {
             string id = missionData.GetString("id");
             MissionType missionType = EnumUtils.parse<MissionType>(missionData.GetInt("type"));
-            var res =  (MissionInfo)ClassUtils.createInstance(_missionTypesMap[missionType], new object[1] { missionData });
-            return res;
+            return (MissionInfo)ClassUtils.createInstance(_missionTypesMap[missionType], new object[1] { missionData });
         }
 
         private MissionInfo addMission(string missionId, MissionType missionType)
@@ -1047,7 +1046,7 @@ namespace AstroLords.Services
             CurrentlyParsedPlayerName = _playerName;
 
             string missionSerialized = null;
-            ArrayList missionsMap = null;
+            ArrayList missionsData = null;
 
             //(failed login спутал) В событии missionNotificationExternalChange сервер передает несжатый список, а в missionGetAll сжатый, 
             //Ниже сделал проверку, есть ли у посланного события mission-ы, если нет, то пытаемся извлечь их из "data"
@@ -1059,7 +1058,7 @@ namespace AstroLords.Services
                     if (missions is string)
                         missionSerialized = responseData.GetString("missions");
                     else
-                        missionsMap = missions as ArrayList;
+                        missionsData = missions as ArrayList;
                 }
                 else
                 {
@@ -1071,7 +1070,7 @@ namespace AstroLords.Services
                     var data = missionSerialized.UnzipCompressedString();
                     if (AppGlobalVariables.LoggingNetworkEnabled)
                         UnityEngine.Debug.Log(data.ToJson());
-                    missionsMap = data.GetArray("missions");
+                    missionsData = data.GetArray("missions");
                 }
             }
 
@@ -1079,9 +1078,9 @@ namespace AstroLords.Services
             var idsBefore = new HashSet<string>(_missionsMap.Keys);
             bool updateGenerals = false;
 
-            if (missionsMap != null)
+            if (missionsData != null)
             {
-                foreach (Astrolords.Datatypes.CommandData missionData in missionsMap)
+                foreach (Astrolords.Datatypes.CommandData missionData in missionsData)
                 {
                     MissionInfo mission = addMission(missionData);
                     if (mission.isInProgress && mission.UpdatesGenerals)
@@ -1154,7 +1153,7 @@ namespace AstroLords.Services
             _isLoadingMissions = false;
             calculateStatisticsAndFindNextLoadMission();
 
-            if (_mission != null && _mission == (mission as MissionInfo))
+            if (_mission != null && _mission == mission)
             {
                 if (AppGlobalVariables.ServerTick >= _mission.nextUpdateDate)
                 {
@@ -1176,7 +1175,7 @@ namespace AstroLords.Services
 
             if (mission.IsFinished)
                 if (GetFinishedMissions().Count > ConfigController.Instance.getConfig<MissionConfig>().missionStorageLimit)
-                    removeMissionFromCache(GetOldestFinishedMissions());
+                    removeMissionFromCache(GetOldestFinishedMissionId());
 
             CurrentlyParsedPlayerName = null;
         }
@@ -1216,23 +1215,23 @@ namespace AstroLords.Services
             {
                 if (mission is LordTransportationMissionInfo)
                 {
-                    var transportationlord = mission as LordTransportationMissionInfo;
-                    transportationlord.getLords.Clear();
-                    foreach (var lordId in transportationlord.lordIds)
+                    var transportation = mission as LordTransportationMissionInfo;
+                    transportation.getLords.Clear();
+                    foreach (var lordId in transportation.lordIds)
                     {
                         ExtendedLordInfo lord = GetGeneral(lordId);
                         if (lord != null)
-                            transportationlord.getLords.Add(lord);
+                            transportation.getLords.Add(lord);
                     }
                 }
                 if (mission is CaptureEmptyAsteroidInfo)
                 {
-                    var capturestationlord = mission as CaptureEmptyAsteroidInfo;
-                    capturestationlord.getLords.Clear();
-                    foreach (var lordId in capturestationlord.lordIds)
+                    var capture = mission as CaptureEmptyAsteroidInfo;
+                    capture.getLords.Clear();
+                    foreach (var lordId in capture.lordIds)
                     {
                         ExtendedLordInfo lord = GetGeneral(lordId);
-                        capturestationlord.getLords.Add(lord);
+                        capture.getLords.Add(lord);
                     }
                 }
                 if (mission is SupportMissionInfo)
@@ -1273,9 +1272,7 @@ namespace AstroLords.Services
             LordInfo lord = player.GetGeneralById(lordId);
             if (lord == null)
                 return null;
-            ExtendedLordInfo extendedLord = new ExtendedLordInfo(lord, player.Name, player.Id, PlayerType.USER);
-
-            return extendedLord;
+            return new ExtendedLordInfo(lord, player.Name, player.Id, PlayerType.USER);
         }
 
         private void OnGetHangarResponse()

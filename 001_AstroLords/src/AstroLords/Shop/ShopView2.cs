@@ -356,7 +356,7 @@ namespace AstroLords.Shop
 		[SerializeField]
 		private ShopSlotView _identifiableViewPrefab;
 		
-		private void AddShopLots(List<ShopLot> basicLots, List<ShopLot> permanentLots, bool countables)
+		private void AddShopLots(List<ShopLot> permanentLots, List<ShopLot> dynamicLots, bool countables)
 		{
 			
 			if (_shopItemsTable == null)
@@ -377,15 +377,15 @@ namespace AstroLords.Shop
 				views = _shopItemViewsIdentifyable;
 				AppUtils.AdjustViewsCount<ShopSlotView>(_shopItemViewsCountable, _shopItemsTable.gameObject, _identifiableViewPrefab, 0, true, 0);
 			}
-			AppUtils.AdjustViewsCount<ShopSlotView>(views, _shopItemsTable.gameObject, prefab, basicLots.Count + permanentLots.Count, true, 0);
+			AppUtils.AdjustViewsCount<ShopSlotView>(views, _shopItemsTable.gameObject, prefab, permanentLots.Count + dynamicLots.Count, true, 0);
 			
-			for (int num = 0; num < basicLots.Count; num++)
+			for (int num = 0; num < permanentLots.Count; num++)
 			{
-				views[num].Init(basicLots[num], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
+				views[num].Init(permanentLots[num], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
 			}
-			for (int num2 = 0; num2 < permanentLots.Count; num2++)
+			for (int num2 = 0; num2 < dynamicLots.Count; num2++)
 			{
-				views[basicLots.Count + num2].Init(permanentLots[num2], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
+				views[permanentLots.Count + num2].Init(dynamicLots[num2], DragNDropEnabled, new Action<DragDropContainer, ShopLot>(OnShopItemDropped), new Action<ShopLot>(OnShopItemClicked));
 			}
 			
 			for (int num3 = 0; num3 < views.Count; num3++) {
@@ -517,17 +517,17 @@ namespace AstroLords.Shop
 			}
 			_asteroidSelectionCombobox.gameObject.SetActive(true);
 			_asteroidListIds = new List<long>();
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			int num = 1;
+			List<string> labels = new List<string>();
+			List<string> iconNames = new List<string>();
+			int baseNumber = 1;
 			foreach (IReadonlyBaseModel readonlyBaseModel in PlayerModel.CurrPlayer.Bases)
 			{
-				list.Add(string.Format("{0}:{1}", num, readonlyBaseModel.Name));
-				list2.Add(string.Empty);
+				labels.Add(string.Format("{0}:{1}", baseNumber, readonlyBaseModel.Name));
+				iconNames.Add(string.Empty);
 				_asteroidListIds.Add(readonlyBaseModel.Id);
-				num++;
+				baseNumber++;
 			}
-			_asteroidSelectionCombobox.SetItems(list2, list, _asteroidListIds.IndexOf(ShownAsteroidId));
+			_asteroidSelectionCombobox.SetItems(iconNames, labels, _asteroidListIds.IndexOf(ShownAsteroidId));
 		}
 		
 		public void OnAsteroidSelectionChanged()
@@ -615,16 +615,16 @@ namespace AstroLords.Shop
 		{
 			if (_shopShown != null)
 			{
-				foreach (GameObject gameObject in _shopShown)
+				foreach (GameObject shopObject in _shopShown)
 				{
-					gameObject.SetActive(!_storageOrShopShown);
+					shopObject.SetActive(!_storageOrShopShown);
 				}
 			}
 			if (_storageShown != null)
 			{
-				foreach (GameObject gameObject2 in _storageShown)
+				foreach (GameObject storageObject in _storageShown)
 				{
-					gameObject2.SetActive(_storageOrShopShown);
+					storageObject.SetActive(_storageOrShopShown);
 				}
 			}
 			if (_showStorageTweener != null)
@@ -674,7 +674,7 @@ namespace AstroLords.Shop
 				{
 					Buff buff = enumerator.Current;
 					int predicateInd = buff.Config.GetPredicateInd(BuffConfig.MacrosPredicate.SHOP_OPERATION);
-					if (predicateInd != -1 && !(buff.Config.Name != "SHOP_PRICE") && buff.GetValueByMacrosPredicate(BuffConfig.MacrosPredicate.SHOP_OPERATION) == 0L)
+					if (predicateInd != -1 && !(buff.Config.Name != "SHOP_PRICE") && buff.GetValueByMacrosPredicate(BuffConfig.MacrosPredicate.SHOP_OPERATION) == (long)ShopController2.ShopOperation.BUY_FROM_SHOP)
 					{
 						result = buff;
 					}

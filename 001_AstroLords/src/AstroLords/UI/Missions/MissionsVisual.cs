@@ -53,7 +53,7 @@ public class MissionExploreInProgress : BaseRecursiveDataTypeObserverBehaviour<E
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -155,7 +155,7 @@ public class MissionLordTransportationInProgress : BaseRecursiveDataTypeObserver
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -242,7 +242,7 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -256,21 +256,19 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 	protected override void DataHasChanged(string key, RobberyMissionInfo data)
 	{
 		base.DataHasChanged(key, data);
-		this.SetValueToListener((object)data, (GameObject)this.gameObject);
+		this.SetValueToListener((object)data, this.gameObject);
 		this.OnUpdate();
 		GameObjectUtils.setActive(this._returnButton, this.GetData.status == RobberyMissionStatus.MOVING_TO_DESTINATION && this.GetData.accessory == MissionAccessory.OWN);
 		GameObject[] resultButtons = this._resultButtons;
 		for (int index = 0; index < resultButtons.Length; ++index)
 		{
 			GameObject gameObject = resultButtons[index];
-			bool flag = (data.status == RobberyMissionStatus.FINISHED || data.status == RobberyMissionStatus.RETURNING) && data.result != null;
-			GameObjectUtils.setActive(gameObject, flag);
+			GameObjectUtils.setActive(gameObject, (data.status == RobberyMissionStatus.FINISHED || data.status == RobberyMissionStatus.RETURNING) && data.result != null);
 		}
 		GameObject[] finishedButtons = this._finishedButtons;
 		for (int index = 0; index < finishedButtons.Length; ++index)
 		{
-			GameObject gameObject = finishedButtons[index];
-			GameObjectUtils.setActive(gameObject, data.status == RobberyMissionStatus.FINISHED);
+			GameObjectUtils.setActive(finishedButtons[index], data.status == RobberyMissionStatus.FINISHED);
 		}
 		if (data.destination != null && data.destination.playerType == PlayerType.ALIEN)
 		{
@@ -279,8 +277,7 @@ public class MissionMyAttackProgress : BaseRecursiveDataTypeObserverBehaviour<Ro
 			GameObject[] robbedForAiObject = this._robbedForAIObject;
 			for (int index = 0; index < robbedForAiObject.Length; ++index)
 			{
-				GameObject target = robbedForAiObject[index];
-				GameObjectUtils.setActive(target, true);
+				GameObjectUtils.setActive(robbedForAiObject[index], true);
 			}
 		}
 		if ((UnityEngine.Object)this._robbedObject != (UnityEngine.Object)null)
@@ -385,7 +382,7 @@ public class MissionPirateRaidProgress : BaseRecursiveDataTypeObserverBehaviour<
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -538,7 +535,7 @@ public class MissionSpyEvacuationInProgress : BaseRecursiveDataTypeObserverBehav
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -583,7 +580,7 @@ public class MissionSpyingProgress : BaseRecursiveDataTypeObserverBehaviour<Espi
 
 	public override void Dealloc()
 	{
-		this._timeLeft = (UILabel)null;
+		this._timeLeft = null;
 		SingleTimer.Instance.OnceASecond -= OnUpdate;
 		base.Dealloc();
 	}
@@ -648,7 +645,7 @@ namespace AstroLords.UI.Missions
 		public void OnDisable()
 		{
 			this._observedPlayer.Missions.OnMissionsChange -= OnMissionChange;
-			this._observedPlayer = (PlayerModel)null;
+			this._observedPlayer = null;
 			BaseView2.OnCurrentIndexBaseChanged -= OnMissionsChange;
 		}
 

@@ -94,18 +94,17 @@ public class HexInfoObserverBehaviour : BaseRecursiveDataTypeObserverBehaviour<R
 		foreach (var _entity in data.items)
 		{
 			_entity.isSelected = _entity.Equals(data.selectedItem);
-			int _index = data.index != -1 ? i : -1;
-			_entity.ind = _index;
+			_entity.ind = data.index != -1 ? i : -1;
 			i++;
 		}
 
-		string _popularObjects = OortUtils.hexSubPopUpByItem(data.selectedItem);
+		string hexSubPopUpName = OortUtils.hexSubPopUpByItem(data.selectedItem);
 
-		_popularObjects = data.selectedItem != null &&
+		hexSubPopUpName = data.selectedItem != null &&
 		                  data.selectedItem.type == OortEntityType.USER_ASTEROID &&
 		                  ScienceService.instance.isOwnNube
 			                  ? string.Empty
-			                  : _popularObjects;
+			                  : hexSubPopUpName;
 
 		SetValueToListener(data, gameObject);
 

@@ -151,9 +151,7 @@ public class RatingController : MonoBehaviour
 
 	void OnRatingPageReceivedHandler(CommandData data)
 		{
-		string str = data.GetString("messageId");
-
-		Guid messageId = new Guid(str);
+		Guid messageId = new Guid(data.GetString("messageId"));
 
 		if (!_pageRequests.ContainsKey(messageId))
 			{
@@ -167,7 +165,7 @@ public class RatingController : MonoBehaviour
 			{
 			PopUpController.Instance.showAlertWithMessageKey(errorCode);
 			_pageRequests.Remove(messageId);
-			OnRatingPageReceivedHandler2(null);
+			PublishReceivedPage(null);
 			return;
 			}
 		
@@ -175,10 +173,10 @@ public class RatingController : MonoBehaviour
 		_pageRequests.Remove(messageId);
 
 		RatingPage ratingPage = new RatingPage(data, pageState, lastReceivedPage, RatingView.Instance.PageSize);
-		OnRatingPageReceivedHandler2(ratingPage);
+		PublishReceivedPage(ratingPage);
 		}
 
-	void OnRatingPageReceivedHandler2(RatingPage receivedPage)
+	void PublishReceivedPage(RatingPage receivedPage)
 		{
 		if (OnRatingPageReceived != null)
 			{
