@@ -110,10 +110,10 @@ public class BattleRepeatSlot : MonoBehaviour
             }
         }
 
-      bool unspoiled = BattleRepliesPopUpController.Instance.GetReplaySpoiled(_data.id);
+      bool spoiled = BattleRepliesPopUpController.Instance.GetReplaySpoiled(_data.id);
 
-      _redTeam.Show(redShips,unspoiled);
-      _blueTeam.Show(blueShips,unspoiled);
+      _redTeam.Show(redShips,spoiled);
+      _blueTeam.Show(blueShips,spoiled);
     }
 
     bool OwnSavedReplayShown
