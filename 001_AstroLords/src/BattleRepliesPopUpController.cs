@@ -100,21 +100,21 @@ public class BattleRepliesPopUpController : MonoBehaviour, IObserver
 		if (ProfileController.Instance == null || ProfileController.Instance.Model == null || ProfileView2.ShownPersonalData == null)
 			return;
 		
-		int receiverReplaysCount = 0;
+		int recentReplaysCount = 0;
 		if (ProfileController.Instance.Model.RecentlyFinishedRepeats != null)
 		{
-			receiverReplaysCount = ProfileController.Instance.Model.RecentlyFinishedRepeats.Count;
+			recentReplaysCount = ProfileController.Instance.Model.RecentlyFinishedRepeats.Count;
 		}
 		
-		int senderReplaysCount = 0;
+		int savedReplaysCount = 0;
 		if (ProfileController.Instance.Model.SavedRepeats != null)
 		{
-			senderReplaysCount = ProfileController.Instance.Model.SavedRepeats.Count;
+			savedReplaysCount = ProfileController.Instance.Model.SavedRepeats.Count;
 		}
 
 		if (ProfileView2.ShownPersonalData.name == PlayerModel.CurrPlayer.Name)
 		{
-			_lastRepeatsCount.text = string.Format("{0}/{1}", receiverReplaysCount, 10);
+			_lastRepeatsCount.text = string.Format("{0}/{1}", recentReplaysCount, 10);
 		}
 		else
 		{
@@ -129,7 +129,7 @@ public class BattleRepliesPopUpController : MonoBehaviour, IObserver
 
 		if (ProfileView2.ShownPersonalData.name == PlayerModel.CurrPlayer.Name)
 		{
-			_savedRepeatsCount.text = string.Format("{0}/{1}{2}", senderReplaysCount, ConfigBattleRepeat.Instance.InitialLimit, extraSloats);
+			_savedRepeatsCount.text = string.Format("{0}/{1}{2}", savedReplaysCount, ConfigBattleRepeat.Instance.InitialLimit, extraSloats);
 		}
 		else
 		{
