@@ -1137,7 +1137,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
     {
         bool closeButtonIsActive = true;
         bool startImmediatelyButtonActive = true;
-        long searchingSince = -1;
+        long startImmediatelyRemainingTime = -1;
 
         bool search = ArenaController.State == ArenaController.JoinedBattleState.SearchingOpponents && !ArenaModel.JoinedBattle.StartImmediatelySent;
 
@@ -1149,8 +1149,8 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
             if (ArenaModel.JoinedBattle != null)
             {
-                searchingSince = ArenaModel.StartImmediatelyDelayRemainingTime;
-                willJoinAlone = searchingSince < 0;
+                startImmediatelyRemainingTime = ArenaModel.StartImmediatelyDelayRemainingTime;
+                willJoinAlone = startImmediatelyRemainingTime < 0;
                 ownerName = ArenaModel.JoinedBattle.OwnerName;
             }
 
@@ -1166,7 +1166,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
             _startImmediatelyButtonParent.SetActive(true);
 
             _startImmediatelyDisabledCountdownParent.SetActive(!willJoinAlone && continueCheck);
-            _startImmediatelyDisabledCountdownLabel.text = Mathf.RoundToInt(searchingSince/1000f).ToString();
+            _startImmediatelyDisabledCountdownLabel.text = Mathf.RoundToInt(startImmediatelyRemainingTime/1000f).ToString();
 
             if (!willJoinAlone)
                 continueCheck = false;
