@@ -73,14 +73,14 @@ public class BuildingView : PoolItem {
 		if (_animationView == null) {
 			return;
 		}
-		// Despite its name, this is true while _endTime is still ahead. Idle starts once, on the
+		// This is true while _endTime is still ahead. Idle starts once, on the
 		// first frame it turns false. Awake seeds the previous value as true, so an already
 		// finished animation goes idle on the first Update.
-		bool nowAnimationFinished = _endTime > AppGlobalVariables.ServerTick;
-		if (!nowAnimationFinished && _prevAnimationNotFinished) {
+		bool nowAnimationNotFinished = _endTime > AppGlobalVariables.ServerTick;
+		if (!nowAnimationNotFinished && _prevAnimationNotFinished) {
 			SetIdleState(_idleStartTime);
 		}
-		_prevAnimationNotFinished = nowAnimationFinished;
+		_prevAnimationNotFinished = nowAnimationNotFinished;
 	}
 
 	public void SetIdleState(long idleStartTime) {
