@@ -136,9 +136,9 @@ public class CannonSlotObserver : BaseRecursiveDataTypeObserverBehaviour<Starbas
 			return;
 		}
 		this._repairTimeLabel.text = DateUtils.getTimeDate(new DateTime().Add(DateUtils.Substract(AppUtils.dateByTimestamp(this._endRepairingTime), AppGlobalVariables.ShownTime)));
-		long num = AppUtils.serverTick - this._startRepairingTime;
-		long num2 = this._endRepairingTime - this._startRepairingTime;
-		float sliderValue = Mathf.Clamp01((float)num / (float)num2);
+		long elapsed = AppUtils.serverTick - this._startRepairingTime;
+		long duration = this._endRepairingTime - this._startRepairingTime;
+		float sliderValue = Mathf.Clamp01((float)elapsed / (float)duration);
 		this._repaitProgressbar.sliderValue = sliderValue;
 	}
 }
