@@ -138,7 +138,6 @@ public class CannonSlotObserver : BaseRecursiveDataTypeObserverBehaviour<Starbas
 		this._repairTimeLabel.text = DateUtils.getTimeDate(new DateTime().Add(DateUtils.Substract(AppUtils.dateByTimestamp(this._endRepairingTime), AppGlobalVariables.ShownTime)));
 		long elapsed = AppUtils.serverTick - this._startRepairingTime;
 		long duration = this._endRepairingTime - this._startRepairingTime;
-		float sliderValue = Mathf.Clamp01((float)elapsed / (float)duration);
-		this._repaitProgressbar.sliderValue = sliderValue;
+		this._repaitProgressbar.sliderValue = Mathf.Clamp01((float)elapsed / (float)duration);
 	}
 }
