@@ -46,17 +46,17 @@ public class CapacityDataObserverBehaviour : BaseDataObserverBehaviour {
 		return (null == list) ? 0 : list.Count;
 	}
 	
-	void setLabelData(int listCount) {
+	void setLabelData(int capacity) {
 		if (null == _lblCount) {
 			return;
 		}
 		
 		if (string.IsNullOrEmpty(_format)) {
-			_lblCount.text = listCount.ToString();
+			_lblCount.text = capacity.ToString();
 			return;
 		}
 		
-		_lblCount.text = string.Format(AstroLordsLocalization.insertFormattedText(_format), listCount);
+		_lblCount.text = string.Format(AstroLordsLocalization.insertFormattedText(_format), capacity);
 	}
 	
 	void setPrefabData(int capacity, int listCount) {
