@@ -280,8 +280,8 @@ public class CaptainPopup : MonoBehaviour
         {
             if (GetWeaponSector(slotInd) == WeaponSector.Basic && _captain.EquippingAllowed)
             {
-                var weaponType = _captain.ship.GetWeapon(slotInd);
-                WeaponInfoPopup.Show(weaponType.type, weaponType.quantity, _captain.position.BaseId, _captain.Id, false, BaseView2.ShownPlayer.Id);
+                var weapon = _captain.ship.GetWeapon(slotInd);
+                WeaponInfoPopup.Show(weapon.type, weapon.quantity, _captain.position.BaseId, _captain.Id, false, BaseView2.ShownPlayer.Id);
             }
             else
             {
