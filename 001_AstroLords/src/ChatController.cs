@@ -137,12 +137,12 @@ public static class ChatController
 		if(responseData.ContainsKey("error"))
 		{
 			long blockedUntilDate = responseData.GetLong ("blockedUntilDate");
-			var key = AstroLordsLocalization.getValue ("USER_IS_BLOCKED_UNTIL") + "\n" +
+			var message = AstroLordsLocalization.getValue ("USER_IS_BLOCKED_UNTIL") + "\n" +
 			          DateUtils.getDateWithTime (blockedUntilDate) + "\n" +
 			          AstroLordsLocalization.getValue ("BLOCK_CAUSE") + "\n" +
 			          AstroLordsLocalization.getValue (responseData.GetString ("description"));
 
-			PopUpController.Instance.showMessage (key);
+			PopUpController.Instance.showMessage (message);
 		}
 	}
 	
@@ -160,8 +160,8 @@ public static class ChatController
 
 	public static void EmulateChatMessageFromSystemNotifications(string text)
 	{
-		ChatChanel chaneBroadKastel = ChatModel.GetChannel(ChatType.Broadcast);
-		ChatMessage message = new ChatMessage(chaneBroadKastel, text, true);
+		ChatChanel broadcastChannel = ChatModel.GetChannel(ChatType.Broadcast);
+		ChatMessage message = new ChatMessage(broadcastChannel, text, true);
 		if (OnNewMessage != null)
 		{
 			OnNewMessage(message);
@@ -341,8 +341,8 @@ public static class ChatController
 		}
 		
 		string id = BattleLobbyChannelName;
-		BattleLobbyPlayerModel battle = ArenaModel.GetCurrPlayerInLobby();
-		if (battle != null)
+		BattleLobbyPlayerModel currPlayerInLobby = ArenaModel.GetCurrPlayerInLobby();
+		if (currPlayerInLobby != null)
 		{
 			if (ChatModel.GetChannel(id) == null)
 			{
