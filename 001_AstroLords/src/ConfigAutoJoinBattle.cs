@@ -73,8 +73,8 @@ public class BattleWithEnemyConfig
 			}
 			if (key == "DUEL")
 			{
-				var DiTEconf = new BattleTypeConfig(data.GetCommandData("DUEL"), BattleType.Duel);
-				BattleTypeConfigList.Add(BattleType.Duel, DiTEconf);
+				var duelconf = new BattleTypeConfig(data.GetCommandData("DUEL"), BattleType.Duel);
+				BattleTypeConfigList.Add(BattleType.Duel, duelconf);
 			}
 			if (key == "QUEST")
 			{
