@@ -81,9 +81,9 @@ public class RequirementsForLevel
 		if (data.ContainsKey("scienceRequirements"))
 		{
 			var sciencies = data.GetArray("scienceRequirements");
-			foreach (CommandData trainig in sciencies)
+			foreach (CommandData requirementData in sciencies)
 			{
-				var sciReq = new ScienceRequirements(trainig);
+				var sciReq = new ScienceRequirements(requirementData);
 				ScienceRequirementsList.Add(sciReq);
 			}	
 		}
