@@ -25,13 +25,13 @@ public class ConfigMobileInApp : BaseDataConfigInfo
 
     private static Dictionary<string, ProductDescription> ReadProducts(string name,Astrolords.Datatypes.CommandData data)
     {
-        Dictionary<string, ProductDescription> google = new Dictionary<string, ProductDescription>();
-        CommandData googleConfigData = data.GetCommandData(name);
-        foreach (string product_id in googleConfigData.GetKeys())
+        Dictionary<string, ProductDescription> products = new Dictionary<string, ProductDescription>();
+        CommandData productsData = data.GetCommandData(name);
+        foreach (string product_id in productsData.GetKeys())
         {
-            google.Add(product_id, new ProductDescription(googleConfigData.GetCommandData(product_id)));
+            products.Add(product_id, new ProductDescription(productsData.GetCommandData(product_id)));
         }
-        return google;
+        return products;
     }
 
     public string[] GetProductIds()
