@@ -73,10 +73,10 @@ public class ConfigTimedBuffs : BaseDataConfigInfo
         }
         foreach (TimedBuffsItem item in _instance._items)
         {
-            bool condition1 = item.StartTime <= time;
-            bool condition2 = time <= item.EndTime;
+            bool started = item.StartTime <= time;
+            bool notEnded = time <= item.EndTime;
 
-            if (condition1 && condition2)
+            if (started && notEnded)
             {
                 foreach (BuffConfig buffInfo in item.Buffs)
                 {
