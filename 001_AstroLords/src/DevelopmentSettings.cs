@@ -510,7 +510,7 @@ public class DevelopmentSettings : MonoBehaviour
     /// </summary>
     void Update()
     {
-        UpdateDefinesUpdating();
+        UpdateLogResourceChangeEnabling();
         UpdateOnGUIEnabling();
         UpdateSavingSettings();
     }
@@ -545,7 +545,7 @@ public class DevelopmentSettings : MonoBehaviour
         OnGUIEnabled = false;
     }
 
-    private void UpdateDefinesUpdating()
+    private void UpdateLogResourceChangeEnabling()
     {
         // в режиме работы динамический параметры не редактируются
         if (Application.isPlaying)
