@@ -722,14 +722,14 @@ public class DiplomacyRelationView : MonoBehaviour
 
             if (unionInfo.expireAt > 0)
             {
-                long remainedSeconds = unionInfo.expireAt - AppGlobalVariables.ServerTick;
+                long remainingTime = unionInfo.expireAt - AppGlobalVariables.ServerTick;
 
                 if (_unionBreakingRemainingTime != null)
                 {
-                    _unionBreakingRemainingTime.text = remainedSeconds.ToDayHourMinutesSecondsString();
+                    _unionBreakingRemainingTime.text = remainingTime.ToDayHourMinutesSecondsString();
                 }
 
-                if (remainedSeconds < 0)
+                if (remainingTime < 0)
                 {
                     PopUpController.Instance.closePopup();
                 }
