@@ -41,13 +41,13 @@ public class DragDropSurface : MonoBehaviour
 				// [A, B, C] gives old 0 and new 2. An id that is not found leaves its index at 0.
 				for (var i=0;i< BaseView2.ShownBase.ConstructionLine.BuildingsInQueueCount;i++)
 				{
-					var appId = BaseView2.ShownBase.ConstructionLine.GetBuildingInQueue(i);
+					var buildingId = BaseView2.ShownBase.ConstructionLine.GetBuildingInQueue(i);
 					
-					if (appId == sourceObj.Building.Id)
+					if (buildingId == sourceObj.Building.Id)
 					{
 						oldposition = i;
 					}
-					else if (appId == droppedObj.Building.Id)
+					else if (buildingId == droppedObj.Building.Id)
 					{
 						newPosition = i;
 					}
