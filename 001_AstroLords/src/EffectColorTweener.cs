@@ -37,8 +37,8 @@ public class EffectColorTweener : MonoBehaviour
         if (_normalizeColor)
         {
             // Makes the RGB channels sum to one and keeps alpha: (1, 1, 0) becomes (0.5, 0.5, 0).
-            var sum = 1f / (color.r + color.g + color.b);
-            color = new Color(color.r * sum, color.g * sum, color.b * sum, color.a);
+            var invSum = 1f / (color.r + color.g + color.b);
+            color = new Color(color.r * invSum, color.g * invSum, color.b * invSum, color.a);
         }
 
         CurrColor = color;
