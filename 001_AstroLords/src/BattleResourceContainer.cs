@@ -240,8 +240,7 @@ public class BattleResourceContainer : MonoBehaviour
             prefab = largePool[UnityEngine.Random.Range(0, largePool.Length)];
         }
 
-        PoolItem go = Pool.Instance.Pop(prefab);  
-        return go;
+        return Pool.Instance.Pop(prefab);
     }
 
     public PoolItem GetRandomAsteroidGameObject(AsteroidType type, int size, EntityType surprizeType)
@@ -467,8 +466,7 @@ public class BattleResourceContainer : MonoBehaviour
             Debug.LogError("Cant find starbase prefab for level " + level);
             return null;
         }
-        StarbaseBase targetPrefab = prefab.GetComponent<StarbaseBase>();
-        return targetPrefab;
+        return prefab.GetComponent<StarbaseBase>();
     }
 
     public void LogStarbaseModelDependentConfig()
@@ -532,8 +530,7 @@ public class BattleResourceContainer : MonoBehaviour
         }
         StarbaseWeaponView targetPrefab = prefab.GetComponent<StarbaseWeaponView>();
 
-        StarbaseWeaponView sw = ClassUtils.Instantiate(targetPrefab, false) as StarbaseWeaponView;
-        return sw;
+        return ClassUtils.Instantiate(targetPrefab, false) as StarbaseWeaponView;
     }
 
     public MineView GetMineGameObject()
@@ -659,8 +656,7 @@ public class BattleResourceContainer : MonoBehaviour
 
     public PoolItem GetMineExplosionGameObject()
     {
-        var go = Pool.Instance.Pop(_mineExplosionPrefab);
-        return go;
+        return Pool.Instance.Pop(_mineExplosionPrefab);
     }
 
     public PoolItem GetExplosionGameObject(EntityType shellType)
@@ -677,44 +673,37 @@ public class BattleResourceContainer : MonoBehaviour
                 prefab = pair.Prefab;
             }
         }
-        var go = Pool.Instance.Pop(prefab);
-        return go;
+        return Pool.Instance.Pop(prefab);
     }
 
     public EffectOnShipView GetBlindnessEffect()
     {
-        EffectOnShipView go = Pool.Instance.Pop(_blindnessPrefab) as EffectOnShipView;
-        return go;
+        return Pool.Instance.Pop(_blindnessPrefab) as EffectOnShipView;
     }
 
     public EffectOnShipView GetUnlimEnergyEffect()
     {
-        EffectOnShipView go = Pool.Instance.Pop(_unlimEnergyPrefab) as EffectOnShipView;
-        return go;        
+        return Pool.Instance.Pop(_unlimEnergyPrefab) as EffectOnShipView;        
     }
 
     public EffectOnShipView GetInvulnerabilityEffect()
     {
-        EffectOnShipView go = Pool.Instance.Pop(_invulnerabilityPrefab) as EffectOnShipView;
-        return go;
+        return Pool.Instance.Pop(_invulnerabilityPrefab) as EffectOnShipView;
     }
 
     public EffectOnShipView GetAfterJoinInvulnerabilityEffect()
     {
-        EffectOnShipView go = Pool.Instance.Pop(_afterJoinInvulnerabilityPrefab) as EffectOnShipView;
-        return go;
+        return Pool.Instance.Pop(_afterJoinInvulnerabilityPrefab) as EffectOnShipView;
     }
 
     public DisabilityView GetDisabilityEffect()
     {
-        DisabilityView go = Pool.Instance.Pop(_disabilityPrefab) as DisabilityView;
-        return go;
+        return Pool.Instance.Pop(_disabilityPrefab) as DisabilityView;
     }
 
     public DisabilityView GetBogOnShipEffect()
     {
-        DisabilityView go = Pool.Instance.Pop(_bogOnShipPrefab) as DisabilityView;
-        return go;
+        return Pool.Instance.Pop(_bogOnShipPrefab) as DisabilityView;
     }
 
     public PoolItem GetDestoryShipEffect(ExplosionSize size)
