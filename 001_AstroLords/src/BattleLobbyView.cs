@@ -615,8 +615,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
     public void OnRemoveRestrictionsInfoPressed()
     {
-        var content = "GAME_DOWNLOADING_NEW_CONTENT_13";
-        PopUpController.Instance.showAlertWithMessageKey(content);
+        PopUpController.Instance.showAlertWithMessageKey("GAME_DOWNLOADING_NEW_CONTENT_13");
     }
 
     public void OnNextBattleTypePressed()
@@ -929,8 +928,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
             return GetCaptainIdAtShift(shift > 0 ? shift + 1 : shift - 1);
         }
 
-        var id = PlayerModel.CurrPlayer.GetGeneralByInd(ind).Id;
-        return id;
+        return PlayerModel.CurrPlayer.GetGeneralByInd(ind).Id;
     }
 
     void UpdateBackGenerals()
