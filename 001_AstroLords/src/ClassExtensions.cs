@@ -339,8 +339,7 @@ public static class ClassExtensions
 		
 		// Maps 0..1 onto step indices: with 5 steps, 0.6 × 4 = 2.4 rounds to 2, then is clamped to
 		// 0..4.
-		int value = Mathf.Clamp(Mathf.RoundToInt(slider.sliderValue * (slider.numberOfSteps - 1)), 0, slider.numberOfSteps - 1);
-		return value;
+		return Mathf.Clamp(Mathf.RoundToInt(slider.sliderValue * (slider.numberOfSteps - 1)), 0, slider.numberOfSteps - 1);
 	}
 	
 	public static void SetIntValue(this UISlider slider, int val)
