@@ -256,9 +256,7 @@ public class BuffsContainer
         var title = GetLocalizedBuffTitle(name);
         var value = GetLocalizedValue(additionExists, addition, multiplierExists, multiplier);
         
-        string result = string.Format(
+        return string.Format(
             "[FFFFFF]{0}[-]  [00B4FF]{1}[-]\n", title, value);
-
-        return result;
     }
 }
