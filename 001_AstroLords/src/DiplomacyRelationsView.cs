@@ -425,8 +425,7 @@ public class DiplomacyRelationsView : MonoBehaviour
 
     bool CalcCanBuyUnionsLimit()
     {
-        bool ret = CanBuyIncreasingUnionsLimit();
-        return ret;
+        return CanBuyIncreasingUnionsLimit();
     }
 
     public static bool CanBuyIncreasingUnionsLimit()
@@ -483,11 +482,9 @@ public class DiplomacyRelationsView : MonoBehaviour
         if(relPlayerInfo == null)
             return false;
 
-        bool filtered = _filter == FilterValues.AllyFractions && !FractionsConfig.Instance.FractionsAreAllied(PlayerModel.CurrPlayer.Fraction.Name, relPlayerInfo.Fraction) ||
+        return _filter == FilterValues.AllyFractions && !FractionsConfig.Instance.FractionsAreAllied(PlayerModel.CurrPlayer.Fraction.Name, relPlayerInfo.Fraction) ||
                         _filter == FilterValues.EnemyFractions && !FractionsConfig.Instance.FractionsAreEnemies(PlayerModel.CurrPlayer.Fraction.Name, relPlayerInfo.Fraction) ||
                         _filter == FilterValues.OwnFraction && PlayerModel.CurrPlayer.Fraction.Name != relPlayerInfo.Fraction;
-
-        return filtered;
     }
 
     void InitFilterWaiting()
