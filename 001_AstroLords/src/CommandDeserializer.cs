@@ -21,8 +21,7 @@ public static class CommandDeserializer
     {
         // T must have a parameterless constructor because the private overload creates it with
         // Activator.CreateInstance.
-        Type t = typeof(T);        
-        return (T)Deserialize(t, data);
+        return (T)Deserialize(typeof(T), data);
     }
 
     private static object Deserialize(Type type, CommandData data)
@@ -115,8 +114,7 @@ public static class CommandDeserializer
             subData = data.GetCommandData(fieldName);
             // Vector2 comes from a nested object with integer x and y keys, e.g. {"x":3,"y":5}
             // gives (3, 5).
-            Vector2 v2 = new Vector2(subData.GetInt("x"), subData.GetInt("y"));
-            field.SetValue(obj, v2);
+            field.SetValue(obj, new Vector2(subData.GetInt("x"), subData.GetInt("y")));
         }
         else if (field.FieldType == typeof(ArrayList))
         {
@@ -131,8 +129,7 @@ public static class CommandDeserializer
                 // A null nested object leaves the field unchanged.
                 if (subData != null)
                 {
-                    object value = Deserialize(field.FieldType, subData);                   
-                    field.SetValue(obj, value);
+                    field.SetValue(obj, Deserialize(field.FieldType, subData));
                 }                  
             }
             catch (Exception e)
