@@ -113,9 +113,7 @@ public class CurrentShipGui : MonoBehaviour
 
         Transform weaponSlotTransform = _weaponSlots[weaponSlotInd].gameObject.transform;
         Transform anchor = weaponSlotTransform.parent.parent;
-        Vector3 relativePosition = anchor.InverseTransformPoint(weaponSlotTransform.position);
-
-        return relativePosition;
+        return anchor.InverseTransformPoint(weaponSlotTransform.position);
     }
 
     public Vector2 GetShipGuiPos()
