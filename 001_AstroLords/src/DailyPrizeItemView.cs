@@ -49,8 +49,7 @@ public class DailyPrizeItemView : MonoBehaviour
 		_type = type;
 		_name = name;
 
-		string s = ShopIdentifiableLot.GetLocalizedName(type, name);
-		_caption.text = s;
+		_caption.text = ShopIdentifiableLot.GetLocalizedName(type, name);
 		_icon.spriteName = AtlasManager.GetIdentifyableEntityPicName(type, name);
 	}
 
