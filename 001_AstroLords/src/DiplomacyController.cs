@@ -36,8 +36,7 @@ public class DiplomacyController : BaseTypeSceneController<DiplomacyModel, Diplo
 		}
 		else
 		{
-			string messageKey = "ALERT_NO_AGRESSIONS";
-            PopUpController.Instance.showAlertWithMessageKey(messageKey);
+            PopUpController.Instance.showAlertWithMessageKey("ALERT_NO_AGRESSIONS");
 		}
 	}
 	
@@ -238,8 +237,7 @@ public class DiplomacyController : BaseTypeSceneController<DiplomacyModel, Diplo
 	
 	public void OnAddPirateRaidSlotsClick(GameObject sender)
 	{
-		string message = AstroLordsLocalization.getValue("PREMIUM_BUY_ACCOUNT_FOR_RAIDS");
-		PremiumServicesView.ShowBuyPremiumAccountProposition(message);
+		PremiumServicesView.ShowBuyPremiumAccountProposition(AstroLordsLocalization.getValue("PREMIUM_BUY_ACCOUNT_FOR_RAIDS"));
 	}
 	
 	public void OnInspectUnionClick(string userName)
