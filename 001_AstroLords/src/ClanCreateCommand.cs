@@ -2,7 +2,7 @@ public sealed class ClanCreateCommand : AstroLords.Commands.TimeoutCommand
 {
 	public readonly string name;
 	
-	public ClanCreateCommand(string name):base(1720)
+	public ClanCreateCommand(string name):base((int)Astrolords.Datatypes.ServerCommand.DiplomacyClanCreate)
 	{
 		this.name = name;
 	}

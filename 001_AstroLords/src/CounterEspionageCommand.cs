@@ -4,7 +4,7 @@ public class CounterEspionageCommand : AstroLords.Commands.TimeoutCommand
 	public readonly int spies;
 	public readonly string interactingUserName;
 
-	public CounterEspionageCommand(long baseId, int spies, string interactingUserName) : base(1770)
+	public CounterEspionageCommand(long baseId, int spies, string interactingUserName) : base((int)Astrolords.Datatypes.ServerCommand.DiplomacyCounterEspionage)
 	{
 		this.baseId = baseId;
 		this.spies = spies;
