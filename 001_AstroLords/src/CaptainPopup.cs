@@ -339,7 +339,7 @@ public class CaptainPopup : MonoBehaviour
 
         var typeSector = (WeaponSector)WeaponConfigInfo.GetWeaponConfig(type).sector;
 
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < HangarConstants.kShipWeaponSlotsCount; i++)
         {
             var slotSector = WeaponConfigInfo.SlotIndToSector(i);
             if (typeSector != slotSector)
