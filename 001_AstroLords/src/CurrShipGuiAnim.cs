@@ -41,7 +41,7 @@ public class CurrShipGuiAnim : MonoBehaviour
         background.SetActive(false);
         // Twelve slots are assumed, so slots and firstSlots need at least 12 entries. Empty slots
         // are left as they are.
-        for (int i = 0; i < 12; ++i)
+        for (int i = 0; i < AstroLords.Battle.ShootingHotkeys.WeaponSlotsCount; ++i)
         {
             if (!BattleInstance.CurrentShip.WeaponManager.IsEmptySlot(i))
             {

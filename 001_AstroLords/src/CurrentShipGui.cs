@@ -49,7 +49,7 @@ public class CurrentShipGui : MonoBehaviour
     public GameObject DispelSprite;
 
     private WeaponManager _currentWeaponManager;
-    private List<BaseWeaponSlotButton> _weaponSlotButtons = Enumerable.Repeat(null as BaseWeaponSlotButton, 12).ToList();
+    private List<BaseWeaponSlotButton> _weaponSlotButtons = Enumerable.Repeat(null as BaseWeaponSlotButton, AstroLords.Battle.ShootingHotkeys.WeaponSlotsCount).ToList();
 
     private float _fullHp;
     
@@ -92,7 +92,7 @@ public class CurrentShipGui : MonoBehaviour
 
     private int GetWeaponSlotInd(EntityType weaponType)
     {
-        for (int i = 0; i < 12; ++i)
+        for (int i = 0; i < AstroLords.Battle.ShootingHotkeys.WeaponSlotsCount; ++i)
         {
             if (BattleInstance.CurrentShip.WeaponManager.IsEmptySlot(i))
             {
@@ -208,7 +208,7 @@ public class CurrentShipGui : MonoBehaviour
             _lastPointClicks.Add(type, true);
         }
 
-        for (int i = 0; i < 12; ++i)
+        for (int i = 0; i < AstroLords.Battle.ShootingHotkeys.WeaponSlotsCount; ++i)
         {
             if (BattleInstance.CurrentShip.WeaponManager.IsEmptySlot(i))
             {
@@ -401,7 +401,7 @@ public class CurrentShipGui : MonoBehaviour
             float dist = 1200f / Math.Abs(BattleView.Instance.BattleCamera.transform.localPosition.z) / 2f;
             _transform.localScale = Vector3.one * Mathf.Clamp(dist, 0, 1.6f);
         }
-        if (SelectedSlotInd >= 0 && SelectedSlotInd < 12)
+        if (SelectedSlotInd >= 0 && SelectedSlotInd < AstroLords.Battle.ShootingHotkeys.WeaponSlotsCount)
         {
             SetDraggingArrowColor(BattleInstance.CurrentShip.CanUseWeapon(SelectedSlotInd) && BattleInstance.CurrentShip.CanUseWeaponByCooldown(SelectedSlotInd));
         }
