@@ -577,8 +577,8 @@ public class DragWeaponSlotButton : BaseWeaponSlotButton
 		float mult = power.magnitude / MAX_DRAG;
 		var distantColor = new Color(mult, 1-mult, 1-mult, 1);
 		lineRenderer.SetColors(new Color32(75, 165, 0, 230), distantColor);
-		powerBars[0].fillAmount = _currentPower / 100.0f;
-		powerBars[1].fillAmount = _currentPower / 100.0f;
+		powerBars[0].fillAmount = _currentPower / (float)MaxPower;
+		powerBars[1].fillAmount = _currentPower / (float)MaxPower;
 
 		angleLabel.text = _currentAngle.ToString() + " *";
 		powerLabel.text = _currentPower.ToString();
