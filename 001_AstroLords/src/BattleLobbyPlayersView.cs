@@ -121,7 +121,7 @@ public class BattleLobbyPlayersView : MonoBehaviour, IObserver
 		}
 		else if (ArenaModel.Players != null)
 		{
-			// #42103 battle started: players in battle
+			// battle started: players in battle
 			foreach (var p in ArenaModel.Players)
 			{
 				if (sortedPlayers.Contains(p))
@@ -134,7 +134,7 @@ public class BattleLobbyPlayersView : MonoBehaviour, IObserver
 					sortedPlayers.Add(p);
 				}
 			}
-			// #42103 battle started: ready but not in battle (because of error during start)
+			// battle started: ready but not in battle (because of error during start)
 			foreach (var p in ArenaModel.Players)
 			{
 				if (sortedPlayers.Contains(p))
@@ -147,7 +147,7 @@ public class BattleLobbyPlayersView : MonoBehaviour, IObserver
 					sortedPlayers.Add(p);
 				}
 			}
-			// #42103 battle started: not ready (conquerors)
+			// battle started: not ready (conquerors)
 			foreach (var p in ArenaModel.Players)
 			{
 				if (sortedPlayers.Contains(p))
@@ -160,7 +160,7 @@ public class BattleLobbyPlayersView : MonoBehaviour, IObserver
 					sortedPlayers.Add(p);
 				}
 			}
-			// #42103 battle started: destroyed (pirates) #38814
+			// battle started: destroyed (pirates)
 			foreach (var p in ArenaModel.Players)
 			{
 				if (sortedPlayers.Contains(p))
