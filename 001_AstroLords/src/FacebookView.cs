@@ -46,12 +46,12 @@ public class FacebookView : MonoBehaviour, IObserver, IDynamicContentView
         int i;
         // Row i covers ids 4i to 4i+3. With 10 ids there are CeilToInt(10/4) = 3 rows, and the
         // last one holds ids 8 and 9. The loop stops after itemsCount rows or at the last row.
-        for (i = _maxVisibleItemInd + 1; i <= _maxVisibleItemInd + itemsCount && i < Mathf.CeilToInt(_friendIds.Count / 4f); i++)
+        for (i = _maxVisibleItemInd + 1; i <= _maxVisibleItemInd + itemsCount && i < Mathf.CeilToInt(_friendIds.Count / (float)FriendRow.ItemsInRow); i++)
         {
             var partOfIds = new List<string>();
-            for (int j = 0; j < 4; j++)
+            for (int j = 0; j < FriendRow.ItemsInRow; j++)
             {
-                int id = j + i*4;
+                int id = j + i*FriendRow.ItemsInRow;
                 if (id >= _friendIds.Count)
                     break;
                 partOfIds.Add(_friendIds[id]);
@@ -80,9 +80,9 @@ public class FacebookView : MonoBehaviour, IObserver, IDynamicContentView
         for (i = _minVisibleItemInd - 1; i >= _minVisibleItemInd - itemsCount && i >= 0; i--)
         {
             var partOfIds = new List<string>();
-            for (int j = 0; j < 4; j++)
+            for (int j = 0; j < FriendRow.ItemsInRow; j++)
             {
-                int id = j + i*4;
+                int id = j + i*FriendRow.ItemsInRow;
                 if (id >= _friendIds.Count)
                     break;
                 partOfIds.Add(_friendIds[id]);
@@ -249,7 +249,7 @@ public class FacebookView : MonoBehaviour, IObserver, IDynamicContentView
         {
             // The last row index comes from the model's count. With 0 friends it is -1, which
             // equals the initial maximum, so nothing spawns.
-            if (_maxVisibleItemInd == Mathf.CeilToInt(FacebookModel.Instance.Count / 4f) - 1)
+            if (_maxVisibleItemInd == Mathf.CeilToInt(FacebookModel.Instance.Count / (float)FriendRow.ItemsInRow) - 1)
                 return false;
             return true;
         }
