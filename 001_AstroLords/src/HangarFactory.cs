@@ -21,7 +21,7 @@ public class HangarFactory : AppFactory {
 
         weapons = (weapons == null) ? new List<ShipWeaponInfo>() : weapons;
 
-        for( int i=0; i < 12; ++i ) {
+        for( int i=0; i < HangarConstants.kShipWeaponSlotsCount; ++i ) {
             EntityType slotType;
 
             switch( i ) {
