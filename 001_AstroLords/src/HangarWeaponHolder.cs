@@ -45,7 +45,7 @@ public class HangarWeaponHolder
 	
 	public int CopyWeaponData(int index, HangarWeapon weapon)
 	{
-		if(index < 0 || index > 11)
+		if(index < 0 || index >= N_SLOTS)
 			throw new IndexOutOfRangeException();
 		if(weapon == null)
 			throw new ArgumentNullException("weapon");
