@@ -334,7 +334,7 @@ public class HangarUiController : BaseBehaviour
             return Physics.Linecast(ray.origin, 
                                     ray.origin + ray.direction * 10f, 
                                     out hit, 
-                                    1 << 8);
+                                    1 << GUI_LAYER);
         }
     }
     
