@@ -22,8 +22,8 @@ public class MuteButton : MonoBehaviour
 		if(_muteIcon.activeSelf)
 		{
 			GraphicsSettingBehaviour.Mute = false;
-			SoundModel.Instance.MusicVolume = 0.3f;
-			SoundModel.Instance.SoundVolume = 0.3f;
+			SoundModel.Instance.MusicVolume = GraphicsSettingBehaviour.DefaultMusicVolume;
+			SoundModel.Instance.SoundVolume = GraphicsSettingBehaviour.DefaultSoundVolume;
 		}
 		else
 		{
