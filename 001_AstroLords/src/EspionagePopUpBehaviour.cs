@@ -7,6 +7,7 @@ using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
 using AstroLords.Domain.Espionage;
 using AstroLords.Domain.Missions;
+using AstroLords.Domain.Missions.Result;
 using AstroLords.Observers;
 using AstroLords.Player;
 using AstroLords.Services;
@@ -114,7 +115,7 @@ public class EspionagePopUpBehaviour : BaseRecursiveDataTypeObserverBehaviour<Es
 
     private bool AsteroidSeenBecauseOfFourthLevelOnOtherAster
     {
-        get { return _data.bases.Count > 1 && _data.currentBaseInfo.accessLevel == 0 && _data.getFourthAccessAsteroidName != String.Empty; }
+        get { return _data.bases.Count > 1 && _data.currentBaseInfo.obtainedAccessLevel == ObtainedAccessLevel.NONE && _data.getFourthAccessAsteroidName != String.Empty; }
     }
 
     public void OnEvacuationBtnClick(WarBaseInfo destination)
@@ -270,7 +271,7 @@ public class EspionagePopUpBehaviour : BaseRecursiveDataTypeObserverBehaviour<Es
             return;
         }
         
-        if (data.currentBaseInfo.accessLevel < 1)
+        if (data.currentBaseInfo.obtainedAccessLevel < ObtainedAccessLevel.BUILDINGS)
             return;
         
         SabotagePopUpObserver.Show(data.currentBaseInfo);
@@ -297,10 +298,10 @@ public class EspionagePopUpBehaviour : BaseRecursiveDataTypeObserverBehaviour<Es
 
         _enemyButton.enabled = (GetData.playerType == PlayerType.USER);
 
-        _sabotageButton.isEnabled = GetData.currentBaseInfo.accessLevel >= 1 && GetData.playerType == PlayerType.USER;
+        _sabotageButton.isEnabled = GetData.currentBaseInfo.obtainedAccessLevel >= ObtainedAccessLevel.BUILDINGS && GetData.playerType == PlayerType.USER;
         _sabotageButton.isEnabled =  BaseService<DiplomacyService>.instance.mySpiesOnEnemyBase(GetData.currentBaseInfo.id, GetData.getUserName ) != 0;
 
-        _watchButton.isEnabled = GetData.currentBaseInfo.accessLevel >= 1;
+        _watchButton.isEnabled = GetData.currentBaseInfo.obtainedAccessLevel >= ObtainedAccessLevel.BUILDINGS;
         _evacuateButton.isEnabled = !AsteroidSeenBecauseOfFourthLevelOnOtherAster; 
 
         GameObjectUtils.setActive(_goIsActiveSabotage, GetData.currentBaseInfo.sabotageType != SabotageType.NONE);

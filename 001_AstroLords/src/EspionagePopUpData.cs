@@ -2,6 +2,7 @@ using AstroLords.Services;
 using System.Collections.Generic;
 using AstroLords.Domain.Base;
 using AstroLords.Domain.Diplomacy;
+using AstroLords.Domain.Missions.Result;
 using AstroLords.Player;
 
 public class EspionagePopUpData
@@ -43,7 +44,7 @@ public class EspionagePopUpData
         {
             foreach (WarBaseInfo baseInfo in bases)
             {
-                if (baseInfo.accessLevel == 4) return baseInfo.name;
+                if (baseInfo.obtainedAccessLevel == ObtainedAccessLevel.SECONDARY_ASTEROIDS) return baseInfo.name;
             }
 
             return string.Empty;
