@@ -264,62 +264,62 @@ public class MissionView2 : MonoBehaviour
 		this._destinationCoo.text = this._missionInfo.LocalizedDestinationCoo;
 		this._flightForwardParent.SetActive(this._missionInfo.isMovingToDestination);
 		this._flightBackwardParent.SetActive(this._missionInfo.isReturning);
-		GameObject gameObject = null;
+		GameObject shownBack = null;
 		switch (this._missionInfo.type)
 		{
 		case MissionType.PIRATE_RAID:
-			gameObject = this._pirateRaidBack;
+			shownBack = this._pirateRaidBack;
 			break;
 		case MissionType.ESPIONAGE:
-			gameObject = this._espionageBack;
+			shownBack = this._espionageBack;
 			break;
 		case MissionType.ROBBERY:
-			gameObject = this._robberyBack;
+			shownBack = this._robberyBack;
 			break;
 		case MissionType.CAPTURE:
-			gameObject = this._captureBack;
+			shownBack = this._captureBack;
 			break;
 		case MissionType.ATTACK_ASSISTANCE:
-			gameObject = this._assistBack;
+			shownBack = this._assistBack;
 			break;
 		case MissionType.SUPPORT:
-			gameObject = this._supportBack;
+			shownBack = this._supportBack;
 			break;
 		case MissionType.COUNTER_ESPIONAGE_ON_ALLY:
-			gameObject = this._counterEspionageBack;
+			shownBack = this._counterEspionageBack;
 			break;
 		case MissionType.CAPTURE_EMPTY_ASTEROID:
-			gameObject = this._captureEmptyBack;
+			shownBack = this._captureEmptyBack;
 			break;
 		case MissionType.EXPLORATION:
-			gameObject = this._explorationBack;
+			shownBack = this._explorationBack;
 			break;
 		case MissionType.CYBORGS_TRANSPORTATION:
-			gameObject = this._cyborgsTransportBack;
+			shownBack = this._cyborgsTransportBack;
 			break;
 		case MissionType.LORDS_RELOCATION:
-			gameObject = this._captainRelocationBack;
+			shownBack = this._captainRelocationBack;
 			break;
 		case MissionType.SPIES_EVACUATION:
-			gameObject = this._spiesEvacuationBack;
+			shownBack = this._spiesEvacuationBack;
 			break;
 		case MissionType.ESCAPE:
-			gameObject = this._escapeBack;
+			shownBack = this._escapeBack;
 			break;
 		}
-		this._pirateRaidBack.SetActive(this._pirateRaidBack == gameObject);
-		this._espionageBack.SetActive(this._espionageBack == gameObject);
-		this._robberyBack.SetActive(this._robberyBack == gameObject);
-		this._captureBack.SetActive(this._captureBack == gameObject);
-		this._assistBack.SetActive(this._assistBack == gameObject);
-		this._supportBack.SetActive(this._supportBack == gameObject);
-		this._counterEspionageBack.SetActive(this._counterEspionageBack == gameObject);
-		this._captureEmptyBack.SetActive(this._captureEmptyBack == gameObject);
-		this._explorationBack.SetActive(this._explorationBack == gameObject);
-		this._cyborgsTransportBack.SetActive(this._cyborgsTransportBack == gameObject);
-		this._captainRelocationBack.SetActive(this._captainRelocationBack == gameObject);
-		this._spiesEvacuationBack.SetActive(this._spiesEvacuationBack == gameObject);
-		this._escapeBack.SetActive(this._escapeBack == gameObject);
+		this._pirateRaidBack.SetActive(this._pirateRaidBack == shownBack);
+		this._espionageBack.SetActive(this._espionageBack == shownBack);
+		this._robberyBack.SetActive(this._robberyBack == shownBack);
+		this._captureBack.SetActive(this._captureBack == shownBack);
+		this._assistBack.SetActive(this._assistBack == shownBack);
+		this._supportBack.SetActive(this._supportBack == shownBack);
+		this._counterEspionageBack.SetActive(this._counterEspionageBack == shownBack);
+		this._captureEmptyBack.SetActive(this._captureEmptyBack == shownBack);
+		this._explorationBack.SetActive(this._explorationBack == shownBack);
+		this._cyborgsTransportBack.SetActive(this._cyborgsTransportBack == shownBack);
+		this._captainRelocationBack.SetActive(this._captainRelocationBack == shownBack);
+		this._spiesEvacuationBack.SetActive(this._spiesEvacuationBack == shownBack);
+		this._escapeBack.SetActive(this._escapeBack == shownBack);
 		this.UpdateTime();
 	}
 
