@@ -214,8 +214,8 @@ public class MissionView2 : MonoBehaviour
 
 	private void UpdateWinLoose()
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool showWin = false;
+		bool showLose = false;
 		MissionWithResult missionWithResult = this._missionInfo as MissionWithResult;
 		if (missionWithResult != null && missionWithResult.result != null)
 		{
@@ -223,29 +223,29 @@ public class MissionView2 : MonoBehaviour
 			{
 				if (missionWithResult.result.attacker.isWin)
 				{
-					flag = true;
+					showWin = true;
 				}
 				else
 				{
-					flag2 = true;
+					showLose = true;
 				}
 			}
 			else if (missionWithResult.result.attacker.isWin)
 			{
-				flag2 = true;
+				showLose = true;
 			}
 			else
 			{
-				flag = true;
+				showWin = true;
 			}
 		}
 		if (this._winParent != null)
 		{
-			this._winParent.SetActive(flag);
+			this._winParent.SetActive(showWin);
 		}
 		if (this._loseParent != null)
 		{
-			this._loseParent.SetActive(flag2);
+			this._loseParent.SetActive(showLose);
 		}
 	}
 
@@ -399,21 +399,21 @@ public class MissionView2 : MonoBehaviour
 		}
 		this._deleteButton.SetActive(this._missionInfo.IsFinished);
 		this._cancelButton.SetActive(!this._missionInfo.IsFinished && !this._missionInfo.canceled && this._missionInfo.accessory == MissionAccessory.OWN && !this._missionInfo.isReturning);
-		bool flag = this._missionInfo.accessory == MissionAccessory.INCOMING_ATTACK;
+		bool canCounterAttack = this._missionInfo.accessory == MissionAccessory.INCOMING_ATTACK;
 		DiplomacyRelationInfo relation = BaseService<DiplomacyService>.instance.getRelation(this._missionInfo.FlightSourceUsername, PlayerType.USER);
 		if (relation == null || relation.basesCount == 0)
 		{
-			flag = false;
+			canCounterAttack = false;
 		}
-		this._counterAttackButton.SetActive(flag);
+		this._counterAttackButton.SetActive(canCounterAttack);
 		DiplomacyBaseInfo diplomacyBaseInfo = null;
 		if (this._missionInfo.destination != null && this._missionInfo.destination.destinationBase != null)
 		{
 			diplomacyBaseInfo = BaseService<DiplomacyService>.instance.GetBase(this._missionInfo.destination.originalUserName, this._missionInfo.destination.destinationBase.id);
 		}
-		bool flag2 = (this._missionInfo.type == MissionType.ESPIONAGE || this._missionInfo.type == MissionType.ROBBERY) && this._missionInfo.IsFinished;
-		this._attackButton.SetActive(flag2 && diplomacyBaseInfo != null);
-		this._inspectButton.SetActive(flag2 && diplomacyBaseInfo != null);
+		bool finishedEspionageOrRobbery = (this._missionInfo.type == MissionType.ESPIONAGE || this._missionInfo.type == MissionType.ROBBERY) && this._missionInfo.IsFinished;
+		this._attackButton.SetActive(finishedEspionageOrRobbery && diplomacyBaseInfo != null);
+		this._inspectButton.SetActive(finishedEspionageOrRobbery && diplomacyBaseInfo != null);
 		this._createNewPirateRaidButton.SetActive(this._missionInfo.IsFinished && this._missionInfo.type == MissionType.PIRATE_RAID);
 		MissionWithResult missionWithResult = this._missionInfo as MissionWithResult;
 		if (missionWithResult != null && missionWithResult.result != null)
@@ -428,10 +428,10 @@ public class MissionView2 : MonoBehaviour
 			this._saveReplayButton.SetActive(false);
 		}
 		RobberyMissionInfo robberyMissionInfo = this._missionInfo as RobberyMissionInfo;
-		long num = this._missionInfo.nextUpdateDate - this._missionInfo.previousUpdateDate;
-		long num2 = (long)(MissionConfig.Instance.DeniedTimeIntervalInPercentageForAssistMission / 100f * num);
-		long num3 = num2 - (AppGlobalVariables.ServerTick - this._missionInfo.previousUpdateDate);
-		this._joinButton.SetActive(robberyMissionInfo != null && robberyMissionInfo.accessory == MissionAccessory.UNION && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION && num3 > 0L);
+		long flightDuration = this._missionInfo.nextUpdateDate - this._missionInfo.previousUpdateDate;
+		long joinWindow = (long)(MissionConfig.Instance.DeniedTimeIntervalInPercentageForAssistMission / 100f * flightDuration);
+		long joinTimeLeft = joinWindow - (AppGlobalVariables.ServerTick - this._missionInfo.previousUpdateDate);
+		this._joinButton.SetActive(robberyMissionInfo != null && robberyMissionInfo.accessory == MissionAccessory.UNION && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION && joinTimeLeft > 0L);
 		this._resizer.Resize();
 	}
 
@@ -534,9 +534,9 @@ public class MissionView2 : MonoBehaviour
 			return;
 		}
 		RobberyMissionInfo robberyMissionInfo = this._missionInfo as RobberyMissionInfo;
-		bool flag = robberyMissionInfo != null && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION;
-		this._battleStartTimeParent.SetActive(flag);
-		if (flag)
+		bool robberyMovingToDestination = robberyMissionInfo != null && robberyMissionInfo.status == RobberyMissionStatus.MOVING_TO_DESTINATION;
+		this._battleStartTimeParent.SetActive(robberyMovingToDestination);
+		if (robberyMovingToDestination)
 		{
 			this._battleStartTime.text = robberyMissionInfo.nextUpdateDate.ToDateTimeString();
 		}
