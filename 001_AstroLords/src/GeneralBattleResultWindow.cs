@@ -35,14 +35,14 @@ public class GeneralBattleResultWindow : BaseDataTypeObserverBehaviour<CommandDa
 
 	#region Methods
 	
-	bool ifClosedWindow;
+	bool _resultShown;
 
     private string _battleId;
     private string _battleDecorations;
 	
 	protected virtual void Reset()
 	{
-		ifClosedWindow = false;
+		_resultShown = false;
 
         _battleId = null;
 	}
@@ -107,7 +107,7 @@ public class GeneralBattleResultWindow : BaseDataTypeObserverBehaviour<CommandDa
         }
 
 		
-		ifClosedWindow = true;
+		_resultShown = true;
 		
 		_detailsContent.SetActive(false);
 		
@@ -312,7 +312,7 @@ public class GeneralBattleResultWindow : BaseDataTypeObserverBehaviour<CommandDa
 
         BattleResultController.Instance.UpdateShowingBattleResultsFromStack();
 		
-		ifClosedWindow = false;
+		_resultShown = false;
 
 		SoundController.Instance.RemoveBattleResultSoundSource(this);
     }
