@@ -318,17 +318,17 @@ public class PlayerShortInfoManager: MonoBehaviour {
 	}
 
 	public static void UpdateOwnClan(string clanName) {
-		if(!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out var protectedValue)) {
+		if(!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out var ownInfo)) {
 			return;
 		}
-		protectedValue.UpdateClan(clanName);
+		ownInfo.UpdateClan(clanName);
 	}
 
 	public static void UpdateOwnFraction(string fractionName) {
-		if(!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out var protectedValue)) {
+		if(!_nameToShortInfo.TryGetValue(PlayerModel.CurrPlayerName, out var ownInfo)) {
 			return;
 		}
-		protectedValue.UpdateFraction(fractionName);
+		ownInfo.UpdateFraction(fractionName);
 	}
 
 	public static void UpdatePlayer(string name, string clan, string fraction, string avatarId) {
