@@ -36,8 +36,7 @@ public class GeneralObserver : BaseRecursiveDataTypeObserverBehaviour<LordInfo>
                 return null;
             }
 
-            LordInfo curruntObserableGeneral = BaseView2.ShownPlayer.GetGeneralById(GetData.Id, false);
-            return curruntObserableGeneral;
+            return BaseView2.ShownPlayer.GetGeneralById(GetData.Id, false);
         }
     }
 
