@@ -388,9 +388,7 @@ public class HangarUiController : BaseBehaviour
 
     public bool onSetEnhancementClick(EnhancementSlot enhancementSlot)
     {
-        bool isEnhancement = enhancementSlot.isApply;
-
-        if ( ! isEnhancement)
+        if ( ! enhancementSlot.isApply)
         {
             if (enhancementSlot.EnhancementCardType == EntityType.Improve)
             {
