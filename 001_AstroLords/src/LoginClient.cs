@@ -875,8 +875,7 @@ public class LoginClient : MonoBehaviour
 
     private string ReturnUniqId()
     {
-        string finalKey = string.Empty;
-        return finalKey;
+        return string.Empty;
     }
     private void RegisterSelected(GameObject sender)
     {
