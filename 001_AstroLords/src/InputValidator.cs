@@ -86,9 +86,7 @@ public class InputValidator: MonoBehaviour
 		if (text.Length <= maxLength || maxLength == 0)
 			return text;
 
-		string outputText = text.Length > maxLength ? text.Substring(0 , maxLength) : text ;
-
-		return outputText ;
+		return text.Length > maxLength ? text.Substring(0 , maxLength) : text ;
 	}
 
 	private string CheckRange(String text)
