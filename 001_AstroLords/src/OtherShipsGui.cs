@@ -50,9 +50,7 @@ public class OtherShipsGui : MonoBehaviour
     {
         Transform trans = _healthBar.gameObject.transform;
         Transform parent = trans.parent;
-        Vector3 localPos = parent.InverseTransformPoint(trans.position);
-
-        return localPos;
+        return parent.InverseTransformPoint(trans.position);
     }
 
     // Update is called once per frame
