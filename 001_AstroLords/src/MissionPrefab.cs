@@ -13,9 +13,7 @@ public class MissionPrefab
 
     public static string keyByMission(MissionInfo mission)
     {
-        FilterMissionFlags filterFlags = mission.filterType;
-
-        return filterFlags + "_" + mission.resultStatus;
+        return mission.filterType + "_" + mission.resultStatus;
     }
 
     public string key
