@@ -29,10 +29,9 @@ public class IAPModel : Observable, IIAPModelControllable
             return;
 
         var iapConfig = ConfigController.Instance.getConfig<ConfigMobileInApp>();
-        var itemsOrdered = LinqTools.Enumerable.ToList(from x in products
-                                                       orderby iapConfig.GetDeuteriumAmount(x.productId)
-                                                       select x);
-        ProductList = itemsOrdered;
+        ProductList = LinqTools.Enumerable.ToList(from x in products
+                                                  orderby iapConfig.GetDeuteriumAmount(x.productId)
+                                                  select x);
 
         NotifyObservers ();
     }
