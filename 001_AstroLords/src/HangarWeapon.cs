@@ -111,8 +111,7 @@ public class HangarWeapon
 		
 		CommandData data = new CommandData();
 		data.SetInt("type", (int)Type);
-		int ammo = InfiniteAmmo ? -1 : _ammo;
-		data.SetInt("quantity", ammo);
+		data.SetInt("quantity", InfiniteAmmo ? -1 : _ammo);
 		return data;
 	}
 }
