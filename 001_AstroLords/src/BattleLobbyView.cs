@@ -615,8 +615,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
     public void OnRemoveRestrictionsInfoPressed()
     {
-        var content = "GAME_DOWNLOADING_NEW_CONTENT_13";
-        PopUpController.Instance.showAlertWithMessageKey(content);
+        PopUpController.Instance.showAlertWithMessageKey("GAME_DOWNLOADING_NEW_CONTENT_13");
     }
 
     public void OnNextBattleTypePressed()
@@ -929,8 +928,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
             return GetCaptainIdAtShift(shift > 0 ? shift + 1 : shift - 1);
         }
 
-        var id = PlayerModel.CurrPlayer.GetGeneralByInd(ind).Id;
-        return id;
+        return PlayerModel.CurrPlayer.GetGeneralByInd(ind).Id;
     }
 
     void UpdateBackGenerals()
@@ -1137,7 +1135,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
     {
         bool closeButtonIsActive = true;
         bool startImmediatelyButtonActive = true;
-        long searchingSince = -1;
+        long startImmediatelyRemainingTime = -1;
 
         bool search = ArenaController.State == ArenaController.JoinedBattleState.SearchingOpponents && !ArenaModel.JoinedBattle.StartImmediatelySent;
 
@@ -1149,8 +1147,8 @@ public class BattleLobbyView : MonoBehaviour, IObserver
 
             if (ArenaModel.JoinedBattle != null)
             {
-                searchingSince = ArenaModel.StartImmediatelyDelayRemainingTime;
-                willJoinAlone = searchingSince < 0;
+                startImmediatelyRemainingTime = ArenaModel.StartImmediatelyDelayRemainingTime;
+                willJoinAlone = startImmediatelyRemainingTime < 0;
                 ownerName = ArenaModel.JoinedBattle.OwnerName;
             }
 
@@ -1166,7 +1164,7 @@ public class BattleLobbyView : MonoBehaviour, IObserver
             _startImmediatelyButtonParent.SetActive(true);
 
             _startImmediatelyDisabledCountdownParent.SetActive(!willJoinAlone && continueCheck);
-            _startImmediatelyDisabledCountdownLabel.text = Mathf.RoundToInt(searchingSince/1000f).ToString();
+            _startImmediatelyDisabledCountdownLabel.text = Mathf.RoundToInt(startImmediatelyRemainingTime/1000f).ToString();
 
             if (!willJoinAlone)
                 continueCheck = false;

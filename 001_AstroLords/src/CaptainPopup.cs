@@ -280,8 +280,8 @@ public class CaptainPopup : MonoBehaviour
         {
             if (GetWeaponSector(slotInd) == WeaponSector.Basic && _captain.EquippingAllowed)
             {
-                var weaponType = _captain.ship.GetWeapon(slotInd);
-                WeaponInfoPopup.Show(weaponType.type, weaponType.quantity, _captain.position.BaseId, _captain.Id, false, BaseView2.ShownPlayer.Id);
+                var weapon = _captain.ship.GetWeapon(slotInd);
+                WeaponInfoPopup.Show(weapon.type, weapon.quantity, _captain.position.BaseId, _captain.Id, false, BaseView2.ShownPlayer.Id);
             }
             else
             {
@@ -339,7 +339,7 @@ public class CaptainPopup : MonoBehaviour
 
         var typeSector = (WeaponSector)WeaponConfigInfo.GetWeaponConfig(type).sector;
 
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < HangarConstants.kShipWeaponSlotsCount; i++)
         {
             var slotSector = WeaponConfigInfo.SlotIndToSector(i);
             if (typeSector != slotSector)
