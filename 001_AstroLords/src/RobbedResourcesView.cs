@@ -157,17 +157,17 @@ public class RobbedResourcesView : MonoBehaviour
 		if (_spyReportState != null)
 			_spyReportState.gameObject.SetActive(true);
 
-		bool friend = BaseView2.ShownPlayer.Name != PlayerModel.CurrPlayer.Name &&
+		bool notAlly = BaseView2.ShownPlayer.Name != PlayerModel.CurrPlayer.Name &&
 			          !BaseView2.ShownPlayer.IsAlly;
 
 		if (_robbedResourcesParent != null)
-			_robbedResourcesParent.SetActive(friend);
+			_robbedResourcesParent.SetActive(notAlly);
 		if (_accessLevelParent != null)
-			_accessLevelParent.SetActive(friend);
+			_accessLevelParent.SetActive(notAlly);
 		if (_espionageButtonsParent != null)
-			_espionageButtonsParent.SetActive(friend);
+			_espionageButtonsParent.SetActive(notAlly);
 		if (_unionButtonsParent != null)
-			_unionButtonsParent.SetActive(!friend);
+			_unionButtonsParent.SetActive(!notAlly);
 
         if (_sendMessageParent != null)
             _sendMessageParent.SetActive(DiplomacyService.GetPlayerTypeFromName(BaseView2.ShownPlayer.Name) == PlayerType.USER);
