@@ -74,10 +74,9 @@ public class RadarSlotObserver : BaseRecursiveDataTypeObserverBehaviour<Starbase
 		if (this.GetData.repairing && this._endRepairingTime > AppUtils.serverTick)
 		{
 			this._timeLeft.text = DateUtils.getTimeDate(new DateTime().Add(DateUtils.Substract(AppUtils.dateByTimestamp(this._endRepairingTime), AppGlobalVariables.ShownTime)));
-			long num = AppUtils.serverTick - this._startRepairingTime;
-			long num2 = this._endRepairingTime - this._startRepairingTime;
-			float sliderValue = Mathf.Clamp01((float)num / (float)num2);
-			this._switchingProgressBar.sliderValue = sliderValue;
+			long elapsed = AppUtils.serverTick - this._startRepairingTime;
+			long duration = this._endRepairingTime - this._startRepairingTime;
+			this._switchingProgressBar.sliderValue = Mathf.Clamp01((float)elapsed / (float)duration);
 		}
 	}
 }
