@@ -94,107 +94,107 @@ public class RowInBattleResultWindow : MonoBehaviour
 
 	public static string ParseShipName(CommandData data)
 	{
-		string text = null;
-		string text2 = string.Empty;
+		string userName = null;
+		string preset = string.Empty;
 		if (data.ContainsKey("preset"))
 		{
-			text2 = data.GetString("preset");
+			preset = data.GetString("preset");
 		}
 		if (data.ContainsKey("username"))
 		{
-			text = ShipBase.LocalizeShipNameIfNeeded(data.GetString("username").ToUpper(), text2);
+			userName = ShipBase.LocalizeShipNameIfNeeded(data.GetString("username").ToUpper(), preset);
 		}
-		string text3 = null;
+		string lordName = null;
 		if (data.ContainsKey("lordName"))
 		{
-			text3 = data.GetString("lordName");
+			lordName = data.GetString("lordName");
 		}
-		string text4 = null;
+		string shipName = null;
 		if (data.ContainsKey("shipName"))
 		{
-			text4 = data.GetString("shipName");
+			shipName = data.GetString("shipName");
 		}
 		EntityType entityType = EntityType.None;
-		string text5 = string.Empty;
+		string lordTitle = string.Empty;
 		if (data.ContainsKey("lordType"))
 		{
 			entityType = Entity.NameToEntityType(data.GetString("lordType"));
-			text5 = AstroLordsLocalization.getValue((!StarbaseModel.IsStarbase(entityType)) ? string.Format("LORDS_{0}_TITLE", entityType.ToString()) : BattleResultPlayerView.GetStarbaseName(entityType));
+			lordTitle = AstroLordsLocalization.getValue((!StarbaseModel.IsStarbase(entityType)) ? string.Format("LORDS_{0}_TITLE", entityType.ToString()) : BattleResultPlayerView.GetStarbaseName(entityType));
 		}
-		string text6 = null;
+		string baseName = null;
 		if (data.ContainsKey("baseName"))
 		{
-			text6 = data.GetString("baseName");
+			baseName = data.GetString("baseName");
 		}
-		bool flag = false;
+		bool isAlien = false;
 		if (data.ContainsKey("alien"))
 		{
-			flag = data.GetBool("alien");
+			isAlien = data.GetBool("alien");
 		}
-		int @int = data.GetInt("level");
-		string key = "GAME_ALIEN";
-		string key2 = "GAME_BOSS";
-		if (!string.IsNullOrEmpty(text2))
+		int level = data.GetInt("level");
+		string alienKey = "GAME_ALIEN";
+		string bossKey = "GAME_BOSS";
+		if (!string.IsNullOrEmpty(preset))
 		{
-			return AstroLordsLocalization.getValue(text2);
+			return AstroLordsLocalization.getValue(preset);
 		}
-		if (!string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text3) && (Entity.EntityTypeToCategory(entityType) == EntityCategory.General || StarbaseModel.IsStarbase(entityType)))
-		{
-			return string.Format("[{0}]{1}[-]\n{2} ({3}) {4}", new object[]
-			{
-				"CCCCCC",
-				text,
-				text3,
-				@int,
-				text5
-			});
-		}
-		if (!string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text3) && Entity.EntityTypeToCategory(entityType) == EntityCategory.AlienGeneral)
+		if (!string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(lordName) && (Entity.EntityTypeToCategory(entityType) == EntityCategory.General || StarbaseModel.IsStarbase(entityType)))
 		{
 			return string.Format("[{0}]{1}[-]\n{2} ({3}) {4}", new object[]
 			{
 				"CCCCCC",
-				text,
-				text3,
-				@int,
-				AstroLordsLocalization.getValue(key)
+				userName,
+				lordName,
+				level,
+				lordTitle
 			});
 		}
-		if (!string.IsNullOrEmpty(text4) && entityType == EntityType.None)
+		if (!string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(lordName) && Entity.EntityTypeToCategory(entityType) == EntityCategory.AlienGeneral)
 		{
-			return string.Format("{0} ({1})", AstroLordsLocalization.getValue(key), @int);
-		}
-		if (!string.IsNullOrEmpty(text4) && entityType == EntityType.Boss)
-		{
-			return string.Format("{0} ({1})", AstroLordsLocalization.getValue(key2), @int);
-		}
-		if (string.IsNullOrEmpty(text) && !string.IsNullOrEmpty(text6))
-		{
-			if (flag)
+			return string.Format("[{0}]{1}[-]\n{2} ({3}) {4}", new object[]
 			{
-				text = AstroLordsLocalization.getValue(key);
+				"CCCCCC",
+				userName,
+				lordName,
+				level,
+				AstroLordsLocalization.getValue(alienKey)
+			});
+		}
+		if (!string.IsNullOrEmpty(shipName) && entityType == EntityType.None)
+		{
+			return string.Format("{0} ({1})", AstroLordsLocalization.getValue(alienKey), level);
+		}
+		if (!string.IsNullOrEmpty(shipName) && entityType == EntityType.Boss)
+		{
+			return string.Format("{0} ({1})", AstroLordsLocalization.getValue(bossKey), level);
+		}
+		if (string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(baseName))
+		{
+			if (isAlien)
+			{
+				userName = AstroLordsLocalization.getValue(alienKey);
 			}
 			return string.Format("[{0}]{1}[-]\n{2} ({3})", new object[]
 			{
 				"CCCCCC",
-				text,
-				text6,
-				@int
+				userName,
+				baseName,
+				level
 			});
 		}
-		if (string.IsNullOrEmpty(text) && string.IsNullOrEmpty(text3) && Entity.EntityTypeToCategory(entityType) == EntityCategory.AlienGeneral)
+		if (string.IsNullOrEmpty(userName) && string.IsNullOrEmpty(lordName) && Entity.EntityTypeToCategory(entityType) == EntityCategory.AlienGeneral)
 		{
-			return string.Format("{0} ({1})", AstroLordsLocalization.getValue(key), @int);
+			return string.Format("{0} ({1})", AstroLordsLocalization.getValue(alienKey), level);
 		}
-		if (!string.IsNullOrEmpty(text) && StarbaseModel.IsStarbase(entityType))
+		if (!string.IsNullOrEmpty(userName) && StarbaseModel.IsStarbase(entityType))
 		{
 			return string.Format("[{0}]{1}[-]\n{2} ({3}) {4}", new object[]
 			{
 				"CCCCCC",
-				text,
-				text6,
-				@int,
-				text5
+				userName,
+				baseName,
+				level,
+				lordTitle
 			});
 		}
 		Debug.LogError("ship name cant be defined");
@@ -219,26 +219,26 @@ public class RowInBattleResultWindow : MonoBehaviour
 	public void InitItem(CommandData data, RowInBattleWindowContainer parentContainer, EntityType anotherPrizeType)
 	{
 		this._playerData = data;
-		string text = RowInBattleResultWindow.ParseShipName(data);
-		string text2;
+		string shipName = RowInBattleResultWindow.ParseShipName(data);
+		string playerName;
 		if (data.ContainsKey("username"))
 		{
-			text2 = data.GetString("username").ToUpper();
-			PlayerShortInfoManager.GetAvatar(text2, this._avatarTexture, null);
+			playerName = data.GetString("username").ToUpper();
+			PlayerShortInfoManager.GetAvatar(playerName, this._avatarTexture, null);
 		}
 		else
 		{
-			text = data.GetString("shipName");
-			text2 = text;
-			if (text.Contains("StarBase"))
+			shipName = data.GetString("shipName");
+			playerName = shipName;
+			if (shipName.Contains("StarBase"))
 			{
-				text2 = AstroLordsLocalization.getValue("GAME_ALIEN");
+				playerName = AstroLordsLocalization.getValue("GAME_ALIEN");
 			}
 			PlayerShortInfoManager.GetAvatar("1", this._avatarTexture, null);
 		}
 		if (this._highLight != null)
 		{
-			NGUITools.SetActive(this._highLight, text2 == PlayerModel.CurrPlayer.Name);
+			NGUITools.SetActive(this._highLight, playerName == PlayerModel.CurrPlayer.Name);
 		}
 		if (data.GetString("teamName") == "blue")
 		{
@@ -249,7 +249,7 @@ public class RowInBattleResultWindow : MonoBehaviour
 			this._back.color = Color.yellow;
 		}
 		this._back.alpha = 0.3f;
-		bool @bool = data.GetBool("isWin");
+		bool isWin = data.GetBool("isWin");
 		this.UpdateQuestBattleAvatar(data.GetString("preset", string.Empty));
 		EntityContainer entityContainer = new EntityContainer(data.GetCommandData("resources"));
 		this._anotherPrizeCollected.transform.parent.gameObject.SetActive(anotherPrizeType != EntityType.Unknown);
@@ -272,10 +272,10 @@ public class RowInBattleResultWindow : MonoBehaviour
 		this._minibotsDestroyed.text = data.GetInt("damage").ToString();
 		this._trophyCollected.text = data.GetInt("trophies").ToString();
 		this._experienceCollected.text = data.GetInt("exp").ToString();
-		if (data.ContainsKey("expFactor") && @bool)
+		if (data.ContainsKey("expFactor") && isWin)
 		{
-			int @int = data.GetInt("expFactor");
-			if (@int == 10)
+			int expFactor = data.GetInt("expFactor");
+			if (expFactor == 10)
 			{
 				this._experienceCollected.text = Mathf.RoundToInt((float)(int.Parse(this._experienceCollected.text) / ConfigLordExperience.DefaultFactor) + 0.01f).ToString() + string.Format(" X{0}", ConfigLordExperience.DefaultFactor);
 			}
@@ -295,9 +295,9 @@ public class RowInBattleResultWindow : MonoBehaviour
 			parentContainer.ExperienceCollected += data.GetInt("exp");
 			parentContainer.TotalShootCount += data.GetInt("shootsQuantity");
 		}
-		long @long = data.GetLong("lordId", -1L);
-		LordInfo generalById = PlayerModel.CurrPlayer.GetGeneralById(@long, false);
-		if (text2 == PlayerModel.CurrPlayer.Name && generalById != null && generalById.position.BaseId != -1L)
+		long lordId = data.GetLong("lordId", -1L);
+		LordInfo generalById = PlayerModel.CurrPlayer.GetGeneralById(lordId, false);
+		if (playerName == PlayerModel.CurrPlayer.Name && generalById != null && generalById.position.BaseId != -1L)
 		{
 			BattleResultController.Instance.UpdateResources(entityContainer, generalById.position.BaseId);
 		}
