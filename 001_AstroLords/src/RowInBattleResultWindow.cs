@@ -210,8 +210,7 @@ public class RowInBattleResultWindow : MonoBehaviour
 		}
 		else
 		{
-			string text = data.GetString("shipName");
-			result = text;
+			result = data.GetString("shipName");
 		}
 		return result;
 	}
