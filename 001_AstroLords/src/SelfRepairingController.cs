@@ -34,9 +34,9 @@ public class SelfRepairingController
 	private static void OnEraseInteractionResponse(CommandData responseData, CommandData requestData)
 	{
 		var missions = responseData.GetInt("missions");
-		var show_missing_challenge = missions == 0;
+		var noMissionsRepaired = missions == 0;
 		string popup_text;
-		if (show_missing_challenge)
+		if (noMissionsRepaired)
 		{
 			popup_text = AstroLordsLocalization.getValue("NO_BAD_MISSIONS");
 		}
@@ -47,12 +47,12 @@ public class SelfRepairingController
 		
 		PopUpController.Instance.showAlertWithMessageKey(popup_text);
 
-		MonoBehaviourInstance.Instance.StartCoroutine(WaitAndPrint(5.0f));
+		MonoBehaviourInstance.Instance.StartCoroutine(WaitAndSendUpdateEverything(5.0f));
 
 		Debug.Log("ERASE INTERACTION SUCCESS = " + responseData.GetBool("success"));
 	}
 
-	private static IEnumerator WaitAndPrint(float waitTime)
+	private static IEnumerator WaitAndSendUpdateEverything(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
 
