@@ -158,7 +158,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
     private void InitView()
     {
         this.OnMaxAmountChanged();
-        string text = (this._destination == null) ? DiplomacyService.instance.getFirstUserNameWithActivity : this._destination.relationship.userName;
+        string victimName = (this._destination == null) ? DiplomacyService.instance.getFirstUserNameWithActivity : this._destination.relationship.userName;
         this._sender.SetUser(PlayerModel.CurrPlayerName);
         if (this._type == MissionType.EXPLORATION || this._type == MissionType.NONE)
         {
@@ -167,25 +167,25 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
         else
         {
             this._victim.gameObject.SetActive(true);
-            this._victim.SetUser(text);
+            this._victim.SetUser(victimName);
         }
-        foreach (UISprite current in this._cyborgIcons)
+        foreach (UISprite cyborgIcon in this._cyborgIcons)
         {
-            current.spriteName = ((this._type != MissionType.EXPLORATION) ? AtlasManager.GetEntityPicName(EntityType.Spy, false) : AtlasManager.GetEntityPicName(EntityType.Pilot, false));
+            cyborgIcon.spriteName = ((this._type != MissionType.EXPLORATION) ? AtlasManager.GetEntityPicName(EntityType.Spy, false) : AtlasManager.GetEntityPicName(EntityType.Pilot, false));
         }
-        List<string> list = new List<string>();
-        List<string> list2 = new List<string>();
+        List<string> icons = new List<string>();
+        List<string> names = new List<string>();
         int ind = -1;
-        foreach (IReadonlyBaseModel current2 in PlayerModel.CurrPlayer.Bases)
+        foreach (IReadonlyBaseModel ownBase in PlayerModel.CurrPlayer.Bases)
         {
-            list.Add(AtlasManager.GetBaseIconPicName(current2.Type));
-            list2.Add(current2.Name);
-            if (current2.Id == this._sourceBaseId)
+            icons.Add(AtlasManager.GetBaseIconPicName(ownBase.Type));
+            names.Add(ownBase.Name);
+            if (ownBase.Id == this._sourceBaseId)
             {
-                ind = current2.Index;
+                ind = ownBase.Index;
             }
         }
-        this._sourceAsterSelection.SetItems(list, list2, ind);
+        this._sourceAsterSelection.SetItems(icons, names, ind);
         this._sourceAsterSelection.Locked = (this._type == MissionType.EXPLORATION || this._type == MissionType.NONE || PlayerModel.CurrPlayer.BasesCount < 2);
         switch (this._type)
         {
@@ -196,52 +196,52 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
             case MissionType.EXPLORATION:
                 this._destObjParent.SetActive(true);
                 this._destPirateRaidParent.SetActive(false);
-                list.Clear();
-                list2.Clear();
-                list.Add(AsteroidIconView.GetOortObjectIco(OortEntityType.UNDEFINED_OBJECT));
-                list2.Add(AsteroidIconView.GetOortObjectTitle(OortEntityType.UNDEFINED_OBJECT));
-                this._destAsterSelection.SetItems(list, list2, ind);
+                icons.Clear();
+                names.Clear();
+                icons.Add(AsteroidIconView.GetOortObjectIco(OortEntityType.UNDEFINED_OBJECT));
+                names.Add(AsteroidIconView.GetOortObjectTitle(OortEntityType.UNDEFINED_OBJECT));
+                this._destAsterSelection.SetItems(icons, names, ind);
                 this._destAsterSelection.Locked = true;
                 break;
             case MissionType.NONE:
                 this._destObjParent.SetActive(true);
                 this._destPirateRaidParent.SetActive(false);
-                list.Clear();
-                list2.Clear();
+                icons.Clear();
+                names.Clear();
                 IReadonlyBaseModel baseModel = PlayerModel.CurrPlayer.GetBaseModel(this._sourceBaseId);
-                list.Add(AtlasManager.GetBaseIconPicName(baseModel.Type));
-                list2.Add(baseModel.Name);
-                this._destAsterSelection.SetItems(list, list2, ind);
+                icons.Add(AtlasManager.GetBaseIconPicName(baseModel.Type));
+                names.Add(baseModel.Name);
+                this._destAsterSelection.SetItems(icons, names, ind);
                 this._destAsterSelection.Locked = true;
                 break;
             default:
                 this._destObjParent.SetActive(true);
                 this._destPirateRaidParent.SetActive(false);
-                list.Clear();
-                list2.Clear();
-                int num = 0;
-                bool flag = false;
-                foreach (DiplomacyBaseInfo current3 in this._destination.relationship.diplomacyBases)
+                icons.Clear();
+                names.Clear();
+                int index = 0;
+                bool destinationListed = false;
+                foreach (DiplomacyBaseInfo destinationBase in this._destination.relationship.diplomacyBases)
                 {
-                    if (current3.id == this._destination.id)
+                    if (destinationBase.id == this._destination.id)
                     {
-                        flag = true;
+                        destinationListed = true;
                     }
-                    list.Add(AtlasManager.GetBaseIconPicName(current3.Type));
-                    list2.Add(current3.BaseName);
-                    if (current3.id == this._destination.id)
+                    icons.Add(AtlasManager.GetBaseIconPicName(destinationBase.Type));
+                    names.Add(destinationBase.BaseName);
+                    if (destinationBase.id == this._destination.id)
                     {
-                        ind = num;
+                        ind = index;
                     }
-                    num++;
+                    index++;
                 }
-                if (!flag)
+                if (!destinationListed)
                 {
-                    list.Add(AtlasManager.GetBaseIconPicName(this._destination.Type));
-                    list2.Add(this._destination.BaseName);
-                    ind = num;
+                    icons.Add(AtlasManager.GetBaseIconPicName(this._destination.Type));
+                    names.Add(this._destination.BaseName);
+                    ind = index;
                 }
-                this._destAsterSelection.SetItems(list, list2, ind);
+                this._destAsterSelection.SetItems(icons, names, ind);
                 this._destAsterSelection.Locked = (this._destination.relationship.basesCount < 2);
                 break;
         }
@@ -250,8 +250,8 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
         {
             while (enumerator2.MoveNext())
             {
-                GameObject current4 = enumerator2.Current;
-                current4.SetActive(acceleratePrice != -1);
+                GameObject accelParent = enumerator2.Current;
+                accelParent.SetActive(acceleratePrice != -1);
             }
         }
         if (acceleratePrice != -1)
@@ -273,7 +273,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
                 this._type
             });
         }
-        string text = (this._destination == null) ? DiplomacyService.instance.getFirstUserNameWithActivity : this._destination.relationship.userName;
+        string victimName = (this._destination == null) ? DiplomacyService.instance.getFirstUserNameWithActivity : this._destination.relationship.userName;
         EspionageActivityStorage espionageActivityStorage = DiplomacyService.instance.getAllStoragesWithActivity[this._sourceBaseId];
         if (this._type == MissionType.NONE)
         {
@@ -283,7 +283,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
         {
             if (this._type == MissionType.COUNTER_ESPIONAGE_ON_ALLY)
             {
-                this._nextAttemptTime = this.GetPrevCounterEspionageTimeOnPlayer(text, this._destination.id);
+                this._nextAttemptTime = this.GetPrevCounterEspionageTimeOnPlayer(victimName, this._destination.id);
             }
             else
             {
@@ -304,13 +304,13 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
             {
                 readonlyOortLocationModel = new OortLocationModel(0f, 0f);
             }
-            long ticks;
-            long num;
-            long num2;
-            MissionPriceCalculator.GetMissionPrice(this._sourceBaseId, readonlyOortLocationModel, this._type, null, false, out ticks, out num2);
-            MissionPriceCalculator.GetMissionPrice(this._sourceBaseId, readonlyOortLocationModel, this._type, null, true, out num, out num2);
-            this._flightDuration.text = ticks.ToDayHourMinutesSecondsString(3);
-            this._acceleratedFlightDuration.text = num.ToDayHourMinutesSecondsString(3);
+            long duration;
+            long acceleratedDuration;
+            long microchipsMultiplier;
+            MissionPriceCalculator.GetMissionPrice(this._sourceBaseId, readonlyOortLocationModel, this._type, null, false, out duration, out microchipsMultiplier);
+            MissionPriceCalculator.GetMissionPrice(this._sourceBaseId, readonlyOortLocationModel, this._type, null, true, out acceleratedDuration, out microchipsMultiplier);
+            this._flightDuration.text = duration.ToDayHourMinutesSecondsString(3);
+            this._acceleratedFlightDuration.text = acceleratedDuration.ToDayHourMinutesSecondsString(3);
         }
         if (this._slider.numberOfSteps > 1)
         {
@@ -334,7 +334,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
             }
             this._spiesOnAllyWaiting.ShowWaiting();
             long baseId = this._destination.id;
-            DiplomacyService.instance.SendGetSpiesOnAllyBase(text, baseId, delegate(int spiesCount, string enemyUsername)
+            DiplomacyService.instance.SendGetSpiesOnAllyBase(victimName, baseId, delegate(int spiesCount, string enemyUsername)
             {
                 if (baseId != this._destination.id)
                 {
@@ -360,11 +360,11 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 
     private void UpdateNextAttemptDateView()
     {
-        long num = this._nextAttemptTime - AppGlobalVariables.ServerTick;
-        this._nextAttemptParent.SetActive(num > 0L);
-        if (num > 0L)
+        long remaining = this._nextAttemptTime - AppGlobalVariables.ServerTick;
+        this._nextAttemptParent.SetActive(remaining > 0L);
+        if (remaining > 0L)
         {
-            this._nextAttemptRemainingTime.text = num.ToDayHourMinutesSecondsString(3);
+            this._nextAttemptRemainingTime.text = remaining.ToDayHourMinutesSecondsString(3);
         }
     }
 
@@ -521,29 +521,29 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
     private long GetPrevCounterEspionageTimeOnPlayer(string victimName, long baseId)
     {
         var missions = PlayerModel.CurrPlayer.Missions;
-        long num = 0L;
-        foreach (MissionInfo current in missions.getMissions)
+        long latestTime = 0L;
+        foreach (MissionInfo mission in missions.getMissions)
         {
-            if (current as CounterEspionageOnAllyMissionInfo != null)
+            if (mission as CounterEspionageOnAllyMissionInfo != null)
             {
-                if (current.FlightDestinationUsername == victimName && current.destination.destinationBase.id == baseId)
+                if (mission.FlightDestinationUsername == victimName && mission.destination.destinationBase.id == baseId)
                 {
-                    long num2;
-                    if (!current.IsFinished && current.isReturning)
+                    long missionTime;
+                    if (!mission.IsFinished && mission.isReturning)
                     {
-                        num2 = current.previousUpdateDate;
+                        missionTime = mission.previousUpdateDate;
                     }
                     else
                     {
-                        num2 = current.nextUpdateDate;
+                        missionTime = mission.nextUpdateDate;
                     }
-                    if (num < num2)
+                    if (latestTime < missionTime)
                     {
-                        num = num2;
+                        latestTime = missionTime;
                     }
                 }
             }
         }
-        return num;
+        return latestTime;
     }
 }
