@@ -480,10 +480,10 @@ public class ShipControllingGUI : ShipGUI
 
 		int angle = GetSelectedAngle(selectedSlot);
 		_dragAngle.text = Mathf.RoundToInt(angle).ToString();
-		float rockJumpPowerScale = (float)GetSelectedPower(selectedSlot) / MaxPower;
+		float selectedPowerScale = (float)GetSelectedPower(selectedSlot) / MaxPower;
 		foreach (UIFilledSprite fs in _powerSprites)
 		{
-			fs.fillAmount = rockJumpPowerScale;
+			fs.fillAmount = selectedPowerScale;
 		}
 
 		//stretching
