@@ -498,9 +498,7 @@ public class ShipControllingGUI : ShipGUI
 			float requiredDist = CalcShootRequiredDist();
 			float maxDist = CalcMaxMoveDist();
 			requiredDist = System.Math.Min(requiredDist, maxDist);
-			float distInGUI = WorldToGUIDistance(requiredDist);
-
-			dragDist = distInGUI;
+			dragDist = WorldToGUIDistance(requiredDist);
 		}
 		else
 		{
@@ -536,9 +534,7 @@ public class ShipControllingGUI : ShipGUI
 		Vector3 screenPos1 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(Vector3.zero, 0);
 		Vector3 screenPos2 = GuiPanelAutoPosition.TransformWorldPosToGUIPos(new Vector3(worldDist, 0, 0), 0);
 
-		float distInGUI = Mathf.Abs(screenPos1.x - screenPos2.x);
-
-		return distInGUI;
+		return Mathf.Abs(screenPos1.x - screenPos2.x);
 	}
 
 	private float CalcShootRequiredDist()
@@ -549,17 +545,14 @@ public class ShipControllingGUI : ShipGUI
 		cursorPos.z = 0;
 		shipPos.z = 0;
 
-		float distInWorld = Vector3.Distance(shipPos, cursorPos);
-
-		return distInWorld;
+		return Vector3.Distance(shipPos, cursorPos);
 	}
 
 	private float CalcMaxMoveDist()
 	{
 		WeaponBattleConfig moveWeaponBconfig = BattleConfig.Instance.GetWeaponBattleConfig(EntityType.Move);
 		float powerScale = moveWeaponBconfig.PowerMultiply * 0.1f;
-		float requiredDist = moveWeaponBconfig.Velocity * 1000f * powerScale;
-		return requiredDist;
+		return moveWeaponBconfig.Velocity * 1000f * powerScale;
 	}
 
 	private Vector3 GetShipGUIPos()
