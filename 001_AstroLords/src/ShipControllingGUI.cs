@@ -582,7 +582,7 @@ public class ShipControllingGUI : ShipGUI
 		{
 			float requiredDist = CalcShootRequiredDist();
 			float maxDist = CalcMaxMoveDist();
-			power = Mathf.RoundToInt(Mathf.Clamp(100 * requiredDist / maxDist, 0, 100));
+			power = Mathf.RoundToInt(Mathf.Clamp(MaxPower * requiredDist / maxDist, 0, MaxPower));
 		}
 		else
 		{
