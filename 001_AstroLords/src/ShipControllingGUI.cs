@@ -70,7 +70,7 @@ public class ShipControllingGUI : ShipGUI
 			_instanceWithWeaponSlots = this;
 
 			_slotPrefab.gameObject.SetActive(false);
-			AppUtils.AdjustViewsCount(_shownSlots, _weaponSlotsParent, _slotPrefab, 12, true);
+			AppUtils.AdjustViewsCount(_shownSlots, _weaponSlotsParent, _slotPrefab, WeaponManager.SlotsCount, true);
 
 			if (_weaponSlotsTable != null)
 			{
@@ -171,7 +171,7 @@ public class ShipControllingGUI : ShipGUI
 				_energy.fillAmount = _ship.Energy / _ship.MaxEnergy;
 			}
 
-			if (_dragArrow != null && SelectedSlotIndex >= 0 && SelectedSlotIndex < 12)
+			if (_dragArrow != null && SelectedSlotIndex >= 0 && SelectedSlotIndex < WeaponManager.SlotsCount)
 			{
 				SetDraggingArrowColor(BattleInstance.CurrentShip.CanUseWeapon(SelectedSlotIndex) && BattleInstance.CurrentShip.CanUseWeaponByCooldown(SelectedSlotIndex));
 			}

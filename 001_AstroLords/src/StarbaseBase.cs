@@ -88,7 +88,7 @@ public class StarbaseBase : ShipBase
 	{
 		base.Init(data);
 		List<Weapon> views = new List<Weapon>();
-		for (int i = 0; i < 12; ++i)
+		for (int i = 0; i < WeaponManager.SlotsCount; ++i)
 		{
 			Weapon weapon = WeaponManager[i];
 			if (weapon == null)
