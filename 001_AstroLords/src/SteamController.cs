@@ -161,14 +161,14 @@ public class SteamController : MonoBehaviour
             return;
         }
 
-        byte[] ptr2 = new byte[m_pcbTicket];
-        Array.Copy(m_Ticket, ptr2, m_pcbTicket);
-        var ptr3 = BitConverter.ToString(ptr2).Replace("-", string.Empty);
-        AppGlobalVariables.AuthTokenSteam = ptr3;
+        byte[] ticketBytes = new byte[m_pcbTicket];
+        Array.Copy(m_Ticket, ticketBytes, m_pcbTicket);
+        var authToken = BitConverter.ToString(ticketBytes).Replace("-", string.Empty);
+        AppGlobalVariables.AuthTokenSteam = authToken;
         Debug.Log("Steam auth token received.");
 
         if (LoginSuccessfulEvent != null)
-            LoginSuccessfulEvent(ptr3);
+            LoginSuccessfulEvent(authToken);
 
         if (_onGetAuthTokenResponse != null)
             _onGetAuthTokenResponse(true);
