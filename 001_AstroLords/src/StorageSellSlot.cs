@@ -317,10 +317,10 @@ public class StorageSellSlot : UIBuilder
 	}
 
 
-	private void UpdateFinalPrice(SellSlotInfo _sellSlotInfo)
+	private void UpdateFinalPrice(SellSlotInfo slotInfo)
 	{
 
-		var temp = ShopPricesConfig.GetSellToShopPrice(_sellSlotInfo);
+		var temp = ShopPricesConfig.GetSellToShopPrice(slotInfo);
 		FinalPrice.text = temp.GetPriceInCurrency(Currency).ToString();
 	}
 
