@@ -299,8 +299,7 @@ public class StorageSellSlot : UIBuilder
 		if (_sellSlotInfo == null)
 			return;
 
-		SellSlotInfo slotInfo = SelectedAmountToSell;
-		UpdateFinalPrice (slotInfo);
+		UpdateFinalPrice (SelectedAmountToSell);
 	}
 
 	public SellSlotInfo SelectedAmountToSell
@@ -320,8 +319,7 @@ public class StorageSellSlot : UIBuilder
 	private void UpdateFinalPrice(SellSlotInfo slotInfo)
 	{
 
-		var temp = ShopPricesConfig.GetSellToShopPrice(slotInfo);
-		FinalPrice.text = temp.GetPriceInCurrency(Currency).ToString();
+		FinalPrice.text = ShopPricesConfig.GetSellToShopPrice(slotInfo).GetPriceInCurrency(Currency).ToString();
 	}
 
 
