@@ -79,20 +79,20 @@ public class StorageWeapon : UIBuilder
         // Counts only the weapons actually shown, e.g. "(4)".
         Count.text = "(" + weaponCount.ToString() + ")";
 
-        string iconKey = string.Empty;
+        string title = string.Empty;
         string bkgIcon = string.Empty;
         if (unique)
         {
-            iconKey = AstroLordsLocalization.getValue("SHOP_UNIC_PATRONS_TITLE");
+            title = AstroLordsLocalization.getValue("SHOP_UNIC_PATRONS_TITLE");
             bkgIcon = "title_purple";
         }
         else
         {
             bkgIcon = "seporation_icon";
-            iconKey = AstroLordsLocalization.GetWeaponCategoryName(waponCategory);
+            title = AstroLordsLocalization.GetWeaponCategoryName(waponCategory);
         }
         NGUIToolsHelper.AddUISlicedSprite(bkgIcon, titleIconScale, titleIconPosition, gameObject);
-        Name.text = iconKey;
+        Name.text = title;
 
 
         if (weapons.Count == 1 && weapons[0].Weapon.type == EntityType.Bazooka)
