@@ -35,9 +35,9 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
 		{
 			this._unicalListSections = new List<GameObject>();
 		}
-		foreach (GameObject gameObject in this._unicalListSections)
+		foreach (GameObject section in this._unicalListSections)
 		{
-			this.handleSection(gameObject);
+			this.handleSection(section);
 		}
 	}
 
@@ -128,20 +128,20 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
 					SpringPanel.Begin(this._draggablePanel.gameObject, pos, 10f);
 				}
 			}
-			ExtendedUITable component = base.GetComponent<ExtendedUITable>();
-			if (component != null)
+			ExtendedUITable extendedTable = base.GetComponent<ExtendedUITable>();
+			if (extendedTable != null)
 			{
-				component.repositionNow = true;
+				extendedTable.repositionNow = true;
 			}
-			MissionsUITable component2 = base.GetComponent<MissionsUITable>();
-			if (component2 != null)
+			MissionsUITable missionsTable = base.GetComponent<MissionsUITable>();
+			if (missionsTable != null)
 			{
-				component2.repositionNow = true;
+				missionsTable.repositionNow = true;
 			}
-			UITable component3 = base.GetComponent<UITable>();
-			if (component3 != null)
+			UITable table = base.GetComponent<UITable>();
+			if (table != null)
 			{
-				component3.repositionNow = true;
+				table.repositionNow = true;
 			}
 		});
 		MonoBehaviourInstance.ExecuteAfterDelay(0.1f, delegate
