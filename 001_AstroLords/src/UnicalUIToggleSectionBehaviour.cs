@@ -86,12 +86,10 @@ public class UnicalUIToggleSectionBehaviour : BaseBehaviour
 		}
 		if (this._isScrolledToFirst)
 		{
-			UIScrollBar[] componentsInChildren = base.gameObject.GetComponentsInChildren<UIScrollBar>();
-			UIScrollBar[] array = componentsInChildren;
+			UIScrollBar[] array = base.gameObject.GetComponentsInChildren<UIScrollBar>();
 			for (int i = 0; i < array.Length; i++)
 			{
-				UIScrollBar uIScrollBar = array[i];
-				uIScrollBar.scrollValue = 0f;
+				array[i].scrollValue = 0f;
 			}
 		}
 		foreach (GameObject current in this._unicalListSections)
