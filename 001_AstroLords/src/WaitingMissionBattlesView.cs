@@ -117,7 +117,7 @@ public class WaitingMissionBattlesView : MonoBehaviour {
     private void AddButton(MissionWithResult mission) {
         Debug.Log("Adding join battle button for mission " + mission.id);
         WaitingMissionBattleView newItem = NGUITools.AddChild(_table.gameObject, _itemPrefab.gameObject).GetComponent<WaitingMissionBattleView>();
-        bool shown =
+        bool myAttack =
             mission.accessory != MissionAccessory.INCOMING_ATTACK &&
             !(mission is SupportMissionInfo);
 
@@ -125,14 +125,14 @@ public class WaitingMissionBattlesView : MonoBehaviour {
             ((mission.accessory == MissionAccessory.INCOMING_ATTACK && mission.playerType == PlayerType.ALIEN) ||
             (mission.accessory != MissionAccessory.INCOMING_ATTACK && mission.destination.playerType == PlayerType.ALIEN));
 
-        string missionTitle =
+        string enemyUsername =
             mission.accessory == MissionAccessory.INCOMING_ATTACK
             ? mission.OriginalUsername
             : mission.destination.originalUserName;
 
         bool shownInQueue = GetShownInQueue(mission);
 
-        newItem.Init(shown, isAlien, missionTitle, shownInQueue, mission.id);
+        newItem.Init(myAttack, isAlien, enemyUsername, shownInQueue, mission.id);
 
         _items.Add(mission.id, newItem);
         _table.repositionNow = true;
