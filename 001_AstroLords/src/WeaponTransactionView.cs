@@ -176,13 +176,13 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			this._transaction.quantity = -this._transaction.quantity;
 		}
-		foreach (GameObject current in this._fromShipToStockUIItems)
+		foreach (GameObject item in this._fromShipToStockUIItems)
 		{
-			current.SetActive(!this.LoadingToShip);
+			item.SetActive(!this.LoadingToShip);
 		}
-		foreach (GameObject current2 in this._fromStockToShipUIItems)
+		foreach (GameObject item in this._fromStockToShipUIItems)
 		{
-			current2.SetActive(this.LoadingToShip);
+			item.SetActive(this.LoadingToShip);
 		}
 		if (this._weaponName != null)
 		{
@@ -336,12 +336,12 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			return;
 		}
-		int num = this._slider.IntValue() + 1;
-		if (num == this._transaction.quantity)
+		int sliderCount = this._slider.IntValue() + 1;
+		if (sliderCount == this._transaction.quantity)
 		{
 			return;
 		}
-		this._transaction.quantity = this.GetCountConsideringVolleyFire(num);
+		this._transaction.quantity = this.GetCountConsideringVolleyFire(sliderCount);
 		this.UpdateCounts();
 	}
 
