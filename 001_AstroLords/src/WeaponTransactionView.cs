@@ -351,8 +351,7 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = int.TryParse(this._input.text, out this._transaction.quantity);
-		if (!flag)
+		if (!int.TryParse(this._input.text, out this._transaction.quantity))
 		{
 			this._input.text = this.MaxQuantity.ToString();
 			this._transaction.quantity = this.MaxQuantity;
