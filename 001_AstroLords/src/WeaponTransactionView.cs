@@ -75,7 +75,7 @@ public class WeaponTransactionView : MonoBehaviour
 
 	private PlusMinusWithAcceleration _plusMinusAcceleration;
 
-	private float _remainingTimeToUpdateSlider = 3.40282347E+38f;
+	private float _remainingTimeToUpdateSlider = float.MaxValue;
 
 	[SerializeField]
 	private float _plusMinusPressingStartDelay = 0.5f;
@@ -306,7 +306,7 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			this._transactionCount.text = this._transaction.quantity.ToString();
 		}
-		this._remainingTimeToUpdateSlider = 0.3f;
+		this._remainingTimeToUpdateSlider = UpdateSliderDuration;
 		this._loadedCount.text = this.GetLoadedCount(this._transaction.quantity).ToString();
 		this._unloadedCount.text = this.GetCountInStock(this._transaction.quantity).ToString();
 		if (this._loadedDivMax != null)
@@ -327,7 +327,7 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			this._slider.SetIntValue(this._transaction.quantity - 1);
 		}
-		this._remainingTimeToUpdateSlider = 3.40282347E+38f;
+		this._remainingTimeToUpdateSlider = float.MaxValue;
 	}
 
 	public void OnCountChangedFromSlider()
