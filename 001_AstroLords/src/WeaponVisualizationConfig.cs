@@ -401,11 +401,11 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
                 break;
         }
 
-        var itemInt = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs)/1000;
-        description = ReplaceWithColor(description, "{COOLDOWN}", itemInt.ToString("#.##"));
+        var cooldownSeconds = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs)/1000;
+        description = ReplaceWithColor(description, "{COOLDOWN}", cooldownSeconds.ToString("#.##"));
 
-        int itemInt9 = GetWeaponsBuffableInt(WeaponConfigProperty.energy, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs);
-        description = ReplaceWithColor(description, "{ENERGY}", itemInt9.ToString());
+        int energyCost = GetWeaponsBuffableInt(WeaponConfigProperty.energy, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs);
+        description = ReplaceWithColor(description, "{ENERGY}", energyCost.ToString());
 
 
         if (shell == EntityType.MomentalHealer)
@@ -514,10 +514,10 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
 
             description = ReplaceWithColor(description, "{HEALED_AMOUNT}",  value + "-"+ value2);
             
-            var itemPower = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, EntityType.MomentalLaser, customBuffs)/1000;
-            itemPower = GetModifiedValue((float)itemPower, description, "{DELAY}");
+            var delaySeconds = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, EntityType.MomentalLaser, customBuffs)/1000;
+            delaySeconds = GetModifiedValue((float)delaySeconds, description, "{DELAY}");
             description = ClearStringFromValue(description, "{DELAY}");
-            description = ReplaceWithColor(description, "{DELAY}", itemPower.ToString("#.##"));
+            description = ReplaceWithColor(description, "{DELAY}", delaySeconds.ToString("#.##"));
         }
         if (shell == EntityType.UnlimitedEnergyShell || shell == EntityType.UnlimitedHealthShell || shell == EntityType.InvisibilityWeapon)
         {
