@@ -418,7 +418,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
         {
             int value1 = GetWeaponsBuffableInt(WeaponConfigProperty.explodeRadius, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs);
             var value2 = GetWeaponsBuffable(WeaponConfigProperty.explosionDelay, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) * GetWeaponsBuffable(WeaponConfigProperty.explodeVelocity, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs);
-            var value3 = (long)Mathf.FloorToInt(value1 / (float)value2);
+            var value3 = (long)Mathf.FloorToInt(value1 / value2);
             description = ReplaceWithColor(description, "{NUKE_WAVES_COUNT}", value3.ToString());
             description = ReplaceWithColor(description, "{NUKE_RADIUS}", value1.ToString());
         }
@@ -427,7 +427,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
             int value = Mathf.RoundToInt(GetWeaponsBuffableInt(WeaponConfigProperty.damageMin, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs));
             int value2 = Mathf.RoundToInt(GetWeaponsBuffableInt(WeaponConfigProperty.damageMax, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs));
             description = ReplaceWithColor(description, "{WEAPON_DAMAGE}",  value + "-"+ value2);
-            var value1 = Mathf.RoundToInt((float)GetWeaponsBuffable(WeaponConfigProperty.explosionDelay, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) * GetWeaponsBuffable(WeaponConfigProperty.explodeVelocity, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) * bulletFactor * localFactor * 2f);
+            var value1 = Mathf.RoundToInt(GetWeaponsBuffable(WeaponConfigProperty.explosionDelay, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) * GetWeaponsBuffable(WeaponConfigProperty.explodeVelocity, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) * bulletFactor * localFactor * 2f);
             var value3 = (long)2;
             description = ReplaceWithColor(description, "{NUKE_WAVES_COUNT}", value3.ToString());
             description = ReplaceWithColor(description, "{NUKE_RADIUS}", value1.ToString());
@@ -460,7 +460,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
             int value2 = GetWeaponsBuffableInt(WeaponConfigProperty.damageMax, playerId, -1, -1, isStarbase, EntityType.WormLaser, customBuffs);
             description = ReplaceWithColor(description, "{WEAPON_DAMAGE}",  value + "-"+ value2);
             var value3 = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, EntityType.WormLaser, customBuffs)/1000;
-            value3 = GetModifiedValue((float)value3, description, "{DELAY}");
+            value3 = GetModifiedValue(value3, description, "{DELAY}");
             description = ClearStringFromValue(description, "{DELAY}");
             description = ReplaceWithColor(description, "{DELAY}", value3.ToString("#.##"));
         }
@@ -474,7 +474,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
             int value2 = GetWeaponsBuffableInt(WeaponConfigProperty.damageMax, playerId, baseId, -1, isStarbase, selectedEntityType, customBuffs);
             description = ReplaceWithColor(description, "{WEAPON_DAMAGE}",  value + "-"+ value2);
             var value3 = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, selectedEntityType, customBuffs) / 1000.0f;
-            value3 = GetModifiedValue((float) value3, description, "{DELAY}");
+            value3 = GetModifiedValue(value3, description, "{DELAY}");
             description = ClearStringFromValue(description, "{DELAY}");
             description = ReplaceWithColor(description, "{DELAY}", value3.ToString("#.##"));
         }
@@ -515,7 +515,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
             description = ReplaceWithColor(description, "{HEALED_AMOUNT}",  value + "-"+ value2);
             
             var delaySeconds = GetWeaponsBuffable(WeaponConfigProperty.cooldown, playerId, baseId, lordOrStarbaseId, isStarbase, EntityType.MomentalLaser, customBuffs)/1000;
-            delaySeconds = GetModifiedValue((float)delaySeconds, description, "{DELAY}");
+            delaySeconds = GetModifiedValue(delaySeconds, description, "{DELAY}");
             description = ClearStringFromValue(description, "{DELAY}");
             description = ReplaceWithColor(description, "{DELAY}", delaySeconds.ToString("#.##"));
         }
@@ -584,7 +584,7 @@ public class WeaponVisualizationConfig : BaseDataConfigInfo
         {
             long lenght = Mathf.RoundToInt(GetWeaponsBuffable(WeaponConfigProperty.radius, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) * damageMultiplyer);
             description = ReplaceWithColor(description, "{LENGTH}", lenght.ToString());
-            var duration = (float)GetWeaponsBuffable (WeaponConfigProperty.effectDurationTime, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) / 1000.0f;
+            var duration = GetWeaponsBuffable (WeaponConfigProperty.effectDurationTime, playerId, baseId, lordOrStarbaseId, isStarbase, shell, customBuffs) / 1000.0f;
             description = ReplaceWithColor(description, "{DURATION}", duration.ToString("#.##"));
         }
         if(shell== EntityType.ShipPortalShell)
