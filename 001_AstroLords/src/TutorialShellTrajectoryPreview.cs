@@ -98,8 +98,8 @@ public class TutorialShellTrajectoryPreview : MonoBehaviour
             return startPosition;
         }
 
-        return gravity * System.Convert.ToInt64(elapsedTime) * System.Convert.ToInt64(elapsedTime) / 2000000f +
-            startPosition + speed * System.Convert.ToInt64(elapsedTime) / 1000f;
+        return gravity * elapsedTime * elapsedTime / 2000000f +
+            startPosition + speed * elapsedTime / 1000f;
     }
 
     public void ShowTrajectoryForShootTip()
