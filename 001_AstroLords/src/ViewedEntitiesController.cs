@@ -84,7 +84,7 @@ public class ViewedEntitiesController : MonoBehaviour
 
 		NetworkCommandsProcessor.SendToServer(data);
 
-		_lastSavingTime = (long)AppGlobalVariables.ServerTick;
+		_lastSavingTime = AppGlobalVariables.ServerTick;
 		ViewedEntitiesModel.Instance.OnSaved();
 	}
 }
