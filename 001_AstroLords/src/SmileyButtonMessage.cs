@@ -20,7 +20,7 @@ public sealed class SmileyButtonMessage : MonoBehaviour  {
 	{
 		if (GetComponent<UIButtonMessage>() == null)
 		{
-			var button = gameObject.AddComponent<UIButtonMessage>() as UIButtonMessage;
+			var button = gameObject.AddComponent<UIButtonMessage>();
 			try
 			{
 				button.target = gameObject;
