@@ -120,8 +120,7 @@ public class SetUnsetCardPopup : MonoBehaviour
         PlayerModel playerModel = PlayerModel.GetPlayer( playerId );
 
         long baseId = _starbase != null ? _starbase.BaseId : _captain.position.BaseId;
-        IReadonlyBaseModel baseModel = playerModel.GetBaseModel( baseId );
-        return baseModel;
+        return playerModel.GetBaseModel( baseId );
     }
     
     private void Init(CardModel card, IReadonlyStarbaseModel starbase, LordInfo captain)

@@ -57,8 +57,7 @@ public class SpoilingController
 	private static float GetDeltaSpoiled(int overlimit, float spoilCoefficient, int cycles, float preSpoiled)
 	{
 		float remaindered = overlimit * Mathf.Pow(1 - spoilCoefficient, cycles);
-		float delta = overlimit - remaindered + preSpoiled;
-		return delta;
+		return overlimit - remaindered + preSpoiled;
 	}
 
 	/// <summary>

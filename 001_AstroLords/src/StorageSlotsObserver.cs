@@ -51,13 +51,10 @@ public class StorageSlotsObserver : DataListObserverBehaviour {
 	override protected GameObject CreatePrefabByItemData(object itemData, int ind) {
 		StorageCategoryStruct data = (StorageCategoryStruct)itemData;
 		
-		GameObject newPrefab;
 		if (data.category == StorageSlotCategory.MINIBOTS) {
-			newPrefab = HangarFactory.Instance.createPrefab(_miniBotPrefab, gameObject);
-			return newPrefab;
+			return HangarFactory.Instance.createPrefab(_miniBotPrefab, gameObject);
 		}
 		
-		newPrefab = base.CreatePrefabByItemData(itemData, ind);
-		return newPrefab;
+		return base.CreatePrefabByItemData(itemData, ind);
 	}
 }

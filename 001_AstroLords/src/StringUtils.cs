@@ -75,8 +75,7 @@ public class StringUtils
 			return source;
 		int num = source.LastIndexOf(oldValue);
 		if (num < 0) return source;
-		string result = source.Remove(num, oldValue.Length).Insert(num, newValue);
-		return result;
+		return source.Remove(num, oldValue.Length).Insert(num, newValue);
 	}
 
 	public static string signByValue(int value)

@@ -203,8 +203,7 @@ public class TradeModel : IBindable, IModelBindable, IDealloc
     {
         get
         {
-            var macrosCont = new PredicatesCollection().AddBaseId(CurrentBase.id);
-            return macrosCont;
+            return new PredicatesCollection().AddBaseId(CurrentBase.id);
         }
     }
 

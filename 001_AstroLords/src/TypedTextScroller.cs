@@ -77,9 +77,7 @@ public class TypedTextScroller : MonoBehaviour
 	private float GetLabelHeight(float relativeSize)
 	{
 		UIFont font = _textSize.label.font;
-		float result = relativeSize * font.bmFont.charSize + relativeSize * font.verticalSpacing;
-
-		return result;
+		return relativeSize * font.bmFont.charSize + relativeSize * font.verticalSpacing;
 	}
 	#endregion
 };

@@ -59,8 +59,7 @@ public class ViewedEntitiesModel : Observable
 	{
 		if (_viewedEntities == null || !_viewedEntities.ContainsKey(entityType)) return false;
 
-		HashSet<string> ids = _viewedEntities[entityType];
-		return ids.Contains(id);
+		return _viewedEntities[entityType].Contains(id);
 	}
 
 	public void SetEntityViewed(ViewedEntityType type, string id)
