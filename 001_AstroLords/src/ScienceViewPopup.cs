@@ -241,9 +241,7 @@ public class ScienceViewPopup : MonoBehaviour, IObserver {
 			return;
 		}
 
-		float progressSliderCurr = (float)ScienceService.instance.Storage.studiedScience.LearningProgress;
-		var progressSlider = progressSliderCurr;
-		_researchProgress.sliderValue =  progressSlider;
+		_researchProgress.sliderValue =  (float)ScienceService.instance.Storage.studiedScience.LearningProgress;
 		_researchProgressPercents.text = ScienceService.instance.Storage.studiedScience.ShownDetailedProgress;
 		_researchedScienceName.text = ScienceService.instance.Storage.studiedScience.getLocalizedTitle;
 		_remainingTime.text = ((long)ScienceService.instance.Storage.studiedScience.leftTime).ToDayHourMinutesSecondsString(3);

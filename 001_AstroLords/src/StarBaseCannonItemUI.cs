@@ -79,8 +79,7 @@ public class StarBaseCannonItemUI : MonoBehaviour
                 new System.TimeSpan(System.Math.Max(0L, _endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
             long curTime = AppGlobalVariables.ServerTick - _startRepairingTime;
             long workTime = _endRepairingTime - _startRepairingTime;
-            float value = Mathf.Clamp01((float) curTime/workTime);
-            _repairProgressbar.sliderValue = value;
+            _repairProgressbar.sliderValue = Mathf.Clamp01((float) curTime/workTime);
         }
         else
         {

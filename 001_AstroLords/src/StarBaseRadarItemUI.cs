@@ -60,8 +60,7 @@ public class StarBaseRadarItemUI : MonoBehaviour
                 new System.TimeSpan(System.Math.Max(0L, _endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
             long curTime = AppUtils.serverTick - _startRepairingTime;
             long workTime = _endRepairingTime - _startRepairingTime;
-            float value = Mathf.Clamp01((float) curTime/workTime);
-            _repairProgressbar.sliderValue = value;
+            _repairProgressbar.sliderValue = Mathf.Clamp01((float) curTime/workTime);
         }
         else
         {

@@ -199,9 +199,7 @@ public class StarbaseObserver : BaseRecursiveDataTypeObserverBehaviour<StarBaseI
 
 			long currentTime = AppUtils.serverTick - ShownStarbase.Switch.SwitchingStartTime;
 			long targetTime = ShownStarbase.Switch.SwitchingEndTime - ShownStarbase.Switch.SwitchingStartTime;
-			float progress = Mathf.Clamp01((float) currentTime / targetTime);
-
-			_switchingProgressBar.sliderValue = progress;
+			_switchingProgressBar.sliderValue = Mathf.Clamp01((float) currentTime / targetTime);
 		}
 
 		IReadonlyStarbaseModel shownStarbase = BaseView2.ShownBase.Starbase;
