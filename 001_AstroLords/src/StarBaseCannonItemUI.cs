@@ -76,7 +76,7 @@ public class StarBaseCannonItemUI : MonoBehaviour
                 return;
             }
             _repairTimeLabel.text = DateUtils.getTimeDate(new System.DateTime().Add(
-                new System.TimeSpan(System.Math.Max(0L, _endRepairingTime - AppGlobalVariables.ServerTick) * 10000)));
+                new System.TimeSpan(System.Math.Max(0L, _endRepairingTime - AppGlobalVariables.ServerTick) * System.TimeSpan.TicksPerMillisecond)));
             long curTime = AppGlobalVariables.ServerTick - _startRepairingTime;
             long workTime = _endRepairingTime - _startRepairingTime;
             _repairProgressbar.sliderValue = Mathf.Clamp01((float) curTime/workTime);
