@@ -66,8 +66,7 @@ public class TimeScienceController : BaseInternalController<AstroLords.Science.S
 			return;
 		}
 		
-		ScienceInfo science = storage.studiedScience;
-		UpdateScienceFullDelay(science);
+		UpdateScienceFullDelay(storage.studiedScience);
 	}
 
     public static void UpdateScienceFullDelay(ScienceInfo science)

@@ -73,8 +73,7 @@ public class TradeModel : IBindable, IModelBindable, IDealloc
 				var marketSwitchableEntity = playerBase.GetBuildingByType(EntityType.Market) as IReadonlySwitchableBuildingModel;
 
 		
-				var result = new ExtendedBaseInfo(playerBase);
-				allBases.Add (result);            
+				allBases.Add (new ExtendedBaseInfo(playerBase));            
 			}
 	
 			return allBases;

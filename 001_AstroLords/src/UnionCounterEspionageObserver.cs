@@ -34,8 +34,7 @@ public class UnionCounterEspionageObserver : BaseRecursiveDataTypeObserverBehavi
 
     if (data.enemyActivityMap.ContainsKey(data.currentUnionBase.id))
     {
-      var enemyActivity = data.enemyActivityMap[data.currentUnionBase.id];
-      data.enemyActivity = enemyActivity;
+      data.enemyActivity = data.enemyActivityMap[data.currentUnionBase.id];
       SetValueToListener(data, this.gameObject);
       return;
     }
