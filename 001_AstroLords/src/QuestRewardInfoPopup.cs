@@ -22,8 +22,7 @@ public class QuestRewardInfoPopup : MonoBehaviour
 	/// </summary>
 	public static void Show(QuestModel data)
 	{
-		QuestRewardInfoPopup component = PopUpController.Instance.showPopUpWithData("EventsQuests/QuestRewardInfoPopup", new object[0]).GetComponent<QuestRewardInfoPopup>();
-		component.Init(data);
+		PopUpController.Instance.showPopUpWithData("EventsQuests/QuestRewardInfoPopup", new object[0]).GetComponent<QuestRewardInfoPopup>().Init(data);
 	}
 
 	private void Awake()

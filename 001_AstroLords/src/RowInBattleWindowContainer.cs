@@ -78,8 +78,7 @@ public class RowInBattleWindowContainer : MonoBehaviour
 			data.GetString("teamName")
 		});
 		GameObject gameObject = NGUITools.AddChild(base.transform.parent.gameObject, this._itemPrefab, false);
-		RowInBattleResultWindow component = gameObject.GetComponent<RowInBattleResultWindow>();
-		component.InitItem(data, this, anotherPrizeType);
+		gameObject.GetComponent<RowInBattleResultWindow>().InitItem(data, this, anotherPrizeType);
 		return gameObject;
 	}
 

@@ -134,8 +134,7 @@ public class SendMissionWithCyborgsPopup : MonoBehaviour
 
     private static void Show(MissionType type, long sourceBaseId, DiplomacyBaseInfo destination, long hexId)
     {
-        SendMissionWithCyborgsPopup sendMissionWithCyborgsPopup = PopUpController.Instance.showPopUp("Missions/SendCyborgsPopup").GetComponent<SendMissionWithCyborgsPopup>();
-        sendMissionWithCyborgsPopup.Init(type, sourceBaseId, destination, hexId);
+        PopUpController.Instance.showPopUp("Missions/SendCyborgsPopup").GetComponent<SendMissionWithCyborgsPopup>().Init(type, sourceBaseId, destination, hexId);
     }
 
     private void Init(MissionType type, long sourceBaseId, DiplomacyBaseInfo destination, long hexId)

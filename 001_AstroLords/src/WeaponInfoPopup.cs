@@ -20,8 +20,7 @@ public class WeaponInfoPopup : MonoBehaviour
 
 	public static void Show(EntityType shell, int quantity, long baseId, long lordId, bool isStarbase, long playerId, List<Buff> customBuffs)
 	{
-		WeaponInfoPopup component = PopUpController.Instance.showPopUp("Hangar/WeaponInfoPopup").GetComponent<WeaponInfoPopup>();
-		component.Init(shell, quantity, baseId, lordId, isStarbase, playerId, customBuffs);
+		PopUpController.Instance.showPopUp("Hangar/WeaponInfoPopup").GetComponent<WeaponInfoPopup>().Init(shell, quantity, baseId, lordId, isStarbase, playerId, customBuffs);
 	}
 
 	public static void Show(EntityType shell, int quantity, long baseId, long lordId, bool isStarbase, long playerId)

@@ -135,8 +135,7 @@ public class WeaponTransactionView : MonoBehaviour
 
 	public static void Show(WeaponTransactionView.WeaponTransaction transaction, LordInfo captain)
 	{
-		WeaponTransactionView weaponTransactionView = PopUpController.Instance.showPopUp("Hangar/WeaponTransactionPopup").GetComponent<WeaponTransactionView>();
-		weaponTransactionView.Init(transaction, captain);
+		PopUpController.Instance.showPopUp("Hangar/WeaponTransactionPopup").GetComponent<WeaponTransactionView>().Init(transaction, captain);
 	}
 
 	public void OnClosePressed()
