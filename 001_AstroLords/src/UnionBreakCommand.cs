@@ -2,7 +2,7 @@ public sealed class UnionBreakCommand : AstroLords.Commands.TimeoutCommand
 {
 	public readonly string interactingUserName;
 
-	public UnionBreakCommand(string interactingUserName) : base(1703)
+	public UnionBreakCommand(string interactingUserName) : base((int)Astrolords.Datatypes.ServerCommand.DiplomacyUnionBreak)
 	{
 		this.interactingUserName = interactingUserName;
 	}

@@ -2,7 +2,7 @@ public sealed class UnionCancelOfferCommand : AstroLords.Commands.TimeoutCommand
 {
 	public readonly string interactingUserName;
 
-	public UnionCancelOfferCommand(string interactingUserName) : base(1704)
+	public UnionCancelOfferCommand(string interactingUserName) : base((int)Astrolords.Datatypes.ServerCommand.DiplomacyCancelUnionOffer)
 	{
 		this.interactingUserName = interactingUserName;
 	}

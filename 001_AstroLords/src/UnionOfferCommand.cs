@@ -2,7 +2,7 @@ public sealed class UnionOfferCommand : AstroLords.Commands.TimeoutCommand
 {
 	public readonly string interactingUserName;
 
-	public UnionOfferCommand(string interactingUserName) : base(1701)
+	public UnionOfferCommand(string interactingUserName) : base((int)Astrolords.Datatypes.ServerCommand.DiplomacyCreateUnionOffer)
 	{
 		this.interactingUserName = interactingUserName;
 	}

@@ -3,7 +3,7 @@ public sealed class UnionRespondToOfferCommand : AstroLords.Commands.TimeoutComm
 	public readonly string interactingUserName;
 	public readonly bool accept;
 
-	public UnionRespondToOfferCommand(string interactingUserName, bool accepted) : base(1702)
+	public UnionRespondToOfferCommand(string interactingUserName, bool accepted) : base((int)Astrolords.Datatypes.ServerCommand.DiplomacyUnionRespondToOffer)
 	{
 		this.interactingUserName = interactingUserName;
 		accept = accepted;
