@@ -262,7 +262,7 @@ public class ScienceItemView : MonoBehaviour, IObserver
 		UpdateProgress(true);
 
 		if(_debugLearnButton != null)
-			_debugLearnButton.SetActive((int)AppGlobalVariables.ClientRole >= 2);
+			_debugLearnButton.SetActive(AppGlobalVariables.ClientRole >= ClientRoleType.GAME_MASTER);
 	}
 
 	void Update()
