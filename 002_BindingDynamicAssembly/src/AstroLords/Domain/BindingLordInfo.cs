@@ -69,8 +69,7 @@ public class BindingLordInfo : global::AstroLords.Domain.LordInfo,IChangedParent
 	public override int getLevel { set
 	{
 		base.getLevel = value;
-		// The local copy shadows the field. Nothing checks for a null parent before the call.
-		String propertyName = this.propertyName;
+		// Nothing checks for a null parent before the call.
 		Binding.dataChanged (parent, propertyName, "getLevel");
 	} }
 

@@ -43,7 +43,6 @@ public class BindingScienceStorageInfo : global::AstroLords.Domain.ScienceStorag
 		// BindingScienceModel.set_scienceStore is the shown caller that hands an owner and
 		// "scienceStore" to Binding for objects of this type.
 		base.studiedScience = value;
-		String propertyName = this.propertyName;
 		Binding.dataChanged (parent, propertyName, "studiedScience");
 	} }
 

@@ -46,7 +46,6 @@ public class BindingExtendedLordInfo : global::AstroLords.Domain.Missions.Extend
 	public override int getLevel { set
 	{
 		base.getLevel = value;
-		String propertyName = this.propertyName;
 		// The report names the owner's property first and "getLevel" second.
 		Binding.dataChanged (parent, propertyName, "getLevel");
 	} }

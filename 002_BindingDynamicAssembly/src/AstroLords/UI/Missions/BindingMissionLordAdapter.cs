@@ -48,7 +48,6 @@ public class BindingMissionLordAdapter : global::AstroLords.UI.Missions.MissionL
 	public override int getLevel { set
 	{
 		base.getLevel = value;
-		String propertyName = this.propertyName;
 		Binding.dataChanged (parent, propertyName, "getLevel");
 	} }
 

@@ -36,7 +36,6 @@ public class BindingMissionResutLordInfo : global::AstroLords.Domain.Missions.Re
 	public override int getLevel { set
 	{
 		base.getLevel = value;
-		String propertyName = this.propertyName;
 		// A notice is sent on every assignment, including one that repeats the current level.
 		Binding.dataChanged (parent, propertyName, "getLevel");
 	} }
