@@ -60,12 +60,11 @@ public class BindingExtendedHangarModel : ExtendedHangarModel
 
 	public override LordInfo currentLord { set
 	{
-		// The old lord is read before the base field is overwritten, because afterwards it could
+		// The old lord is unlinked before the base field is overwritten, because afterwards it could
 		// no longer be reached.
-		object parent = base.currentLord;
 		// Clearing runs before attaching, so if the same lord is assigned again, the attaching
 		// call is the last one made on it.
-		Binding.setParentReference (parent, null, null);
+		Binding.setParentReference (base.currentLord, null, null);
 		Binding.setParentReference (value, this, "currentLord");
 		base.currentLord = value;
 		// The notice goes out last, after the link and the stored value are both in place.

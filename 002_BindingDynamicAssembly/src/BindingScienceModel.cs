@@ -25,11 +25,10 @@ public class BindingScienceModel : ScienceModel
 
 	public override ScienceStorageInfo scienceStore { set
 	{
-		// The old store is captured before the base field changes, since it is unreachable
+		// The old store is unlinked before the base field changes, since it is unreachable
 		// afterwards.
-		object parent = base.scienceStore;
 		// Clearing precedes attaching, so reassigning the same store ends with the attaching call.
-		Binding.setParentReference (parent, null, null);
+		Binding.setParentReference (base.scienceStore, null, null);
 		Binding.setParentReference (value, this, "scienceStore");
 		base.scienceStore = value;
 		Binding.dataModelChanged (this, "scienceStore");
