@@ -37,7 +37,7 @@ namespace UnityEngine
                 foreach (var c in map.Values.OfType<MonoBehaviour>().ToArray()) Wire(c, c.go, 1);
             MoveIntoScene(root);
             RefreshTree(root);
-            return comp != null ? (Object)map[comp] : root;
+            return comp != null ? map[comp] : root;
         }
 
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
