@@ -102,12 +102,12 @@ public class HangarJobTests : IDisposable
     public void ShellsLoadedOnAStarbaseCannonAddUpAndUnloadingTakesThemOff()
     {
         HangarService.Instance.SetStarbaseWeapon(1, 0, EntityType.Hedgehog, 5);
-        Assert.Equal(2803, _sent.GetInt("cmd"));
+        Assert.Equal((int)ServerCommand.StarbaseSetWeapon, _sent.GetInt("cmd"));
         Reply("{}");
         HangarService.Instance.SetStarbaseWeapon(1, 0, EntityType.Hedgehog, 3);
         Reply("{}");
         HangarService.Instance.SetStarbaseWeapon(1, 0, EntityType.Hedgehog, -2);
-        Assert.Equal(2804, _sent.GetInt("cmd"));
+        Assert.Equal((int)ServerCommand.StarbaseUnSetWeapon, _sent.GetInt("cmd"));
         Assert.Equal(2, _sent.GetInt("quantity"));
         Reply("{}");
 
