@@ -59,12 +59,12 @@ public class MissionPopupJobTests : IDisposable
     private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
 
     // The create command's reply names the new mission; the client asks for it (1305) and gets it.
-    private MissionInfo Created(ServerCommand create, string id, int type, string fields)
+    private MissionInfo Created(ServerCommand create, string id, MissionType type, string fields)
     {
         BaseLogin.Answer(_sent.Last(create), "{\"data\": {\"id\": \"" + id + "\", \"nextUpdateDate\": 4102444800000}}");
         CommandData get = _sent.Last(ServerCommand.MissionGetSingle);
         Assert.Equal(id, get.GetString("missionId"));
-        BaseLogin.Answer(get, "{\"data\": {\"id\": \"" + id + "\", \"type\": " + type + ", \"status\": 0, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
+        BaseLogin.Answer(get, "{\"data\": {\"id\": \"" + id + "\", \"type\": " + (int)type + ", \"status\": 0, \"accelerated\": false, \"canceled\": false, \"nextUpdateDate\": 4102444800000,"
             + " \"ownership\": {\"type\": 0}, \"sourceBase\": {\"id\": 1}" + fields + "}}");
         return Missions.getMissionById(id);
     }
@@ -82,7 +82,7 @@ public class MissionPopupJobTests : IDisposable
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed();
         CommandData raid = _sent.Last(ServerCommand.MissionCreatePirateRaid);
 
-        MissionInfo mission = Created(ServerCommand.MissionCreatePirateRaid, "m-new-pirate", 0, ", \"spies\": 5, \"destination\": {\"username\": \"Pirates\", \"base\": {\"id\": 9}}");
+        MissionInfo mission = Created(ServerCommand.MissionCreatePirateRaid, "m-new-pirate", MissionType.PIRATE_RAID, ", \"spies\": 5, \"destination\": {\"username\": \"Pirates\", \"base\": {\"id\": 9}}");
 
         Assert.Equal(5, raid.GetInt("spies"));
         Assert.True(raid.GetBool("accelerated"));
@@ -109,7 +109,7 @@ public class MissionPopupJobTests : IDisposable
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         ActivePopUp.GetComponent<SpendingConfirmationPopup>().OnYesPressed(); // ConfigMissons' out-of-range price
         CommandData far = _sent.Last(ServerCommand.MissionCreateEspionageOutOfRadarRange);
-        MissionInfo mission = Created(ServerCommand.MissionCreateEspionageOutOfRadarRange, "m-new-esp", 1, ", \"spies\": 5, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}");
+        MissionInfo mission = Created(ServerCommand.MissionCreateEspionageOutOfRadarRange, "m-new-esp", MissionType.ESPIONAGE, ", \"spies\": 5, \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}");
 
         Assert.Equal(17, far.GetCommandData("destination").GetLong("baseId"));
         Assert.IsType<EspionageMissionInfo>(mission);
@@ -149,7 +149,7 @@ public class MissionPopupJobTests : IDisposable
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         CommandData explore = _sent.Last(ServerCommand.MissionCreateExploration);
 
-        MissionInfo mission = Created(ServerCommand.MissionCreateExploration, "m-new-exp", 10, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}");
+        MissionInfo mission = Created(ServerCommand.MissionCreateExploration, "m-new-exp", MissionType.EXPLORATION, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}");
 
         Assert.Equal(3, explore.GetInt("pilots"));
         Assert.Equal(3, explore.GetLong("sectorId"));
@@ -177,7 +177,7 @@ public class MissionPopupJobTests : IDisposable
 
         Assert.True(explore.GetBool("accelerated"));
         Assert.Equal(3, explore.GetInt("pilots"));
-        Assert.IsType<ExplorationMissionInfo>(Created(ServerCommand.MissionCreateExploration, "m-new-exp", 10, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}"));
+        Assert.IsType<ExplorationMissionInfo>(Created(ServerCommand.MissionCreateExploration, "m-new-exp", MissionType.EXPLORATION, ", \"pilots\": 3, \"destination\": {\"id\": 3, \"index\": 3, \"location\": {\"lng\": 1, \"lat\": 1}}"));
         Assert.Equal(10 - 2, PlayerModel.CurrPlayer.EntitiesCount(EntityType.Deuterium)); // ConfigMissons: EXPLORATION 2
         oort.Dealloc();
     }
@@ -200,7 +200,7 @@ public class MissionPopupJobTests : IDisposable
         ActivePopUp.GetComponent<SendMissionWithCyborgsPopup>().OnSendPressed();
         CommandData help = _sent.Last(ServerCommand.MissionCreateUnionCounterEspionage);
 
-        MissionInfo mission = Created(ServerCommand.MissionCreateUnionCounterEspionage, "m-new-counter", 6, ", \"spies\": 4, \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}");
+        MissionInfo mission = Created(ServerCommand.MissionCreateUnionCounterEspionage, "m-new-counter", MissionType.COUNTER_ESPIONAGE_ON_ALLY, ", \"spies\": 4, \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}");
 
         Assert.IsType<CounterEspionageOnAllyMissionInfo>(mission);
         Assert.Equal("ENEMY", help.GetString("banishingUserName"));
@@ -232,7 +232,7 @@ public class MissionPopupJobTests : IDisposable
         SendMissionWithCaptainsPopup.Show(new MissionAttackPopUpInfo("Enemy", PlayerType.USER, BaseOf("Enemy", 7)));
         CaptainsPopup.OnSendPressed();
         CommandData rob = _sent.Last(ServerCommand.MissionCreateRobbery);
-        MissionInfo robbery = Created(ServerCommand.MissionCreateRobbery, "m-new-rob", 2, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
+        MissionInfo robbery = Created(ServerCommand.MissionCreateRobbery, "m-new-rob", MissionType.ROBBERY, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
 
         Assert.Equal(7, rob.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal(new object[] { 1L }, rob.GetArray("lords").Cast<object>().Select(Convert.ToInt64).Cast<object>().ToArray());
@@ -246,7 +246,7 @@ public class MissionPopupJobTests : IDisposable
         CaptainsPopup.OnSendPressed();
 
         Assert.Equal(17, _sent.Last(ServerCommand.MissionCreateCapture).GetCommandData("destination").GetLong("baseId"));
-        Assert.IsType<RobberyMissionInfo>(Created(ServerCommand.MissionCreateCapture, "m-new-capture", 3, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}, \"lords\": []"));
+        Assert.IsType<RobberyMissionInfo>(Created(ServerCommand.MissionCreateCapture, "m-new-capture", MissionType.CAPTURE, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 17}}, \"lords\": []"));
     }
 
     [Fact]
@@ -256,7 +256,7 @@ public class MissionPopupJobTests : IDisposable
         Assert.True(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf); // ConfigMissons prices no assist
         CaptainsPopup.OnSendPressed();
         CommandData assist = _sent.Last(ServerCommand.MissionCreateAssistance);
-        MissionInfo assisting = Created(ServerCommand.MissionCreateAssistance, "m-new-assist", 4, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
+        MissionInfo assisting = Created(ServerCommand.MissionCreateAssistance, "m-new-assist", MissionType.ATTACK_ASSISTANCE, ", \"destination\": {\"username\": \"Enemy\", \"base\": {\"id\": 7}}, \"lords\": []");
 
         Assert.Equal("m-ally-rob", assist.GetString("missionId"));
         Assert.Equal(1, assist.GetArray("lords").Count);
@@ -266,7 +266,7 @@ public class MissionPopupJobTests : IDisposable
         Assert.False(ActivePopUp.transform.Find("_accelerationBlocker").gameObject.activeSelf);
         CaptainsPopup.OnSendPressed();
         CommandData help = _sent.Last(ServerCommand.MissionCreateHelp);
-        MissionInfo support = Created(ServerCommand.MissionCreateHelp, "m-new-support", 5, ", \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}, \"lords\": [7], \"retreatPercentage\": 0, \"assistanceTime\": 0");
+        MissionInfo support = Created(ServerCommand.MissionCreateHelp, "m-new-support", MissionType.SUPPORT, ", \"destination\": {\"username\": \"Ally\", \"base\": {\"id\": 8}}, \"lords\": [7], \"retreatPercentage\": 0, \"assistanceTime\": 0");
 
         Assert.Equal(8, help.GetCommandData("destination").GetLong("baseId"));
         Assert.Equal(ConfigGeneralVisualization.Instance.SupportDurations.Last(), help.GetLong("assistanceTime"));
@@ -314,7 +314,7 @@ public class MissionPopupJobTests : IDisposable
         SendMissionWithCaptainsPopup.Show(MissionType.LORDS_RELOCATION, 1, null, null); // the cloud's own asteroid panel
         CaptainsPopup.OnSendPressed();
         CommandData relocate = _sent.Last(ServerCommand.MissionCreateLordsRelocation);
-        MissionInfo mission = Created(ServerCommand.MissionCreateLordsRelocation, "m-new-reloc", 12, ", \"destination\": {\"id\": 2, \"name\": \"Outpost\"}, \"lords\": [7]");
+        MissionInfo mission = Created(ServerCommand.MissionCreateLordsRelocation, "m-new-reloc", MissionType.LORDS_RELOCATION, ", \"destination\": {\"id\": 2, \"name\": \"Outpost\"}, \"lords\": [7]");
 
         Assert.Equal(2, relocate.GetLong("destinationBaseId"));
         Assert.Equal(1, relocate.GetArray("lords").Count);
@@ -390,7 +390,7 @@ public class MissionPopupJobTests : IDisposable
     {
         Transport(2, "3", false);
         CommandData cyborgs = _sent.Last(ServerCommand.MissionCreateCyborgsTransportation);
-        MissionInfo mission = Created(ServerCommand.MissionCreateCyborgsTransportation, "m-new-cyb", 11, ", \"destination\": {\"id\": 2}, \"cyborgs\": [{\"type\": 22, \"quantity\": 3}]");
+        MissionInfo mission = Created(ServerCommand.MissionCreateCyborgsTransportation, "m-new-cyb", MissionType.CYBORGS_TRANSPORTATION, ", \"destination\": {\"id\": 2}, \"cyborgs\": [{\"type\": 22, \"quantity\": 3}]");
 
         Assert.Equal(new long[] { 1, 2 }, new[] { cyborgs.GetLong("sourceBaseId"), cyborgs.GetLong("destinationBaseId") });
         Assert.Equal(3, ((CommandData)cyborgs.GetArray("cyborgs")[0]).GetInt("quantity"));
