@@ -39,9 +39,9 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         StandInEngine.Reset();
     }
 
-    private static string Espionage(string id, int status, long nextUpdate)
+    private static string Espionage(string id, SpionMissionStatus status, long nextUpdate)
     {
-        return "{\"id\":\"" + id + "\",\"type\":1,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":" + status + ",\"nextUpdateDate\":" + nextUpdate +
+        return "{\"id\":\"" + id + "\",\"type\":1,\"accelerated\":false,\"canceled\":false,\"spies\":5,\"status\":" + (int)status + ",\"nextUpdateDate\":" + nextUpdate +
                ",\"ownership\":{\"type\":0},\"sourceBase\":{\"id\":1},\"destination\":{\"username\":\"enemy\",\"base\":{\"id\":7}}}";
     }
 
@@ -55,13 +55,13 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
     public void TheTickReloadsAMissionWhoseUpdateTimeHasComeAndAppliesTheReply()
     {
         StandInEngine.Place<GlobalClassesUpdater>("GlobalClassesUpdater");
-        LogIn(Espionage("m1", 0, AppGlobalVariables.ServerTick + 500), Espionage("m2", 0, long.MaxValue));
+        LogIn(Espionage("m1", SpionMissionStatus.MOVING_TO_DESTINATION, AppGlobalVariables.ServerTick + 500), Espionage("m2", SpionMissionStatus.MOVING_TO_DESTINATION, long.MaxValue));
         MissionInfo changed = null;
         _missions.OnMissionsChange += m => changed = m;
 
         Assert.True(StandInEngine.RunUntil(() => _sent.Last(ServerCommand.MissionGetSingle) != null, 5f, 0.25f));
         CommandData get = _sent.Last(ServerCommand.MissionGetSingle);
-        BaseLogin.Answer(get, "{\"success\":true,\"data\":" + Espionage("m1", 2, 0).Replace("}}}", "}},\"result\":{\"obtainedAccessLevel\":1}}") + "}");
+        BaseLogin.Answer(get, "{\"success\":true,\"data\":" + Espionage("m1", SpionMissionStatus.FINISHED, 0).Replace("}}}", "}},\"result\":{\"obtainedAccessLevel\":1}}") + "}");
 
         Assert.Equal("m1", get.GetString("missionId"));
         Assert.Same(_missions.getMissionById("m1"), changed);
@@ -73,7 +73,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
     [Fact]
     public void CancellingSendsTheMissionIdAndReloadsTheMission()
     {
-        LogIn(Espionage("m1", 0, long.MaxValue));
+        LogIn(Espionage("m1", SpionMissionStatus.MOVING_TO_DESTINATION, long.MaxValue));
         bool? answered = null;
 
         _missions.cancelMission("m1", ok => answered = ok);
@@ -87,7 +87,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
     [Fact]
     public void RemovingSendsTheIdsAndDropsTheMissionsOnTheReply()
     {
-        LogIn(Espionage("m1", 2, 0), Espionage("m2", 2, 0), Espionage("m3", 0, long.MaxValue));
+        LogIn(Espionage("m1", SpionMissionStatus.FINISHED, 0), Espionage("m2", SpionMissionStatus.FINISHED, 0), Espionage("m3", SpionMissionStatus.MOVING_TO_DESTINATION, long.MaxValue));
 
         _missions.removeMission(new List<string> { "m1", "m2" });
         CommandData remove = _sent.Last(ServerCommand.MissionRemove);
@@ -100,7 +100,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
     [Fact]
     public void AMissionTheServerNoLongerKnowsIsDroppedFromTheList()
     {
-        LogIn(Espionage("m1", 0, long.MaxValue));
+        LogIn(Espionage("m1", SpionMissionStatus.MOVING_TO_DESTINATION, long.MaxValue));
 
         _missions.ForceUpdateMission(_missions.getMissionById("m1"));
         BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
@@ -112,7 +112,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
     public void AMissionTheServerNoLongerKnowsDoesNotStopTheTickFromReloadingTheOthers()
     {
         StandInEngine.Place<GlobalClassesUpdater>("GlobalClassesUpdater");
-        LogIn(Espionage("m1", 0, long.MaxValue), Espionage("m2", 0, AppGlobalVariables.ServerTick + 500));
+        LogIn(Espionage("m1", SpionMissionStatus.MOVING_TO_DESTINATION, long.MaxValue), Espionage("m2", SpionMissionStatus.MOVING_TO_DESTINATION, AppGlobalVariables.ServerTick + 500));
 
         _missions.ForceUpdateMission(_missions.getMissionById("m1"));
         BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":false,\"error\":\"MISSION_NOT_FOUND\"}");
@@ -129,7 +129,7 @@ public class MissionJobTests : IDisposable, IClassFixture<JobConfigs>
         _missions.createEspionage(1, 3, false, new MissionDestinationBaseInfo("ENEMY", 7), m => created = m);
         CommandData create = _sent.Last(ServerCommand.MissionCreateEspionage);
         BaseLogin.Answer(create, "{\"success\":true,\"data\":{\"id\":\"m9\",\"nextUpdateDate\":0}}");
-        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":true,\"data\":" + Espionage("m9", 0, long.MaxValue) + "}");
+        BaseLogin.Answer(_sent.Last(ServerCommand.MissionGetSingle), "{\"success\":true,\"data\":" + Espionage("m9", SpionMissionStatus.MOVING_TO_DESTINATION, long.MaxValue) + "}");
 
         Assert.Equal(3, create.GetInt("spies"));
         Assert.Equal(7, create.GetCommandData("destination").GetLong("baseId"));
