@@ -299,8 +299,7 @@ public class StorageSellSlot : UIBuilder
 		if (_sellSlotInfo == null)
 			return;
 
-		SellSlotInfo slotInfo = SelectedAmountToSell;
-		UpdateFinalPrice (slotInfo);
+		UpdateFinalPrice (SelectedAmountToSell);
 	}
 
 	public SellSlotInfo SelectedAmountToSell
@@ -317,11 +316,10 @@ public class StorageSellSlot : UIBuilder
 	}
 
 
-	private void UpdateFinalPrice(SellSlotInfo _sellSlotInfo)
+	private void UpdateFinalPrice(SellSlotInfo slotInfo)
 	{
 
-		var temp = ShopPricesConfig.GetSellToShopPrice(_sellSlotInfo);
-		FinalPrice.text = temp.GetPriceInCurrency(Currency).ToString();
+		FinalPrice.text = ShopPricesConfig.GetSellToShopPrice(slotInfo).GetPriceInCurrency(Currency).ToString();
 	}
 
 

@@ -75,7 +75,7 @@ public class WeaponTransactionView : MonoBehaviour
 
 	private PlusMinusWithAcceleration _plusMinusAcceleration;
 
-	private float _remainingTimeToUpdateSlider = 3.40282347E+38f;
+	private float _remainingTimeToUpdateSlider = float.MaxValue;
 
 	[SerializeField]
 	private float _plusMinusPressingStartDelay = 0.5f;
@@ -135,8 +135,7 @@ public class WeaponTransactionView : MonoBehaviour
 
 	public static void Show(WeaponTransactionView.WeaponTransaction transaction, LordInfo captain)
 	{
-		WeaponTransactionView weaponTransactionView = PopUpController.Instance.showPopUp("Hangar/WeaponTransactionPopup").GetComponent<WeaponTransactionView>();
-		weaponTransactionView.Init(transaction, captain);
+		PopUpController.Instance.showPopUp("Hangar/WeaponTransactionPopup").GetComponent<WeaponTransactionView>().Init(transaction, captain);
 	}
 
 	public void OnClosePressed()
@@ -176,13 +175,13 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			this._transaction.quantity = -this._transaction.quantity;
 		}
-		foreach (GameObject current in this._fromShipToStockUIItems)
+		foreach (GameObject item in this._fromShipToStockUIItems)
 		{
-			current.SetActive(!this.LoadingToShip);
+			item.SetActive(!this.LoadingToShip);
 		}
-		foreach (GameObject current2 in this._fromStockToShipUIItems)
+		foreach (GameObject item in this._fromStockToShipUIItems)
 		{
-			current2.SetActive(this.LoadingToShip);
+			item.SetActive(this.LoadingToShip);
 		}
 		if (this._weaponName != null)
 		{
@@ -306,7 +305,7 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			this._transactionCount.text = this._transaction.quantity.ToString();
 		}
-		this._remainingTimeToUpdateSlider = 0.3f;
+		this._remainingTimeToUpdateSlider = UpdateSliderDuration;
 		this._loadedCount.text = this.GetLoadedCount(this._transaction.quantity).ToString();
 		this._unloadedCount.text = this.GetCountInStock(this._transaction.quantity).ToString();
 		if (this._loadedDivMax != null)
@@ -327,7 +326,7 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			this._slider.SetIntValue(this._transaction.quantity - 1);
 		}
-		this._remainingTimeToUpdateSlider = 3.40282347E+38f;
+		this._remainingTimeToUpdateSlider = float.MaxValue;
 	}
 
 	public void OnCountChangedFromSlider()
@@ -336,12 +335,12 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			return;
 		}
-		int num = this._slider.IntValue() + 1;
-		if (num == this._transaction.quantity)
+		int sliderCount = this._slider.IntValue() + 1;
+		if (sliderCount == this._transaction.quantity)
 		{
 			return;
 		}
-		this._transaction.quantity = this.GetCountConsideringVolleyFire(num);
+		this._transaction.quantity = this.GetCountConsideringVolleyFire(sliderCount);
 		this.UpdateCounts();
 	}
 
@@ -351,8 +350,7 @@ public class WeaponTransactionView : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = int.TryParse(this._input.text, out this._transaction.quantity);
-		if (!flag)
+		if (!int.TryParse(this._input.text, out this._transaction.quantity))
 		{
 			this._input.text = this.MaxQuantity.ToString();
 			this._transaction.quantity = this.MaxQuantity;
