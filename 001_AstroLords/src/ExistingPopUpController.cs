@@ -125,11 +125,11 @@ public class ExistingPopUpController : BasePopUpController
 
     public void UnRegisterPopUp(string key)
     {
+        TryDeleteFromStack(key);
         if (_map.ContainsKey(key))
         {
             _map.Remove(key);
         }
-        TryDeleteFromStack(key);
         Log();
     }
 
@@ -214,19 +214,14 @@ public class ExistingPopUpController : BasePopUpController
         if (!_map.ContainsKey(key))
             return;
 
-        // Walks every group, not only the one under key, and removes each of their objects from
-        // both stack structures.
-        foreach (var list in _map.Values)
+        foreach (var go in _map[key])
         {
-            foreach (var go in list)
+            if (!_popUpStackMap.ContainsKey(go.name))
             {
-                if (!_popUpStackMap.ContainsKey(go.name))
-                {
-                    continue;
-                }
-                _popUpStack.Remove(_popUpStackMap[go.name]);
-                _popUpStackMap.Remove(go.name);
+                continue;
             }
+            _popUpStack.Remove(_popUpStackMap[go.name]);
+            _popUpStackMap.Remove(go.name);
         }
         Log();
     }

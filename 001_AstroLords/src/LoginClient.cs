@@ -616,16 +616,8 @@ public class LoginClient : MonoBehaviour
         #endregion
         _wasLoaded = true;
 
-        if (AppGlobalVariables.IsMobile)
-        {
-            _username = PlayerPrefs.GetString("overlayMask");
-            _password = PlayerPrefs.GetString("intensity");
-        }
-        else
-        {
-            _username = PlayerPrefsX.GetEncryptedString("overlayMask", SystemInfo.deviceUniqueIdentifier);
-            _password = PlayerPrefsX.GetEncryptedString("intensity", SystemInfo.deviceUniqueIdentifier);
-        }
+        _username = PlayerPrefsX.GetEncryptedString("overlayMask", SystemInfo.deviceUniqueIdentifier);
+        _password = PlayerPrefsX.GetEncryptedString("intensity", SystemInfo.deviceUniqueIdentifier);
 
         _rememberMe = true;
     }
@@ -646,16 +638,8 @@ public class LoginClient : MonoBehaviour
     {
         if (_rememberMe)
         {
-            if (AppGlobalVariables.IsMobile)
-            {
-                PlayerPrefs.SetString("overlayMask", _username);
-                PlayerPrefs.SetString("intensity", _password);
-            }
-            else
-            {
-                PlayerPrefsX.SetEncryptedString("overlayMask", _username, SystemInfo.deviceUniqueIdentifier);
-                PlayerPrefsX.SetEncryptedString("intensity", _password, SystemInfo.deviceUniqueIdentifier);
-            }
+            PlayerPrefsX.SetEncryptedString("overlayMask", _username, SystemInfo.deviceUniqueIdentifier);
+            PlayerPrefsX.SetEncryptedString("intensity", _password, SystemInfo.deviceUniqueIdentifier);
         }
     }
 

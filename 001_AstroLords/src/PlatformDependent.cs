@@ -1,6 +1,7 @@
 /*
- * Sets the controlled object's active state on Awake. The Android flags are applied first, enable
- * after disable, and each default applies only when the opposite Android flag was not used.
+ * Sets the controlled object's active state on Awake. The flags of the platform it runs on are
+ * applied first, enable after disable, and each default applies only when the opposite platform
+ * flag was not used.
  */
 using UnityEngine;
 
@@ -24,19 +25,22 @@ public class PlatformDependent : MonoBehaviour
 		bool disableReset = false;
 		bool enableReset = false;
 		
-		if(disableOnAndroid)
+		bool onAndroid = Application.platform == RuntimePlatform.Android;
+		bool onIOS = Application.platform == RuntimePlatform.IPhonePlayer;
+		
+		if(disableOnAndroid && onAndroid || disableOnIOS && onIOS)
 		{
 			_objToControl.SetActive(false);
 			disableReset = true;
 		}
 		
-		if(enableOnAndroid)
+		if(enableOnAndroid && onAndroid || enableOnIOS && onIOS || enableInEditor && Application.isEditor)
 		{
 			_objToControl.SetActive(true);
 			enableReset = true;
 		}
 		
-		// enableByDefault is skipped once disableOnAndroid has run, which it does by default.
+		// enableByDefault is skipped once a disable flag of the platform has run.
 		if(!disableReset && enableByDefault)
 		{
 			_objToControl.SetActive(true);

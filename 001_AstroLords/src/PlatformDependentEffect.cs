@@ -1,6 +1,6 @@
 /*
- * Looks up a component by type name on this object's camera and destroys it when disableOnAndroid
- * is set.
+ * Looks up a component by type name on this object's camera and destroys it on Android when
+ * disableOnAndroid is set, and on iOS when disableOnIOS is set.
  */
 using UnityEngine;
 
@@ -18,7 +18,7 @@ public class PlatformDependentEffect : MonoBehaviour
 		if (EffectName!= null) {
 			_Effect = transform.camera.GetComponent (EffectName);	
 		}
-		if(disableOnAndroid)
+		if(disableOnAndroid && Application.platform == RuntimePlatform.Android || disableOnIOS && Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 			Destroy(_Effect, 0f);
 		}

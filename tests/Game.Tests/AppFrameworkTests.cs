@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Assets.Scripts.AstroLords.Config;
 using AstroLords.Configs;
@@ -118,6 +119,36 @@ public class SceneControllerTests : IDisposable
 
         Assert.IsType<BindingDiplomacyModel>(controller.model);
         Assert.Equal("4", label.text);
+    }
+
+    [Fact]
+    public void APlatformDependentObjectFollowsTheFlagsOfThePlatformItRunsOn()
+    {
+        try
+        {
+            StandInEngine.Platform = RuntimePlatform.IPhonePlayer;
+            Assert.False(StandInEngine.Place<PlatformDependent>("OnIOS")._objToControl.activeSelf); // disableOnIOS by default
+            StandInEngine.Platform = RuntimePlatform.WindowsPlayer;
+            Assert.True(StandInEngine.Place<PlatformDependent>("OnWindows")._objToControl.activeSelf);
+        }
+        finally
+        {
+            StandInEngine.Platform = RuntimePlatform.WindowsPlayer;
+        }
+    }
+
+    [Fact]
+    public void UnregisteringAGroupOfScenePopUpsTakesOnlyItsOwnOffTheStack()
+    {
+        var popUps = StandInEngine.Place<ExistingPopUpController>("PopUps");
+        popUps.RegisterPopUp(new[] { new GameObject("Shop") }, "shop");
+        popUps.RegisterPopUp(new[] { new GameObject("Mail") }, "mail");
+        popUps.OpenPopUp("Mail", new List<GameObject>());
+        popUps.OpenPopUp("Shop", new List<GameObject>());
+
+        popUps.UnRegisterPopUp("shop");
+
+        Assert.True(popUps.ClosePopUp("Mail"));
     }
 
     private static void Reset()

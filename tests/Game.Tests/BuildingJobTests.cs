@@ -354,6 +354,20 @@ public class BuildingJobTests : IDisposable
         Assert.True(Base.ConstructionLine.QueueContains(12));
     }
 
+    [Fact]
+    public void TheUpgradePopupOpenedForANewBuildingsTypeShowsItsFirstLevelAgainstNothing()
+    {
+        AppGlobalVariables.MobileUI = false; // the host's desktop interface
+        AtlasManager.PreloadAtlases();
+        if (PopUpController.Instance == null) AppFacade.DestroyMonoSingleton();
+
+        UpgradeBuildingView.Show(EntityType.Mine); // as UIConstructionWindow.OnBuildingClick does
+
+        var parameters = UpgradeBuildingView.Instance.GetComponentsInChildren<ParameterUpgradeView>();
+        Assert.NotEmpty(parameters);
+        Assert.All(parameters, view => Assert.Equal("", view.transform.Find("_currentValue").GetComponent<UILabel>().text));
+    }
+
     // NGUI's camera sends OnClick to the building clicked on the base.
     [Fact]
     public void ClickingABuildingOfTheBaseOpensItsPopupAndTellsTheTutorial()

@@ -183,6 +183,22 @@ public class HangarJobTests : IDisposable
     }
 
     [Fact]
+    public void ACaptainLeftWithoutMicrochipsLosesOnlyHisOwnSkillBuffs()
+    {
+        BaseLogin.LogOut();
+        LogIn(text => text.Replace("\"MICROCHIP\": 500", "\"MICROCHIP\": 1"));
+        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
+            + "\"1\": {\"consumeMicrochipsPerHour\": 3600, \"requirements\": {\"experience\": 0}}}}"));
+        int fedLimit = Lord(1).ship.minibotLimit, hungryLimit = Lord(2).ship.minibotLimit; // PILOTING_1 gives each captain 50
+
+        StandInEngine.RunFrames(6, 0.2f); // lord 1 eats the last microchip, lord 2 goes hungry
+
+        Assert.True(Lord(2).IsHungry);
+        Assert.Equal(hungryLimit - 50, Lord(2).ship.minibotLimit);
+        Assert.Equal(fedLimit, Lord(1).ship.minibotLimit);
+    }
+
+    [Fact]
     public void ABattlesExperienceRaisesTheCaptainsLevelAndShowsTheLevelUp()
     {
         new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"

@@ -155,6 +155,7 @@ public class LoginFlowTests : IDisposable
         Assert.True(StandInEngine.RunUntil(() => BasesService.instance.isExistBaseById(1), 10f));
         Assert.Equal(Scene.Base, Application.loadedLevelName);
         Assert.Equal("pilot", _sent.Find(c => c.GetServerCommand() == ServerCommand.Login).GetString("name"));
+        Assert.NotEqual("secret", PlayerPrefs.GetString("intensity")); // the remembered password is kept encrypted
     }
 
     [Fact]

@@ -858,7 +858,7 @@ namespace AstroLords.Domain
 			// until ResetMicrochipsConsumption clears it.
 			if (!isLordHungryPrev)
 			{
-				BuffsController.RemoveAllSkillBuffs(PlayerModel.CurrPlayer.Id);
+				BuffsController.UpdateCaptainsBuffs(Id, PlayerModel.CurrPlayer.Id);
 				isLordHungryPrev = true;
 			}
 		}

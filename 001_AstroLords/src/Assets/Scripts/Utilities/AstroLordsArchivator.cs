@@ -63,7 +63,10 @@ namespace Assets.Scripts.Utilities
 
                     byte[] buffer = new byte[zipStream.Length];
 
-                    zipStream.Read(buffer, 0, System.Convert.ToInt32(zipStream.Length));
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = zipStream.Read(buffer, offset, buffer.Length - offset)) > 0)
+                        offset += read;
 
                     return buffer;
                 }

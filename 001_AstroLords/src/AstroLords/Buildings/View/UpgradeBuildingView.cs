@@ -251,7 +251,7 @@ namespace AstroLords.Buildings.View
 
 			InitGenericBuilding();
 			
-            if (AppGlobalVariables.MobileUI)
+            if (AppGlobalVariables.MobileUI && _building != null)
             {
                 MainCameraOnBase.InstanceOnBase.FollowBuilding(_building.Id);
             }
@@ -455,15 +455,18 @@ namespace AstroLords.Buildings.View
             List<ParameterUpgradeView.Data> datas = new List<ParameterUpgradeView.Data>();
             Color currentValueColor = Color.white;
             Color nextValueColor = Color.green;
-            if (building.CurrentProcessType == ProcessType.SALVAGE)
+            // A construction has no building yet: it shows the type's level 1 against nothing.
+            EntityType buildingType = building != null ? building.BuildingType : selectedBranch;
+            int level = building != null ? building.Level : 0;
+            if (building != null && building.CurrentProcessType == ProcessType.SALVAGE)
             {
             }
-            else if (building.BuildingType == EntityType.MainBuilding)
+            else if (buildingType == EntityType.MainBuilding)
             {
                 int currMineralsCap, currMinibotsCap, currMicrochipsCap, currShellsCap, currPopulationCap, currEnergyProduction, currScienceProduction;
-                MainBuildingUpgradeLevelView.CalcMainBuildingParameters(building.Level, out currMineralsCap, out currMinibotsCap, out currMicrochipsCap, out currShellsCap, out currPopulationCap, out currEnergyProduction, out currScienceProduction);
+                MainBuildingUpgradeLevelView.CalcMainBuildingParameters(level, out currMineralsCap, out currMinibotsCap, out currMicrochipsCap, out currShellsCap, out currPopulationCap, out currEnergyProduction, out currScienceProduction);
                 int nexMineralsCap, nexMinibotsCap, nexMicrochipsCap, nexShellsCap, nexPopulationCap, nexEnergyProduction, nexScienceProduction;
-                MainBuildingUpgradeLevelView.CalcMainBuildingParameters(building.Level + 1, out nexMineralsCap, out nexMinibotsCap, out nexMicrochipsCap, out nexShellsCap, out nexPopulationCap, out nexEnergyProduction, out nexScienceProduction);
+                MainBuildingUpgradeLevelView.CalcMainBuildingParameters(level + 1, out nexMineralsCap, out nexMinibotsCap, out nexMicrochipsCap, out nexShellsCap, out nexPopulationCap, out nexEnergyProduction, out nexScienceProduction);
 
                 datas.Add(new ParameterUpgradeView.Data(AstroLordsLocalization.getValue("STORAGE_MINERALS"), currMineralsCap.ToString(),
                     nexMineralsCap.ToString(), currentValueColor, nextValueColor, AtlasManager.GetEntityPicName(EntityType.Minerals)));
@@ -483,8 +486,10 @@ namespace AstroLords.Buildings.View
             else
             {
                 string valueName, nextValue, currentValue;
-                var currentConfigs = BaseLogic.BuildingConfig.GetBuildingConfig(building.BuildingType).GetLevelConfig(building.Level).GetBuffConfigsCopy();
-                var nextConfigs = BaseLogic.BuildingConfig.GetBuildingConfig(selectedBranch).GetLevelConfig(building.Level + 1).GetBuffConfigsCopy();
+                var currentConfigs = BaseLogic.BuildingConfig.GetBuildingConfig(buildingType).GetLevelConfig(level).GetBuffConfigsCopy();
+                if (building == null)
+                    currentConfigs.Clear();
+                var nextConfigs = BaseLogic.BuildingConfig.GetBuildingConfig(selectedBranch).GetLevelConfig(level + 1).GetBuffConfigsCopy();
 
                 for (int i = 0; i < nextConfigs.Count; i++)
                 {
@@ -510,16 +515,16 @@ namespace AstroLords.Buildings.View
                     datas.Add(new ParameterUpgradeView.Data(valueName, currentValue, nextValue, currentValueColor, nextValueColor, bg, AppGlobalVariables.MobileUI ? "MobileAtlas" : "MainGUIAtlas"));
                 }
 
-                int currentConsumption = GetEnergyConsumption(building, building.BuildingType, building.Level);
-                int nextConsumption = GetNextEnergyConsumption(building, selectedBranch, building.Level);
+                int currentConsumption = GetEnergyConsumption(building, buildingType, level);
+                int nextConsumption = GetNextEnergyConsumption(building, selectedBranch, level);
                 if (currentConsumption > 0 || nextConsumption > 0)
                 {
                     valueName = AstroLordsLocalization.getValue("CONSTRUCTION_ENERGY_CONSUMPTION");
                     datas.Add(new ParameterUpgradeView.Data(valueName, currentConsumption.ToString(), nextConsumption.ToString(), currentValueColor, nextValueColor, AtlasManager.GetEntityPicName(EntityType.Energy)));
                 }
 
-                currentConsumption = GetWorkersConsumption(building, building.BuildingType, building.Level);
-                nextConsumption = GetNextWorkersConsumption(building, selectedBranch, building.Level);
+                currentConsumption = GetWorkersConsumption(building, buildingType, level);
+                nextConsumption = GetNextWorkersConsumption(building, selectedBranch, level);
                 if (currentConsumption > 0 || nextConsumption > 0)
                 {
                     valueName = AstroLordsLocalization.getValue("CONSTRUCTION_WORKERS_CONSUMPTION");
@@ -645,7 +650,7 @@ namespace AstroLords.Buildings.View
 
             BaseLogic.BuildingConfig config = BaseLogic.BuildingConfig.GetBuildingConfig(_selectedBranch);
             int conveyorsCount = config.GetLevelConfig(config.MaxLevel).ConveyorSlots.Count;
-            if(_building.BuildingType == EntityType.MainBuilding)
+            if(_buildingType == EntityType.MainBuilding)
 			{
 				conveyorsCount = 0;
 			}
@@ -655,12 +660,12 @@ namespace AstroLords.Buildings.View
 
 			for(int i = 0; i < conveyorsCount; i ++)
             {
-                _conveyorUpgradeViews[i].Init(_building.BuildingType, _selectedBranch, _building.Level, i);
+                _conveyorUpgradeViews[i].Init(_buildingType, _selectedBranch, BuildingLevel, i);
             }
 
 			if(_levelsPanel != null)
 			{
-	            _levelsPanel.UpdateLevels(_building.Level, _building.Level + 1);
+	            _levelsPanel.UpdateLevels(BuildingLevel, BuildingLevel + 1);
 			}
 
 			if(_upgradeViewPanel != null)
