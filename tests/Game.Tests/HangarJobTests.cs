@@ -51,6 +51,9 @@ public class HangarJobTests : IDisposable
     // The reply to the last request: the JSON given, or the stand-in's data file of that name.
     private void Reply(string jsonOrFile) { BaseLogin.Answer(_sent, jsonOrFile); }
 
+    private const string LordsEatingAMicrochipASecond = "{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
+        + "\"1\": {\"consumeMicrochipsPerHour\": 3600, \"requirements\": {\"experience\": 0}}}}";
+
     private static LordInfo Lord(long id) { return PlayerModel.CurrPlayer.GetGeneralById(id, false); }
 
     private static GameObject ActivePopUp { get { return PopUpController.Instance.getActivePopUp(); } }
@@ -172,8 +175,7 @@ public class HangarJobTests : IDisposable
     [Fact]
     public void CaptainsOnTheBaseEatItsMicrochipsOnTheClientTick()
     {
-        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
-            + "\"1\": {\"consumeMicrochipsPerHour\": 3600, \"requirements\": {\"experience\": 0}}}}"));
+        new ConfigLord(JobConfigs.Json(LordsEatingAMicrochipASecond));
         int chips = PlayerModel.CurrPlayer.GetBaseModel(1).EntitiesCountOnBase(EntityType.Microchip);
 
         StandInEngine.RunFrames(6, 0.2f);
@@ -187,8 +189,7 @@ public class HangarJobTests : IDisposable
     {
         BaseLogin.LogOut();
         LogIn(text => text.Replace("\"MICROCHIP\": 500", "\"MICROCHIP\": 1"));
-        new ConfigLord(JobConfigs.Json("{\"nameMaxLength\": 20, \"PriceWithScience\": {}, \"PriceWithoutScience\": {}, \"levelsConfig\": {"
-            + "\"1\": {\"consumeMicrochipsPerHour\": 3600, \"requirements\": {\"experience\": 0}}}}"));
+        new ConfigLord(JobConfigs.Json(LordsEatingAMicrochipASecond));
         int fedLimit = Lord(1).ship.minibotLimit, hungryLimit = Lord(2).ship.minibotLimit; // PILOTING_1 gives each captain 50
 
         StandInEngine.RunFrames(6, 0.2f); // lord 1 eats the last microchip, lord 2 goes hungry
